@@ -1,0 +1,83 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the drone between 70% and 100% of its weapon range from the target while firing.
+/// </summary>
+public class DroneAITask_Attack : DroneAITask_Follow
+{
+	private float weaponRange;
+
+	public DroneAITask_Attack(EntityAI ai)
+		: base(ai, null, 0.7f)
+	{
+		taskType = 483;
+		thruster.SetWobbleMultiplier(2.5f);
+		thruster.SetPower(0.6f);
+		// For example, actualRange 0.5 and base range 2 give a range of 3, so minDistance is 2.1.
+		weaponRange = (1f + drone.weapon.actualStats.actualRange) * drone.weapon.actualStats.baseStats.weaponRange;
+		minDistance = 0.7f * weaponRange;
+		maxDistance = weaponRange;
+	}
+
+	public override string GetDescription()
+	{
+		return "Attacking " + ((targetEntity != null) ? targetEntity.stats.entityName : string.Empty);
+	}
+
+	public override bool Process()
+	{
+		if (bpv.GetState(Entity.State.defeated) || bpv.incapacitated)
+		{
+			return base.Process();
+		}
+		bool flag = drone.actualStatics.HasDebuffOfType(StatusEffectType.droneTargetOverrideChild);
+		bool flag2 = false;
+		// The owner's target wins over the drone's own. A droneTargetOverrideChild debuff then
+		// overrides both with the caster of that effect.
+		targetEntity = ((!(drone.owner != null)) ? drone.target : drone.owner.target);
+		if (flag)
+		{
+			targetEntity = drone.actualStatics.typeSortedStatusEffects[69][0].caster;
+		}
+		if (targetEntity != null)
+		{
+			Room currentRoom = drone.currentRoom;
+			Room currentRoom2 = targetEntity.currentRoom;
+			flag2 = drone.IsToTheLeft(targetEntity);
+			float num = Vector2.Distance(thruster.targetPosition, drone.transform.position);
+			// Fires only within range and only when the rooms are the same or joined by an open
+			// door.
+			if (num < weaponRange && (currentRoom == currentRoom2 || currentRoom.DoorsOpenToRoom(currentRoom2) == currentRoom2))
+			{
+				if (MonoSingletonMultiScene<NetworkManager>.instance.isHost && targetEntity != drone.target)
+				{
+					HostSend.EntitySync.TargetChange(drone);
+				}
+				// The altitude is lowered when firing through a door into another room.
+				wt = ((currentRoom != currentRoom2) ? 0.25f : 0.7f);
+				drone.SetTargetEntity(targetEntity);
+				if (drone.weapon != null)
+				{
+					drone.weapon.ProcessFire();
+				}
+			}
+		}
+		else
+		{
+			targetEntity = drone.owner;
+			flag2 = ((!(drone.owner != null)) ? bpv.IsFacingLeft() : drone.IsToTheLeft(drone.owner));
+		}
+		bool result = base.Process();
+		if (drone.rotateTowardsTarget)
+		{
+			drone.TurnTowards(flag2);
+		}
+		return result;
+	}
+
+	public override void DoHaltCleanup()
+	{
+		base.DoHaltCleanup();
+		drone.weapon.StopFiring();
+	}
+}

@@ -1,0 +1,110 @@
+using UnityEngine;
+
+/// <summary>
+/// Flies to a random floor spot near either side wall, descends, drops the rider, then warps away 3
+/// seconds later.
+/// </summary>
+public class DroneAITask_CarryEntity : DroneAITask_Hover
+{
+	private MountableEntity mountable;
+
+	private Vector3 targetPosition;
+
+	private bool hasReachedDropZone;
+
+	private bool hasDroppedTarget;
+
+	private bool hasWarpedAway;
+
+	private bool turnTowardsLeft;
+
+	private float warpAwayTimer;
+
+	private float targetAltitude;
+
+	public DroneAITask_CarryEntity(EntityAI ai)
+		: base(ai, Vector3.zero, 0.75f)
+	{
+		taskType = 493;
+		wt = 1f;
+		Room currentRoom = drone.currentRoom;
+		// The x is picked in 0.1–0.3 or 0.7–0.9 of the room width, so drops never happen at the
+		// centre.
+		targetPosition = currentRoom.GetFloorPosition(new Vector2(Utils.FlipCoin(0.5f) ? UnityEngine.Random.Range(0.1f, 0.3f) : UnityEngine.Random.Range(0.7f, 0.9f), UnityEngine.Random.Range(0.1f, 0.7f)));
+		mountable = bpv.GetComponent<MountableEntity>();
+		thruster.TurnTowardsPosition(immediate: false);
+		turnTowardsLeft = drone.IsToTheLeft(targetPosition);
+	}
+
+	public override string GetDescription()
+	{
+		return "Carrying";
+	}
+
+	protected override void SetThrusterParameters()
+	{
+		thruster.TurnTowardsPosition(immediate: false);
+		thruster.SetAltitude(wt);
+		thruster.SetTargetPosition(targetPosition);
+		thruster.SetPower(0.5f);
+		drone.TurnTowards(turnTowardsLeft);
+	}
+
+	public override bool Process()
+	{
+		base.Process();
+		if (hasDroppedTarget)
+		{
+			if (Time.time >= warpAwayTimer)
+			{
+				Complete();
+				flaggedForDeletion = true;
+			}
+		}
+		else if (hasReachedDropZone)
+		{
+			float num = Vector2.Distance(drone.transform.position, targetPosition);
+			// Dropping happens once the drone is within the rider's height, plus 0.05, of the
+			// floor point.
+			if (num < targetAltitude + 0.05f)
+			{
+				hasDroppedTarget = true;
+				warpAwayTimer = Time.time + 3f;
+				wt = 0.9f;
+				EnemyAbility_DropCarriedEntity toolUsage = bpv.GetToolUsage<EnemyAbility_DropCarriedEntity>();
+				if (toolUsage != null)
+				{
+					toolUsage.Use(bpv);
+				}
+				return true;
+			}
+		}
+		else
+		{
+			float num2 = Mathf.Abs(targetPosition.x - drone.transform.position.x);
+			if (num2 < 0.1f)
+			{
+				hasReachedDropZone = true;
+				// Without a mount or a rider, the descent stops at 0.2.
+				targetAltitude = ((!(mountable != null) || !(mountable.rider != null)) ? 0.2f : mountable.rider.entityHeight);
+				wt = targetAltitude;
+			}
+		}
+		return true;
+	}
+
+	protected override EntityAITask ProcessComplete()
+	{
+		// The guard flag means only one warp ability is used, even if completion runs repeatedly.
+		if (!hasWarpedAway)
+		{
+			hasWarpedAway = true;
+			EnemyAbility_WarpAway toolUsage = bpv.GetToolUsage<EnemyAbility_WarpAway>();
+			if (toolUsage != null)
+			{
+				toolUsage.Use(bpv);
+			}
+		}
+		return null;
+	}
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+
+public class DroneAITask_HealFriendly : GameEntityAITask_UseToolWhileFlying<EnemyAbility_DroneHeal>
+{
+	public DroneAITask_HealFriendly(EntityAI ai)
+		: base(ai)
+	{
+		taskType = 486;
+	}
+
+	public override string GetDescription()
+	{
+		return "Healing";
+	}
+
+	protected override GameEntity GetTarget()
+	{
+		Character result = null;
+		// Only crew below 99% health count, and the lowest health wins.
+		float num = 0.99f;
+		Vector3 position = bpv.transform.position;
+		Room currentRoom = bpv.currentRoom;
+		foreach (Character crew in MonoSingleton<LandingPartyHandler>.instance.crew)
+		{
+			if (!tool.CanBeUsedOn(toolUser, crew))
+			{
+				continue;
+			}
+			float relativeHealth = crew.actualStatics.relativeHealth;
+			if (!(relativeHealth >= num))
+			{
+				Room currentRoom2 = crew.currentRoom;
+				// A candidate counts if in the same room, through an open door, or within 4 units.
+				if (!(currentRoom != currentRoom2) || !(currentRoom.DoorsOpenToRoom(currentRoom2) != currentRoom2) || !(Vector2.Distance(position, crew.transform.position) > 4f))
+				{
+					num = relativeHealth;
+					result = crew;
+				}
+			}
+		}
+		return result;
+	}
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Base drone hover; wt is the altitude re-applied whenever thruster parameters are set.
+/// </summary>
+public class DroneAITask_Hover : EntityAITask_Hover
+{
+	protected GameEntity drone;
+
+	protected float wt;
+
+	public DroneAITask_Hover(EntityAI ai, Vector3 pos, float alt = 0.75f)
+		: base(ai)
+	{
+		taskType = 480;
+		drone = (GameEntity)parentAI.entity;
+		thruster.SetTargetPosition(pos);
+		wt = alt;
+		Drone obj = drone as Drone;
+		if (obj != null)
+		{
+			thruster.TurnTowardsPosition(obj.rotateTowardsTarget);
+		}
+	}
+
+	protected override void SetThrusterParameters()
+	{
+		thruster.SetAltitude(wt);
+	}
+}

@@ -1,0 +1,86 @@
+using UnityEngine;
+
+/// <summary>
+/// Pins the drone at a hatch spot, unattackable, for hoverTime seconds.
+/// </summary>
+public class DroneAITask_StayBehindHatch : DroneAITask_Hover
+{
+	private float hoveringEnds;
+
+	private float resetOffset;
+
+	private Vector3 stationaryPos;
+
+	private float hoverAltitude;
+
+	private float floorOffset;
+
+	public DroneAITask_StayBehindHatch(EntityAI ai, Room room, Vector3 position, float hoverTime)
+		: base(ai, position)
+	{
+		taskType = 492;
+		floorOffset = drone.floorOffset;
+		drone.canbeAttacked = false;
+		drone.SetPosition(position);
+		Drone obj = drone as Drone;
+		if (obj != null)
+		{
+			obj.rotating = true;
+		}
+		stationaryPos = position;
+		// The altitude is the height above the floor after removing the stored floor offset and
+		// half the drone's height.
+		hoverAltitude = position.y - room.FloorHeight(position.x, position.y, bpv.onPlatform) - floorOffset - 0.5f * drone.entityHeight;
+		thruster.SetTargetPosition(position);
+		thruster.SetAltitude(hoverAltitude);
+		hoveringEnds = Time.time + hoverTime;
+		resetOffset = Time.time + 0.2f;
+	}
+
+	public override string GetDescription()
+	{
+		return "Stationary hover";
+	}
+
+	public override bool Process()
+	{
+		float num = Time.time;
+		if (num >= hoveringEnds)
+		{
+			Complete();
+		}
+		else if (num >= resetOffset)
+		{
+			drone.floorOffset = floorOffset;
+		}
+		thruster.SetTargetPosition(stationaryPos);
+		thruster.SetAltitude(hoverAltitude);
+		base.Process();
+		return true;
+	}
+
+	/// <summary>
+	/// Every exit path restores attackability and the floor offset.
+	/// </summary>
+	public override void DoHaltCleanup()
+	{
+		drone.overrideDepth = false;
+		drone.canbeAttacked = true;
+		drone.floorOffset = floorOffset;
+	}
+
+	public override void Destroy()
+	{
+		drone.overrideDepth = false;
+		drone.canbeAttacked = true;
+		drone.floorOffset = floorOffset;
+	}
+
+	protected override EntityAITask ProcessComplete()
+	{
+		drone.overrideDepth = false;
+		drone.canbeAttacked = true;
+		drone.floorOffset = floorOffset;
+		return null;
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Starts the meditation ability from where the entity stands.
+/// </summary>
+public class EnemyAITask_BeginGuruMeditation : GameEntityAITask_UseStaticTool<EnemyAbility_GuruMeditation>
+{
+    public EnemyAITask_BeginGuruMeditation(EntityAI ai) : base(ai)
+    {
+        taskType = AI_TASK_TYPE.GURU_MEDITATION;
+    }
+    
+    public override string GetDescription()
+    {
+        return "Meditating";
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the tremor device from where the entity stands.
+/// </summary>
+public class EnemyAITask_CauseTremors : GameEntityAITask_UseStaticTool<EnemyAbility_TremorDevice>
+{
+    public EnemyAITask_CauseTremors(EntityAI ai) : base(ai)
+    {
+        taskType = AI_TASK_TYPE.TREMOR_DEVICE;
+    }
+    
+    public override string GetDescription()
+    {
+        return "Causing tremors";
+    }
+}

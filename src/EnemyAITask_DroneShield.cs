@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Activates the absorb shield while flying.
+/// </summary>
+public class EnemyAITask_DroneShield : GameEntityAITask_UseToolWhileFlying<EnemyAbility_DroneShield>
+{
+    public EnemyAITask_DroneShield(EntityAI ai) : base(ai)
+    {
+        taskType = AI_TASK_TYPE.PROJECTILE_SHIELD;
+    }
+    
+    public override string GetDescription()
+    {
+        return "Activating absorb shield";
+    }
+}

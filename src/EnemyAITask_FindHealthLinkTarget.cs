@@ -1,0 +1,119 @@
+using UnityEngine;
+
+/// <summary>
+/// Hovering task that picks the first valid friendly in the room and flies beside it until close
+/// enough to hand over to a health-linked flight task.
+/// </summary>
+public class EnemyAITask_FindHealthLinkTarget : EntityAITask_Hover
+{
+    protected const float maxDistance = 0.5f;
+    protected GameEntity linkTarget;
+    
+    
+    public EnemyAITask_FindHealthLinkTarget(EntityAI ai) : base(ai)
+    {
+        taskType = AI_TASK_TYPE.LINK_WITH_FRIENDLY;
+    }
+    
+    public override string GetDescription()
+    {
+        return "Finding a target to bond with";
+    }
+    
+    bool FindLinkTarget()
+    {
+        if (bpv.currentRoom == null)
+            return false;
+
+        foreach (GameEntity possibleTarget in bpv.currentRoom.entities)
+        {
+            if (IsValidTarget(possibleTarget))
+            {
+                linkTarget = possibleTarget;
+                return true;
+            }
+        }
+
+        return false;
+    }
+    
+    /// <summary>
+    /// A target must be alive, enabled, targetable, grounded, friendly, not already linked, and in
+    /// this room or one reachable through open doors.
+    /// </summary>
+    protected virtual bool IsValidTarget(GameEntity ent)
+    {
+        if (ent.dead || ent.disabled || !ent.targetable || ent.inAir || ent == bpv)
+            return false;
+
+        if (!bpv.IsSupposedToBeFriendly(ent))
+            return false;
+
+        if (ent.linkEntity != null)
+            return false;
+
+        Room range = bpv.currentRoom;
+        Room currentRoom = ent.currentRoom;
+        if (range != currentRoom && !range.DoorsOpenToRoom(currentRoom, 6))
+            return false;
+
+        return true;
+    }
+    
+    protected override void SetThrusterParameters()
+    {
+        thruster.SetAltitude(0.7f);
+        thruster.SetPower(0.5f);
+        thruster.TurnTowardsPosition(false);
+    }
+    
+    public override bool Process()
+    {
+        // Once linked, this task has nothing left to do.
+        if (bpv.linkEntity != null)
+            return false;
+
+        if (linkTarget == null && !FindLinkTarget())
+        {
+            return false;
+        }
+        
+        // The cached target can become invalid between frames; dropping it makes the next call
+        // search again.
+        if (!IsValidTarget(linkTarget))
+        {
+            linkTarget = null;
+            return true;
+        }
+
+        Vector3 position = linkTarget.transform.position;
+
+        Vector3 position2 = bpv.transform.position;
+
+        bool flag = bpv.IsToTheLeft(linkTarget);
+
+        Vector3 pos = position;
+        // Aim a quarter unit to our side of the target rather than at its centre.
+        pos.x += flag ? 0.25f : -0.25f;
+        thruster.SetTargetPosition(pos);
+        
+        float num = Mathf.Abs(position2.x - position.x);
+        // Closer than half a unit horizontally counts as arrived, so the link is formed and this
+        // task ends.
+        if (num < 0.5f)
+        {
+            FormLinkWith(linkTarget);
+            return false;
+        }
+
+        base.Process();
+        bpv.TurnTowards(flag);
+        return true;
+    }
+    
+    protected virtual void FormLinkWith(GameEntity target)
+    {
+        // clearExisting replaces this search task with the linked flight task.
+        bpv.ai.AddTask(new EnemyAITask_ProcessLinkedFlight(bpv.ai, target, GameEntity.LinkType.health, 0.5f), priority: 50, clearExisting: true);
+    }
+}

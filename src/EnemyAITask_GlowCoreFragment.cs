@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the core fragment glow on the current target.
+/// </summary>
+public class EnemyAITask_GlowCoreFragment : GameEntityAITask_UseToolOnTarget<EnemyAbility_CoreFragmentGlow>
+{
+    public EnemyAITask_GlowCoreFragment(EntityAI ai) : base(ai)
+    {
+        taskType = AI_TASK_TYPE.GLOW_CORE_FRAGMENT;
+    }
+    
+    public override string GetDescription()
+    {
+        return "Glowing core fragment";
+    }
+
+    /// <summary>
+    /// Returns null when the target is missing or is not a GameEntity.
+    /// </summary>
+    protected override GameEntity GetTarget()
+    {
+        return entity.target as GameEntity;
+    }
+}

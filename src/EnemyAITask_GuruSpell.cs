@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Casts the spell ability from where the entity stands.
+/// </summary>
+public class EnemyAITask_GuruSpell : GameEntityAITask_UseStaticTool<EnemyAbility_GuruSpell>
+{
+    public EnemyAITask_GuruSpell(EntityAI ai) : base(ai)
+    {
+        taskType = AI_TASK_TYPE.GURU_SPELL;
+    }
+    
+    public override string GetDescription()
+    {
+        return "Casting debuffs";
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Sprays sleep spores while flying.
+/// </summary>
+public class EnemyAITask_PutToSleep : GameEntityAITask_UseToolWhileFlying<EnemyAbility_PutToSleep>
+{
+    public EnemyAITask_PutToSleep(EntityAI ai) : base(ai)
+    {
+        taskType = AI_TASK_TYPE.SPORES;
+    }
+    
+    public override string GetDescription()
+    {
+        return "Spraying lullaby spores";
+    }
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// Roll ability used in place.
+/// </summary>
+public class EnemyAITask_Roll : GameEntityAITask_UseStaticTool<EnemyAbility_Roll>
+{
+	public EnemyAITask_Roll (EntityAI ai) : base (ai) 
+	{
+		taskType = AITaskType.roll;
+	}
+
+	public override string GetDescription ()
+	{
+		return "Rolling";
+	}
+}

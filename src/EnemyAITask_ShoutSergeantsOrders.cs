@@ -1,0 +1,15 @@
+/// <summary>
+/// Sergeant's orders shout, used in place.
+/// </summary>
+public class EnemyAITask_ShoutSergeantsOrders : GameEntityAITask_UseStaticTool<EnemyAbility_SergeantsOrders>
+{
+	public EnemyAITask_ShoutSergeantsOrders (EntityAI ai) : base (ai) 
+	{
+		taskType = AITaskType.shoutSergeantsOrders;
+	}
+
+	public override string GetDescription ()
+	{
+		return "Shouting orders";
+	}
+}

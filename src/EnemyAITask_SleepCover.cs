@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the sleep cover ability from where the entity stands.
+/// </summary>
+public class EnemyAITask_SleepCover : GameEntityAITask_UseStaticTool<EnemyAbility_SleepCover>
+{
+    public EnemyAITask_SleepCover(EntityAI ai) : base(ai)
+    {
+        taskType = AI_TASK_TYPE.SLEEP;
+    }
+    
+    public override string GetDescription()
+    {
+        return "Sleeping";
+    }
+}

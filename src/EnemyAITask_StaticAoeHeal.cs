@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the area heal ability from where the entity stands.
+/// </summary>
+public class EnemyAITask_StaticAoeHeal : GameEntityAITask_UseStaticTool<EnemyAbility_StaticAoeHeal>
+{
+    public EnemyAITask_StaticAoeHeal(EntityAI ai) : base(ai)
+    {
+        taskType = AI_TASK_TYPE.AOE_HEAL;
+    }
+    
+    public override string GetDescription()
+    {
+        return "Healing nearby allies";
+    }
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// Cloaking teleport used in flight.
+/// </summary>
+public class EnemyAITask_StealthTeleport : GameEntityAITask_UseToolWhileFlying<EnemyAbility_StealthTeleport> 
+{ 
+	public EnemyAITask_StealthTeleport (EntityAI ai) : base (ai) 
+	{
+		taskType = AITaskType.stealthTeleport;
+	}
+
+	public override string GetDescription ()
+	{
+		return "Cloaking";
+	}
+}

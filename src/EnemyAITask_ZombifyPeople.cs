@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the zombification ability from where the entity stands.
+/// </summary>
+public class EnemyAITask_ZombifyPeople : GameEntityAITask_UseStaticTool<EnemyAbility_Zombification>
+{
+    public EnemyAITask_ZombifyPeople(EntityAI ai) : base(ai)
+    {
+        taskType = AI_TASK_TYPE.ZOMBIFY_PEOPLE;
+    }
+    
+    public override string GetDescription()
+    {
+        return "Zombifying enemies";
+    }
+}

@@ -1,0 +1,71 @@
+using UnityEngine;
+
+/// <summary>
+/// Drops a fire bomb; where it explodes, burning ground is left on the floor.
+/// </summary>
+public class EnemyAbility_FireBomb : EnemyAbilityHandler
+{
+	public EnemyAbility_FireBomb(GameEntity parent)
+		: base(parent)
+	{
+		hasTarget = true;
+		cooldownTime = 15f;
+		executionTime = 0.25f;
+		stationaryTime = 1.5f;
+		range = 0.15f;
+		usageType = ToolUsage.enemy_fire_bomb;
+		aiTaskIDs = new int[1] { 426 };
+	}
+
+	public override bool CanBeUsedOn(GameEntity user, GameEntity target)
+	{
+		if (!target.dead && !target.incapacitated)
+		{
+			return !user.IsFriendly(target);
+		}
+		return false;
+	}
+
+	public override void StartUsing(GameEntity caster)
+	{
+		base.StartUsing(caster);
+		if (caster.entityAnimator != null)
+		{
+			caster.entityAnimator.TriggerSpecialAction(1);
+		}
+	}
+
+	public override void Use(GameEntity user, GameEntity target)
+	{
+		base.Use(user, target);
+		StopUsing(user, usedTool: true);
+		// Turns toward the entity's current target, not the target passed in.
+		user.TurnTowards(user.target.transform.position);
+		Projectile projectile = Projectile.Spawn(user, ProjectileModel.fireBomb, user.weaponGripPoint.transform.position);
+		if (!(projectile != null))
+		{
+			return;
+		}
+		projectile.DropBomb(user);
+		projectile.OnExplode += delegate
+		{
+			Vector3 vector = projectile.transform.position;
+			// The point is lowered slightly so the room lookup lands on the floor under the
+			// explosion.
+			vector.y += -0.05f;
+			Room room = MonoSingleton<IMap>.instance.GetRoom(vector);
+			if (room != null)
+			{
+				room.FloorBoundaries(vector.x, vector.y, useCurves: false, out var minY, out var maxY);
+				// Fire is placed only if the explosion is less than 0.2 above the floor's top. The
+				// position is then clamped inside the floor band.
+				if (vector.y < maxY + 0.2f)
+				{
+					vector.y = Mathf.Clamp(vector.y, minY + 0.025f, maxY - 0.1f);
+					vector.z = room.decalZ;
+					TrapFire trapFire = Trap.Create("trap_fire", parentEntity.stats.level, ItemQuality.common, vector, parentEntity) as TrapFire;
+				}
+			}
+		};
+	}
+}

@@ -1,0 +1,61 @@
+/// <summary>
+/// Keeps a thruster powered so the entity floats at a set altitude; the thruster is attached on
+/// construction.
+/// </summary>
+public class EntityAITask_Hover : EntityAITask
+{
+  protected GameEntity bpv;
+  protected Thruster thruster;
+  private bool thrusterIsDisabled;
+  protected bool holdingPosition;
+
+  public EntityAITask_Hover(EntityAI ai)
+      : base(ai) {
+    taskType = EntityAITaskType.Hover;
+    permanentTask = false;
+    ignoreIdleTimers = true;
+    bpv = (GameEntity)ai.entity;
+    thruster = Thruster.Attach(bpv);
+    thruster.SetTargetPosition(bpv.transform.position);
+  }
+
+  public override string GetDescription() {
+    return "Hovering";
+  }
+
+  protected virtual void SetThrusterParameters() {
+    thruster.SetAltitude(1.25f);
+    thruster.SetWobbleMultiplier(1.0f);
+  }
+
+  public override bool Process() {
+    if (bpv.GetState(Entity.State.special1 | Entity.State.immobilized) || bpv.incapacitated) {
+      // Thrusters stay on under a tractor beam even when the entity is immobilized or
+      // incapacitated.
+      if (thruster.activated && !bpv.actualStatics.HasDebuffOfType(StatusEffectType.tractorBeam)) {
+        thruster.TogglePower(false);
+      }
+      return true;
+    }
+
+    // Start up thrusters
+    if (!thruster.activated) {
+      thruster.TogglePower(true);
+    }
+
+    SetThrusterParameters();
+    return true;
+  }
+
+  /// <summary>
+  /// Locks the thruster target to the current spot once; later calls do nothing while
+  /// holdingPosition stays set.
+  /// </summary>
+  protected void HoldPositionRightHere() {
+    if (holdingPosition) {
+      return;
+    }
+    thruster.SetTargetPosition(bpv.transform.position);
+    holdingPosition = true;
+  }
+}

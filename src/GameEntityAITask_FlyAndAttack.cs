@@ -1,0 +1,212 @@
+using UnityEngine;
+
+/// <summary>
+/// Hover task that flies toward the aggro target, fires when in weapon range, and drops aggro when
+/// the target is unreachable.
+/// </summary>
+public class GameEntityAITask_FlyAndAttack : EntityAITask_Hover
+{
+	private GameEntity self;
+	private bool isMoving;
+	private Vector3 stationaryPosition;
+	private float weaponRange;
+	private bool mapIsShip;
+
+	public GameEntityAITask_FlyAndAttack(EntityAI ai) : base(ai)
+	{
+		this.self = (GameEntity)ai.entity;
+		this.taskType = 222;
+		float minWeaponRange;
+		this.self.GetMinAndMaxWeaponRange(out minWeaponRange, out this.weaponRange);
+		this.mapIsShip = (MonoSingleton<IMap>.instance is MainShipMap);
+	}
+
+	protected override void SetThrusterParameters()
+	{
+		// Melee attackers match a flying target's altitude, and fly low at 0.15 otherwise.
+		float altitude = (!this.bpv.isNPC) ? 0.25f : 0.6f;
+		if (this.bpv.weapon.actualStats.baseStats.isMelee)
+		{
+			if (this.bpv.target != null && this.bpv.target.inAir && this.bpv.target.thruster != null)
+			{
+				altitude = this.bpv.target.thruster.flightAltitude;
+			}
+			else
+			{
+				altitude = 0.15f;
+			}
+		}
+		this.thruster.SetAltitude(altitude);
+		// Thrust is twice the entity's movement speed.
+		this.thruster.SetPower(2f * this.self.actualStatics.ActualMovementSpeed());
+		this.thruster.TurnTowardsPosition(false);
+	}
+
+	public override bool Process()
+	{
+		GameEntity targetEntity = this.bpv.target as GameEntity;
+		if (targetEntity == null)
+		{
+			return false;
+		}
+		if (this.bpv.GetState(Entity.State.dead) || this.bpv.incapacitated || this.bpv.cloaked)
+		{
+			if (this.isMoving)
+			{
+				this.isMoving = false;
+				this.StopMoving();
+				this.HoldPositionRightHere();
+			}
+			base.Process();
+			return false;
+		}
+		// When both sides belong to the player and are friendly, the target is removed from the
+		// threat list entirely, not just de-aggroed.
+		if (this.self.IsPlayerOrOwnedByPlayer() && targetEntity.IsPlayerOrOwnedByPlayer() && this.bpv.IsFriendly(targetEntity))
+		{
+			if (this.isMoving)
+			{
+				this.isMoving = false;
+				this.StopMoving();
+				this.HoldPositionRightHere();
+			}
+			this.ResetTargetEntity(targetEntity);
+			this.bpv.threat.RemoveEntity(targetEntity);
+			this.bpv.threat.UpdateThreatEntity();
+			return true;
+		}
+		if (!this.bpv.threat.IsStillAggroing(targetEntity) && !this.bpv.IsWithinAggroRange(targetEntity))
+		{
+			this.ResetTargetEntity(targetEntity);
+			return true;
+		}
+		if (!this.bpv.IsLineOfSightClear(targetEntity, true))
+		{
+			this.self.SayLine("enemy_behind_cover", false, false, false, null);
+			this.ResetTargetEntity(targetEntity);
+			return true;
+		}
+		if (targetEntity.cloaked)
+		{
+			this.self.SayLine("enemy_cloaking", false, false, false, null);
+			this.ResetTargetEntity(targetEntity);
+			return true;
+		}
+		if (this.mapIsShip)
+		{
+			float targetY = targetEntity.transform.position.y;
+			float myY = this.bpv.transform.position.y;
+			if (Mathf.Abs(targetY - myY) > 1f)
+			{
+				this.ResetTargetEntity(targetEntity);
+				return true;
+			}
+		}
+		Room currentRoom = this.bpv.currentRoom;
+		Room targetRoom = targetEntity.currentRoom;
+		// A target in another room is dropped unless the doors open through to it.
+		if (currentRoom != targetRoom && currentRoom.DoorsOpenToRoom(targetRoom, 6) != targetRoom)
+		{
+			this.ResetTargetEntity(targetEntity);
+			return true;
+		}
+		Vector3 targetPosition = targetEntity.transform.position;
+		Vector3 myPosition = this.bpv.transform.position;
+		bool targetIsToTheLeft = this.bpv.IsToTheLeft(targetEntity);
+		// The aim point is the near edge of the target's hit radius rather than its centre.
+		targetPosition.x += ((!targetIsToTheLeft) ? -1f : 1f) * targetEntity.stats.hitRadius;
+		float distance = Mathf.Abs(myPosition.x - targetPosition.x);
+		this.stationaryPosition = myPosition;
+		// Hysteresis: the entity starts moving when beyond weapon range and stops only within half
+		// of it, so it does not jitter at the range boundary.
+		if (!this.isMoving)
+		{
+			if (distance < this.weaponRange)
+			{
+				this.ProcessAttack();
+			}
+			else
+			{
+				this.isMoving = true;
+				this.StartMoving();
+			}
+			this.thruster.SetTargetPosition(this.stationaryPosition);
+		}
+		else if (distance < 0.5f * this.weaponRange)
+		{
+			this.thruster.SetTargetPosition(this.stationaryPosition);
+			this.isMoving = false;
+			this.StopMoving();
+		}
+		else
+		{
+			this.thruster.SetTargetPosition(targetPosition);
+		}
+		this.self.TurnTowards(targetIsToTheLeft);
+		base.Process();
+		return true;
+	}
+
+	protected void ResetTargetEntity(Entity targetEntity)
+	{
+		this.bpv.threat.DropAggroOn(targetEntity);
+		this.bpv.threat.UpdateThreatEntity();
+	}
+
+	protected virtual void StartMoving()
+	{
+		if (this.self.entityAnimator != null)
+		{
+			this.self.entityAnimator.ToggleWalkAnimation(true);
+		}
+	}
+
+	protected virtual void StopMoving()
+	{
+		if (this.self.entityAnimator != null)
+		{
+			this.self.entityAnimator.ToggleWalkAnimation(false);
+		}
+	}
+
+	private void ProcessAttack()
+	{
+		if (this.self.weapon.jammed)
+		{
+			if (!this.self.isNPC)
+			{
+				return;
+			}
+			if (!this.self.actualStatics.HasDebuffOfType(StatusEffectType.weaponJam))
+			{
+				return;
+			}
+			// Index 38 is the slot for this debuff type, and the first entry's caster decides
+			// whether a jammed NPC may still fire.
+			StatusEffect statusEffect = this.self.actualStatics.typeSortedStatusEffects[38][0];
+			if (!statusEffect.caster.techs.weapRepro.achieved)
+			{
+				return;
+			}
+		}
+		this.self.weapon.ProcessFire();
+	}
+
+	public override void DoHaltCleanup()
+	{
+		base.DoHaltCleanup();
+		if (this.isMoving)
+		{
+			this.StopMoving();
+		}
+	}
+
+	public override void Destroy()
+	{
+		base.Destroy();
+		if (this.isMoving)
+		{
+			this.StopMoving();
+		}
+	}
+}

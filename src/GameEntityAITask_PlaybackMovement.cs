@@ -1,0 +1,104 @@
+using UnityEngine;
+/// <summary>
+/// Moves the entity from its start to a target along the curve's separate horizontal and vertical
+/// easing, then optionally idles.
+/// </summary>
+public class GameEntityAITask_PlaybackMovement : EntityAITask
+{
+    private EntityMovementCurve curve;
+    private Transform entityTransform;
+    private Vector3 source;
+    private Vector3 target;
+    private GameEntity entity;
+    private float duration;
+    private float started;
+    private bool hasCompletedMovement;
+    private float idleTime;
+    private float idleTimeEnds;
+    public event System.Action OnPlaybackComplete;
+    public GameEntityAITask_PlaybackMovement(EntityAI ai, EntityMovementCurve animCurve, float movementDuration, Vector3 targetPos)
+        : base(ai)
+    {
+        taskType = Task.Type.playbackMovement;
+        ignoreIdleTimers = true;
+        // A null curve flags the task for deletion before any field is set, so entity stays null.
+        if (animCurve == null)
+        {
+            flaggedForDeletion = true;
+            return;
+        }
+        entity = (GameEntity)ai.entity;
+        curve = animCurve;
+        entityTransform = ((Component)entity).transform;
+        source = entityTransform.position;
+        target = targetPos;
+        duration = movementDuration;
+        // Kinematic body lets the task place the transform directly without physics fighting it.
+        started = Time.time;
+        ((Component)entity).rigidbody.isKinematic = true;
+    }
+    public override string GetDescription()
+    {
+        return "Active";
+    }
+    public override bool Process()
+    {
+        // After movement, holds for idleTime seconds (zero by default) and then completes.
+        if (hasCompletedMovement)
+        {
+            if (idleTimeEnds < Time.time)
+            {
+                Complete();
+            }
+            return true;
+        }
+        // Normalised progress; with duration 2 and 1 second elapsed this is 0.5. A zero duration
+        // gives infinity and ends at once.
+        float num = (Time.time - started) / duration;
+        if (num >= 1f || curve == null)
+        {
+            if (entity.target != null)
+            {
+                entity.TurnTowards(((Component)entity.target).transform.position);
+            }
+            if (!((Component)entity).rigidbody.isKinematic)
+            {
+                ((Component)entity).rigidbody.velocity = Vector3.zero;
+            }
+            hasCompletedMovement = true;
+            // idleTime must be set before the movement ends to have any effect.
+            idleTimeEnds = Time.time + idleTime;
+            if (this.OnPlaybackComplete != null)
+            {
+                this.OnPlaybackComplete();
+            }
+            return true;
+        }
+        Vector3 position = source;
+        // Curve samples are clamped to 0..1, so the path never overshoots either endpoint.
+        float value = Mathf.Clamp01(curve.verticalMovement.Evaluate(num));
+        float value2 = Mathf.Clamp01(curve.horizontalMovement.Evaluate(num));
+        position.x = Mathf.Lerp(source.x, target.x, value2);
+        position.y = Mathf.Lerp(source.y, target.y, value);
+        Room currentRoom = entity.currentRoom;
+        // Keeps the entity from sinking below the floor plus its offset.
+        float num2 = currentRoom.FloorHeight(position.x, position.y);
+        if (position.y < num2 + entity.floorOffset)
+        {
+            position.y = num2 + entity.floorOffset;
+        }
+        entityTransform.position = position;
+        if (curve.animateRotation)
+        {
+            Vector3 eulerAngles = entityTransform.rotation.eulerAngles;
+            // Rotation blends from 0 to rotationTarget using its own curve.
+            eulerAngles.z = Mathf.Lerp(0f, curve.rotationTarget, curve.rotationMovement.Evaluate(num));
+            entityTransform.rotation = Quaternion.Euler(eulerAngles);
+        }
+        return true;
+    }
+    public void SetStayIdleAfterMovement(float time)
+    {
+        idleTime = time;
+    }
+}

@@ -1,0 +1,289 @@
+using UnityEngine;
+
+// Token: 0x02000616 RID: 1558
+public class GameEntityAITask_UseGenericTool : EntityAITask_Move
+{
+	// Token: 0x060023D8 RID: 9176 RVA: 0x000E6FC9 File Offset: 0x000E51C9
+	public GameEntityAITask_UseGenericTool(EntityAI ai) : base(ai, 0f, 0f)
+	{
+		// Task type 200 is the useGenericTool id declared in GameEntityAITask.
+		this.taskType = 200;
+		this.permanentTask = true;
+		this.entity = (GameEntity)ai.entity;
+		// Start with the entity's own position as the move target, so that the base move logic has
+		// a valid target before any tool target is set.
+		this.SetTargetPosition(ai.transform.position, false);
+	}
+
+	// Token: 0x17000594 RID: 1428
+	// (get) Token: 0x060023D9 RID: 9177 RVA: 0x000E7008 File Offset: 0x000E5208
+	public override bool active
+	{
+		get
+		{
+			return this.usingTool;
+		}
+	}
+
+	// Token: 0x17000595 RID: 1429
+	// (get) Token: 0x060023DA RID: 9178 RVA: 0x000E7010 File Offset: 0x000E5210
+	public override bool toBeDeleted
+	{
+		get
+		{
+			// The task is deleted only after being flagged, once no use is in progress and no tool
+			// target is pending, so a queued target is never dropped.
+			return this.flaggedForDeletion && !this.usingTool && !this.entity.hasToolTarget;
+		}
+	}
+
+	// Token: 0x17000596 RID: 1430
+	// (get) Token: 0x060023DB RID: 9179 RVA: 0x000E7038 File Offset: 0x000E5238
+	public override bool ignoreIdleWaitTime
+	{
+		get
+		{
+			return this.entity.hasToolTarget;
+		}
+	}
+
+	// Token: 0x060023DC RID: 9180 RVA: 0x000E7045 File Offset: 0x000E5245
+	public override string GetDescription()
+	{
+		return "Using tool";
+	}
+
+	// Token: 0x060023DD RID: 9181 RVA: 0x000E704C File Offset: 0x000E524C
+	protected virtual bool CanUseTool()
+	{
+		return true;
+	}
+
+	// Token: 0x060023DE RID: 9182 RVA: 0x000E704F File Offset: 0x000E524F
+	protected virtual ToolUsageHandler GetTool()
+	{
+		return this.entity.tool;
+	}
+
+	// Token: 0x060023DF RID: 9183 RVA: 0x00004095 File Offset: 0x00002295
+	protected virtual void OnStartUsingTool()
+	{
+	}
+
+	// Token: 0x060023E0 RID: 9184 RVA: 0x00004095 File Offset: 0x00002295
+	protected virtual void OnCancelUsingTool()
+	{
+	}
+
+	// Token: 0x060023E1 RID: 9185 RVA: 0x00004095 File Offset: 0x00002295
+	protected virtual void OnToolUsed()
+	{
+	}
+
+	// Token: 0x060023E2 RID: 9186 RVA: 0x000E70A0 File Offset: 0x000E52A0
+	protected virtual bool SetOverrideTargetPosition()
+	{
+		return false;
+	}
+
+	// Token: 0x060023E3 RID: 9187 RVA: 0x000E70A4 File Offset: 0x000E52A4
+	public override bool Process()
+	{
+		if (this.tool == null)
+		{
+			// The tool is fetched lazily, and this frame is skipped, so the checks below always
+			// run with a non-null tool.
+			this.tool = this.GetTool();
+			return false;
+		}
+		// Combat tools only act in aggro state unless a player target or a special target was set;
+		// a use already under way is cancelled here.
+		if (this.tool.useInCombat && !this.entity.hasToolTarget && !this.tool.specialTargetSet && this.parentAI.state != EntityAI.State.aggro)
+		{
+			if (this.tool != null && this.tool.beingUsed)
+			{
+				this.DoHaltCleanup();
+			}
+			return false;
+		}
+		if (!this.tool.useAutomatically && !this.entity.hasToolTarget && !this.tool.specialTargetSet)
+		{
+			return false;
+		}
+		if (!this.entity.usingToolAutomatically && !this.executingTask && !this.entity.hasToolTarget && !this.tool.specialTargetSet)
+		{
+			return false;
+		}
+		if (this.tool.ShouldStayStationary())
+		{
+			return true;
+		}
+		if (this.entity.GetState(Entity.State.snare | Entity.State.aggroMemory | Entity.State.stunned) || this.entity.incapacitated)
+		{
+			return false;
+		}
+		if (this.tool.IsInCooldown() || this.entity.HasOtherActiveTools(this.tool))
+		{
+			return false;
+		}
+		if (!this.CanUseTool())
+		{
+			return false;
+		}
+		if (!this.usingTool)
+		{
+			if (this.entity.hasToolTarget)
+			{
+				// The target's height above the room floor is stored as the floor offset, so the
+				// move ends at the target's level and not on the floor.
+				float y = this.entity.currentRoom.FloorHeight(this.entity.toolPosition.x, this.entity.toolPosition.y, false);
+				float num = this.entity.toolPosition.y - y;
+				this.entity.targetFloorOffset = num;
+				this.targetDistanceMax = this.tool.toolRange;
+				// The arrival band is 90%–100% of tool range; with range 2 the entity stops
+				// between 1.8 and 2.
+				this.targetDistanceMin = 0.9f * this.targetDistanceMax;
+				// A new target is only pushed when x moved by more than 0.1, which avoids
+				// restarting the path on tiny changes.
+				this.SetTargetPosition(this.entity.toolPosition, Mathf.Abs(this.target.x - this.entity.toolPosition.x) > 0.1f);
+				this.executingTask = true;
+				this.entity.SetMovingToToolTarget(true);
+			}
+			else if (this.SetOverrideTargetPosition())
+			{
+				this.executingTask = true;
+				this.entity.SetMovingToToolTarget(true);
+			}
+			else
+			{
+				// With an override target but no position this frame, it waits instead of using
+				// the tool where it stands.
+				if (this.usesOverrideTarget)
+				{
+					return false;
+				}
+				this.executingTask = true;
+				this.Complete();
+				return true;
+			}
+			// A player unit on an automatic tool stays out of this while fighting an override
+			// target; defib and healing tools are exempt until the current target has been
+			// attacked for a while.
+			if (!this.entity.isNPC && this.entity.inCombat && this.entity.targetIsOverride && this.entity.usingToolAutomatically && this.tool.type != ToolUsage.defib && (!this.tool.healingTool || !this.entity.attackedCurrentTargetForAWhile))
+			{
+				if (this.entity.walking)
+				{
+					this.StopMovement();
+				}
+				return false;
+			}
+			// While holding position it never walks; it starts using the tool only once it is
+			// already in range.
+			if (this.entity.HoldingPosition())
+			{
+				if (this.active)
+				{
+					this.StopMovement();
+				}
+				if (this.IsWithinTargetRange())
+				{
+					this.Complete();
+					return true;
+				}
+				return false;
+			}
+			base.Process();
+			return true;
+		}
+		else
+		{
+			// Second phase: the tool was started in ProcessComplete, and the use fires once the
+			// tool reports ready, after which the task goes back to the search phase.
+			if (this.tool.IsReadyToUse())
+			{
+				this.OnToolUsed();
+				if (this.tool.specialTargetNeeded && this.tool.specialTargetSet)
+				{
+					this.tool.UseOnSpecialTarget(this.entity);
+				}
+				else
+				{
+					this.tool.Use(this.entity);
+				}
+				this.entity.ResetToolTarget();
+				this.usingTool = false;
+				this.executingTask = false;
+			}
+			return true;
+		}
+	}
+
+	// Token: 0x060023E4 RID: 9188 RVA: 0x000E7380 File Offset: 0x000E5580
+	protected bool IsWithinAcceptableRange(Vector3 targetPos)
+	{
+		if (this.entity.HoldingPosition() && this.entity.usingToolAutomatically)
+		{
+			// Holding position allows 95% of range, measured in 2D; with range 2 the limit is 1.9.
+			return Vector2.Distance(targetPos, this.entity.transform.position) < 0.95f * this.tool.toolRange;
+		}
+		if (!this.entity.usingToolAutomatically)
+		{
+			return true;
+		}
+		Room currentRoom = this.entity.currentRoom;
+		if (currentRoom.IsInRoom(targetPos))
+		{
+			return true;
+		}
+		Room room = IMap.instance.GetRoom(targetPos);
+		if (!currentRoom.DoorsOpenToRoom(room, 6) || !room.CanBeAccessedBy(this.entity))
+		{
+			return false;
+		}
+		float num = Vector2.Distance(this.entity.transform.position, targetPos);
+		// Through an open door the reach is twice the tool range with a floor of 3; range 1 gives
+		// 3, range 2.5 gives 5.
+		return num < Mathf.Max(3f, 2f * this.tool.toolRange);
+	}
+
+	// Token: 0x060023E5 RID: 9189 RVA: 0x000E746F File Offset: 0x000E566F
+	protected override EntityAITask ProcessComplete()
+	{
+		// Completing does not finish the task; it switches Process into its using phase.
+		this.isNotReadyToComplete = true;
+		this.OnStartUsingTool();
+		this.tool.StartUsing(this.entity);
+		this.usingTool = true;
+		this.executingTask = true;
+		return null;
+	}
+
+	// Token: 0x060023E6 RID: 9190 RVA: 0x000E74A4 File Offset: 0x000E56A4
+	public override void DoHaltCleanup()
+	{
+		base.DoHaltCleanup();
+		if (this.tool != null && this.tool.beingUsed)
+		{
+			this.tool.StopUsing(this.entity, false);
+			this.OnCancelUsingTool();
+		}
+		this.usingTool = false;
+		this.executingTask = false;
+		this.entity.ResetToolTarget();
+	}
+
+	// Token: 0x0400228D RID: 8845
+	protected GameEntity entity;
+
+	// Token: 0x0400228E RID: 8846
+	protected ToolUsageHandler tool;
+
+	// Token: 0x0400228F RID: 8847
+	protected bool usingTool;
+
+	// Token: 0x04002290 RID: 8848
+	protected bool executingTask;
+
+	// Token: 0x04002291 RID: 8849
+	protected bool usesOverrideTarget;
+}

@@ -1,0 +1,539 @@
+using UnityEngine;
+
+// Token: 0x0200061B RID: 1563
+public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_Move where ToolType : ToolUsageHandler
+{
+	// Token: 0x06002418 RID: 9240 RVA: 0x000E85BC File Offset: 0x000E67BC
+	public GameEntityAITask_UseToolOnTarget(EntityAI ai) : base(ai, 0f, 0f)
+	{
+		// Type -1 here; subclasses are expected to set their own task type.
+		this.taskType = -1;
+		this.permanentTask = true;
+		this.entity = (GameEntity)this.parentAI.entity;
+		this.usingTool = false;
+		this.warmingUp = false;
+		this.targetShouldRemainStationary = false;
+		// The tool is resolved by type from the entity's tool list; it can be null and is retried
+		// in Process.
+		this.tool = (this.GetTool() as ToolType);
+	}
+
+	// Token: 0x17000597 RID: 1431
+	// (get) Token: 0x06002419 RID: 9241 RVA: 0x000E8627 File Offset: 0x000E6827
+	public override bool active
+	{
+		get
+		{
+			return this.usingTool;
+		}
+	}
+
+	// Token: 0x17000598 RID: 1432
+	// (get) Token: 0x0600241A RID: 9242 RVA: 0x000E862F File Offset: 0x000E682F
+	public override bool toBeDeleted
+	{
+		get
+		{
+			return this.flaggedForDeletion && !this.usingTool && !this.entity.hasToolTarget;
+		}
+	}
+
+	// Token: 0x17000599 RID: 1433
+	// (get) Token: 0x0600241B RID: 9243 RVA: 0x000E8657 File Offset: 0x000E6857
+	public override bool ignoreIdleWaitTime
+	{
+		get
+		{
+			return this.entity.hasToolTarget;
+		}
+	}
+
+	// Token: 0x0600241C RID: 9244 RVA: 0x000E8664 File Offset: 0x000E6864
+	protected virtual bool CanUseToolOn(GameEntity target)
+	{
+		return this.tool.CanBeUsedOn(this.entity, target) && this.IsWithinAcceptableRange(target);
+	}
+
+	// Token: 0x0600241D RID: 9245 RVA: 0x000E8684 File Offset: 0x000E6884
+	protected virtual GameEntity GetTarget()
+	{
+		GameEntity gameEntity = (GameEntity)this.entity.target;
+		if (gameEntity != null && this.CanUseToolOn(gameEntity))
+		{
+			return gameEntity;
+		}
+		return null;
+	}
+
+	// Token: 0x0600241E RID: 9246 RVA: 0x00004095 File Offset: 0x00002295
+	protected virtual void OnStartUsingTool()
+	{
+	}
+
+	// Token: 0x0600241F RID: 9247 RVA: 0x00004095 File Offset: 0x00002295
+	protected virtual void OnToolUsed()
+	{
+	}
+
+	// Token: 0x06002420 RID: 9248 RVA: 0x000E86B0 File Offset: 0x000E68B0
+	protected bool IsWithinAcceptableRange(Entity potentialTarget)
+	{
+		if (potentialTarget == null)
+		{
+			return false;
+		}
+		if (this.ignoreAcceptableRange)
+		{
+			return true;
+		}
+		if (this.entity.HoldingPosition() && this.entity.usingToolAutomatically)
+		{
+			// When holding position only the horizontal gap counts, and it must be under 90% of
+			// range.
+			return Mathf.Abs(potentialTarget.transform.position.x - this.entity.transform.position.x) < 0.9f * this.tool.toolRange;
+		}
+		if (!this.entity.usingToolAutomatically && !this.ignoreAutomaticUsageFlag)
+		{
+			// Manually ordered uses skip the room checks unless the subclass asks to ignore the
+			// automatic flag.
+			return true;
+		}
+		Room currentRoom = this.entity.currentRoom;
+		Room currentRoom2 = potentialTarget.currentRoom;
+		if (currentRoom == currentRoom2)
+		{
+			return true;
+		}
+		if (currentRoom == null || currentRoom2 == null)
+		{
+			return false;
+		}
+		// The target's room must be the one returned as reachable through open doors and must be
+		// accessible to this entity.
+		if (currentRoom.DoorsOpenToRoom(currentRoom2, 6) != currentRoom2 || !currentRoom2.CanBeAccessedBy(this.entity))
+		{
+			return false;
+		}
+		Vector3 position = this.entity.transform.position;
+		Vector3 position2 = potentialTarget.transform.position;
+		if (this.discardTargetIfInaccessible && (currentRoom.IsBulkheadBlockingPath(position, position2) || (currentRoom != currentRoom2 && currentRoom2.IsBulkheadBlockingPath(position, position2))))
+		{
+			return false;
+		}
+		float num = Mathf.Abs(position.x - position2.x);
+		// Same reach as the generic tool, at least 3 units and otherwise twice the range, but
+		// horizontal only.
+		return num < Mathf.Max(3f, 2f * this.tool.toolRange);
+	}
+
+	// Token: 0x06002421 RID: 9249 RVA: 0x000E8828 File Offset: 0x000E6A28
+	public override bool Process()
+	{
+		if (this.tool == null)
+		{
+			this.tool = (this.GetTool() as ToolType);
+			return false;
+		}
+		// While the idle pre-task is running, ProcessComplete has already begun, so nothing else
+		// may run.
+		if (this.waitForIdleTimeToComplete)
+		{
+			return false;
+		}
+		if (!this.entity.usingToolAutomatically && !this.ignoreAutomaticUsageFlag && !this.executingTask && !this.entity.hasToolTarget)
+		{
+			return false;
+		}
+		if (this.tool.ShouldStayStationary())
+		{
+			return true;
+		}
+		if (this.entity.GetState(Entity.State.snare) && !this.IsWithinTargetRange())
+		{
+			return false;
+		}
+		if (this.entity.GetState(Entity.State.snare | Entity.State.aggroMemory | Entity.State.stunned) || this.entity.incapacitated)
+		{
+			if (this.tool.beingUsed)
+			{
+				this.DoHaltCleanup();
+			}
+			return false;
+		}
+		if (this.tool.IsInCooldown() || this.entity.HasOtherActiveTools(this.tool))
+		{
+			return false;
+		}
+		// After a cancel it waits one second before trying again, which stops a cancel from being
+		// followed at once by a new start.
+		if (Time.time - this.taskWasCancelledTime < 1f)
+		{
+			return false;
+		}
+		// Automatic use is blocked on small elevator platforms; the cast assumes that onPlatform
+		// means the room is an ElevatorShaft.
+		if (this.entity.usingToolAutomatically && !this.ignoreAutomaticUsageFlag && this.entity.onPlatform && !((ElevatorShaft)this.entity.currentRoom).fullSizePlatform)
+		{
+			if (this.active)
+			{
+				this.StopMovement();
+			}
+			return false;
+		}
+		if (this.usingTool)
+		{
+			if (this.targetEntity == null && !this.entity.hasToolTarget)
+			{
+				this.usingTool = false;
+				this.warmingUp = false;
+				return false;
+			}
+			if (this.targetEntity != null && !this.CanUseToolOn(this.targetEntity))
+			{
+				this.CancelUsingToolOnTarget();
+				return false;
+			}
+			if (this.tool.IsReadyToUse())
+			{
+				float num = (this.targetEntity != null) ? this.targetEntity.transform.position.x : this.entity.toolPosition.x;
+				float num2 = Mathf.Abs(this.entity.transform.position.x - num);
+				// If the target moved out of range before the use, interruptable tools give it up
+				// and release any hold placed on the target.
+				if (num2 > this.tool.toolRange && this.tool.interruptable)
+				{
+					if (this.targetEntity != null && this.targetShouldRemainStationary && this.targetEntity.GetState(Entity.State.avoidMovement))
+					{
+						this.targetEntity.SetState(Entity.State.avoidMovement, false);
+						if (this.tool.healingTool)
+						{
+							this.targetEntity.SetBeingHealedBy(null);
+						}
+					}
+					this.usingTool = false;
+					this.warmingUp = false;
+					this.executingTask = false;
+					this.targetEntity = null;
+					return true;
+				}
+				// The warm-up, if any, runs first; the actual use waits until the tool reports
+				// that warming up is over.
+				if (!this.warmingUp && this.tool.NeedsWarmup())
+				{
+					this.tool.WarmUp(this.entity);
+					this.warmingUp = true;
+				}
+				else if (!this.tool.IsWarmingUp())
+				{
+					if (this.tool.targetNeeded)
+					{
+						this.tool.Use(this.entity, this.targetEntity);
+					}
+					else
+					{
+						this.tool.Use(this.entity);
+					}
+					this.warmingUp = false;
+					// Multi-charge tools stay in the using phase until the charges run out; only
+					// then are the target and its hold released.
+					if (!this.tool.HasChargesLeft())
+					{
+						this.OnToolUsed();
+						this.entity.ResetToolTarget();
+						if (this.targetEntity != null && this.targetShouldRemainStationary)
+						{
+							this.targetEntity.SetState(Entity.State.avoidMovement, false);
+							if (this.tool.healingTool)
+							{
+								this.targetEntity.SetBeingHealedBy(null);
+							}
+						}
+						this.usingTool = false;
+						this.warmingUp = false;
+						this.executingTask = false;
+						this.targetEntity = null;
+					}
+				}
+			}
+			return true;
+		}
+		else
+		{
+			// The target is dropped when the route is blocked and inaccessible targets are
+			// discarded, unless a player set it directly.
+			if (this.routeBlockedByShit && this.discardTargetIfInaccessible && this.targetEntity != null && !this.entity.hasToolTarget)
+			{
+				this.targetEntity = null;
+			}
+			if (this.targetEntity == null)
+			{
+				this.targetEntity = (this.entity.hasToolTarget ? this.entity.toolTarget : this.GetTarget());
+				if (this.targetEntity == null)
+				{
+					return false;
+				}
+				// Targets that have not started yet are skipped, to be tried again on a later
+				// frame.
+				if (!this.targetEntity.hasStarted)
+				{
+					this.targetEntity = null;
+					return false;
+				}
+			}
+			if (!this.entity.isNPC && this.entity.inCombat && this.entity.targetIsOverride && this.entity.target != this.targetEntity && this.entity.usingToolAutomatically && this.tool.type != ToolUsage.defib && (!this.tool.healingTool || !this.entity.attackedCurrentTargetForAWhile))
+			{
+				if (this.entity.walking)
+				{
+					this.StopMovement();
+				}
+				return false;
+			}
+			if (!(this.targetEntity != null) && !this.entity.hasToolTarget)
+			{
+				return false;
+			}
+			// A player-set tool target always replaces whatever target was picked automatically.
+			if (this.entity.hasToolTarget && this.entity.toolTarget != null && this.targetEntity != this.entity.toolTarget)
+			{
+				this.targetEntity = (this.entity.hasToolTarget ? this.entity.toolTarget : this.GetTarget());
+				return true;
+			}
+			if (this.targetEntity != null)
+			{
+				// Hostile NPCs that are no longer aggroing and are out of aggro range are let go.
+				if (this.targetEntity.isNPC && !this.entity.IsFriendly(this.targetEntity) && !this.entity.threat.IsStillAggroing(this.targetEntity) && !this.entity.IsWithinAggroRange(this.targetEntity))
+				{
+					this.targetEntity = null;
+					this.executingTask = false;
+					return true;
+				}
+				if (!this.CanUseToolOn(this.targetEntity))
+				{
+					this.targetEntity = null;
+					this.executingTask = false;
+					return false;
+				}
+			}
+			if (this.onlyUseInRange || (this.entity.HoldingPosition() && this.entity.usingToolAutomatically))
+			{
+				if (this.active)
+				{
+					this.StopMovement();
+				}
+				if (this.targetEntity != null)
+				{
+					if (this.entity.HoldingPosition() && this.entity.usingToolAutomatically && !this.entity.hasToolTarget && !this.IsWithinAcceptableRange(this.targetEntity))
+					{
+						this.entity.ResetToolTarget();
+						this.targetEntity = null;
+						this.executingTask = false;
+						return false;
+					}
+					// The target counts as in range at 90% of tool range, which leaves margin for
+					// small moves.
+					if (base.IsTargetInActualRange(this.targetEntity, 0.9f * this.tool.toolRange))
+					{
+						this.Complete();
+						return true;
+					}
+				}
+				return false;
+			}
+			if (this.targetEntity != null)
+			{
+				base.UpdateTargetPosition(this.targetEntity, Mathf.Abs(this.targetEntity.transform.position.x - this.target.x) > 0.1f);
+			}
+			else
+			{
+				this.SetTargetPosition(this.entity.toolPosition, false);
+			}
+			this.executingTask = true;
+			this.entity.SetMovingToToolTarget(true);
+			base.Process();
+			return true;
+		}
+	}
+
+	// Token: 0x06002422 RID: 9250 RVA: 0x000E8E84 File Offset: 0x000E7084
+	protected void CancelUsingToolOnTarget()
+	{
+		if (this.targetEntity != null && this.targetShouldRemainStationary && this.targetEntity.GetState(Entity.State.avoidMovement))
+		{
+			this.targetEntity.SetState(Entity.State.avoidMovement, false);
+			if (this.tool.healingTool)
+			{
+				this.targetEntity.SetBeingHealedBy(null);
+			}
+		}
+		if (this.tool != null && this.tool.beingUsed)
+		{
+			this.tool.StopUsing(this.entity, false);
+		}
+		this.usingTool = false;
+		this.warmingUp = false;
+		this.executingTask = false;
+		this.targetEntity = null;
+		this.taskWasCancelledTime = Time.time;
+	}
+
+	// Token: 0x06002423 RID: 9251 RVA: 0x000E8F3F File Offset: 0x000E713F
+	public override void CancelAction()
+	{
+		if (this.usingTool)
+		{
+			this.CancelUsingToolOnTarget();
+		}
+	}
+
+	// Token: 0x06002424 RID: 9252 RVA: 0x000E8F50 File Offset: 0x000E7150
+	protected override EntityAITask ProcessComplete()
+	{
+		this.isNotReadyToComplete = true;
+		if (this.tool.IsInCooldown())
+		{
+			return null;
+		}
+		// The flag is set before the idle task is queued, so DoHaltCleanup leaves the pending
+		// start alone.
+		this.waitForIdleTimeToComplete = true;
+		// An idle time of zero starts at once; otherwise a priority-100 idle task runs first and
+		// starts the use when it finishes.
+		if (this.tool.idleTime == 0f)
+		{
+			this.ActuallyCompleteTask(null, null);
+		}
+		else
+		{
+			EntityAITask_Idle entityAITask = new EntityAITask_Idle(this.parentAI, this.tool.idleTime);
+			entityAITask.OnComplete += this.ActuallyCompleteTask;
+			this.parentAI.AddTask(entityAITask, 100, true);
+		}
+		return null;
+	}
+
+	// Token: 0x06002425 RID: 9253 RVA: 0x000E8FD4 File Offset: 0x000E71D4
+	protected void ActuallyCompleteTask(EntityAITask task, EntityAITask nextInChain)
+	{
+		this.OnStartUsingTool();
+		if (this.tool.targetNeededBeforeUsing && this.targetEntity != null)
+		{
+			this.tool.StartUsing(this.entity, this.targetEntity);
+		}
+		else
+		{
+			this.tool.StartUsing(this.entity);
+		}
+		this.usingTool = true;
+		this.executingTask = true;
+		this.waitForIdleTimeToComplete = false;
+		if (this.targetEntity != null)
+		{
+			if (this.targetShouldRemainStationary)
+			{
+				// A target held still is freed on every exit path, whether used up, interrupted,
+				// cancelled or halted.
+				this.targetEntity.SetState(Entity.State.avoidMovement, true);
+				if (this.tool.healingTool)
+				{
+					this.targetEntity.SetBeingHealedBy(this.entity);
+				}
+			}
+			if (!this.entity.idleRotationDisabled)
+			{
+				this.entity.TurnTowards(this.targetEntity.transform.position);
+				return;
+			}
+		}
+		else
+		{
+			this.entity.TurnTowards(this.entity.toolPosition);
+		}
+	}
+
+	// Token: 0x06002426 RID: 9254 RVA: 0x000E90D0 File Offset: 0x000E72D0
+	public override void DoHaltCleanup()
+	{
+		base.DoHaltCleanup();
+		if (this.waitForIdleTimeToComplete)
+		{
+			return;
+		}
+		if (this.tool != null && this.tool.beingUsed)
+		{
+			this.tool.StopUsing(this.entity, false);
+		}
+		if (this.targetEntity != null && this.targetShouldRemainStationary)
+		{
+			this.targetEntity.SetState(Entity.State.avoidMovement, false);
+			if (this.tool.healingTool)
+			{
+				this.targetEntity.SetBeingHealedBy(null);
+			}
+		}
+		this.usingTool = false;
+		this.warmingUp = false;
+		this.executingTask = false;
+		this.targetEntity = null;
+		this.entity.ResetToolTarget();
+	}
+
+	// Token: 0x06002429 RID: 9257 RVA: 0x000E91F4 File Offset: 0x000E73F4
+	protected virtual ToolUsageHandler GetTool()
+	{
+		if (this.tool != null)
+		{
+			return this.tool;
+		}
+		foreach (ToolUsageHandler toolUsageHandler in this.entity.toolList)
+		{
+			this.tool = (toolUsageHandler as ToolType);
+			if (this.tool != null)
+			{
+				// Minimum distance is the larger of 80% of range and range less 0.3; range 1 gives
+				// 0.8, range 3 gives 2.7.
+				this.targetDistanceMin = Mathf.Max(this.tool.toolRange * 0.8f, this.tool.toolRange - 0.3f);
+				this.targetDistanceMax = this.tool.toolRange;
+				return this.tool;
+			}
+		}
+		return null;
+	}
+
+	// Token: 0x04002311 RID: 8977
+	protected GameEntity entity;
+
+	// Token: 0x04002312 RID: 8978
+	protected GameEntity targetEntity;
+
+	// Token: 0x04002313 RID: 8979
+	protected ToolType tool;
+
+	// Token: 0x04002314 RID: 8980
+	protected bool usingTool;
+
+	// Token: 0x04002315 RID: 8981
+	protected bool warmingUp;
+
+	// Token: 0x04002316 RID: 8982
+	protected bool executingTask;
+
+	// Token: 0x04002317 RID: 8983
+	protected bool targetShouldRemainStationary;
+
+	// Token: 0x04002318 RID: 8984
+	protected bool onlyUseInRange;
+
+	// Token: 0x04002319 RID: 8985
+	protected bool ignoreAutomaticUsageFlag;
+
+	// Token: 0x0400231A RID: 8986
+	private bool waitForIdleTimeToComplete;
+
+	// Token: 0x0400231B RID: 8987
+	private float taskWasCancelledTime;
+
+	// Token: 0x0400231C RID: 8988
+	protected bool discardTargetIfInaccessible;
+
+	// Token: 0x0400231D RID: 8989
+	protected bool ignoreAcceptableRange;
+}

@@ -1,0 +1,159 @@
+using UnityEngine;
+
+/// <summary>
+/// Permanent hover task that keeps the jetpack member at its formation offset behind the formation
+/// target.
+/// </summary>
+public class HackerAITask_FlyInFormation : EntityAITask_Hover
+{
+	private LandingParty party;
+
+	private Character engineer;
+
+	private bool shouldMoveCloser;
+
+	private float leaderTargetX;
+
+	private bool wrongDirectionAllowed;
+
+	private bool mapIsShip;
+
+	public HackerAITask_FlyInFormation(EntityAI ai)
+		: base(ai)
+	{
+		taskType = 133;
+		permanentTask = true;
+		ignoreIdleTimers = true;
+		engineer = (Character)entity;
+		party = MonoSingleton<LandingPartyHandler>.instance.GetParty(engineer);
+		HoldPositionRightHere();
+		mapIsShip = MonoSingleton<IMap>.instance is MainShipMap;
+	}
+
+	public override string GetDescription()
+	{
+		return "Flying in formation";
+	}
+
+	protected override void SetThrusterParameters()
+	{
+		thruster.SetPower(2f * engineer.actualStatics.ActualMovementSpeed());
+		thruster.SetAltitude(0.25f);
+		thruster.SetWobbleMultiplier(1f);
+		thruster.TurnTowardsPosition(value: false);
+	}
+
+	public override bool Process()
+	{
+		// Knocked-out or incapacitated members skip formation logic and only run the base hover.
+		if (engineer.GetState(Entity.State.knockingOut) || engineer.incapacitated)
+		{
+			return base.Process();
+		}
+		// Combat formation takes over while the party fights.
+		if (party != null && party.inCombat)
+		{
+			return false;
+		}
+		if (engineer.formation.broken || engineer.HoldingPosition())
+		{
+			HoldPositionRightHere();
+			return false;
+		}
+		Room room = engineer.currentRoom;
+		// Only full-size platforms leave room to fly in formation; on smaller ones the member
+		// holds still.
+		if (engineer.onPlatform && !((ElevatorShaft)room).fullSizePlatform)
+		{
+			HoldPositionRightHere();
+			return false;
+		}
+		if (engineer.formation.group == null || (int)engineer.formation.group.formation == 0)
+		{
+			HoldPositionRightHere();
+			engineer.SetTargetMarker(null);
+			return false;
+		}
+		Room room2 = ((engineer.formation.group != null && engineer.formation.group.leader != null) ? engineer.formation.group.leader.currentRoom : room);
+		Vector3 position = entity.transform.position;
+		GameEntity leader = engineer.formation.group?.leader;
+		GameEntity target = engineer.formation.target;
+		if (target == null)
+		{
+			return false;
+		}
+		Vector3 vector = target.transform.position;
+		Vector3 pos = vector;
+		if (room == null || room2 == null)
+		{
+			HoldPositionRightHere();
+			return false;
+		}
+		if (mapIsShip)
+		{
+			float y = target.transform.position.y;
+			float y2 = entity.transform.position.y;
+			if (Mathf.Abs(y - y2) > 1f)
+			{
+				HoldPositionRightHere();
+				entity.SetTargetMarker(null);
+				return false;
+			}
+		}
+		// Offset is placed behind the direction of travel: moving left puts the slot
+		// formationDistance to the right.
+		vector.x += ((!engineer.formation.group.IsMovingLeft()) ? (0f - engineer.formation.formationDistance) : engineer.formation.formationDistance);
+		// No flying while an elevator platform moves unless the member is safely inside the
+		// leader's room.
+		if (room.IsElevator() && (room != room2 || !room.IsSafelyInsideRoom(position)) && ((ElevatorShaft)room).IsPlatformMoving())
+		{
+			HoldPositionRightHere();
+			engineer.SetTargetMarker(null);
+			return false;
+		}
+		float num = Mathf.Abs(vector.x - position.x);
+		float tightness = engineer.formation.group.tightness;
+		bool flag = !room2.IsElevator() || room2.IsSafelyInsideRoom(position);
+		bool flag2 = target.GetState(Entity.State.knockedOut) || target.HoldingPosition() || target.incapacitated;
+		// Catch up when already catching up, out of tightness range outside an elevator, while the
+		// target or leader is moving on, or when outside the leader's elevator.
+		if (shouldMoveCloser || (!room.IsElevator() && num > tightness && !engineer.usingTool && !engineer.movingToToolTarget) || (target.formation.updating && !flag2) || (leader.IsExecutingControlTask() && !flag2) || !flag)
+		{
+			shouldMoveCloser = true;
+			if (leader.reachedTargetPosition && room2 == leader.currentRoom && room2.IsElevator() && !room2.IsSafelyInsideRoom(vector))
+			{
+				vector = room2.GetClosestSafePositionInsideRoom(vector, 2.5f);
+			}
+			holdingPosition = false;
+			thruster.SetTargetPosition(vector);
+			engineer.TurnTowards(pos);
+			bool flag3 = engineer.formation.group.IsMovingLeft();
+			// Recomputed only when the leader's target moves beyond hysteresis, so small jitter
+			// does not flip the allowance.
+			if (!Utils.FloatEquals(leaderTargetX, leader.targetPosition.x, hysteresis))
+			{
+				leaderTargetX = leader.targetPosition.x;
+				wrongDirectionAllowed = flag3 != position.x > leaderTargetX;
+			}
+			// Refuses to overshoot past the leader while it is still moving, unless the member
+			// started on the far side.
+			if (!wrongDirectionAllowed && !leader.reachedTargetPosition && flag3 != position.x > thruster.targetPosition.x)
+			{
+				HoldPositionRightHere();
+				return true;
+			}
+			bool result = base.Process();
+			// Stops catching up within a quarter of tightness, never under 0.05; tightness 1 gives
+			// 0.25.
+			if (Mathf.Abs(vector.x - position.x) < Mathf.Max(0.05f, 0.25f * tightness))
+			{
+				shouldMoveCloser = false;
+			}
+			engineer.formation.updating = !engineer.formation.broken && !shouldMoveCloser;
+			return result;
+		}
+		HoldPositionRightHere();
+		engineer.SetTargetMarker(null);
+		return false;
+	}
+}

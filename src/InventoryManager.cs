@@ -1,0 +1,1901 @@
+using System;
+using Extensions;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Single inventory owner for the ship storage containers, the research lab containers, the
+/// crafting cube and the consumables the crew takes on a mission. The other members reach it
+/// through Singleton&lt;InventoryManager&gt;.instance.
+/// </summary>
+public class InventoryManager : Singleton<InventoryManager>
+{
+	public InventoryManager()
+	{
+		// Only the instance that the singleton base marks as the real one builds its storage. Any
+		// other constructed copy keeps empty container lists and null item lists.
+		if (this.isInstance)
+		{
+			this.shipItems = new List<InventoryItem>();
+			this.miscellaneousItems = new List<InventoryItem>();
+			this.unidentifiedItems = new List<InventoryItem>();
+			// Six ship storage containers and six research containers of 30 slots each are always
+			// created. How many of them the player can use is decided later by
+			// IsContainerAvailable, from the base amount and the ship modules. Index order
+			// matters, because availability is decided by a container's position in its list.
+			this.shipStorageContainers.Add(new InventoryItemContainer(30));
+			this.shipStorageContainers.Add(new InventoryItemContainer(30));
+			this.shipStorageContainers.Add(new InventoryItemContainer(30));
+			this.shipStorageContainers.Add(new InventoryItemContainer(30));
+			this.shipStorageContainers.Add(new InventoryItemContainer(30));
+			this.shipStorageContainers.Add(new InventoryItemContainer(30));
+			this.researchLabContainers.Add(new InventoryItemContainer(30));
+			this.researchLabContainers.Add(new InventoryItemContainer(30));
+			this.researchLabContainers.Add(new InventoryItemContainer(30));
+			this.researchLabContainers.Add(new InventoryItemContainer(30));
+			this.researchLabContainers.Add(new InventoryItemContainer(30));
+			this.researchLabContainers.Add(new InventoryItemContainer(30));
+			// The crafting cube has 9 slots. The three named parts listed below are banned from
+			// being placed in it.
+			this.CraftingCube = new InventoryItemContainer(9);
+			this.CraftingCube.BannedItemNames.Add("Quantum Dissonance Transmutor");
+			this.CraftingCube.BannedItemNames.Add("Quantum Dissonance Transmutor Base");
+			this.CraftingCube.BannedItemNames.Add("Quantum Dissonance Transmutor Top");
+			this.missionConsumableList = new List<InventoryConsumableMiscItem>();
+		}
+	}
+
+	public List<InventoryItem> items
+	{
+		get
+		{
+			return this.shipItems;
+		}
+	}
+
+    public List<InventoryItem> miscItems
+    {
+        get
+        {
+            return this.miscellaneousItems;
+        }
+    }
+
+    public List<InventoryItem> unidentified
+    {
+        get
+        {
+            return this.unidentifiedItems;
+        }
+    }
+
+    /// <summary>
+    /// Unavailable containers are ignored. With no available container that has room, including the
+    /// case of no containers at all, this reports full.
+    /// </summary>
+    public bool IsShipStorageFull
+	{
+		get
+		{
+			using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					InventoryItemContainer inventoryItemContainer = enumerator.Current;
+					if (inventoryItemContainer.IsAvailable && !inventoryItemContainer.Full)
+					{
+						return false;
+					}
+				}
+			}
+			return true;
+		}
+	}
+
+	/// <summary>
+	/// Tells whether an item can go into ship storage without actually moving anything. A stackable
+	/// item counts as fitting only when the stacks already in storage can absorb its whole stack.
+	/// For example, an incoming stack of 5 against one existing stack of 8 with maxStack 10 absorbs
+	/// 2 and leaves 3, so the result is false.
+	/// </summary>
+	public bool CanShipStorageFitItem(InventoryItem item)
+	{
+		if (!item.stackable && this.IsShipStorageFull)
+		{
+			return false;
+		}
+		if (item.stackable)
+		{
+			int num = (int)item.stack;
+			List<InventoryItem> list = this.FindAllItems(item.name);
+			if (list.Count > 0)
+			{
+				foreach (InventoryItem inventoryItem in list)
+				{
+					// The item is skipped when compared with itself, so a stack already in storage
+					// is not counted against its own room.
+					if (!(inventoryItem == item))
+					{
+						// The existing stack is filled one unit at a time only to count the free
+						// room, then restored to its saved value. Leaving out the restore would
+						// change stored quantities during a simple check. The counting is done on
+						// stack values, which are bytes.
+						byte stack = inventoryItem.stack;
+						while (num > 0 && (int)inventoryItem.stack < (int)inventoryItem.maxStack)
+						{
+							inventoryItem.stack += 1;
+							num--;
+						}
+						inventoryItem.stack = stack;
+					}
+				}
+			}
+			// A non-stackable item that gets past the fullness check above still falls through to
+			// the final false.
+			if (num == 0)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public bool IsResearchStorageFull
+	{
+		get
+		{
+			using (List<InventoryItemContainer>.Enumerator enumerator = this.researchLabContainers.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					InventoryItemContainer inventoryItemContainer = enumerator.Current;
+					if (inventoryItemContainer.IsAvailable && !inventoryItemContainer.Full)
+					{
+						return false;
+					}
+				}
+			}
+			return true;
+		}
+	}
+
+	public bool IsInventoryOverburdened
+	{
+		get
+		{
+			using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					if (enumerator.Current.IsOverburdened)
+					{
+						return true;
+					}
+				}
+			}
+			using (List<InventoryItemContainer>.Enumerator enumerator2 = this.researchLabContainers.GetEnumerator())
+			{
+				while (enumerator2.MoveNext())
+				{
+					if (enumerator2.Current.IsOverburdened)
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+	}
+
+	public int EmptyShipStorageSpace
+	{
+		get
+		{
+			int num = 0;
+			using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					InventoryItemContainer inventoryItemContainer = enumerator.Current;
+					if (inventoryItemContainer.IsAvailable)
+					{
+						num += inventoryItemContainer.EmptySpace;
+					}
+				}
+			}
+			return num;
+		}
+	}
+
+	/// <summary>
+	/// Asks whether swapping the given modules would leave a non-empty storage container
+	/// unavailable. When the inventory is already overburdened the answer is false.
+	/// </summary>
+	public bool WillBeOverburdened(MainShipRoomType roomTypeToRemove, MainShipRoomType roomTypeToAdd)
+	{
+		if (this.IsInventoryOverburdened)
+		{
+			return false;
+		}
+		using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				InventoryItemContainer inventoryItemContainer = enumerator.Current;
+				if (!inventoryItemContainer.Empty && !this.IsContainerAvailable(inventoryItemContainer, roomTypeToRemove, roomTypeToAdd))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// The starting number of storage containers is 2, or 3 when question 3 of the start-game
+	/// dialog was answered with 3.
+	/// </summary>
+	public int StorageContainerBaseAmount
+	{
+		get
+		{
+			int result = 2;
+			if (MonoSingletonMultiScene<StartGameDialogData>.instance.questions[3].answer == 3)
+			{
+				result = 3;
+			}
+			return result;
+		}
+	}
+
+	/// <summary>
+	/// The starting number of research containers is 2, or 3 when the same question was answered
+	/// with 2. The two answers are exclusive, so at most one base amount gets the bonus.
+	/// </summary>
+	public int ResearchContainerBaseAmount
+	{
+		get
+		{
+			int result = 2;
+			if (MonoSingletonMultiScene<StartGameDialogData>.instance.questions[3].answer == 2)
+			{
+				result = 3;
+			}
+			return result;
+		}
+	}
+
+	public List<InventoryConsumableMiscItem> missionConsumables
+	{
+		get
+		{
+			return this.missionConsumableList;
+		}
+	}
+
+	public void OnPostLoadGameData()
+	{
+	}
+
+    /// <summary>
+    /// Counts occupied slots, not stack quantities, across both kinds of containers. NumFuelItems
+    /// and NumMatterItems below count the same way.
+    /// </summary>
+    public int GetNumItems(string itemName)
+    {
+        int num = 0;
+        foreach (InventoryItemContainer cont in this.shipStorageContainers)
+        {
+            for (int i = 0; i < cont.Size; i++)
+            {
+                if (cont[i] != null && cont[i].name == itemName)
+                {
+                    num++;
+                }
+            }
+        }
+        foreach (InventoryItemContainer cont in this.researchLabContainers)
+        {
+            for (int i = 0; i < cont.Size; i++)
+            {
+                if (cont[i] != null && cont[i].name == itemName)
+                {
+                    num++;
+                }
+            }
+        }
+        return num;
+    }
+
+    /// <summary>
+    /// Rebuilds an item from save data: template name, modifier names, quality, level, slot and
+    /// seed. It returns null when the template is unknown. Unless told otherwise it also adds the
+    /// item to ship storage.
+    /// </summary>
+    public InventoryItem CreateFromSaveData(string baseName, string[] modifiers, ItemQuality quality, int level, bool addToShipInventory = true, int slot = -1, int seed = 0)
+	{
+		Loot itemTemplate = MonoSingletonMultiScene<LootHandler>.instance.GetItemTemplate(baseName);
+		if (itemTemplate == null)
+		{
+			return null;
+		}
+		InventoryItem result = null;
+		switch (itemTemplate.type)
+		{
+		case LootType.weapon:
+		{
+			InventoryWeaponItem inventoryWeaponItem = new InventoryWeaponItem(itemTemplate.lootName, (WeaponItem)itemTemplate, level);
+			inventoryWeaponItem.model = ((WeaponItem)itemTemplate).modelName;
+			inventoryWeaponItem.quality = quality;
+			inventoryWeaponItem.ScaleBaseStats();
+			foreach (string modName in modifiers)
+			{
+				// Stat-modifying sub-modifiers get this item set as their parent before the
+				// modifier is attached to the item.
+				ItemModifier modifier = ModifierHandler.instance.GetModifier(modName, inventoryWeaponItem);
+				foreach (ItemSubModifier itemSubModifier in modifier.onEquipModifiers)
+				{
+					if (itemSubModifier.statModifying)
+					{
+						((OnEquipModifier)itemSubModifier).SetParentItem(inventoryWeaponItem);
+					}
+				}
+				inventoryWeaponItem.modifiers.Add(modifier);
+			}
+			// The saved seed is applied after the modifiers are attached and before inherent
+			// modifiers are cloned and scaled. The misc branch sets the seed earlier, before
+			// quality.
+			inventoryWeaponItem.SetRandomPropertySeed(seed);
+			inventoryWeaponItem.CloneInherentOnEquipModifiers(itemTemplate);
+			inventoryWeaponItem.ScaleModifiers();
+			inventoryWeaponItem.CalculateActualStats();
+			result = inventoryWeaponItem;
+			break;
+		}
+		case LootType.armour:
+		{
+			InventoryArmorItem inventoryArmorItem = new InventoryArmorItem(itemTemplate.lootName, (ArmorItem)itemTemplate, level);
+			inventoryArmorItem.quality = quality;
+			inventoryArmorItem.ScaleBaseStats();
+			foreach (string modName2 in modifiers)
+			{
+				ItemModifier modifier2 = ModifierHandler.instance.GetModifier(modName2, inventoryArmorItem);
+				foreach (ItemSubModifier itemSubModifier2 in modifier2.onEquipModifiers)
+				{
+					if (itemSubModifier2.statModifying)
+					{
+						((OnEquipModifier)itemSubModifier2).SetParentItem(inventoryArmorItem);
+					}
+				}
+				inventoryArmorItem.modifiers.Add(modifier2);
+			}
+			inventoryArmorItem.SetRandomPropertySeed(seed);
+			inventoryArmorItem.CloneInherentOnEquipModifiers(itemTemplate);
+			inventoryArmorItem.ScaleModifiers();
+			inventoryArmorItem.CalculateActualStats();
+			result = inventoryArmorItem;
+			break;
+		}
+		case LootType.helmet:
+		{
+			InventoryHelmetItem inventoryHelmetItem = new InventoryHelmetItem(itemTemplate.lootName, (HelmetItem)itemTemplate, level);
+			inventoryHelmetItem.quality = quality;
+			inventoryHelmetItem.ScaleBaseStats();
+			foreach (string modName3 in modifiers)
+			{
+				ItemModifier modifier3 = ModifierHandler.instance.GetModifier(modName3, inventoryHelmetItem);
+				foreach (ItemSubModifier itemSubModifier3 in modifier3.onEquipModifiers)
+				{
+					if (itemSubModifier3.statModifying)
+					{
+						((OnEquipModifier)itemSubModifier3).SetParentItem(inventoryHelmetItem);
+					}
+				}
+				inventoryHelmetItem.modifiers.Add(modifier3);
+			}
+			inventoryHelmetItem.SetRandomPropertySeed(seed);
+			inventoryHelmetItem.CloneInherentOnEquipModifiers(itemTemplate);
+			inventoryHelmetItem.ScaleModifiers();
+			inventoryHelmetItem.CalculateActualStats();
+			result = inventoryHelmetItem;
+			break;
+		}
+		case LootType.tool:
+		{
+			InventoryToolItem inventoryToolItem = new InventoryToolItem(itemTemplate.lootName, (ToolItem)itemTemplate, level);
+			inventoryToolItem.quality = quality;
+			inventoryToolItem.ScaleBaseStats();
+			foreach (string modName4 in modifiers)
+			{
+				ItemModifier modifier4 = ModifierHandler.instance.GetModifier(modName4, inventoryToolItem);
+				foreach (ItemSubModifier itemSubModifier4 in modifier4.onEquipModifiers)
+				{
+					if (itemSubModifier4.statModifying)
+					{
+						((OnEquipModifier)itemSubModifier4).SetParentItem(inventoryToolItem);
+					}
+				}
+				inventoryToolItem.modifiers.Add(modifier4);
+			}
+			inventoryToolItem.SetRandomPropertySeed(seed);
+			inventoryToolItem.CloneInherentOnEquipModifiers(itemTemplate);
+			inventoryToolItem.ScaleModifiers();
+			inventoryToolItem.CalculateActualStats();
+			result = inventoryToolItem;
+			break;
+		}
+		case LootType.misc:
+		{
+			InventoryMiscItem inventoryMiscItem;
+			if (((MiscItem)itemTemplate).miscType == MiscItemType.alienItem)
+			{
+				inventoryMiscItem = new InventoryAlienMiscItem(itemTemplate.lootName, (AlienMiscItem)itemTemplate, level);
+			}
+			else if (((MiscItem)itemTemplate).miscType == MiscItemType.fuelPacket)
+			{
+				inventoryMiscItem = new InventoryFuelPacketMiscItem(itemTemplate.lootName, (FuelPacketMiscItem)itemTemplate, level);
+			}
+			else if (((MiscItem)itemTemplate).miscType == MiscItemType.matterPacket)
+			{
+				inventoryMiscItem = new InventoryMatterPacketMiscItem(itemTemplate.lootName, (MatterPacketMiscItem)itemTemplate, level);
+			}
+			else if (((MiscItem)itemTemplate).miscType == MiscItemType.credits)
+			{
+				// Credits items take no loot name.
+				inventoryMiscItem = new InventoryCreditsMiscItem((CreditsMiscItem)itemTemplate, level);
+			}
+			else if (((MiscItem)itemTemplate).miscType == MiscItemType.questItem)
+			{
+				inventoryMiscItem = new InventoryQuestMiscItem(itemTemplate.lootName, (QuestMiscItem)itemTemplate, level);
+			}
+			else if (((MiscItem)itemTemplate).miscType == MiscItemType.shipModule)
+			{
+				inventoryMiscItem = new InventoryShipModuleMiscItem(itemTemplate.lootName, (ShipModuleMiscItem)itemTemplate, level);
+			}
+			else if (((MiscItem)itemTemplate).miscType == MiscItemType.consumable)
+			{
+				inventoryMiscItem = new InventoryConsumableMiscItem(itemTemplate.lootName, (ConsumableMiscItem)itemTemplate, level);
+			}
+			else if (((MiscItem)itemTemplate).miscType == MiscItemType.shipDefence)
+			{
+				inventoryMiscItem = new InventoryShipDefenceMiscItem(itemTemplate.lootName, (ShipDefenceMiscItem)itemTemplate, level);
+			}
+			else if (((MiscItem)itemTemplate).miscType == MiscItemType.shipConsumable)
+			{
+				inventoryMiscItem = new InventoryShipConsumableMiscItem(itemTemplate.lootName, (ShipConsumableMiscItem)itemTemplate, level);
+			}
+			else if (((MiscItem)itemTemplate).miscType == MiscItemType.abyssGem)
+			{
+				inventoryMiscItem = new InventoryAbyssGemMiscItem(itemTemplate.lootName, (AbyssGemMiscItem)itemTemplate, level);
+			}
+			else
+			{
+				inventoryMiscItem = new InventoryMiscItem(itemTemplate.lootName, (MiscItem)itemTemplate, level);
+			}
+			inventoryMiscItem.SetRandomPropertySeed(seed);
+			inventoryMiscItem.quality = quality;
+			inventoryMiscItem.ScaleBaseStats();
+			foreach (string modName5 in modifiers)
+			{
+				ItemModifier modifier5 = ModifierHandler.instance.GetModifier(modName5, inventoryMiscItem);
+				foreach (ItemSubModifier itemSubModifier5 in modifier5.onEquipModifiers)
+				{
+					if (itemSubModifier5.statModifying)
+					{
+						((OnEquipModifier)itemSubModifier5).SetParentItem(inventoryMiscItem);
+					}
+				}
+				inventoryMiscItem.modifiers.Add(modifier5);
+			}
+			inventoryMiscItem.CloneInherentOnEquipModifiers(itemTemplate);
+			inventoryMiscItem.ScaleModifiers();
+			inventoryMiscItem.CalculateActualStats();
+			result = inventoryMiscItem;
+			break;
+		}
+		}
+		// Icon, display name and inventory slot are set the same way for every item type after
+		// construction.
+		if (result != null)
+		{
+			result.icon = itemTemplate.iconName;
+			result.SetNameWithModifiers();
+			result.inventorySlot = slot;
+			if (addToShipInventory)
+			{
+				this.AddToInventory(result);
+			}
+			return result;
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Picks a random weapon template that is equippable, no heavier than maxWeight, allowed at
+	/// this level, and matching the melee and two-handed flags. It logs an error and returns null
+	/// when none qualify. The result is not added to storage.
+	/// </summary>
+	public InventoryItem CreateRandomWeapon(int level, bool melee, bool twoHanded, float maxWeight, QualityTable quality = null)
+	{
+		List<Loot> templates = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.type == LootType.weapon && x.weight <= maxWeight && x.canBeEquipped && x.minILvl <= level && ((WeaponItem)x).isTwoHanded == twoHanded && ((WeaponItem)x).isMelee == melee);
+		if (templates.Count == 0)
+		{
+			Debug.LogError("No suitable weapon templates found with these parameters!");
+			return null;
+		}
+		Loot random = templates.GetRandom(false);
+		InventoryItem inventoryItem = new InventoryWeaponItem(random.lootName, (WeaponItem)random, level);
+		if (random.quality != null)
+		{
+			inventoryItem.quality = random.quality.GetRandomQuality(level, true);
+		}
+		else if (quality != null)
+		{
+			inventoryItem.quality = quality.GetRandomQuality(level, true);
+		}
+		else
+		{
+			inventoryItem.quality = QualityTable.defaultTable.GetRandomQuality(level, true);
+		}
+		inventoryItem.ScaleBaseStats();
+		inventoryItem.icon = random.iconName;
+		ModifierHandler.instance.GetModifiers(inventoryItem, level, MonoSingletonMultiScene<GameManager>.instance.difficulty == Difficulty.hard);
+		inventoryItem.SetRandomPropertySeed(UnityEngine.Random.Range(0, int.MaxValue));
+		inventoryItem.SetNameWithModifiers();
+		inventoryItem.CloneInherentOnEquipModifiers(random);
+		inventoryItem.ScaleModifiers();
+		inventoryItem.CalculateActualStats();
+		return inventoryItem;
+	}
+
+	/// <summary>
+	/// Builds a random item from a template chosen by LootHandler. It returns null when no template
+	/// matches, or when itemCondition rejects the item even after its modifiers have been blanked.
+	/// </summary>
+	public InventoryItem CreateRandom(InventoryItem.Type type, int level, Predicate<Loot> templateCondition = null, Predicate<InventoryItem> itemCondition = null, QualityTable quality = null, bool addToShipInventory = false, bool limitQualityByLevel = true, bool allowNegativeModifiers = true, bool allowModifiers = true)
+	{
+		// Negative modifiers are allowed only on hard difficulty, and only when the caller permits
+		// them.
+		bool negativeModifier = allowNegativeModifiers ? (MonoSingletonMultiScene<GameManager>.instance.difficulty == Difficulty.hard) : false;
+		Loot randomTemplate = MonoSingletonMultiScene<LootHandler>.instance.GetRandomTemplate(type, templateCondition);
+		if (randomTemplate == null)
+		{
+			Debug.LogError("InventoryManager.CreateRandom: LootHandler returned an empty template");
+			return null;
+		}
+		InventoryItem inventoryItem = null;
+		switch (randomTemplate.type)
+		{
+		case LootType.weapon:
+			inventoryItem = new InventoryWeaponItem(randomTemplate.lootName, (WeaponItem)randomTemplate, level);
+			break;
+		case LootType.armour:
+			inventoryItem = new InventoryArmorItem(randomTemplate.lootName, (ArmorItem)randomTemplate, level);
+			break;
+		case LootType.helmet:
+			inventoryItem = new InventoryHelmetItem(randomTemplate.lootName, (HelmetItem)randomTemplate, level);
+			break;
+		case LootType.tool:
+			inventoryItem = new InventoryToolItem(randomTemplate.lootName, (ToolItem)randomTemplate, level);
+			break;
+		case LootType.misc:
+			switch (((MiscItem)randomTemplate).miscType)
+			{
+			case MiscItemType.alienItem:
+				inventoryItem = new InventoryAlienMiscItem(randomTemplate.lootName, (AlienMiscItem)randomTemplate, level);
+				break;
+			case MiscItemType.fuelPacket:
+				inventoryItem = new InventoryFuelPacketMiscItem(randomTemplate.lootName, (FuelPacketMiscItem)randomTemplate, level);
+				break;
+			case MiscItemType.matterPacket:
+				inventoryItem = new InventoryMatterPacketMiscItem(randomTemplate.lootName, (MatterPacketMiscItem)randomTemplate, level);
+				break;
+			case MiscItemType.credits:
+				inventoryItem = new InventoryCreditsMiscItem((CreditsMiscItem)randomTemplate, level);
+				break;
+			case MiscItemType.questItem:
+				inventoryItem = new InventoryQuestMiscItem(randomTemplate.lootName, (QuestMiscItem)randomTemplate, level);
+				break;
+			case MiscItemType.shipModule:
+				inventoryItem = new InventoryShipModuleMiscItem(randomTemplate.lootName, (ShipModuleMiscItem)randomTemplate, level);
+				break;
+			case MiscItemType.consumable:
+				inventoryItem = new InventoryConsumableMiscItem(randomTemplate.lootName, (ConsumableMiscItem)randomTemplate, level);
+				break;
+			case MiscItemType.shipDefence:
+				inventoryItem = new InventoryShipDefenceMiscItem(randomTemplate.lootName, (ShipDefenceMiscItem)randomTemplate, level);
+				break;
+			case MiscItemType.shipConsumable:
+				inventoryItem = new InventoryShipConsumableMiscItem(randomTemplate.lootName, (ShipConsumableMiscItem)randomTemplate, level);
+				break;
+			case MiscItemType.abyssGem:
+				inventoryItem = new InventoryAbyssGemMiscItem(randomTemplate.lootName, (AbyssGemMiscItem)randomTemplate, level);
+				break;
+			}
+			break;
+		}
+		// A quality table on the template overrides the caller's table, which in turn overrides
+		// the default one. Misc items draw from the template's table through GetRandomMiscQuality,
+		// which takes no level.
+		if (randomTemplate.quality != null)
+		{
+			if (inventoryItem.type != InventoryItem.Type.misc)
+			{
+				inventoryItem.quality = randomTemplate.quality.GetRandomQuality(level, limitQualityByLevel);
+			}
+			else
+			{
+				inventoryItem.quality = randomTemplate.quality.GetRandomMiscQuality();
+			}
+		}
+		else if (quality != null)
+		{
+			inventoryItem.quality = quality.GetRandomQuality(level, limitQualityByLevel);
+		}
+		else
+		{
+			inventoryItem.quality = QualityTable.defaultTable.GetRandomQuality(level, limitQualityByLevel);
+		}
+		// Base stats are scaled after quality is set and before modifiers are rolled. Inherent
+		// modifiers are cloned and scaled before the actual stats are computed last, so
+		// CalculateActualStats sees everything.
+		inventoryItem.ScaleBaseStats();
+		inventoryItem.icon = randomTemplate.iconName;
+		if (allowModifiers)
+		{
+			ModifierHandler.instance.GetModifiers(inventoryItem, level, negativeModifier);
+		}
+		else
+		{
+			ModifierHandler.instance.GetEmptyModifiers(inventoryItem, level);
+		}
+		inventoryItem.SetRandomPropertySeed(UnityEngine.Random.Range(0, int.MaxValue));
+		inventoryItem.SetNameWithModifiers();
+		inventoryItem.CloneInherentOnEquipModifiers(randomTemplate);
+		inventoryItem.ScaleModifiers();
+		inventoryItem.CalculateActualStats();
+		// When the rolled item fails the condition, every modifier is replaced by the empty
+		// modifier and the item is tested once more. A condition that depends on modifiers can
+		// therefore still pass with a plain item.
+		if (itemCondition != null && !itemCondition(inventoryItem))
+		{
+			for (int i = 0; i < inventoryItem.modifiers.Count; i++)
+			{
+				inventoryItem.modifiers[i] = ModifierHandler.instance.emptyModifier;
+			}
+			inventoryItem.SetNameWithModifiers();
+			inventoryItem.CalculateActualStats();
+			if (!itemCondition(inventoryItem))
+			{
+				return null;
+			}
+		}
+		if (addToShipInventory)
+		{
+			this.AddToInventory(inventoryItem);
+		}
+		return inventoryItem;
+	}
+
+	/// <summary>
+	/// Works like CreateRandom but starts from a named template. An invalid name returns null, and
+	/// an error is logged only for a non-empty name other than "none" when displayError is set. The
+	/// item is never added to storage here.
+	/// </summary>
+	public InventoryItem CreateRandomFromModel(string modelName, int level, QualityTable quality = null, bool displayError = true, bool generateModifiers = true, bool limitQualityByLevel = true, bool allowNegativeModifiers = true)
+	{
+		if (!MonoSingletonMultiScene<LootHandler>.instance.IsValidItemName(modelName))
+		{
+			if (modelName.Length > 0 && modelName != "none" && displayError)
+			{
+				Debug.LogError("InventoryManager.CreateRandomFromModel: '" + modelName + "' is not a valid model name");
+			}
+			return null;
+		}
+		bool negativeModifier = allowNegativeModifiers ? (MonoSingletonMultiScene<GameManager>.instance.difficulty == Difficulty.hard) : false;
+		Loot itemTemplate = MonoSingletonMultiScene<LootHandler>.instance.GetItemTemplate(modelName);
+		InventoryItem inventoryItem = null;
+		switch (itemTemplate.type)
+		{
+		case LootType.weapon:
+			inventoryItem = new InventoryWeaponItem(itemTemplate.lootName, (WeaponItem)itemTemplate, level);
+			break;
+		case LootType.armour:
+			inventoryItem = new InventoryArmorItem(itemTemplate.lootName, (ArmorItem)itemTemplate, level);
+			break;
+		case LootType.helmet:
+			inventoryItem = new InventoryHelmetItem(itemTemplate.lootName, (HelmetItem)itemTemplate, level);
+			break;
+		case LootType.tool:
+			inventoryItem = new InventoryToolItem(itemTemplate.lootName, (ToolItem)itemTemplate, level);
+			break;
+		case LootType.misc:
+			switch (((MiscItem)itemTemplate).miscType)
+			{
+			case MiscItemType.alienItem:
+				inventoryItem = new InventoryAlienMiscItem(itemTemplate.lootName, (AlienMiscItem)itemTemplate, level);
+				break;
+			case MiscItemType.fuelPacket:
+				inventoryItem = new InventoryFuelPacketMiscItem(itemTemplate.lootName, (FuelPacketMiscItem)itemTemplate, level);
+				break;
+			case MiscItemType.matterPacket:
+				inventoryItem = new InventoryMatterPacketMiscItem(itemTemplate.lootName, (MatterPacketMiscItem)itemTemplate, level);
+				break;
+			case MiscItemType.credits:
+				inventoryItem = new InventoryCreditsMiscItem((CreditsMiscItem)itemTemplate, level);
+				break;
+			case MiscItemType.questItem:
+				inventoryItem = new InventoryQuestMiscItem(itemTemplate.lootName, (QuestMiscItem)itemTemplate, level);
+				break;
+			case MiscItemType.shipModule:
+				inventoryItem = new InventoryShipModuleMiscItem(itemTemplate.lootName, (ShipModuleMiscItem)itemTemplate, level);
+				break;
+			case MiscItemType.consumable:
+				inventoryItem = new InventoryConsumableMiscItem(itemTemplate.lootName, (ConsumableMiscItem)itemTemplate, level);
+				break;
+			case MiscItemType.shipDefence:
+				inventoryItem = new InventoryShipDefenceMiscItem(itemTemplate.lootName, (ShipDefenceMiscItem)itemTemplate, level);
+				break;
+			case MiscItemType.shipConsumable:
+				inventoryItem = new InventoryShipConsumableMiscItem(itemTemplate.lootName, (ShipConsumableMiscItem)itemTemplate, level);
+				break;
+			case MiscItemType.abyssGem:
+				inventoryItem = new InventoryAbyssGemMiscItem(itemTemplate.lootName, (AbyssGemMiscItem)itemTemplate, level);
+				break;
+			}
+			break;
+		}
+		if (itemTemplate.quality != null)
+		{
+			if (inventoryItem.type != InventoryItem.Type.misc)
+			{
+				inventoryItem.quality = itemTemplate.quality.GetRandomQuality(level, limitQualityByLevel);
+			}
+			else
+			{
+				inventoryItem.quality = itemTemplate.quality.GetRandomMiscQuality();
+			}
+		}
+		else if (quality != null)
+		{
+			inventoryItem.quality = quality.GetRandomQuality(level, limitQualityByLevel);
+		}
+		else
+		{
+			inventoryItem.quality = QualityTable.defaultTable.GetRandomQuality(level, limitQualityByLevel);
+		}
+		inventoryItem.ScaleBaseStats();
+		inventoryItem.icon = itemTemplate.iconName;
+		if (generateModifiers)
+		{
+			ModifierHandler.instance.GetModifiers(inventoryItem, level, negativeModifier);
+		}
+		else
+		{
+			ModifierHandler.instance.GetEmptyModifiers(inventoryItem, level);
+		}
+		inventoryItem.SetRandomPropertySeed(UnityEngine.Random.Range(0, int.MaxValue));
+		inventoryItem.SetNameWithModifiers();
+		inventoryItem.CloneInherentOnEquipModifiers(itemTemplate);
+		inventoryItem.ScaleModifiers();
+		inventoryItem.CalculateActualStats();
+		return inventoryItem;
+	}
+
+	public void GiveItem(string modelName)
+	{
+		InventoryItem item = Singleton<InventoryManager>.instance.CreateRandomFromModel(modelName, Singleton<CrewManager>.instance.GetCrewLevel(), null, true, true, true, true);
+		Singleton<InventoryManager>.instance.AddToInventory(item);
+	}
+
+	/// <summary>
+	/// The archive holds one entry per item name. Each further item with that name is logged into
+	/// the existing entry.
+	/// </summary>
+	public void AddToArchive(InventoryItem item)
+	{
+		if (this.ResearchArchive.ContainsKey(item.name))
+		{
+			this.ResearchArchive[item.name].LogData(item);
+			return;
+		}
+		ResearchItemData researchItemData = new ResearchItemData();
+		researchItemData.ItemName = item.name;
+		researchItemData.LogData(item);
+		this.ResearchArchive.Add(item.name, researchItemData);
+	}
+
+	/// <summary>
+	/// Simpler check by index that counts only storage rooms on top of the base amount. A container
+	/// past that count still reports available while it holds items, so stored items stay
+	/// reachable. An index outside the list gives false.
+	/// </summary>
+	public bool IsStorageContainerAvailable(int containerIndex)
+	{
+		int num = this.StorageContainerBaseAmount + MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.storageRoom);
+		for (int i = 0; i < this.shipStorageContainers.Count; i++)
+		{
+			if (i == containerIndex)
+			{
+				return i <= num - 1 || !this.shipStorageContainers[i].Empty;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Works out whether a container is usable given the ship's current modules, optionally as if
+	/// one module of roomTypeToRemove were removed and one of roomTypeToAdd were added. numTypes
+	/// stands for "no change".
+	/// </summary>
+	public bool IsContainerAvailable(InventoryItemContainer container, MainShipRoomType roomTypeToRemove = MainShipRoomType.numTypes, MainShipRoomType roomTypeToAdd = MainShipRoomType.numTypes)
+	{
+		// When there is no game manager, ship or player ship yet, every container is treated as
+		// available.
+		if (MonoSingletonMultiScene<GameManager>.instance == null || MonoSingletonMultiScene<GameManager>.instance.ship == null || MonoSingletonMultiScene<GameManager>.instance.ship.playerShip == null)
+		{
+			return true;
+		}
+		int num = MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.storageRoom);
+		// A hypothetical removal is applied only when at least one module of that type exists, so
+		// the counts never go below zero.
+		if (roomTypeToRemove == MainShipRoomType.storageRoom && num > 0)
+		{
+			num--;
+		}
+		if (roomTypeToAdd == MainShipRoomType.storageRoom)
+		{
+			num++;
+		}
+		int num2 = MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.scienceLab);
+		if (roomTypeToRemove == MainShipRoomType.scienceLab && num2 > 0)
+		{
+			num2--;
+		}
+		if (roomTypeToAdd == MainShipRoomType.scienceLab)
+		{
+			num2++;
+		}
+		int num3 = MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.armory);
+		if (roomTypeToRemove == MainShipRoomType.armory && num3 > 0)
+		{
+			num3--;
+		}
+		if (roomTypeToAdd == MainShipRoomType.armory)
+		{
+			num3++;
+		}
+		// Storage capacity is the base amount plus the storage rooms plus the armories. For
+		// example, a base of 2 with 1 storage room and 1 armory gives 4, so indices 0 to 3 are
+		// available and index 4 is not.
+		if (container.IsStorageContainer)
+		{
+			int num4 = this.shipStorageContainers.IndexOf(container);
+			int num5 = this.StorageContainerBaseAmount + num + num3;
+			return num4 <= num5 - 1;
+		}
+		// Research capacity is the research base amount plus the storage rooms plus the science
+		// labs.
+		if (container.IsResearchContainer)
+		{
+			int num6 = this.researchLabContainers.IndexOf(container);
+			int num7 = this.ResearchContainerBaseAmount + num + num2;
+			return num6 <= num7 - 1;
+		}
+		// A container that is neither a storage container nor a research container is always
+		// available.
+		return true;
+	}
+
+	/// <summary>
+	/// Places an item into a specific slot of a given container. The container is matched by
+	/// reference against both lists, and nothing happens when it is full or belongs to neither
+	/// list.
+	/// </summary>
+	public void AddToInventory(InventoryItem item, InventoryItemContainer container, int itemSlot)
+	{
+		foreach (InventoryItemContainer inventoryItemContainer in this.shipStorageContainers)
+		{
+			if (!inventoryItemContainer.Full && inventoryItemContainer == container)
+			{
+				inventoryItemContainer.AddInventoryItem(item, itemSlot);
+				return;
+			}
+		}
+		foreach (InventoryItemContainer inventoryItemContainer2 in this.researchLabContainers)
+		{
+			if (!inventoryItemContainer2.Full && inventoryItemContainer2 == container)
+			{
+				inventoryItemContainer2.AddInventoryItem(item, itemSlot);
+				if ((!item.unidentified || item.research != null) && this.OnAddUnidentifiedItem != null)
+				{
+					this.OnAddUnidentifiedItem(item);
+				}
+				return;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Puts an item into ship storage. The item is marked identified and in inventory before
+	/// anything else, even when placement later fails.
+	/// </summary>
+	public bool AddToInventory(InventoryItem item)
+	{
+		item.unidentified = false;
+		item.inInventory = true;
+		// Stackable items first top up the existing stacks of the same name, one unit at a time up
+		// to each maxStack. Stack values are bytes, so a stack's count stays within 0 to 255.
+		if (item.stackable)
+		{
+			List<InventoryItem> list = this.FindAllItems(item.name);
+			if (list.Count > 0)
+			{
+				foreach (InventoryItem inventoryItem in list)
+				{
+					if (!(inventoryItem == item))
+					{
+						while (item.stack > 0 && inventoryItem.stack < inventoryItem.maxStack)
+						{
+							inventoryItem.stack += 1;
+							item.stack -= 1;
+						}
+					}
+				}
+			}
+			// When the whole stack has been merged into existing stacks, the item itself is never
+			// placed in a container, yet the call still reports success.
+			if (item.stack == 0)
+			{
+				return true;
+			}
+		}
+		// Otherwise the item goes into the first container in list order that is both available
+		// and not full. Containers with lower indices fill first.
+		foreach (InventoryItemContainer inventoryItemContainer in this.shipStorageContainers)
+		{
+			if (!inventoryItemContainer.Full && inventoryItemContainer.IsAvailable)
+			{
+				inventoryItemContainer.AddInventoryItem(item);
+				// In the tutorial galaxy, each Matter Crate added also advances the tutorial's
+				// purchase counter and its in-inventory counter.
+				if (MonoSingletonMultiScene<GameManager>.instance.currentlyInTutorialGalaxy && item.name == "Matter Crate")
+				{
+					TutorialManager.instance.numMatterPacketsPurchased++;
+					TutorialManager.instance.numMatterPacketsInInventory++;
+				}
+				return true;
+			}
+		}
+		// The false result is the only failure signal besides the log. The item has already been
+		// flagged as in inventory at this point.
+		Debug.LogError("Trying to add item to the inventory but all the ship storage containers are full!");
+		return false;
+	}
+
+	/// <summary>
+	/// Searches ship storage only and matches the full name, not the base name, so research
+	/// containers never take part in stacking.
+	/// </summary>
+	private List<InventoryItem> FindAllItems(string ItemName)
+	{
+		List<InventoryItem> list = new List<InventoryItem>();
+		foreach (InventoryItemContainer inventoryItemContainer in this.shipStorageContainers)
+		{
+			foreach (InventoryItem inventoryItem in inventoryItemContainer.ItemGrid)
+			{
+				if (inventoryItem != null && inventoryItem.name == ItemName)
+				{
+					list.Add(inventoryItem);
+				}
+			}
+		}
+		return list;
+	}
+
+	/// <summary>
+	/// Removes the first item with that exact name from ship storage, or every such item when all
+	/// is set. Research containers are not searched.
+	/// </summary>
+	public void RemoveFromInventory(string itemName, bool all)
+	{
+		foreach (InventoryItemContainer inventoryItemContainer in this.shipStorageContainers)
+		{
+			foreach (InventoryItem inventoryItem in inventoryItemContainer.ItemGrid)
+			{
+				if (inventoryItem != null && itemName == inventoryItem.name)
+				{
+					this.RemoveFromInventory(inventoryItem);
+					if (!all)
+					{
+						return;
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Items that are not in a container are ignored. Otherwise the item leaves its container
+	/// before listeners are told about the removal.
+	/// </summary>
+	public void RemoveFromInventory(InventoryItem item)
+	{
+		if (!item.IsInAContainer)
+		{
+			return;
+		}
+		item.inInventory = false;
+		item.RemoveFromContainer();
+		if (this.OnRemoveItem != null)
+		{
+			this.OnRemoveItem(item);
+		}
+	}
+
+	/// <summary>
+	/// Puts an item into the first available research container that is not full. Artifacts without
+	/// research start new research first, except the Alien Warp Capacitor while in the tutorial
+	/// galaxy. When every container is full, the item is flagged in inventory but only an error is
+	/// logged.
+	/// </summary>
+	public void AddToUnidentifiedItems(InventoryItem item)
+	{
+		item.inInventory = true;
+		if (item.artifact && item.research == null && (!MonoSingletonMultiScene<GameManager>.instance.currentlyInTutorialGalaxy || (MonoSingletonMultiScene<GameManager>.instance.currentlyInTutorialGalaxy && item.baseName != "Alien Warp Capacitor")))
+		{
+			Singleton<ResearchManager>.instance.AddNewResearch(item);
+		}
+		foreach (InventoryItemContainer inventoryItemContainer in this.researchLabContainers)
+		{
+			if (!inventoryItemContainer.Full && inventoryItemContainer.IsAvailable)
+			{
+				inventoryItemContainer.AddInventoryItem(item);
+				if (this.OnAddUnidentifiedItem != null)
+				{
+					this.OnAddUnidentifiedItem(item);
+				}
+				return;
+			}
+		}
+		Debug.LogError("Unable to add unidentified item to research storage, all the containers are full!");
+	}
+
+	/// <summary>
+	/// Moves an item into the misc list, taking it out of the unidentified list if it is there. The
+	/// list ignores duplicates, and the event fires only for a new entry.
+	/// </summary>
+	public void AddToMiscItems(InventoryItem item)
+	{
+		item.unidentified = false;
+		item.inInventory = true;
+		if (this.unidentifiedItems.Contains(item))
+		{
+			this.unidentifiedItems.Remove(item);
+		}
+		if (!this.miscellaneousItems.Contains(item))
+		{
+			this.miscellaneousItems.Add(item);
+			if (this.OnAddMiscItem != null)
+			{
+				this.OnAddMiscItem(item);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Replays every stored item to the listeners, for example so a freshly built interface can
+	/// fill itself. Each event is replayed only when it has subscribers.
+	/// </summary>
+	public void BroadcastItems()
+	{
+		if (this.OnAddItem != null)
+		{
+			foreach (InventoryItemContainer inventoryItemContainer in this.shipStorageContainers)
+			{
+				for (int i = 0; i < inventoryItemContainer.Size; i++)
+				{
+					if (inventoryItemContainer.ItemGrid[i] != null)
+					{
+						this.OnAddItem(inventoryItemContainer.ItemGrid[i]);
+					}
+				}
+			}
+		}
+		if (this.OnAddUnidentifiedItem != null)
+		{
+			foreach (InventoryItemContainer inventoryItemContainer2 in this.researchLabContainers)
+			{
+				for (int j = 0; j < inventoryItemContainer2.Size; j++)
+				{
+					if (inventoryItemContainer2.ItemGrid[j] != null)
+					{
+						this.OnAddUnidentifiedItem(inventoryItemContainer2.ItemGrid[j]);
+					}
+				}
+			}
+		}
+		if (this.OnAddMiscItem != null)
+		{
+			foreach (InventoryItem item in this.miscItems)
+			{
+				this.OnAddMiscItem(item);
+			}
+		}
+	}
+
+	/// <summary>
+	/// With no name given, this matches misc items by subtype. With a name given, it matches that
+	/// name whatever the subtype.
+	/// </summary>
+	public List<InventoryItem> GetMiscItems(MiscItemType subType, string itemName = null)
+	{
+		List<InventoryItem> list = new List<InventoryItem>();
+		using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				foreach (InventoryItem inventoryItem in enumerator.Current.ItemGrid)
+				{
+					if (inventoryItem != null && inventoryItem.type == InventoryItem.Type.misc)
+					{
+						InventoryMiscItem inventoryMiscItem = (InventoryMiscItem)inventoryItem;
+						if ((inventoryMiscItem.stats.miscType == subType && itemName == null) || itemName == inventoryMiscItem.name)
+						{
+							list.Add(inventoryItem);
+						}
+					}
+				}
+			}
+		}
+		return list;
+	}
+
+	public List<InventoryItem> GetAnyItemsByBaseName(string itemName)
+	{
+		List<InventoryItem> list = new List<InventoryItem>();
+		list.AddRange(this.GetItemsByName(itemName));
+		list.AddRange(this.GetUnidentifiedItemsByName(itemName));
+		return list;
+	}
+
+	/// <summary>
+	/// Matches baseName, so items whose display names differ because of their modifiers are still
+	/// found together.
+	/// </summary>
+	public List<InventoryItem> GetItemsByName(string itemName)
+	{
+		List<InventoryItem> list = new List<InventoryItem>();
+		using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				foreach (InventoryItem inventoryItem in enumerator.Current.ItemGrid)
+				{
+					if (inventoryItem != null && inventoryItem.baseName == itemName)
+					{
+						list.Add(inventoryItem);
+					}
+				}
+			}
+		}
+		return list;
+	}
+
+	public List<InventoryItem> GetUnidentifiedItemsByName(string itemName)
+	{
+		List<InventoryItem> list = new List<InventoryItem>();
+		using (List<InventoryItemContainer>.Enumerator enumerator = this.researchLabContainers.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				foreach (InventoryItem inventoryItem in enumerator.Current.ItemGrid)
+				{
+					if (inventoryItem != null && inventoryItem.baseName == itemName)
+					{
+						list.Add(inventoryItem);
+					}
+				}
+			}
+		}
+		return list;
+	}
+
+	public int GetHighestSlotID()
+	{
+		int num = -1;
+		foreach (InventoryItem inventoryItem in this.shipItems)
+		{
+			if (inventoryItem.inventorySlot > num)
+			{
+				num = inventoryItem.inventorySlot;
+			}
+		}
+		foreach (InventoryItem inventoryItem2 in this.shipItems)
+		{
+			if (inventoryItem2.inventorySlot > num)
+			{
+				num = inventoryItem2.inventorySlot;
+			}
+		}
+		return num;
+	}
+
+	/// <summary>
+	/// Returns the first ship container, in list order, that still has a free slot, without
+	/// checking whether it is available. It returns null when every container is full.
+	/// </summary>
+	public InventoryItemContainer GetFirstNonEmptyShipStorageContainer()
+	{
+		using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				InventoryItemContainer inventoryItemContainer = enumerator.Current;
+				if (!inventoryItemContainer.Full)
+				{
+					return inventoryItemContainer;
+				}
+			}
+		}
+		return null;
+	}
+
+	public int NumFuelItems
+	{
+		get
+		{
+			int num = 0;
+			foreach (InventoryItemContainer cont in this.shipStorageContainers)
+			{
+				for (int i = 0; i < cont.Size; i++)
+				{
+					if (cont[i] != null && cont[i] is InventoryFuelPacketMiscItem)
+					{
+						num++;
+					}
+				}
+			}
+			foreach (InventoryItemContainer cont in this.researchLabContainers)
+			{
+				for (int i = 0; i < cont.Size; i++)
+				{
+					if (cont[i] != null && cont[i] is InventoryFuelPacketMiscItem)
+					{
+						num++;
+					}
+				}
+			}
+			return num;
+		}
+	}
+
+	public int NumMatterItems
+	{
+		get
+		{
+			int num = 0;
+			foreach (InventoryItemContainer cont in this.shipStorageContainers)
+			{
+				for (int i = 0; i < cont.Size; i++)
+				{
+					if (cont[i] != null && cont[i] is InventoryMatterPacketMiscItem)
+					{
+						num++;
+					}
+				}
+			}
+			foreach (InventoryItemContainer cont in this.researchLabContainers)
+			{
+				for (int i = 0; i < cont.Size; i++)
+				{
+					if (cont[i] != null && cont[i] is InventoryMatterPacketMiscItem)
+					{
+						num++;
+					}
+				}
+			}
+			return num;
+		}
+	}
+
+    private List<InventoryItem> GetAllItems(bool researchInventory = false)
+	{
+		List<InventoryItem> list = new List<InventoryItem>();
+		using (List<InventoryItemContainer>.Enumerator enumerator = (researchInventory ? this.researchLabContainers : this.shipStorageContainers).GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				foreach (InventoryItem inventoryItem in enumerator.Current.ItemGrid)
+				{
+					if (inventoryItem != null)
+					{
+						list.Add(inventoryItem);
+					}
+				}
+			}
+		}
+		return list;
+	}
+
+	/// <summary>
+	/// Artifacts do not count as new items in the research inventory.
+	/// </summary>
+	public bool ResearchInventoryHasNewItems
+	{
+		get
+		{
+            List<InventoryItem> allItems = this.GetAllItems(true);
+            foreach (InventoryItem item in allItems)
+            {
+                if (!item.viewedInInventory && !item.artifact)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+	}
+
+	public bool StorageHasNewItems
+	{
+		get
+		{
+			List<InventoryItem> allItems = this.GetAllItems(false);
+			foreach (InventoryItem item in allItems)
+			{
+				if (!item.viewedInInventory)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+	}
+
+	/// <summary>
+	/// An index past the end gives false. Negative indices are not checked.
+	/// </summary>
+	public bool StorageHasnewItemsOnTab(int tabIndex)
+	{
+		if (tabIndex > this.shipStorageContainers.Count - 1)
+		{
+			return false;
+		}
+		InventoryItemContainer inventoryItemContainer = this.shipStorageContainers[tabIndex];
+		return inventoryItemContainer.GetAllItems().Find((InventoryItem x) => !x.viewedInInventory) != null;
+	}
+
+	public bool ResearchInventoryHasnewItemsOnTab(int tabIndex)
+	{
+		if (tabIndex > this.researchLabContainers.Count - 1)
+		{
+			return false;
+		}
+		InventoryItemContainer inventoryItemContainer = this.researchLabContainers[tabIndex];
+		return inventoryItemContainer.GetAllItems().Find((InventoryItem x) => !x.viewedInInventory && !x.artifact) != null;
+	}
+
+    private void ClearStorage(bool researchInventory=false)
+    {
+        List<InventoryItemContainer> conts;
+        if (researchInventory == true)
+        {
+            conts = this.researchLabContainers;
+        }
+        else
+        {
+            conts = this.shipStorageContainers;
+        }
+        foreach (InventoryItemContainer cont in conts)
+        {
+            cont.Clear();
+        }
+    }
+
+    /// <summary>
+    /// Sorting works by collecting every item, sorting the collected list, emptying every container
+    /// of that kind and adding the items back in sorted order. Item positions therefore follow the
+    /// sort order, filling containers from the first one.
+    /// </summary>
+    public void SortItems(SortType type, bool researchInventory = false)
+    {
+        List<InventoryItem> items = this.GetAllItems(researchInventory);
+        this.Sort(items, type);
+
+        this.ClearStorage(researchInventory);
+
+        foreach (InventoryItem item in items)
+        {
+            if (researchInventory == false)
+            {
+                // Re-adding goes through the normal add paths. Ship items get merged into existing
+                // stacks and marked identified. Research items can trigger AddNewResearch again
+                // when they are artifacts with no research attached. If a container lacks room,
+                // that path only logs an error and the item ends up in no container.
+                this.AddToInventory(item);
+            }
+            else
+            {
+                this.AddToUnidentifiedItems(item);
+            }
+        }
+    }
+
+    public void Sort(List<InventoryItem> items, SortType sortType)
+	{
+		switch (sortType)
+		{
+		case SortType.level:
+			items.Sort(new Comparison<InventoryItem>(this.CompareByLevel));
+			break;
+		case SortType.weight:
+			items.Sort(new Comparison<InventoryItem>(this.CompareByWeight));
+			break;
+		case SortType.quality:
+			items.Sort(new Comparison<InventoryItem>(this.CompareByQuality));
+			break;
+		case SortType.type:
+			items.Sort(new Comparison<InventoryItem>(this.CompareByType));
+			break;
+		// The condense sort keeps the current order. SortItems still clears and re-adds, which
+		// packs the items into the leading slots and merges their stacks.
+		case SortType.condense:
+			break;
+		case SortType.name:
+			items.Sort(new Comparison<InventoryItem>(this.CompareByName));
+			break;
+		case SortType.damage:
+			items.Sort(new Comparison<InventoryItem>(this.CompareByDamage));
+			break;
+		case SortType.armor:
+			items.Sort(new Comparison<InventoryItem>(this.CompareByArmor));
+			break;
+		default:
+			return;
+		}
+	}
+
+	/// <summary>
+	/// All comparers treat a null item as equal to anything. Most tie-breakers compare item2
+	/// against item1, which orders higher levels, qualities and later names first.
+	/// </summary>
+	private int CompareByName(InventoryItem item1, InventoryItem item2)
+	{
+		if (item1 == null || item2 == null)
+		{
+			return 0;
+		}
+		int num = item1.baseName.CompareTo(item2.baseName);
+		if (num == 0)
+		{
+			num = item2.itemLevel.CompareTo(item1.itemLevel);
+		}
+		if (num == 0)
+		{
+			num = item2.actualQuality.CompareTo(item1.actualQuality);
+		}
+		return num;
+	}
+
+	/// <summary>
+	/// Misc items always sort after the other item types. Among misc items, level is ignored.
+	/// </summary>
+	private int CompareByLevel(InventoryItem item1, InventoryItem item2)
+	{
+		if (item1 == null || item2 == null)
+		{
+			return 0;
+		}
+		if (item1.type == InventoryItem.Type.misc && item2.type != InventoryItem.Type.misc)
+		{
+			return 1;
+		}
+		if (item1.type != InventoryItem.Type.misc && item2.type == InventoryItem.Type.misc)
+		{
+			return -1;
+		}
+		int num = 0;
+		if (item1.type == InventoryItem.Type.misc && item2.type == InventoryItem.Type.misc)
+		{
+			num = item2.actualQuality.CompareTo(item1.actualQuality);
+			if (num == 0)
+			{
+				num = item2.name.CompareTo(item1.name);
+			}
+			return num;
+		}
+		num = item2.itemLevel.CompareTo(item1.itemLevel);
+		if (num == 0)
+		{
+			num = item2.actualQuality.CompareTo(item1.actualQuality);
+		}
+		if (num == 0)
+		{
+			num = item2.name.CompareTo(item1.name);
+		}
+		return num;
+	}
+
+	private int CompareByWeight(InventoryItem item1, InventoryItem item2)
+	{
+		if (item1 == null || item2 == null)
+		{
+			return 0;
+		}
+		int num = item2.actualWeight.CompareTo(item1.actualWeight);
+		if (num == 0)
+		{
+			num = item2.actualQuality.CompareTo(item1.actualQuality);
+		}
+		if (num == 0)
+		{
+			num = item2.name.CompareTo(item1.name);
+		}
+		if (num == 0)
+		{
+			num = item2.itemLevel.CompareTo(item1.itemLevel);
+		}
+		return num;
+	}
+
+	private int CompareByQuality(InventoryItem item1, InventoryItem item2)
+	{
+		if (item1 == null || item2 == null)
+		{
+			return 0;
+		}
+		int num = item2.actualQuality.CompareTo(item1.actualQuality);
+		if (num == 0)
+		{
+			num = item2.name.CompareTo(item1.name);
+		}
+		if (num == 0)
+		{
+			num = item2.itemLevel.CompareTo(item1.itemLevel);
+		}
+		return num;
+	}
+
+	/// <summary>
+	/// Tools are grouped by character class first, then by base name and quality. Other types
+	/// compare by enum order, then quality, then base name. Level breaks the remaining ties.
+	/// </summary>
+	private int CompareByType(InventoryItem item1, InventoryItem item2)
+	{
+		if (item1 == null || item2 == null)
+		{
+			return 0;
+		}
+		int num = item1.type.CompareTo(item2.type);
+		if (item1.type == InventoryItem.Type.tool && item2.type == InventoryItem.Type.tool)
+		{
+			InventoryToolItem inventoryToolItem = item1 as InventoryToolItem;
+			InventoryToolItem inventoryToolItem2 = item2 as InventoryToolItem;
+			num = inventoryToolItem.baseStats.characterClassToggle.CompareTo(inventoryToolItem2.baseStats.characterClassToggle);
+			if (num == 0)
+			{
+				num = item2.baseName.CompareTo(item1.baseName);
+			}
+			if (num == 0)
+			{
+				num = item2.actualQuality.CompareTo(item1.actualQuality);
+			}
+		}
+		else
+		{
+			if (num == 0)
+			{
+				num = item2.actualQuality.CompareTo(item1.actualQuality);
+			}
+			if (num == 0)
+			{
+				num = item2.baseName.CompareTo(item1.baseName);
+			}
+		}
+		if (num == 0)
+		{
+			num = item2.itemLevel.CompareTo(item1.itemLevel);
+		}
+		return num;
+	}
+
+	private int CompareByNone(InventoryItem item1, InventoryItem item2)
+	{
+		return 0;
+	}
+
+	/// <summary>
+	/// Weapons come first, ordered by DPS from highest to lowest, and misc items come last.
+	/// </summary>
+	private int CompareByDamage(InventoryItem item1, InventoryItem item2)
+	{
+		if (item1 == null || item2 == null)
+		{
+			return 0;
+		}
+		if (item1.type == InventoryItem.Type.weapon && item2.type != InventoryItem.Type.weapon)
+		{
+			return -1;
+		}
+		if (item1.type != InventoryItem.Type.weapon && item2.type == InventoryItem.Type.weapon)
+		{
+			return 1;
+		}
+		if (item1.type == InventoryItem.Type.misc && item2.type != InventoryItem.Type.misc)
+		{
+			return 1;
+		}
+		if (item1.type != InventoryItem.Type.misc && item2.type == InventoryItem.Type.misc)
+		{
+			return -1;
+		}
+		int num = 0;
+		if (item1.type == InventoryItem.Type.weapon && item2.type == InventoryItem.Type.weapon)
+		{
+			InventoryWeaponItem inventoryWeaponItem = item1 as InventoryWeaponItem;
+			InventoryWeaponItem inventoryWeaponItem2 = item2 as InventoryWeaponItem;
+			num = inventoryWeaponItem2.dps.CompareTo(inventoryWeaponItem.dps);
+		}
+		if (num == 0)
+		{
+			num = item2.itemLevel.CompareTo(item1.itemLevel);
+		}
+		if (num == 0)
+		{
+			num = item2.actualQuality.CompareTo(item1.actualQuality);
+		}
+		if (num == 0)
+		{
+			num = item2.name.CompareTo(item1.name);
+		}
+		return num;
+	}
+
+	/// <summary>
+	/// Armour comes first, ordered by armor type and then by armor value, followed by helmets
+	/// ordered by armor value, with misc items last.
+	/// </summary>
+	private int CompareByArmor(InventoryItem item1, InventoryItem item2)
+	{
+		if (item1 == null || item2 == null)
+		{
+			return 0;
+		}
+		if (item1.type == InventoryItem.Type.armour && item2.type != InventoryItem.Type.armour)
+		{
+			return -1;
+		}
+		if (item1.type != InventoryItem.Type.armour && item2.type == InventoryItem.Type.armour)
+		{
+			return 1;
+		}
+		if (item1.type == InventoryItem.Type.helmet && item2.type != InventoryItem.Type.helmet)
+		{
+			return -1;
+		}
+		if (item1.type != InventoryItem.Type.helmet && item2.type == InventoryItem.Type.helmet)
+		{
+			return 1;
+		}
+		if (item1.type == InventoryItem.Type.misc && item2.type != InventoryItem.Type.misc)
+		{
+			return 1;
+		}
+		if (item1.type != InventoryItem.Type.misc && item2.type == InventoryItem.Type.misc)
+		{
+			return -1;
+		}
+		int num = 0;
+		if (item1.type == InventoryItem.Type.armour && item2.type == InventoryItem.Type.armour)
+		{
+			InventoryArmorItem inventoryArmorItem = item1 as InventoryArmorItem;
+			InventoryArmorItem inventoryArmorItem2 = item2 as InventoryArmorItem;
+			num = inventoryArmorItem2.baseStats.armorType.CompareTo(inventoryArmorItem.baseStats.armorType);
+			if (num == 0)
+			{
+				num = inventoryArmorItem2.actualArmor.CompareTo(inventoryArmorItem.actualArmor);
+			}
+		}
+		if (item1.type == InventoryItem.Type.helmet && item2.type == InventoryItem.Type.helmet)
+		{
+			InventoryHelmetItem inventoryHelmetItem = item1 as InventoryHelmetItem;
+			InventoryHelmetItem inventoryHelmetItem2 = item2 as InventoryHelmetItem;
+			num = inventoryHelmetItem2.actualArmor.CompareTo(inventoryHelmetItem.actualArmor);
+		}
+		if (num == 0)
+		{
+			num = item2.itemLevel.CompareTo(item1.itemLevel);
+		}
+		if (num == 0)
+		{
+			num = item2.actualQuality.CompareTo(item1.actualQuality);
+		}
+		if (num == 0)
+		{
+			num = item2.name.CompareTo(item1.name);
+		}
+		return num;
+	}
+
+	/// <summary>
+	/// Only the environment scanner type produces an item. Any other type leaves the list
+	/// unchanged. The amount is cast to byte, so values above 255 wrap around.
+	/// </summary>
+	public void CreateMissionConsumable(ConsumableType type, int amount)
+	{
+		ConsumableType consumableType = type;
+		if (consumableType != ConsumableType.environmentScanner)
+		{
+			return;
+		}
+		InventoryConsumableMiscItem inventoryConsumableMiscItem = Singleton<InventoryManager>.instance.CreateRandomFromModel("Environment Scanner", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
+		if (inventoryConsumableMiscItem != null)
+		{
+			inventoryConsumableMiscItem.stack = (byte)amount;
+			this.missionConsumableList.Add(inventoryConsumableMiscItem);
+		}
+	}
+
+	/// <summary>
+	/// Rebuilds the mission consumable list from scratch on each call.
+	/// </summary>
+	public void CreateMissionConsumables()
+	{
+		this.missionConsumableList.Clear();
+		InventoryConsumableMiscItem inventoryConsumableMiscItem = Singleton<InventoryManager>.instance.CreateRandomFromModel("Medkit", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
+		if (inventoryConsumableMiscItem != null)
+		{
+			// Medkits number 5, or 10 with general_VI researched. A medical bay adds 3, for a
+			// total of 8 or 13.
+			inventoryConsumableMiscItem.stack = (byte)(TechTree.local.general_VI.achieved ? 10 : 5);
+			if (MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.HasModuleOfType(MainShipRoomType.medicalBay))
+			{
+				inventoryConsumableMiscItem.stack = (byte)((int)inventoryConsumableMiscItem.stack + 3);
+			}
+			this.missionConsumableList.Add(inventoryConsumableMiscItem);
+		}
+		if (TechTree.local.combatTeleporter.achieved)
+		{
+			InventoryConsumableMiscItem inventoryConsumableMiscItem2 = Singleton<InventoryManager>.instance.CreateRandomFromModel("Combat Teleporter", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
+			if (inventoryConsumableMiscItem2 != null)
+			{
+				inventoryConsumableMiscItem2.stack = 5;
+				this.missionConsumableList.Add(inventoryConsumableMiscItem2);
+			}
+		}
+		if (TechTree.local.general_XI.achieved)
+		{
+			InventoryConsumableMiscItem inventoryConsumableMiscItem5 = Singleton<InventoryManager>.instance.CreateRandomFromModel("Drone Swarm", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
+			if (inventoryConsumableMiscItem5 != null)
+			{
+				inventoryConsumableMiscItem5.stack = 1;
+				this.missionConsumableList.Add(inventoryConsumableMiscItem5);
+			}
+		}
+		if (TechTree.local.general_XII.achieved)
+		{
+			InventoryConsumableMiscItem inventoryConsumableMiscItem6 = Singleton<InventoryManager>.instance.CreateRandomFromModel("Air Strike", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
+			if (inventoryConsumableMiscItem6 != null)
+			{
+				inventoryConsumableMiscItem6.stack = 1;
+				this.missionConsumableList.Add(inventoryConsumableMiscItem6);
+			}
+		}
+		if (MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.HasModuleOfType(MainShipRoomType.medicalBay))
+		{
+			InventoryConsumableMiscItem inventoryConsumableMiscItem8 = Singleton<InventoryManager>.instance.CreateRandomFromModel("Hyper Wound Gel", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
+			if (inventoryConsumableMiscItem8 != null)
+			{
+				inventoryConsumableMiscItem8.stack = 3;
+				this.missionConsumableList.Add(inventoryConsumableMiscItem8);
+			}
+		}
+	}
+
+	/// <summary>
+	/// A stack is a byte, so this removes exactly the stacks that are zero.
+	/// </summary>
+	public void RemoveUsedMissionConsumables()
+	{
+		this.missionConsumableList.RemoveAll((InventoryConsumableMiscItem i) => i.stack <= 0);
+	}
+
+	/// <summary>
+	/// Spends one unit of a consumable of the given type. Mission consumables are used first. Only
+	/// when none of them matches is a matching stack in ship storage decremented. At most one unit
+	/// is removed per call.
+	/// </summary>
+	public void RemoveConsumableOfType(ConsumableType type)
+	{
+		foreach (InventoryConsumableMiscItem inventoryConsumableMiscItem in this.missionConsumableList)
+		{
+			if (inventoryConsumableMiscItem.consumableStats.usage.consumableType == type)
+			{
+				// RemoveUsedMissionConsumables drops any stack that reached zero. Returning right
+				// after this step ends the foreach before the list change can affect it.
+				inventoryConsumableMiscItem.stack -= 1;
+				this.RemoveUsedMissionConsumables();
+				if (SkillBar.instance != null)
+				{
+					SkillBar.instance.RefreshConsumableButtons();
+				}
+				return;
+			}
+		}
+		foreach (InventoryItemContainer inventoryItemContainer in this.shipStorageContainers)
+		{
+			foreach (InventoryItem inventoryItem in inventoryItemContainer.ItemGrid)
+			{
+				if (inventoryItem != null && inventoryItem.type == InventoryItem.Type.misc && ((InventoryMiscItem)inventoryItem).stats.miscType == MiscItemType.consumable)
+				{
+					InventoryConsumableMiscItem inventoryConsumableMiscItem2 = (InventoryConsumableMiscItem)inventoryItem;
+					if (inventoryConsumableMiscItem2.consumableStats.usage.consumableType == type)
+					{
+						// The stack is decremented before the comparison. A stack of 1 becomes 0,
+						// and the item is then removed from its container.
+						if (--inventoryConsumableMiscItem2.stack <= 0)
+						{
+							Singleton<InventoryManager>.instance.RemoveFromInventory(inventoryItem);
+						}
+						if (SkillBar.instance != null)
+						{
+							SkillBar.instance.RefreshConsumableButtons();
+						}
+						return;
+					}
+				}
+			}
+		}
+	}
+
+    /// <summary>
+    /// Lists equipment items (armour, helmets, tools and weapons) at or below the quality
+    /// threshold, leaving out favourites and items being replicated.
+    /// </summary>
+    public List<InventoryItem> GetAllItems(ItemQuality qualityThreshold, bool researchInventory=false)
+    {
+        List<InventoryItem> ii = this.GetAllItems(researchInventory);
+        List<InventoryItem> toReturn = new List<InventoryItem>();
+        foreach(InventoryItem item in ii)
+        {
+            if(item.actualQuality <= qualityThreshold && item.favourite==false && item.IsBeingReplicated==false)
+            {
+                if (item.type == InventoryItem.Type.armour || item.type == InventoryItem.Type.helmet || item.type == InventoryItem.Type.tool || item.type == InventoryItem.Type.weapon)
+                {
+                    toReturn.Add(item);
+                }
+            }
+        }
+
+        return toReturn;
+    }
+
+	private List<InventoryItem> shipItems;
+
+	private List<InventoryItem> miscellaneousItems;
+
+	private List<InventoryItem> unidentifiedItems;
+
+	public List<InventoryItemContainer> shipStorageContainers = new List<InventoryItemContainer>();
+
+	public List<InventoryItemContainer> researchLabContainers = new List<InventoryItemContainer>();
+
+	public Dictionary<string, ResearchItemData> ResearchArchive = new Dictionary<string, ResearchItemData>();
+
+	public InventoryItemContainer CraftingCube;
+
+	public List<string> SkillBarConsumableButtonItemTemplateNames = new List<string>();
+
+	private List<InventoryConsumableMiscItem> missionConsumableList;
+
+	public delegate void OnInventoryChangeCB(InventoryItem item);
+
+	public event InventoryManager.OnInventoryChangeCB OnAddItem;
+
+	public event InventoryManager.OnInventoryChangeCB OnAddUnidentifiedItem;
+
+	public event InventoryManager.OnInventoryChangeCB OnAddMiscItem;
+
+	public event InventoryManager.OnInventoryChangeCB OnRemoveItem;
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// numLootTypes counts the five loot kinds.
+/// </summary>
+public enum LootType
+{
+    weapon,
+    armour,
+    tool,
+    helmet,
+    misc,
+    numLootTypes
+}

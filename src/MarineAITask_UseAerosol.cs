@@ -1,0 +1,24 @@
+public class MarineAITask_UseAerosol : GameEntityAITask_UseToolOnTarget<NerveGasAerosol>
+{
+    public MarineAITask_UseAerosol(EntityAI ai) : base(ai)
+    {
+        taskType = MarineAITask.useAerosol;
+    }
+
+    public override string GetDescription()
+    {
+        return "Spraying nerve gas";
+    }
+
+    protected override GameEntity GetTarget()
+    {
+        GameEntity ge = entity.target as GameEntity;
+        // The target must be a GameEntity the aerosol can act on and must be in range; anything
+        // else gives no target.
+        if (ge == null || !tool.CanBeUsedOn(entity, ge) || !IsWithinAcceptableRange(ge))
+        {
+            return null;
+        }
+        return ge;
+    }
+}

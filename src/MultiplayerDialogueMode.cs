@@ -1,0 +1,10 @@
+/// <summary>
+/// numModes counts the three modes.
+/// </summary>
+public enum MultiplayerDialogueMode
+{
+	hostDecides,
+	vote,
+	voteIgnoreSlow,
+	numModes
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// outsideVirtualRoom is 0, the default.
+/// </summary>
+public enum OutsideZoneRoomTypes
+{
+    outsideVirtualRoom,
+    room,
+    corridor,
+    elevator
+}

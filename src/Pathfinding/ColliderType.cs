@@ -1,0 +1,9 @@
+namespace Pathfinding
+{
+	public enum ColliderType
+	{
+		Sphere,
+		Capsule,
+		Ray
+	}
+}

@@ -1,0 +1,7 @@
+namespace Pathfinding
+{
+	public interface INavmesh
+	{
+		void GetNodes(GraphNodeDelegateCancelable del);
+	}
+}

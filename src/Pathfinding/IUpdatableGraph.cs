@@ -1,0 +1,9 @@
+namespace Pathfinding
+{
+	public interface IUpdatableGraph
+	{
+		void UpdateArea(GraphUpdateObject o);
+		void UpdateAreaInit(GraphUpdateObject o);
+		GraphUpdateThreading CanUpdateAsync(GraphUpdateObject o);
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pathfinding
+{
+	public enum NumNeighbours
+	{
+		Four,
+		Eight
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+namespace Pathfinding.RVO
+{
+	public struct Line
+	{
+		public Vector2 point;
+		public Vector2 dir;
+	}
+}

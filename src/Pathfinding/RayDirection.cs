@@ -1,0 +1,9 @@
+namespace Pathfinding
+{
+	public enum RayDirection
+	{
+		Up,
+		Down,
+		Both
+	}
+}

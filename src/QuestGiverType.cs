@@ -1,0 +1,9 @@
+/// <summary>
+/// numQuestGivers counts the two givers.
+/// </summary>
+public enum QuestGiverType
+{
+    theCompany,
+    primordialAgent,
+    numQuestGivers
+}

@@ -1,0 +1,84 @@
+using UnityEngine;
+
+public class SE_BrokenArms : StatusEffect
+{
+	public SE_BrokenArms(GameEntity parent, GameEntity caster)
+		: base(parent, caster)
+	{
+		effectType = StatusEffectType.brokenArms;
+		stackAmount = 1;
+		effectGlobalStacking = false;
+		duration = 120f;
+		statusEffectIconName = "SEIcon_BrokenArms";
+		statusEffectDescription = Language.GetTranslationByOriginal("Cannot use tools or weapons.");
+		statusEffectGroup = new StatusEffectGroupContainer(false, false, false, false, true, false, true, false, false, false, false, true, false, false, false, false);
+		statusEffectName = Language.GetTranslationByOriginal("Broken Arms");
+		AddStatusEffectGroupsToDescription();
+		// The effect lasts a fixed 120 seconds with no diminishing-returns scaling.
+		indicatorPrefab = MonoSingleton<EffectContainer>.instance.ccWhirlPrefab;
+	}
+
+	protected override StatusEffect CounterConstructor()
+	{
+		return new SE_BrokenArms(caster, parentEntity);
+	}
+
+	public override void Process()
+	{
+		if (!toBeRemoved)
+		{
+			base.Process();
+			if (timeSinceStartup > duration)
+			{
+				toBeRemoved = true;
+			}
+		}
+	}
+
+	public override void Activate()
+	{
+		base.Activate();
+		parentEntity.SetState(Entity.State.disarmed, state: true);
+		parentEntity.SetState(Entity.State.unableToUseTools, state: true);
+		// The weapon and its renderer array may be absent; the hiding step is skipped in that
+		// case.
+		if ((bool)parentEntity.weapon && parentEntity.weapon.weaponRenderers != null)
+		{
+			Renderer[] weaponRenderers = parentEntity.weapon.weaponRenderers;
+			foreach (Renderer renderer in weaponRenderers)
+			{
+				renderer.enabled = false;
+			}
+		}
+	}
+
+	public override void Destroy()
+	{
+		// Destroy restores the states and renderers before calling the base, the reverse of
+		// Activate's order.
+		parentEntity.SetState(Entity.State.disarmed, state: false);
+		parentEntity.SetState(Entity.State.unableToUseTools, state: false);
+		// Renderers are re-enabled for whatever weapon is held now, which may not be the one
+		// hidden at activation.
+		if ((bool)parentEntity.weapon && parentEntity.weapon.weaponRenderers != null)
+		{
+			Renderer[] weaponRenderers = parentEntity.weapon.weaponRenderers;
+			foreach (Renderer renderer in weaponRenderers)
+			{
+				renderer.enabled = true;
+			}
+		}
+		base.Destroy();
+	}
+
+	public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
+	{
+		// Parent and caster are swapped here, as in the counter constructor.
+		return new SE_BrokenArms(caster, parentEntity);
+	}
+
+	public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
+	{
+		return new SE_BrokenArms(parent, caster);
+	}
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// NeverEnabled is 0, the default.
+/// </summary>
+public enum SGT_ShaderUsage
+{
+    NeverEnabled,
+    SometimesEnabled,
+    AlwaysEnabled
+}

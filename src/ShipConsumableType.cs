@@ -1,0 +1,11 @@
+/// <summary>
+/// numTypes counts the four consumable types.
+/// </summary>
+public enum ShipConsumableType
+{
+    trainingCodex,
+    itemUpgrader,
+    itemUpgraderMajor,
+    techTreeRespec,
+    numTypes
+}

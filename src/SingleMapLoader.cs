@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty behaviour; it has no fields or methods.
+/// </summary>
+public class SingleMapLoader : MonoBehaviour	
+{
+}

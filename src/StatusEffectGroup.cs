@@ -1,0 +1,21 @@
+public enum StatusEffectGroup
+{
+    none = 0,
+    fire = 1,
+    corrosive = 2,
+    radiation = 3,
+    psychological = 4,
+    biomechanical = 5,
+    neurological = 6,
+    negative = 7,
+    positive = 8,
+    stat_affecting = 9,
+    snare = 10,
+    incapacitating = 11,
+    disarming = 12,
+    aura = 13,
+    healing = 14,
+    damage = 15,
+    reversibleStatEffect = 16,
+    numGroups = 17,
+}

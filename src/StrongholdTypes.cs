@@ -1,0 +1,5 @@
+public enum StrongholdTypes
+{
+    no_stronghold = 0,
+    stronghold1 = 1,
+}

@@ -1,0 +1,4 @@
+public enum SyncObjectType
+{
+    entity,
+}

@@ -1,0 +1,7 @@
+public enum WallSide
+{
+    ceiling,
+    left,
+    right,
+    bottom,
+}

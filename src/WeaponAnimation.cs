@@ -1,0 +1,8 @@
+using System;
+
+[Flags]
+public enum WeaponAnimation
+{
+    attack = 1 << 0,
+    death = 1 << 1,
+}

@@ -1,0 +1,7 @@
+public enum WeaponRestriction
+{
+    none,
+    ranged,
+    rangedOneHanded,
+    melee,
+}

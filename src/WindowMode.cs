@@ -1,0 +1,7 @@
+public enum WindowMode
+{
+    fullScreen,
+    windowed,
+    windowedBorderless,
+    numWindowModes,
+}
