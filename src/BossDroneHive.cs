@@ -140,7 +140,7 @@ public class BossDroneHive : Boss
 		{
 			this.entityAnimator.SetSpecialState(BossAnimator.SpecialState.exhausted, exhausted);
 		}
-		AudioHandler.instance.PlaySoundFromGO(base.gameObject, exhausted ? CombatSound.drone_hive_weakspot_on : CombatSound.drone_hive_weakspot_off);
+		AudioHandler.instance.PlaySoundFromGO(base.gameObject, exhausted ? CombatSound.drone_hive_open_hatch : CombatSound.drone_hive_close_hatch);
 		if (this.barHandler != null)
 		{
 			this.barHandler.showWhenInvincible = !exhausted;

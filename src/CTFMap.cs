@@ -279,7 +279,7 @@ public class CTFMap : GameMap
 		{
 			// Spawn room
 			GameObject obj = null;
-			obj = ((GameObject) (Instantiate(roomPrefabs[(int)DungeonRoomTypes.room]	, new Vector3(xPos, 0, 0)	, Quaternion.identity)));
+			obj = ((GameObject) (Instantiate(roomPrefabs[(int)RoomType.room]	, new Vector3(xPos, 0, 0)	, Quaternion.identity)));
 			CTFRoom newRoomType = obj.GetComponent<CTFRoom>();
 			newRoomType.ForceRoomType(RoomType.room);
 			obj.name = "company training facility room " + newRoomType.roomID;

@@ -238,15 +238,15 @@ public class CyborgShipMap : GameMap
 				{
 				case TileMapRoomType.room:
 					// spawn cyborg space station room
-					obj = ((GameObject) (Instantiate(roomPrefabs[(int)DungeonRoomTypes.room]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity)));
+					obj = ((GameObject) (Instantiate(roomPrefabs[(int)RoomType.room]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity)));
 					obj.name = "room (room) " + obj.GetComponent<SpaceStationRoom>().roomID;
 					break;
 				case TileMapRoomType.corridor:
-					obj = ((GameObject) (Instantiate(roomPrefabs[(int)DungeonRoomTypes.Corridor]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity)));
+					obj = ((GameObject) (Instantiate(roomPrefabs[(int)RoomType.corridor]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity)));
 					obj.name = "room (corridor) " + obj.GetComponent<SpaceStationCorridor>().roomID;
 					break;
 				case TileMapRoomType.elevator:
-					obj = ((GameObject) (Instantiate(roomPrefabs[(int)DungeonRoomTypes.elevatorShaft]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity)));
+					obj = ((GameObject) (Instantiate(roomPrefabs[(int)RoomType.elevator]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity)));
 					obj.name = "room (elevator) " + obj.GetComponent<SpaceStationElevatorShaft>().roomID;
 					break;
 				default:

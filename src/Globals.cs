@@ -523,11 +523,14 @@ public enum CombatSound {
     glorious_tongue_hatch,
 
     /// <summary>
-    /// reload1 and eject1 come just before numSounds. A new sound added after them still falls
-    /// before the count, but inserting one anywhere renumbers every sound that follows it.
+    /// reload1, eject1 and the hatch sounds come just before numSounds. A new sound added after
+    /// them still falls before the count, but inserting one anywhere renumbers every sound that
+    /// follows it.
     /// </summary>
     reload1,
     eject1,
+    hatchOpen,
+    hatchClose,
     numSounds
     
 }

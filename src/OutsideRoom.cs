@@ -161,11 +161,11 @@ public class OutsideRoom : OutsideZone {
             otherRoom.InstantiateEntranceElements(this);
 
         instantiated = true;
-        elevatorPanelDimensions = parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_OUTSIDEAIRLOCKCOVER_BACKGROUND];
-        elevatorPanelPrefab = roomPrefabs[(int)RoomTiles.SPACESTATION_OUTSIDEAIRLOCKCOVER_BACKGROUND];
+        elevatorPanelDimensions = parentMap.prefabDimensions[(int)SpaceStationRoomElementType.elevatorPanel];
+        elevatorPanelPrefab = roomPrefabs[(int)SpaceStationRoomElementType.elevatorPanel];
 
-        doorButtonDimensions = parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_BACKGROUNDINDOORS_ARMORY_DOORCONTROLS];
-        doorButtonPrefab = roomPrefabs[(int)RoomTiles.SPACESTATION_BACKGROUNDINDOORS_ARMORY_DOORCONTROLS];
+        doorButtonDimensions = parentMap.prefabDimensions[(int)SpaceStationRoomElementType.doorButton1];
+        doorButtonPrefab = roomPrefabs[(int)SpaceStationRoomElementType.doorButton1];
 
         InstantiateEventElements();
 

@@ -15,9 +15,9 @@ public class OutsideZone : SpaceStationRoom {
 
         roomType = RoomType.room;
         ambienceType = GetAmbienceSoundType();
-        SetFloorHeight(parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_FLOOR].height);
-        wallThickness = parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_FULLWALL_LEFT].height;
-        wallElementLength = parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_FULLWALL_LEFT].width;
+        SetFloorHeight(parentMap.prefabDimensions[(int)SpaceStationRoomElementType.floor].height);
+        wallThickness = parentMap.prefabDimensions[(int)SpaceStationRoomElementType.sideWall].height;
+        wallElementLength = parentMap.prefabDimensions[(int)SpaceStationRoomElementType.sideWall].width;
 
         return true;
     }
@@ -39,7 +39,7 @@ public class OutsideZone : SpaceStationRoom {
         actualZoneWidth = skyWidth;
         actualZoneX = boundaries.x;
 
-        Rect skyDimensions = new Rect(dimensions.x < 0f ? dimensions.x : 0f, dimensions.y + parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_TOP].height, skyWidth, dimensions.height);
+        Rect skyDimensions = new Rect(dimensions.x < 0f ? dimensions.x : 0f, dimensions.y + parentMap.prefabDimensions[(int)SpaceStationRoomElementType.outside1_floor].height, skyWidth, dimensions.height);
 
         sky.transform.position = new Vector3(skyDimensions.x + skyDimensions.width / 2, skyDimensions.y + skyDimensions.height / 2, 900);
         sky.transform.localScale = new Vector3(skyDimensions.width, skyDimensions.height, 1);
@@ -51,25 +51,25 @@ public class OutsideZone : SpaceStationRoom {
     protected virtual void InstantiateMountains() {
 
         float minDepth = 1;
-        float actualDepth = dimensions.y + parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_TOP].height + minDepth;
+        float actualDepth = dimensions.y + parentMap.prefabDimensions[(int)SpaceStationRoomElementType.outside1_floor].height + minDepth;
 
-        GameObject[] mountains = new GameObject[] {roomPrefabs[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_MOUNTAIN_1],
-                roomPrefabs[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_MOUNTAIN_2]
+        GameObject[] mountains = new GameObject[] {roomPrefabs[(int)SpaceStationRoomElementType.outside1_mountains1],
+                roomPrefabs[(int)SpaceStationRoomElementType.outside1_mountains2]
         };
 
         // Rows start one unit above the top tiles and step down 0.15 to 0.5 until they reach that
         // line, with alpha and depth taken from the height left.
-        while (actualDepth > dimensions.y + parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_TOP].height) {
-            float xPos = actualZoneX - Random.Range(0f, 0.5f) * parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_MOUNTAIN_1].width;
+        while (actualDepth > dimensions.y + parentMap.prefabDimensions[(int)SpaceStationRoomElementType.outside1_floor].height) {
+            float xPos = actualZoneX - Random.Range(0f, 0.5f) * parentMap.prefabDimensions[(int)SpaceStationRoomElementType.outside1_mountains1].width;
             // do-while places at least one mountain per row even when the zone width is zero or
             // less.
             do {
                 GameObject tile = AddSingleTile(mountains[Random.Range(0, mountains.Length)], xPos, actualDepth, false, true, -1, "mountain");
                 // Alpha runs from 1 at the top row toward 0 near the line; SetDepth below gets 1
                 // minus that value.
-                tile.renderer.material.SetColor("_Color", new Color(20 / 255f, 223 / 255f, 1, (actualDepth - (dimensions.y + parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_TOP].height)) / minDepth));
-                tile.GetComponent<CameraPerspectiveDisplacement>().SetDepth(1f - (actualDepth - (dimensions.y + parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_TOP].height)) / minDepth);
-                xPos += Random.Range(0.7f, 1.3f) * parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_MOUNTAIN_1].width;
+                tile.renderer.material.SetColor("_Color", new Color(20 / 255f, 223 / 255f, 1, (actualDepth - (dimensions.y + parentMap.prefabDimensions[(int)SpaceStationRoomElementType.outside1_floor].height)) / minDepth));
+                tile.GetComponent<CameraPerspectiveDisplacement>().SetDepth(1f - (actualDepth - (dimensions.y + parentMap.prefabDimensions[(int)SpaceStationRoomElementType.outside1_floor].height)) / minDepth);
+                xPos += Random.Range(0.7f, 1.3f) * parentMap.prefabDimensions[(int)SpaceStationRoomElementType.outside1_mountains1].width;
             } while (xPos < actualZoneX + actualZoneWidth);
             actualDepth -= Random.Range(0.15f, 0.5f);
         }
@@ -78,8 +78,8 @@ public class OutsideZone : SpaceStationRoom {
     protected virtual void InstantiateClouds() {
 
         GameObject[] clouds = new GameObject[] {
-            roomPrefabs[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_CLOUD_1],
-            roomPrefabs[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_CLOUD_2]
+            roomPrefabs[(int)SpaceStationRoomElementType.outside1_cloud1],
+            roomPrefabs[(int)SpaceStationRoomElementType.outside1_cloud2]
         };
 
         float cloudPosX = 0;
@@ -110,14 +110,14 @@ public class OutsideZone : SpaceStationRoom {
         GameObject.Find("Orange Bits").SetActive(false);
 
         InstantiateBackground();
-        FillRowWithEdgeCut(roomPrefabs[(int)RoomTiles.SPACESTATION_BACKGROUNDOUTDOORS_TOP], dimensions.y, new Rect(dimensions.x - wallThickness, dimensions.y, wallThickness + dimensions.width, dimensions.height), false, -1, 0f);
+        FillRowWithEdgeCut(roomPrefabs[(int)SpaceStationRoomElementType.outside1_floor], dimensions.y, new Rect(dimensions.x - wallThickness, dimensions.y, wallThickness + dimensions.width, dimensions.height), false, -1, 0f);
 
         instantiated = true;
-        elevatorPanelDimensions = parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_OUTSIDEAIRLOCKCOVER_BACKGROUND];
-        elevatorPanelPrefab = roomPrefabs[(int)RoomTiles.SPACESTATION_OUTSIDEAIRLOCKCOVER_BACKGROUND];
+        elevatorPanelDimensions = parentMap.prefabDimensions[(int)SpaceStationRoomElementType.elevatorPanel];
+        elevatorPanelPrefab = roomPrefabs[(int)SpaceStationRoomElementType.elevatorPanel];
 
-        doorButtonDimensions = parentMap.prefabDimensions[(int)RoomTiles.SPACESTATION_BACKGROUNDINDOORS_ARMORY_DOORCONTROLS];
-        doorButtonPrefab = roomPrefabs[(int)RoomTiles.SPACESTATION_BACKGROUNDINDOORS_ARMORY_DOORCONTROLS];
+        doorButtonDimensions = parentMap.prefabDimensions[(int)SpaceStationRoomElementType.doorButton1];
+        doorButtonPrefab = roomPrefabs[(int)SpaceStationRoomElementType.doorButton1];
 
         InstantiateEventElements();
 

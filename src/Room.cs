@@ -1935,7 +1935,7 @@ public abstract class Room : MonoBehaviour
 
     public virtual GameObject GetDoorPanelPrefab()
     {
-        return this.roomPrefabs[(int)RoomDecal.DoorTypePanel1];
+        return this.roomPrefabs[(int)SpaceStationRoomElementType.doorButton1];
     }
 
 	public virtual SpriteDimensions GetDoorPanelDimensions()

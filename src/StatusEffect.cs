@@ -101,10 +101,10 @@ public class StatusEffect
 	public byte fakeStack{get{return fakeStackSize;}}
 
 	/// <summary>
-	/// Reads the POSITIVE flag of the group container. It needs statusEffectGroup to be assigned by
+	/// Reads the positive flag of the group container. It needs statusEffectGroup to be assigned by
 	/// the subclass before use.
 	/// </summary>
-	public bool isPositive{get{return effectGroup.effectGroups[(int)Effect_Groups.POSITIVE];}}
+	public bool isPositive{get{return effectGroup.effectGroups[(int)StatusEffectGroup.positive];}}
 
 	/// <summary>
 	/// Turns an enum name into a display name. The first letter is upper-cased and a space goes
@@ -224,11 +224,11 @@ public class StatusEffect
 	/// </summary>
 	protected void CounterReact(){
 		// Every condition must hold. The parent has the countReaBio tech achieved, the caster is
-		// an NPC and the effect is flagged COUNTER_REACTABLE. The caster must be non-null here
+		// an NPC and the effect is flagged negative. The caster must be non-null here
 		// because it is dereferenced.
-		if (parentEntity.techs.countReaBio.achieved && caster.isNPC && effectGroup.effectGroups[(int)Effect_Groups.COUNTER_REACTABLE]) {
-			if (effectGroup.effectGroups[(int)Effect_Groups.PSYCHOLOGICAL_EFFECT] ||
-				effectGroup.effectGroups[(int)Effect_Groups.BIOMECHANICAL_EFFECT]) {
+		if (parentEntity.techs.countReaBio.achieved && caster.isNPC && effectGroup.effectGroups[(int)StatusEffectGroup.negative]) {
+			if (effectGroup.effectGroups[(int)StatusEffectGroup.psychological] ||
+				effectGroup.effectGroups[(int)StatusEffectGroup.biomechanical]) {
 				// A float roll in 0 to 100 under 5 gives about a 5 percent chance. The effect it
 				// adds comes from CounterConstructor, which a subclass must override.
 				if(UnityEngine.Random.Range(0,100.0f)<5){
@@ -286,18 +286,18 @@ public class StatusEffect
 		// Each set group flag adds its translated label followed by ", ". The order here fixes the
 		// order shown to players.
 		string groups = string.Empty;
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.AURA]) groups += Language.GetTranslationByOriginal ("Aura") + ", ";
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.BIOMECHANICAL_EFFECT]) groups += Language.GetTranslationByOriginal ("Biomechanical") + ", ";
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.CORROSIVE_EFFECT]) groups += Language.GetTranslationByOriginal ("Corrosive") + ", ";
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.DISARMING_EFFECT]) groups += Language.GetTranslationByOriginal ("Disarming") + ", ";
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.FIRE_EFFECT]) groups += Language.GetTranslationByOriginal ("Fire") + ", ";
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.HEALING_EFFECT]) groups += Language.GetTranslationByOriginal ("Healing") + ", ";
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.INCAPACITATING_EFFECT]) groups += Language.GetTranslationByOriginal ("Incapacitating") + ", ";
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.NEUROLOGICAL_EFFECT]) groups += Language.GetTranslationByOriginal ("Neurological") + ", ";
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.PSYCHOLOGICAL_EFFECT]) groups += Language.GetTranslationByOriginal ("Psychological") + ", ";
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.RADIATION_EFFECT]) groups += Language.GetTranslationByOriginal ("Radiation") + ", ";
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.SNARE_EFFECT]) groups += Language.GetTranslationByOriginal ("Snare") + ", ";
-		if (statusEffectGroup.effectGroups[(int)Effect_Groups.STATS_CHANGE_EFFECT]) groups += Language.GetTranslationByOriginal ("Affects stats") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.aura]) groups += Language.GetTranslationByOriginal ("Aura") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.biomechanical]) groups += Language.GetTranslationByOriginal ("Biomechanical") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.corrosive]) groups += Language.GetTranslationByOriginal ("Corrosive") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.disarming]) groups += Language.GetTranslationByOriginal ("Disarming") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.fire]) groups += Language.GetTranslationByOriginal ("Fire") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.healing]) groups += Language.GetTranslationByOriginal ("Healing") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.incapacitating]) groups += Language.GetTranslationByOriginal ("Incapacitating") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.neurological]) groups += Language.GetTranslationByOriginal ("Neurological") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.psychological]) groups += Language.GetTranslationByOriginal ("Psychological") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.radiation]) groups += Language.GetTranslationByOriginal ("Radiation") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.snare]) groups += Language.GetTranslationByOriginal ("Snare") + ", ";
+		if (statusEffectGroup.effectGroups[(int)StatusEffectGroup.stat_affecting]) groups += Language.GetTranslationByOriginal ("Affects stats") + ", ";
 
 		// Strips the trailing ", " left by the last label. For example, "Aura, Fire, " becomes
 		// "Aura, Fire". With no flags set the string stays empty and nothing is appended.

@@ -26,30 +26,30 @@ public class StatusEffectGroupContainer
 		bool bReversibleStatEffect
 		)
 	{
-		// One slot per StatusEffectGroup value before count; a group added to the enum but not
+		// One slot per StatusEffectGroup value before numGroups; a group added to the enum but not
 		// passed in here stays false.
-		statusEffectGroups = new bool[(int)StatusEffect.StatusEffectGroup.count];
+		statusEffectGroups = new bool[(int)StatusEffectGroup.numGroups];
 		
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Fire] = bFire;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Corrosive] = bCorrosive;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Radiation] = bRadiation;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Psychological] = bPsychological;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Biomechanical] = bBiomechanical;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Neurological] = bNeurological;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Negative] = bNegative;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Positive] = bPositive;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Stat_Affecting] = bStat_affecting;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Snare] = bSnare;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Incapacitating] = bIncapacitating;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Disarming] = bDisarming;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Aura] = bAura;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Healing] = bHealing;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.Damage] = bDamage;
-		statusEffectGroups[(int)StatusEffect.StatusEffectGroup.ReversibleStatEffect] = bReversibleStatEffect;
+		statusEffectGroups[(int)StatusEffectGroup.fire] = bFire;
+		statusEffectGroups[(int)StatusEffectGroup.corrosive] = bCorrosive;
+		statusEffectGroups[(int)StatusEffectGroup.radiation] = bRadiation;
+		statusEffectGroups[(int)StatusEffectGroup.psychological] = bPsychological;
+		statusEffectGroups[(int)StatusEffectGroup.biomechanical] = bBiomechanical;
+		statusEffectGroups[(int)StatusEffectGroup.neurological] = bNeurological;
+		statusEffectGroups[(int)StatusEffectGroup.negative] = bNegative;
+		statusEffectGroups[(int)StatusEffectGroup.positive] = bPositive;
+		statusEffectGroups[(int)StatusEffectGroup.stat_affecting] = bStat_affecting;
+		statusEffectGroups[(int)StatusEffectGroup.snare] = bSnare;
+		statusEffectGroups[(int)StatusEffectGroup.incapacitating] = bIncapacitating;
+		statusEffectGroups[(int)StatusEffectGroup.disarming] = bDisarming;
+		statusEffectGroups[(int)StatusEffectGroup.aura] = bAura;
+		statusEffectGroups[(int)StatusEffectGroup.healing] = bHealing;
+		statusEffectGroups[(int)StatusEffectGroup.damage] = bDamage;
+		statusEffectGroups[(int)StatusEffectGroup.reversibleStatEffect] = bReversibleStatEffect;
 		
 		// Counted first so the index array is sized exactly; with no flags set it is empty.
 		int numberOfGroups = 0;
-		for (int i = 0; i < (int)StatusEffect.StatusEffectGroup.count; i++)
+		for (int i = 0; i < (int)StatusEffectGroup.numGroups; i++)
 		{
 			if (statusEffectGroups[i])
 				numberOfGroups++;
@@ -57,7 +57,7 @@ public class StatusEffectGroupContainer
 		
 		statusEffectGroupIndices = new int[numberOfGroups];
 		int j = 0;
-		for (int i = 0; i < (int)StatusEffect.StatusEffectGroup.count; i++)
+		for (int i = 0; i < (int)StatusEffectGroup.numGroups; i++)
 		{
 			if (statusEffectGroups[i])
 			{

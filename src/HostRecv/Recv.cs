@@ -279,7 +279,7 @@ public static class GameState {
 		}
 		
 		if(NotifyParticleSystem.instance != null) {                   
-            NotifyParticleSystem.instance.CreateTrail(MultiplayerThingy.instance.avatars[(int)player.id].gameObject, MainScreenHandler.instance.fuelLabel.gameObject, NotifyParticleSystem.Effects.Fuel);
+            NotifyParticleSystem.instance.CreateTrail(UIPlayerListPanel.instance.avatars[(int)player.id].gameObject, MainScreenHandler.instance.fuelLabel.gameObject, NotifyParticleSystem.Effects.Fuel);
         }
 		
 		if(SystemMessageDisplay.instance != null) {

@@ -1,0 +1,7 @@
+/// <summary>
+/// Special action numbers of EntityAnimationController.TriggerSpecialAction.
+/// </summary>
+public enum AnimationTrigger
+{
+    special3 = 3
+}

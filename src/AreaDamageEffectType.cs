@@ -1,0 +1,8 @@
+/// <summary>
+/// Shape of an AreaDamageEffect.DamageArea.
+/// </summary>
+public enum AreaDamageEffectType
+{
+    rectangle,
+    sector
+}
