@@ -1,0 +1,236 @@
+// Stand-in for the Unity engine (UnityEngine): renderers, colliders, bodies, cameras, lights, particles
+// and animation components. They keep the values set on them; nothing is drawn or simulated.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine {
+  public class Renderer : Component {
+    Material shared;
+    [NonSerialized] bool own;
+    public bool enabled { get; set; } = true;
+    public string sortingLayerName { get; set; } = "Default";
+    public Material sharedMaterial { get => shared; set { shared = value; own = false; } }
+    public Material material {
+      get { if (!own && shared != null) { shared = new Material(shared); own = true; } return shared; }
+      set { shared = value; own = true; }
+    }
+    public Material[] materials { get => shared == null ? new Material[0] : new[] { material }; set => material = value.FirstOrDefault(); }
+    public bool isVisible => enabled && go.activeInHierarchy;
+    internal virtual Vector3 size => Vector3.one;
+    public Bounds bounds => new Bounds(transform.position, Vector3.Scale(transform.lossyScale, size));
+  }
+
+  public class MeshRenderer : Renderer { }
+
+  public class SpriteRenderer : Renderer {
+    public Sprite sprite { get; set; }
+    public Color color { get; set; } = Color.white;
+    internal override Vector3 size => sprite == null ? Vector3.zero : sprite.bounds.size;
+  }
+
+  public class LineRenderer : Renderer {
+    internal Vector3[] points = new Vector3[0];
+    internal Color startColor = Color.white, endColor = Color.white;
+    internal float startWidth = 1, endWidth = 1;
+    public bool useWorldSpace { get; set; } = true;
+    public void SetVertexCount(int count) => Array.Resize(ref points, count);
+    public void SetPosition(int index, Vector3 position) => points[index] = position;
+    public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+    public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+  }
+
+  public class TrailRenderer : Renderer {
+    public float time { get; set; } = 5;
+    public float startWidth { get; set; } = 1;
+    public float endWidth { get; set; } = 1;
+  }
+
+  public class MeshFilter : Component { public Mesh mesh { get; set; } }
+
+  public class Collider : Component {
+    public bool enabled { get; set; } = true;
+    public bool isTrigger { get; set; }
+    public PhysicMaterial material { get; set; }
+    public Bounds bounds => new Bounds(transform.position, Vector3.zero);
+  }
+  public class BoxCollider : Collider {
+    public Vector3 center { get; set; }
+    public Vector3 size { get; set; } = Vector3.one;
+  }
+  public class SphereCollider : Collider {
+    public Vector3 center { get; set; }
+    public float radius { get; set; } = 0.5f;
+  }
+  public class MeshCollider : Collider { }
+
+  public struct ContactPoint { public Collider otherCollider { get; set; } }
+  public class Collision {
+    public Collider collider { get; set; }
+    public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
+  }
+
+  public enum ForceMode { Force = 0, Impulse = 1 }
+  [Flags] public enum RigidbodyConstraints { None = 0, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeAll = 126 }
+
+  public class Rigidbody : Component {
+    public Vector3 velocity { get; set; }
+    public Vector3 angularVelocity { get; set; }
+    public float mass { get; set; } = 1;
+    public float drag { get; set; }
+    public float angularDrag { get; set; } = 0.05f;
+    public bool useGravity { get; set; } = true;
+    public bool isKinematic { get; set; }
+    public RigidbodyConstraints constraints { get; set; }
+    public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
+  }
+
+  public class Rigidbody2D : Component {
+    public Vector2 velocity { get; set; }
+    public float drag { get; set; }
+    public float gravityScale { get; set; } = 1;
+    public bool isKinematic { get; set; }
+  }
+
+  public class Joint2D : Behaviour { }
+  public class AnchoredJoint2D : Joint2D { }
+  public class SpringJoint2D : AnchoredJoint2D {
+    public Rigidbody2D connectedBody { get; set; }
+    public float distance { get; set; } = 1;
+    public float dampingRatio { get; set; }
+    public float frequency { get; set; } = 1;
+  }
+
+  public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+  [Flags] public enum DepthTextureMode { None = 0, Depth = 1 }
+  public enum RenderingPath { VertexLit = 0, Forward = 1 }
+
+  public class Camera : Behaviour {
+    public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera");
+    public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0);
+    public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+    public int cullingMask { get; set; } = -1;
+    public DepthTextureMode depthTextureMode { get; set; }
+    public RenderingPath renderingPath { get; set; } = RenderingPath.Forward;
+    public RenderTexture targetTexture { get; set; }
+    public float nearClipPlane { get; set; } = 0.3f;
+    public bool orthographic { get; set; }
+    public float orthographicSize { get; set; } = 5;
+    public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+    internal float fieldOfView = 60;
+    public float pixelWidth => (targetTexture != null ? targetTexture.width : Screen.width) * rect.width;
+    public float pixelHeight => (targetTexture != null ? targetTexture.height : Screen.height) * rect.height;
+    public void CopyFrom(Camera other) {
+      backgroundColor = other.backgroundColor; clearFlags = other.clearFlags; cullingMask = other.cullingMask; depthTextureMode = other.depthTextureMode;
+      renderingPath = other.renderingPath; targetTexture = other.targetTexture; nearClipPlane = other.nearClipPlane; orthographic = other.orthographic;
+      orthographicSize = other.orthographicSize; rect = other.rect; fieldOfView = other.fieldOfView;
+      transform.position = other.transform.position; transform.rotation = other.transform.rotation;
+    }
+    public void Render() { }
+    static readonly Matrix4x4 flipZ = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(1, 1, -1));
+    public Matrix4x4 worldToCameraMatrix => flipZ * transform.worldToLocalMatrix;
+    public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
+    // half the height of the view at distance z in front of the camera
+    float Half(float z) => orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2);
+    float Aspect => pixelHeight == 0 ? 1 : pixelWidth / pixelHeight;
+    public Vector3 WorldToViewportPoint(Vector3 p) {
+      Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+      float h = Half(l.z);
+      return h == 0 ? new Vector3(0.5f, 0.5f, l.z) : new Vector3(l.x / (h * Aspect) / 2 + 0.5f, l.y / h / 2 + 0.5f, l.z);
+    }
+    public Vector3 ViewportToWorldPoint(Vector3 v) {
+      float h = Half(v.z);
+      return transform.position + transform.rotation * new Vector3((v.x - 0.5f) * 2 * h * Aspect, (v.y - 0.5f) * 2 * h, v.z);
+    }
+    Rect Pixels => new Rect(rect.x * pixelWidth / rect.width, rect.y * pixelHeight / rect.height, pixelWidth, pixelHeight);
+    public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(Pixels.x + v.x * pixelWidth, Pixels.y + v.y * pixelHeight, v.z);
+    Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3((s.x - Pixels.x) / pixelWidth, (s.y - Pixels.y) / pixelHeight, s.z);
+    public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
+    public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(ScreenToViewportPoint(s));
+    public Ray ScreenPointToRay(Vector3 s) {
+      var v = ScreenToViewportPoint(s); v.z = nearClipPlane;
+      Vector3 o = ViewportToWorldPoint(v);
+      return new Ray(o, orthographic ? transform.forward : o - transform.position);
+    }
+  }
+
+  public enum LightType { Spot = 0, Directional = 1, Point = 2 }
+  public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
+  public class Light : Behaviour {
+    public LightType type { get; set; } = LightType.Point;
+    public Color color { get; set; } = Color.white;
+    public float intensity { get; set; } = 1;
+    public float range { get; set; } = 10;
+    public float spotAngle { get; set; } = 30;
+    public Texture cookie { get; set; }
+    public LightRenderMode renderMode { get; set; }
+  }
+
+  public class ParticleSystem : Component {
+    public struct Particle {
+      public float lifetime { get; set; }
+      public float startLifetime { get; set; }
+    }
+    public bool isPlaying { get; private set; }
+    public float emissionRate { get; set; } = 10;
+    public bool enableEmission { get; set; } = true;
+    public int maxParticles { get; set; } = 1000;
+    public int particleCount => 0;
+    public Color startColor { get; set; } = Color.white;
+    public float startLifetime { get; set; } = 5;
+    public float startRotation { get; set; }
+    public float startSize { get; set; } = 1;
+    IEnumerable<ParticleSystem> All(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+    public void Play(bool withChildren = true) { foreach (var p in All(withChildren)) p.isPlaying = true; }
+    public void Stop(bool withChildren = true) { foreach (var p in All(withChildren)) p.isPlaying = false; }
+    public void Pause(bool withChildren = true) { foreach (var p in All(withChildren)) p.isPlaying = false; }
+    public void Clear(bool withChildren = true) { }
+    public void Simulate(float t, bool withChildren = true, bool restart = true) { }
+    public int GetParticles(Particle[] particles) => 0;
+    public void SetParticles(Particle[] particles, int size) { }
+  }
+
+  public struct AnimatorStateInfo {
+    internal int hash; internal float time;
+    public int nameHash => hash;
+    public float normalizedTime => time;
+    public bool IsName(string name) => Animator.Hash(name) == hash;
+  }
+
+  public class Animator : Behaviour {
+    readonly Dictionary<string, object> values = new Dictionary<string, object>();
+    int state; float time;
+    public float speed { get; set; } = 1;
+    public int layerCount => 1;
+    internal static int Hash(string s) { uint h = 2166136261; foreach (char c in s) h = (h ^ c) * 16777619; return (int)h; }
+    public void Play(string stateName, int layer = -1, float normalizedTime = 0) => Play(Hash(stateName), layer, normalizedTime);
+    public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0) { state = stateNameHash; time = normalizedTime; }
+    public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = 0) => Play(stateName, layer, normalizedTime);
+    public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { hash = state, time = time };
+    public void SetBool(string name, bool value) => values[name] = value;
+    public void SetInteger(string name, int value) => values[name] = value;
+    public void SetTrigger(string name) => values[name] = true;
+  }
+
+  public enum WrapMode { Default = 0, Once = 1 }
+  public enum AnimationBlendMode { Blend, Additive }
+  public class AnimationClip : Object {
+    internal readonly List<(string path, Type type, string property, AnimationCurve curve)> curves = new List<(string, Type, string, AnimationCurve)>();
+    public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) => curves.Add((relativePath, type, propertyName, curve));
+  }
+  public class AnimationState {
+    public AnimationClip clip { get; internal set; }
+    public int layer { get; set; }
+    public AnimationBlendMode blendMode { get; set; }
+    public WrapMode wrapMode { get; set; }
+    public float weight { get; set; }
+    public bool enabled { get; set; }
+  }
+  public class Animation : Behaviour, IEnumerable {
+    readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+    public AnimationState this[string name] => states.TryGetValue(name, out var s) ? s : null;
+    public void AddClip(AnimationClip clip, string newName) => states[newName] = new AnimationState { clip = clip };
+    public IEnumerator GetEnumerator() => states.Values.ToList().GetEnumerator();
+  }
+}

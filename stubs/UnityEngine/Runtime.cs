@@ -1,0 +1,193 @@
+// Stand-in for the Unity engine (UnityEngine): Time, Application, Input, Debug, Screen, SystemInfo,
+// Physics (hits nothing), Resources, WWW and the immediate-mode GUI (draws nothing).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+
+namespace UnityEngine {
+  public static class Time {
+    internal const float frame = 1 / 60f;
+    internal static float t, ut, ft;
+    internal static bool inFixed;
+    public static float timeScale { get; set; } = 1;
+    public static float fixedDeltaTime { get; set; } = 0.02f;
+    public static float deltaTime => inFixed ? fixedDeltaTime : frame * timeScale;
+    public static float unscaledDeltaTime => frame;
+    public static float time => inFixed ? ft : t;
+    public static float fixedTime => ft;
+    public static float unscaledTime => ut;
+    public static float realtimeSinceStartup => ut;
+    public static int frameCount { get; private set; }
+    internal static void Advance() { frameCount++; t += frame * timeScale; ut += frame; }
+    internal static void Reset() { t = ut = ft = 0; frameCount = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
+  }
+
+  public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
+  public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+  public enum LogType { Error, Assert, Warning, Log, Exception }
+
+  public static class Application {
+    public delegate void LogCallback(string condition, string stackTrace, LogType type);
+    internal static LogCallback log;
+    internal static bool quit;
+    public static int loadedLevel { get; internal set; }
+    public static string loadedLevelName { get; internal set; } = "";
+    public static bool isEditor => false;
+    public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+    public static string dataPath => Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Data")).FullName;
+    public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
+    public static void RegisterLogCallback(LogCallback handler) => log = handler;
+    public static void Quit() => quit = true;
+    public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
+    static int Index(string name) => Engine.scenes.FirstOrDefault(s => string.Equals(s.Value.name, name, StringComparison.OrdinalIgnoreCase), new(-2, default)).Key;
+    public static void LoadLevel(int index) => Engine.pendingLevel = index;
+    public static void LoadLevel(string name) => LoadLevel(Index(name));
+    public static AsyncOperation LoadLevelAsync(int index) { LoadLevel(index); return Engine.pendingOp = new AsyncOperation(); }
+    public static AsyncOperation LoadLevelAsync(string name) => LoadLevelAsync(Index(name));
+    internal static void Reset() { log = null; quit = false; loadedLevel = 0; loadedLevelName = ""; }
+  }
+
+  public static class Debug {
+    public static bool developerConsoleVisible { get; set; }
+    public static void Log(object message) => Emit(LogType.Log, message, "");
+    public static void Log(object message, Object context) => Log(message);
+    public static void LogWarning(object message) => Emit(LogType.Warning, message, "");
+    public static void LogWarning(object message, Object context) => LogWarning(message);
+    public static void LogError(object message) => Emit(LogType.Error, message, "");
+    public static void LogError(object message, Object context) => LogError(message);
+    internal static void Exception(Exception e) => Emit(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
+    static void Emit(LogType type, object message, string stack) {
+      string text = message?.ToString() ?? "Null";
+      if (type == LogType.Log) Console.WriteLine(text); else Console.Error.WriteLine(type + ": " + text + (stack == "" ? "" : "\n" + stack));
+      Application.log?.Invoke(text, stack, type);
+    }
+    public static void DrawLine(Vector3 start, Vector3 end) { }
+    public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+    public static void DrawRay(Vector3 start, Vector3 dir) { }
+    public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+  }
+
+  public static class Input {
+    internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), nextDown = new HashSet<KeyCode>(), nextUp = new HashSet<KeyCode>();
+    internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+    internal static string nextText = "";
+    public static Vector3 mousePosition { get; internal set; }
+    public static string inputString { get; private set; } = "";
+    public static bool anyKey => held.Count > 0;
+    public static bool GetKey(KeyCode key) => held.Contains(key);
+    public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+    public static bool GetKeyUp(KeyCode key) => up.Contains(key);
+    public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+    public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+    public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+    public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0;
+    internal static void NewFrame() {
+      down.UnionWith(nextDown); up.UnionWith(nextUp); nextDown.Clear(); nextUp.Clear();
+      inputString = nextText; nextText = "";
+    }
+    internal static void EndFrame() { down.Clear(); up.Clear(); inputString = ""; }
+    internal static void Reset() { held.Clear(); EndFrame(); nextDown.Clear(); nextUp.Clear(); axes.Clear(); nextText = ""; mousePosition = Vector3.zero; }
+  }
+
+  public struct Resolution {
+    public int width { get; set; }
+    public int height { get; set; }
+  }
+
+  public static class Screen {
+    public static int width { get; private set; } = 1920;
+    public static int height { get; private set; } = 1080;
+    public static bool fullScreen { get; set; } = true;
+    public static Resolution[] resolutions => new[] { new Resolution { width = 1920, height = 1080 } };
+    public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
+  }
+
+  public static class SystemInfo {
+    public static string graphicsDeviceName => "none";
+    public static string graphicsDeviceVersion => "none";
+    public static int graphicsMemorySize => 0;
+    public static string operatingSystem => RuntimeInformation.OSDescription;
+    public static int processorCount => Environment.ProcessorCount;
+    public static string processorType => RuntimeInformation.ProcessArchitecture.ToString();
+    public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20);
+  }
+
+  public static class Physics {
+    public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+    public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default; return false; }
+    public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) => Raycast(ray, out hitInfo);
+    public static RaycastHit[] RaycastAll(Ray ray) => new RaycastHit[0];
+    public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) => new RaycastHit[0];
+    public static void IgnoreCollision(Collider collider1, Collider collider2) { }
+  }
+
+  public static class Resources {
+    internal static string path = Path.Combine(AppContext.BaseDirectory, "Resources");
+    public static Object Load(string path) => Load<Object>(path);
+    public static T Load<T>(string path) where T : Object {
+      if (Engine.prefabs.TryGetValue(path, out var p) && p is T t) return t;
+      if (!typeof(T).IsAssignableFrom(typeof(TextAsset))) return null;
+      string full = Path.Combine(Resources.path, path), dir = Path.GetDirectoryName(full);
+      var file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(full) + ".*").OrderBy(f => f).FirstOrDefault() : null;
+      return file == null ? null : (T)(Object)new TextAsset { nm = Path.GetFileName(path), bytes = File.ReadAllBytes(file) };
+    }
+    public static T[] LoadAll<T>(string path) where T : Object => new T[0];
+    public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest { asset = Load<T>(path), isDone = true };
+    public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
+  }
+
+  public class WWW : IDisposable {
+    static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+    readonly Task<byte[]> task;
+    public WWW(string url) { var u = new Uri(url); task = u.IsFile ? File.ReadAllBytesAsync(u.LocalPath) : http.GetByteArrayAsync(u); }
+    public bool isDone => task.IsCompleted;
+    public string error => task.IsFaulted ? task.Exception.InnerException.Message : task.IsCanceled ? "timed out" : null;
+    public string text => task.IsCompletedSuccessfully ? System.Text.Encoding.UTF8.GetString(task.Result) : "";
+    public void Dispose() { }
+  }
+
+  public enum CursorMode { Auto, ForceSoftware }
+  public static class Cursor {
+    public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
+  }
+
+  public static class Gizmos {
+    public static Color color { get; set; } = Color.white;
+    public static void DrawLine(Vector3 from, Vector3 to) { }
+    public static void DrawCube(Vector3 center, Vector3 size) { }
+  }
+
+  public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Repaint = 7 }
+  public sealed class Event {
+    public static Event current { get; internal set; }
+    public EventType type { get; set; }
+    public KeyCode keyCode { get; set; }
+    public int button { get; set; }
+    public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
+    public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp;
+  }
+
+  public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter }
+  public enum FontStyle { Normal, Bold }
+  public class GUIStyleState { public Color textColor { get; set; } = Color.black; }
+  public class GUIStyle {
+    public GUIStyleState normal { get; set; } = new GUIStyleState();
+    public Font font { get; set; }
+    public int fontSize { get; set; }
+    public FontStyle fontStyle { get; set; }
+    public TextAnchor alignment { get; set; }
+    public bool wordWrap { get; set; }
+  }
+  public class GUI {
+    public static void Label(Rect position, string text, GUIStyle style) { }
+    public static string TextArea(Rect position, string text) => text;
+  }
+
+  public class Graphics {
+    public static void Blit(Texture source, RenderTexture dest) { }
+  }
+}
