@@ -32,7 +32,8 @@ namespace UnityEngine {
     internal static Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
     internal static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
     internal static bool loadedOnce, quitSent;
-    internal static int suspend, pendingLevel = -1;
+    internal static int suspend;
+    internal static int? pendingLevel;
     internal static AsyncOperation pendingOp;
     static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
     static readonly Dictionary<Type, FieldInfo[]> fields = new Dictionary<Type, FieldInfo[]>();
@@ -41,7 +42,7 @@ namespace UnityEngine {
       foreach (var g in objects.ToList()) if (g.transform.p == null) DestroyNow(g);
       foreach (var g in prefabs.Values) g.dead = true;
       objects.Clear(); behaviours.Clear(); destroys.Clear(); coroutines.Clear(); scenes.Clear(); prefabs.Clear();
-      loadedOnce = quitSent = false; suspend = 0; pendingLevel = -1; pendingOp = null;
+      loadedOnce = quitSent = false; suspend = 0; pendingLevel = null; pendingOp = null;
       Time.Reset(); Input.Reset(); Application.Reset();
     }
 
@@ -244,8 +245,8 @@ namespace UnityEngine {
     internal static void Frame() {
       if (Quit()) return;
       Input.NewFrame();
-      if (pendingLevel >= 0) {
-        int i = pendingLevel; pendingLevel = -1;
+      if (pendingLevel is int i) {
+        pendingLevel = null;
         LoadNow(i);
         if (pendingOp != null) pendingOp.isDone = true;
         pendingOp = null;

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine {
   public class Object {
-    [NonSerialized] internal string nm;
+    [NonSerialized] internal string nm = "";
     [NonSerialized] internal bool dead;
     public string name { get => this is Component c && c.go != null ? c.go.nm : nm; set { if (this is Component c && c.go != null) c.go.nm = value; else nm = value; } }
     public static implicit operator bool(Object o) => !((object)o == null || o.dead);

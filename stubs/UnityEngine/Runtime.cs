@@ -43,7 +43,7 @@ namespace UnityEngine {
     public static void RegisterLogCallback(LogCallback handler) => log = handler;
     public static void Quit() => quit = true;
     public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
-    static int Index(string name) => Engine.scenes.FirstOrDefault(s => string.Equals(s.Value.name, name, StringComparison.OrdinalIgnoreCase), new(-2, default)).Key;
+    static int Index(string name) => Engine.scenes.FirstOrDefault(s => string.Equals(s.Value.name, name, StringComparison.OrdinalIgnoreCase), new(-1, default)).Key;
     public static void LoadLevel(int index) => Engine.pendingLevel = index;
     public static void LoadLevel(string name) => LoadLevel(Index(name));
     public static AsyncOperation LoadLevelAsync(int index) { LoadLevel(index); return Engine.pendingOp = new AsyncOperation(); }
