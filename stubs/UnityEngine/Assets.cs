@@ -11,8 +11,8 @@ namespace UnityEngine {
   public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
 
   public class Texture : Object {
-    public virtual int width { get; set; }
-    public virtual int height { get; set; }
+    public int width { get; set; }
+    public int height { get; set; }
     public int anisoLevel { get; set; } = 1;
     public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     public TextureWrapMode wrapMode { get; set; }

@@ -102,9 +102,9 @@ namespace UnityEngine {
     public float frequency { get; set; } = 1;
   }
 
-  public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+  public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
   [Flags] public enum DepthTextureMode { None = 0, Depth = 1 }
-  public enum RenderingPath { VertexLit = 0, Forward = 1 }
+  public enum RenderingPath { Forward = 1 }
 
   public class Camera : Behaviour {
     public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera");
@@ -155,8 +155,8 @@ namespace UnityEngine {
     }
   }
 
-  public enum LightType { Spot = 0, Directional = 1, Point = 2 }
-  public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
+  public enum LightType { Spot = 0, Point = 2 }
+  public enum LightRenderMode { Auto, ForcePixel }
   public class Light : Behaviour {
     public LightType type { get; set; } = LightType.Point;
     public Color color { get; set; } = Color.white;
@@ -214,7 +214,7 @@ namespace UnityEngine {
   }
 
   public enum WrapMode { Default = 0, Once = 1 }
-  public enum AnimationBlendMode { Blend, Additive }
+  public enum AnimationBlendMode { Blend }
   public class AnimationClip : Object {
     internal readonly List<(string path, Type type, string property, AnimationCurve curve)> curves = new List<(string, Type, string, AnimationCurve)>();
     public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) => curves.Add((relativePath, type, propertyName, curve));

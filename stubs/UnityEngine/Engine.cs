@@ -184,7 +184,7 @@ namespace UnityEngine {
         foreach (var x in l) r.Add(CopyValue(x, map, false, depth + 1));
         return r;
       }
-      var c = RuntimeHelpers.GetUninitializedObject(t);
+      var c = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
       CopyFields(v, c, map, depth + 1);
       return c;
     }

@@ -34,7 +34,7 @@ namespace UnityEngine {
   }
 
   public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-  public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+  public enum PrimitiveType { Cube = 3, Quad = 5 }
 
   public sealed class GameObject : Object {
     internal readonly List<Component> comps = new List<Component>();
@@ -43,7 +43,6 @@ namespace UnityEngine {
     public string tag = "Untagged";
     public GameObject() : this("New Game Object") { }
     public GameObject(string name) : this(name, false) { }
-    public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
     internal GameObject(string name, bool prefab) {
       nm = name; this.prefab = prefab;
       if (!prefab) Engine.objects.Add(this);
@@ -142,7 +141,7 @@ namespace UnityEngine {
   public class MonoBehaviour : Behaviour {
     [NonSerialized] internal bool awoken, onEnabled, started;
     public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
-    public Coroutine StartCoroutine(string methodName, object value = null) => Engine.StartCoroutine(this, Engine.Call(this, methodName, value) as IEnumerator, methodName);
+    public Coroutine StartCoroutine(string methodName) => Engine.StartCoroutine(this, Engine.Call(this, methodName) as IEnumerator, methodName);
     public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.owner == this && c.method == methodName);
     public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.owner == this && c.routine == routine);
     public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
@@ -188,7 +187,7 @@ namespace UnityEngine {
     public Vector3 localScale { get => ls; set => ls = value; }
     public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
     internal Vector3 lossyScale => p == null ? ls : Vector3.Scale(p.lossyScale, ls);
-    public Matrix4x4 localToWorldMatrix => p == null ? Matrix4x4.TRS(lp, lr, ls) : p.localToWorldMatrix * Matrix4x4.TRS(lp, lr, ls);
+    internal Matrix4x4 localToWorldMatrix => p == null ? Matrix4x4.TRS(lp, lr, ls) : p.localToWorldMatrix * Matrix4x4.TRS(lp, lr, ls);
     public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
     public Vector3 position { get => p == null ? lp : p.TransformPoint(lp); set => lp = p == null ? value : p.InverseTransformPoint(value); }
     public Quaternion rotation { get => p == null ? lr : p.rotation * lr; set => lr = p == null ? value : Quaternion.Inverse(p.rotation) * value; }

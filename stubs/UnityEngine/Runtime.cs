@@ -27,7 +27,7 @@ namespace UnityEngine {
   }
 
   public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
-  public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+  public enum ThreadPriority { Low = 0, Normal = 2 }
   public enum LogType { Error, Assert, Warning, Log, Exception }
 
   public static class Application {
@@ -54,9 +54,7 @@ namespace UnityEngine {
   public static class Debug {
     public static bool developerConsoleVisible { get; set; }
     public static void Log(object message) => Emit(LogType.Log, message, "");
-    public static void Log(object message, Object context) => Log(message);
     public static void LogWarning(object message) => Emit(LogType.Warning, message, "");
-    public static void LogWarning(object message, Object context) => LogWarning(message);
     public static void LogError(object message) => Emit(LogType.Error, message, "");
     public static void LogError(object message, Object context) => LogError(message);
     internal static void Exception(Exception e) => Emit(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
@@ -150,7 +148,7 @@ namespace UnityEngine {
     public void Dispose() { }
   }
 
-  public enum CursorMode { Auto, ForceSoftware }
+  public enum CursorMode { Auto }
   public static class Cursor {
     public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
   }
@@ -161,17 +159,17 @@ namespace UnityEngine {
     public static void DrawCube(Vector3 center, Vector3 size) { }
   }
 
-  public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, KeyUp = 5, Repaint = 7 }
+  public enum EventType { MouseUp = 1, KeyDown = 4, Repaint = 7 }
   public sealed class Event {
     public static Event current { get; internal set; }
     public EventType type { get; set; }
     public KeyCode keyCode { get; set; }
     public int button { get; set; }
-    public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
-    public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp;
+    public bool isKey => type == EventType.KeyDown;
+    public bool isMouse => type == EventType.MouseUp;
   }
 
-  public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter }
+  public enum TextAnchor { UpperLeft, MiddleCenter = 4 }
   public enum FontStyle { Normal, Bold }
   public class GUIStyleState { public Color textColor { get; set; } = Color.black; }
   public class GUIStyle {
