@@ -1,4 +1,3 @@
-using Item;
 using UnityEngine;
 
 public class AbyssGem : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Marks that rewards are being chosen, so teleporting is held until a choice is reported.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Logs a fixed message tagged with the event room and event name, at only the lifecycle phase

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Shows the event's rewards with a message, either as a plain reward display or a purchase menu.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Adds credits scaled by event level from the quest's base credits.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Makes the return-to-ship button pulse to draw the player's eye.

@@ -5,6 +5,7 @@ using System.Reflection;
 using System;
 using System.ComponentModel;
 using Object = UnityEngine.Object;
+using Component = UnityEngine.Component;
 
 /// <summary>
 /// Add a status Effect from an event

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Releases an elevator previously halted, the counterpart to stopping between floors.

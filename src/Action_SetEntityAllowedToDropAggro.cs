@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Sets whether matching entities may drop aggro, applied through each entity's threat component.

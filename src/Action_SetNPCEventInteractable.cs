@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Sets whether matching entities are event-interactable; the flag defaults to false, turning

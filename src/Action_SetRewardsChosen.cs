@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Reports that the local player finished choosing rewards, the counterpart to the teleport block.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Overrides an inside room's background prefab by name, only during map generation.

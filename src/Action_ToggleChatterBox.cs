@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Enables or disables the Chatterbox component on an event object found by ID in the event room.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Rewrites the quest objective line with how many prisoner rooms are cleared.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Rewrites the quest objective with scanner instructions and how many survey areas are done.

@@ -1,65 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public enum BossType
-{
-    invalid,
-
-    abyssalSerpent,
-    abyssalSerpentSpawnA,
-    abyssalSerpentSpawnB,
-
-    slimeBoss,
-
-    overgrownWorker,
-    overgrownWorkerSpawn,
-
-    plasmid,
-
-    clawn,
-
-    creeper,
-    creeperSpawnA,
-    creeperSpawnB,
-
-    attica,
-    atticaSpawn,
-
-    neritos,
-    neritosBody,
-    neritosSpawnA,
-    neritosSpawnB,
-
-    sediment,
-    sedimentLord,
-    sedimentLordSpawn,
-
-    lentus,
-
-    colossus,
-    colossusKnee,
-
-    leviathan
-}
-
-public enum BossAbility
-{
-    invalid,
-    burst,
-    cannon,
-    meleeClawAttack,
-    directional,
-    cutter,
-    spawn,
-    heal,
-    stomp,
-    mortar,
-    jump,
-    channel,
-    drain,
-    ranged
-}
-
 /// <summary>
 /// Boss entity that picks abilities either in a fixed order or by weighted random choice, switches
 /// fight stages, and may add a gem to its loot.

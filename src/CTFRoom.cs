@@ -1,4 +1,3 @@
-using DunGen;
 using System;
 using System.Collections;
 using System.Collections.Generic;

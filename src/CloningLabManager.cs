@@ -399,15 +399,15 @@ public class CloningLabManager : Singleton<CloningLabManager> {
 	WeightedList<InventoryItem> GetAvailableGear (CrewMember member) {
 		WeightedList<InventoryItem> itemList = new WeightedList<InventoryItem>();
 		// Only common quality or lower qualifies, and each qualifying slot is equally likely.
-		if (member.helmet != null && member.helmet != InventoryHelmetItem.empty && member.helmet.actualQuality <= InventoryItem.ItemQuality.common)			// no exotic gear cloning - only common
+		if (member.helmet != null && member.helmet != InventoryHelmetItem.empty && member.helmet.actualQuality <= ItemQuality.common)			// no exotic gear cloning - only common
 			itemList.Add(member.helmet, 1f);
-		if (member.armor != null && member.armor != InventoryArmorItem.empty && member.armor.actualQuality <= InventoryItem.ItemQuality.common)
+		if (member.armor != null && member.armor != InventoryArmorItem.empty && member.armor.actualQuality <= ItemQuality.common)
 			itemList.Add(member.armor, 1f);
-		if (member.weapon != null && member.weapon != InventoryWeaponItem.empty && member.weapon.actualQuality <= InventoryItem.ItemQuality.common)
+		if (member.weapon != null && member.weapon != InventoryWeaponItem.empty && member.weapon.actualQuality <= ItemQuality.common)
 			itemList.Add(member.weapon, 1f);
-		if (member.secondaryWeapon != null && member.secondaryWeapon != InventoryWeaponItem.empty && member.secondaryWeapon.actualQuality <= InventoryItem.ItemQuality.common)
+		if (member.secondaryWeapon != null && member.secondaryWeapon != InventoryWeaponItem.empty && member.secondaryWeapon.actualQuality <= ItemQuality.common)
 			itemList.Add(member.secondaryWeapon, 1f);
-		if (member.tool != null && member.tool != InventoryToolItem.empty && member.tool.actualQuality <= InventoryItem.ItemQuality.common)
+		if (member.tool != null && member.tool != InventoryToolItem.empty && member.tool.actualQuality <= ItemQuality.common)
 			itemList.Add(member.tool, 1f);
 		return itemList;
 	}

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CustomGameData.Runtime;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Met when any event entity sees a living crew member who can draw aggro.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Met when an event entity both sees and has in aggro range a living crew member allowed to draw

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Met when a living crew member in the event room comes within the radius of a named entity.

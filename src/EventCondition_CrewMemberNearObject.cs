@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Met when a living crew member in the event room, allowed to draw aggro, is within the radius of

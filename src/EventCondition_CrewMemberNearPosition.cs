@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Met when a living, aggro-eligible crew member in the room is within the radius of a

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Never met, holding a stage open; it may be used as a room requirement.

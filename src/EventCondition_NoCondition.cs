@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Always met, letting a stage advance at once; usable as a room requirement.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FancyEvents;
 
 /// <summary>
 /// Met once strictly more than the given seconds have passed since the current stage began, using

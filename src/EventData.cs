@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using Pathfinding.Serialization.JsonFx;
 
 /// <summary>
 /// Definition of one random event, built from editor data; prerequisite and chain names are

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using Extensions;
 using UI = UnityEngine;
 
 public partial class GameEntity : Entity, IHackable

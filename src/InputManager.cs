@@ -4,60 +4,6 @@ using System.Collections.Generic; //Needed for dictionary
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// The numeric values index the keyBinds array directly, so they must stay contiguous from 0 with
-/// no gaps.
-/// </summary>
-public enum InputAction
-{
-  move = 0, 
-  interact = 1, 
-  useTool = 2, 
-  pause = 3, 
-  moveCamLeft = 4,
-  moveCamRight = 5,
-  toggleCombatPanel = 6, 
-  minimap = 7, 
-  useAbility1 = 8, 
-  useAbility2 = 9, 
-  useAbility3 = 10, 
-  moveCamUp = 11, 
-  moveCamDown = 12,
-  stopMovement = 13,
-  equipItem = 14,
-  focusCamera = 15, 
-  viewLoot = 16, 
-  favoriteItem = 17,
-  chat = 18,
-  signal = 19,
-  playerList = 20,
-  sprint = 21,
-  selectCrewMember1 = 22,
-  selectCrewMember2 = 23,
-  selectCrewMember3 = 24,
-  selectCrewMember4 = 25,
-  selectCrewMember5 = 26,
-  selectCrewMember6 = 27,
-  selectCrewMember7 = 28,
-  selectCrewMember8 = 29,
-  selectWholeCrew = 30,
-  selectFormation1 = 31,
-  selectFormation2 = 32,
-  selectFormation3 = 33,
-  selectFormation4 = 34,
-  selectFormation5 = 35,
-  toggleCombatInventory = 36,
-  holdPosition = 37,
-  confirmDialog = 38,
-  useConsumable1 = 39,
-  useConsumable2 = 40,
-  useConsumable3 = 41,
-  stopEverything = 42,
-  useSkillbarSlot4 = 43
-  };
-
-
-
-/// <summary>
 /// Each binding is stored as one int: 0, 1 and 2 are the left, right and middle mouse buttons, and
 /// any other value is a Unity KeyCode.
 /// </summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using VoidXEngine;
 using UnityEngine;
 
 public class InventoryItem

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Extensions;
-using ProfaneAudioAssets;
 using UnityEngine;
 
 /// <summary>

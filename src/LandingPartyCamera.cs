@@ -1,7 +1,5 @@
-using Spine;
 using UnityEngine;
 using System.Collections;
-using AudioStuff;
 
 public class LandingPartyCamera : MonoBehaviour {
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Vexe.Runtime.Extensions;
 
 public class LoadGameListHandler : MonoSingleton<LoadGameListHandler>
 {

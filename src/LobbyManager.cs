@@ -155,7 +155,7 @@ public class LobbyManager : Singleton<LobbyManager>
 
 		lobbiesWaitingMetaData = 0;
 
-		List<Tuple<CSteamID, CSteamID>> lobbyIDs = GetFriendsInJoinableGames();
+		List<Extensions.Tuple<CSteamID, CSteamID>> lobbyIDs = GetFriendsInJoinableGames();
 
 		for (int i = 0; i < lobbyIDs.Count; i++)
 		{
@@ -191,7 +191,7 @@ public class LobbyManager : Singleton<LobbyManager>
 		availableLobbyList.ForEach(l => l.ClearFriends());
 		lobbiesWaitingMetaData = 0;
 
-		List<Tuple<CSteamID, CSteamID>> lobbyIDs = GetFriendsInJoinableGames();
+		List<Extensions.Tuple<CSteamID, CSteamID>> lobbyIDs = GetFriendsInJoinableGames();
 
 		// Unknown friend lobbies are requested here, raising lobbiesWaitingMetaData; they are
 		// added later by OnLobbyDataUpdate.
@@ -211,10 +211,10 @@ public class LobbyManager : Singleton<LobbyManager>
 	/// Returns (friend, lobby) pairs for immediate friends currently in a valid lobby of this
 	/// game's app ID.
 	/// </summary>
-	private List<Tuple<CSteamID, CSteamID>> GetFriendsInJoinableGames()
+	private List<Extensions.Tuple<CSteamID, CSteamID>> GetFriendsInJoinableGames()
 	{
 		int friendCount = SteamFriends.GetFriendCount(EFriendFlags.k_EFriendFlagImmediate);
-		List<Tuple<CSteamID, CSteamID>> friendsAndLobbies = new List<Tuple<CSteamID, CSteamID>>();
+		List<Extensions.Tuple<CSteamID, CSteamID>> friendsAndLobbies = new List<Extensions.Tuple<CSteamID, CSteamID>>();
 
 		for (int i = 0; i < friendCount; i++)
 		{
@@ -227,7 +227,7 @@ public class LobbyManager : Singleton<LobbyManager>
 				{
 					if (friendGameInfo.m_gameID.AppID().m_AppId == PixelPrivateers.SteamAppID)
 					{
-						friendsAndLobbies.Add(new Tuple<CSteamID, CSteamID>(friendID, friendGameInfo.m_steamIDLobby));
+						friendsAndLobbies.Add(new Extensions.Tuple<CSteamID, CSteamID>(friendID, friendGameInfo.m_steamIDLobby));
 					}
 				}
 			}
@@ -241,7 +241,7 @@ public class LobbyManager : Singleton<LobbyManager>
 		if (!filterFriendsOnly)
 			return;
 
-		List<Tuple<CSteamID, CSteamID>> friends = GetFriendsInJoinableGames();
+		List<Extensions.Tuple<CSteamID, CSteamID>> friends = GetFriendsInJoinableGames();
 
 		for (int i = 0; i < friends.Count; i++)
 		{

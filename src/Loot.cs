@@ -2,16 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Resources;
 
-// Informs shopkeeper/players of what kind of loot this is.
-public enum LootType
-{
-    Apparel     = 0,
-    Tool        = 1,
-    Weapon      = 2,
-    Consumable  = 3,
-    Material    = 4
-}
-
 // Some general information about base items made easier to pass around to classes that duplicate itself.
 public class LootBaseData
 {

@@ -5,7 +5,6 @@ using System;
 using System.Reflection;
 using System.Linq;
 using Extensions;
-using Pathfinding.Serialization.JsonFx;
 
 public class LootHandler : DataHandler<LootHandler> {
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using PugLib;
 
 public partial class ModifierHandler : MonoBehaviour
 {

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Web;
-using WebReboot;
 
 
 public class QuestWindow : MonoSingleton<QuestWindow>

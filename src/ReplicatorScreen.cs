@@ -296,8 +296,8 @@ public class ReplicatorScreen : MetaGameScreen
 			return;
 		}
 
-		// Items at or above illegal quality never get a button.
-		if(item.actualQuality >= InventoryItem.ItemQuality.illegal)
+		// Items at or above numTypes quality never get a button.
+		if(item.actualQuality >= ItemQuality.numTypes)
 			return;
 		
 		GameObject buttonItem = NGUITools.AddChild(inventoryGrid.gameObject, itemButtonPrefab);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Shaxbee.D3.Items;
 
 
 /// <summary>

@@ -558,9 +558,9 @@ public abstract class Room : MonoBehaviour
 	{
 		get
 		{
-			// Boss types count as a boss only when they are valid and ordered before chargeRobot
+			// Boss types count as a boss only when they are valid and ordered before numTypes
 			// in the enum, so reordering BossType changes this result.
-			return this.roomBoss != BossType.invalid && this.roomBoss < BossType.chargeRobot;
+			return this.roomBoss != BossType.invalid && this.roomBoss < BossType.numTypes;
 		}
 	}
 

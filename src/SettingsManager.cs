@@ -885,7 +885,7 @@ public class SettingsManager : Singleton<SettingsManager>
                                     // action.
                                     int button = int.Parse(groupNode.InnerText);
 
-                                    for (InputAction i = InputAction.move; i < InputAction.COUNT; i++)
+                                    for (InputAction i = InputAction.move; i < InputAction.numActions; i++)
                                     {
                                         if (attribute.InnerText == Singleton<InputManager>.instance.GetActionShortName(i))
                                         {
@@ -1174,9 +1174,9 @@ public class SettingsManager : Singleton<SettingsManager>
             {
                 rootNode.AppendChild(controlsNode);
 
-                // One binding per action up to COUNT, keyed by the action's short name, which is
+                // One binding per action up to numActions, keyed by the action's short name, which is
                 // the name the loader matches against.
-                for (InputAction i = InputAction.move; i < InputAction.COUNT; i++)
+                for (InputAction i = InputAction.move; i < InputAction.numActions; i++)
                 {
                     WriteConfigKeyBind(xmlConfig, controlsNode, Singleton<InputManager>.instance.GetActionShortName(i), Singleton<InputManager>.instance.GetKeyBind(i));
                 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using bl_common;
 
 /// <summary>
 /// Base for timed effects on a GameEntity. Elapsed time counts up from each refresh and is compared

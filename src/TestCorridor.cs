@@ -12,6 +12,15 @@ public class TestCorridor : Room
 	{
 	}
 	
+	public override bool Generate()
+	{
+		GenerateLists();
+		roomType = RoomType.corridor;
+		SetFloorHeight(roomPrefabs[0].GetComponent<SpriteRenderer>().sprite.bounds.max.y - roomPrefabs[0].GetComponent<SpriteRenderer>().sprite.bounds.min.y);
+		wallThickness = roomPrefabs[11].GetComponent<SpriteRenderer>().sprite.bounds.max.x - roomPrefabs[11].GetComponent<SpriteRenderer>().sprite.bounds.min.x;
+		return true;
+	}
+	
 	public override bool Generate2(float doorX, float doorY, bool directionRight)
 	{
 		base.Generate2(doorX, doorY, directionRight);

@@ -11,6 +11,16 @@ public class TestElevatorShaft : ElevatorShaft
 	{
 	}
 	
+	public override bool Generate()
+	{
+		GenerateLists();
+		roomType = RoomType.elevator;
+		SetFloorHeight(roomPrefabs[0].GetComponent<SpriteRenderer>().sprite.bounds.max.y - roomPrefabs[0].GetComponent<SpriteRenderer>().sprite.bounds.min.y);
+		wallThickness = roomPrefabs[12].GetComponent<SpriteRenderer>().sprite.bounds.max.x - roomPrefabs[12].GetComponent<SpriteRenderer>().sprite.bounds.min.x;
+		eleCarHeight = roomPrefabs[11].GetComponent<SpriteRenderer>().sprite.bounds.max.y - roomPrefabs[11].GetComponent<SpriteRenderer>().sprite.bounds.min.y;
+		return true;
+	}
+	
 	public override bool Generate2(float doorX, float doorY, bool directionRight)
 	{
 		base.Generate2(doorX, doorY, directionRight);
