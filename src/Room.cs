@@ -612,11 +612,11 @@ public abstract class Room : MonoBehaviour
 			{
 				if (fromRoom == null)
 				{
-					this.AddSingleTile(this.roomPrefabs[(int)RoomDecal.Pipe1], door.position.x, door.position.y, false, -1, "no name (AddSingleTile)", 0f);
+					this.AddSingleTile(this.roomPrefabs[(int)SpaceStationRoomElementType.door], door.position.x, door.position.y, false, -1, "no name (AddSingleTile)", 0f);
 				}
 				else if(fromRoom.dimensions.x != rooms[0].dimensions.x && fromRoom.dimensions.x != rooms[1].dimensions.x)
 				{
-					this.AddSingleTile(this.roomPrefabs[(int)RoomDecal.Pipe1], door.position.x, door.position.y, false, -1, "no name (AddSingleTile)", 0f);
+					this.AddSingleTile(this.roomPrefabs[(int)SpaceStationRoomElementType.door], door.position.x, door.position.y, false, -1, "no name (AddSingleTile)", 0f);
 				}
 			}
 		}
