@@ -27,12 +27,12 @@ public class AudioHandler : MonoSingletonMultiScene<AudioHandler>
     public InstumentSyncHandler[] instruments;
 
     /// <summary>
-    /// Set when the crew has suffered heavy losses; read by whatever picks the mood of the music.
+    /// Set when less than 70% of the crew is alive.
     /// </summary>
     public bool sadnessEncountered;
 
     /// <summary>
-    /// Set when a map other than the ship has been claimed.
+    /// Set when a map other than the ship is claimed.
     /// </summary>
     public bool happynessEncountered;
 
@@ -360,7 +360,7 @@ public class AudioHandler : MonoSingletonMultiScene<AudioHandler>
     }
 
     /// <summary>
-    /// For speech: the pitch is the speaker's voice pitch, which the event keeps as authored.
+    /// For speech. The speaker's pitch is not applied: the speech event plays as authored.
     /// </summary>
     public FMOD.Studio.EventInstance AttachSoundToGameObject(GameObject go, CombatSound sound, float pitch, float duckTime)
     {
