@@ -171,6 +171,7 @@ namespace UnityEngine {
     public struct Particle {
       public float lifetime { get; set; }
       public float startLifetime { get; set; }
+      public Vector3 velocity { get; set; }
     }
     public bool isPlaying { get; private set; }
     public float emissionRate { get; set; } = 10;
