@@ -26,7 +26,7 @@ public class DroneAITask_Attack : DroneAITask_Follow
 
 	public override bool Process()
 	{
-		if (bpv.GetState(Entity.State.defeated) || bpv.incapacitated)
+		if (bpv.dead || bpv.incapacitated)
 		{
 			return base.Process();
 		}

@@ -34,7 +34,7 @@ public class DroneAITask_Follow : DroneAITask_Hover
 
 	public override bool Process()
 	{
-		if (bpv.GetState(Entity.State.defeated) || bpv.incapacitated)
+		if (bpv.dead || bpv.incapacitated)
 		{
 			return base.Process();
 		}

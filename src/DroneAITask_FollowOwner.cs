@@ -20,7 +20,7 @@ public class DroneAITask_FollowOwner : DroneAITask_Follow
 
 	public override bool Process()
 	{
-		if (bpv.GetState(Entity.State.defeated) || bpv.incapacitated)
+		if (bpv.dead || bpv.incapacitated)
 		{
 			// A disabled drone cuts its thrust so it falls, except when held by a tractor beam.
 			if (thruster.activated && !bpv.actualStatics.HasDebuffOfType(StatusEffectType.tractorBeam))

@@ -30,7 +30,7 @@ public class DroneAITask_Guard : DroneAITask_FollowOwner
 
 	public override bool Process()
 	{
-		if (bpv.GetState(Entity.State.defeated) || bpv.incapacitated)
+		if (bpv.dead || bpv.incapacitated)
 		{
 			return base.Process();
 		}

@@ -10,7 +10,7 @@ public class EnemyAITask_GoblinRunAndTeleport : EntityAITask_Move
     public EnemyAITask_GoblinRunAndTeleport(EntityAI ai)
         : base(ai, 0, 0)
     {
-        taskType = (int)EntityAI.ActionType.GoblinRunAndTeleport;
+        taskType = EnemyAITask.goblinRunAndTeleport;
         entity = ai.entity as GameEntity;
         // A creature without the teleport ability cannot run this task, so it is flagged for
         // removal.
@@ -90,7 +90,7 @@ public class EnemyAITask_TeslaCoilZap : GameEntityAITask_UseStaticTool<EnemyAbil
     public EnemyAITask_TeslaCoilZap(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.TeslaCoilZap;
+        taskType = EnemyAITask.teslaCoilZap;
 
         // Can only be used by a Tesla Coil
         teslaCoil = ai.entity as BossDroneHiveTeslaCoil;
@@ -166,7 +166,7 @@ public class EnemyAITask_LootHoarderWander : EnemyAITask_Wander
     public EnemyAITask_LootHoarderWander(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.LootHoarder;
+        taskType = EnemyAITask.lootHoarderWander;
         movementSpeedMultiplier = 1;
         minWaitTime = 1.5f;
         maxWaitTime = 4.5f;
@@ -218,7 +218,7 @@ public class EnemyAITask_UseHook : GameEntityAITask_UseToolOnTarget<EnemyAbility
     public EnemyAITask_UseHook(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.UseHook;
+        taskType = EnemyAITask.useHook;
     }
 
     public override string GetDescription()
@@ -243,7 +243,7 @@ public class EnemyAITask_SpitLaser : GameEntityAITask_UseStaticTool<EnemyAbility
     public EnemyAITask_SpitLaser(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.SpitLaser;
+        taskType = EnemyAITask.spitLaser;
     }
 
     public override string GetDescription()
@@ -263,7 +263,7 @@ public class EnemyAITask_DrainBlood : GameEntityAITask_UseToolOnTarget<EnemyAbil
     public EnemyAITask_DrainBlood(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.DrainBlood;
+        taskType = EnemyAITask.drainBlood;
     }
 
     public override string GetDescription()
@@ -295,7 +295,7 @@ public class EnemyAITask_AoeResurrect : GameEntityAITask_UseToolOnTarget<EnemyAb
     public EnemyAITask_AoeResurrect(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.AoeResurrect;
+        taskType = EnemyAITask.aoeResurrect;
     }
 
     public override string GetDescription()
@@ -338,7 +338,7 @@ public class EnemyAITask_RadioactiveFart : GameEntityAITask_UseStaticTool<EnemyA
     public EnemyAITask_RadioactiveFart(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.RadioactiveFart;
+        taskType = EnemyAITask.radioactiveFart;
     }
 
     public override string GetDescription()
@@ -377,7 +377,7 @@ public class EnemyAITask_ThrowChildren : GameEntityAITask_UseStaticTool<EnemyAbi
     public EnemyAITask_ThrowChildren(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.ThrowChildren;
+        taskType = EnemyAITask.throwChildren;
     }
 
     public override string GetDescription()
@@ -402,7 +402,7 @@ public class EnemyAITask_DetectCloakedDudes : GameEntityAITask_UseToolWhileFlyin
     public EnemyAITask_DetectCloakedDudes(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.DetectCloakedDudes;
+        taskType = EnemyAITask.detectCloakedDudes;
     }
 
     public override string GetDescription()
@@ -445,7 +445,7 @@ public class EnemyAITask_DummyTaunt : EntityAITask
     public EnemyAITask_DummyTaunt(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.DummyTaunt;
+        taskType = EnemyAITask.dummyTaunt;
         entity = (GameEntity)ai.entity;
 
         taunt = entity.GetToolUsage<EnemyAbility_DummyTaunt>();
@@ -487,7 +487,7 @@ public class EnemyAITask_UseTeleportAbility : GameEntityAITask_UseStaticTool<Ene
     public EnemyAITask_UseTeleportAbility(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.TeleportAway;
+        taskType = EnemyAITask.useTeleportAbility;
     }
 
     public override string GetDescription()
@@ -522,7 +522,7 @@ public class EnemyAITask_TeleportToOwner : GameEntityAITask_UseStaticTool<EnemyA
     public EnemyAITask_TeleportToOwner(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.TeleportToOwner;
+        taskType = EnemyAITask.teleportToOwner;
         // This task runs even while idle timers would otherwise hold the entity back.
         ignoreIdleTimers = true;
     }
@@ -570,7 +570,7 @@ public class EnemyAITask_AoeKnockback : GameEntityAITask_UseStaticTool<EnemyAbil
     public EnemyAITask_AoeKnockback(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.AoeKnockback;
+        taskType = EnemyAITask.aoeKnockback;
     }
 
     public override string GetDescription()
@@ -608,7 +608,7 @@ public class EnemyAITask_Hug : GameEntityAITask_UseToolOnTarget<EnemyAbility_Hug
     public EnemyAITask_Hug(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.Hug;
+        taskType = EnemyAITask.hug;
     }
 
     public override string GetDescription()
@@ -655,7 +655,7 @@ public class EnemyAITask_InterruptHeals : GameEntityAITask_UseToolOnTarget<Enemy
     public EnemyAITask_InterruptHeals(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.InterruptHeals;
+        taskType = EnemyAITask.interruptHeals;
         // This task only uses the tool while the target is in range.
         onlyUseInRange = true;
     }
@@ -773,7 +773,7 @@ public class EnemyAITask_ActivateSaw : EnemyAITask_ActivateFrontalAttack<EnemyAb
     public EnemyAITask_ActivateSaw(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.ActivateSaw;
+        taskType = EnemyAITask.activateSaw;
     }
 }
 
@@ -788,7 +788,7 @@ public class EnemyAITask_SpinHelicopter : GameEntityAITask_UseStaticTool<EnemyAb
     public EnemyAITask_SpinHelicopter(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.SpinHelicopter;
+        taskType = EnemyAITask.spinHelicopter;
     }
 
     public override bool CanUseAbility()
@@ -825,7 +825,7 @@ public class EnemyAITask_FistVictim : GameEntityAITask_UseToolOnTarget<EnemyAbil
     public EnemyAITask_FistVictim(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.FistVictim;
+        taskType = EnemyAITask.fistVictim;
     }
 
     public override string GetDescription()
@@ -856,7 +856,7 @@ public class EnemyAITask_PrepareDiscoFlash : GameEntityAITask_UseStaticTool<Enem
     public EnemyAITask_PrepareDiscoFlash(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.DiscoFlash;
+        taskType = EnemyAITask.prepareDiscoFlash;
         // This mode is set for the task's lifetime and set back to 0 in Destroy.
         tool.SetMode(1);
         // The warning timer starts full, so the first warning is spoken as soon as someone stares.
@@ -946,7 +946,7 @@ public class EnemyAITask_FireRocketsFromMouth : GameEntityAITask_UseToolOnTarget
     public EnemyAITask_FireRocketsFromMouth(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.FireRocketsFromMouth;
+        taskType = EnemyAITask.fireRocketsFromMouth;
     }
 
     public override string GetDescription()
@@ -974,7 +974,7 @@ public class EnemyAITask_SpamRocketsFromMouth : GameEntityAITask_UseToolOnTarget
     public EnemyAITask_SpamRocketsFromMouth(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.SpamRocketsFromMouth;
+        taskType = EnemyAITask.spamRocketsFromMouth;
     }
 
     public override string GetDescription()
@@ -1001,7 +1001,7 @@ public class EnemyAITask_SpawnSpiders : GameEntityAITask_UseToolOnTarget<EnemyAb
     public EnemyAITask_SpawnSpiders(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.SpawnSpiders;
+        taskType = EnemyAITask.spawnSpiders;
     }
 
     public override string GetDescription()
@@ -1034,7 +1034,7 @@ public class EnemyAITask_Scream : GameEntityAITask_UseToolOnTarget<EnemyAbility_
     public EnemyAITask_Scream(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.Scream;
+        taskType = EnemyAITask.scream;
     }
 
     public override string GetDescription()
@@ -1061,7 +1061,7 @@ public class EnemyAITask_SpitGreenShit : GameEntityAITask_UseToolOnTarget<EnemyA
     public EnemyAITask_SpitGreenShit(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.Scream;
+        taskType = EnemyAITask.spitGreenShit;
     }
 
     public override string GetDescription()
@@ -1088,7 +1088,7 @@ public class EnemyAITask_ThrowMines : GameEntityAITask_UseToolOnTarget<EnemyAbil
     public EnemyAITask_ThrowMines(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.ThrowMines;
+        taskType = EnemyAITask.throwMines;
     }
 
     public override string GetDescription()
@@ -1126,7 +1126,7 @@ public class EnemyAITask_RunAndTaunt : EntityAITask_Move
     public EnemyAITask_RunAndTaunt(EntityAI ai)
         : base(ai, 0, 0)
     {
-        taskType = (int)EntityAI.ActionType.GoblinRunAndTeleport;
+        taskType = EnemyAITask.runAndTaunt;
         entity = ai.entity as GameEntity;
 
         // Can only be used by entities with the taunt ability
@@ -1140,7 +1140,7 @@ public class EnemyAITask_RunAndTaunt : EntityAITask_Move
     public override bool Process()
     {
         // Stop everything if the entity can't operate
-        if (entity.GetState(Entity.State.HitStun) || entity.incapacitated || entity.target == null)
+        if (entity.GetState(Entity.State.incapacitated) || entity.incapacitated || entity.target == null)
         {
             DoHaltCleanup();
             return false;
@@ -1276,7 +1276,7 @@ public class EnemyAITask_EggHost : GameEntityAITask_UseGenericTool
     public EnemyAITask_EggHost(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.EggHost;
+        taskType = EnemyAITask.eggHost;
     }
 
     public override string GetDescription()
@@ -1311,7 +1311,7 @@ public class EnemyAITask_SleepWhileThePresidentFlies : EntityAITask
     public EnemyAITask_SleepWhileThePresidentFlies(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.SleepWhileThePresidentFlies;
+        taskType = EnemyAITask.sleepWhileThePresidentFlies;
         ignoreIdleTimers = true;
 
         entity = (GameEntity)ai.entity;
@@ -1369,7 +1369,7 @@ public class EnemyAITask_UseAntiGravityBeam : GameEntityAITask_UseToolOnTarget<E
     public EnemyAITask_UseAntiGravityBeam(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.UseAntiGravityBeam;
+        taskType = EnemyAITask.useAntiGravityBeam;
     }
 
     public override string GetDescription()
@@ -1406,7 +1406,7 @@ public class EnemyAITask_UsePresidentialHealBeam : GameEntityAITask_UseToolOnTar
     public EnemyAITask_UsePresidentialHealBeam(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.UsePresidentialHealBeam;
+        taskType = EnemyAITask.usePresidentialHealBeam;
     }
 
     public override string GetDescription()
@@ -1447,7 +1447,7 @@ public class EnemyAITask_UseAoeFear : GameEntityAITask_UseToolWhileFlying<EnemyA
     public EnemyAITask_UseAoeFear(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.UseAoeFear;
+        taskType = EnemyAITask.useAoeFear;
         permanentTask = false;
     }
 
@@ -1473,7 +1473,7 @@ public class EnemyAITask_FollowParentsTarget : DroneAITask_Follow
     public EnemyAITask_FollowParentsTarget(EntityAI ai)
         : base(ai, null)
     {
-        taskType = (int)EntityAI.ActionType.FollowParentsTarget;
+        taskType = EnemyAITask.followParentsTarget;
         thruster.TurnTowardsPosition(false);
         thruster.SetRotationParameters(0.25f, 1, 1);
         minDistance = .25f;
@@ -1524,7 +1524,7 @@ public class EnemyAITask_UseChaoticMassTunneling : GameEntityAITask_UseToolWhile
     public EnemyAITask_UseChaoticMassTunneling(EntityAI ai)
         : base(ai)
     {
-        taskType = (int)EntityAI.ActionType.UseChaoticMassTunneling;
+        taskType = EnemyAITask.useChaoticMassTunneling;
         permanentTask = false;
     }
 

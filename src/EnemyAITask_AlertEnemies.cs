@@ -8,7 +8,7 @@ public class EnemyAITask_AlertEnemies : GameEntityAITask_UseToolWhileFlying<Enem
 {
     public EnemyAITask_AlertEnemies(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.ALERT_OTHERS;
+        taskType = EnemyAITask.alertEnemies;
     }
     
     public override string GetDescription()

@@ -5,7 +5,7 @@ public class EnemyAITask_ArbiterAttack : GameEntityAITask_UseToolOnTarget<EnemyA
 {
 	public EnemyAITask_ArbiterAttack (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.arbiterAttack;
+		taskType = EnemyAITask.arbiterAttack;
 	}
 
 	public override string GetDescription ()

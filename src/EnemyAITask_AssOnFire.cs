@@ -7,7 +7,7 @@ public class EnemyAITask_AssOnFire : GameEntityAITask_UseToolWhileFlying<EnemyAb
 {
 	public EnemyAITask_AssOnFire (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.assOnFire;
+		taskType = EnemyAITask.assOnFire;
 	}
 		
 	public override string GetDescription ()

@@ -9,7 +9,7 @@ public class EnemyAITask_Barricade : GameEntityAITask_UseGenericTool
     
     public EnemyAITask_Barricade(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.BARRICADE;
+        taskType = EnemyAITask.barricade;
     }
     
     public override string GetDescription()

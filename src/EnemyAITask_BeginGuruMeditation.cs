@@ -7,7 +7,7 @@ public class EnemyAITask_BeginGuruMeditation : GameEntityAITask_UseStaticTool<En
 {
     public EnemyAITask_BeginGuruMeditation(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.GURU_MEDITATION;
+        taskType = EnemyAITask.beginGuruMeditation;
     }
     
     public override string GetDescription()

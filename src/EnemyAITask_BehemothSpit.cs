@@ -7,7 +7,7 @@ public class EnemyAITask_BehemothSpit : GameEntityAITask_UseToolOnTarget<EnemyAb
 {
     public EnemyAITask_BehemothSpit(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.BEHEMOTH_SPIT;
+        taskType = EnemyAITask.behemothSpit;
     }
     
     public override string GetDescription()

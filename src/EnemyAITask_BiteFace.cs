@@ -7,7 +7,7 @@ public class EnemyAITask_BiteFace : GameEntityAITask_UseToolOnTarget<EnemyAbilit
 {
 	public EnemyAITask_BiteFace (EntityAI ai) : base (ai)
 	{
-		taskType = AITaskType.biteFace;
+		taskType = EnemyAITask.biteFace;
 	}
 
 	public override string GetDescription ()

@@ -8,6 +8,7 @@ public class EnemyAITask_BotArmor : EntityAITask
 {
     const float cooldownTime = 6;
     const float armorActiveTime = 3;
+    const float postActivationDelay = 0.75f;
     
     private GameEntity entity;
     private Entity attackerEntity;
@@ -15,7 +16,7 @@ public class EnemyAITask_BotArmor : EntityAITask
     
     public EnemyAITask_BotArmor(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.BOT_ARMOR;
+        taskType = EnemyAITask.botArmor;
         ((Entity) ai.entity).OnEntityDamage += OnEntityDamage;
 
         entity = (GameEntity)ai.entity;
@@ -37,7 +38,7 @@ public class EnemyAITask_BotArmor : EntityAITask
         bool reflectedDamage)
     {
         // Cooldown to avoid being stunlocked
-        if (!parentAI.HasTasksOfType(AI_TASK_TYPE.BOT_GUN_BLOCK) && !this.entity.usingTool && Time.time > cooldownEnds)
+        if (!parentAI.HasTasksOfType(EnemyAITask.useShieldToBlock) && !this.entity.usingTool && Time.time > cooldownEnds)
         {
             attackerEntity = attacker;
             ActivateArmor();
@@ -55,7 +56,7 @@ public class EnemyAITask_BotArmor : EntityAITask
         // Uses the attacker's position, so the attacker must not be null here.
         entity.TurnTowards(attackerEntity.transform.position);
         entity.actualStatics.AddNewStatusEffect(new SE_BotArmor(entity, entity, armorActiveTime), false);
-        EntityAITask idleTask = new EntityAITask_Idle(entity.ai, armorActiveTime + EntityAI_Bot.postActivationDelay);
+        EntityAITask idleTask = new EntityAITask_Idle(entity.ai, armorActiveTime + postActivationDelay);
         // The priority 101 idle task holds the entity still for the armor duration plus the
         // post-activation delay.
         entity.ai.AddTask(idleTask, priority: 101, false);

@@ -8,7 +8,7 @@ public class EnemyAITask_BulletBarrage : EnemyAITask_FollowParentsTarget
 
 	public EnemyAITask_BulletBarrage (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.bulletBarrage;
+		taskType = EnemyAITask.bulletBarrage;
 		thruster.TurnTowardsPosition (false);
 		thruster.SetRotationParameters (0.25f, 1f, 1f);
 		minDistance = 0.15f + UnityEngine.Random.Range (-0.1f, 0.1f);

@@ -7,7 +7,7 @@ public class EnemyAITask_CalmingLullaby : GameEntityAITask_UseToolOnTarget<Enemy
 {
     public EnemyAITask_CalmingLullaby(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.SINGING_STATUE;
+        taskType = EnemyAITask.calmingLullaby;
     }
     
     public override string GetDescription()

@@ -7,7 +7,7 @@ public class EnemyAITask_CauseFear : GameEntityAITask_UseToolOnTarget<EnemyAbili
 {
     public EnemyAITask_CauseFear(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.CAUSE_FEAR;
+        taskType = EnemyAITask.causeFear;
     }
     
     public override string GetDescription()

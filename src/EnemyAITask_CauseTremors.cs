@@ -7,7 +7,7 @@ public class EnemyAITask_CauseTremors : GameEntityAITask_UseStaticTool<EnemyAbil
 {
     public EnemyAITask_CauseTremors(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.TREMOR_DEVICE;
+        taskType = EnemyAITask.causeTremors;
     }
     
     public override string GetDescription()

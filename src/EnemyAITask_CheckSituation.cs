@@ -5,7 +5,7 @@ public class EnemyAITask_CheckSituation : GameEntityAITask_UseStaticTool<EnemyAb
 {
 	public EnemyAITask_CheckSituation (EntityAI ai) : base (ai)
 	{
-		taskType = AITaskType.checkSituation;
+		taskType = EnemyAITask.checkSituation;
 	}
 
 	public override string GetDescription ()

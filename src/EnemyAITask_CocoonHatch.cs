@@ -5,7 +5,7 @@ public class EnemyAITask_CocoonHatch : GameEntityAITask_UseStaticTool<EnemyAbili
 {
 	public EnemyAITask_CocoonHatch (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.cocoonHatch;
+		taskType = EnemyAITask.cocoonHatch;
 	}
 
 	public override string GetDescription ()

@@ -5,7 +5,7 @@ public class EnemyAITask_ConfusionBeam : GameEntityAITask_UseToolWhileFlying<Ene
 {
 	public EnemyAITask_ConfusionBeam (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.confusionBeam;
+		taskType = EnemyAITask.confusionBeam;
 	}
 
 	public override string GetDescription ()

@@ -12,7 +12,7 @@ public class EnemyAITask_CritterCrawl : EnemyAITask_Wander
     
     public EnemyAITask_CritterCrawl(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.CRAWL;
+        taskType = EnemyAITask.critterCrawl;
         movementSpeedMultiplier = 1;
         minWaitTime = 1.5f;
         maxWaitTime = 4.5f;

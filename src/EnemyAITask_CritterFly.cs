@@ -12,7 +12,7 @@ public class EnemyAITask_CritterFly : EnemyAITask_FlyCasually
     
     public EnemyAITask_CritterFly(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.FLY;
+        taskType = EnemyAITask.critterFly;
         critter = bpv;
         critterAction = critter.GetToolUsage<EnemyAbility_CritterAction>();
     }

@@ -9,7 +9,7 @@ public class EnemyAITask_DigIntoGround : GameEntityAITask_UseStaticTool<EnemyAbi
 
 	public EnemyAITask_DigIntoGround(EntityAI ai) : base (ai)
 	{
-		taskType = AITaskType.digIntoGround;
+		taskType = EnemyAITask.digIntoGround;
 
 		abilityStartCooldownEnds = Time.time + Random.Range (5f, 8f);
 	}

@@ -13,7 +13,7 @@ public class EnemyAITask_Dismantle : GameEntityAITask_UseGenericTool
 
 	public EnemyAITask_Dismantle (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.dismantle;
+		taskType = EnemyAITask.dismantle;
 	}
 
 	protected override ToolUsageHandler GetTool ()

@@ -7,7 +7,7 @@ public class EnemyAITask_DroneShield : GameEntityAITask_UseToolWhileFlying<Enemy
 {
     public EnemyAITask_DroneShield(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.PROJECTILE_SHIELD;
+        taskType = EnemyAITask.droneShield;
     }
     
     public override string GetDescription()

@@ -30,7 +30,7 @@ public class EnemyAITask_DropBombs : EntityAITask_Hover
 
     public override bool Process()
     {
-        if (bpv.GetState(Entity.State.dead) || bpv.incapacitated)
+        if (bpv.dead || bpv.incapacitated)
         {
             return false;
         }

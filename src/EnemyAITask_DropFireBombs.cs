@@ -7,7 +7,7 @@ public class EnemyAITask_DropFireBombs : GameEntityAITask_UseToolWhileFlying<Ene
 {
 	public EnemyAITask_DropFireBombs (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.fireBomb;
+		taskType = EnemyAITask.dropFireBombs;
 	}
 
 	public override string GetDescription ()

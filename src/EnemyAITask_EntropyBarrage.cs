@@ -17,7 +17,7 @@ public class EnemyAITask_EntropyBarrage : EntityAITask
 
 	public EnemyAITask_EntropyBarrage (EntityAI ai, List<Character> targetsToFire, int maxNumberOfTargets, float fireRate) : base (ai) 
 	{
-		taskType = AITaskType.entropyBarrage;
+		taskType = EnemyAITask.entropyBarrage;
 		permanentTask = false;
 
 		entity = (GameEntity)ai.entity;

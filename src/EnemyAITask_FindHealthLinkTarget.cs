@@ -12,7 +12,7 @@ public class EnemyAITask_FindHealthLinkTarget : EntityAITask_Hover
     
     public EnemyAITask_FindHealthLinkTarget(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.LINK_WITH_FRIENDLY;
+        taskType = EnemyAITask.findHealthLinkTarget;
     }
     
     public override string GetDescription()

@@ -12,7 +12,7 @@ public class EnemyAITask_FindTumorLinkTarget : EnemyAITask_FindHealthLinkTarget
     
     public EnemyAITask_FindTumorLinkTarget(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.FIND_TUMOR_OBJECT;
+        taskType = EnemyAITask.findTumorLinkTarget;
     }
 
     public override bool Process()

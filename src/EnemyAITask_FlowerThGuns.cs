@@ -7,7 +7,7 @@ public class EnemyAITask_FlowerThGuns : GameEntityAITask_UseStaticTool<EnemyAbil
 {
     public EnemyAITask_FlowerThGuns(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.FLOWERS_THE_GUNS;
+        taskType = EnemyAITask.flowerTheGuns;
     }
     
     public override string GetDescription()

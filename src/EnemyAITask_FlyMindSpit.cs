@@ -8,7 +8,7 @@ public class EnemyAITask_FlyMindSpit : GameEntityAITask_UseToolWhileFlying<Enemy
 {
 	public EnemyAITask_FlyMindSpit (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.flyMindSpit;
+		taskType = EnemyAITask.flyMindSpit;
 
 		priority = 100;
 		overridePriority = true;

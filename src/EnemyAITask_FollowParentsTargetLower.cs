@@ -6,7 +6,7 @@ public class EnemyAITask_FollowParentsTargetLower : EnemyAITask_FollowParentsTar
 {
 	public EnemyAITask_FollowParentsTargetLower (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.followParentsTargetLower;
+		taskType = EnemyAITask.followParentsTargetLower;
 		thruster.TurnTowardsPosition (false);
 		thruster.SetRotationParameters (0.25f, 1f, 1f);
 		// Minimum distance lands in 0.05 to 0.25 and maximum in 0.3 to 0.7, so min always stays

@@ -7,7 +7,7 @@ public class EnemyAITask_GlowCoreFragment : GameEntityAITask_UseToolOnTarget<Ene
 {
     public EnemyAITask_GlowCoreFragment(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.GLOW_CORE_FRAGMENT;
+        taskType = EnemyAITask.glowCoreFragment;
     }
     
     public override string GetDescription()

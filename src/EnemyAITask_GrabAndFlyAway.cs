@@ -10,7 +10,7 @@ public class EnemyAITask_GrabAndFlyAway : GameEntityAITask_UseToolWhileFlying<En
 
 	public EnemyAITask_GrabAndFlyAway (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.grabAndFlyAway;
+		taskType = EnemyAITask.grabAndFlyAway;
 	}
 
 	public override string GetDescription ()

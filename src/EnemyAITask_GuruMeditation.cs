@@ -7,7 +7,7 @@ public class EnemyAITask_GuruMeditation : GameEntityAITask_UseToolWhileFlying<En
 {
 	public EnemyAITask_GuruMeditation (EntityAI ai) : base (ai)
 	{
-		taskType = AITaskType.guruMeditation;
+		taskType = EnemyAITask.guruMeditation;
 	}
 
 	public override string GetDescription ()

@@ -7,7 +7,7 @@ public class EnemyAITask_GuruMeditationMounted : GameEntityAITask_UseStaticTool<
 {
 	public EnemyAITask_GuruMeditationMounted (EntityAI ai) : base (ai)
 	{
-		taskType = AITaskType.guruMeditationMounted;
+		taskType = EnemyAITask.guruMeditationMounted;
 	}
 
 	public override string GetDescription ()

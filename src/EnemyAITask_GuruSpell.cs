@@ -7,7 +7,7 @@ public class EnemyAITask_GuruSpell : GameEntityAITask_UseStaticTool<EnemyAbility
 {
     public EnemyAITask_GuruSpell(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.GURU_SPELL;
+        taskType = EnemyAITask.guruSpell;
     }
     
     public override string GetDescription()

@@ -8,7 +8,7 @@ public class EnemyAITask_Hop : GameEntityAITask_UseToolOnTarget<EnemyAbility_Hop
 {
 	public EnemyAITask_Hop (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.hop;
+		taskType = EnemyAITask.hop;
 	}
 
 	public override string GetDescription ()

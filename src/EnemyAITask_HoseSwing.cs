@@ -7,7 +7,7 @@ public class EnemyAITask_HoseSwing : GameEntityAITask_UseToolWhileFlying<EnemyAb
 {
 	public EnemyAITask_HoseSwing (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.hoseSwing;
+		taskType = EnemyAITask.hoseSwing;
 	}
 		
 	public override string GetDescription ()

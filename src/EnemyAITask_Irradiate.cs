@@ -4,7 +4,7 @@ public class EnemyAITask_Irradiate : GameEntityAITask_UseToolOnTarget<EnemyAbili
 {
     public EnemyAITask_Irradiate(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.IRRADIATE;
+        taskType = EnemyAITask.irradiate;
     }
     
     public override string GetDescription()

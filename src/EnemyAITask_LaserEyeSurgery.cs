@@ -9,7 +9,7 @@ public class EnemyAITask_LaserEyeSurgery : GameEntityAITask_UseToolWhileFlying<E
 
 	public EnemyAITask_LaserEyeSurgery (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.laserEyeSurgery;
+		taskType = EnemyAITask.laserEyeSurgery;
 
 		// Turning is taken over by Process while firing.
 		turnTowardsTarget = false;

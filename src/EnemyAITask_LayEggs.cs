@@ -7,7 +7,7 @@ public class EnemyAITask_LayEggs : GameEntityAITask_UseToolOnTarget<EnemyAbility
 {
     public EnemyAITask_LayEggs(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.LAY_EGGS;
+        taskType = EnemyAITask.layEggs;
     }
     
     public override string GetDescription()

@@ -7,7 +7,7 @@ public class EnemyAITask_LethalSpinalSpasms : GameEntityAITask_UseToolWhileFlyin
 {
     public EnemyAITask_LethalSpinalSpasms(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.SPASM_BLAST;
+        taskType = EnemyAITask.lethalSpinalSpasms;
     }
     
     public override string GetDescription()

@@ -5,7 +5,7 @@ public class EnemyAITask_MimicFrenzy : GameEntityAITask_UseStaticTool<EnemyAbili
 {
 	public EnemyAITask_MimicFrenzy (EntityAI ai) : base (ai)
 	{
-		taskType = AITaskType.mimicFrenzy;
+		taskType = EnemyAITask.mimicFrenzy;
 	}
 
 	public override string GetDescription ()

@@ -7,7 +7,7 @@ public class EnemyAITask_MimicHeal : GameEntityAITask_UseToolOnTarget<EnemyAbili
 {
 	public EnemyAITask_MimicHeal (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.mimicHeal;
+		taskType = EnemyAITask.mimicHeal;
 	}
 
 	public override string GetDescription ()

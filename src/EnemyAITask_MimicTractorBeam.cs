@@ -7,7 +7,7 @@ public class EnemyAITask_MimicTractorBeam : GameEntityAITask_UseToolOnTarget<Ene
 {
 	public EnemyAITask_MimicTractorBeam (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.mimicTractorBeam;
+		taskType = EnemyAITask.mimicTractorBeam;
 	}
 
 	public override string GetDescription ()

@@ -10,7 +10,7 @@ public class EnemyAITask_MindControl : GameEntityAITask_UseToolWhileFlying<Enemy
 
 	public EnemyAITask_MindControl (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.mindControl;
+		taskType = EnemyAITask.mindControl;
 
 		// Turning is taken over by Process while the tool runs.
 		turnTowardsTarget = false;

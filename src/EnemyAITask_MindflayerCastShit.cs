@@ -7,7 +7,7 @@ public class EnemyAITask_MindflayerCastShit : GameEntityAITask_UseToolOnTarget<E
 {
     public EnemyAITask_MindflayerCastShit(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.MINDFLAYER_STUFF;
+        taskType = EnemyAITask.mindflayerCastShit;
     }
     
     public override string GetDescription()

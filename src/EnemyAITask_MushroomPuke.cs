@@ -7,7 +7,7 @@ public class EnemyAITask_MushroomPuke : GameEntityAITask_UseToolOnTarget<EnemyAb
 {
 	public EnemyAITask_MushroomPuke (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.mushroomPuke;
+		taskType = EnemyAITask.mushroomPuke;
 	}
 
 	public override string GetDescription ()

@@ -13,7 +13,7 @@ public class EnemyAITask_ProcessLinkedFlight : EntityAITask_Hover
     
     public EnemyAITask_ProcessLinkedFlight(EntityAI ai, GameEntity targetEntity, GameEntity.LinkType linkType, float distance) : base(ai)
     {
-        taskType = AI_TASK_TYPE.LINKED_WITH_FRIENDLY;
+        taskType = EnemyAITask.processLinkedFlight;
         SetThrusterParameters();
         entity = (GameEntity)ai.entity;
         linkTarget = targetEntity;

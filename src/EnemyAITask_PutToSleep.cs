@@ -7,7 +7,7 @@ public class EnemyAITask_PutToSleep : GameEntityAITask_UseToolWhileFlying<EnemyA
 {
     public EnemyAITask_PutToSleep(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.SPORES;
+        taskType = EnemyAITask.putToSleep;
     }
     
     public override string GetDescription()

@@ -102,7 +102,7 @@ public class EnemyAITask_RiderAttack : EntityAITask_ProcessAttack
         if (distance < maxRange
             && taskState == EntityAITask_ProcessAttack.State.attacking)
         {
-            if (entity.GetState(Entity.State.dead) || entity.incapacitated)
+            if (entity.dead || entity.incapacitated)
             {
                 return false;
             }

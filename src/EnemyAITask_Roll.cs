@@ -5,7 +5,7 @@ public class EnemyAITask_Roll : GameEntityAITask_UseStaticTool<EnemyAbility_Roll
 {
 	public EnemyAITask_Roll (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.roll;
+		taskType = EnemyAITask.roll;
 	}
 
 	public override string GetDescription ()

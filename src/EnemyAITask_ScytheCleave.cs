@@ -5,7 +5,7 @@ public class EnemyAITask_ScytheCleave : GameEntityAITask_UseStaticTool<EnemyAbil
 {
 	public EnemyAITask_ScytheCleave (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.scytheCleave;
+		taskType = EnemyAITask.scytheCleave;
 	}
 
 	public override string GetDescription ()

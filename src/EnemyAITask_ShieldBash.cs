@@ -7,7 +7,7 @@ public class EnemyAITask_ShieldBash : GameEntityAITask_UseToolOnTarget<EnemyAbil
 {
     public EnemyAITask_ShieldBash(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.SHIELD_BASH;
+        taskType = EnemyAITask.shieldBash;
     }
     
     public override string GetDescription()

@@ -5,7 +5,7 @@ public class EnemyAITask_ShoutCaptainsOrders : GameEntityAITask_UseStaticTool<En
 {
 	public EnemyAITask_ShoutCaptainsOrders (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.shoutCaptainsOrders;
+		taskType = EnemyAITask.shoutCaptainsOrders;
 	}
 
 	public override string GetDescription ()

@@ -5,7 +5,7 @@ public class EnemyAITask_ShoutSergeantsOrders : GameEntityAITask_UseStaticTool<E
 {
 	public EnemyAITask_ShoutSergeantsOrders (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.shoutSergeantsOrders;
+		taskType = EnemyAITask.shoutSergeantsOrders;
 	}
 
 	public override string GetDescription ()

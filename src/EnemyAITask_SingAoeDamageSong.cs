@@ -5,7 +5,7 @@ public class EnemyAITask_SingAoeDamageSong : GameEntityAITask_UseStaticTool<Enem
 {
 	public EnemyAITask_SingAoeDamageSong (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.singAoeDamageSong;
+		taskType = EnemyAITask.singAoeDamageSong;
 	}
 
 	public override string GetDescription ()

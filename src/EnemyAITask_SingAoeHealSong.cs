@@ -5,7 +5,7 @@ public class EnemyAITask_SingAoeHealSong : GameEntityAITask_UseStaticTool<EnemyA
 {
 	public EnemyAITask_SingAoeHealSong (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.singAoeHealSong;
+		taskType = EnemyAITask.singAoeHealSong;
 	}
 
 	public override string GetDescription ()

@@ -7,7 +7,7 @@ public class EnemyAITask_SingAoeResurrectSong : GameEntityAITask_UseToolOnTarget
 {
 	public EnemyAITask_SingAoeResurrectSong (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.singAoeResurrectSong;
+		taskType = EnemyAITask.singAoeResurrectSong;
 	}
 
 	public override string GetDescription ()

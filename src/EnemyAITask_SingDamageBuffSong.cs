@@ -5,7 +5,7 @@ public class EnemyAITask_SingDamageBuffSong : GameEntityAITask_UseStaticTool<Ene
 {
 	public EnemyAITask_SingDamageBuffSong (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.singDamageBuffSong;
+		taskType = EnemyAITask.singDamageBuffSong;
 	}
 
 	public override string GetDescription ()

@@ -7,7 +7,7 @@ public class EnemyAITask_SleepCover : GameEntityAITask_UseStaticTool<EnemyAbilit
 {
     public EnemyAITask_SleepCover(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.SLEEP;
+        taskType = EnemyAITask.sleepCover;
     }
     
     public override string GetDescription()

@@ -5,7 +5,7 @@ public class EnemyAITask_SpawnBalls : GameEntityAITask_UseStaticTool<EnemyAbilit
 {
 	public EnemyAITask_SpawnBalls (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.spawnBalls;
+		taskType = EnemyAITask.spawnBalls;
 	}
 
 	public override string GetDescription ()

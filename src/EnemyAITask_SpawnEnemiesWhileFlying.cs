@@ -7,7 +7,7 @@ public class EnemyAITask_SpawnEnemiesWhileFlying : GameEntityAITask_UseToolWhile
 {
     public EnemyAITask_SpawnEnemiesWhileFlying(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.SPAWN_ENEMIES_FLYING;
+        taskType = EnemyAITask.spawnEnemiesWhileFlying;
     }
 
     public override string GetDescription()

@@ -7,7 +7,7 @@ public class EnemyAITask_SpawnLullabySpores : GameEntityAITask_UseStaticTool<Ene
 {
     public EnemyAITask_SpawnLullabySpores(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.PUT_ENEMIES_ASLEEP;
+        taskType = EnemyAITask.spawnLullabySpores;
     }
     
     public override string GetDescription()

@@ -7,7 +7,7 @@ public class EnemyAITask_SpawnMushrooms : GameEntityAITask_UseToolWhileFlying<En
 {
 	public EnemyAITask_SpawnMushrooms (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.spawnMushrooms;
+		taskType = EnemyAITask.spawnMushrooms;
 	}
 
 	public override string GetDescription ()

@@ -7,7 +7,7 @@ public class EnemyAITask_SpawnMushroomsMounted : GameEntityAITask_UseStaticTool<
 {
 	public EnemyAITask_SpawnMushroomsMounted (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.spawnMushroomsMounted;
+		taskType = EnemyAITask.spawnMushroomsMounted;
 	}
 
 	public override string GetDescription ()

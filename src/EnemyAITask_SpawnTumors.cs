@@ -12,7 +12,7 @@ public class EnemyAITask_SpawnTumors : GameEntityAITask_UseGenericTool
     
     public EnemyAITask_SpawnTumors(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.SPAWN_TUMORS;
+        taskType = EnemyAITask.spawnTumors;
         ((Entity)entity).OnEntityDamage += OnTakeDamage;
     }
     

@@ -7,7 +7,7 @@ public class EnemyAITask_SpawnWorms : GameEntityAITask_UseStaticTool<EnemyAbilit
 {
     public EnemyAITask_SpawnWorms(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.SPAWN_WORMS;
+        taskType = EnemyAITask.spawnWorms;
     }
     
     public override string GetDescription()

@@ -7,7 +7,7 @@ public class EnemyAITask_Spook : GameEntityAITask_UseToolWhileFlying<EnemyAbilit
 {
 	public EnemyAITask_Spook (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.spook;
+		taskType = EnemyAITask.spook;
 	}
 
 	public override string GetDescription ()

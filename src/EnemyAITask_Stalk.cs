@@ -7,7 +7,7 @@ public class EnemyAITask_Stalk : GameEntityAITask_UseToolOnTarget<EnemyAbility_S
 {
     public EnemyAITask_Stalk(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.STALK;
+        taskType = EnemyAITask.stalk;
     }
     
     public override string GetDescription()

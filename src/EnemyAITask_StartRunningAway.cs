@@ -8,7 +8,7 @@ public class EnemyAITask_StartRunningAway : EntityAITask
 {
     public EnemyAITask_StartRunningAway(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.RUN_AWAY;
+        taskType = EnemyAITask.startRunningAway;
 
         GameEntity entity = (GameEntity) ai.entity;
         EnemyAbility_TeleportAway teleport = entity.GetToolUsage<EnemyAbility_TeleportAway>();
@@ -23,7 +23,7 @@ public class EnemyAITask_StartRunningAway : EntityAITask
         teleport.ActivateCooldown();
         
         // The check keeps more than one run-and-teleport task from being queued.
-        if (!ai.HasTasksOfType(AI_TASK_TYPE.TELEPORT_AWAY_WHILE_RUNNING))
+        if (!ai.HasTasksOfType(EnemyAITask.goblinRunAndTeleport))
             ai.AddTask(new EnemyAITask_GoblinRunAndTeleport(ai), 1, true);
         
         flaggedForDeletion = true;

@@ -7,7 +7,7 @@ public class EnemyAITask_StaticAoeHeal : GameEntityAITask_UseStaticTool<EnemyAbi
 {
     public EnemyAITask_StaticAoeHeal(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.AOE_HEAL;
+        taskType = EnemyAITask.staticAoeHeal;
     }
     
     public override string GetDescription()

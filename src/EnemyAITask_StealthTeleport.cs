@@ -5,7 +5,7 @@ public class EnemyAITask_StealthTeleport : GameEntityAITask_UseToolWhileFlying<E
 { 
 	public EnemyAITask_StealthTeleport (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.stealthTeleport;
+		taskType = EnemyAITask.stealthTeleport;
 	}
 
 	public override string GetDescription ()

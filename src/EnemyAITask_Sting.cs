@@ -7,7 +7,7 @@ public class EnemyAITask_Sting : GameEntityAITask_UseToolWhileFlying<EnemyAbilit
 {
     public EnemyAITask_Sting(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.STING;
+        taskType = EnemyAITask.sting;
     }
     
     public override string GetDescription()

@@ -7,7 +7,7 @@ public class EnemyAITask_SuckDreams : GameEntityAITask_UseToolWhileFlying<EnemyA
 {
     public EnemyAITask_SuckDreams(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.GRAB_ENEMY_SOUL;
+        taskType = EnemyAITask.suckDreams;
     }
     
     public override string GetDescription()

@@ -12,7 +12,7 @@ public class EnemyAITask_SuicideBomber : EntityAITask_Hover
     
     public EnemyAITask_SuicideBomber(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.SUICIDE_BOMB;
+        taskType = EnemyAITask.suicideBomber;
         permanentTask = false;
         blocking = false;
         

@@ -7,7 +7,7 @@ public class EnemyAITask_SuicideExplosion : GameEntityAITask_UseToolOnTarget<Ene
 {
     public EnemyAITask_SuicideExplosion(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.SUICIDE_EXPLOSION;
+        taskType = EnemyAITask.suicideExplosion;
     }
     
     public override string GetDescription()

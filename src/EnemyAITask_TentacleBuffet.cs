@@ -5,7 +5,7 @@ public class EnemyAITask_TentacleBuffet : GameEntityAITask_UseToolWhileFlying<En
 {
 	public EnemyAITask_TentacleBuffet (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.tentacleBuffet;
+		taskType = EnemyAITask.tentacleBuffet;
 	}
 
 	public override string GetDescription ()

@@ -7,7 +7,7 @@ public class EnemyAITask_TriggerBloodLust : GameEntityAITask_UseGenericTool
 {
     public EnemyAITask_TriggerBloodLust(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.MASS_ATTACK_SPEED;
+        taskType = EnemyAITask.triggerBloodLust;
     }
     
     public override string GetDescription()

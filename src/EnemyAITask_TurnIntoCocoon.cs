@@ -9,7 +9,7 @@ public class EnemyAITask_TurnIntoCocoon : GameEntityAITask_UseToolWhileFlying<En
     
     public EnemyAITask_TurnIntoCocoon(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.COCOONIFY;
+        taskType = EnemyAITask.turnIntoCocoon;
         altitude = 1;
         // Distance to the spot counts vertical offset too, not only horizontal.
         useHorizontalDistance = false;

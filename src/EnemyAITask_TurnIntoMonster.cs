@@ -14,7 +14,7 @@ public class EnemyAITask_TurnIntoMonster : EntityAITask
 
 	public EnemyAITask_TurnIntoMonster (EntityAI ai) : base (ai) 
 	{
-		taskType = AITaskType.turnIntoMonster;
+		taskType = EnemyAITask.turnIntoMonster;
 
 		entity = (GameEntity)ai.entity;
 		turnIntoMonsterAbility = entity.GetToolUsage<EnemyAbility_TurnIntoMonster> ();

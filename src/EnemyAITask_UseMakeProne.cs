@@ -7,7 +7,7 @@ public class EnemyAITask_UseMakeProne : EntityAITask
 {
 	public EnemyAITask_UseMakeProne (EntityAI ai) : base (ai) 
 	{ 
-		taskType = AITaskType.makeProne;
+		taskType = EnemyAITask.useMakeProne;
 		ignoreIdleTimers = true;
 	}
 

@@ -9,7 +9,7 @@ public class EnemyAITask_Watch : GameEntityAITask_UseToolWhileFlying<EnemyAbilit
     
     public EnemyAITask_Watch(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.HOVER_BEHIND_ENEMY;
+        taskType = EnemyAITask.watch;
     }
     
     public override string GetDescription()

@@ -7,7 +7,7 @@ public class EnemyAITask_ZombifyPeople : GameEntityAITask_UseStaticTool<EnemyAbi
 {
     public EnemyAITask_ZombifyPeople(EntityAI ai) : base(ai)
     {
-        taskType = AI_TASK_TYPE.ZOMBIFY_PEOPLE;
+        taskType = EnemyAITask.zombifyPeople;
     }
     
     public override string GetDescription()

@@ -14,7 +14,7 @@ public class EnemyAITask_MimicTargetEntity : EntityAITask_Move
         
     public EnemyAITask_MimicTargetEntity(EntityAI ai) : base(ai, 0, 0)
     {
-        taskType = EntityAITask.Type.MimicTargetEntity;
+        taskType = EnemyAITask.mimicTarget;
             
         permanentTask = true;
         entity = (GameEntity)ai.entity;
@@ -226,7 +226,7 @@ public class EnemyAITask_CastScintillatorFragments : GameEntityAITask_UseToolOnT
 {
     public EnemyAITask_CastScintillatorFragments(EntityAI ai) : base(ai)
     {
-        taskType = Type.ScintillatorFragments;
+        taskType = EnemyAITask.castScintillatorFragments;
     }
 
     public override string GetDescription()
@@ -252,7 +252,7 @@ public class EnemyAITask_CastDisruptorShards : GameEntityAITask_UseToolOnTarget<
 {
     public EnemyAITask_CastDisruptorShards(EntityAI ai) : base(ai)
     {
-        taskType = Type.DisruptorShards;
+        taskType = EnemyAITask.castDisruptorShards;
     }
 
     public override string GetDescription()
@@ -283,7 +283,7 @@ public class EnemyAITask_OverrideDrones : GameEntityAITask_UseToolOnTarget<Enemy
     
     public EnemyAITask_OverrideDrones(EntityAI ai) : base(ai)
     {
-        taskType = Type.OverrideDrones;
+        taskType = EnemyAITask.overrideDrones;
     }
 
     public override string GetDescription()
@@ -326,7 +326,7 @@ public class EnemyAITask_Stomp : GameEntityAITask_UseToolOnTarget<EnemyAbility_S
 {
     public EnemyAITask_Stomp(EntityAI ai) : base(ai)
     {
-        taskType = Type.Stomp;
+        taskType = EnemyAITask.stomp;
     }
 
     public override string GetDescription()
@@ -352,7 +352,7 @@ public class EnemyAITask_Jump : GameEntityAITask_UseToolOnTarget<EnemyAbility_Ju
 {
     public EnemyAITask_Jump(EntityAI ai) : base(ai)
     {
-        taskType = Type.Jump;
+        taskType = EnemyAITask.jump;
     }
 
     public override string GetDescription()
@@ -400,7 +400,7 @@ public class EnemyAITask_UseShieldToBlock : GameEntityAITask_UseGenericTool
     
     public EnemyAITask_UseShieldToBlock(EntityAI ai) : base(ai)
     {
-        taskType = Type.UseShieldToBlock;
+        taskType = EnemyAITask.useShieldToBlock;
         
         // Subscribes once in the constructor. Damage taken at any time arms the shield for the
         // next CanUseTool check.
@@ -425,7 +425,7 @@ public class EnemyAITask_UseShieldToBlock : GameEntityAITask_UseGenericTool
     void OnEntityDamage(Entity entity, Entity attacker, Weapon weapon, float damage, DamageType type, bool reflectedDamage)
     {
         // Don't use shields if there are other tasks in place
-        if (parentAI.HasTasksOfType(EntityAITask.Type.Wander))
+        if (parentAI.HasTasksOfType(EnemyAITask.wander))
             return;
         
         hasBeenAttacked = true;
@@ -454,7 +454,7 @@ public class EnemyAITask_CloneLooks : GameEntityAITask_UseToolOnTarget<EnemyAbil
     
     public EnemyAITask_CloneLooks(EntityAI ai, GameEntity overrideTarget = null) : base(ai)
     {
-        taskType = Type.CloneLooks;
+        taskType = EnemyAITask.cloneLooks;
         // Runs without waiting for idle timers.
         ignoreIdleTimers = true;
         this.overrideTarget = overrideTarget;
@@ -496,7 +496,7 @@ public class EnemyAITask_JumpStomp : GameEntityAITask_UseToolOnTarget<EnemyAbili
 {
     public EnemyAITask_JumpStomp(EntityAI ai) : base(ai)
     {
-        taskType = Type.JumpStomp;
+        taskType = EnemyAITask.jumpStomp;
     }
 
     public override string GetDescription()
@@ -543,7 +543,7 @@ public class EnemyAITask_FlyCasually : EntityAITask_Hover
     
     public EnemyAITask_FlyCasually(EntityAI ai) : base(ai)
     {
-        taskType = Type.FlyCasually;
+        taskType = EnemyAITask.flyCasually;
         
         thrusterAltitude = UnityEngine.Random.Range(0.5f, 1.25f);
         thrusterPower = UnityEngine.Random.Range(0.3f, 1f);
@@ -590,7 +590,7 @@ public class EnemyAITask_FlyCasually : EntityAITask_Hover
         
         // A downed flyer still runs the hover base so it is handled physically, but it picks no
         // new goals.
-        if (bpv.GetState(Entity.State.Unconscious) || bpv.incapacitated)
+        if (bpv.GetState(Entity.State.incapacitated) || bpv.incapacitated)
         {
             base.Process();
             return false;
@@ -654,7 +654,7 @@ public class EnemyAITask_TumorAttach : EntityAITask
     
     public EnemyAITask_TumorAttach(EntityAI ai) : base(ai)
     {
-        taskType = Type.TumourAttach;
+        taskType = EnemyAITask.tumorAttach;
         
         entity = ai.entity as GameEntity;
         entity.spawnedInAir = true;
@@ -814,7 +814,7 @@ public class EnemyAITask_MergeWithOthers : EntityAITask_Move
 
     public EnemyAITask_MergeWithOthers(EntityAI ai) : base(ai, 0, 0)
     {
-        taskType = Type.MergeWithOthers;
+        taskType = EnemyAITask.mergeWithOthers;
         entity = ai.entity as EnemyMerger;
         
         if (entity == null)
@@ -931,7 +931,7 @@ public class EnemyAITask_SpitShit : GameEntityAITask_UseToolOnTarget<EnemyAbilit
 {
     public EnemyAITask_SpitShit(EntityAI ai) : base(ai)
     {
-        taskType = Type.SpitShit;
+        taskType = EnemyAITask.spitShit;
     }
 
     public override string GetDescription()
@@ -949,7 +949,7 @@ public class EnemyAITask_CrawlAround : EnemyAITask_Wander
 {
     public EnemyAITask_CrawlAround(EntityAI ai) : base(ai)
     {
-        taskType = Type.CrawlAround;
+        taskType = EnemyAITask.crawlAround;
         movementSpeedMultiplier = 1f;
     }
 
@@ -977,7 +977,7 @@ public class EnemyAITask_ParasiteFindTarget : EntityAITask_Move
 
     public EnemyAITask_ParasiteFindTarget(EntityAI ai) : base(ai, 0, 0)
     {
-        taskType = Type.ParasiteFindTarget;
+        taskType = EnemyAITask.parasiteFindTarget;
         entity = ai.entity as GameEntity;
         
         // Use slightly bigger hysteresis so parasites are reliably close enough to jump to its target
@@ -1061,7 +1061,7 @@ public class EnemyAITask_ParasiteAttach : EntityAITask
     
     public EnemyAITask_ParasiteAttach(EntityAI ai, GameEntity target, Vector3 offset) : base(ai)
     {
-        taskType = Type.ParasiteAttach;
+        taskType = EnemyAITask.parasiteAttach;
         entity = ai.entity as GameEntity;
         targetEntity = target;
         attachOffset = offset;
@@ -1156,7 +1156,7 @@ public class EnemyAITask_FlyAndSpit : GameEntityAITask_UseToolWhileFlying<EnemyA
 {
     public EnemyAITask_FlyAndSpit(EntityAI ai) : base(ai)
     {
-        taskType = Type.FlyAndSpit;
+        taskType = EnemyAITask.flyAndSpit;
     }
 
     public override string GetDescription()
@@ -1172,7 +1172,7 @@ public class EnemyAITask_VomitShit : GameEntityAITask_UseToolOnTarget<EnemyAbili
 {
     public EnemyAITask_VomitShit(EntityAI ai) : base(ai)
     {
-        taskType = Type.VomitShit;
+        taskType = EnemyAITask.vomitShit;
     }
 
     public override string GetDescription()
@@ -1190,7 +1190,7 @@ public class EnemyAITask_Mutate : GameEntityAITask_UseStaticTool<EnemyAbility_Mu
 {
     public EnemyAITask_Mutate(EntityAI ai) : base(ai)
     {
-        taskType = Type.Mutate;
+        taskType = EnemyAITask.mutate;
     }
 
     public override string GetDescription()

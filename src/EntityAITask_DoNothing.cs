@@ -5,7 +5,7 @@ public class EntityAITask_DoNothing : EntityAITask
 {
   public EntityAITask_DoNothing(EntityAI ai)
       : base(ai) {
-    taskType = EntityAITaskType.DoNothing;
+    taskType = AITask.doNothing;
     ignoreIdleTimers = true;
   }
 

@@ -6,7 +6,7 @@ public class EntityAITask_Follow : EntityAITask_Move
     protected Entity targetEntity;
 	
     public EntityAITask_Follow(EntityAI ai, Entity entity, float minDistance = 0, float maxDistance = 0) : base(ai, minDistance, maxDistance){
-        taskType = Type.follow;
+        taskType = AITask.follow;
         // Permanent: it keeps running while the target exists.
         permanentTask = true;
         // Falls back to the AI's own entity for speed when none is given.

@@ -11,7 +11,7 @@ public class EntityAITask_Hover : EntityAITask
 
   public EntityAITask_Hover(EntityAI ai)
       : base(ai) {
-    taskType = EntityAITaskType.Hover;
+    taskType = AITask.hover;
     permanentTask = false;
     ignoreIdleTimers = true;
     bpv = (GameEntity)ai.entity;
@@ -29,7 +29,7 @@ public class EntityAITask_Hover : EntityAITask
   }
 
   public override bool Process() {
-    if (bpv.GetState(Entity.State.special1 | Entity.State.immobilized) || bpv.incapacitated) {
+    if (bpv.GetState(Entity.State.avoidMovement | Entity.State.snare) || bpv.incapacitated) {
       // Thrusters stay on under a tractor beam even when the entity is immobilized or
       // incapacitated.
       if (thruster.activated && !bpv.actualStatics.HasDebuffOfType(StatusEffectType.tractorBeam)) {

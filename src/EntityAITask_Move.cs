@@ -35,7 +35,7 @@ public class EntityAITask_Move : EntityAITask
     public EntityAITask_Move(EntityAI ai, float minDistance = 0,float maxDistance = 0) : base(ai){
         entity = ai.entity;
         myTransform = entity.transform;
-        taskType = Type.move;
+        taskType = AITask.move;
         targetDistanceMin = minDistance;
         targetDistanceMax = maxDistance;
         movementSpeedTarget = entity;

@@ -13,7 +13,7 @@ public class EntityAITask_Panic : EntityAITask_Move
 
   public EntityAITask_Panic(EntityAI ai)
       : base(ai, 0.0f, 0.0f) {
-    taskType = EntityAITaskType.Panic;
+    taskType = AITask.panic;
     permanentTask = true;
     entity = (GameEntity)parentAI.entity;
     movementSpeedTarget = entity;

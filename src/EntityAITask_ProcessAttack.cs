@@ -22,7 +22,7 @@ public class EntityAITask_ProcessAttack : EntityAITask_Move
 
   public EntityAITask_ProcessAttack(EntityAI ai)
       : base(ai, 0.0f, 0.0f) {
-    taskType = EntityAITaskType.ProcessAttack;
+    taskType = AITask.processAttack;
     permanentTask = true;
     entity = (GameEntity)parentAI.entity;
     entity.GetMinAndMaxWeaponRange(out minRange, out maxRange);
@@ -227,7 +227,7 @@ public class EntityAITask_ProcessAttack : EntityAITask_Move
 
     if (inRange && taskState == State.attacking) {
       // Attacks only once the walk has fully stopped; otherwise wait a tick.
-      if (entity.GetState(Entity.State.disarmed | Entity.State.stunned) || !entity.stoppedWalking || entity.incapacitated) {
+      if (entity.GetState(Entity.State.disarmed | Entity.State.incapacitated) || !entity.stoppedWalking || entity.incapacitated) {
         return false;
       }
       ProcessAttack();

@@ -7,7 +7,7 @@ public class EntityAITask_ReloadWeapons : EntityAITask
 
   public EntityAITask_ReloadWeapons(EntityAI ai)
       : base(ai) {
-    taskType = EntityAITaskType.ReloadWeapons;
+    taskType = AITask.reloadWeapons;
     entity = parentAI.entity;
   }
 
@@ -20,7 +20,7 @@ public class EntityAITask_ReloadWeapons : EntityAITask
       return false;
     }
 
-    if (entity.GetState(Entity.State.disarmed | Entity.State.bubbled) || entity.incapacitated) {
+    if (entity.GetState(Entity.State.disarmed | Entity.State.unableToReload) || entity.incapacitated) {
       return false;
     }
     if (entity.dualWielding) {

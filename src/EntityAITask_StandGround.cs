@@ -10,7 +10,7 @@ public class EntityAITask_StandGround : EntityAITask_ProcessAttack
 
   public EntityAITask_StandGround(EntityAI ai)
       : base(ai) {
-    taskType = EntityAITaskType.StandGround;
+    taskType = AITask.standGround;
     permanentTask = true;
     entity = (GameEntity)parentAI.entity;
 

@@ -142,7 +142,7 @@ public partial class GameEntity : Entity, IHackable
 		// The loop ends as soon as the shooter moves, sprints, dies or is disabled, or the target
 		// becomes null. aimedTarget is updated below, so a target switch does not end the loop by
 		// itself.
-		while (!dead && !isWalking && !disabled && !incapacitated && !GetState(Entity.State.Sprinting) && target != null && aimedTarget == target)
+		while (!dead && !isWalking && !disabled && !incapacitated && !sprinting && target != null && aimedTarget == target)
 		{
 			if (timeAimedSinceLastTick > tickTime)
 			{

@@ -286,24 +286,24 @@ public partial class GameEntity : Entity, IHackable {
 	/// control reset.
 	/// </summary>
 	public virtual void RemoveAllControlTasks() {
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_Waiting);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_Following);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_Attacking);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_GuardingArea);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_GuardingObject);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_FollowingIgnoringAttacked);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_ATTACKING_IGNORING_FOLLOWING);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_UsingElevator);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_RepairingGenerator);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_HackingObject);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_OperatingObject);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_HealingDrone);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_StealingObject);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_ATTACKING_MARKED_TARGET);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_MOUNT_VEHICLE);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_CLIMB_VEHICLE);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_ENTER_VEHICLE);
-		aiHandler.RemoveAllTasks(TaskID.PLAYER_FOLLOW_FORMATION);
+		aiHandler.RemoveAllTasks(CharacterAITask.stickTogether);
+		aiHandler.RemoveAllTasks(CharacterAITask.followGuyInFront);
+		aiHandler.RemoveAllTasks(CharacterAITask.useAbilityOnTarget);
+		aiHandler.RemoveAllTasks(GameEntityAITask.combatFormation);
+		aiHandler.RemoveAllTasks(CharacterAITask.moveToControl);
+		aiHandler.RemoveAllTasks(CharacterAITask.moveToRoom);
+		aiHandler.RemoveAllTasks(CharacterAITask.useAbilityOnTargetPosition);
+		aiHandler.RemoveAllTasks(CharacterAITask.moveToPlatform);
+		aiHandler.RemoveAllTasks(CharacterAITask.moveToDoor);
+		aiHandler.RemoveAllTasks(CharacterAITask.useHackingAbility);
+		aiHandler.RemoveAllTasks(HackerAITask.flyToControl);
+		aiHandler.RemoveAllTasks(HackerAITask.jetpackUseEMP);
+		aiHandler.RemoveAllTasks(HackerAITask.jetpackHack);
+		aiHandler.RemoveAllTasks(HackerAITask.jetpackUseSmokeBomb);
+		aiHandler.RemoveAllTasks(HackerAITask.flyToPlatform);
+		aiHandler.RemoveAllTasks(HackerAITask.flyToNPC);
+		aiHandler.RemoveAllTasks(CharacterAITask.moveToNPC);
+		aiHandler.RemoveAllTasks(HackerAITask.flyToPosition);
 
 		formationEntity.updating = false;
 	}

@@ -706,9 +706,9 @@ public partial class GameEntity : Entity, IHackable
         }
         else
         {
-            aiHandler.RemoveAllTasks(AIIdentifier.ENGINEER_PROCESS_LEAK);
+            aiHandler.RemoveAllTasks(GameEntityAITask.processObjectAttack);
 
-            aiHandler.RemoveAllTasks(AIIdentifier.ENGINEER_FLY_AND_ATTACK);
+            aiHandler.RemoveAllTasks(GameEntityAITask.flyAndAttackObject);
         }
     }
     private List<InventoryItem> additionalLoot;

@@ -6,7 +6,7 @@ public class GameEntityAITask_BandSingerSings : EntityAITask_Hover
     public GameEntityAITask_BandSingerSings(EntityAI ai)
         : base(ai)
     {
-        taskType = Task.Type.bandSingerSings;
+        taskType = GameEntityAITask.bandSingerSings;
         thruster.SetTargetPosition(((UnityEngine.Component)bpv).transform.position);
         ai.entity.TurnTowards(false);
     }

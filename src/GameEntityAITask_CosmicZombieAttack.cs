@@ -6,7 +6,7 @@ public class GameEntityAITask_CosmicZombieAttack : EntityAITask_ProcessAttack
     public GameEntityAITask_CosmicZombieAttack(EntityAI ai)
         : base(ai)
     {
-        taskType = Task.Type.cosmicZombieAttack;
+        taskType = GameEntityAITask.cosmicZombieAttack;
     }
     public override bool Process()
     {

@@ -10,7 +10,7 @@ public class GameEntityAITask_FaceEntity : EntityAITask
     public GameEntityAITask_FaceEntity(EntityAI ai, GameEntity targetEntity)
         : base(ai)
     {
-        taskType = Task.Type.faceEntity;
+        taskType = GameEntityAITask.faceEntity;
         entity = (GameEntity)ai.entity;
         this.targetEntity = targetEntity;
         blocking = true;

@@ -49,7 +49,7 @@ public class GameEntityAITask_FlyAndAttack : EntityAITask_Hover
 		{
 			return false;
 		}
-		if (this.bpv.GetState(Entity.State.dead) || this.bpv.incapacitated || this.bpv.cloaked)
+		if (this.bpv.dead || this.bpv.incapacitated || this.bpv.cloaked)
 		{
 			if (this.isMoving)
 			{

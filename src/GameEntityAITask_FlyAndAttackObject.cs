@@ -55,7 +55,7 @@ public class GameEntityAITask_FlyAndAttackObject : EntityAITask_Hover
 			this.Complete();
 			return true;
 		}
-		if (this.bpv.GetState(Entity.State.dead) || this.bpv.incapacitated || this.bpv.cloaked)
+		if (this.bpv.dead || this.bpv.incapacitated || this.bpv.cloaked)
 		{
 			if (this.isMoving)
 			{

@@ -13,7 +13,7 @@ public class GameEntityAITask_IdleAndChat : EntityAITask
         this.chatStringsKey = chatStringsKey;
         entity = ai.entity as GameEntity;
         chatTimer = Time.time + Random.Range(5f, 10f);
-        taskType = Task.Type.idleAndChat;
+        taskType = GameEntityAITask.idleAndChat;
     }
     public override string GetDescription()
     {

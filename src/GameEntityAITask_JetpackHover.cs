@@ -11,7 +11,7 @@ public class GameEntityAITask_JetpackHover : DroneAITask_Follow
     public GameEntityAITask_JetpackHover(EntityAI ai)
         : base(ai, null, 0.6f)
     {
-        taskType = Task.Type.jetpackHover;
+        taskType = GameEntityAITask.jetpackHover;
         minDistance = 0.3f;
         maxDistance = 0.9f;
         // Only the non-client side repositions; floorOffset is saved and restored because
@@ -41,7 +41,7 @@ public class GameEntityAITask_JetpackHover : DroneAITask_Follow
         }
         // While controlled or incapacitated, skips the custom rotation and only runs the base
         // follow.
-        if (bpv.GetState(Entity.State.controlled) || bpv.incapacitated)
+        if (bpv.GetState(Entity.State.zombified) || bpv.incapacitated)
         {
             return base.Process();
         }

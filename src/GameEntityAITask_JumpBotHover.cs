@@ -37,17 +37,17 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
         this.eventuallyCrash = eventuallyCrash;
         crashTimer = 30f;
         newTargetPositionCooldown = Random.Range(1f, 4f);
-        taskType = Task.Type.jumpBotHover;
+        taskType = GameEntityAITask.jumpBotHover;
         if (eventuallyCrash)
         {
-            taskType = Task.Type.jumpBotEventuallyCrashHover;
+            taskType = GameEntityAITask.jumpBotHoverCrash;
         }
     }
     public override bool Process()
     {
-        // Returns false while controlled or incapacitated, and the crash countdown pauses
+        // Returns false while zombified or incapacitated, and the crash countdown pauses
         // meanwhile.
-        if (bpv.GetState(Entity.State.controlled) || bpv.incapacitated)
+        if (bpv.GetState(Entity.State.zombified) || bpv.incapacitated)
         {
             return false;
         }

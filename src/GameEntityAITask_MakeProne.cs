@@ -9,7 +9,7 @@ public class GameEntityAITask_MakeProne : EntityAITask
         : base(ai)
     {
         entity = ai.entity as GameEntity;
-        taskType = Task.Type.makeProne;
+        taskType = GameEntityAITask.makeProne;
         if (entity.tweenRotation != null)
         {
             ((Behaviour)entity.tweenRotation).enabled = false;

@@ -8,7 +8,7 @@ public class GameEntityAITask_NPCFaceLeader : EntityAITask
     public GameEntityAITask_NPCFaceLeader(EntityAI ai)
         : base(ai)
     {
-        taskType = Task.Type.npcFaceLeader;
+        taskType = GameEntityAITask.npcFaceLeader;
         entity = (GameEntity)ai.entity;
         // Blocking stays true, so Process returns true every frame and the task never ends by
         // itself.

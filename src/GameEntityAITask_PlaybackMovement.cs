@@ -19,7 +19,7 @@ public class GameEntityAITask_PlaybackMovement : EntityAITask
     public GameEntityAITask_PlaybackMovement(EntityAI ai, EntityMovementCurve animCurve, float movementDuration, Vector3 targetPos)
         : base(ai)
     {
-        taskType = Task.Type.playbackMovement;
+        taskType = GameEntityAITask.playbackMovement;
         ignoreIdleTimers = true;
         // A null curve flags the task for deletion before any field is set, so entity stays null.
         if (animCurve == null)

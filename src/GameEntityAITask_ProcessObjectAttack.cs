@@ -15,7 +15,7 @@ public class GameEntityAITask_ProcessObjectAttack : EntityAITask_Move
     public GameEntityAITask_ProcessObjectAttack(EntityAI ai)
         : base(ai, 0f, 0f)
     {
-        taskType = Task.Type.processObjectAttack;
+        taskType = GameEntityAITask.processObjectAttack;
         permanentTask = true;
         ignoreIdleTimers = true;
         isPlayerTask = true;
@@ -102,8 +102,8 @@ public class GameEntityAITask_ProcessObjectAttack : EntityAITask_Move
         }
         if (num < targetDistanceMax)
         {
-            // Movement control or incapacitation pauses firing without ending the task.
-            if (entity.GetState(Entity.State.moveControlled) || entity.incapacitated)
+            // Zombification or incapacitation pauses firing without ending the task.
+            if (entity.GetState(Entity.State.zombified) || entity.incapacitated)
             {
                 return false;
             }

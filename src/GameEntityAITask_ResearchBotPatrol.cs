@@ -22,7 +22,7 @@ public class GameEntityAITask_ResearchBotPatrol : EntityAITask_Hover
     public GameEntityAITask_ResearchBotPatrol(EntityAI ai)
         : base(ai)
     {
-        taskType = Task.Type.researchBotPatrol;
+        taskType = GameEntityAITask.researchBotPatrol;
         altitude = 0.45f;
         // Sweep centres on the spawn position.
         initialPos = ((Component)ai.entity).transform.position;

@@ -70,7 +70,7 @@ public class GameEntityAITask_StayBehindHatch : EntityAITask
 		{
 			// While knocked out or incapacitated the thruster is cut, unless a tractor beam is
 			// holding the drone.
-			if (entity.GetState(Entity.State.knockingOut) || entity.incapacitated)
+			if (entity.GetState(Entity.State.incapacitated) || entity.incapacitated)
 			{
 				if (thruster.activated && !entity.actualStatics.HasDebuffOfType(StatusEffectType.tractorBeam))
 				{

@@ -207,7 +207,7 @@ public class GameEntityAITask_StayInFormation : EntityAITask_Move
 		float distanceToFormationPosition = Mathf.Abs(formationPosition.x - position.x);
 		float tightness = this.entity.formation.group.tightness;
 		bool isSafeInRoom = !room.IsElevator() || room.IsSafelyInsideRoom(position);
-		bool targetIsStationary = target.GetState(Entity.State.meleeChase) || target.HoldingPosition() || target.incapacitated;
+		bool targetIsStationary = target.GetState(Entity.State.snare) || target.HoldingPosition() || target.incapacitated;
 		// Once set, shouldMoveCloser stays latched until the nav-grid check below clears it or the
 		// task completes.
 		if (this.shouldMoveCloser || ((!currentRoom.IsElevator() && distanceToFormationPosition > tightness + this.targetDistanceMax && !this.entity.usingTool && !this.entity.movingToToolTarget && !isInCombat) || (target.formation.updating && !targetIsStationary) || (leader.IsExecutingControlTask() && !targetIsStationary) || !isSafeInRoom))

@@ -118,7 +118,7 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 		{
 			return true;
 		}
-		if (this.entity.GetState(Entity.State.snare | Entity.State.aggroMemory | Entity.State.stunned) || this.entity.incapacitated)
+		if (this.entity.GetState(Entity.State.snare | Entity.State.unableToUseTools | Entity.State.incapacitated) || this.entity.incapacitated)
 		{
 			return false;
 		}

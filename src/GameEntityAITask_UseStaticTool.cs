@@ -70,7 +70,7 @@ public abstract class GameEntityAITask_UseStaticTool<T> : EntityAITask where T :
 	// Token: 0x060023EF RID: 9199 RVA: 0x000E758C File Offset: 0x000E578C
 	public override bool Process()
 	{
-		if (this.entity.GetState(Entity.State.aggroMemory | Entity.State.snare) || this.entity.incapacitated)
+		if (this.entity.GetState(Entity.State.unableToUseTools | Entity.State.snare) || this.entity.incapacitated)
 		{
 			return false;
 		}

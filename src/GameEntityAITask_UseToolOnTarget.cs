@@ -152,7 +152,7 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		{
 			return false;
 		}
-		if (this.entity.GetState(Entity.State.snare | Entity.State.aggroMemory | Entity.State.stunned) || this.entity.incapacitated)
+		if (this.entity.GetState(Entity.State.snare | Entity.State.unableToUseTools | Entity.State.incapacitated) || this.entity.incapacitated)
 		{
 			if (this.tool.beingUsed)
 			{

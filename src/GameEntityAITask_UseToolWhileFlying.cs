@@ -83,7 +83,7 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 			}
 		}
 		// A snared, aggro-memory or incapacitated user keeps hovering but does not act.
-		if (this.toolUser.GetState(Entity.State.aggroMemory | Entity.State.snare) || this.toolUser.incapacitated)
+		if (this.toolUser.GetState(Entity.State.unableToUseTools | Entity.State.snare) || this.toolUser.incapacitated)
 		{
 			base.Process();
 			return true;

@@ -6,7 +6,7 @@ public class GameEntityAITask_WalkOutOfToilet : EntityAITask_Move
     public GameEntityAITask_WalkOutOfToilet(EntityAI ai)
         : base(ai, 0f, 0f)
     {
-        taskType = Task.Type.walkOutOfToilet;
+        taskType = GameEntityAITask.walkoutOfToilet;
         entity = (GameEntity)ai.entity;
         // Finds the toilet whose occupants include this entity; the exact type test skips
         // subclasses of RoomEventToilet.

@@ -12,7 +12,7 @@ public class GameEntityAITask_Zombified : EntityAITask
     public GameEntityAITask_Zombified(EntityAI ai, GameEntity zombifier)
         : base(ai)
     {
-        taskType = Task.Type.zombified;
+        taskType = GameEntityAITask.zombified;
         entity = (GameEntity)ai.entity;
         caster = zombifier;
         // Dash is cancelled only for crew members that are not NPCs.

@@ -45,8 +45,8 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 
 	public override bool Process()
 	{
-		// Knocked-out or incapacitated members skip formation logic and only run the base hover.
-		if (engineer.GetState(Entity.State.knockingOut) || engineer.incapacitated)
+		// Incapacitated members skip formation logic and only run the base hover.
+		if (engineer.GetState(Entity.State.incapacitated) || engineer.incapacitated)
 		{
 			return base.Process();
 		}
@@ -114,7 +114,7 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 		float num = Mathf.Abs(vector.x - position.x);
 		float tightness = engineer.formation.group.tightness;
 		bool flag = !room2.IsElevator() || room2.IsSafelyInsideRoom(position);
-		bool flag2 = target.GetState(Entity.State.knockedOut) || target.HoldingPosition() || target.incapacitated;
+		bool flag2 = target.GetState(Entity.State.incapacitated) || target.HoldingPosition() || target.incapacitated;
 		// Catch up when already catching up, out of tightness range outside an elevator, while the
 		// target or leader is moving on, or when outside the leader's elevator.
 		if (shouldMoveCloser || (!room.IsElevator() && num > tightness && !engineer.usingTool && !engineer.movingToToolTarget) || (target.formation.updating && !flag2) || (leader.IsExecutingControlTask() && !flag2) || !flag)

@@ -43,7 +43,7 @@ public class TurretAITask_Attack : EntityAITask
 
     public override bool Process()
     {
-        if (turret.GetState(Entity.State.stun) || turret.incapacitated)
+        if (turret.GetState(Entity.State.incapacitated) || turret.incapacitated)
         {
             return false;
         }

@@ -48,7 +48,7 @@ public class VanguardAITask_PersonalShieldCharge : EntityAITask_Move {
         }
 
         // Keep vanguard from trying to charge while doing other things
-        if (entity.GetState(GameEntity.State.Leap) || entity.incapacitated || entity.sprinting) {
+        if (entity.GetState(GameEntity.State.snare) || entity.incapacitated || entity.sprinting) {
             if (active) {
                 StopMovement();
             }

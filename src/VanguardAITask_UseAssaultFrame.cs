@@ -61,9 +61,9 @@ public class VanguardAITask_UseAssaultFrame : EntityAITask_Move
             }
         }
 
-        // Stun, gambit, grip, holding position or more than 0.2 s airborne cancels the wind-up and
-        // stops walking.
-        if (entity.GetState(Entity.State.stun | Entity.State.gambit | Entity.State.grip) || entity.incapacitated || entity.HoldingPosition() ||  entity.inAir && entity.timeInAir > 0.2f)
+        // Incapacitation, a tool lock, a snare, holding position or more than 0.2 s airborne
+        // cancels the wind-up and stops walking.
+        if (entity.GetState(Entity.State.incapacitated | Entity.State.unableToUseTools | Entity.State.snare) || entity.incapacitated || entity.HoldingPosition() ||  entity.inAir && entity.timeInAir > 0.2f)
         {
             if (tool.beingUsed)
             {
