@@ -409,7 +409,7 @@ public class Character : GameEntity
     /// </summary>
     protected virtual void DropGear()
     {
-        if (MonoSingletonMultiScene<GameManager>.instance.difficulty == GameDifficulty.normal)
+        if (MonoSingletonMultiScene<GameManager>.instance.difficulty == Difficulty.normal)
         {
             return;
         }
@@ -498,7 +498,7 @@ public class Character : GameEntity
     /// </summary>
     public override void Kill(Entity killer)
     {
-        if (MonoSingletonMultiScene<GameManager>.instance.difficulty != GameDifficulty.normal)
+        if (MonoSingletonMultiScene<GameManager>.instance.difficulty != Difficulty.normal)
         {
             base.Kill(killer);
             return;
@@ -577,7 +577,7 @@ public class Character : GameEntity
         // Falls through to the base handling (outright death) for NPCs, non-normal difficulty,
         // incapacitation turned off in the tutorial, or a second down within 5 s of being revived.
         // Synced copies skip both paths and rely on the host.
-        if (isNPC || MonoSingletonMultiScene<GameManager>.instance.difficulty != GameDifficulty.normal || !TutorialManager.instance.incapacitationEnabled || (!isSynced && Time.time - secondWindHappened < MinTimeBetweenDownedStates))
+        if (isNPC || MonoSingletonMultiScene<GameManager>.instance.difficulty != Difficulty.normal || !TutorialManager.instance.incapacitationEnabled || (!isSynced && Time.time - secondWindHappened < MinTimeBetweenDownedStates))
         {
             if (!isSynced)
             {
@@ -1567,7 +1567,7 @@ public class Character : GameEntity
 
     public bool IsCombatResurrectPossible()
     {
-        if (MonoSingletonMultiScene<GameManager>.instance.difficulty != GameDifficulty.normal)
+        if (MonoSingletonMultiScene<GameManager>.instance.difficulty != Difficulty.normal)
         {
             return false;
         }

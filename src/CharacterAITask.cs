@@ -24,4 +24,5 @@ public class CharacterAITask : GameEntityAITask
     public const int doInterestingStuff = 112;
     public const int moveToPlatform = 113;
     public const int moveFromPlatform = 114;
+    public const int wallAnchor = 115;
 }

@@ -54,15 +54,15 @@ public class CharacterAITask_MoveFromPlatform : EntityAITask
 		// Descending, so reaching or passing below the target y ends the step.
 		if (Vector2.Distance(position, targetPosition) < 0.025f || position.y <= targetPosition.y)
 		{
-			character.ToggleWalkState(state: false, character.walkingLeft);
+			character.ToggleWalkState(walking: false, character.walkingLeft);
 			Complete();
 			position.y = targetPosition.y;
 			character.transform.position = position;
-			character.floorOffset = position.y - character.currentRoom.FloorHeight(position.x, position.y);
+			character.floorOffset = position.y - character.currentRoom.FloorHeight(position.x, position.y, character.onPlatform);
 		}
 		else
 		{
-			character.ToggleWalkState(state: true, character.walkingLeft);
+			character.ToggleWalkState(walking: true, character.walkingLeft);
 			// The 0.075 factor slows the step-down compared with normal walking speed.
 			float num = Time.deltaTime * character.GetMovementSpeed() * 0.075f;
 			Vector2 vector = targetPosition - position;
@@ -83,7 +83,7 @@ public class CharacterAITask_MoveFromPlatform : EntityAITask
 					if (character.hasJetpack)
 					{
 						character.floorOffset = character.currentRoom.CalculateRandomFloorOffset(vector2);
-						character.ToggleWalkState(state: false, character.walkingLeft);
+						character.ToggleWalkState(walking: false, character.walkingLeft);
 						Complete();
 					}
 				}
@@ -99,8 +99,8 @@ public class CharacterAITask_MoveFromPlatform : EntityAITask
 			((ElevatorShaft)character.currentRoom).elevatorPlatform.RemoveEntityFromPlatform(character);
 			if (character.hasJetpack)
 			{
-				character.thruster.TogglePower(activate: true);
-				character.ToggleWalkState(state: false, character.walkingLeft);
+				character.thruster.TogglePower(enabled: true);
+				character.ToggleWalkState(walking: false, character.walkingLeft);
 			}
 		}
 		return null;

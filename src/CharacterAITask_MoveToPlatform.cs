@@ -74,7 +74,7 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 				platformPosition.x = UnityEngine.Random.Range(platformBoundaries.x, platformBoundaries.x + platformBoundaries.width);
 				platformPosition.y = UnityEngine.Random.Range(platformBoundaries.y, platformBoundaries.y + platformBoundaries.height);
 			}
-			character.targetFloorOffset = elevator.CalculateFloorOffset(platformPosition.x, platformPosition.y);
+			character.targetFloorOffset = elevator.CalculateFloorOffset(platformPosition.x, platformPosition.y, true);
 			floorOffset = character.targetFloorOffset;
 			SetTargetPosition(platformPosition);
 			// Under lossOfDirection the platform move is replaced by a walk to the mirrored
@@ -82,7 +82,7 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 			if (character.actualStatics.HasDebuffOfType(StatusEffectType.lossOfDirection))
 			{
 				character.RemoveAllControlTasks();
-				character.ai.AddTask(new CharacterAITask_MoveToPosition(ai, Utils.GetMirroredPositionFromEntity(character, position), strafe: false, 0f, 0f));
+				character.ai.AddTask(new CharacterAITask_MoveToPosition(ai, Utils.GetMirroredPositionFromEntity(character, position), waitForFormation: false, 0f, 0f));
 			}
 			else
 			{
@@ -116,7 +116,7 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 		{
 			if (character.walking)
 			{
-				character.ToggleWalkState(state: false, character.walkingLeft);
+				character.ToggleWalkState(walking: false, character.walkingLeft);
 			}
 			// TrueForAll on an empty list is true, so a lone character completes at once.
 			if (otherEntities.TrueForAll((GameEntity e) => e.reachedTargetPosition || e.dead))
@@ -131,24 +131,24 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 			// The y check stops overshoot when a large frame step jumps past the target.
 			if (Vector2.Distance(position, platformPosition) < 0.025f || position.y >= platformPosition.y)
 			{
-				character.ToggleWalkState(state: false, character.walkingLeft);
+				character.ToggleWalkState(walking: false, character.walkingLeft);
 				// The position snaps after Complete, so the final frame lands exactly on the
 				// platform height.
 				Complete();
 				position.y = platformPosition.y;
 				character.transform.position = position;
-				character.floorOffset = position.y - character.currentRoom.FloorHeight(position.x, position.y);
+				character.floorOffset = position.y - character.currentRoom.FloorHeight(position.x, position.y, character.onPlatform);
 			}
 			else
 			{
-				character.ToggleWalkState(state: true, character.walkingLeft);
+				character.ToggleWalkState(walking: true, character.walkingLeft);
 				float num = Time.deltaTime * movementSpeedTarget.GetMovementSpeed() * movementSpeedMultiplier;
 				Vector2 vector = platformPosition - position;
 				vector.Normalize();
 				vector *= num;
 				Vector3 position2 = new Vector3(position.x + vector.x, position.y + vector.y, position.z);
 				character.transform.position = position2;
-				character.floorOffset = position2.y - character.currentRoom.FloorHeight(position2.x, position2.y);
+				character.floorOffset = position2.y - character.currentRoom.FloorHeight(position2.x, position2.y, character.onPlatform);
 			}
 		}
 		else
@@ -175,7 +175,7 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 	{
 		if (ourJobHereIsDone)
 		{
-			character.SetState(Entity.State.waitForFormation, state: false);
+			character.SetState(Entity.State.waitForFormation, enabled: false);
 			isNotReadyToComplete = false;
 			if (character.currentRoom.IsElevator())
 			{
@@ -189,7 +189,7 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 		}
 		else if (reachedPosition && waitForRestOfFormation)
 		{
-			character.SetState(Entity.State.waitForFormation, state: false);
+			character.SetState(Entity.State.waitForFormation, enabled: false);
 		}
 		else
 		{
@@ -203,7 +203,7 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 			}
 			if (waitForRestOfFormation)
 			{
-				character.SetState(Entity.State.waitForFormation, state: true);
+				character.SetState(Entity.State.waitForFormation, enabled: true);
 				reachedPosition = true;
 			}
 		}
@@ -216,7 +216,7 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 	{
 		base.Destroy();
 		character.reachedTargetPosition = true;
-		character.SetState(Entity.State.waitForFormation, state: false);
+		character.SetState(Entity.State.waitForFormation, enabled: false);
 		// An interrupted task still registers a character standing on the platform, so it rides
 		// with the elevator.
 		if (!ourJobHereIsDone && character.currentRoom.IsElevator())

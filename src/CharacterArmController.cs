@@ -135,7 +135,7 @@ public class CharacterArmController : MonoBehaviour {
             //default 90 degree rotation
             transform.localRotation = Quaternion.Euler(0f, 0f, 90f);
 
-            bool notFalling = !character.inAir || (character.inAir && character.isStatic) || character.ai.previousTaskType == CharacterAITask.TaskType.wallAnchor;
+            bool notFalling = !character.inAir || (character.inAir && character.isStatic) || character.ai.previousTaskType == CharacterAITask.wallAnchor;
 
             // A zero targetPos stands for no target, so aiming at the world origin is never done.
             if (targetPos != Vector3.zero && character.stoppedWalking && notFalling
@@ -158,7 +158,7 @@ public class CharacterArmController : MonoBehaviour {
 
 
         if (character.wielding2Hander && !character.weapon.actualStats.baseStats.isMelee && !usingShield) {
-            bool notFalling = !character.inAir || (character.inAir && character.isStatic) || character.ai.previousTaskType == CharacterAITask.TaskType.wallAnchor;
+            bool notFalling = !character.inAir || (character.inAir && character.isStatic) || character.ai.previousTaskType == CharacterAITask.wallAnchor;
 
             transform.localRotation = Quaternion.Euler(0f, 0f, 90f);
 

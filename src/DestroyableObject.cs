@@ -264,7 +264,7 @@ public class DestroyableObject : MonoBehaviour, IHoverable
         Vector3 vector = ((lootSpawnPosition != null) ? lootSpawnPosition.position : base.transform.position);
         if (isHost)
         {
-            NetPlayer[] playerList = MonoSingletonMultiScene<NetworkManager>.instance.peer.playerList;
+            NetPlayer[] playerList = MonoSingletonMultiScene<NetworkManager>.instance.peer.playerList.ToArray();
             foreach (NetPlayer netPlayer in playerList)
             {
                 // The index is read before incrementing, so player i gets list i.
@@ -275,7 +275,7 @@ public class DestroyableObject : MonoBehaviour, IHoverable
                 }
                 else
                 {
-                    HostSend.WorldSync.SpawnLootInSequence(netPlayer, items, vector);
+                    HostSend.WorldSync.SpawnLootInSequence(netPlayer, items, vector, 0f);
                 }
             }
             return;

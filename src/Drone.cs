@@ -134,7 +134,7 @@ public class Drone : GameEntity
 		// 65535 is the default entity ID passed to the sync manager.
 		SyncManager.instance.AddSyncObject(d,entityID);
 		
-		EnemyStats cloneStats = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetEntityStats(d.GetComponent<ModelInfo>().modelName);
+		EntityStats cloneStats = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetEntityStats(d.GetComponent<ModelInfo>().modelName);
 		d.SetStats(cloneStats);
 
 		// Level must be set before ScaleStats, and scaling has to run before CreateActualStats.
@@ -145,7 +145,7 @@ public class Drone : GameEntity
 		
 		InventoryItem weaponTemplate = Singleton<InventoryManager>.instance.CreateRandomFromModel(d.stats.weaponName,d.stats.level,new QualityTable(ItemQuality.uncommon),false,false,true,true);
 
-		if(weaponTemplate != null && weaponTemplate.type == InventoryItemType.weapon)
+		if(weaponTemplate != null && weaponTemplate.type == InventoryItem.Type.weapon)
 		{
 			InventoryWeaponItem wepData = (InventoryWeaponItem) weaponTemplate;
 

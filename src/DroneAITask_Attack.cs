@@ -55,7 +55,7 @@ public class DroneAITask_Attack : DroneAITask_Follow
 				}
 				// The altitude is lowered when firing through a door into another room.
 				wt = ((currentRoom != currentRoom2) ? 0.25f : 0.7f);
-				drone.SetTargetEntity(targetEntity);
+				drone.SetTargetEntity(targetEntity, false);
 				if (drone.weapon != null)
 				{
 					drone.weapon.ProcessFire();

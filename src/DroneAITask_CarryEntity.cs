@@ -32,7 +32,7 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 		// centre.
 		targetPosition = currentRoom.GetFloorPosition(new Vector2(Utils.FlipCoin(0.5f) ? UnityEngine.Random.Range(0.1f, 0.3f) : UnityEngine.Random.Range(0.7f, 0.9f), UnityEngine.Random.Range(0.1f, 0.7f)));
 		mountable = bpv.GetComponent<MountableEntity>();
-		thruster.TurnTowardsPosition(immediate: false);
+		thruster.TurnTowardsPosition(turnTowards: false);
 		turnTowardsLeft = drone.IsToTheLeft(targetPosition);
 	}
 
@@ -43,7 +43,7 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 
 	protected override void SetThrusterParameters()
 	{
-		thruster.TurnTowardsPosition(immediate: false);
+		thruster.TurnTowardsPosition(turnTowards: false);
 		thruster.SetAltitude(wt);
 		thruster.SetTargetPosition(targetPosition);
 		thruster.SetPower(0.5f);

@@ -25,7 +25,7 @@ public class DroneAITask_FollowOwner : DroneAITask_Follow
 			// A disabled drone cuts its thrust so it falls, except when held by a tractor beam.
 			if (thruster.activated && !bpv.actualStatics.HasDebuffOfType(StatusEffectType.tractorBeam))
 			{
-				thruster.TogglePower(activate: false);
+				thruster.TogglePower(enabled: false);
 			}
 			return true;
 		}

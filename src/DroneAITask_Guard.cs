@@ -41,7 +41,7 @@ public class DroneAITask_Guard : DroneAITask_FollowOwner
 			{
 				HostSend.EntitySync.TargetChange(drone);
 			}
-			drone.SetTargetEntity(validTarget);
+			drone.SetTargetEntity(validTarget, false);
 			if (drone.weapon != null)
 			{
 				drone.weapon.ProcessFire();

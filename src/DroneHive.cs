@@ -49,7 +49,7 @@ public class DroneHive : EnemySkillHandler
             drone.rotating = true;
             caster.currentRoom.RegisterThreatEntity(drone);
             if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
-                HostSend.EntitySync.SpawnDrone(modelName, drone.id, drone.transform.position, drone.floorOffset, spawnSeed, caster);
+                HostSend.EntitySync.SpawnDrone(modelName, drone.id, drone.transform.position, drone.floorOffset, spawnSeed, caster, 0f, true);
         }
     }
 

@@ -143,7 +143,7 @@ public class DroneLauncher : ToolUsageHandler
         {
             if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
             {
-                HostSend.EntitySync.SpawnDrone(text, drone.id, drone.transform.position, drone.floorOffset, seed, user, damageBonus);
+                HostSend.EntitySync.SpawnDrone(text, drone.id, drone.transform.position, drone.floorOffset, seed, user, damageBonus, false);
             }
             EntityAIProfile profile = MonoSingleton<EntityAIProfileManager>.instance.GetProfile((mode != 1) ? "drone_assault" : "drone_guard");
             if (profile != null)

@@ -369,7 +369,7 @@ public class Enemy : GameEntity
 								StartCoroutine(RoomLootContainer.SpawnLootInSequence(null, selectedItems, origin, currentRoom, 0));
 							else
 							{
-								HostSend.WorldSync.SpawnLootInSequence(p, selectedItems, origin);
+								HostSend.WorldSync.SpawnLootInSequence(p, selectedItems, origin, 0f);
 							}
 
 							playerId++;
@@ -469,7 +469,7 @@ public class Enemy : GameEntity
 
         base.Revive(medic, healthBonus);
         // After revival the enemy comes back idle and registered as a threat in its room.
-        threat.NeutralizeSelf();
+        threat.NeutralizeSelf(false);
         room.RegisterThreatEntity(this);
         aiHandler.SetState(EntityAI.State.idle);
     }
@@ -638,7 +638,7 @@ public class Enemy : GameEntity
         // Picks a random x in one half of the room. This value is overwritten by every branch
         // below.
         xPos = room.boundaries.x + (right ? Random.Range(width / 2, width - 2 * room.thicknessOfWalls) : Random.Range(0, width / 2));
-        yPos = spawnFromCeiling ? room.boundaries.y + room.boundaries.height - 2 * room.thicknessOfWalls : room.FloorHeight(xPos, room.boundaries.y + floorOffset) + floorOffset;
+        yPos = spawnFromCeiling ? room.boundaries.y + room.boundaries.height - 2 * room.thicknessOfWalls : room.FloorHeight(xPos, room.boundaries.y + floorOffset, false) + floorOffset;
 
         // A negative value means that axis was not given. If either axis is given, the floor point
         // is used; otherwise the position is random.
@@ -653,7 +653,7 @@ public class Enemy : GameEntity
             if (FloorPositionY >= 0)
             {
                 yPos = FloorPoint.y + yOffset;
-                floorOffset = yPos - room.FloorHeight(xPos, yPos);
+                floorOffset = yPos - room.FloorHeight(xPos, yPos, false);
             }
         }
         else
@@ -661,7 +661,7 @@ public class Enemy : GameEntity
             Vector3 pos = room.GetRandomPositionOnFloor();
             xPos = pos.x;
             yPos = pos.y;
-            floorOffset = yPos - room.FloorHeight(xPos, yPos);
+            floorOffset = yPos - room.FloorHeight(xPos, yPos, false);
         }
 
         // Spawning off camera only happens in multiplayer. It puts the enemy 0.2 units beyond the
@@ -756,7 +756,7 @@ public class Enemy : GameEntity
                 {
 					if (weaponCondition == null)
 					{
-						weaponCondition = x => x.type == InventoryItem.Type.weapon && x.canBeEquipped && x.minILvl <= entityLevel && (x.lootName != "UGDG-1200" || (x.lootName == "UGDG-1200" && UnityEngine.Random.Range(0,100) < 3));
+						weaponCondition = x => x.type == LootType.weapon && x.canBeEquipped && x.minILvl <= entityLevel && (x.lootName != "UGDG-1200" || (x.lootName == "UGDG-1200" && UnityEngine.Random.Range(0,100) < 3));
 
 						if (enemy != null && enemy.weaponRestriction != WeaponRestriction.none)
 						{
@@ -765,13 +765,13 @@ public class Enemy : GameEntity
 								case WeaponRestriction.melee:
 									// Melee and one-handed restrictions drop the UGDG-1200 rarity
 									// check.
-									weaponCondition = x => x.type == InventoryItem.Type.weapon  && x.canBeEquipped && x.minILvl <= entityLevel && (x as WeaponItem).isMelee;
+									weaponCondition = x => x.type == LootType.weapon  && x.canBeEquipped && x.minILvl <= entityLevel && (x as WeaponItem).isMelee;
 									break;
 								case WeaponRestriction.ranged:
-									weaponCondition = x => x.type == InventoryItem.Type.weapon && x.canBeEquipped && x.minILvl <= entityLevel && !(x as WeaponItem).isMelee && (x.lootName != "UGDG-1200" || (x.lootName == "UGDG-1200" && UnityEngine.Random.Range(0,100) < 3));
+									weaponCondition = x => x.type == LootType.weapon && x.canBeEquipped && x.minILvl <= entityLevel && !(x as WeaponItem).isMelee && (x.lootName != "UGDG-1200" || (x.lootName == "UGDG-1200" && UnityEngine.Random.Range(0,100) < 3));
 									break;
 								case WeaponRestriction.rangedOneHanded:
-									weaponCondition = x => x.type == InventoryItem.Type.weapon && x.canBeEquipped && x.minILvl <= entityLevel && !(x as WeaponItem).isMelee && !(x as WeaponItem).isTwoHanded;
+									weaponCondition = x => x.type == LootType.weapon && x.canBeEquipped && x.minILvl <= entityLevel && !(x as WeaponItem).isMelee && !(x as WeaponItem).isTwoHanded;
 									break;
 							}
 						}

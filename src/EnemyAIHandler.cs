@@ -188,7 +188,7 @@ public class EnemyAITask_LootHoarderWander : EnemyAITask_Wander
     {
         // Every living crew member is added to the threat list once, the first time the room's
         // random event has triggered while this entity is idle.
-        if (!threatRegistered && entity.currentRoom != null && entity.currentRoom.randomEvent.triggered && entity.ai.state == EntityAI.AIState.Idle)
+        if (!threatRegistered && entity.currentRoom != null && entity.currentRoom.randomEvent.triggered && entity.ai.state == EntityAI.State.idle)
         {
             var landingParty = LandingPartyHandler.instance;
             foreach (var c in landingParty.crew)

@@ -113,7 +113,6 @@ public class EnemyAITask_FindHealthLinkTarget : EntityAITask_Hover
     
     protected virtual void FormLinkWith(GameEntity target)
     {
-        // clearExisting replaces this search task with the linked flight task.
-        bpv.ai.AddTask(new EnemyAITask_ProcessLinkedFlight(bpv.ai, target, GameEntity.LinkType.health, 0.5f), priority: 50, clearExisting: true);
+        bpv.ai.AddTask(new EnemyAITask_ProcessLinkedFlight(bpv.ai, target, GameEntity.LinkType.health, 0.5f), priority: 50, ignoreState: true);
     }
 }

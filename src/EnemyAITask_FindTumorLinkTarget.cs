@@ -46,7 +46,7 @@ public class EnemyAITask_FindTumorLinkTarget : EnemyAITask_FindHealthLinkTarget
     
     protected override void FormLinkWith(GameEntity target)
     {
-        bpv.ai.AddTask(new EnemyAITask_ProcessLinkedFlight(bpv.ai, target, GameEntity.LinkType.tumor, 0.5f), priority: 50, clearExisting: true);
+        bpv.ai.AddTask(new EnemyAITask_ProcessLinkedFlight(bpv.ai, target, GameEntity.LinkType.tumor, 0.5f), priority: 50, ignoreState: true);
         target.actualStatics.AddNewStatusEffect(new SE_MutagenicGrowth(target, bpv), false);
         // With a 20 second cooldown, a link formed at time 100 allows the next one from time 120.
         nextLinkAllowed = Time.time + LinkCooldownTime;

@@ -710,7 +710,7 @@ public class EnemyAITask_TumorAttach : EntityAITask
         
         float thickness = room.thicknessOfWalls;
         float roomHeight = room.boundaries.height;
-        float hysteresis = this.hysteresis;
+        float hysteresis = EntityAITask.hysteresis;
 
         switch (attachPoint)
         {
@@ -727,7 +727,7 @@ public class EnemyAITask_TumorAttach : EntityAITask
                     Room elevatorRoom = room.GetRoomAtDirection(true);
                     roomHeight = elevatorRoom.boundaries.height;
                 }
-                float fH = room.FloorHeight(room.boundaries.x + hysteresis, room.floorBoundaries.y);
+                float fH = room.FloorHeight(room.boundaries.x + hysteresis, room.floorBoundaries.y, false);
                 // Height is random between 0.5 above the floor and the room height, minus two wall
                 // thicknesses and hysteresis. Rotation turns the body to face the wall.
                 attachPosition = new Vector3(room.boundaries.x + hysteresis, UnityEngine.Random.Range(fH + 0.5f, fH + roomHeight - 2f * thickness - hysteresis), 0f);
@@ -741,7 +741,7 @@ public class EnemyAITask_TumorAttach : EntityAITask
                     roomHeight = elevatorRoom.boundaries.height;
                 }
 
-                fH = room.FloorHeight(room.boundaries.x + room.boundaries.width - thickness - hysteresis, room.floorBoundaries.y);
+                fH = room.FloorHeight(room.boundaries.x + room.boundaries.width - thickness - hysteresis, room.floorBoundaries.y, false);
                 attachPosition = new Vector3(room.boundaries.x + room.boundaries.width - thickness - hysteresis, UnityEngine.Random.Range(fH + 0.5f, fH + roomHeight - 2f * thickness - hysteresis), 0f);
                 attachRotation = Quaternion.Euler(0f, 0f, 90f);
                 break;

@@ -13,7 +13,7 @@ public class EnemyMeleeGuy : Enemy
         // and secondary can be the same model.
         LootTable lt = LootTableHandler.instance.GetLootTable(weaponLootTable);
         QualityTable qt = new QualityTable(ItemQuality.uncommon);
-        lt.SetItemCondition(x => x.minILvl <= stats.level && x.canBeEquipped && x.type == Loot.NPCType.weapon && ((WeaponItem)x).isMelee);
+        lt.SetItemCondition(x => x.minILvl <= stats.level && x.canBeEquipped && x.type == LootType.weapon && ((WeaponItem)x).isMelee);
         Loot randomMelee = lt.GetRandomItem();
         // GetRandomItem is used without a null check, so the filter must match at least one item.
         InventoryWeaponItem meleeWeapon = InventoryManager.instance.CreateRandomFromModel(randomMelee.lootName, stats.level, qt) as InventoryWeaponItem;

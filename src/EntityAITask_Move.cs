@@ -160,7 +160,7 @@ public class EntityAITask_Move : EntityAITask
         if(!executing){
             Activate();
         }
-        entity.targetPosition = target;
+        ((GameEntity)entity).targetPosition = target;
 
         //normalizes NPCs speeds to the players
         int updateMultiplier = entity.isNPC ? 1 : 2;
@@ -190,7 +190,7 @@ public class EntityAITask_Move : EntityAITask
                     Room r2 = null;
                     if(altRoomRequired){
                         Vector3 pos = entity.transform.position;
-                        r2 = r.GetRoomAtDirection(movingLeft,true,true,r.FloorHeight(pos.x,pos.y));
+                        r2 = r.GetRoomAtDirection(movingLeft,true,true,r.FloorHeight(pos.x,pos.y,entity.onPlatform));
                     }else
                         r2 = r.GetRoomAtDirection(movingLeft);
                     if(r2 == null || !r.IsDoorBetweenRoomsOpen(r2)){
@@ -248,7 +248,7 @@ public class EntityAITask_Move : EntityAITask
         float moveDist = frameTime * movementSpeedTarget.GetMovementSpeed() * movementSpeedMultiplier;
         // A nonzero target floor offset wins over the current one, so a requested height is used
         // when set.
-        float y = room.FloorHeight(target.x,pos.y)+(entity.targetFloorOffset != 0 ? entity.targetFloorOffset : entity.floorOffset);
+        float y = room.FloorHeight(target.x,pos.y,entity.onPlatform)+(entity.targetFloorOffset != 0 ? entity.targetFloorOffset : entity.floorOffset);
         bool reachedX = true;
         float offsettedHysteresis = hysteresis;
 
@@ -281,7 +281,7 @@ public class EntityAITask_Move : EntityAITask
             movingRight = distToCheckpointX > 0 && (distToCheckpoint > 0.025f || !wasFacingLeft);
         }
 
-        if(!pos.y.FloatEquals(checkpoint.y,offsettedHysteresis) && !reachedVerticalLimit){
+        if(!Utils.FloatEquals(pos.y,checkpoint.y,offsettedHysteresis) && !reachedVerticalLimit){
             bool isSlopeRoom = room.type == RoomType.slopeRoom;
             if(!isSlopeRoom)
                 moveDist *= 0.707f;
@@ -359,7 +359,7 @@ public class EntityAITask_Move : EntityAITask
         checkpoint.y = pos.y;
         bool doorBlockingPath = room.IsUnderDoor(checkpoint, true);
         if(!room.IsInRoom(checkpoint) || doorBlockingPath){
-            checkpoint.y = room.FloorHeight(checkpoint.x,checkpoint.y)+entity.targetFloorOffset;
+            checkpoint.y = room.FloorHeight(checkpoint.x,checkpoint.y,entity.onPlatform)+entity.targetFloorOffset;
             Room room2 = MonoSingleton<IMap>.instance.GetRoom(checkpoint);
             if(!doorBlockingPath && room2 != null){
                 // A probe leaving the room is fine only if it lands in this room or behind an open
@@ -425,7 +425,7 @@ public class EntityAITask_Move : EntityAITask
         if(!Singleton<PathFinding>.instance.GeneratePath(room.navGrid,pos,end,path,heuristic)){
             wasUnableToGeneratePath = true;
             generationFailureHaltTimer = Time.time+maxUpdateInterval;
-            entity.ForcePositionValidation();
+            ((GameEntity)entity).ForcePositionValidation();
             OnPathGenerationFailure();
             return;
         }
@@ -497,8 +497,8 @@ public class EntityAITask_Move : EntityAITask
         Vector2 n1w = navGrid.GridToWorld(node);
         Vector2 n2w = navGrid.GridToWorld(end);
         float baseY = pathRoom.boundaries.y;
-        float y1 = pathRoom.FloorHeight(n1w.x,n1w.y) - baseY;
-        float y2 = pathRoom.FloorHeight(n2w.x,n2w.y) - baseY;
+        float y1 = pathRoom.FloorHeight(n1w.x,n1w.y,false) - baseY;
+        float y2 = pathRoom.FloorHeight(n2w.x,n2w.y,false) - baseY;
         float h1 = n1w.y - y1;
         float h2 = n2w.y - y2;
         // Slope cost is the tile difference in height above the floor times the grid Manhattan

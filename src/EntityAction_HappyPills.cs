@@ -51,7 +51,7 @@ public class EntityAction_HappyPills : EntityActionHandler {
 					user.SayLine ("medic_happy_pills");
 					remainingMedicChatterCooldown = Time.time + chatterCooldown;
 				}
-				pills.FireProjectile (user, target);
+				pills.FireProjectile (user, target, null);
 				pills.OnExplode += OnPillsLand;
 				// Only one target is remembered per handler, so a second throw before the first
 				// lands overwrites it.

@@ -645,7 +645,7 @@ public partial class GameEntity : Entity, IHackable
 		}
 		else if (current.hasOverrideDepth)
 		{
-			SetPosition(vector, force: true);
+			SetPosition(vector, overrideZDepth: true);
 		}
 		floorOffset = num6;
 		if (current.isInAir && base.rigidbody != null && !base.rigidbody.isKinematic)
@@ -811,7 +811,7 @@ public partial class GameEntity : Entity, IHackable
 		// aggroed.
 		if (snapshot.isAggroed != (aiHandler.state != EntityAI.State.idle))
 		{
-			aiHandler.SetState(snapshot.isAggroed ? EntityAI.State.alert : EntityAI.State.idle);
+			aiHandler.SetState(snapshot.isAggroed ? EntityAI.State.aggro : EntityAI.State.idle);
 		}
 		if (!isNPC && IsType(GameEntityType.crewMember))
 		{

@@ -90,7 +90,7 @@ public partial class GameEntity : Entity, IHackable
 		gameEntityStarted = true;
 
 		if (!isNPC && !hideHealthBar)
-			barHandler = BarManager.instance.ToggleBarHandler(this);
+			barHandler = BarManager.instance.ToggleBarHandler(this, false);
 
 		if (isStatic)
 		{
@@ -614,7 +614,7 @@ public partial class GameEntity : Entity, IHackable
 		{
 			foreach (StatusEffect effect in actualStats.statusEffectQueue) 
 			{
-				if (effect.effectGroup.effectGroups[(int)StatusEffectGroup.StressRelated]) 
+				if (effect.effectGroup.effectGroups[(int)StatusEffectGroup.psychological]) 
 				{
 					actualStats.AddNewStatusEffect (new SE_StressRedirection (this, this, actualStats.ActualIntelligence () * 100f, 10f));
 					break;
@@ -671,7 +671,7 @@ public partial class GameEntity : Entity, IHackable
 	{
 		// Positive effects sit in front of positiveEffectTail, so removing one moves the tail back
 		// by one.
-		if (effect.effectGroup.effectGroups[(int)StatusEffectGroup.PositiveEffect])
+		if (effect.effectGroup.effectGroups[(int)StatusEffectGroup.positive])
 		{
 			statusEffectIconsToBeRendered.Remove(statusEffectIcons[effect.ID]);
 			positiveEffectTail--;
@@ -685,7 +685,7 @@ public partial class GameEntity : Entity, IHackable
 	
 	public void AddIconToRenderList(UIStatusEffectIcon icon, StatusEffect effect)
 	{
-		if (effect.effectGroup.effectGroups[(int)StatusEffectGroup.PositiveEffect])
+		if (effect.effectGroup.effectGroups[(int)StatusEffectGroup.positive])
 		{
 			// Positive icons are inserted at the tail, before the negative ones. The tail is
 			// clamped first so the insert index stays within the list.
@@ -881,7 +881,7 @@ public partial class GameEntity : Entity, IHackable
 		{	
 			foreach (UIStatusEffectIcon icon in removedIcons)
 			{
-				if (icon.effect != null && icon.effect.effectGroup.effectGroups[(int)StatusEffectGroup.PositiveEffect])
+				if (icon.effect != null && icon.effect.effectGroup.effectGroups[(int)StatusEffectGroup.positive])
 				{
 					statusEffectIconsToBeRendered.Remove(icon);
 					positiveEffectTail--;

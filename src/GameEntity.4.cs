@@ -179,7 +179,7 @@ public partial class GameEntity : Entity, IHackable
 		{
 			if (wep.actualStats.baseStats.weaponType == WeaponItem.Type.energy)
 				processedDamage *= Mathf.Max(0.0001f, 1f - actualStatics.TotalDmgReductionToDmgSource(DamageSource.energyWeapon));
-			else if (wep.actualStats.baseStats.weaponType == WeaponItem.Type.ballistic)
+			else if (wep.actualStats.baseStats.weaponType == WeaponItem.Type.bullet)
 				processedDamage *= Mathf.Max(0.0001f, 1f - actualStatics.TotalDmgReductionToDmgSource(DamageSource.bullet));
             
 			if (wep.actualStats.baseStats.isMelee)
@@ -195,7 +195,7 @@ public partial class GameEntity : Entity, IHackable
 			else
 				processedDamage *= Mathf.Max(0.0001f, 1f - actualStatics.TotalDmgReductionToDmgSource(DamageSource.rangedWeapon));
 
-			if (wep.actualStats.baseStats.weaponType == WeaponItem.Type.ballistic || wep.actualStats.baseStats.weaponType == WeaponItem.Type.energy)
+			if (wep.actualStats.baseStats.weaponType == WeaponItem.Type.bullet || wep.actualStats.baseStats.weaponType == WeaponItem.Type.energy)
 			{
 				// The last-bullet bonus applies only when the magazine holds exactly one round and
 				// the attacker is not an NPC.
@@ -221,7 +221,7 @@ public partial class GameEntity : Entity, IHackable
 		if (processedDamage < 0f)
 		{
 			Debug.LogError("Damage < 0: attacker weapon: " + originalAttacker.weapon.actualStats.name + "; receiver weapon: " + weapon.actualStats.name);
-			MonoSingleton<DebugDisplay>.instance.AddErrorMessage("Damage < 0: attacker weapon: " + originalAttacker.weapon.actualStats.name + "; receiver weapon: " + weapon.actualStats.name);
+			MonoSingleton<DebugDisplay>.instance.AddErrorMessage("Damage < 0: attacker weapon: " + originalAttacker.weapon.actualStats.name + "; receiver weapon: " + weapon.actualStats.name, Color.red);
 		}
 
 		// Oxidative Bonds Relocation
@@ -303,7 +303,7 @@ public partial class GameEntity : Entity, IHackable
 			actualStats.AddNewStatusEffect(new SE_BiocidalToxicant(this, originalAttacker, ((BiocidicSuppressor)originalAttacker.tool).biocideTick), false);
 			if (originalAttacker.techs.scout_X.achieved)
 			{
-				actualStats.AddNewStatusEffect(new SE_BiocidalVirus(this, originalAttacker), false);
+				actualStats.AddNewStatusEffect(new SE_BiocidalVirus(this, originalAttacker, 0, null), false);
 			}
 		}
 
@@ -523,7 +523,7 @@ public partial class GameEntity : Entity, IHackable
 		}
 
 		// sparks shower
-		if (Time.time - lastBulletSparkTime > 0.1f && wep != null && wep.actualStats.baseStats.weaponType == WeaponItem.Type.ballistic)
+		if (Time.time - lastBulletSparkTime > 0.1f && wep != null && wep.actualStats.baseStats.weaponType == WeaponItem.Type.bullet)
 		{
 			lastBulletSparkTime = Time.time;
 			Instantiate(EffectManager.instance.effectPrefabs[0], hitEffectTarget.transform.position + hitEffectTarget.transform.rotation * new Vector3(0f, UnityEngine.Random.Range(0f, hitEffectTarget.entityHeight), 0f), Quaternion.identity);

@@ -38,22 +38,22 @@ public partial class GameEntity : Entity, IHackable
             // corrosion damage.
             if (actualStatics.HasDebuffOfType(StatusEffectType.deadlyMass))
             {
-                MonoSingleton<ExplosionHandler>.instance.CreateExplosion(actualStatics.typeSortedStatusEffects[StatusEffectType.deadlyMass][0].caster, transform.position, ExplosionDamageSpot.feet, ExplosionType.deadlyMassExplosion, actualStatics.TotalMaxHealth() * 0.5f, 0.6f, DamageType.corrosion, 2f, 0.075f);
+                MonoSingleton<ExplosionHandler>.instance.CreateExplosion(actualStatics.typeSortedStatusEffects[(int)StatusEffectType.deadlyMass][0].caster, transform.position, ExplosionDamageSpot.feet, ExplosionType.deadlyMassExplosion, actualStatics.TotalMaxHealth() * 0.5f, 0.6f, DamageType.corrosion, 2f, 0.075f);
             }
 
             // The caster keys are copied into lists first, so each loop walks a fixed snapshot of
             // casters even if transferring effects changes the dictionaries it reads from.
-            List <GameEntity> list = new List<GameEntity>(actualStatics.casterSortedStatusEffects[StatusEffectType.strikeCombination].Keys);
-            List<GameEntity> list2 = new List<GameEntity>(actualStatics.casterSortedStatusEffects[StatusEffectType.juice].Keys);
+            List <GameEntity> list = new List<GameEntity>(actualStatics.casterSortedStatusEffects[(int)StatusEffectType.strikeCombination].Keys);
+            List<GameEntity> list2 = new List<GameEntity>(actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim].Keys);
 
             foreach (GameEntity ge in list)
             {
-                ge.TransferEffectsToNextTarget(actualStatics.casterSortedStatusEffects[StatusEffectType.strikeCombination][ge]);
+                ge.TransferEffectsToNextTarget(actualStatics.casterSortedStatusEffects[(int)StatusEffectType.strikeCombination][ge]);
             }
 
             foreach (GameEntity ge in list2)
             {
-                ge.TransferEffectsToNextTarget(actualStatics.casterSortedStatusEffects[StatusEffectType.juice][ge]);
+                ge.TransferEffectsToNextTarget(actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim][ge]);
             }
         }
 
@@ -269,7 +269,7 @@ public partial class GameEntity : Entity, IHackable
 
         if (bloodPrefab != null && Singleton<SettingsManager>.instance.UseBloodAndGoreEffects)
         {
-            InstantiateBlood(1000, Vector3.zero);
+            InstantiateBlood(1000, Vector3.zero, false);
         }
 
         if (blobShadowInstance != null)
@@ -631,9 +631,9 @@ public partial class GameEntity : Entity, IHackable
             if (!isNPC && stats.characterClass == CharacterClass.marine &&
                 techs.marine_III.achieved &&
                 (Time.time - ((Character)this).lastTargetChange) < 5f &&
-                ((Character)this).previousTarget != null && ((Character)this).previousTarget.actualStatics.casterSortedStatusEffects[StatusEffectType.strikeCombination].ContainsKey(this))
+                ((Character)this).previousTarget != null && ((Character)this).previousTarget.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.strikeCombination].ContainsKey(this))
             {
-                TransferEffectsToNextTarget(((Character)this).previousTarget.actualStatics.casterSortedStatusEffects[StatusEffectType.strikeCombination][this]);
+                TransferEffectsToNextTarget(((Character)this).previousTarget.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.strikeCombination][this]);
             }
             // If I am a character and am transferring statuseffects to my new target
             if (!isNPC && stats.characterClass == CharacterClass.marine &&
@@ -762,14 +762,14 @@ public partial class GameEntity : Entity, IHackable
         {
             // Only the first distracted debuff counts, and only when its caster has the blame
             // tech.
-            SE_Distracted se = (SE_Distracted)actualStats.typeSortedStatusEffects[StatusEffectType.distracted][0];
+            SE_Distracted se = (SE_Distracted)actualStats.typeSortedStatusEffects[(int)StatusEffectType.distracted][0];
             if(se.caster.techTree.blameProjTechs.achieved)
                 return se.GetDistractionTargetAndIncapacitateIfNecessary();
         }
 
         if (actualStats.HasDebuffOfType(StatusEffectType.taunt))
         {
-            SE_TauntEffect se = (SE_TauntEffect)actualStats.typeSortedStatusEffects[StatusEffectType.taunt][0];
+            SE_TauntEffect se = (SE_TauntEffect)actualStats.typeSortedStatusEffects[(int)StatusEffectType.taunt][0];
             // A taunt already flagged for removal no longer forces the target.
             if(!se.toBeRemoved)
             return se.caster;

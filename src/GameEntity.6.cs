@@ -37,10 +37,10 @@ public partial class GameEntity : Entity, IHackable {
             // is involved. Its result can be a different entity than the one aimed at, so targ,
             // not target, receives the damage.
             if (!isMelee && !isClient && (isNPC || target.isNPC)) {
-                targ = target.TestLineOfSight(this);
+                targ = (GameEntity)target.TestLineOfSight(this);
             }
             else {
-                targ = target;
+                targ = (GameEntity)target;
             }
             // Stopping here on a dead target skips the fire event, the sound and the attack
             // bookkeeping.
@@ -234,11 +234,11 @@ public partial class GameEntity : Entity, IHackable {
                             targ.actualStatics.AddNewStatusEffect(new SE_Tetrodotoxin(targ, this));
                         }
                         
-                        targ.OnDamage(this, wep, dmg);
+                        targ.OnDamage(this, wep, dmg, DamageType.physical);
                         // A target with this tech reflects 5% of the physical hit back onto the
                         // attacker. The reflection is taken from the post-block damage.
                         if (targ.techTree.impulseReftSMA.achieved && !targ.isNPC) {
-                            OnDamage(targ, wep, 0.05f * dmg);
+                            OnDamage(targ, wep, 0.05f * dmg, DamageType.physical, true);
                         }
                         ProcessWeaponElementalDamage(targ, wep, remainingBlock);
                         if (wep.actualStats != null) {
@@ -248,7 +248,7 @@ public partial class GameEntity : Entity, IHackable {
                                 // capped by the target's health as read before that extra damage,
                                 // so the attacker never gains more than the target had left.
                                 float actualDrain = Mathf.Min(targ.actualStatics.health, healthLeech);
-                                targ.OnDamage(this, null, healthLeech);
+                                targ.OnDamage(this, null, healthLeech, DamageType.physical);
                                 OnHeal(this, actualDrain);
                             }
                             ApplyOnWeaponHitModifiers(targ);
@@ -268,16 +268,16 @@ public partial class GameEntity : Entity, IHackable {
                             }
                         }
 
-                        targ.OnDamage(this, wep, dmg);
+                        targ.OnDamage(this, wep, dmg, DamageType.physical);
                         if (targ.techTree.impulseReftSMA.achieved && !targ.isNPC) {
-                            OnDamage(targ, wep, 0.05f * dmg);
+                            OnDamage(targ, wep, 0.05f * dmg, DamageType.physical, true);
                         }
                         ProcessWeaponElementalDamage(targ, wep, remainingBlock);
                         if (wep.actualStats != null) {
                             float healthLeech = actualStatics.TotalHealthLeech();
                             if (healthLeech > 0f) {
                                 float actualDrain = Mathf.Min(targ.actualStatics.health, healthLeech);
-                                targ.OnDamage(this, null, healthLeech);
+                                targ.OnDamage(this, null, healthLeech, DamageType.physical);
                                 OnHeal(this, actualDrain);
                             }
                             ApplyOnWeaponHitModifiers(targ);
@@ -287,7 +287,7 @@ public partial class GameEntity : Entity, IHackable {
                     // delays any tool use or reload in progress on the target, by
                     // bulletParticlesMinInterval.
                     if (!isNPC && tool != null && tool.type == ToolUsage.defib) {
-                        targ.OnDamage(this, null, ((Defibrillator)tool).electricDamage);
+                        targ.OnDamage(this, null, ((Defibrillator)tool).electricDamage, DamageType.physical);
 
                         // Push back any clicking from here											
                         if (targ.tool != null && targ.tool.beingUsed) {
@@ -442,7 +442,7 @@ public partial class GameEntity : Entity, IHackable {
                             float healthLeech = actualStatics.TotalHealthLeech();
                             if (healthLeech > 0f) {
                                 float actualDrain = Mathf.Min(targ.actualStatics.health, healthLeech);
-                                targ.OnDamage(this, null, healthLeech);
+                                targ.OnDamage(this, null, healthLeech, DamageType.physical);
                                 OnHeal(this, actualDrain);
                             }
                             ApplyOnWeaponHitModifiers(targ);
@@ -460,7 +460,7 @@ public partial class GameEntity : Entity, IHackable {
                             // The multiplier is 1.03 times the number of slow stacks, with no
                             // increase from 1. One stack gives 1.03x and three give 3.09x. With
                             // zero stacks the damage is left unchanged.
-                            int applications = targ.actualStatics.typeSortedStatusEffects[(int)StatusEffectType.slow].Count;
+                            int applications = targ.actualStatics.typeSortedStatusEffects[(int)StatusEffectType.polyoxidizing_jackets].Count;
                             if (applications != 0) {
                                 dmg *= (1.03f * applications);
                             }
@@ -486,7 +486,7 @@ public partial class GameEntity : Entity, IHackable {
                             float healthLeech = actualStatics.TotalHealthLeech();
                             if (healthLeech > 0f) {
                                 float actualDrain = Mathf.Min(targ.actualStatics.health, healthLeech);
-                                targ.OnDamage(this, null, healthLeech);
+                                targ.OnDamage(this, null, healthLeech, DamageType.physical);
                                 OnHeal(this, actualDrain);
                             }
                             ApplyOnWeaponHitModifiers(targ);
@@ -561,7 +561,7 @@ public partial class GameEntity : Entity, IHackable {
                 // When the bounce arrives, damage is applied only on the authority and only if the
                 // ricochet target still exists.
                 if (!NetworkManager.instance.isClient && ricochetTarget != null) {
-                    ricochetTarget.OnDamage(this, wep, 0.5f * originalDamage);
+                    ricochetTarget.OnDamage(this, wep, 0.5f * originalDamage, DamageType.physical);
                     ProcessWeaponElementalDamage(ricochetTarget, wep, 0f, 0.5f);
                     ApplyOnWeaponHitModifiers(ricochetTarget);
                 }

@@ -50,7 +50,7 @@ public partial class GameEntity : Entity, IHackable {
 	public virtual void Deactivate() {
 		// Only the host broadcasts activation state so clients follow it.
 		if(MonoSingletonMultiScene<NetworkManager>.instance.isHost) {
-			HostSend.EntitySync.Deactivate(this);
+			HostSend.EntitySync.Deactivate(this, false);
 		}
 
 		Deactivate(0, neutralizeThreat: true);
@@ -339,7 +339,7 @@ public partial class GameEntity : Entity, IHackable {
         // frozen so it is not pulled back.
         if (overrideZDepth && debugRoom != null) 
         {
-            floorOffset = position.y  - debugRoom.FloorHeight(position.x, position.y, onPlatform: onPlatform);
+            floorOffset = position.y  - debugRoom.FloorHeight(position.x, position.y, isOnPlatform: onPlatform);
 
             if (rigidbody != null)
 			{
@@ -811,7 +811,7 @@ public partial class GameEntity : Entity, IHackable {
 			y = floorPosition.y + offsetY;
 			// With an explicit y the floor offset is recomputed from the floor height at that
 			// point.
-			floorY = y - room.FloorHeight(x, y);
+			floorY = y - room.FloorHeight(x, y, false);
 		}
 		GameObject instance = (GameObject) GameObject.Instantiate(prefab, new Vector3(x,y,prefab.transform.position.z), Quaternion.identity);
 		// A prefab without a GameEntity yields null and leaves no instance behind.
@@ -832,7 +832,7 @@ public partial class GameEntity : Entity, IHackable {
 		if(ch != null) {
 			CrewMember cm = new CrewMember(name ?? NameGenerator.instance.GetName(), false);
 			CrewMember.GenerateRandomStats(Singleton<SettingsManager>.instance.GetContentLevel(), ref cm);
-			cm.stats.SetGender((Utils.FlipCoin(0.5f) ? EntityGender.FEMALE : EntityGender.MALE));
+			cm.stats.SetGender((Utils.FlipCoin(0.5f) ? EntityGender.female : EntityGender.male));
 			cm.AddEmptyItems();
 			cm.InitActualStats();
 			ch.InitializeFromCrewMember(cm);
@@ -840,7 +840,7 @@ public partial class GameEntity : Entity, IHackable {
 		else if(npc != null) {
 			CrewMember cm = new CrewMember(name ?? NameGenerator.instance.GetName(), false);
 			CrewMember.GenerateRandomStats(Singleton<SettingsManager>.instance.GetContentLevel(), ref cm);
-			cm.stats.SetGender((Utils.FlipCoin(0.5f) ? EntityGender.FEMALE : EntityGender.MALE));
+			cm.stats.SetGender((Utils.FlipCoin(0.5f) ? EntityGender.female : EntityGender.male));
 			cm.AddEmptyItems();
 			cm.InitActualStats();
 			npc.SetStats(cm.stats);

@@ -907,7 +907,7 @@ public partial class GameEntity : Entity, IHackable
         get
         {
             // Solidifying goo only counts once its first effect of that type is shootable.
-            return actualStats != null && (actualStats.HasDebuffOfType(StatusEffectType.gooStatue) || (actualStats.HasDebuffOfType(StatusEffectType.solidifyingGoo) && ((SE_SolidifyingGoo)actualStats.typeSortedStatusEffects[StatusEffectType.solidifyingGoo][0]).shootable));
+            return actualStats != null && (actualStats.HasDebuffOfType(StatusEffectType.gooStatue) || (actualStats.HasDebuffOfType(StatusEffectType.solidifyingGoo) && ((SE_SolidifyingGoo)actualStats.typeSortedStatusEffects[(int)StatusEffectType.solidifyingGoo][0]).shootable));
         }
     }
     public bool spawnedInAir

@@ -28,7 +28,7 @@ public class GameEntityAITask_RegisterThreatEntities : EntityAITask
 					entity.threat.AddEntity(e);
 				}
 				// Aggro is forced only while this AI is in its dead state.
-				if (entity.ai.state == AI.AIState.dead)
+				if (entity.ai.state == EntityAI.State.dead)
 				{
 					entity.threat.AggroUs(e);
 				}

@@ -54,7 +54,7 @@ public class GameEntityAITask_StayBehindHatch : EntityAITask
 				Room room = entity.occupiedHatch.room ?? MonoSingleton<IMap>.instance.GetRoom(vector);
 				float floorHeight;
 				float floorHeight2;
-				room.FloorBoundaries(vector.x, vector.y, hologram: false, out floorHeight, out floorHeight2);
+				room.FloorBoundaries(vector.x, vector.y, isOnPlatform: false, out floorHeight, out floorHeight2);
 				entity.floorOffset = 0f;
 				thruster.SetTargetPosition(vector);
 				// Altitude is measured from the upper floor boundary, plus 0.4 to 0.5 so the drone
@@ -74,7 +74,7 @@ public class GameEntityAITask_StayBehindHatch : EntityAITask
 			{
 				if (thruster.activated && !entity.actualStatics.HasDebuffOfType(StatusEffectType.tractorBeam))
 				{
-					thruster.TogglePower(value: false);
+					thruster.TogglePower(enabled: false);
 				}
 				thrusterIsDisabled = true;
 				return true;
@@ -85,7 +85,7 @@ public class GameEntityAITask_StayBehindHatch : EntityAITask
 				// outside shutdown is left alone.
 				if (thrusterIsDisabled)
 				{
-					thruster.TogglePower(value: true);
+					thruster.TogglePower(enabled: true);
 				}
 				thrusterIsDisabled = false;
 			}

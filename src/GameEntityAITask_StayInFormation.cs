@@ -97,7 +97,7 @@ public class GameEntityAITask_StayInFormation : EntityAITask_Move
 			}
 			return false;
 		}
-		if (this.entity.formation.group == null || this.entity.formation.group.formation == GameEntityFormation.none)
+		if (this.entity.formation.group == null || this.entity.formation.group.formation == Formation.none)
 		{
 			if (this.active)
 			{
@@ -249,7 +249,7 @@ public class GameEntityAITask_StayInFormation : EntityAITask_Move
 			bool movingLeft = this.entity.formation.group.IsMovingLeft();
 			// Only a leader target change beyond the hysteresis re-decides whether moving against
 			// the group heading is allowed.
-			if (!Utils.FloatEquals(this.leaderTargetX, leader.targetPosition.x, this.hysteresis))
+			if (!Utils.FloatEquals(this.leaderTargetX, leader.targetPosition.x, hysteresis))
 			{
 				this.leaderTargetX = leader.targetPosition.x;
 				this.wrongDirectionAllowed = (movingLeft != position.x > this.leaderTargetX);

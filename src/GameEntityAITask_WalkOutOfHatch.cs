@@ -37,7 +37,7 @@ public class GameEntityAITask_WalkOutOfHatch : EntityAITask_Move
 		Room currentRoom = entity.currentRoom;
 		float floorHeight;
 		float floorHeight2;
-		currentRoom.FloorBoundaries(vector.x, vector.y, hologram: false, out floorHeight, out floorHeight2);
+		currentRoom.FloorBoundaries(vector.x, vector.y, isOnPlatform: false, out floorHeight, out floorHeight2);
 		if (MonoSingleton<LandingPartyHandler>.instance.leader != null)
 		{
 			// Lands 0.25 to 0.5 units on the occupant's own side of the leader, so exits do not
@@ -60,7 +60,7 @@ public class GameEntityAITask_WalkOutOfHatch : EntityAITask_Move
 			entity.rigidbody.isKinematic = true;
 			entity.floorOffset = num;
 			GameEntityAITask_PlaybackMovement gameEntityAITask_PlaybackMovement = new GameEntityAITask_PlaybackMovement(ai, MonoSingletonMultiScene<AnimationCurveContainer>.instance.hatchJumpCurve, num2, vector);
-			ai.AddTask(gameEntityAITask_PlaybackMovement, 100, addImmediately: true);
+			ai.AddTask(gameEntityAITask_PlaybackMovement, 100, ignoreState: true);
 			gameEntityAITask_PlaybackMovement.OnPlaybackComplete += delegate
 			{
 				entity.rigidbody.isKinematic = false;

@@ -184,23 +184,23 @@ public class GameEntityStats {
         removedDamageTimeStamps = new List<DamageTimeStamp>();
 
         this.parentInherentImmunities = new List<StatusEffectType>();
-        // Every per-type array is sized 183 and every per-group array 17. These sizes must be at
-        // least the number of StatusEffectType and StatusEffectGroup values, or indexing by
-        // (int)type will go out of range.
-        this.immunityTimeStamps = new float[183];
+        // Every per-type array is sized numEffects and every per-group array 17. The group size
+        // must be at least the number of StatusEffectGroup values, or indexing by (int)group will
+        // go out of range.
+        this.immunityTimeStamps = new float[(int)StatusEffectType.numEffects];
 
-        removeAmountByType = new int[183];
+        removeAmountByType = new int[(int)StatusEffectType.numEffects];
 
         //create an array of lists of status effects
         //each element is one type, and will contain a list of all current status effects of a given type
         //that way we have O(1) access to a given type, and then O(n) to iterate over all in the type
-        typeSortedStatusEffects = new List<StatusEffect>[183];
-        for (int i = 0; i < 183; i++) {
+        typeSortedStatusEffects = new List<StatusEffect>[(int)StatusEffectType.numEffects];
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             typeSortedStatusEffects[i] = new List<StatusEffect>();
         }
 
-        casterSortedStatusEffects = new Dictionary<GameEntity, List<StatusEffect>>[183];
-        for (int i = 0; i < 183; i++) {
+        casterSortedStatusEffects = new Dictionary<GameEntity, List<StatusEffect>>[(int)StatusEffectType.numEffects];
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             casterSortedStatusEffects[i] = new Dictionary<GameEntity, List<StatusEffect>>();
         }
 
@@ -209,8 +209,8 @@ public class GameEntityStats {
             groupSortedStatusEffects[i] = new List<StatusEffect>();
         }
 
-        statusEffectTimeStamps = new List<float>[183];
-        for (int i = 0; i < 183; i++) {
+        statusEffectTimeStamps = new List<float>[(int)StatusEffectType.numEffects];
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             statusEffectTimeStamps[i] = new List<float>();
         }
 
@@ -252,17 +252,17 @@ public class GameEntityStats {
         removedDamageTimeStamps = new List<DamageTimeStamp>();
 
         this.parentInherentImmunities = new List<StatusEffectType>();
-        this.immunityTimeStamps = new float[183];
+        this.immunityTimeStamps = new float[(int)StatusEffectType.numEffects];
 
-        this.removeAmountByType = new int[183];
+        this.removeAmountByType = new int[(int)StatusEffectType.numEffects];
 
-        typeSortedStatusEffects = new List<StatusEffect>[183];
-        for (int i = 0; i < 183; i++) {
+        typeSortedStatusEffects = new List<StatusEffect>[(int)StatusEffectType.numEffects];
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             typeSortedStatusEffects[i] = new List<StatusEffect>();
         }
 
-        casterSortedStatusEffects = new Dictionary<GameEntity, List<StatusEffect>>[183];
-        for (int i = 0; i < 183; i++) {
+        casterSortedStatusEffects = new Dictionary<GameEntity, List<StatusEffect>>[(int)StatusEffectType.numEffects];
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             casterSortedStatusEffects[i] = new Dictionary<GameEntity, List<StatusEffect>>();
         }
 
@@ -500,7 +500,7 @@ public class GameEntityStats {
             if (baseStats.characterClass == CharacterClass.vanguard) {
                 // Vanguards with this talent reject any effect that is both disabling and
                 // negative. They see the immunity droplet and the effect never enters the queue.
-                if(effect.effectGroup.effectGroups[(int)StatusEffectGroup.disabling] == true  && effect.effectGroup.effectGroups[(int)StatusEffectGroup.negative] == true) {
+                if(effect.effectGroup.effectGroups[(int)StatusEffectGroup.incapacitating] == true  && effect.effectGroup.effectGroups[(int)StatusEffectGroup.negative] == true) {
                     ShowImmunityMessage(effect);
                     return;
                 }
@@ -508,7 +508,7 @@ public class GameEntityStats {
         }
 
         //canceling the movement effect if the entitiy has a sentry mode active
-        if (effect.effectGroup.effectGroups[(int)StatusEffectGroup.movementImpairing] || effect.effectGroup.effectGroups[(int)StatusEffectGroup.movementImpairingProjectileExclud]) {
+        if (effect.effectGroup.effectGroups[(int)StatusEffectGroup.snare] || effect.effectGroup.effectGroups[(int)StatusEffectGroup.incapacitating]) {
 
             // While an engineer sentry mode effect is active, any movement-impairing effect is
             // dropped silently.
@@ -519,7 +519,7 @@ public class GameEntityStats {
         }
 
         //reducing disabling status effect durations while having the disciplined dillegence talent
-        if (!parent.isNPC && techTree.mandDisDrill.achieved && effect.effectGroup.effectGroups[(int)StatusEffectGroup.disabling] == true) {
+        if (!parent.isNPC && techTree.mandDisDrill.achieved && effect.effectGroup.effectGroups[(int)StatusEffectGroup.incapacitating] == true) {
             effect.SetDuration(0.5f * effect.GetDuration());
         }
 
@@ -766,10 +766,10 @@ public class GameEntityStats {
 
             //Immunity ruling cases
             if (!parent.isNPC && techTree.hyperBiodef.achieved) {
-                if (typeSortedStatusEffects[(int)StatusEffectType.hyperadapativeBiodefences].Count > 0) {
+                if (typeSortedStatusEffects[(int)StatusEffectType.hyperadaptiveBiodefences].Count > 0) {
 
                     //if the effect is of the last received debuff type, block it
-                    if (((SE_HyperadapativeBiodefences)typeSortedStatusEffects[(int)StatusEffectType.hyperadapativeBiodefences][0]).typeImmunity == effect.type) {
+                    if (((SE_HyperadapativeBiodefences)typeSortedStatusEffects[(int)StatusEffectType.hyperadaptiveBiodefences][0]).typeImmunity == effect.type) {
                         ShowImmunityMessage(effect);
                         effect.toBeRemoved = true;
                         continue;
@@ -815,7 +815,7 @@ public class GameEntityStats {
                 
                 //if its not immune, send the data to the host
                 if (MonoSingletonMultiScene<NetworkManager>.instance.isHost) {
-                    HostSend.EntitySync.AddStatusEffect(effect);
+                    HostSend.EntitySync.AddStatusEffect(effect, false);
                 }
 
                 // The effect is registered and its icon built before Activate runs, so Activate
@@ -914,7 +914,7 @@ public class GameEntityStats {
         ProcessStatusEffectQueue();
 
         //reset the array for querying how many of each type to be removed
-        for (int i = 0; i < 183; i++) {
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             removeAmountByType[i] = 0;
         }
 
@@ -997,7 +997,7 @@ public class GameEntityStats {
         if (statusEffects.Count == 0) return;
 
         //sending the causality links off and removing the status modifiers
-        foreach (StatusEffect effect in groupSortedStatusEffects[(int)StatusEffectGroup.removed]) {
+        foreach (StatusEffect effect in groupSortedStatusEffects[(int)StatusEffectGroup.reversibleStatEffect]) {
             if (effect.toBeRemoved) {
                 //Method Call on the way out for the removal Groups
                 if (effect.type == StatusEffectType.statModifyEffect) {
@@ -1017,10 +1017,10 @@ public class GameEntityStats {
 
         //removing all the status effect groups marked to be removed
         statusEffects.RemoveAll((x) => x.toBeRemoved == true);
-        for (int i = 0; i < 183; i++) {
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             typeSortedStatusEffects[i].RemoveAll((x) => x.toBeRemoved);
         }
-        for (int i = 0; i < 183; i++) {
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             foreach (KeyValuePair<GameEntity, List<StatusEffect>> keyPair in casterSortedStatusEffects[i]) {
                 keyPair.Value.RemoveAll((x) => x.toBeRemoved);
             }
@@ -1111,12 +1111,12 @@ public class GameEntityStats {
     }
 
     public bool HasHealingBuffs() {
-        return groupSortedStatusEffects[(int)StatusEffectGroup.healingBuff].Count > 0;
+        return groupSortedStatusEffects[(int)StatusEffectGroup.healing].Count > 0;
     }
 
     public bool HasShieldBuffs() {
         return (typeSortedStatusEffects[(int)StatusEffectType.shield].Count > 0 || typeSortedStatusEffects[(int)StatusEffectType.bossShield].Count > 0
-            || typeSortedStatusEffects[(int)StatusEffectType.bossShieldCounter].Count > 0 || typeSortedStatusEffects[(int)StatusEffectType.auraShield].Count > 0);
+            || typeSortedStatusEffects[(int)StatusEffectType.castShield].Count > 0 || typeSortedStatusEffects[(int)StatusEffectType.auraShield].Count > 0);
     }
 
     public bool HasNegativeDebuffs() {
@@ -1175,7 +1175,7 @@ public class GameEntityStats {
     public void RemoveDebuffsWithBioscan(Entity remover) {
         GameEntity e = (GameEntity)remover;
         foreach (StatusEffect effect in groupSortedStatusEffects[(int)StatusEffectGroup.negative]) {
-            if (!parent.isNPC && e.techs.hyperBiodef.achieved && typeSortedStatusEffects[(int)StatusEffectType.hyperadapativeBiodefences].Count == 0) {
+            if (!parent.isNPC && e.techs.hyperBiodef.achieved && typeSortedStatusEffects[(int)StatusEffectType.hyperadaptiveBiodefences].Count == 0) {
                 AddNewStatusEffect(new SE_HyperadapativeBiodefences(parent, parent, effect.effectName, effect.type));
             }
 
@@ -1222,7 +1222,7 @@ public class GameEntityStats {
     }
 
     public bool HasCorrosiveDebuff() {
-        if (typeSortedStatusEffects[(int)StatusEffectType.corrosive].Count != 0 || typeSortedStatusEffects[(int)StatusEffectType.corrosive2].Count != 0 || typeSortedStatusEffects[(int)StatusEffectType.corrosive3].Count != 0) {
+        if (typeSortedStatusEffects[(int)StatusEffectType.corrosiveGunk].Count != 0 || typeSortedStatusEffects[(int)StatusEffectType.noxiousSludge].Count != 0 || typeSortedStatusEffects[(int)StatusEffectType.xenoacidicDischarge].Count != 0) {
             return true;
         }
         return false;
@@ -1457,8 +1457,8 @@ public class GameEntityStats {
 
         if (isPanicking && entityMorale >= 0.1f * realMaxMorale) {
             isPanicking = false;
-            if(typeSortedStatusEffects[(int)StatusEffectType.panicking].Count > 0) {
-                typeSortedStatusEffects[(int)StatusEffectType.panicking][0].toBeRemoved = true;
+            if(typeSortedStatusEffects[(int)StatusEffectType.panic].Count > 0) {
+                typeSortedStatusEffects[(int)StatusEffectType.panic][0].toBeRemoved = true;
             }
         }
 
@@ -1722,7 +1722,7 @@ public class GameEntityStats {
     /// </summary>
     public float ActualMovementSpeed() {
         float m_MultiplierBeforeSpeed = 1f;
-        if (typeSortedStatusEffects[(int)StatusEffectType.slow].Count != 0) {
+        if (typeSortedStatusEffects[(int)StatusEffectType.tetrodotoxin].Count != 0) {
             m_MultiplierBeforeSpeed *= 0.6f;
         }
         if (typeSortedStatusEffects[(int)StatusEffectType.factoryMazeEffect].Count != 0) {
@@ -1750,7 +1750,7 @@ public class GameEntityStats {
                                        (crewMember.weapon != null ? 1 + crewMember.weapon.actualMovementSpeed : 1) *
                                        (crewMember.secondaryWeapon != null ? 1 + crewMember.secondaryWeapon.actualMovementSpeed : 1);
 
-            if (typeSortedStatusEffects[(int)StatusEffectType.sprinting].Count != 0) {
+            if (typeSortedStatusEffects[(int)StatusEffectType.crippled].Count != 0) {
                 m_MultiplierBeforeSpeed *= 0.8f;
             }
 
@@ -1914,7 +1914,7 @@ public class GameEntityStats {
 
     public float TotalFireRate(InventoryWeaponItem weapon) {
         float m_MultiplierBeforeFireRate = (float)entityFireRateMultiplier;
-        if (typeSortedStatusEffects[(int)StatusEffectType.slow].Count != 0) {
+        if (typeSortedStatusEffects[(int)StatusEffectType.tetrodotoxin].Count != 0) {
             m_MultiplierBeforeFireRate *= 0.6f;
         }
         if (typeSortedStatusEffects[(int)StatusEffectType.factoryMazeEffect].Count != 0) {
@@ -1922,16 +1922,16 @@ public class GameEntityStats {
         }
         // When both the haste aura and the child aura are present, only the larger haste applies.
         // The aura-effect gear bonus then scales it.
-        if (typeSortedStatusEffects[(int)StatusEffectType.hasteFieldAura].Count != 0 && typeSortedStatusEffects[(int)StatusEffectType.hasteFieldAuraChild].Count != 0) {
-            m_MultiplierBeforeFireRate *= Mathf.Max(1f + ((SE_HasteFieldAura)typeSortedStatusEffects[(int)StatusEffectType.hasteFieldAura][0]).haste, 1f + ((SE_HasteFieldAuraChild)typeSortedStatusEffects[(int)StatusEffectType.hasteFieldAuraChild][0]).haste);
+        if (typeSortedStatusEffects[(int)StatusEffectType.hasteAura].Count != 0 && typeSortedStatusEffects[(int)StatusEffectType.hasteAuraChild].Count != 0) {
+            m_MultiplierBeforeFireRate *= Mathf.Max(1f + ((SE_HasteFieldAura)typeSortedStatusEffects[(int)StatusEffectType.hasteAura][0]).haste, 1f + ((SE_HasteFieldAuraChild)typeSortedStatusEffects[(int)StatusEffectType.hasteAuraChild][0]).haste);
             m_MultiplierBeforeFireRate *= 1 + TotalAuraEffectMultiplier();
         }
-        else if (typeSortedStatusEffects[(int)StatusEffectType.hasteFieldAuraChild].Count != 0) {
-            m_MultiplierBeforeFireRate *= 1f + ((SE_HasteFieldAuraChild)typeSortedStatusEffects[(int)StatusEffectType.hasteFieldAuraChild][0]).haste;
+        else if (typeSortedStatusEffects[(int)StatusEffectType.hasteAuraChild].Count != 0) {
+            m_MultiplierBeforeFireRate *= 1f + ((SE_HasteFieldAuraChild)typeSortedStatusEffects[(int)StatusEffectType.hasteAuraChild][0]).haste;
             m_MultiplierBeforeFireRate *= 1 + TotalAuraEffectMultiplier();
         }
-        else if (typeSortedStatusEffects[(int)StatusEffectType.hasteFieldAura].Count != 0) {
-            m_MultiplierBeforeFireRate *= 1f + ((SE_HasteFieldAura)typeSortedStatusEffects[(int)StatusEffectType.hasteFieldAura][0]).haste;
+        else if (typeSortedStatusEffects[(int)StatusEffectType.hasteAura].Count != 0) {
+            m_MultiplierBeforeFireRate *= 1f + ((SE_HasteFieldAura)typeSortedStatusEffects[(int)StatusEffectType.hasteAura][0]).haste;
             m_MultiplierBeforeFireRate *= 1 + TotalAuraEffectMultiplier();
         }
 
@@ -2208,10 +2208,10 @@ public class GameEntityStats {
             float radiationMult = 0f;
             float fireMult = 0f;
 
-            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.corrosive].Count; i++) {
+            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.corrosiveGunk].Count; i++) {
                 corrosionMult += 0.05f;
             }
-            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.irradiated].Count; i++) {
+            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.radiationPoisoning].Count; i++) {
                 radiationMult += 0.1f;
             }
             for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.burning].Count; i++) {
@@ -2243,18 +2243,18 @@ public class GameEntityStats {
             float fireMult = 0f;
             float radiationMult = 0f;
 
-            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.corrosive].Count; i++) {
+            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.corrosiveGunk].Count; i++) {
                 corrosionMult += 0.01f;
             }
             for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.burning].Count; i++) {
                 fireMult += 0.08f;
             }
-            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.irradiated].Count; i++) {
+            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.radiationPoisoning].Count; i++) {
                 radiationMult += 0.1f;
             }
 
             float multiplierBeforeArmor = 1f;
-            if (typeSortedStatusEffects[(int) StatusEffectType.warCry].Count > 0) {
+            if (typeSortedStatusEffects[(int) StatusEffectType.oxidelayers].Count > 0) {
                 multiplierBeforeArmor = 1.25f;
             }
 
@@ -3511,7 +3511,7 @@ public class GameEntityStats {
         // with the arm tech and a qualifying energy weapon carries 30% less weapon weight. That
         // check overwrites the vanguard value rather than adding to it.
         float vanguardMono = crewMember.stats.characterClass == CharacterClass.vanguard && techTree.roboskele.achieved ? 0.5f * crewMember.armor.actualWeight : 0f;
-        vanguardMono = (crewMember.stats.characterClass == CharacterClass.engineer) && (crewMember.weapon.type == ItemType.weaponEnergy) && (crewMember.weapon.baseStats.weaponType == WeaponItem.Type.special || crewMember.weapon.baseStats.weaponType == WeaponItem.Type.projectile) && TechTree.local.mechanoArm.achieved ? 0.3f * crewMember.weapon.actualWeight : vanguardMono;
+        vanguardMono = (crewMember.stats.characterClass == CharacterClass.engineer) && (crewMember.weapon.type == InventoryItem.Type.weapon) && (crewMember.weapon.baseStats.weaponType == WeaponItem.Type.special || crewMember.weapon.baseStats.weaponType == WeaponItem.Type.projectile) && TechTree.local.mechanoArm.achieved ? 0.3f * crewMember.weapon.actualWeight : vanguardMono;
 
         return crewMember.armor.actualWeight +
             crewMember.helmet.actualWeight +

@@ -41,7 +41,7 @@ public class HackerAITask_FlyInCombatFormation : HackerAITask_FlyToPosition
 		}
 		// Using a tool on a target, zombified or holding position pauses the move and keeps the
 		// target.
-		if (entity.usingTool && entity.hasToolTarget)
+		if (bpv.usingTool && bpv.hasToolTarget)
 		{
 			UnableToProceed();
 			return false;
@@ -53,8 +53,8 @@ public class HackerAITask_FlyInCombatFormation : HackerAITask_FlyToPosition
 		}
 		if (mapIsShip)
 		{
-			float y = entity.formation.target.transform.position.y;
-			float y2 = entity.transform.position.y;
+			float y = bpv.formation.target.transform.position.y;
+			float y2 = bpv.transform.position.y;
 			// On the ship, a formation target more than 1 unit away vertically ends the task.
 			if (Mathf.Abs(y - y2) > 1f)
 			{
@@ -67,7 +67,7 @@ public class HackerAITask_FlyInCombatFormation : HackerAITask_FlyToPosition
 			Complete();
 			return true;
 		}
-		entity.reachedTargetPosition = false;
+		bpv.reachedTargetPosition = false;
 		return ProcessBase();
 	}
 
@@ -76,16 +76,16 @@ public class HackerAITask_FlyInCombatFormation : HackerAITask_FlyToPosition
 		// First completion only marks arrival and sets waitForFormation; the second clears it.
 		if (!reachedPosition)
 		{
-			GameEntity gameEntity = entity;
+			GameEntity gameEntity = bpv;
 			gameEntity.formation.updating = false;
 			gameEntity.reachedTargetPosition = true;
-			gameEntity.SetState(Entity.State.waitForFormation, value: true);
+			gameEntity.SetState(Entity.State.waitForFormation, enabled: true);
 			isNotReadyToComplete = true;
 			reachedPosition = true;
 		}
 		else
 		{
-			entity.SetState(Entity.State.waitForFormation, value: false);
+			bpv.SetState(Entity.State.waitForFormation, enabled: false);
 		}
 		return null;
 	}

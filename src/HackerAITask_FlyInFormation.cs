@@ -24,7 +24,7 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 		taskType = 133;
 		permanentTask = true;
 		ignoreIdleTimers = true;
-		engineer = (Character)entity;
+		engineer = (Character)bpv;
 		party = MonoSingleton<LandingPartyHandler>.instance.GetParty(engineer);
 		HoldPositionRightHere();
 		mapIsShip = MonoSingleton<IMap>.instance is MainShipMap;
@@ -40,7 +40,7 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 		thruster.SetPower(2f * engineer.actualStatics.ActualMovementSpeed());
 		thruster.SetAltitude(0.25f);
 		thruster.SetWobbleMultiplier(1f);
-		thruster.TurnTowardsPosition(value: false);
+		thruster.TurnTowardsPosition(turnTowards: false);
 	}
 
 	public override bool Process()
@@ -75,7 +75,7 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 			return false;
 		}
 		Room room2 = ((engineer.formation.group != null && engineer.formation.group.leader != null) ? engineer.formation.group.leader.currentRoom : room);
-		Vector3 position = entity.transform.position;
+		Vector3 position = bpv.transform.position;
 		GameEntity leader = engineer.formation.group?.leader;
 		GameEntity target = engineer.formation.target;
 		if (target == null)
@@ -92,11 +92,11 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 		if (mapIsShip)
 		{
 			float y = target.transform.position.y;
-			float y2 = entity.transform.position.y;
+			float y2 = bpv.transform.position.y;
 			if (Mathf.Abs(y - y2) > 1f)
 			{
 				HoldPositionRightHere();
-				entity.SetTargetMarker(null);
+				bpv.SetTargetMarker(null);
 				return false;
 			}
 		}

@@ -62,7 +62,7 @@ public class HackerAITask_FlyToControl : HackerAITask_FlyToPosition
         }
         character.reachedTargetPosition = false;
 
-        if (entity.usingTool && entity.hasToolTarget)
+        if (bpv.usingTool && bpv.hasToolTarget)
         {
             UnableToProceed();
             return false;

@@ -34,7 +34,7 @@ public class HackerAITask_FlyToNPC : HackerAITask_FlyToPosition
 			return false;
 		}
 		character.reachedTargetPosition = false;
-		if (entity.usingTool && entity.hasToolTarget)
+		if (bpv.usingTool && bpv.hasToolTarget)
 		{
 			UnableToProceed();
 			return false;
@@ -63,6 +63,6 @@ public class HackerAITask_FlyToNPC : HackerAITask_FlyToPosition
 	{
 		base.Destroy();
 		character.reachedTargetPosition = true;
-		character.SetState(Entity.State.waitForFormation, value: false);
+		character.SetState(Entity.State.waitForFormation, enabled: false);
 	}
 }

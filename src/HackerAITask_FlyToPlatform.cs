@@ -130,7 +130,7 @@ public class HackerAITask_FlyToPlatform : EntityAITask_Hover
             }
             return true;
         }
-        Vector3 position = transform.position;
+        Vector3 position = character.transform.position;
         // Arrival is within 0.2 units in x and y; z is ignored by the Vector2 conversion.
         if (Vector2.Distance(position, platformPosition) < 0.2f)
         {

@@ -71,7 +71,7 @@ public class HackerAITask_FlyToPosition : EntityAITask_Hover
 		thruster.SetAltitude(0.25f);
 		thruster.SetWobbleMultiplier(1f);
 		thruster.SetPower(2f * character.actualStatics.ActualMovementSpeed());
-		thruster.TurnTowardsPosition(value: false);
+		thruster.TurnTowardsPosition(turnTowards: false);
 	}
 
 	public override bool Process()
@@ -87,7 +87,7 @@ public class HackerAITask_FlyToPosition : EntityAITask_Hover
 			return false;
 		}
 		character.reachedTargetPosition = false;
-		if (entity.usingTool && entity.hasToolTarget)
+		if (bpv.usingTool && bpv.hasToolTarget)
 		{
 			UnableToProceed();
 			return false;
@@ -160,14 +160,14 @@ public class HackerAITask_FlyToPosition : EntityAITask_Hover
 			DoStuffonCompletion();
 			if (waitForRestOfFormation)
 			{
-				character.SetState(Entity.State.waitForFormation, value: true);
+				character.SetState(Entity.State.waitForFormation, enabled: true);
 				reachedPosition = true;
 				isNotReadyToComplete = true;
 			}
 		}
 		else
 		{
-			character.SetState(Entity.State.waitForFormation, value: false);
+			character.SetState(Entity.State.waitForFormation, enabled: false);
 		}
 		return null;
 	}
@@ -181,6 +181,6 @@ public class HackerAITask_FlyToPosition : EntityAITask_Hover
 		base.Destroy();
 		// Always leaves the character marked arrived and not waiting, however the task ended.
 		character.reachedTargetPosition = true;
-		character.SetState(Entity.State.waitForFormation, value: false);
+		character.SetState(Entity.State.waitForFormation, enabled: false);
 	}
 }

@@ -13,16 +13,16 @@ public class HackerAITask_JetpackJamWeapons : GameEntityAITask_UseToolWhileFlyin
 
 	protected override GameEntity GetTarget()
 	{
-		if (entity.target == null)
+		if (bpv.target == null)
 		{
 			return null;
 		}
 		// Range is checked against the target's position while flying; null targets never reach
 		// the tool.
-		if (!IsWithinAcceptableRange(entity.target.transform.position))
+		if (!IsWithinAcceptableRange(bpv.target.transform.position))
 		{
 			return null;
 		}
-		return (GameEntity)entity.target;
+		return (GameEntity)bpv.target;
 	}
 }

@@ -504,7 +504,7 @@ public class LandingParty
     {
         return toBeForgotten != null
                && (!Threat.automaticCharacterTargetAcquiring || toBeForgotten.dead ||
-                   toBeForgotten.ai.state == GameEntity.AIState.holdPosition || toBeForgotten.isCritter ||
+                   toBeForgotten.HoldingPosition() || toBeForgotten.isCritter ||
                    toBeForgotten.IsType(GameEntityType.dummy));
     }
 

@@ -1240,7 +1240,7 @@ public class LandingPartyHandler:MonoSingleton<LandingPartyHandler>
 	/// </summary>
 	public bool IsEntityBeingHealed(GameEntity entity, GameEntity excludeHealer = null, HealingTool.HealType healType = HealingTool.HealType.any)
 	{
-		foreach (Character character in landingPartyMembersByClass[(int)CharacterStats.Class.janitor])
+		foreach (Character character in landingPartyMembersByClass[(int)CharacterClass.medic])
 		{
 			if (character.dead || character.incapacitated)
 				continue;

@@ -78,7 +78,7 @@ public class MountableEntity : MonoBehaviour
         {
             // Loot limited to equippable, non-melee items no above the given level; the cast
             // assumes every such item is a WeaponItem.
-            rider = Enemy.Spawn(prefab, profile, room, lootRule: (Loot x) => (x.canBeEquipped && x.minILvl <= level && !((WeaponItem)x).isMelee)) as GameEntity;
+            rider = Enemy.Spawn(prefab, profile, room, weaponCondition: (Loot x) => (x.canBeEquipped && x.minILvl <= level && !((WeaponItem)x).isMelee)) as GameEntity;
         }
 
         if (rider != null)

@@ -183,6 +183,8 @@ public enum StatusEffectType
     fireTrap = 180,
     sergeantsOrders = 181,
     captainsOrders = 182,
-    numEffects = 183,
-    invalidEffect = 183,
+    factoryMazeEffect = 183,
+    engSentryModePrimary = 184,
+    numEffects = 185,
+    invalidEffect = 185,
 }

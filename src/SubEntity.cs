@@ -77,7 +77,7 @@ public class SubEntity : MonoBehaviour
 
         // Seed taken before Spawn so clients can reproduce the same random setup.
         int seed = UnityEngine.Random.seed;
-        var entity = Enemy.Spawn(prefab, null, room, position, posOffset, lootRule: null) as GameEntity;
+        var entity = Enemy.Spawn(prefab, null, room, position, posOffset, weaponCondition: null) as GameEntity;
         entity.owner = owner;
         entity.AddType(GameEntityType.subEntity);
 

@@ -321,7 +321,7 @@ public class Turret : GameEntity
 
 		// With no weapon name in the stats, a melee attack is used so the turret can still act.
 		InventoryItem invWeapon = InventoryManager.instance.CreateRandomFromModel(!String.IsNullOrEmpty(newTurret.stats.weaponName) ? newTurret.stats.weaponName : "Fist Melee Attack", newTurret.stats.level, new QualityTable(ItemQuality.uncommon), false, false, true, true);
-		if (invWeapon != null && invWeapon.type == ItemType.Weapon)
+		if (invWeapon != null && invWeapon.type == InventoryItem.Type.weapon)
 		{
 			InventoryWeaponItem invWeaponItem = (InventoryWeaponItem)invWeapon;
 			Weapon wep = newTurret.AddWeapon(invWeaponItem);
@@ -409,7 +409,7 @@ public class Turret : GameEntity
 		newTurret.CreateActualStats();
 
 		InventoryItem invWeapon = InventoryManager.instance.CreateRandomFromModel(newTurret.stats.weaponName, newTurret.stats.level, new QualityTable(ItemQuality.uncommon), true, false, true, true);
-		if (invWeapon != null && invWeapon.type == ItemType.Weapon)
+		if (invWeapon != null && invWeapon.type == InventoryItem.Type.weapon)
 		{
 			InventoryWeaponItem invWeaponItem = (InventoryWeaponItem)invWeapon;
 			Weapon wep = newTurret.AddWeapon(invWeaponItem);
