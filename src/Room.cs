@@ -558,9 +558,9 @@ public abstract class Room : MonoBehaviour
 	{
 		get
 		{
-			// Boss types count as a boss only when they are valid and ordered before chargeRobot
+			// Boss types count as a boss only when they are valid and ordered before numTypes
 			// in the enum, so reordering BossType changes this result.
-			return this.roomBoss != BossType.invalid && this.roomBoss < BossType.chargeRobot;
+			return this.roomBoss != BossType.invalid && this.roomBoss < BossType.numTypes;
 		}
 	}
 
@@ -612,11 +612,11 @@ public abstract class Room : MonoBehaviour
 			{
 				if (fromRoom == null)
 				{
-					this.AddSingleTile(this.roomPrefabs[(int)RoomDecal.Pipe1], door.position.x, door.position.y, false, -1, "no name (AddSingleTile)", 0f);
+					this.AddSingleTile(this.roomPrefabs[(int)SpaceStationRoomElementType.door], door.position.x, door.position.y, false, -1, "no name (AddSingleTile)", 0f);
 				}
 				else if(fromRoom.dimensions.x != rooms[0].dimensions.x && fromRoom.dimensions.x != rooms[1].dimensions.x)
 				{
-					this.AddSingleTile(this.roomPrefabs[(int)RoomDecal.Pipe1], door.position.x, door.position.y, false, -1, "no name (AddSingleTile)", 0f);
+					this.AddSingleTile(this.roomPrefabs[(int)SpaceStationRoomElementType.door], door.position.x, door.position.y, false, -1, "no name (AddSingleTile)", 0f);
 				}
 			}
 		}
@@ -1935,7 +1935,7 @@ public abstract class Room : MonoBehaviour
 
     public virtual GameObject GetDoorPanelPrefab()
     {
-        return this.roomPrefabs[(int)RoomDecal.DoorTypePanel1];
+        return this.roomPrefabs[(int)SpaceStationRoomElementType.doorButton1];
     }
 
 	public virtual SpriteDimensions GetDoorPanelDimensions()
