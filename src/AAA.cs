@@ -502,7 +502,7 @@ public class EnemyAbility_Stomp : EnemyAbilityHandler
 		// If this model fails to create a weapon, stompWeapon stays null and the stomp landing
 		// will throw when it rolls damage.
 		InventoryItem inventoryItem = Singleton<InventoryManager>.instance.CreateRandomFromModel("Pacifier Stomp", parent.stats.level, new QualityTable(ItemQuality.uncommon), true, false, true, true);
-		if (inventoryItem != null && inventoryItem.type == ItemType.weapon)
+		if (inventoryItem != null && inventoryItem.type == InventoryItem.Type.weapon)
 		{
 			stompWeapon = parent.AddWeapon((InventoryWeaponItem)inventoryItem);
 		}
@@ -611,7 +611,7 @@ public class EnemyAbility_JumpStomp : EnemyAbilityHandler
 		usageType = ToolUsage.enemy_jumpstomp;
 		aiTaskIDs = new int[]{320};
 		InventoryItem inventoryItem = Singleton<InventoryManager>.instance.CreateRandomFromModel("Pacifier Stomp", parent.stats.level, new QualityTable(ItemQuality.uncommon), true, false, true, true);
-		if (inventoryItem != null && inventoryItem.type == ItemType.weapon)
+		if (inventoryItem != null && inventoryItem.type == InventoryItem.Type.weapon)
 		{
 			stompWeapon = parent.AddWeapon((InventoryWeaponItem)inventoryItem);
 		}
@@ -776,7 +776,7 @@ public class EnemyAbility_Bomb : EnemyAbilityHandler
 		range = 0.25f;
 		usageType = ToolUsage.enemy_bomber;
 		InventoryItem inventoryItem = Singleton<InventoryManager>.instance.CreateRandomFromModel("Bomb", parent.stats.level, new QualityTable(ItemQuality.uncommon), true, false, true, true);
-		if (inventoryItem != null && inventoryItem.type == ItemType.weapon)
+		if (inventoryItem != null && inventoryItem.type == InventoryItem.Type.weapon)
 		{
 			bombWeapon = parent.AddWeapon((InventoryWeaponItem)inventoryItem);
 			// The bomb becomes the owner's current weapon as soon as the ability is created.

@@ -205,7 +205,7 @@ public class AmpField : ToolUsageHandler
 
 	public override void Equip (GameEntity user)
 	{
-		if (!user.ai.HasTasksOfType(SniperAITask_StayBehindAmpField.Type))
+		if (!user.ai.HasTasksOfType(SniperAITask.stayBehindAmpField))
 		{
 			user.ai.AddTask (new SniperAITask_StayBehindAmpField (user.ai), 20, true);
 		}

@@ -397,7 +397,7 @@ public class AssaultFrame : PersonalShield
 				var dmg = 20.0f * user.stats.level;
 				// With vanguard_X, every enemy hit sets off an extra blast at the charger's feet,
 				// so several hits mean several blasts.
-				MonoSingleton<ExplosionHandler>.instance.CreateExplosion (user, pos, ExplosionDamageSpot.feet, ExplosionType.explosion2, dmg, 0.0f, maxRadius : 0.075f);
+				MonoSingleton<ExplosionHandler>.instance.CreateExplosion (user, pos, ExplosionDamageSpot.feet, ExplosionType.explosion2, dmg, 0.0f, shakeEffect : 0.075f);
 			}
 
 			entity.OnChargeKnockback (user, null, isChargingLeft, KnockbackMultiplier);

@@ -19,7 +19,7 @@ public class BossAITask_UseAbilitiesInSequence : EntityAITask
 
     public BossAITask_UseAbilitiesInSequence(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossUseAbilities;
+        taskType = BossAITask.bossUseAbilities;
         ignoreIdleTimers = true;
         boss = ai.entity as Boss;
         // Starting at the current time makes the first pass take the ready branch, so the first
@@ -102,7 +102,7 @@ public class BossAITask_UseAbilitiesRandomly : EntityAITask
 
     public BossAITask_UseAbilitiesRandomly(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossUseAbilitiesRandomly;
+        taskType = BossAITask.bossUseAbilitiesRandomly;
         ignoreIdleTimers = true;
         boss = ai.entity as Boss;
     }
@@ -165,7 +165,7 @@ public class BossAITask_BuildUpShield : EntityAITask
 
     public BossAITask_BuildUpShield(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossBuildUpShield;
+        taskType = BossAITask.bossBuildUpShield;
         ignoreIdleTimers = true;
         boss = ai.entity as Boss;
 
@@ -230,7 +230,7 @@ public class BossAITask_WalkForward : EntityAITask_Move
 {
     public BossAITask_WalkForward(EntityAI ai) : base(ai,0,0)
     {
-        taskType = AITaskType.bossWalkForward;
+        taskType = BossAITask.bossWalkForward;
         ignoreIdleTimers = true;
 
         Vector3 forwardPos = ai.entity.transform.position;
@@ -250,7 +250,7 @@ public class BossAITask_ClawAttack : GameEntityAITask_UseToolOnTarget<BossAbilit
 {
     public BossAITask_ClawAttack(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossClawAttack;
+        taskType = BossAITask.bossClawAttack;
         ignoreAcceptableRange = true;
     }
 
@@ -287,7 +287,7 @@ public class BossAITask_ClawAttack : GameEntityAITask_UseToolOnTarget<BossAbilit
 
         // If nobody qualifies in front, the attack falls back to the entity's current target,
         // which may be behind it or null.
-        return target == null ? entity.target : target;
+        return target == null ? entity.target as GameEntity : target;
     }
 
     protected override void OnToolUsed()
@@ -312,7 +312,7 @@ public class BossAITask_Suck : GameEntityAITask_UseToolOnTarget<BossAbility_Suct
 {
     public BossAITask_Suck(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossSuck;
+        taskType = BossAITask.bossSuck;
         ignoreAcceptableRange = true;
 
         Boss boss = ai.entity as Boss;
@@ -354,7 +354,7 @@ public class BossAITask_SpawnTumors : BossAITask_UseAbility
 {
     public BossAITask_SpawnTumors(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossSpawnTumors;
+        taskType = BossAITask.bossSpawnTumors;
 
         Boss boss = ai.entity as Boss;
 
@@ -375,7 +375,7 @@ public class BossAITask_MoveBackwards : EntityAITask_Move
     public BossAITask_MoveBackwards(EntityAI ai, Vector3 position) : base(ai, 0, 0)
     {
         boss = ai.entity as Boss;
-        taskType = AITaskType.bossMoveBackwards;
+        taskType = BossAITask.bossMoveBackwards;
         ignoreIdleTimers = true;
 
         if(boss == null)
@@ -434,7 +434,7 @@ public class BossAITask_SitInChair : EntityAITask
 {
     public BossAITask_SitInChair(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossSitInChair;
+        taskType = BossAITask.bossSitInChair;
     }
 
     public override string GetDescription()
@@ -458,7 +458,7 @@ public class BossAITask_StartHovering : EntityAITask_Hover
 {
     public BossAITask_StartHovering(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossStartHover;
+        taskType = BossAITask.bossStartHover;
         // Lifting the floor offset before the thruster powers on gives the hover a starting
         // clearance.
         bpv.floorOffset = 0.2f;      // To prepare for hovering
@@ -494,7 +494,7 @@ public class BossAITask_ChairAttack : GameEntityAITask_UseToolWhileFlying<BossAb
 {
     public BossAITask_ChairAttack(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossChairAttack;
+        taskType = BossAITask.bossChairAttack;
         thruster.TogglePower(true);
         bpv.overrideDepth = false;
     }
@@ -522,7 +522,7 @@ public class BossAITask_HoverAndTauntEverySoOften : EntityAITask_Hover
 
     public BossAITask_HoverAndTauntEverySoOften(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossHoverAndTaunt;
+        taskType = BossAITask.bossHoverAndTaunt;
         thruster.TogglePower(true);
         boss = bpv as Boss;
         if (boss == null)
@@ -617,7 +617,7 @@ public class BossAITask_CrashLand : EntityAITask_Hover
 
     public BossAITask_CrashLand(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossCrashLand;
+        taskType = BossAITask.bossCrashLand;
 
         boss = ai.entity as Boss;
         if(boss == null)
@@ -734,7 +734,7 @@ public class BossAITask_RipShirt : EntityAITask_Idle
 
     public BossAITask_RipShirt(EntityAI ai) : base(ai, 4)
     {
-        taskType = AITaskType.bossRipShirt;
+        taskType = BossAITask.bossRipShirt;
         boss = ai.entity as GameEntity;
     }
 
@@ -768,7 +768,7 @@ public class BossAITask_PresidentialTaunts : EntityAITask
 
     public BossAITask_PresidentialTaunts(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossUsePresidentialWeapons;
+        taskType = BossAITask.bossUsePresidentialWeapons;
         nextTauntTimer = Time.time + Random.Range(7f, 15f);
 
         boss = ai.entity as Boss;
@@ -812,7 +812,7 @@ public class BossAITask_FistTarget : GameEntityAITask_UseToolOnTarget<BossAbilit
 {
     public BossAITask_FistTarget(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossFistAttack;
+        taskType = BossAITask.bossFistAttack;
     }
 
     public override string GetDescription()
@@ -853,7 +853,7 @@ public class BossAITask_SmashHeads : EntityAITask
 
     public BossAITask_SmashHeads(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossHydraSmashHeads;
+        taskType = BossAITask.bossHydraSmashHeads;
         boss = ai.entity as BossHydra;
 
         // GetToolUsage is called before the null check, so a non-hydra entity would fail here
@@ -899,7 +899,7 @@ public class BossAITask_SpitCorrosiveSmegma : EntityAITask
 
     public BossAITask_SpitCorrosiveSmegma(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossHydraSpitSmegma;
+        taskType = BossAITask.bossHydraSpitSmegma;
         boss = ai.entity as BossHydra;
 
         ability = boss.GetToolUsage<BossAbility_CorrosiveSmegma>();
@@ -972,7 +972,7 @@ public class BossAITask_SpawnSomeEggs : EntityAITask
 
     public BossAITask_SpawnSomeEggs(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossHydraSpawnEggs;
+        taskType = BossAITask.bossHydraSpawnEggs;
         boss = ai.entity as Boss;
         ability = boss.GetToolUsage<BossAbility_SpawnEggs>();
         // Random.Range with int bounds excludes the upper one, so 1 to 3 batches are made.
@@ -1043,7 +1043,7 @@ public class BossAITask_EntropyStartFight : EntityAITask
 
     public BossAITask_EntropyStartFight(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossEntropyStartFight;
+        taskType = BossAITask.bossEntropyStartFight;
         ignoreIdleTimers = true;
         boss = ai.entity as Boss;
     }
@@ -1095,7 +1095,7 @@ public class BossAITask_EntropyAbilitySequence : EntityAITask
 
     public BossAITask_EntropyAbilitySequence(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossEntropyUseAbilitySequence;
+        taskType = BossAITask.bossEntropyUseAbilitySequence;
         ignoreIdleTimers = true;
         boss = ai.entity as Boss;
         ableToUseAbility = Time.time;
@@ -1177,7 +1177,7 @@ public class BossAITask_ControlTurbulences : EntityAITask
 
     public BossAITask_ControlTurbulences(EntityAI ai, BossAbility_RagingTurbulences turbulences) : base(ai)
     {
-        taskType = AITaskType.bossEntropyStartFight;
+        taskType = BossAITask.bossEntropyStartFight;
         ignoreIdleTimers = true;
         turbulenceAbility = turbulences;
     }
@@ -1192,7 +1192,7 @@ public class BossAITask_ControlTurbulences : EntityAITask
         // Waits until no turbulences are active, then uses the ability once and completes.
         if (turbulenceAbility != null && !turbulenceAbility.hasActiveTurbulences)
         {
-            turbulenceAbility.Use(ai.entity);
+            turbulenceAbility.Use((GameEntity)ai.entity);
             turbulenceAbility = null;
             Complete();
         }
@@ -1210,7 +1210,7 @@ public class BossAITask_TentacleSlap : EntityAITask
 
     public BossAITask_TentacleSlap(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossSlapTentacle;
+        taskType = BossAITask.bossSlapTentacle;
         ignoreIdleTimers = true;
         boss = ai.entity as Boss;
         slappedTargets = new Dictionary<GameEntity, float>();
@@ -1293,7 +1293,7 @@ public class BossAITask_GetReadyForFight : EntityAITask_Idle
 {
     public BossAITask_GetReadyForFight(EntityAI ai) : base(ai, 1f)
     {
-        taskType = AITaskType.bossGetReadyForFight;
+        taskType = BossAITask.bossGetReadyForFight;
         ignoreIdleTimers = true;
         ((GameEntity)ai.entity).idleRotationDisabled = true;
     }
@@ -1308,7 +1308,7 @@ public class BossAITask_GetEvenReadierForFight : EntityAITask_Idle
 {
     public BossAITask_GetEvenReadierForFight(EntityAI ai) : base(ai, 5f)
     {
-        taskType = AITaskType.bossGetEvenReadierForFight;
+        taskType = BossAITask.bossGetEvenReadierForFight;
         ignoreIdleTimers = true;
         ((GameEntity)ai.entity).idleRotationDisabled = true;
     }
@@ -1326,7 +1326,7 @@ public class BossAITask_RotateTeslaCoils : EntityAITask
 
     public BossAITask_RotateTeslaCoils(EntityAI ai) : base(ai)
     {
-        taskType = AITaskType.bossRotateTeslaCoils;
+        taskType = BossAITask.bossRotateTeslaCoils;
         ignoreIdleTimers = true;
         boss = ai.entity as Boss;
 

@@ -768,8 +768,8 @@ public class BossAbility_SmashHeads : BossAbilityHandler {
         BossHydra hydra = user as BossHydra;
         // Get head sequence
         List<HydraHead> sequence = new List<HydraHead>();
-        // Relies on HydraHead values running contiguously from left to down.
-        for (HydraHead head = HydraHead.left; head <= HydraHead.down; head++) {
+        // Relies on HydraHead values running contiguously from left to right.
+        for (HydraHead head = HydraHead.left; head <= HydraHead.right; head++) {
             sequence.Add(head);
         }
         sequence.Shuffle();
@@ -818,9 +818,9 @@ public class BossAbility_CorrosiveSmegma : BossAbilityHandler {
         // Targets on the left get the left or up head, and others get the down or right head, each
         // with an even chance.
         if (hydra.IsToTheLeft(target)) {
-            selectedHead = Utils.FlipCoin(0.5f)? HydraHead.left : HydraHead.up;
+            selectedHead = Utils.FlipCoin(0.5f)? HydraHead.left : HydraHead.leftMiddle;
         } else {
-            selectedHead = Utils.FlipCoin(0.5f)? HydraHead.down : HydraHead.right;
+            selectedHead = Utils.FlipCoin(0.5f)? HydraHead.rightMiddle : HydraHead.right;
         }
         // Spit!
         hydra.Spit(hydra.GetHead(selectedHead), target);

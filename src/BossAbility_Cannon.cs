@@ -82,7 +82,7 @@ public class BossAbility_Cannon : BossAbilityHandler
     {
         var item = InventoryManager.instance.CreateRandomFromModel("Boss Cannon", user.stats.level, new QualityTable(ItemQuality.uncommon));
 
-        if (item != null && item.type == InventoryItem.ItemType.Weapon)
+        if (item != null && item.type == InventoryItem.Type.weapon)
         {
             weapon = user.AddWeapon((InventoryWeaponItem)item);
         }

@@ -106,7 +106,7 @@ public class BossAbility_Jump : BossAbilityHandler
     {
         var item = InventoryManager.instance.CreateRandomFromModel("Boss Stomp", user.stats.level, new QualityTable(ItemQuality.uncommon));
 
-        if (item != null && item.type == InventoryItem.ItemType.Weapon)
+        if (item != null && item.type == InventoryItem.Type.weapon)
         {
             weapon = user.AddWeapon((InventoryWeaponItem)item);
         }

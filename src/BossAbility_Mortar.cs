@@ -66,7 +66,7 @@ public class BossAbility_Mortar : BossAbilityHandler
     {
         var item = InventoryManager.instance.CreateRandomFromModel("Boss Mortar", user.stats.level, new QualityTable(ItemQuality.uncommon));
 
-        if (item != null && item.type == InventoryItem.ItemType.Weapon)
+        if (item != null && item.type == InventoryItem.Type.weapon)
         {
             weapon = user.AddWeapon((InventoryWeaponItem)item);
         }

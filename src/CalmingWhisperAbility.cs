@@ -73,7 +73,7 @@ public class CalmingWhisperAbility : CharacterAbilityHandler
 	public override bool IsHelpfulFor(GameEntity target)
 	{
 		// It is only ever helpful for the caster itself, and only while the caster can act.
-		if (!this.CanBeUsed(parentEntity) || parentEntity.incapacitated || parentEntity.dead || target.incapacitated || target.dead || parentEntity.GetState(Entity.State.bewildered) ||
+		if (!this.CanBeUsed(parentEntity) || parentEntity.incapacitated || parentEntity.dead || target.incapacitated || target.dead || parentEntity.GetState(Entity.State.unableToUseTools) ||
 			parentEntity.stopAllTasks)
 			return false;        
 

@@ -47,7 +47,7 @@ public class CharacterAITask_UseHackingAbility : EntityAITask_Move
 
     public override bool Process()
     {
-        if (entity.GetState(Entity.State.zombified | Entity.State.stunned | Entity.State.frozen) || entity.HoldingPosition() || entity.incapacitated)
+        if (entity.GetState(Entity.State.zombified | Entity.State.incapacitated | Entity.State.snare) || entity.HoldingPosition() || entity.incapacitated)
         {
             return false;
         }

@@ -94,7 +94,7 @@ public abstract class CharacterAbilityHandler : ToolUsageHandler, IPauseableActi
         {
             return false;
         }
-        else if (IsInCooldown() || parentEntity.incapacitated || parentEntity.dead || target.incapacitated || target.dead || parentEntity.GetState(Entity.State.Disabled) || parentEntity.stopAllTasks)
+        else if (IsInCooldown() || parentEntity.incapacitated || parentEntity.dead || target.incapacitated || target.dead || parentEntity.GetState(Entity.State.unableToUseTools) || parentEntity.stopAllTasks)
         {
             return false;
         }

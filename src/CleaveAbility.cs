@@ -77,7 +77,7 @@ public class CleaveAbility : CharacterAbilityHandler
 				targetEntity.actualStatics.ConsumeStatusEffectsFromStack(user, statusEffectStackType, statusEffectStackRequirement);
 			}
 			// Runs only on the host; the effect and sound below play everywhere.
-			user.currentRoom.ForEachEntity(ProcessCleaveAttack, checkActive: true, includeDead: true);
+			user.currentRoom.ForEachEntity(ProcessCleaveAttack);
 		}
 		EntityEffect.Create(user, MonoSingleton<EffectContainer>.instance.cleavePrefab);
 		AudioHandler.instance.AttachSoundToGameObject(CombatSound.ability_cleave, user.gameObject);
@@ -105,7 +105,7 @@ public class CleaveAbility : CharacterAbilityHandler
 
 	public override bool IsHelpfulFor(GameEntity target)
 	{
-		if (parentEntity.incapacitated || parentEntity.dead || target != parentEntity.target || parentEntity.GetState(Entity.State.disabled) || parentEntity.stopAllTasks)
+		if (parentEntity.incapacitated || parentEntity.dead || target != parentEntity.target || parentEntity.GetState(Entity.State.unableToUseTools) || parentEntity.stopAllTasks)
 		{
 			return false;
 		}

@@ -973,7 +973,7 @@ public class Consumable_CombatTeleporter : ConsumableHandler
 
             if (NetworkManager.instance.isHost)
             {
-                HostSend.EntitySync.Teleport(character, false, firstTeleported);
+                HostSend.EntitySync.Teleport(character, false, firstTeleported, false);
             }
             
             firstTeleported = false;
@@ -1045,7 +1045,7 @@ public class Consumable_CombatTeleporter : ConsumableHandler
             
             if (NetworkManager.instance.isHost)
             {
-                HostSend.EntitySync.Teleport(character, true, firstTeleported);
+                HostSend.EntitySync.Teleport(character, true, firstTeleported, false);
             }
             
             firstTeleported = false;

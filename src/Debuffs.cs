@@ -12,22 +12,22 @@ public class SE_ToxicResidue : SE_HealthOverTime
         statusEffectIconName = "SEIcon_ToxicResidue";
         effectType = StatusEffectType.toxic_residue;
         statusEffectGroup = new StatusEffectGroupContainer(
-            negative: false,
-            periodic: true,
-            modifier: false,
-            healing: false,
-            weakness: false,
-            buff: false,
-            timed: false,
-            healthAffecting: true,
-            activable: false,
-            spreadable: false,
-            extra: false,
-            items: false,
-            invul: true,
-            decay: false, 
-            stun: false, 
-            hasteAura: false
+            false,
+            true,
+            false,
+            false,
+            false,
+            false,
+            false,
+            true,
+            false,
+            false,
+            false,
+            false,
+            true,
+            false, 
+            false, 
+            false
         );
         statusEffectName = Language.GetTranslationByOriginal("Toxic Residue");
         string damageString = red + (tick * effectDuration).ToString("N0") + white;
@@ -108,22 +108,22 @@ public class SE_RadioactiveArmorPlates : SE_HealthOverTime
         statusEffectIconName = "SEIcon_RadioactiveArmorPlates";
         effectType = StatusEffectType.RadioactiveArmorPlates;
         statusEffectGroup = new StatusEffectGroupContainer(
-            negative: false,
-            periodic: false,
-            modifier: true,
-            healing: false,
-            weakness: false,
-            buff: false,
-            timed: false,
-            healthAffecting: true,
-            activable: false,
-            spreadable: false,
-            extra: false,
-            items: false, 
-            invul: true, 
-            decay: false, 
-            stun: false, 
-            hasteAura: false
+            false,
+            false,
+            true,
+            false,
+            false,
+            false,
+            false,
+            true,
+            false,
+            false,
+            false,
+            false, 
+            true, 
+            false, 
+            false, 
+            false
         );
         statusEffectName = Language.GetTranslationByOriginal("Radioactive Armor Plates");
         // 1/0.33 is about 3.03 s between pulses, matching the "3 seconds" in the description.
@@ -191,22 +191,22 @@ public class SE_ExtendedDissociation : SE_HealthOverTime
         statusEffectIconName = "SEIcon_ExtendedDissociation";
         effectType = StatusEffectType.extended_dissociation;
         statusEffectGroup = new StatusEffectGroupContainer(
-            negative: false,
-            periodic: true,
-            modifier: false,
-            healing: false,
-            weakness: false,
-            buff: false,
-            timed: true,
-            healthAffecting: false,
-            activable: false,
-            spreadable: false,
-            extra: false,
-            items: false,
-            invul: false,
-            decay: false, 
-            stun: true, 
-            hasteAura: false
+            false,
+            true,
+            false,
+            false,
+            false,
+            false,
+            true,
+            false,
+            false,
+            false,
+            false,
+            false,
+            false,
+            false, 
+            true, 
+            false
         );
         statusEffectName = Language.GetTranslationByOriginal("Extended Dissociation");
         string damageString = red + (tick * effectDuration).ToString("N0") + white;
@@ -280,22 +280,22 @@ public class SE_Burning : SE_HealthOverTime
         statusEffectIconName = "SEIcon_Burning";
         effectType = StatusEffectType.burning;
         statusEffectGroup = new StatusEffectGroupContainer(
-            negative: true, 
-            periodic: false, 
-            modifier: false, 
-            healing: false, 
-            weakness: false, 
-            buff: false, 
-            timed: true, 
-            healthAffecting: false, 
-            activable: false, 
-            spreadable: false, 
-            extra: false, 
-            items: false, 
-            invul: false, 
-            decay: false, 
-            stun: true, 
-            hasteAura: false
+            true, 
+            false, 
+            false, 
+            false, 
+            false, 
+            false, 
+            true, 
+            false, 
+            false, 
+            false, 
+            false, 
+            false, 
+            false, 
+            false, 
+            true, 
+            false
         );
         statusEffectName = Language.GetTranslationByOriginal("Burning");
         string damageString = red + (tick * effectDuration).ToString("N0") + white;
@@ -369,22 +369,22 @@ public class SE_WeaponBurning : SE_HealthOverTime
         // kind.
         effectType = StatusEffectType.burning;
         statusEffectGroup = new StatusEffectGroupContainer(
-            negative: true, 
-            periodic: false, 
-            modifier: false, 
-            healing: false, 
-            weakness: false, 
-            buff: false, 
-            timed: true, 
-            healthAffecting: false, 
-            activable: false, 
-            spreadable: false, 
-            extra: false, 
-            items: false, 
-            invul: false, 
-            decay: false, 
-            stun: true, 
-            hasteAura: false
+            true, 
+            false, 
+            false, 
+            false, 
+            false, 
+            false, 
+            true, 
+            false, 
+            false, 
+            false, 
+            false, 
+            false, 
+            false, 
+            false, 
+            true, 
+            false
         );
         statusEffectName = Language.GetTranslationByOriginal("Burning Weapon");
         string damageString = red + (tick * effectDuration).ToString("N0") + white;

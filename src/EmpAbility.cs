@@ -84,7 +84,7 @@ public class EmpAbility : CharacterAbilityHandler
 
 		// Friendly entities and characters owned by a non-NPC player are never affected, whichever
 		// side they are on.
-		if (parentEntity.IsFriendly(entity) || (entity.IsType(GameEntityType.character) && entity.owner != null && !entity.owner.isNPC))
+		if (parentEntity.IsFriendly(entity) || (entity.IsType(GameEntityType.crewMember) && entity.owner != null && !entity.owner.isNPC))
 			return;
 
 		// The distance is measured on x and y only, so depth does not count: an entity 1.0 away is

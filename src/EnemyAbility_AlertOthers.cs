@@ -29,7 +29,7 @@ public class EnemyAbility_AlertOthers : EnemyAbilityHandler
 		return
 			!target.dead &&
 			!target.disabled &&
-			target.ai.state == EntityAI.State.Idle &&	// EnemyAbility_AlertOthers is for alerting idle entities.
+			target.ai.state == EntityAI.State.idle &&	// EnemyAbility_AlertOthers is for alerting idle entities.
 			user.IsFriendly(target) &&
 			!target.IsType (GameEntityType.boss)	// Don't allow alerting another boss.
 			;

@@ -35,7 +35,7 @@ public class EnemyAbility_AssOnFire : EnemyAbilityHandler
 		user.leftArm.transform.localRotation = Quaternion.Euler(0f, 0f, 90f);
 		if (user.entityAnimator != null)
 		{
-			user.entityAnimator.SetSpecialState(1, state: true);
+			user.entityAnimator.SetSpecialState(1, true);
 		}
 		AreaDamageEffect component = user.GetComponent<AreaDamageEffect>();
 		if (component != null && user.weapon.actualStats.baseStats.areaDamageEffectProperties != null)
@@ -52,7 +52,7 @@ public class EnemyAbility_AssOnFire : EnemyAbilityHandler
 		base.StopUsing(user, usedTool);
 		if (user.entityAnimator != null)
 		{
-			user.entityAnimator.SetSpecialState(1, state: false);
+			user.entityAnimator.SetSpecialState(1, false);
 		}
 	}
 

@@ -131,7 +131,7 @@ public class EnemyAbility_BallBarrage : EnemyAbilityHandler
 	{
 		// Targets are living, non-incapacitated, non-NPC and non-friendly entities in the same
 		// room.
-		List<Entity> targets = parentEntity.currentRoom.GetEntities((Entity e) => e != parentEntity && !e.isNPC && !e.dead && !e.incapacitated && !parentEntity.IsFriendly(e), requireActive: true);
+		List<Entity> targets = parentEntity.currentRoom.GetEntities((Entity e) => e != parentEntity && !e.isNPC && !e.dead && !e.incapacitated && !parentEntity.IsFriendly(e));
 		if (targets.Count == 0)
 		{
 			yield break;

@@ -63,7 +63,7 @@ public class EnemyAbility_BehemothSpit : EnemyAbilityHandler
                     }
                 };
 
-                projectile.FireProjectile(caster, target);
+                projectile.FireProjectile(caster, target, null);
             }
         }, 0.2f);
     }

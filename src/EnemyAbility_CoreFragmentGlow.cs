@@ -72,7 +72,7 @@ public class EnemyAbility_CoreFragmentGlow : EnemyAbilityHandler
         if (beamObject != null)
         {
             BeamAnimator animator = beamObject.GetComponent<BeamAnimator>();
-            animator.FadeOut();
+            animator.FadeOut(0.25f);
             GameObject.Destroy(beamObject, 1f);
             beamObject = null;
         }

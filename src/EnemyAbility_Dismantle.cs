@@ -50,7 +50,7 @@ public class EnemyAbility_Dismantle : EnemyAbilityHandler
 		base.StopUsing(user, usedTool);
 
 		if(dismantleBeam != null) {
-			dismantleBeam.FadeOut();
+			dismantleBeam.FadeOut(0.25f);
 			// Destroyed one second later so the fade-out can finish.
 			Object.Destroy(dismantleBeam.gameObject, 1f);
 			dismantleBeam = null;

@@ -46,7 +46,7 @@ public class EnemyAbility_FireBomb : EnemyAbilityHandler
 		{
 			return;
 		}
-		projectile.DropBomb(user);
+		projectile.DropBomb(user, 0f);
 		projectile.OnExplode += delegate
 		{
 			Vector3 vector = projectile.transform.position;
@@ -56,7 +56,7 @@ public class EnemyAbility_FireBomb : EnemyAbilityHandler
 			Room room = MonoSingleton<IMap>.instance.GetRoom(vector);
 			if (room != null)
 			{
-				room.FloorBoundaries(vector.x, vector.y, useCurves: false, out var minY, out var maxY);
+				room.FloorBoundaries(vector.x, vector.y, false, out var minY, out var maxY);
 				// Fire is placed only if the explosion is less than 0.2 above the floor's top. The
 				// position is then clamped inside the floor band.
 				if (vector.y < maxY + 0.2f)

@@ -51,7 +51,7 @@ public class EnemyAbility_FlyMindSpit : EnemyAbilityHandler
                     targetPosition.y = Random.Range(roomMinY, roomMaxY);
 
                     projectile.OnExplode += OnProjectileLand;
-                    projectile.FireProjectile(caster, targetPosition);
+                    projectile.FireProjectile(caster, targetPosition, null);
                 }
             }
         }

@@ -51,9 +51,9 @@ public class EnemyAbility_GreenShit : EnemyAbilityHandler
     /// </summary>
     IEnumerator FireShitFromPipes(GameEntity entity) {
         var spewSpots = new List<GameObject>();
-        spewSpots.Add(entity.GetSpecificOutline("SpewShitLeft"));
-        spewSpots.Add(entity.GetSpecificOutline("SpewShitCenter"));
-        spewSpots.Add(entity.GetSpecificOutline("SpewShitRight"));
+        spewSpots.Add(Extensions.Extensions.FindChildInChildren(entity.gameObject, "SpewShitLeft"));
+        spewSpots.Add(Extensions.Extensions.FindChildInChildren(entity.gameObject, "SpewShitCenter"));
+        spewSpots.Add(Extensions.Extensions.FindChildInChildren(entity.gameObject, "SpewShitRight"));
 
         // The balloons carry 0 damage. The harm comes from the puddles.
         float baseDamage = 60f * entity.stats.level;
@@ -69,7 +69,7 @@ public class EnemyAbility_GreenShit : EnemyAbilityHandler
             // the target.
             target.x += (entity.IsFacingLeft() ? -1f : 1f) * (spewSpots.Count * 0.78f);
 
-            Projectile shitBalloonInstance = Projectile.Spawn(entity, ProjectileModel.fleshBalloon, firePosition);
+            Projectile shitBalloonInstance = Projectile.Spawn(entity, ProjectileModel.adonisShit, firePosition);
             shitBalloonInstance.startSpeed = 4f;
             shitBalloonInstance.finalSpeed = 6f;
             shitBalloonInstance.OnExplode += OnProjectileLand;

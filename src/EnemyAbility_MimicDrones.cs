@@ -48,7 +48,7 @@ public class EnemyAbility_MimicDrones : EnemyAbilityHandler
 
 		if(newDrone != null) {
 			if(MonoSingletonMultiScene<NetworkManager>.instance.isHost) {
-				HostSend.EntitySync.SpawnDrone(droneType, newDrone.id, newDrone.transform.position, newDrone.floorOffset, seed, user);
+				HostSend.EntitySync.SpawnDrone(droneType, newDrone.id, newDrone.transform.position, newDrone.floorOffset, seed, user, user.actualStatics.TotalDroneDmgBonus(), false);
 			}
 
 			EntityAIProfile profile = MonoSingleton<EntityAIProfileManager>.instance.GetProfile("drone_cyborg_assault");
@@ -63,7 +63,7 @@ public class EnemyAbility_MimicDrones : EnemyAbilityHandler
 
 			// In combat, the drone and the user's live threats register each other both ways, so
 			// they engage at once.
-			if(user.ai.state != LandingPartyEnums.AIState.combat_off) {
+			if(user.ai.state != EntityAI.State.idle) {
 				user.currentRoom.RegisterThreatEntity(newDrone, false);
 				foreach(Threat.ThreatEntity te in user.threat.threatEntityList) {
 					if(!te.entity.dead && !newDrone.threat.IsThreatening(te.entity)) {

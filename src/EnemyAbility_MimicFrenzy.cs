@@ -55,7 +55,7 @@ public class EnemyAbility_MimicFrenzy : EnemyAbilityHandler
 		}
 		else if(!parentEntity.IsFriendly(target) && !target.inAir && distance < range && !target.IsType(GameEntityType.AcidSlug | GameEntityType.flyingKamikaze)) {		// fear enemies
 			if(!MonoSingletonMultiScene<NetworkManager>.instance.isClient) {
-				target.actualStatics.AddNewStatusEffect(new SE_Fear(target, parentEntity));
+				target.actualStatics.AddNewStatusEffect(new SE_Fear(target, parentEntity, 8f));
 			}
 		}
 	}

@@ -43,7 +43,7 @@ public class EnemyAbility_MushroomPuke : EnemyAbilityHandler
 		nextTick = Time.time + 0.25f + 1f;
 		if (user.entityAnimator != null)
 		{
-			user.entityAnimator.SetSpecialState(1, state: true);
+			user.entityAnimator.SetSpecialState(1, true);
 		}
 	}
 
@@ -52,7 +52,7 @@ public class EnemyAbility_MushroomPuke : EnemyAbilityHandler
 		base.StopUsing(user, usedTool);
 		if (user.entityAnimator != null)
 		{
-			user.entityAnimator.SetSpecialState(1, state: false);
+			user.entityAnimator.SetSpecialState(1, false);
 		}
 	}
 
@@ -79,7 +79,7 @@ public class EnemyAbility_MushroomPuke : EnemyAbilityHandler
 					// per second.
 					gameEntity.OnDamage(parentEntity, null, tickDamage, DamageType.corrosion);
 				}
-			}, requireActive: true, getFromPool: true);
+			});
 		}
 	}
 }

@@ -59,7 +59,7 @@ public class EnemyAbility_SongAoeHeal : EnemyAbilityHandler
 			// Usable only if some living friendly entity within range is below 99 percent health.
 			// The caster itself counts.
 			return gameEntity.dead || !parentEntity.IsFriendly(gameEntity) || gameEntity.actualStatics.relativeHealth >= 0.99f || Vector2.Distance(gameEntity.transform.position, position) >= range;
-		}, requireActive: true, getFromPool: true);
+		});
 	}
 
 	public void ProcessHeal()
@@ -85,8 +85,8 @@ public class EnemyAbility_SongAoeHeal : EnemyAbilityHandler
 				// Each tick heals about 6.66 percent of the ally's max health, capped by the
 				// level- and crew-size-based maximum.
 				tickAmount = Mathf.Min(Entity.MaxHealingAmount(parent.stats.level, MonoSingleton<LandingPartyHandler>.instance.crewMemberTotalCount), 0.0666f * gameEntity.actualStatics.TotalMaxHealth());
-				gameEntity.OnHeal(parentEntity, tickAmount, giveXp: false, suppressEffects: false);
+				gameEntity.OnHeal(parentEntity, tickAmount);
 			}
-		}, requireActive: true, getFromPool: true);
+		});
 	}
 }

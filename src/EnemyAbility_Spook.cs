@@ -38,7 +38,7 @@ public class EnemyAbility_Spook : EnemyAbilityHandler
 
 		// A null target still finishes the cast; it just applies nothing.
 		if(target != null) {
-			target.actualStatics.AddNewStatusEffect(new SE_Fear(target, caster));
+			target.actualStatics.AddNewStatusEffect(new SE_Fear(target, caster, 10f));
 		}
 	}
 }

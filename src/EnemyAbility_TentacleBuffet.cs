@@ -80,7 +80,7 @@ public class EnemyAbility_TentacleBuffet : EnemyAbilityHandler
 					}
 				}
 			}
-		}, requireActive: true, getFromPool: true);
+		});
 	}
 
 	private bool IsSomeoneWithinRange()

@@ -15,7 +15,7 @@ public class FrenzyAbility : CharacterAbilityHandler
 		characterAbility = CharacterAbility.frenzy;
 		abilityName = Language.GetTranslationByOriginal("Battle Frenzy");
 		skillBarIconSprite = "Frenzy";
-		abilityFlags = CharacterAbilityFlags.helpful | CharacterAbilityFlags.offensive;
+		abilityFlags = CharacterAbilityFlags.assist | CharacterAbilityFlags.offensive;
 		abilityDescription = Language.GetTranslationByOriginal("Removes and blocks incapacitating status effects for 10 seconds and heals nearby characters for 10% of their total health.");
 		if (parent.techs.marine_X.achieved)
 		{
@@ -39,13 +39,12 @@ public class FrenzyAbility : CharacterAbilityHandler
 		if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 		{
 			user.actualStatics.AddNewStatusEffect(new SE_Frenzy(user, user));
-			// Removes effects matching this loose group mask, marked removeOnIncapacitate and
-			// removeOnAttack.
-			user.actualStatics.RemoveStatusEffectLooseGroupMatch(new StatusEffectGroupContainer(deflectable: false, impervious: false, canCauseHate: false, tolerant: false, retains: false, transferableOffensive: false, transferableHelpful: false, destructible: false, cloaking: false, removeOnIncapacitate: true, removeOnAttack: true, removeOnMove: false, removeOnUsingTool: false, removeOnUsingAbility: false, removeOnReceiveOffensiveAbility: false, selfAffecting: false));
+			// Removes effects matching this loose group mask: the snare and incapacitating groups.
+			user.actualStatics.RemoveStatusEffectLooseGroupMatch(new StatusEffectGroupContainer(false, false, false, false, false, false, false, false, false, true, true, false, false, false, false, false));
 		}
 		// Iterated on every peer so heal visuals show locally; heals and fear are still applied
 		// only on the host.
-		user.currentRoom.ForEachEntity(ProcessFrenzy, checkActive: true, includeDead: true);
+		user.currentRoom.ForEachEntity(ProcessFrenzy);
 		EntityEffect.Create(user, MonoSingleton<EffectContainer>.instance.frenzyCastPrefab);
 		AudioHandler.instance.AttachSoundToGameObject(CombatSound.battleFrenzy, user.gameObject);
 	}
@@ -68,7 +67,7 @@ public class FrenzyAbility : CharacterAbilityHandler
 				ent.OnHeal(parentEntity, healAmount);
 			}
 			EntityEffect.Create(entity, MonoSingleton<EffectContainer>.instance.frenzyHealPrefab);
-			entity.tintEntity.ApplyTintOverTime(Color.green, 0.75f, fade: false, 1.2f);
+			entity.tintEntity.ApplyTintOverTime(Color.green, 0.75f, false, 1.2f);
 		}
 		else if (parent.techs.marine_XI.achieved && entity.isNPC && !parentEntity.IsFriendly(entity) && !entity.inAir && distance < range && !entity.IsType(GameEntityType.largeEnemyTypeTags) && !MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 		{
@@ -78,7 +77,7 @@ public class FrenzyAbility : CharacterAbilityHandler
 
 	public override bool IsHelpfulFor(GameEntity target)
 	{
-		if (IsInCooldown() || parentEntity.incapacitated || parentEntity.dead || target.dead || parentEntity.GetState(Entity.State.disabled) || parentEntity.stopAllTasks)
+		if (IsInCooldown() || parentEntity.incapacitated || parentEntity.dead || target.dead || parentEntity.GetState(Entity.State.unableToUseTools) || parentEntity.stopAllTasks)
 		{
 			return false;
 		}

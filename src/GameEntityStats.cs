@@ -184,23 +184,23 @@ public class GameEntityStats {
         removedDamageTimeStamps = new List<DamageTimeStamp>();
 
         this.parentInherentImmunities = new List<StatusEffectType>();
-        // Every per-type array is sized 183 and every per-group array 17. These sizes must be at
+        // Every per-type array is sized numEffects and every per-group array 17. These sizes must be at
         // least the number of StatusEffectType and StatusEffectGroup values, or indexing by
         // (int)type will go out of range.
-        this.immunityTimeStamps = new float[183];
+        this.immunityTimeStamps = new float[(int)StatusEffectType.numEffects];
 
-        removeAmountByType = new int[183];
+        removeAmountByType = new int[(int)StatusEffectType.numEffects];
 
         //create an array of lists of status effects
         //each element is one type, and will contain a list of all current status effects of a given type
         //that way we have O(1) access to a given type, and then O(n) to iterate over all in the type
-        typeSortedStatusEffects = new List<StatusEffect>[183];
-        for (int i = 0; i < 183; i++) {
+        typeSortedStatusEffects = new List<StatusEffect>[(int)StatusEffectType.numEffects];
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             typeSortedStatusEffects[i] = new List<StatusEffect>();
         }
 
-        casterSortedStatusEffects = new Dictionary<GameEntity, List<StatusEffect>>[183];
-        for (int i = 0; i < 183; i++) {
+        casterSortedStatusEffects = new Dictionary<GameEntity, List<StatusEffect>>[(int)StatusEffectType.numEffects];
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             casterSortedStatusEffects[i] = new Dictionary<GameEntity, List<StatusEffect>>();
         }
 
@@ -209,8 +209,8 @@ public class GameEntityStats {
             groupSortedStatusEffects[i] = new List<StatusEffect>();
         }
 
-        statusEffectTimeStamps = new List<float>[183];
-        for (int i = 0; i < 183; i++) {
+        statusEffectTimeStamps = new List<float>[(int)StatusEffectType.numEffects];
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             statusEffectTimeStamps[i] = new List<float>();
         }
 
@@ -252,17 +252,17 @@ public class GameEntityStats {
         removedDamageTimeStamps = new List<DamageTimeStamp>();
 
         this.parentInherentImmunities = new List<StatusEffectType>();
-        this.immunityTimeStamps = new float[183];
+        this.immunityTimeStamps = new float[(int)StatusEffectType.numEffects];
 
-        this.removeAmountByType = new int[183];
+        this.removeAmountByType = new int[(int)StatusEffectType.numEffects];
 
-        typeSortedStatusEffects = new List<StatusEffect>[183];
-        for (int i = 0; i < 183; i++) {
+        typeSortedStatusEffects = new List<StatusEffect>[(int)StatusEffectType.numEffects];
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             typeSortedStatusEffects[i] = new List<StatusEffect>();
         }
 
-        casterSortedStatusEffects = new Dictionary<GameEntity, List<StatusEffect>>[183];
-        for (int i = 0; i < 183; i++) {
+        casterSortedStatusEffects = new Dictionary<GameEntity, List<StatusEffect>>[(int)StatusEffectType.numEffects];
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             casterSortedStatusEffects[i] = new Dictionary<GameEntity, List<StatusEffect>>();
         }
 
@@ -914,7 +914,7 @@ public class GameEntityStats {
         ProcessStatusEffectQueue();
 
         //reset the array for querying how many of each type to be removed
-        for (int i = 0; i < 183; i++) {
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             removeAmountByType[i] = 0;
         }
 
@@ -1017,10 +1017,10 @@ public class GameEntityStats {
 
         //removing all the status effect groups marked to be removed
         statusEffects.RemoveAll((x) => x.toBeRemoved == true);
-        for (int i = 0; i < 183; i++) {
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             typeSortedStatusEffects[i].RemoveAll((x) => x.toBeRemoved);
         }
-        for (int i = 0; i < 183; i++) {
+        for (int i = 0; i < (int)StatusEffectType.numEffects; i++) {
             foreach (KeyValuePair<GameEntity, List<StatusEffect>> keyPair in casterSortedStatusEffects[i]) {
                 keyPair.Value.RemoveAll((x) => x.toBeRemoved);
             }

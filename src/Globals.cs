@@ -1087,7 +1087,13 @@ public enum GameEntityType {
     lootHoarder=1<<9,
     subEntity = 1<<10,
     decoy = 1<<11,
-    dummy = 1<<12
+    dummy = 1<<12,
+    seeker = 1<<13,
+    AcidSlug = 1<<14,
+    flyingKamikaze = 1<<15,
+    BlackHole = 1<<16,
+    crystalTarget = 1<<17,
+    largeEnemyTypeTags = 1<<18
 
 }
 /// <summary>

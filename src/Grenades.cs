@@ -193,7 +193,7 @@ public class Grenades : ToolUsageHandler
             {
                 if (!e.dead && !e.disabled && !parentEntity.IsFriendly(e) && Vector2.Distance(pos, ((Component)e).transform.position) < grenade.explosionRange)
                 {
-                    GameEntity gameEntity = e.gameEntity;
+                    GameEntity gameEntity = (GameEntity)e;
                     SE_IntenseTinnitus instance = new SE_IntenseTinnitus(gameEntity, parentEntity);
                     gameEntity.actualStatics.AddNewStatusEffect(instance);
                 }

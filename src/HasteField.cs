@@ -83,7 +83,7 @@ public class HasteField : ToolUsageHandler
 
     private void RemoveMovementDebuffs(Entity e)
     {
-        GameEntity gameEntity = e.gameEntity;
+        GameEntity gameEntity = (GameEntity)e;
         if (CanBeUsedOn(parentEntity, gameEntity))
         {
             float num = Vector2.Distance(parentEntity.transform.position, gameEntity.transform.position);
@@ -94,7 +94,7 @@ public class HasteField : ToolUsageHandler
                 {
                     // Only the movement-impair group is selected, so other status effects on the
                     // ally stay in place.
-                    StatusEffectGroupContainer effectsContainer = new StatusEffectGroupContainer(ember: false, jaded: false, combustWing: false, disarm: false, berserk: false, staticJolt: false, sapping: false, mothmealy: false, timefreeze: false, movementImpair: true, isFriendly: true, impale: false, calamity: false, hasteAura: false, entityBattering: false, wit: false);
+                    StatusEffectGroupContainer effectsContainer = new StatusEffectGroupContainer(false, false, false, false, false, false, false, false, false, true, true, false, false, false, false, false);
                     gameEntity.actualStatics.RemoveStatusEffectLooseGroupMatch(effectsContainer);
                 }
             }

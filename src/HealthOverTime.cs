@@ -67,22 +67,22 @@ public class SE_HealthOverTime : StatusEffect
                             // The removal roll runs only on the non-client side, so all peers see
                             // the same outcome.
                             parentEntity.actualStatics.RemoveStatusEffectGroupMatch(new StatusEffectGroupContainer(
-                                negative: false, 
-                                periodic: false,
-                                modifier: false,
-                                healing: true,
-                                weakness: false, 
-                                buff: false, 
-                                timed: true, 
-                                healthAffecting: false, 
-                                activable: false,
-                                spreadable: false, 
-                                extra: false, 
-                                items: false, 
-                                invul: false, 
-                                decay: false, 
-                                stun: false, 
-                                hasteAura: false
+                                false, 
+                                false,
+                                false,
+                                true,
+                                false, 
+                                false, 
+                                true, 
+                                false, 
+                                false,
+                                false, 
+                                false, 
+                                false, 
+                                false, 
+                                false, 
+                                false, 
+                                false
                             ));
                         }
                     }
@@ -118,22 +118,22 @@ public class SE_Nanobots : SE_HealthOverTime
         effectGlobalStacking = true;
         statusEffectIconName = "SEIcon_Nanobots";
         statusEffectGroup = new StatusEffectGroupContainer(
-            negative: false,
-            periodic: false,
-            modifier: false,
-            healing: false,
-            weakness: true,
-            buff: false,
-            timed: false,
-            healthAffecting: true,
-            activable: true,
-            spreadable: false,
-            extra: false, 
-            items: false, 
-            invul: false, 
-            decay: true, 
-            stun: false, 
-            hasteAura: false
+            false,
+            false,
+            false,
+            false,
+            true,
+            false,
+            false,
+            true,
+            true,
+            false,
+            false, 
+            false, 
+            false, 
+            true, 
+            false, 
+            false
         );
         statusEffectName = Language.GetTranslationByOriginal("Nanobot Injection");
         // Total heal shown is tick times duration, e.g. 5 per tick over 8 s reads as 40.
@@ -198,22 +198,22 @@ public class SE_Medkit : SE_HealthOverTime
         effectGlobalStacking = false;
         statusEffectIconName = "SEIcon_Medkit";
         statusEffectGroup = new StatusEffectGroupContainer(
-            negative: false,
-            periodic: false,
-            modifier: false,
-            healing: false,
-            weakness: true,
-            buff: false,
-            timed: false,
-            healthAffecting: true,
-            activable: true,
-            spreadable: false,
-            extra: false, 
-            items: false, 
-            invul: false, 
-            decay: true, 
-            stun: false, 
-            hasteAura: false
+            false,
+            false,
+            false,
+            false,
+            true,
+            false,
+            false,
+            true,
+            true,
+            false,
+            false, 
+            false, 
+            false, 
+            true, 
+            false, 
+            false
         );
         statusEffectName = Language.GetTranslationByOriginal("Medkit");
         string time = "[0090DA]" + "10" + "[FFFFFF]";

@@ -175,7 +175,7 @@ public class HolographicEntity : GameEntity
         // Only ballistic and energy weapons get hologram bullets, and only when they already fire
         // a bullet prefab.
         if (overrideBulletPrefab != null
-            && (wep.actualStats.baseStats.weaponType == WeaponItem.Type.ballistic
+            && (wep.actualStats.baseStats.weaponType == WeaponItem.Type.bullet
                 || wep.actualStats.baseStats.weaponType == WeaponItem.Type.energy))
         {
             if (wep.GetSettings().bulletPrefab != null)

@@ -63,7 +63,7 @@ public class ModAction_SpawnAttackDrone : ItemModifierAction
 			// message.
 			int newSeed = Random.seed;
 			
-			Drone drone = Drone.Spawn(droneType, entity, entity.actualStatics.TotalDroneDmgBonus(), CrewBonus.noBonus);
+			Drone drone = Drone.Spawn(droneType, entity, entity.actualStatics.TotalDroneDmgBonus());
 			if (drone != null) {
 				if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
 					HostSend.EntitySync.SpawnDrone(droneType, drone.id, drone.transform.position, drone.floorOffset, newSeed, entity, 0f, false);

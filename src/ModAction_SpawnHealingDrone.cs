@@ -33,7 +33,7 @@ public class ModAction_SpawnHealingDrone : ItemModifierAction
 			string droneType = "healer_drone";
 			int newSeed = Random.seed;
 			
-			Drone drone = Drone.Spawn(droneType, entity, 0f, CrewBonus.noBonus);
+			Drone drone = Drone.Spawn(droneType, entity, 0f);
 
 			// Drone is used without a null check, so a failed spawn throws here.
 			EnemyAbility_DroneHeal toolUsage = drone.GetToolUsage<EnemyAbility_DroneHeal>();

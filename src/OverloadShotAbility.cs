@@ -146,7 +146,7 @@ public class OverloadShotAbility : CharacterAbilityHandler
 			splashDamage = damage;
 			if (hasSplash)
 			{
-				target.currentRoom.ForEachEntity(DealSplashDamage, checkActive: true, includeDead: true);
+				target.currentRoom.ForEachEntity(DealSplashDamage);
 			}
 			// Cleared so a stale target is not kept between shots.
 			currentTarget = null;

@@ -24,7 +24,7 @@ public class PainSuppressionAbility : CharacterAbilityHandler
 		this.abilityName = Language.GetTranslationByOriginal("Pain Suppression");
 		this.skillBarIconSprite = "PainSuppression";
 		this.abilityDescription = Language.GetTranslationByOriginal("Reduces all damage to target entity by 90% for 8 seconds.");
-		this.abilityFlags = CharacterAbilityFlags.panic | CharacterAbilityFlags.plot;
+		this.abilityFlags = CharacterAbilityFlags.panic | CharacterAbilityFlags.assist;
 	}
 
 	public override bool CanBeUsed(GameEntity user)

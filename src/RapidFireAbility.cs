@@ -35,7 +35,7 @@ public class RapidFireAbility : CharacterAbilityHandler
 		{
 			return false;
 		}
-		if (IsInCooldown() || parentEntity.incapacitated || parentEntity.dead || target.incapacitated || target.dead || parentEntity.GetState(Entity.State.disabled) || parentEntity.stopAllTasks)
+		if (IsInCooldown() || parentEntity.incapacitated || parentEntity.dead || target.incapacitated || target.dead || parentEntity.GetState(Entity.State.unableToUseTools) || parentEntity.stopAllTasks)
 		{
 			return false;
 		}
@@ -60,8 +60,8 @@ public class RapidFireAbility : CharacterAbilityHandler
 		base.Use(user);
 		StopUsing(user);
 		// Immediate reloads give the burst a full clip from both weapons.
-		user.weapon.ReloadWeapon(immediate: true);
-		user.secondaryWeapon.ReloadWeapon(immediate: true);
+		user.weapon.ReloadWeapon(canFireImmediately: true);
+		user.secondaryWeapon.ReloadWeapon(canFireImmediately: true);
 		((Character)(object)user).firingRapidly = true;
 		if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 		{

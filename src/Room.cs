@@ -244,7 +244,7 @@ public abstract class Room : MonoBehaviour
     ////////////////////////////////////////////////////////////////////////////
     protected YetAnotherMapNode		parentTileMapNode;
 	protected List<Door>			doorList;				// a list of doors in the room
-	public virtual float			FloorHeight(float x, float y, bool isOnPlatform)
+	public virtual float			FloorHeight(float x, float y, bool isOnPlatform = false)
 	{
 		if (this.floor != null)
 		{

@@ -18,7 +18,7 @@ public class SE_BiocidalToxicant : SE_HealthOverTime
             false, false, false, false,
             true, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Biocidal Toxicant");
-		string str = this.red + tick.ToString() + this.white;
+		string str = red + tick.ToString() + white;
 		this.statusEffectDescription = 
             string.Format(Language.GetTranslationByOriginal("Decreases effectiveness of heals by 50%. Does {0} amount of corrosive damage per second. Lasts for 12s."),
                 str);

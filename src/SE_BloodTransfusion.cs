@@ -38,12 +38,12 @@ public class SE_BloodTransfusion : SE_HealthOverTime
 			{
 				// The target is passed as its own damage source.
 				parentEntity.OnDamage(parentEntity, null, tickAmount, damageType);
-				caster.OnHeal(parentEntity, health - parentEntity.actualStatics.health, noVisual: false);
+				caster.OnHeal(parentEntity, health - parentEntity.actualStatics.health);
 			}
 			// Tints run on every peer, including clients, while damage and heal happen only on the
 			// host.
-			parentEntity.tintEntity.ApplyTintOverTime(Color.red, 0.75f, isLerp: false, 1.2f, isDamage: false, scaleWithMaxHealth: true);
-			caster.tintEntity.ApplyTintOverTime(Color.green, 0.75f, isLerp: false, 1.2f, isDamage: false, scaleWithMaxHealth: true);
+			parentEntity.tintEntity.ApplyTintOverTime(Color.red, 0.75f, false, 1.2f, false, true);
+			caster.tintEntity.ApplyTintOverTime(Color.green, 0.75f, false, 1.2f, false, true);
 		}
 		if (timeSinceStartup > duration)
 		{

@@ -38,11 +38,11 @@ public class SE_BrokenArms : StatusEffect
 	public override void Activate()
 	{
 		base.Activate();
-		parentEntity.SetState(Entity.State.disarmed, state: true);
-		parentEntity.SetState(Entity.State.unableToUseTools, state: true);
+		parentEntity.SetState(Entity.State.disarmed, true);
+		parentEntity.SetState(Entity.State.unableToUseTools, true);
 		// The weapon and its renderer array may be absent; the hiding step is skipped in that
 		// case.
-		if ((bool)parentEntity.weapon && parentEntity.weapon.weaponRenderers != null)
+		if (parentEntity.weapon != null && parentEntity.weapon.weaponRenderers != null)
 		{
 			Renderer[] weaponRenderers = parentEntity.weapon.weaponRenderers;
 			foreach (Renderer renderer in weaponRenderers)
@@ -56,11 +56,11 @@ public class SE_BrokenArms : StatusEffect
 	{
 		// Destroy restores the states and renderers before calling the base, the reverse of
 		// Activate's order.
-		parentEntity.SetState(Entity.State.disarmed, state: false);
-		parentEntity.SetState(Entity.State.unableToUseTools, state: false);
+		parentEntity.SetState(Entity.State.disarmed, false);
+		parentEntity.SetState(Entity.State.unableToUseTools, false);
 		// Renderers are re-enabled for whatever weapon is held now, which may not be the one
 		// hidden at activation.
-		if ((bool)parentEntity.weapon && parentEntity.weapon.weaponRenderers != null)
+		if (parentEntity.weapon != null && parentEntity.weapon.weaponRenderers != null)
 		{
 			Renderer[] weaponRenderers = parentEntity.weapon.weaponRenderers;
 			foreach (Renderer renderer in weaponRenderers)

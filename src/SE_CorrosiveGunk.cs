@@ -15,7 +15,7 @@ public class SE_CorrosiveGunk : StatusEffect
 		this.statusEffectDescription = string.Format(Language.GetTranslationByOriginal("Decreases armor by {0} per application (maximum 40%)."), "[C2565B]8%[FFFFFF]");
 		this.statusEffectGroup = new StatusEffectGroupContainer(false, true, false, false, false, false, true, false, true, false, false, false, false, false, false, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Corrosive Gunk");
-		base.AddStatusEffectGroupsToDescription(false);
+		base.AddStatusEffectGroupsToDescription();
 		this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.armorDebuffPrefab;
 	}
 

@@ -15,7 +15,7 @@ public class SE_DeadlyVapors : StatusEffect
 		this.statusEffectDescription = Language.GetTranslationByOriginal("Healing is 40% less effective.");
 		this.statusEffectGroup = new StatusEffectGroupContainer(false, true, false, false, false, false, true, false, false, false, false, false, false, false, false, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Deadly Vapors");
-		base.AddStatusEffectGroupsToDescription(false);
+		base.AddStatusEffectGroupsToDescription();
 		this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.healDebuffPrefab;
 	}
 

@@ -16,7 +16,7 @@ public class SE_DroneTargetOverrideEffect : AuraEffect<SE_DroneTargetOverrideEff
 		this.statusEffectGroup = new StatusEffectGroupContainer(false, false, true, false, false, false, true, false, false, false, false, false, true, false, false, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Drone Target");
 		this.statusEffectDescription = Language.GetTranslationByOriginal("Every nearby drone will attack this character.");
-		base.AddStatusEffectGroupsToDescription(false);
+		base.AddStatusEffectGroupsToDescription();
 	}
 
 	private static SE_DroneTargetOverrideEffectChild ConstructChild(GameEntity parent, GameEntity caster, float auraRange, StatusEffect parentEffect)

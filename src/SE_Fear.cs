@@ -55,8 +55,8 @@ public class SE_Fear : StatusEffect
 	public override void Destroy()
 	{
 		base.Destroy();
-		// Removes every WANDERER-class task, including any this effect did not add.
-		this.parentEntity.ai.RemoveAllTasks(EntityAI.AIActionClass.WANDERER);
+		// Removes every panic task, including any this effect did not add.
+		this.parentEntity.ai.RemoveAllTasks(AITask.panic);
 	}
     public override void Serialize(NetPacket p){
         base.Serialize(p);

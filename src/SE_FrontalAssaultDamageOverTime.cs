@@ -147,11 +147,11 @@ public class SE_SawBlade : SE_FrontalAssaultDamageOverTime<EnemyAbility_SawBlade
 		//Change the mode depending if we are hurting someone or not
 		if (isHurtingSomeone)
 		{
-			ability.SetMode((byte)EnemyAbility_SawBlade.SawBladeState.attack);
+			ability.SetMode(EnemyAbility_SawBlade.ToolModeEmitBlood);
 		}
 		else
 		{
-			ability.SetMode((byte)EnemyAbility_SawBlade.SawBladeState.idle);
+			ability.SetMode(EnemyAbility_SawBlade.ToolModeOn);
 		}
 	}
 

@@ -34,7 +34,7 @@ public class SE_GooStatue : StatusEffect
 			this.gooEffect = gameObject;
 		}
 		this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.ccWhirlPrefab;
-		base.AddStatusEffectGroupsToDescription(false);
+		base.AddStatusEffectGroupsToDescription();
 	}
 
 	public float AbsorbDamage(float damageIn)

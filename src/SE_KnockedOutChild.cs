@@ -25,13 +25,13 @@ public class SE_KnockedOutChild : AuraEffectChild
 	{
 		base.Activate();
 		// The flags are combined, so both are set and cleared together.
-		this.parentEntity.SetState(Entity.State.cantUseTools | Entity.State.cantUseAbilities, true);
+		this.parentEntity.SetState(Entity.State.unableToUseTools | Entity.State.unableToReload, true);
 	}
 
 	public override void Destroy()
 	{
 		base.Destroy();
-		this.parentEntity.SetState(Entity.State.cantUseTools | Entity.State.cantUseAbilities, false);
+		this.parentEntity.SetState(Entity.State.unableToUseTools | Entity.State.unableToReload, false);
 	}
 
 	public override void Process()

@@ -21,7 +21,7 @@ public class SE_MutagenicGrowth : StatusEffect
 		this.statusEffectGroup = new StatusEffectGroupContainer(false, true, false, false, false, false, true, false, false, false, true, false, false, false, false, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Mutagenic Growth");
 		this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.generalDebuffPrefab;
-		base.AddStatusEffectGroupsToDescription(false);
+		base.AddStatusEffectGroupsToDescription();
 	}
 
 	public override void Activate()

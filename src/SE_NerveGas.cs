@@ -19,7 +19,7 @@ public class SE_NerveGas : SE_HealthOverTime
             false, false, false, false,
             true, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Nerve Gas");
-		string str = this.red + tick.ToString() + this.white;
+		string str = red + tick.ToString() + white;
 		this.statusEffectDescription = 
             string.Format(Language.GetTranslationByOriginal("Decreases movement speed, reloading speed and fire rate by 40%. Does {0} amount of physical damage per second. Lasts for {1}s."),
                 str, effectDuration.ToString());

@@ -14,8 +14,8 @@ public class SE_NoxiousSludge : SE_HealthOverTime
 		this.effectType = StatusEffectType.noxiousSludge;
 		this.statusEffectGroup = new StatusEffectGroupContainer(false, true, false, false, false, false, true, false, false, false, false, false, false, false, true, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Noxious Sludge");
-		this.statusEffectDescription = string.Format(Language.GetTranslationByOriginal("Does {0} corrosive damage in {1} s per application."), this.red + (tick * effectDuration).ToString("N0") + this.white, this.blue + effectDuration + this.white);
-		base.AddStatusEffectGroupsToDescription(false);
+		this.statusEffectDescription = string.Format(Language.GetTranslationByOriginal("Does {0} corrosive damage in {1} s per application."), red + (tick * effectDuration).ToString("N0") + white, blue + effectDuration + white);
+		base.AddStatusEffectGroupsToDescription();
 		this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.poisonPrefab;
 	}
 

@@ -13,8 +13,8 @@ public class SE_PostContaminationAnxiety : SE_HealthOverTime
 		this.effectType = StatusEffectType.postContaminationAnxiety;
 		this.statusEffectGroup = new StatusEffectGroupContainer(false, false, true, true, false, false, true, false, false, false, false, false, false, false, false, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Post-Contamination Anxiety");
-		this.statusEffectDescription = string.Format(Language.GetTranslationByOriginal("Decreases {0} morale in {1} s."), this.red + (tick * effectDuration).ToString("N0") + this.white, this.blue + effectDuration + this.white);
-		base.AddStatusEffectGroupsToDescription(false);
+		this.statusEffectDescription = string.Format(Language.GetTranslationByOriginal("Decreases {0} morale in {1} s."), red + (tick * effectDuration).ToString("N0") + white, blue + effectDuration + white);
+		base.AddStatusEffectGroupsToDescription();
 	}
 
 	protected override StatusEffect CounterConstructor()

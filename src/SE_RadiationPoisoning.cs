@@ -13,8 +13,8 @@ public class SE_RadiationPoisoning : SE_HealthOverTime
 		this.effectType = StatusEffectType.radiationPoisoning;
 		this.statusEffectGroup = new StatusEffectGroupContainer(false, false, true, false, false, false, true, false, false, false, false, false, false, false, true, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Radiation Poisoning");
-		this.statusEffectDescription = string.Format(Language.GetTranslationByOriginal("Does {0} radiation damage in {1} s per application (stacks up to 30 times)."), this.red + (tick * effectDuration).ToString("N0") + this.white, this.blue + effectDuration + this.white);
-		base.AddStatusEffectGroupsToDescription(false);
+		this.statusEffectDescription = string.Format(Language.GetTranslationByOriginal("Does {0} radiation damage in {1} s per application (stacks up to 30 times)."), red + (tick * effectDuration).ToString("N0") + white, blue + effectDuration + white);
+		base.AddStatusEffectGroupsToDescription();
 		this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.radiationDotPrefab;
 	}
 

@@ -20,7 +20,7 @@ public class SE_RadioactiveAura : AuraEffect<SE_RadioactiveAuraChild>
             false, false, true, false,
             false, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Radioactive Aura");
-		string str = this.red + (2f + 1.5f * (float)caster.stats.level).ToString() + this.white;
+		string str = red + (2f + 1.5f * (float)caster.stats.level).ToString() + white;
 		this.statusEffectDescription = 
             string.Format(Language.GetTranslationByOriginal("This aura hurts units inside the range of {0} for {1} radiation damage per second."),
                 auraRange, str);

@@ -25,7 +25,7 @@ public class SE_RadioactiveAuraChild : AuraEffectChild
 		this.tickPeriod = 1f;
 		// The first hit comes one full period after creation, not straight away.
 		this.nextTick = Time.time + this.tickPeriod;
-		string str = this.red + this.damagePerTick.ToString() + this.white;
+		string str = red + this.damagePerTick.ToString() + white;
 		this.statusEffectDescription = 
             string.Format(Language.GetTranslationByOriginal("Inside radioactive aura! Taking {0} amount of damage per second."), 
                 str);

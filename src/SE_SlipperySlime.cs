@@ -24,7 +24,7 @@ public class SE_SlipperySlime : StatMultiplyEffect
 		this.statusEffectGroup = new StatusEffectGroupContainer(false, true, false, false, false, false, true, false, false, false, false, false, false, false, false, true);
 		this.statusEffectName = Language.GetTranslationByOriginal("Slippery Slime");
 		this.statusEffectDescription = Language.GetTranslationByOriginal("Tool usage and reload times increased by 25%.");
-		base.AddStatusEffectGroupsToDescription(false);
+		base.AddStatusEffectGroupsToDescription();
 		this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.generalDebuffPrefab;
 		this.effectCastPrefab = MonoSingleton<EffectContainer>.instance.slipperySlimeActivePrefab;
 	}

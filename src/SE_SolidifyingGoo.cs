@@ -40,7 +40,7 @@ public class SE_SolidifyingGoo : StatusEffect
 			this.toBeRemoved = true;
 			return;
 		}
-		base.AddStatusEffectGroupsToDescription(false);
+		base.AddStatusEffectGroupsToDescription();
 		// First voice line falls between 10 and 15 s, after which each later one is another 10 to
 		// 15 s on.
 		this.randomLine = UnityEngine.Random.Range(10f, 15f);

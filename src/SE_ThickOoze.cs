@@ -19,7 +19,7 @@ public class SE_ThickOoze : StatMultiplyEffect
 		this.statusEffectGroup = new StatusEffectGroupContainer(false, true, false, false, false, false, true, false, false, false, false, false, false, false, false, true);
 		this.statusEffectName = Language.GetTranslationByOriginal("Thick Ooze");
 		this.statusEffectDescription = Language.GetTranslationByOriginal("Attack rate decreased by 40%.");
-		base.AddStatusEffectGroupsToDescription(false);
+		base.AddStatusEffectGroupsToDescription();
 		this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.firerateDebuffPrefab;
 	}
 

@@ -59,7 +59,7 @@ public class SE_VirulentDeformation : StatusEffect
         }
         // Snare is reasserted every frame so another effect clearing the state cannot free the
         // unit early.
-        parentEntity.SetState(Entity.State.snare, state: true);
+        parentEntity.SetState(Entity.State.snare, true);
         if (timeSinceStartup > duration)
         {
             toBeRemoved = true;
@@ -69,14 +69,14 @@ public class SE_VirulentDeformation : StatusEffect
     public override void Activate()
     {
         base.Activate();
-        parentEntity.SetState(Entity.State.snare, state: true);
+        parentEntity.SetState(Entity.State.snare, true);
     }
 
     public override void Destroy()
     {
         base.Destroy();
         // Snare is cleared unconditionally, even if another effect also set it.
-        parentEntity.SetState(Entity.State.snare, state: false);
+        parentEntity.SetState(Entity.State.snare, false);
     }
 
     public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)

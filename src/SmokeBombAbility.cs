@@ -22,7 +22,7 @@ public class SmokeBombAbility : CharacterAbilityHandler
 		this.abilityName = Language.GetTranslationByOriginal("Smoke Bomb");
 		this.skillBarIconSprite = "Engineer_SmokeBomb";
 		this.abilityDescription = Language.GetTranslationByOriginal("Deploys a smoke bomb which covers the landing party. Entities behind or inside a smoke cover can't be targeted, unless Thermal Goggles has been unlocked from the technology tree.");
-		this.abilityFlags = CharacterAbilityFlags.panic | CharacterAbilityFlags.plot;
+		this.abilityFlags = CharacterAbilityFlags.panic | CharacterAbilityFlags.assist;
 	}
 
 	/// <summary>

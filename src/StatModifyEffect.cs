@@ -174,22 +174,22 @@ public class SE_StimpackInjection : StatModifyEffect
         statusEffectIconName = "SEIcon_StimpackInjection";
         statusEffectName = Language.GetTranslationByOriginal("Stimpack Injection");
         statusEffectGroup = new StatusEffectGroupContainer(
-            negative: false,
-            periodic: false,
-            modifier: false,
-            healing: false,
-            weakness: false,
-            buff: true,
-            timed: false,
-            healthAffecting: true,
-            activable: true,
-            spreadable: false,
-            extra: false,
-            items: false,
-            invul: false,
-            decay: false, 
-            stun: false, 
-            hasteAura: true
+            false,
+            false,
+            false,
+            false,
+            false,
+            true,
+            false,
+            true,
+            true,
+            false,
+            false,
+            false,
+            false,
+            false, 
+            false, 
+            true
         );
         string bonusString = "+[56C25B]" + speedBonus.ToString("N1") + white;
         string singleDescription = string.Format(Language.GetTranslationByOriginal("{0} bonus to speed."), bonusString);
@@ -245,22 +245,22 @@ public class SE_Weakness : StatModifyEffect
         effectGlobalStacking = false;
         statusEffectIconName = "SEIcon_Weakness";
         statusEffectGroup = new StatusEffectGroupContainer(
-            negative: false,
-            periodic: false,
-            modifier: false,
-            healing: false,
-            weakness: true,
-            buff: false,
-            timed: true,
-            healthAffecting: false,
-            activable: true,
-            spreadable: false,
-            extra: false,
-            items: false,
-            invul: false,
-            decay: false, 
-            stun: false, 
-            hasteAura: true
+            false,
+            false,
+            false,
+            false,
+            true,
+            false,
+            true,
+            false,
+            true,
+            false,
+            false,
+            false,
+            false,
+            false, 
+            false, 
+            true
         );
         statusEffectName = Language.GetTranslationByOriginal("Weakness");
         string amountString = red + amount.ToString("N0") + white;
@@ -313,22 +313,22 @@ public class SE_ACMOptimization : StatModifyEffect
         effectGlobalStacking = false;
         statusEffectIconName = "SEIcon_ACMOptimization";
         statusEffectGroup = new StatusEffectGroupContainer(
-            negative: false,
-            periodic: false,
-            modifier: false,
-            healing: false,
-            weakness: true,
-            buff: false,
-            timed: false,
-            healthAffecting: true,
-            activable: true,
-            spreadable: false,
-            extra: false,
-            items: false,
-            invul: false,
-            decay: false, 
-            stun: false, 
-            hasteAura: true
+            false,
+            false,
+            false,
+            false,
+            true,
+            false,
+            false,
+            true,
+            true,
+            false,
+            false,
+            false,
+            false,
+            false, 
+            false, 
+            true
         );
         statusEffectName = Language.GetTranslationByOriginal("Optimized Articular Capsule Membranes");
         statusEffectDescription = "+[56C25B]" + Mathf.Max(0.2f * parent.stats.speed, 10f).ToString("N1") + "[FFFFFF] bonus to speed.";

@@ -313,7 +313,7 @@ public class StatusEffect
 	public static StatusEffectType ParseEffectType(string type){
 		StatusEffectType returnValue = StatusEffectType.numEffects;
 		string s = string.Empty;
-		for(int i = 0;i<183;i++){
+		for(int i = 0;i<(int)StatusEffectType.numEffects;i++){
 			s = ((StatusEffectType)i).ToString ();
 			if(s == type)return (StatusEffectType)i;
 		}

@@ -89,7 +89,7 @@ public class ThrowChildren : MonoBehaviour {
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
 		{
 			ModelInfo modelInfo = child.GetComponent<ModelInfo>();
-			HostSend.EntitySync.SpawnEnemy(modelInfo.modelName, child.id, position, height, rngSeed);
+			HostSend.EntitySync.SpawnEnemy(modelInfo.modelName, child.id, position, height, rngSeed, null);
 		}
 
 		child.disabled = false;

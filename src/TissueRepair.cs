@@ -95,7 +95,7 @@ public class TissueRepair : HealingTool
 
         // The cleanse is tied to the same tech that extends the range, and runs only when a
         // negative debuff is present.
-        if (caster.techs.synergNanoTreat.achieved && target.actualStatics.groupSortedStatusEffects[(int)StatusEffectGroup.negativeDebuff].Count != 0)
+        if (caster.techs.synergNanoTreat.achieved && target.actualStatics.groupSortedStatusEffects[(int)StatusEffectGroup.negative].Count != 0)
         {
             target.actualStatics.RemoveNegativeStatusEffectsWithTissueRepairer();
             EntityEffect.Create(target, MonoSingleton<EffectContainer>.instance.disspellPrefab);

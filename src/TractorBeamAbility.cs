@@ -57,7 +57,7 @@ public class TractorBeamAbility : CharacterAbilityHandler {
         // actualStatics must be non-null here because Use adds the status effect through it
         // without checking.
         return !target.dead && !target.incapacitated && !target.ignoreKnockbacks && !target.isStatic && !target.isChampion &&
-            !target.IsType(GameEntityType.crystalTarget | GameEntityType.friendlyNPC) && !user.IsFriendly(target) &&
+            !target.IsType(GameEntityType.crystalTarget | GameEntityType.npc) && !user.IsFriendly(target) &&
             target.actualStatics != null && !target.actualStatics.HasDebuffOfType(StatusEffectType.tractorBeam);
     }
 
@@ -101,7 +101,7 @@ public class TractorBeamAbility : CharacterAbilityHandler {
     /// been airborne for at least one second.
     /// </summary>
     public override bool IsHelpfulFor(GameEntity target) {
-        if (parentEntity.incapacitated || parentEntity.dead || target != parentEntity.target || IsInCooldown() || parentEntity.GetState(Entity.State.surrendering)
+        if (parentEntity.incapacitated || parentEntity.dead || target != parentEntity.target || IsInCooldown() || parentEntity.GetState(Entity.State.unableToUseTools)
             || parentEntity.stopAllTasks) {
             return false;
         }

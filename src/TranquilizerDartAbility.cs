@@ -25,7 +25,7 @@ public class TranquilizerDartAbility : CharacterAbilityHandler
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)
     {
-        return !target.dead && target.targetable && !target.IsType(EntityTypeUtilities.npcBees) && !user.IsFriendly(target);
+        return !target.dead && target.targetable && !target.IsType(GameEntityType.npc) && !user.IsFriendly(target);
     }
 
     public override bool CanBeUsed(GameEntity user)

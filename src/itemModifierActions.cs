@@ -72,7 +72,7 @@ public abstract class ItemModifierAction
         InventoryItem.EquipSlotType itemSlot = item.equipSlot;
         //You can have a non-equipped weapon in your inventory so this checks if the weapon
         //belongs to an item equip slot by checking if it matches the entities primary/secondary instance
-        if (item.type == InventoryItem.Type.Weapon)
+        if (item.type == InventoryItem.Type.weapon)
         {
             if (item == entity.weapon.actualStats)
             {
@@ -83,7 +83,7 @@ public abstract class ItemModifierAction
                 itemSlot = InventoryItem.EquipSlotType.secondaryWeapon;
             }
         }
-        if (itemSlot == InventoryItem.EquipSlotType.Null)
+        if (itemSlot == InventoryItem.EquipSlotType.none)
         {
             Debug.LogWarning("Mod action " + this.GetType() + " procced but item " + item.name + " is not equipped!");
             return;

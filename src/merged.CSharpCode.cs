@@ -36,7 +36,7 @@ public class ModAction_BulletBackfire : ItemModifierAction
                 if (attacker.mainWeapon != null)
                 {
                     // Only gun wielders can have bullets reflected; other weapon types never roll.
-                    if (attacker.mainWeapon.actualStats.baseStats.weaponType == WeaponType.gun)
+                    if (attacker.mainWeapon.actualStats.baseStats.weaponType == WeaponItem.Type.bullet)
                     {
                         // Range(0, 100) with integers returns 0 to 99, so values below 10 give
                         // exactly 10 chances in 100.
