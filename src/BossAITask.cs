@@ -1,8 +1,9 @@
 /// <summary>
-/// Task type ids for boss tasks (the AI profiles and boss abilities use the same numbers).
+/// Task type ids for boss tasks; they must stay distinct from other task ids. 722 is not assigned.
 /// </summary>
 public class BossAITask : AITask
 {
+    public const int bossUseAbility = 700;
     public const int bossUseAbilities = 701;
     public const int bossUseAbilitiesRandomly = 702;
     public const int bossBuildUpShield = 703;
@@ -28,4 +29,9 @@ public class BossAITask : AITask
     public const int bossGetReadyForFight = 724;
     public const int bossGetEvenReadierForFight = 725;
     public const int bossRotateTeslaCoils = 726;
+    public const int bossSpawnDronesInSequence = 727;
+    public const int bossDroneControl = 728;
+    public const int bossUsePresidentialAntiGravityBeam = 729;
+    public const int bossUsePresidentialLifeSuck = 730;
+    public const int bossFireCannon = 731;
 }
