@@ -92,7 +92,7 @@ public class Action_CreateCollectableSamples : EventAction
 
 				// 0.37 keeps the sample away from the room's edges on the floor, and the position
 				// is stored in normalized form.
-				var position = destinationRoom.GetNormalizedFloorPosition( destinationRoom.GetRandomPositionOnFloor( overrideIgnoreBorderTolerance: 0.37f ) );
+				var position = destinationRoom.GetNormalizedFloorPosition( destinationRoom.GetRandomPositionOnFloor( reducePositionXAreaByPrc: 0.37f ) );
 
                 destinationRoom.AddEventObject( sample.PrefabName, null, position.x, position.y, 0, 0, 0 );
             }

@@ -54,7 +54,7 @@ public abstract class Action_EnemySpawnParent : EventAction
 				return;
 			}
 
-			GameEntity newEnemy = Enemy.Spawn(enemyObject, room: randomEvent.eventRoom) as GameEntity;
+			GameEntity newEnemy = Enemy.Spawn(enemyObject, null, randomEvent.eventRoom) as GameEntity;
 			if (newEnemy != null)
 			{
 				// The map is flagged only after a successful spawn, so a failed spawn leaves the

@@ -15,7 +15,7 @@ public override void Trigger()
   if (!happened) return;
 
   // Only values strictly between none and the count marker are real pieces.
-  if (piece > MusicPiece.none && piece < MusicPiece.numMusicPieces)
+  if (piece > MusicPiece.none && piece < MusicPiece.numSounds)
   {
     AudioHandler.instance.PlayMusic(piece, 0f);
   }

@@ -101,7 +101,7 @@ public class Action_SpawnEnemies : Action_EnemySpawnParent
                     }
                     if (this.disableEnemies)
                     {
-                        GameEntity gameEntity = entity;
+                        GameEntity gameEntity = (GameEntity)entity;
                         gameEntity.ActuallyDeactivate();
                     }
                 }

@@ -132,7 +132,7 @@ public class Action_SpawnEnemyAtPosition : Action_EnemySpawnParent
             entity.dontRegisterAsThreat = (entity.dontRegisterAsThreat || this.dontRegisterAsThreat);
             if (this.disableOnStart)
             {
-                GameEntity gameEntity = entity;
+                GameEntity gameEntity = (GameEntity)entity;
                 gameEntity.ActuallyDeactivate();
             }
         }

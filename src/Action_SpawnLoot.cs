@@ -96,7 +96,7 @@ public class Action_SpawnLoot : EventCinematicAction
                 }
                 else
                 {
-                    HostSend.WorldSync.SpawnLootInSequence(peer, drops, lootPosition);
+                    HostSend.WorldSync.SpawnLootInSequence(peer, drops, lootPosition, 0f);
                 }
             }
         }

@@ -45,7 +45,7 @@ public class Action_SpawnRandomEnemyGroup : Action_EnemySpawnParent
 				EnemyGroup random = list2.GetRandom();
 				// Maps generated at an initial danger level of 4 or less skip groups that contain
 				// an elite at this event level.
-				if (randomEvent.eventRoom.parentMap.mapTarget.mapGenerationInitialDangerLevel <= 4 && random.ContainsElite(randomEvent.eventLevel))
+				if (((GameMap)randomEvent.eventRoom.parentMap).mapTarget.mapGenerationInitialDangerLevel <= 4 && random.ContainsElite(randomEvent.eventLevel))
 				{
 					continue;
 				}
@@ -55,7 +55,7 @@ public class Action_SpawnRandomEnemyGroup : Action_EnemySpawnParent
 		{
 			// The fallback spawns minions by the first tag, so tags must hold at least one entry
 			// or this line throws.
-			Action_SpawnEntities action_SpawnEntities = new Action_SpawnEntities(null, tags[0], 0f, 0f, 0f, 0f, null, null, 0, 0, 0, null, "enemy_minion");
+			Action_SpawnEntities action_SpawnEntities = new Action_SpawnEntities(null, tags[0], 0f, 0f, 0f, 0f, null, null, 0, 0, 0, null, "enemy_minion", false, null, null, RoomHatch.Type.numTypes, false, false, false, true);
 			action_SpawnEntities.SetRandomEvent(randomEvent);
 			action_SpawnEntities.Generate();
 			foreach (Entity entity in action_SpawnEntities.entities)

@@ -117,7 +117,7 @@ using Extensions;
   			// When the user is not idle, the drone joins the room's threat list and takes on every
   			// living threat of the user, in both directions; a threat already known to the drone
   			// is skipped, so it is not added twice.
-  			if(user.ai.state != AiState.idle){
+  			if(user.ai.state != EntityAI.State.idle){
   				user.currentRoom.RegisterThreatEntity(spawnedDrone, false);
   				foreach(Threat.ThreatEntity threat in user.threat.threatEntityList){
   					if(!threat.entity.dead && !spawnedDrone.threat.IsThreatening(threat.entity)){

@@ -890,11 +890,11 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 	{
 		foreach (UIConversationLabel conversationLabel in conversationLabels)
 		{
-			conversationLabel.SetEnabled(value: false);
+			conversationLabel.SetEnabled(isEnabled: false);
 		}
 		// In host mode a client's click only disables its labels. Only the host's click selects an
 		// option.
-		if (currentDialogueMode == MultiplayerDialogueMode.host)
+		if (currentDialogueMode == MultiplayerDialogueMode.hostDecides)
 		{
 			if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
 			{
@@ -930,7 +930,7 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 					if (option.children[0].endNode)
 					{
 						currentNode = option.children[0];
-						DialogBox.instance.Hide(immediately: true);
+						DialogBox.instance.Hide(immediate: true);
 					}
 					else
 					{
@@ -998,7 +998,7 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 		{
 			DialogBox.instance.closeWindowCallback = null;
 		}
-		if (currentDialogueMode == MultiplayerDialogueMode.host)
+		if (currentDialogueMode == MultiplayerDialogueMode.hostDecides)
 		{
 			if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
 			{
@@ -1099,13 +1099,13 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 			if (confirmableBubble != null)
 			{
 				confirmableBubble.RemoveAllSubscribers();
-				confirmableBubble.Confirm(forced: true, proceed: true);
+				confirmableBubble.Confirm(ignoreVotingRights: true, forceConfirm: true);
 				confirmableBubble = null;
 			}
 			else if (DialogBox.instance.visible)
 			{
 				DialogBox.instance.closeWindowCallback = null;
-				DialogBox.instance.Hide(immediately: true);
+				DialogBox.instance.Hide(immediate: true);
 			}
 		}
 		continueConversation = true;

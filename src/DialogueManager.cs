@@ -256,9 +256,9 @@ public class DialogueManager : MonoBehaviour
     {
       // Fallback to casualtalk when there aren't any quotes defined for a group
       {
-        // Falls back to the casualLand pool when the group has no such line.
+        // Falls back to the common pool when the group has no such line.
         if (!lines[predefined].ContainsKey(line))
-          predefined = (int)DialogueClass.casualLand;
+          predefined = (int)DialogueClass.common;
         // Put quote on screen if it doesn't relate to a single event
         if (lines[predefined].ContainsKey(line))
         {

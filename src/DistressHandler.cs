@@ -320,7 +320,7 @@ public class DistressHandler : MonoSingleton<DistressHandler>
       }
       else
       {
-        if (MonoSingletonMultiScene<GameManager>.instance.difficulty == GameManager.Difficulty.easy
+        if (MonoSingletonMultiScene<GameManager>.instance.difficulty == Difficulty.normal
           && (MonoSingletonMultiScene<GameManager>.instance.ship.lowFuel || MonoSingletonMultiScene<GameManager>.instance.ship.lowMatter)
           && !MonoSingletonMultiScene<GameManager>.instance.DistressKentVisited)
         {

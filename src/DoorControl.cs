@@ -172,9 +172,9 @@ public class DoorControl : MonoBehaviour, IHackable
 
     public void OnHack(GameEntity entity)
     {
-        // Unlocks, then opens with the lock ignored.
+        // Unlocks, then opens.
         myDoor.automatic.SetLocked(locked: false);
-        myDoor.automatic.OpenDoor(ignoreLock: true);
+        myDoor.automatic.OpenDoor();
         // entity may be null here, unlike in the other hack callbacks.
         if (entity != null)
         {

@@ -227,8 +227,8 @@ public class DoorOpenAutomatic : MonoBehaviour, IHoverable {
     }
 
     void OnDoorMovementStop() {
-        VisMask visRoomA = door.getRooms[0].shadow;
-        VisMask visRoomB = door.getRooms[1].shadow;            
+        RoomShadow visRoomA = door.getRooms[0].shadow;
+        RoomShadow visRoomB = door.getRooms[1].shadow;            
         // Opening already told the room shadows at start; only a finished close updates them here.
         if (isOpen) {            
             isMoving = false;        

@@ -649,7 +649,7 @@ public abstract class ElevatorShaft : Room
 			{
 				if (!IsSafelyInsideRoom(position))
 				{
-					if (!crew.ai.HasTasksOfType(GameEntityAITask.GameEntityAITASK_TYPE.MOVE_AWAY_FROM_ELEVATOR_DOORS))
+					if (!crew.ai.HasTasksOfType(GameEntityAITask.moveAwayFromElevatorDoors))
 					{
 						crew.ai.AddTask(new GameEntityAITask_MoveAwayFromElevatorDoors(crew.ai));
 					}
@@ -661,7 +661,7 @@ public abstract class ElevatorShaft : Room
 			// must clear the doorway too.
 			if (hasFullSizePlatform && IsCharacterFormationMovingToElevator(crew) && !IsSafelyInsideRoom(position) && CanBeAccessedBy(crew))
 			{
-				if (!crew.ai.HasTasksOfType(GameEntityAITask.GameEntityAITASK_TYPE.MOVE_AWAY_FROM_ELEVATOR_DOORS))
+				if (!crew.ai.HasTasksOfType(GameEntityAITask.moveAwayFromElevatorDoors))
 				{
 					crew.ai.AddTask(new GameEntityAITask_MoveAwayFromElevatorDoors(crew.ai));
 				}
@@ -678,7 +678,7 @@ public abstract class ElevatorShaft : Room
 		{
 			return false;
 		}
-		if (character.dead || character.incapacitated || character.HoldingPosition() || character.stopAllTasks || character.GetState(Entity.State.inCombat))
+		if (character.dead || character.incapacitated || character.HoldingPosition() || character.stopAllTasks || character.inCombat)
 		{
 			return false;
 		}

@@ -1124,8 +1124,8 @@ public class EventHandler : DataHandler<EventHandler> {
 				}
 			}
 
-			// Spawns made from event XML always pass fromEvent: true.
-			action = new Action_SpawnNPC ( type, id, aiProfile, name, floorX, floorY, xOffset, yOffset, disable, fromEvent: true );
+			// Spawns made from event XML always pass ignoreWhenCompleted: true.
+			action = new Action_SpawnNPC ( type, id, aiProfile, name, floorX, floorY, xOffset, yOffset, disable, ignoreWhenCompleted: true );
 		}
 		else if(actionNode.InnerText == "spawn_effect" )
 		{
@@ -1174,8 +1174,8 @@ public class EventHandler : DataHandler<EventHandler> {
 				}
 			}
 
-			// Effects spawned from events always use forceSpawn: true.
-			action = new Action_SpawnEffect ( type, targetObject, targetEntity, floorX, floorY, xOffset, yOffset, overrideZ, forceSpawn: true );
+			// Effects spawned from events always use ignoreWhenCompleted: true.
+			action = new Action_SpawnEffect ( type, targetObject, targetEntity, floorX, floorY, xOffset, yOffset, overrideZ, ignoreWhenCompleted: true );
 		}
 		else if(actionNode.InnerText == "create_environmental_effect")
 		{
@@ -2219,11 +2219,11 @@ public class EventHandler : DataHandler<EventHandler> {
 				}
 				else if(currentAttribute.Name == "cyborg")
 				{
-					reputations[ (int) Faction.cyborgs ] = float.Parse(currentAttribute.InnerText);
+					reputations[ (int) Faction.cyborg ] = float.Parse(currentAttribute.InnerText);
 				}
 				else if(currentAttribute.Name == "native")
 				{
-					reputations[ (int) Faction.natives ] = float.Parse(currentAttribute.InnerText);
+					reputations[ (int) Faction.none ] = float.Parse(currentAttribute.InnerText);
 				}
 				else if(currentAttribute.Name == "imperium")
 				{

@@ -24,7 +24,7 @@ public class EventRewardLabel : MonoBehaviour
         InventoryItem item = null;
         if (isPurchaseMenu && LootHandler.instance.IsValidItemName(reward.name))
         {
-            item = InventoryManager.instance.CreateRandomFromModel(reward.name, reward.randomEvent.eventLevel, force: true, exclusiveOwner: true, stackIfPossible: true, allowNegative: true);
+            item = InventoryManager.instance.CreateRandomFromModel(reward.name, reward.randomEvent.eventLevel);
             reward.SetItem(item);
         }
 

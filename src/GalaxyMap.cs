@@ -960,7 +960,7 @@ public class GalaxyMap : MonoBehaviour
 		Vector3 hitPoint;
 
 		if (!SalvageManager.instance.salvagingActive && !SalvageManager.instance.shipBeingRemoved && !MonoSingleton<DistressHandler>.instance.distress && QuestScreen.instance.visible
-			&& QuestScreen.instance.curTab == QuestScreen.Tab.Map && CursorInsideMapArea(out hitPoint)
+			&& QuestScreen.instance.curTab == QuestScreen.Tab.map && CursorInsideMapArea(out hitPoint)
 			&& fogTextureCreated && !MonoSingletonMultiScene<ChatWindow>.instance.IsMouseOverActiveWindow && !MainScreenHandler.instance.OptionsPanel.activeInHierarchy
 			&& UICamera.hitObject.layer == gameObject.layer)
 		{
@@ -1595,7 +1595,7 @@ public class GalaxyMap : MonoBehaviour
 		if (p.vectorPath.Count > 0)
 		{
 			Vector2 pathPos = PathToGridCoords(p.vectorPath[p.vectorPath.Count - 1]);
-			return new Vector2(Mathf.FloorToInt(pathPos.x), Mathf.FloorToInt(pathPos.y));
+			return new Vector2(Mathf.RoundToInt(pathPos.x), Mathf.RoundToInt(pathPos.y));
 		}
 
 		return Vector2.zero;

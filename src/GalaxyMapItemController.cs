@@ -185,7 +185,7 @@ public class GalaxyMapItemController : MonoBehaviour {
 			if(!quest.recentlyRequested) {
 				questStatusIcon.color = oldQuestColour;
 			}
-			else if(quest.questGiver == QuestGiverType.humans) {
+			else if(quest.questGiver == QuestGiverType.theCompany) {
 				questStatusIcon.color = companyQuestColour;
 			}
 			else if(quest.questGiver == QuestGiverType.primordialAgent) {

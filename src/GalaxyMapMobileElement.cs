@@ -47,7 +47,7 @@ public class GalaxyMapMobileElement : MonoBehaviour
             // still requested.
             Physics.Raycast(r, out hit, 100, 1 << 20);
             // Snapping to 0.5 picks the grid cell; adding 0.25 then targets that cell's centre.
-            Vector3 pos = new Vector3(hit.point.x.FloorFloatToPrecision(0.5f), hit.point.y.FloorFloatToPrecision(0.5f) + 0.01f, hit.point.z.FloorFloatToPrecision(0.5f));
+            Vector3 pos = new Vector3(Utils.FloorFloatToPrecision(hit.point.x, 0.5f), Utils.FloorFloatToPrecision(hit.point.y, 0.5f) + 0.01f, Utils.FloorFloatToPrecision(hit.point.z, 0.5f));
             Debug.Log(hit.point + " " + pos);
             SearchForNewPath(pos + new Vector3(0.25f, 0.01f, 0.25f));
             GameObject hex = GameObject.CreatePrimitive(PrimitiveType.Cube);

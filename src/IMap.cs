@@ -146,7 +146,7 @@ public abstract class IMap : MonoSingleton<IMap>
 		// both lookups stay empty.
 		if (MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode)
 		{
-			GameObject[] roomEventElementPrefabs = MonoSingletonMultiScene<MapPrefabManager>.instance.roomEventElementPrefabs;
+			List<GameObject> roomEventElementPrefabs = MonoSingletonMultiScene<MapPrefabManager>.instance.roomEventElementPrefabs;
 			foreach (GameObject obj in roomEventElementPrefabs)
 			{
 				AddInstantiableElement(obj);
@@ -156,7 +156,7 @@ public abstract class IMap : MonoSingleton<IMap>
 			{
 				AddInstantiableElement(obj2);
 			}
-			GameObject[] lootContainerPrefabs = MonoSingletonMultiScene<MapPrefabManager>.instance.lootContainerPrefabs;
+			List<GameObject> lootContainerPrefabs = MonoSingletonMultiScene<MapPrefabManager>.instance.lootContainerPrefabs;
 			foreach (GameObject obj3 in lootContainerPrefabs)
 			{
 				AddInstantiableElement(obj3);

@@ -296,7 +296,7 @@ public class InsideSlopeRoom : SpaceStationRoom {
         // Both doors are used without a null check, so a slope room must have a room on each side
         // with a door leading to it.
         Door leftDoor = GetDoorLeadingTo(GetRoomAtDirection(true));
-        Door rightDoor = GetDoorLeadingTo(GetRoomAtDirection());
+        Door rightDoor = GetDoorLeadingTo(GetRoomAtDirection(false));
         bool inverse = false;
         // The slope is treated as inverse when the left door sits more than 0.1 higher than the
         // right one; the 0.1 margin keeps doors at nearly the same height from flipping the art.

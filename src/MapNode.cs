@@ -714,7 +714,7 @@ public partial class MapNode {
 					case 0:
 						// The side is stretched by 0.0005 past its start so that a hit exactly on
 						// the start end still counts.
-						if(LineSegmentIntersectsLineSegment(new Vector2(givenRoom.x + givenRoom.width / 2 + 0.0005f, givenRoom.y + givenRoom.height / 2),
+						if(LineSegmentIntersectsLineSegment2(new Vector2(givenRoom.x + givenRoom.width / 2 + 0.0005f, givenRoom.y + givenRoom.height / 2),
 							new Vector2(givenRoom.x - givenRoom.width / 2, givenRoom.y + givenRoom.height / 2), 
 							new Vector2(r.x + r.width / 2, r.y + r.height / 2), 
 							new Vector2(r.x + r.width / 2, r.y - r.height / 2), 
@@ -722,7 +722,7 @@ public partial class MapNode {
 						{
 							intersections++;
 						}
-						if(LineSegmentIntersectsLineSegment(new Vector2(givenRoom.x + givenRoom.width / 2 + 0.0005f, givenRoom.y - givenRoom.height / 2),
+						if(LineSegmentIntersectsLineSegment2(new Vector2(givenRoom.x + givenRoom.width / 2 + 0.0005f, givenRoom.y - givenRoom.height / 2),
 							new Vector2(givenRoom.x - givenRoom.width / 2, givenRoom.y - givenRoom.height / 2), 
 							new Vector2(r.x + r.width / 2, r.y + r.height / 2), 
 							new Vector2(r.x + r.width / 2, r.y - r.height / 2), 
@@ -749,7 +749,7 @@ public partial class MapNode {
 						
 						break;
 					case 1:
-						if(LineSegmentIntersectsLineSegment(new Vector2(givenRoom.x + givenRoom.width / 2, givenRoom.y - givenRoom.height / 2 - 0.0005f),
+						if(LineSegmentIntersectsLineSegment2(new Vector2(givenRoom.x + givenRoom.width / 2, givenRoom.y - givenRoom.height / 2 - 0.0005f),
 							new Vector2(givenRoom.x + givenRoom.width / 2, givenRoom.y + givenRoom.height / 2), 
 							new Vector2(r.x - r.width / 2, r.y - r.height / 2), 
 							new Vector2(r.x + r.width / 2, r.y - r.height / 2), 
@@ -757,7 +757,7 @@ public partial class MapNode {
 						{
 							intersections++;
 						}
-						if(LineSegmentIntersectsLineSegment(new Vector2(givenRoom.x - givenRoom.width / 2, givenRoom.y - givenRoom.height / 2 - 0.0005f),
+						if(LineSegmentIntersectsLineSegment2(new Vector2(givenRoom.x - givenRoom.width / 2, givenRoom.y - givenRoom.height / 2 - 0.0005f),
 							new Vector2(givenRoom.x - givenRoom.width / 2, givenRoom.y + givenRoom.height / 2), 
 							new Vector2(r.x - r.width / 2, r.y - r.height / 2), 
 							new Vector2(r.x + r.width / 2, r.y - r.height / 2), 
@@ -776,7 +776,7 @@ public partial class MapNode {
 						}
 						break;
 					case 2:
-						if(LineSegmentIntersectsLineSegment(new Vector2(givenRoom.x + givenRoom.width / 2, givenRoom.y + givenRoom.height / 2),
+						if(LineSegmentIntersectsLineSegment2(new Vector2(givenRoom.x + givenRoom.width / 2, givenRoom.y + givenRoom.height / 2),
 							new Vector2(givenRoom.x - givenRoom.width / 2 - 0.0005f, givenRoom.y + givenRoom.height / 2), 
 							new Vector2(r.x - r.width / 2, r.y + r.height / 2), 
 							new Vector2(r.x - r.width / 2, r.y - r.height / 2), 
@@ -784,7 +784,7 @@ public partial class MapNode {
 						{
 							intersections++;
 						}
-						if(LineSegmentIntersectsLineSegment(new Vector2(givenRoom.x + givenRoom.width / 2, givenRoom.y - givenRoom.height / 2),
+						if(LineSegmentIntersectsLineSegment2(new Vector2(givenRoom.x + givenRoom.width / 2, givenRoom.y - givenRoom.height / 2),
 							new Vector2(givenRoom.x - givenRoom.width / 2 - 0.0005f, givenRoom.y - givenRoom.height / 2), 
 							new Vector2(r.x - r.width / 2, r.y + r.height / 2), 
 							new Vector2(r.x - r.width / 2, r.y - r.height / 2), 
@@ -803,7 +803,7 @@ public partial class MapNode {
 						}
 						break;
 					case 3:
-						if(LineSegmentIntersectsLineSegment(new Vector2(givenRoom.x + givenRoom.width / 2, givenRoom.y - givenRoom.height / 2),
+						if(LineSegmentIntersectsLineSegment2(new Vector2(givenRoom.x + givenRoom.width / 2, givenRoom.y - givenRoom.height / 2),
 							new Vector2(givenRoom.x + givenRoom.width / 2, givenRoom.y + givenRoom.height / 2 + 0.0005f), 
 							new Vector2(r.x - r.width / 2, r.y + r.height / 2), 
 							new Vector2(r.x + r.width / 2, r.y + r.height / 2), 
@@ -811,7 +811,7 @@ public partial class MapNode {
 						{
 							intersections++;
 						}
-						if(LineSegmentIntersectsLineSegment(new Vector2(givenRoom.x - givenRoom.width / 2, givenRoom.y - givenRoom.height / 2),
+						if(LineSegmentIntersectsLineSegment2(new Vector2(givenRoom.x - givenRoom.width / 2, givenRoom.y - givenRoom.height / 2),
 							new Vector2(givenRoom.x - givenRoom.width / 2, givenRoom.y + givenRoom.height / 2 + 0.0005f), 
 							new Vector2(r.x - r.width / 2, r.y + r.height / 2), 
 							new Vector2(r.x + r.width / 2, r.y + r.height / 2), 

@@ -429,27 +429,27 @@ public class MapNodeLoader : MonoBehaviour
 
         switch (connection)
         {
-            case TileMapNode.vertTop:
+            case TileMapConnectionType.vertTop:
                 if (room.type != TileMapRoomType.elevator)
                     Debug.LogWarning("vertTop room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
-            case TileMapNode.vertBottom:
+            case TileMapConnectionType.vertBottom:
                 if (room.type != TileMapRoomType.elevator)
                     Debug.LogWarning("vertBottom room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
-            case TileMapNode.vertLeftUpper:
+            case TileMapConnectionType.vertLeftUpper:
                 if (room.type != TileMapRoomType.corridor)
                     Debug.LogWarning("vertLeftUpper room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
-            case TileMapNode.vertLeftLower:
+            case TileMapConnectionType.vertLeftLower:
                 if (room.type != TileMapRoomType.corridor)
                     Debug.LogWarning("vertLeftLower room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
-            case TileMapNode.vertRightUpper:
+            case TileMapConnectionType.vertRightUpper:
                 if (room.type != TileMapRoomType.corridor)
                     Debug.LogWarning("vertRightUpper room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
-            case TileMapNode.vertRightLower:
+            case TileMapConnectionType.vertRightLower:
                 if (room.type != TileMapRoomType.corridor)
                     Debug.LogWarning("vertRightLower room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
@@ -463,27 +463,27 @@ public class MapNodeLoader : MonoBehaviour
 
         switch (connection)
         {
-            case TileMapNode.horizRight:
+            case TileMapConnectionType.horizRight:
                 if (room.type != TileMapRoomType.corridor)
                     Debug.LogWarning("horizRight room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
-            case TileMapNode.horizLeft:
+            case TileMapConnectionType.horizLeft:
                 if (room.type != TileMapRoomType.corridor)
                     Debug.LogWarning("horizLeft room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
-            case TileMapNode.horizTopRight:
+            case TileMapConnectionType.horizTopRight:
                 if (room.type != TileMapRoomType.elevator)
                     Debug.LogWarning("horizTopRight room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
-            case TileMapNode.horizTopLeft:
+            case TileMapConnectionType.horizTopLeft:
                 if (room.type != TileMapRoomType.elevator)
                     Debug.LogWarning("horizTopLeft room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
-            case TileMapNode.horizBottomRight:
+            case TileMapConnectionType.horizBottomRight:
                 if (room.type != TileMapRoomType.elevator)
                     Debug.LogWarning("horizBottomRight room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
-            case TileMapNode.horizBottomLeft:
+            case TileMapConnectionType.horizBottomLeft:
                 if (room.type != TileMapRoomType.elevator)
                     Debug.LogWarning("horizBottomLeft room type is " + room.type + ", (" + node.sheetX + ", " + node.sheetY + ")");
                 break;
@@ -503,25 +503,25 @@ public class MapNodeLoader : MonoBehaviour
         int cPoint = Mathf.FloorToInt(corridorSize / 2);
         if (vertical)
         {
-            SetVertConnectionRoom(node, TileMapNode.vertTop, FindRoomAt(node, x + point - cPoint, y + 2 * tileSize)); //Top
-            SetVertConnectionRoom(node, TileMapNode.vertBottom, FindRoomAt(node, x + point - cPoint, y)); //Bottom
+            SetVertConnectionRoom(node, TileMapConnectionType.vertTop, FindRoomAt(node, x + point - cPoint, y + 2 * tileSize)); //Top
+            SetVertConnectionRoom(node, TileMapConnectionType.vertBottom, FindRoomAt(node, x + point - cPoint, y)); //Bottom
 
-            SetVertConnectionRoom(node, TileMapNode.vertLeftUpper, FindRoomAt(node, x, y + 3 * point - cPoint)); //Left Upper
-            SetVertConnectionRoom(node, TileMapNode.vertLeftLower, FindRoomAt(node, x, y + point - cPoint + 1)); //Left Lower
+            SetVertConnectionRoom(node, TileMapConnectionType.vertLeftUpper, FindRoomAt(node, x, y + 3 * point - cPoint)); //Left Upper
+            SetVertConnectionRoom(node, TileMapConnectionType.vertLeftLower, FindRoomAt(node, x, y + point - cPoint + 1)); //Left Lower
 
-            SetVertConnectionRoom(node, TileMapNode.vertRightUpper, FindRoomAt(node, x + tileSize, y + 3 * point - cPoint)); //Right Upper
-            SetVertConnectionRoom(node, TileMapNode.vertRightLower, FindRoomAt(node, x + tileSize, y + point - cPoint + 1)); //Right Lower
+            SetVertConnectionRoom(node, TileMapConnectionType.vertRightUpper, FindRoomAt(node, x + tileSize, y + 3 * point - cPoint)); //Right Upper
+            SetVertConnectionRoom(node, TileMapConnectionType.vertRightLower, FindRoomAt(node, x + tileSize, y + point - cPoint + 1)); //Right Lower
         }
         else
         {
-            SetHorizConnectionRoom(node, TileMapNode.horizRight, FindRoomAt(node, x + 2 * tileSize, y + point - cPoint)); //Right
-            SetHorizConnectionRoom(node, TileMapNode.horizLeft, FindRoomAt(node, x, y + point - cPoint)); //Left
+            SetHorizConnectionRoom(node, TileMapConnectionType.horizRight, FindRoomAt(node, x + 2 * tileSize, y + point - cPoint)); //Right
+            SetHorizConnectionRoom(node, TileMapConnectionType.horizLeft, FindRoomAt(node, x, y + point - cPoint)); //Left
 
-            SetHorizConnectionRoom(node, TileMapNode.horizTopRight, FindRoomAt(node, x + 3 * point - cPoint, y + tileSize)); //Top Right
-            SetHorizConnectionRoom(node, TileMapNode.horizTopLeft, FindRoomAt(node, x + point - cPoint, y + tileSize)); //Top Left
+            SetHorizConnectionRoom(node, TileMapConnectionType.horizTopRight, FindRoomAt(node, x + 3 * point - cPoint, y + tileSize)); //Top Right
+            SetHorizConnectionRoom(node, TileMapConnectionType.horizTopLeft, FindRoomAt(node, x + point - cPoint, y + tileSize)); //Top Left
 
-            SetHorizConnectionRoom(node, TileMapNode.horizBottomRight, FindRoomAt(node, x + 3 * point - cPoint, y)); //Bottom Right
-            SetHorizConnectionRoom(node, TileMapNode.horizBottomLeft, FindRoomAt(node, x + point - cPoint, y)); //Bottom Left
+            SetHorizConnectionRoom(node, TileMapConnectionType.horizBottomRight, FindRoomAt(node, x + 3 * point - cPoint, y)); //Bottom Right
+            SetHorizConnectionRoom(node, TileMapConnectionType.horizBottomLeft, FindRoomAt(node, x + point - cPoint, y)); //Bottom Left
         }
 
         // Each found room records which slot it fills; a room hit by two probes keeps the higher
@@ -576,8 +576,8 @@ public class MapNodeLoader : MonoBehaviour
     {
         for (int i = 0; i < 6; i++)
         {
-            if (c[i] == TileMapNodeCondition.doesntMatter) continue;
-            if (c[i] == TileMapNodeCondition.roomRequired && connections[i] == null) return false;
+            if (c[i] == TileMapNodeCondition.dontCare) continue;
+            if (c[i] == TileMapNodeCondition.connection && connections[i] == null) return false;
             if (c[i] == TileMapNodeCondition.noConnection && connections[i] != null) return false;
         }
         return true;

@@ -363,26 +363,26 @@ public	System.Collections.IEnumerator LoadOutsideMapPrefabs(OutsideZoneType zone
             // ordered exactly like SpaceStationRoomElementType; reordering either silently changes
             // which entries are skipped or swapped.
             switch (i) {
-                case (int)SpaceStationRoomElementType.door_right:
-                case (int)SpaceStationRoomElementType.door_up:
-                    // Doors get no entry, so GetPrefabDimensions for a door element throws
+                case (int)SpaceStationRoomElementType.wallShadow:
+                case (int)SpaceStationRoomElementType.lightOverlay:
+                    // These get no entry, so GetPrefabDimensions for them throws
                     // KeyNotFoundException from the dictionary indexer.
-                    continue; // Skip doors.
-                case (int)SpaceStationRoomElementType.pipeHorizontal_left:
-                case (int)SpaceStationRoomElementType.pipeHorizontal_center:
-                case (int)SpaceStationRoomElementType.pipeHorizontal_right:
-                case (int)SpaceStationRoomElementType.pipeVertical_down:
-                case (int)SpaceStationRoomElementType.pipeVertical_middle:
-                case (int)SpaceStationRoomElementType.pipeVertical_up:
-                case (int)SpaceStationRoomElementType.tCorridorPipe_right:
-                case (int)SpaceStationRoomElementType.tCorridorPipe_left:
+                    continue;
+                case (int)SpaceStationRoomElementType.wallVertical11:
+                case (int)SpaceStationRoomElementType.wallVertical12:
+                case (int)SpaceStationRoomElementType.wallVertical21:
+                case (int)SpaceStationRoomElementType.wallVertical22:
+                case (int)SpaceStationRoomElementType.wallVertical31:
+                case (int)SpaceStationRoomElementType.wallVertical32:
+                case (int)SpaceStationRoomElementType.wallVertical41:
+                case (int)SpaceStationRoomElementType.wallVertical42:
                     dims.height = spriteRenderer.sprite.bounds.max.x - spriteRenderer.sprite.bounds.min.x;
                     dims.width = spriteRenderer.sprite.bounds.max.y - spriteRenderer.sprite.bounds.min.y;
                     prefabDimensionsDict.Add(roomElementPrefabs[i], dims);
-                    // Pipe sprites are authored rotated, so the sprite's x extent is stored as
-                    // height and its y extent as width; a pipe whose sprite bounds are 4 by 1 is
-                    // recorded as width 1, height 4.
-                    continue; // Horizontal and vertical pipes have those swapped
+                    // Vertical wall sprites are authored rotated, so the sprite's x extent is
+                    // stored as height and its y extent as width; a wall whose sprite bounds are
+                    // 4 by 1 is recorded as width 1, height 4.
+                    continue;
                 default:
                     dims.width = spriteRenderer.sprite.bounds.max.x - spriteRenderer.sprite.bounds.min.x;
                     dims.height = spriteRenderer.sprite.bounds.max.y - spriteRenderer.sprite.bounds.min.y;

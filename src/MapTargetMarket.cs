@@ -301,17 +301,17 @@ public class MapTargetMarket
     {
         // The start-of-game answer picks the improved black market quality table over the plain
         // one.
-        QualityTable tableToUse = MonoSingletonMultiScene<StartGameDialogData>.instance.questions[(int)RoundData.QuestionKeys.SUBPW].answer == (int)RoundData.AnswerKeys.SUBPW_YES ? QualityTable.improvedBlackMarket : QualityTable.blackMarket;
+        QualityTable tableToUse = MonoSingletonMultiScene<StartGameDialogData>.instance.questions[2].answer == 3 ? QualityTable.improvedBlackMarket : QualityTable.blackMarket;
         InventoryItem generatedItem = null;
         int attempts = 0;
 
-        // Rerolls until the quality reaches blessed, giving up after 1000 tries; the last roll is
-        // then kept even if below blessed, and the error is only logged.
+        // Rerolls until the quality reaches uncommon, giving up after 1000 tries; the last roll is
+        // then kept even if below uncommon, and the error is only logged.
         do
         {
             generatedItem = Singleton<InventoryManager>.instance.CreateRandomFromModel( template.lootName, level, tableToUse , true, true, true, true );
             attempts++;
-        } while ( (EquipmentQualityType)generatedItem.actualQuality < EquipmentQualityType.blessed && attempts < 1000 );
+        } while ( generatedItem.actualQuality < ItemQuality.uncommon && attempts < 1000 );
         
         if ( attempts >= 1000 )
         {
@@ -512,7 +512,7 @@ public class MapTargetMarket
         {
             // A template above the current crew level is rerolled by stepping i back; if no
             // template qualifies, this loop never ends.
-            ShipTemplateData templateToUse = template.GetRandom(allowDuplicates:false);
+            ShipTemplateData templateToUse = template.GetRandom();
             if ( Singleton<CrewManager>.instance.GetCrewLevel() >= templateToUse.minimumCrewLevel )
             {
                 ShipData ship = new ShipData(templateToUse, Utils.GetRandomShipName());

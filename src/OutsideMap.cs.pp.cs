@@ -482,9 +482,9 @@ public class OutsideMap : GameMap
 		if (mapTarget.mapType != MapType.abyss && mapTarget.mapType != MapType.asteroid)
 			mapNodeTextures = MonoSingletonMultiScene<MapPrefabManager>.instance.insideElementPrefabs[(int)bunkerRoomType].mapNodeTextures;
 
-		if (bunkerRoomType == InsideRoomType.none)
-			MapNodeLoader.instance.SetPixelSizeInWorldUnits((prefabDimensions[(int)SpaceStationRoomElementType.hardFloor].height 
-			                                                 + prefabDimensions[(int)SpaceStationRoomElementType.doorLargeOpen].width) / 2.0f);
+		if (bunkerRoomType == InsideRoomType.any)
+			MapNodeLoader.instance.SetPixelSizeInWorldUnits((prefabDimensions[(int)SpaceStationRoomElementType.sideWall].height 
+			                                                 + prefabDimensions[(int)SpaceStationRoomElementType.elevatorCar].width) / 2.0f);
 		else if (mapTarget.mapType != MapType.abyss && mapTarget.mapType != MapType.asteroid)
 			MapNodeLoader.instance.SetPixelSizeInWorldUnits((MonoSingletonMultiScene<MapPrefabManager>.instance.
 			                                                 GetPrefabDimensions(bunkerRoomType, InsidePrefabs.wall)).width);
@@ -982,7 +982,7 @@ public class OutsideMap : GameMap
 				float width = defaultRoomWidth;
 				float height = MapNodeLoader.pixelUnits * 2.0f;
 
-				if (insideRoomTypes[randomBunkerZone] != InsideRoomType.none)
+				if (insideRoomTypes[randomBunkerZone] != InsideRoomType.any)
 				{
 					width = MonoSingletonMultiScene<MapPrefabManager>.instance.GetPrefabDimensions(insideRoomTypes[randomBunkerZone], InsidePrefabs.wall).width * Random.Range (3, 6);
 					height = MonoSingletonMultiScene<MapPrefabManager>.instance.GetPrefabDimensions(insideRoomTypes[randomBunkerZone], InsidePrefabs.wall).width * 2.0f;
@@ -996,7 +996,7 @@ public class OutsideMap : GameMap
 				float width = defaultRoomWidth;
 				float height = MapNodeLoader.pixelUnits * 4.0f;
 
-				if (insideRoomTypes[randomBunkerZone] != InsideRoomType.none)
+				if (insideRoomTypes[randomBunkerZone] != InsideRoomType.any)
 				{
 					if (((InsideRoom)r).insideRoomType == InsideRoomType.imperiumSafeHouse)
 					{
@@ -1738,7 +1738,7 @@ public class OutsideMap : GameMap
 
 	private void SetupInsideRoom(InsideRoomType type, Room room)
 	{
-		if (type == InsideRoomType.none)
+		if (type == InsideRoomType.any)
 			return;
 
 		InsideRoom r = (InsideRoom)room;
@@ -1747,7 +1747,7 @@ public class OutsideMap : GameMap
 
 	private void SetupInsideSlopeRoom(InsideRoomType type, Room room)
 	{
-		if (type == InsideRoomType.none)
+		if (type == InsideRoomType.any)
 			return;
 
 		InsideSlopeRoom r = (InsideSlopeRoom)room;
@@ -1756,7 +1756,7 @@ public class OutsideMap : GameMap
 
 	private void SetupInsideCorridor(InsideRoomType type, Room room)
 	{
-		if (type == InsideRoomType.none)
+		if (type == InsideRoomType.any)
 			return;
 
 		InsideCorridor c = (InsideCorridor)room;
@@ -1765,7 +1765,7 @@ public class OutsideMap : GameMap
 
 	private void SetupInsideElevator(InsideRoomType type, Room room)
 	{
-		if (type == InsideRoomType.none)
+		if (type == InsideRoomType.any)
 			return;
 
 		InsideElevator e = (InsideElevator)room;

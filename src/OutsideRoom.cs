@@ -47,8 +47,8 @@ public class OutsideRoom : OutsideZone {
         if (asteroidManager != null)
             asteroidManager.enabled = false;
 
-        floorDecalZ = parentMap.decalZ;
-        floorDecalExtraFloorHeight = parentMap.decalExtraFloorHeight;
+        floorDecalZ = ((GameMap)parentMap).decalZ;
+        floorDecalExtraFloorHeight = ((GameMap)parentMap).decalExtraFloorHeight;
 
         OutsideMap outsideMap = (OutsideMap)parentMap;
 
@@ -199,7 +199,7 @@ public class OutsideRoom : OutsideZone {
     protected virtual void DeleteInsideRoomOverlapsRecursively(GameObject go) {
         RemoveElementInsideRoom removeInsideElementComponent =  go.GetComponent<RemoveElementInsideRoom>();
         if (removeInsideElementComponent != null) {
-            removeInsideElementComponent.ValidateObject(parentMap);
+            removeInsideElementComponent.ValidateObject((GameMap)parentMap);
         }
 
         for (int i = 0; i < go.transform.childCount; i++) {

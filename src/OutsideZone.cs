@@ -29,10 +29,10 @@ public class OutsideZone : SpaceStationRoom {
         // The sky widens to cover a room sticking past either map edge. Example: map 100, room x
         // 90, width 20 gives 100 + (20 - 10) = 110.
         if (dimensions.x < 0f)
-            skyWidth = Mathf.Abs(dimensions.x) + parentMap.mapSize.x;
-        else if (dimensions.x + dimensions.width > parentMap.mapSize.x) {
-            skyWidth = parentMap.mapSize.x + (dimensions.width - (parentMap.mapSize.x - dimensions.x));
-        } else skyWidth = parentMap.mapSize.x;
+            skyWidth = Mathf.Abs(dimensions.x) + ((GameMap)parentMap).mapSize.x;
+        else if (dimensions.x + dimensions.width > ((GameMap)parentMap).mapSize.x) {
+            skyWidth = ((GameMap)parentMap).mapSize.x + (dimensions.width - (((GameMap)parentMap).mapSize.x - dimensions.x));
+        } else skyWidth = ((GameMap)parentMap).mapSize.x;
 
         // Width and start are kept for the mountains and clouds, so InstantiateSky must run before
         // them.

@@ -54,7 +54,7 @@ public class QuestChest : MonoBehaviour
 
     public void SetRewardType(QuestRewardType type, QuestGiverType questGiver, bool setImmediately)
     {
-        if (type == QuestRewardType.none || type == QuestRewardType.unavailable)
+        if (type == QuestRewardType.notSelected || type == QuestRewardType.unavailable)
             return;
 
         if (setImmediately)

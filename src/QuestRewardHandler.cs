@@ -144,16 +144,15 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 
 	private void Start()
 	{
-		// Delegate.Combine is used because OnComplete is a plain delegate field, not an event.
 		// OnDestroy removes the same method, keeping the static list free of stale handlers.
-		RandomEvent.OnComplete = (RandomEvent.OnEventCB)Delegate.Combine(RandomEvent.OnComplete, new RandomEvent.OnEventCB(OnRoomEventComplete));
+		RandomEvent.OnComplete += OnRoomEventComplete;
 		MonoSingleton<QuestWindow>.instance.OnSelectOption += OnSelectRewardType;
 	}
 
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
-		RandomEvent.OnComplete = (RandomEvent.OnEventCB)Delegate.Remove(RandomEvent.OnComplete, new RandomEvent.OnEventCB(OnRoomEventComplete));
+		RandomEvent.OnComplete -= OnRoomEventComplete;
 	}
 
 	/// <summary>
@@ -587,7 +586,7 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 		{
 			ClientSend.WorldSync.BonusTypeSelected();
 		}
-		rewardChest.SetRewardType(type, mapTarget.rewardChest.questGiver);
+		rewardChest.SetRewardType(type, mapTarget.rewardChest.questGiver, false);
 	}
 
 	public void OnRewardContainerOpened(RoomControl control, Entity user)

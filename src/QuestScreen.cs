@@ -218,8 +218,8 @@ public class QuestScreen : MetaGameScreen
 		if (requestMissionsTweener != null && anyQuestGiversHaveMissions != requestMissionsTweener.enabled)
 			requestMissionsTweener.enabled = anyQuestGiversHaveMissions;
 			
-		// The distress button only pulses on Story difficulty, when fuel or matter is low.
-		bool isDistressed = GameManager.instance.difficulty == DifficultyLevel.Story && (GameManager.instance.ship.lowFuel || GameManager.instance.ship.lowMatter);
+		// The distress button only pulses on Normal difficulty, when fuel or matter is low.
+		bool isDistressed = GameManager.instance.difficulty == Difficulty.normal && (GameManager.instance.ship.lowFuel || GameManager.instance.ship.lowMatter);
 
 		if (distressTweener != null && isDistressed != distressTweener.enabled)
 			distressTweener.enabled = isDistressed;
@@ -736,7 +736,7 @@ public class QuestScreen : MetaGameScreen
 			GameManager.instance.ship.shipStationary &&
 			(GalaxyMap.instance.inspected != null || GameManager.instance.shipEventSet);
 		
-		if (!LandingPartyInstantiator.instance.HasSelectedLandingParty())
+		if (!LandingPartyInstantiator.instance.HasSelectedLandingParty(null))
 		{
 			enable = false;
 		}
@@ -891,7 +891,7 @@ AudioHandler.instance.PlayUISound(MetagameSound.click_short04);
 		NGUITools.SetActive(DistressHandler.instance.uiBlocker, true);
 
 		HostSend.GameState.ReadyForCombat();
-		NetworkManager.instance.host.localPlayer.SetState(NetPlayer.State.readyForCombat);
+		NetworkManager.instance.host.localPlayer.SetState(NetPlayer.State.readyForCombat, true);
 		NetworkManager.instance.host.WaitForPlayersToReachState(NetPlayer.State.readyForCombat, OnPlayersReadyToTeleport);
 	}
 
@@ -959,7 +959,7 @@ AudioHandler.instance.PlayUISound(MetagameSound.click_short04);
 			teleportCost = 0;
 		}
 		
-		if (!LandingPartyInstantiator.instance.HasSelectedLandingParty())
+		if (!LandingPartyInstantiator.instance.HasSelectedLandingParty(null))
 		{
 			CautionBox.instance.Display(
 				Language.GetTranslationByOriginal("NO TEAM SELECTED"),
@@ -972,7 +972,7 @@ AudioHandler.instance.PlayUISound(MetagameSound.click_short04);
 		if (NetworkManager.instance.isHost)
 		{
 			HostSend.GameState.ReadyToBeTeleported(NetworkManager.instance.host.localPlayer, true);
-			NetworkManager.instance.host.localPlayer.SetState(NetPlayer.State.readyForTeleport);
+			NetworkManager.instance.host.localPlayer.SetState(NetPlayer.State.readyForTeleport, true);
 			HostSend.Misc.SystemMessage(NetworkManager.instance.host.localPlayer, true, SystemMessageDisplay.Message.PlayerIsReady, false);
 
 			// Started by name because CancelReadyStateIfNecessary stops it by name, and Unity can
@@ -1014,7 +1014,7 @@ AudioHandler.instance.PlayUISound(MetagameSound.click_short04);
 			return;
 		}
 		
-		if (!LandingPartyInstantiator.instance.HasSelectedLandingParty())
+		if (!LandingPartyInstantiator.instance.HasSelectedLandingParty(null))
 		{
 			CautionBox.instance.Display(
 				Language.GetTranslationByOriginal("NO TEAM SELECTED"),
@@ -1146,15 +1146,15 @@ AudioHandler.instance.PlayUISound(MetagameSound.click_short04);
 			HostSend.GameState.SetDistressType(GameManager.instance.distressType);
 		}
 
-		NetworkManager.instance.host.SetStateForAll(NetPlayer.State.readyForCombat);
-		NetworkManager.instance.host.SetStateForAll(NetPlayer.State.loadedMetaGame);
+		NetworkManager.instance.host.SetStateForAll(NetPlayer.State.readyForCombat, false);
+		NetworkManager.instance.host.SetStateForAll(NetPlayer.State.loadedMetaGame, false);
 
 		HostSend.GameState.PerPlayerLandingPartyLists();
 		SettingsManager.instance.StoreCrewLevel();
 		MapManager.instance.map.RefreshMapTargetLevel();
-		HostSend.GameState.LoadMapTarget(MapManager.instance.map, SettingsManager.instance.crewLevel);
+		HostSend.GameState.LoadMapTarget(MapManager.instance.map, SettingsManager.instance.crewLevel, GameManager.instance.currentShip);
 
-		NetworkManager.instance.host.SetStateForAll(NetPlayer.State.loadedMap);
+		NetworkManager.instance.host.SetStateForAll(NetPlayer.State.loadedMap, false);
 
 		NetworkManager.instance.host.WaitForPlayersToReachState(NetPlayer.State.loadedMap, () => {
 			HostSend.GameState.StartGame();
@@ -1272,7 +1272,7 @@ AudioHandler.instance.PlayUISound(MetagameSound.click_short04);
 		{
 			SettingsManager.instance.ASSLevel = level;
 			if (NetworkManager.instance.isHost)
-				HostSend.GameState.GameASSLevel();
+				HostSend.GameState.GameASSLevel(null);
 		}
 	}
 	

@@ -97,7 +97,7 @@ public class QuestWindow : MonoSingleton<QuestWindow>
 			PrimordialSprite.gameObject.SetActive(true);
 			BunnySprite.gameObject.SetActive(false);
 		}
-		else if (type == QuestGiverType.bunny)
+		else if (type == QuestGiverType.theCompany)
 		{
 			PrimordialSprite.gameObject.SetActive(false);
 			BunnySprite.gameObject.SetActive(true);

@@ -1376,7 +1376,7 @@ public class RandomEvent
 				subEventInstance.Generate();
 			}
 		}
-		else if (h.type == EventHint.Type.npc)
+		else if (h.type == EventHint.Type.dialogue)
 		{
 			var ent = MonoSingleton<LandingPartyHandler>.instance.GetRandomMember(null);
 			if (ent != null)

@@ -155,7 +155,7 @@ public abstract class Room : MonoBehaviour
 			{
 				return false;
 			}
-			if (roomShadow.state == RoomShadow.State.Dark)
+			if (roomShadow.state == RoomShadow.State.invisible)
 			{
 				return true;
 			}
@@ -244,7 +244,7 @@ public abstract class Room : MonoBehaviour
     ////////////////////////////////////////////////////////////////////////////
     protected YetAnotherMapNode		parentTileMapNode;
 	protected List<Door>			doorList;				// a list of doors in the room
-	public virtual float			FloorHeight(float x, float y, bool isOnPlatform)
+	public virtual float			FloorHeight(float x, float y, bool isOnPlatform = false)
 	{
 		if (this.floor != null)
 		{
@@ -1786,7 +1786,7 @@ public abstract class Room : MonoBehaviour
 		}
 	}
 
-	protected int AddSingleTile(GameObject tilePrefab, float x, float y, bool frontOfCrew, int layer = -1, string name = "no name (AddSingleTile)", float layerOffsetZ = 0f)
+	protected int AddSingleTile(GameObject tilePrefab, float x, float y, bool frontOfCrew = false, int layer = -1, string name = "no name (AddSingleTile)", float layerOffsetZ = 0f)
     {
         if (layer == -1)
 		{
@@ -2182,7 +2182,7 @@ public abstract class Room : MonoBehaviour
         }
     }
 
-    protected int AddSingleTileWithCustomRoom(GameObject tilePrefab, float x, float y, Rect rect, bool frontOfCrew, bool horizontalFlip = false, bool animated = false, bool verticalFlip = false, bool makeVertical = false, int layer = -1, string name = "no name (AddSingleTile)")
+    protected int AddSingleTileWithCustomRoom(GameObject tilePrefab, float x, float y, Rect rect, bool frontOfCrew = false, bool horizontalFlip = false, bool animated = false, bool verticalFlip = false, bool makeVertical = false, int layer = -1, string name = "no name (AddSingleTile)")
     {
         // An index past the end of layerList is treated like -1 and a new layer is appended,
         // instead of throwing.
@@ -2291,7 +2291,7 @@ public abstract class Room : MonoBehaviour
 		layerList[layer].itemList.Add((GameObject)Object.Instantiate(tilePrefab, new Vector3(x, y, layerList[layer].layerZ), Quaternion.Euler(0, 180, 0)));
 	}
 	////////////////////////////////////////////////////////////////////////////
-	protected GameObject AddQuad(Rect rect, bool frontOfCrew, int layer = -1)
+	protected GameObject AddQuad(Rect rect, bool frontOfCrew = false, int layer = -1)
 	{
 		if (layer == -1)
 		{
@@ -2949,7 +2949,7 @@ public abstract class Room : MonoBehaviour
 	{
 		if (playerEntityCount > 0 && randomEvent.hasHintText && playerEntityList.Find((Entity x) => ((Character)x).IsOwnedByLocalPlayer()) != null)
 		{
-			MonoSingleton<CombatPopupWindow>.instance.Display(randomEvent.hintText);
+			MonoSingleton<CombatPopupWindow>.instance.Display(randomEvent.hintText, 3);
 		}
 	}
 
@@ -3830,7 +3830,7 @@ public abstract class Room : MonoBehaviour
 			if (!entity2.dead
 				&& entity2 != entity
 				&& !entity2.isCritter
-				&& !entity2.IsType(GameEntityType.shipDude | GameEntityType.shipSpecialDude)
+				&& !entity2.IsType(GameEntityType.shipDude)
 				&& gameEntity.owner != entity2
 				&& (!gameEntity.IsPlayerOrOwnedByPlayer() || !entity2.IsPlayerOrOwnedByPlayer()))
 			{

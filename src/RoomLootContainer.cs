@@ -343,11 +343,11 @@ public class RoomLootContainer : MonoBehaviour, IHoverable
         {
             if(item.type!=InventoryItem.Type.misc)
             {
-                InitGame.itemsLooted[(int)item.actualQuality] += 1;
+                InitGame.itemsLooted[item.actualQuality] += 1;
                 InitGame.totalMatterFromDisintegration += item.MatterReceivedFromDisintegration();
                 // Epic or better adds (itemLevel + (quality+1)/2) * 9, using integer division, so
                 // level 10 with quality 3 adds 108.
-                if((int)item.actualQuality>=(int)InventoryItem.Quality.Epic)
+                if((int)item.actualQuality>=(int)ItemQuality.epic)
                     InitGame.totalRPCost += (int)((item.itemLevel + ((int)(item.actualQuality + 1)) / 2) * 9.0f);
             }
             else if(item.type == InventoryItem.Type.misc)
