@@ -275,7 +275,7 @@ public class BarHandler : MonoBehaviour, IComparable
 	/// Resets every flash and progress field because the handler is pooled and may still hold
 	/// values from its last entity.
 	/// </summary>
-	public void InitHandler(GameEntity newParent, int freeDepth)
+	public void InitHandler(GameEntity newParent)
 	{
 		parentEntity = newParent;
 		if (parentEntity.actualStatics != null)

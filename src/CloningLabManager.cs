@@ -64,7 +64,7 @@ public class CloningLabManager : Singleton<CloningLabManager> {
 		}
 
 		//easy gets a 25 % cloning cost cut
-		if (gameManager.difficulty == GameManager.Difficulty.easy && gameManager.ship.playerShip.HasModuleOfType(MainShipRoomType.medicalBay))
+		if (gameManager.difficulty == Difficulty.normal && gameManager.ship.playerShip.HasModuleOfType(MainShipRoomType.medicalBay))
 			cloneMatter *= 0.75f;
 		//harder difficulties cost the same
 		//no increase in costs - better is good, but shouldn't be too difficult to milk
@@ -110,8 +110,8 @@ public class CloningLabManager : Singleton<CloningLabManager> {
 			CrewMember clone = new CrewMember(member.baseName,false);
 			clone.cloneGeneration=cloneGeneration;
 			// roll "dice"
-			float failRate=MonoSingletonMultiScene<GameManager>.instance.difficulty==GameManager.Difficulty.easy? 10:UnityEngine.Random.Range(0.0f, 1.0f); 
-			float diffCoef=MonoSingletonMultiScene<GameManager>.instance.difficulty==GameManager.Difficulty.easy? 1.0f:GetCloneFailureRate();
+			float failRate=MonoSingletonMultiScene<GameManager>.instance.difficulty==Difficulty.normal? 10:UnityEngine.Random.Range(0.0f, 1.0f); 
+			float diffCoef=MonoSingletonMultiScene<GameManager>.instance.difficulty==Difficulty.normal? 1.0f:GetCloneFailureRate();
 			// Quality is fixed at 1 here, so stats are copied as they are, only raised to a
 			// minimum of 1.
 			float cloneQuality=1f;
@@ -246,8 +246,8 @@ public class CloningLabManager : Singleton<CloningLabManager> {
 		if (!TechTree.local.basicCloCha.achieved)
 			return null;
 		// roll "dice"
-		float failRate = MonoSingletonMultiScene<GameManager>.instance.difficulty==GameManager.Difficulty.easy? 10:UnityEngine.Random.Range(0.0f, 1.0f); 
-		float diffCoef=MonoSingletonMultiScene<GameManager>.instance.difficulty==GameManager.Difficulty.easy? 1.0f:GetCloneFailureRate();
+		float failRate = MonoSingletonMultiScene<GameManager>.instance.difficulty==Difficulty.normal? 10:UnityEngine.Random.Range(0.0f, 1.0f); 
+		float diffCoef=MonoSingletonMultiScene<GameManager>.instance.difficulty==Difficulty.normal? 1.0f:GetCloneFailureRate();
 		float cloneQuality = 1f;
 		// Failure still runs the timer so the result arrives after the delay with a null clone.
 		if (failRate < 0.5f * diffCoef) {

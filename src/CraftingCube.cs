@@ -378,7 +378,7 @@ public class CraftingCube : MonoBehaviour
 									}
 									break;
 								}
-								modifiedItem = Singleton<InventoryManager>.instance.CreateRandomFromModel(random.lootName, crewLevel, new QualityTable(itemQuality), addLoot: true, addBattleNotifications: true, addDefaultLegendaryEffect: false, playDing: false);
+								modifiedItem = Singleton<InventoryManager>.instance.CreateRandomFromModel(random.lootName, crewLevel, new QualityTable(itemQuality), true, true, false, false);
 							}
 							else
 							{
@@ -394,7 +394,7 @@ public class CraftingCube : MonoBehaviour
 									weightedList.Add(item3, weight);
 								}
 								ItemQuality random2 = weightedList.GetRandom();
-								modifiedItem = Singleton<InventoryManager>.instance.CreateRandomFromModel(random.lootName, crewLevel, new QualityTable(random2), addLoot: true, addBattleNotifications: true, addDefaultLegendaryEffect: false, playDing: false);
+								modifiedItem = Singleton<InventoryManager>.instance.CreateRandomFromModel(random.lootName, crewLevel, new QualityTable(random2), true, true, false, false);
 							}
 							// Ingredients are removed only after the new item is created, so an
 							// item is never lost without a replacement.

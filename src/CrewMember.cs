@@ -698,11 +698,11 @@ public class CrewMember {
 	private void GenerateRandomLooks() {
 		// Integer Random.Range excludes the maximum, so indices stay within the sprite count for
 		// that slot.
-		paperdollFaceModel = new PaperdollItemIndex(0, Random.Range(0, PaperdollManager.instance.numSprites[(int)PaperdollItem.Slot.face, 0]));
+		paperdollFaceModel = new PaperdollItemIndex(0, Random.Range(0, PaperdollManager.instance.numSprites[(int)PaperdollTexture.face, 0]));
 		// Body index 0 is used for male and 1 for everything else.
-		paperdollBodyModel = new PaperdollItemIndex(0, (entityStats.gender == CharacterGender.male) ? 0 : 1);
-		paperdollAccessoryModel = new PaperdollItemIndex(0, Random.Range(0, PaperdollManager.instance.numSprites[(int)PaperdollItem.Slot.accessory, 0]));
-		paperdollHairModel = new PaperdollItemIndex(0, Random.Range(0, PaperdollManager.instance.numSprites[(int)PaperdollItem.Slot.hair, 0]));
+		paperdollBodyModel = new PaperdollItemIndex(0, (entityStats.gender == EntityGender.male) ? 0 : 1);
+		paperdollAccessoryModel = new PaperdollItemIndex(0, Random.Range(0, PaperdollManager.instance.numSprites[(int)PaperdollTexture.accessory, 0]));
+		paperdollHairModel = new PaperdollItemIndex(0, Random.Range(0, PaperdollManager.instance.numSprites[(int)PaperdollTexture.hair, 0]));
 		// The body is tinted a uniform grey between 20% and 100% brightness.
 		paperdollBodyColor = Color.white * Random.Range(0.2f, 1f);
 		paperdollFaceColor = Color.white;
@@ -727,7 +727,7 @@ public class CrewMember {
 	}
 	public void UpdateBodyModel()
 	{
-		paperdollBodyModel = new PaperdollItemIndex(0, (entityStats.gender == CharacterGender.male) ? 0 : 1);
+		paperdollBodyModel = new PaperdollItemIndex(0, (entityStats.gender == EntityGender.male) ? 0 : 1);
 	}
 
 	// helper - get item from a given slot in the loadout

@@ -53,12 +53,13 @@ public class CrewMemberPaperdoll : Paperdoll
 		if (actualRenderer == null)
 			return;
 
+		int i;
 		// X is top right, Y its bottoom left, contrary to common belief
 		if (parentCrewMember == null)
 		{
 			// With no owning crew member every layer points at the cell after the last sprite of
 			// its sheet.
-			int i = (PaperdollManager.instance.numSprites[0,0]+1); // +1 as we have the default on 0
+			i = (PaperdollManager.instance.numSprites[0,0]+1); // +1 as we have the default on 0
 			// Sheets are an 8x8 grid of 0.125 UV cells; column is i % 8 and row counts down from
 			// the top. Example: i = 11 gives column 3, row 1, offset (0.375, 0.75).
 			actualRenderer.material.SetTextureOffset("_MainTex",new Vector2(Mathf.FloorToInt((float) i % 8f)*0.125f,0.875f-Mathf.FloorToInt((float) (i-Mathf.FloorToInt((float) i % 8f))/8f)*0.125f));
@@ -113,7 +114,7 @@ public class CrewMemberPaperdoll : Paperdoll
 		
 		// each sheet has 32*32 pixels, so we need to do this cheap trick
 		// into UV coordinate-space
-		int i = parentCrewMember.bodyModel.sheetIndex;
+		i = parentCrewMember.bodyModel.sheetIndex;
 		actualRenderer.material.SetTextureOffset("_MainTex",new Vector2(Mathf.FloorToInt((float) i % 8f)*0.125f,0.875f-Mathf.FloorToInt((float) (i-Mathf.FloorToInt((float) i % 8f))/8f)*0.125f));
 		
 		i = parentCrewMember.faceModel.sheetIndex;

@@ -813,7 +813,7 @@ public class CrewScreen : MetaGameScreen
 	
 	public void DisplayCrewMember(CrewMember member, UICharacterGridListItem uiItem)
 	{
-		Debug.Log(string.Format("DisplayCrewMember '{0}' (gender: {1})", member.name, member.stats.gender == CharacterStats.Gender.male ? "male" : "female"));
+		Debug.Log(string.Format("DisplayCrewMember '{0}' (gender: {1})", member.name, member.stats.gender == EntityGender.male ? "male" : "female"));
 		HideRenameBox();
 
 		if (currentlyDisplayedCrewMember != null)
@@ -864,7 +864,7 @@ public class CrewScreen : MetaGameScreen
 			}
 		}
 
-		if (currentlyDisplayedCrewMember != uiItem && uiItem != null && member != null && member.stats.characterClass == CharacterClass.drifter && UICharacterInfoPanel.instance.CurrentTab == UICharacterInfoPanel.InfoPanelTabs.Abilities)
+		if (currentlyDisplayedCrewMember != uiItem && uiItem != null && member != null && member.stats.characterClass == CharacterClass.none && UICharacterInfoPanel.instance.CurrentTab == UICharacterInfoPanel.InfoPanelTabs.Abilities)
 		{
 			UICharacterInfoPanel.instance.SwitchTabs(UICharacterInfoPanel.InfoPanelTabs.Character);
 		}
@@ -1483,7 +1483,7 @@ public class CrewScreen : MetaGameScreen
 			CrewMember member = currentlyDisplayedCrewMember.crewMember;
 
 			string message = string.Format("Are you sure you want to disintegrate {0}? You will gain matter equal to {1} and any currently equipped gear.",
-			                               member.name, member.stats.gender == CharacterStats.Gender.male ? Language.GetTranslationByOriginal("him") : Language.GetTranslationByOriginal("her"));
+			                               member.name, member.stats.gender == EntityGender.male ? Language.GetTranslationByOriginal("him") : Language.GetTranslationByOriginal("her"));
 
 			CautionBox.instance.Display("DISINTEGRATE CREW MEMBER", message, OnDismissSelectedCrewmember, null, "DISINTEGRATE", Language.GetTranslationByOriginal("CANCEL"), true);
 		}
@@ -1918,7 +1918,7 @@ public class CrewScreen : MetaGameScreen
 			GameManager.instance.ship.RemoveFuel(fuelConversionRequiredFuel);
 		}
 
-		InventoryItem item = InventoryManager.instance.CreateRandomFromModel("Matter Crate");
+		InventoryItem item = InventoryManager.instance.CreateRandomFromModel("Matter Crate", CrewManager.instance.GetCrewLevel());
 		InventoryManager.instance.AddToInventory(item);
 
 		if (instance.itemGrid.gameObject.activeInHierarchy)

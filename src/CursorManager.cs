@@ -51,7 +51,7 @@ public class CursorManager : MonoSingletonMultiScene<CursorManager>
 	/// </summary>
 	Room GetRoomUnderMouse(Vector2 cursorWorldPos)
 	{
-        Room[] rooms = MonoSingleton<IMap>.instance.rooms;
+        List<Room> rooms = MonoSingleton<IMap>.instance.rooms;
 		foreach(Room room in rooms)
 		{
 			Rect roomBounds = room.boundaries;

@@ -20,17 +20,17 @@ public class DesertZone : OutsideZone
         {
             // Zone starts left of the map: cover the overhang plus the whole map, e.g. x = -3 on a
             // 20-wide map gives 23.
-            num = Mathf.Abs(dimensions.x) + parentMap.mapSize.x;
+            num = Mathf.Abs(dimensions.x) + ((GameMap)parentMap).mapSize.x;
         }
-        else if (dimensions.x + dimensions.width > parentMap.mapSize.x)
+        else if (dimensions.x + dimensions.width > ((GameMap)parentMap).mapSize.x)
         {
             // Zone runs past the right edge: add the overhang to the map width, e.g. x = 15, width
             // 10 on a 20-wide map gives 25.
-            num = parentMap.mapSize.x + (dimensions.width - (parentMap.mapSize.x - dimensions.x));
+            num = ((GameMap)parentMap).mapSize.x + (dimensions.width - (((GameMap)parentMap).mapSize.x - dimensions.x));
         }
         else
         {
-            num = parentMap.mapSize.x;
+            num = ((GameMap)parentMap).mapSize.x;
         }
         actualZoneWidth = num;
         // The start side depends on which half of the zone the first door sits in.

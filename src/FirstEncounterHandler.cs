@@ -35,7 +35,7 @@ public class FirstEncounterHandler : MonoSingletonMultiScene<FirstEncounterHandl
   }
 
   /// <summary>
-  /// Returns false and sets encounterGroup for the first matching group in forestNative..mineTier3
+  /// Returns false and sets encounterGroup for the first matching group in forestNative..trychfilian
   /// that is new, has no target, or matches the recorded planet. Returns true when none matches.
   /// </summary>
   public bool RoomTypeHasHadEncounterBefore(Room room, ref EnemyEncounterGroup encounterGroup, ushort targetID = 0)
@@ -43,7 +43,7 @@ public class FirstEncounterHandler : MonoSingletonMultiScene<FirstEncounterHandl
     if (room is OutsideRoom)
     {
       OutsideMap map = (OutsideMap)room.parentMap;
-      for (EnemyEncounterGroup encounter = EnemyEncounterGroup.forestNative; encounter <= EnemyEncounterGroup.mineTier3; encounter++)
+      for (EnemyEncounterGroup encounter = EnemyEncounterGroup.forestNative; encounter <= EnemyEncounterGroup.trychfilian; encounter++)
       {
         foreach (OutsideZoneType zone in encounters[(int)encounter].zoneType)
         {
@@ -61,7 +61,7 @@ public class FirstEncounterHandler : MonoSingletonMultiScene<FirstEncounterHandl
     }
     else if (room is InsideRoom)
     {
-      for (EnemyEncounterGroup encounter = EnemyEncounterGroup.forestNative; encounter <= EnemyEncounterGroup.mineTier3; encounter++)
+      for (EnemyEncounterGroup encounter = EnemyEncounterGroup.forestNative; encounter <= EnemyEncounterGroup.trychfilian; encounter++)
       {
         foreach (InsideRoomType inside in encounters[(int)encounter].roomType)
         {

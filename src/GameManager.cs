@@ -406,7 +406,7 @@ public class GameManager : MonoSingletonMultiScene<GameManager> {
     if (MonoSingletonMultiScene<StartGameDialogData>.instance != null)
       saveFile = MonoSingletonMultiScene<StartGameDialogData>.instance.saveFile;
     else
-      saveFile = Singleton<SaveManager>.instance.GetSaveFile();
+      saveFile = Singleton<SaveManager>.instance.GetSaveFile(null);
 		if (saveFile != null) {
 			Debug.Log("Attempting to load game '" + saveFile.header.saveName + "'");
 			if (saveManager.LoadGame(saveFile)) {

@@ -354,9 +354,9 @@ public class InventoryItem
                     // odds. The extra modifier goes after the two empty ones, at index 2, so it
                     // does not appear in a name built by SetNameWithModifiers.
                     if (UnityEngine.Random.Range(0, 10) < 5)
-                        modifiers.Add(ModifierHandler.instance.RandomPrefixModifier(this, itemLevel, important: true));
+                        modifiers.Add(ModifierHandler.instance.RandomPrefixModifier(this, itemLevel, true));
                     else
-                        modifiers.Add(ModifierHandler.instance.RandomSuffixModifier(this, itemLevel, important: true));
+                        modifiers.Add(ModifierHandler.instance.RandomSuffixModifier(this, itemLevel, true));
                     quality = ItemQuality.rare;
                     itemActualQuality = quality;
                 }
@@ -1546,7 +1546,7 @@ public class InventoryItem
     {
         float modifierAdder;
         float modifierMult;
-        // This walks 14 consecutive ModifiableStats values beginning at poisonInDmgReduction. Both
+        // This walks 14 consecutive ModifiableStats values beginning at areaWeaponDmgReduction. Both
         // the enum ordering and the 14-element array must stay in step with this count.
         for (int i = 0; i < 14; ++i)
         {
@@ -1557,7 +1557,7 @@ public class InventoryItem
             {
                 // The stat is found by offsetting the enum's integer value, so inserting an enum
                 // member inside this run would shift every source.
-                modifier.ApplyOnEquipModifiers((ModifiableStats)((int)ModifiableStats.poisonInDmgReduction + i), ref modifierAdder, ref modifierMult, itemActualQuality);
+                modifier.ApplyOnEquipModifiers((ModifiableStats)((int)ModifiableStats.areaWeaponDmgReduction + i), ref modifierAdder, ref modifierMult, itemActualQuality);
             }
             itemActualDmgReductionBySource[i] = modifierAdder * modifierMult;
         }

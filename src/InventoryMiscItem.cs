@@ -649,7 +649,7 @@ public class InventoryToolItem : InventoryItem
 
 		// A new usage handler is created on every recalculation. The handler can be null, so
 		// random properties are applied only when one exists.
-		toolUsageContainer = ToolUsageHandler.Create(toolStats.usage, this);
+		toolUsageContainer = ToolUsageHandler.Create(toolStats.usage, this, null);
 		
 		if(toolUsageContainer != null)
 		{

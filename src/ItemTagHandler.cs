@@ -215,7 +215,7 @@ public class ItemTagHandler : MonoBehaviour
 				lineRenderer.enabled = false;
 			}
 		}
-		else if(Singleton<SettingsManager>.instance.itemTagMode == ItemTagMode.toggle)
+		else if(Singleton<SettingsManager>.instance.itemTagMode == ItemTagMode.pushToToggle)
 		{
 			if(Singleton<InputManager>.instance.GetButtonDown(InputAction.viewLoot))
 				activeTags = !activeTags;

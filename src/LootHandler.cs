@@ -837,7 +837,7 @@ public class LootHandler : DataHandler<LootHandler> {
                 ModifiableStats stat = ModifiableStats.none;
                 // Unknown stat names leave the stat at none; the loop runs to the end, so the last
                 // match wins.
-                for (int i = 0; i < (int)ModifiableStats.COUNT; i++) {
+                for (int i = 0; i < (int)ModifiableStats.numTypes; i++) {
                     cmpString = ((ModifiableStats)i).ToString();
                     if (cmpString == statsString){
                         stat = (ModifiableStats)i;
@@ -846,7 +846,7 @@ public class LootHandler : DataHandler<LootHandler> {
 
                 // Unknown operation names fall back to addition.
                 OnEquipOperation oper = OnEquipOperation.addition;
-                for (int i = 0; i < (int)OnEquipOperation.numOperations; i++) {
+                for (int i = 0; i <= (int)OnEquipOperation.division; i++) {
                     cmpString = ((OnEquipOperation)i).ToString();
                     if (cmpString == operString)
                         oper = (OnEquipOperation)i;
@@ -861,7 +861,7 @@ public class LootHandler : DataHandler<LootHandler> {
                 string cmpString = string.Empty;
                 // An unmatched immunity name becomes stunned rather than being skipped.
                 StatusEffectType effect = StatusEffectType.stunned;
-                for (int i = 0; i < (int)StatusEffectType.NumEffects; i++) { 
+                for (int i = 0; i < (int)StatusEffectType.numEffects; i++) { 
                     cmpString = ((StatusEffectType)i).ToString();
                     if (cmpString == immunityString) {
                         effect = (StatusEffectType)i;
@@ -1014,7 +1014,7 @@ public class LootHandler : DataHandler<LootHandler> {
     private WeaponItem.MeleeWeaponType ParseMeleeWeaponType(string type) {
         string cmpString = string.Empty;
 
-        for(int i = 0; i < (int)WeaponItem.MeleeWeaponType.COUNT; i++) {
+        for(int i = 0; i < (int)WeaponItem.MeleeWeaponType.numTypes; i++) {
             cmpString = ((WeaponItem.MeleeWeaponType)i).ToString();
             if(cmpString == type) {
                 return (WeaponItem.MeleeWeaponType)i;
@@ -1026,7 +1026,7 @@ public class LootHandler : DataHandler<LootHandler> {
     private ModifiableStats ParseSecondaryStat(string stat) {
         string cmpString = string.Empty;
 
-        for(int i = 0; i < (int)ModifiableStats.COUNT; i++) {
+        for(int i = 0; i < (int)ModifiableStats.numTypes; i++) {
             cmpString = ((ModifiableStats)i).ToString();
             if(cmpString == stat) {
                 return (ModifiableStats)i;

@@ -361,7 +361,7 @@ public class LootItem : MonoBehaviour, IHoverable
             instantiatingBeam = true;
             beamInstantiateStarted = Time.time;
             beamHeight = 0.175f;
-            if (item.actualQuality > QualityTable.Quality.common)
+            if (item.actualQuality > ItemQuality.common)
             {
                 // Beams grow exponentially above common; for quality index 3 the extra height is
                 // 0.8 × (e^0.2 − 1) ≈ 0.18, for a total of about 0.35.

@@ -79,7 +79,7 @@ public class MPhaseBooster : HealingTool
                         ((GameEntity)entity).actualStatics.AddNewStatusEffect(instance);
                     }
                 }
-                GameEntity gameEntity = entity.gameEntity;
+                GameEntity gameEntity = (GameEntity)entity;
                 EntityEffect.Create(gameEntity, MonoSingleton<EffectContainer>.instance.healCastPrefab);
                 gameEntity.tintEntity.ApplyTintOverTime(Color.green, 0.75f, false, 1.2f, false, true);
                 AudioHandler.instance.PlaySoundFromGO(((Component)caster).gameObject, CombatSound.mPhaseBooster);
@@ -97,7 +97,7 @@ public class MPhaseBooster : HealingTool
     /// </summary>
     private void SpawnHealingDrone(GameEntity caster)
     {
-        List<Entity> childEntities = caster.GetChildEntities((Entity e) => e.gameEntity.IsType(GameEntityType.drone));
+        List<Entity> childEntities = caster.GetChildEntities((Entity e) => ((GameEntity)e).IsType(GameEntityType.drone));
         if (MonoSingletonMultiScene<NetworkManager>.instance.isClient || childEntities.Count >= 5)
         {
             return;
@@ -116,7 +116,7 @@ public class MPhaseBooster : HealingTool
         }
         if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
         {
-            HostSend.EntitySync.SpawnDrone(text, drone.id, ((Component)drone).transform.position, drone.floorOffset, seed, caster);
+            HostSend.EntitySync.SpawnDrone(text, drone.id, ((Component)drone).transform.position, drone.floorOffset, seed, caster, 0f, false);
         }
     }
 }

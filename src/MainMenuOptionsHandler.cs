@@ -522,7 +522,7 @@ public class MainMenuOptionsHandler : MonoBehaviour {
             // The chosen text is matched back to its enum by name. If nothing matches, friendsOnly
             // is used. The other handlers fall back to pushToToggle, voteIgnoreSlow and
             // fullScreen.
-            for (NetworkVisibility it = NetworkVisibility.offline; it < NetworkVisibility.numVisibilityModes; it++) {
+            for (NetworkVisibility it = NetworkVisibility.offline; it < NetworkVisibility.numNetworkOptions; it++) {
                 if (networkOptions.value == networkOptionNames[(int)it]) {
                     visibility = it;
                     break;
@@ -538,7 +538,7 @@ public class MainMenuOptionsHandler : MonoBehaviour {
         itemTagModeLabel.text = itemTagMode.value;
         if (!optionsEnabledRecently) {
             ItemTagMode visibility = ItemTagMode.pushToToggle;
-            for (ItemTagMode it = ItemTagMode.pushToToggle; it < ItemTagMode.numItemTagModes; it++) {
+            for (ItemTagMode it = ItemTagMode.pushToToggle; it < ItemTagMode.numModes; it++) {
                 if (itemTagMode.value == itemTagModeNames[(int)it]) {
                     visibility = it;
                     break;
@@ -554,7 +554,7 @@ public class MainMenuOptionsHandler : MonoBehaviour {
         multiplayerDialogueModeLabel.text = multiplayerDialogueMode.value;
         if (!optionsEnabledRecently) {
             MultiplayerDialogueMode mode = MultiplayerDialogueMode.voteIgnoreSlow;
-            for (MultiplayerDialogueMode it = MultiplayerDialogueMode.hostDecides; it < MultiplayerDialogueMode.numDialogueModes; it++) {
+            for (MultiplayerDialogueMode it = MultiplayerDialogueMode.hostDecides; it < MultiplayerDialogueMode.numModes; it++) {
                 if (multiplayerDialogueMode.value == multiplayerDialogueModeNames[(int)it]) {
                     mode = it;
                     break;

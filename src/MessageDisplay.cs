@@ -217,7 +217,7 @@ public class MessageDisplay : MonoBehaviour {
 	}
 
 	public DropletLabelController AddDropletLabel(GameEntity entity, bool directionRight, string text, Color color, float intensity = 1f, bool isCrit = false) {
-		GameObject obj = MonoSingleton<PoolManager>.instance.GetPooledObject(isCrit ? PoolManager.PooledObjectTypes.CritDamageLabel : PoolManager.PooledObjectTypes.DamageLabel, true);
+		GameObject obj = MonoSingleton<PoolManager>.instance.GetPooledObject(isCrit ? PoolManager.PooledObjectTypes.dropletCritLabel : PoolManager.PooledObjectTypes.dropletLabel, true);
 		Utils.SetParent(obj.transform, uiRoot.transform, true);
 		// Intensity is capped at 4. For example, 7.5 becomes 4.
 		var newIntensity = Mathf.Min(intensity, 4f);
@@ -842,7 +842,7 @@ public class MessageDisplay : MonoBehaviour {
 					} 
 
 					if (label.entity != null) {
-						if (label.entity.ai.HasTasksOfType<PathingTasks.ChaseEntity>()) {
+						if (label.entity.ai.HasTasksOfType(AITask.follow)) {
 						
 							// A chasing speaker is retargeted only after moving more than 0.3
 							// units from the smoothed position.

@@ -164,7 +164,7 @@ public class MetaGameHandler : MonoSingleton<MetaGameHandler> {
                 // Only the host or a single-player game marks the event done, so the progress
                 // state changes in one place.
                 if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient) {
-                    ProgressManager.instance.SetEventCompleted(availableEvent.eventType);
+                    ProgressManager.instance.SetEventCompleted(availableEvent.eventType, true);
                 }
             } else if (!MonoSingletonMultiScene<GameManager>.instance.currentlyInTutorialGalaxy && !MonoSingletonMultiScene<GameManager>.instance.answeredStartQuestions) {
                 NGUITools.SetActive(mainScreenPanel.gameObject, false);

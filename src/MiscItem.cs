@@ -224,10 +224,10 @@ public class ConsumableMiscItem : MiscItem
     {
         get
         {
-            // When the tech is achieved, the insta-revive heal shows a different translated text.
+            // When the tech is achieved, the Hyper Wound Gel shows a different translated text.
             // The handler must be non-null whenever a local tech tree exists and that tech is
             // achieved.
-            if (TechTree.local != null && TechTree.local.general_VIII.achieved && consumableHandler.consumableType == ConsumableType.instaReviveHeal)
+            if (TechTree.local != null && TechTree.local.general_VIII.achieved && consumableHandler.consumableType == ConsumableType.healthCube)
             {
                 return Language.GetTranslationByOriginal("Immediately heals 80% of the max health for the current character. 1 minute cooldown.");
             }

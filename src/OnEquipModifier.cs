@@ -430,7 +430,7 @@ public class OnEquipModifier : ItemSubModifier
         }
         // Log base 100 is 0 at level 1, so a level 1 item keeps the base value. At level 100 with
         // value 2 the result is 1*(100*2*3)+2 = 602.
-        if(parentItem.type != InventoryItem.Type.Weapon)
+        if(parentItem.type != InventoryItem.Type.weapon)
         {
             return (Mathf.Log(iLvl, 100) * (iLvl * value * 3f) + value);
         }
@@ -453,7 +453,7 @@ public class OnEquipModifier : ItemSubModifier
         {
             Debug.LogError("No parentItem found!");
         }
-        if(parentItem.type != InventoryItem.Type.Weapon)
+        if(parentItem.type != InventoryItem.Type.weapon)
         {
             // Level 10 with value 3 gives 3*1*10+3 = 33. Level 0 makes Log10 negative infinity.
             return value * Mathf.Log10(itemLevel) * itemLevel + value;

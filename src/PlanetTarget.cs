@@ -111,7 +111,7 @@ public class PlanetTarget : MapTarget
         tradeTargets.Clear();
         foreach (GalaxyMapItemController gmCont in GalaxyMap.instance.planetObjects)
         {
-            if (gmCont.target != this && gmCont.target.targetType == TargetType.planet && gmCont.target.claimed)
+            if (gmCont.target != this && gmCont.target.targetType == MapTargetType.planet && gmCont.target.claimed)
             {
                 // Two planets trade when the distance between them is less than the average of
                 // their trade ranges, measured in map-local coordinates.

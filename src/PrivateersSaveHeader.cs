@@ -30,17 +30,17 @@ public class PrivateersSaveHeader : SaveFile<PrivateersSaveHeader>.Header {
 		file.Read(out scienceLevel, 26);
 		byte difficultyTemp;
 		// A missing difficulty reads as normal; the byte is cast straight to the enum.
-		file.Read(out difficultyTemp, 28, defVal: (byte)Difficulty.normal);
+		file.Read(out difficultyTemp, 28, defaultVal: (byte)Difficulty.normal);
 		difficulty = (Difficulty) difficultyTemp;
 		// Clamps any stored value at or above hard down to hard.
 		difficulty = (int)difficulty < (int)Difficulty.hard ? difficulty : Difficulty.hard;		// If new difficultys are added such as nightmare, replace 'hard' with 'nightmare' for difficulty levels 'hard' or higher.
 
 		byte playthroughTemp;
 		// Older saves without a playthrough count are treated as the first playthrough.
-		file.Read(out playthroughTemp, 77, defVal: (byte) 1);
+		file.Read(out playthroughTemp, 77, defaultVal: (byte) 1);
 		playthrough = playthroughTemp;
 
 		// Older saves default to answered, so the start questions are not asked again.
-		file.Read(out hasAnsweredStartQuestions, 79, defVal: true);
+		file.Read(out hasAnsweredStartQuestions, 79, defaultVal: true);
 	}
 }

@@ -126,7 +126,7 @@ public class QDT : MonoBehaviour
 
                     if (rb.useGravity)
                     {
-                        entitiesWithGravity.Add(entity);
+                        entitiesWithGravity.Add(entity, 1f);
                     }
                     entitiesWithGravity.CalculateWeightSums();
                 }

@@ -54,9 +54,9 @@ public class ReplicatorManager: Singleton<ReplicatorManager> {
       isSpecial = true;
     }
     if (isSpecial) {
-      return item.MatterToReplicate(special: isSpecial);
+      return item.MatterToReplicate(isFuelOrMatterItem: isSpecial);
     } else {
-      return (TechTree.local.general_IV.achieved ? 0.8f : 1f) * item.MatterToReplicate(special: isSpecial);
+      return (TechTree.local.general_IV.achieved ? 0.8f : 1f) * item.MatterToReplicate(isFuelOrMatterItem: isSpecial);
     }
   }
 
@@ -123,7 +123,7 @@ public class ReplicatorManager: Singleton<ReplicatorManager> {
   void StartMaterializingSound() {
     AudioHandler.instance.PlayUISound(MetagameSound.downer4);
     materializingSoundInstance = FMOD_StudioSystem.instance.GetEvent(
-      MetagameSoundContainer.instance.soundAssets[(int)MetagameSound.materializingSound]);
+      MetagameSoundContainer.instance.soundAssets[(int)MetagameSound.materialize]);
     AudioHandler.instance.SetEvent3DAttributes(materializingSoundInstance, AudioHandler.instance.transform.position);
     materializingSoundInstance.start();
   }
@@ -142,7 +142,7 @@ public class ReplicatorManager: Singleton<ReplicatorManager> {
   public void StartMaterializingSoundMember() {
     AudioHandler.instance.PlayUISound(MetagameSound.downer4);
     materializingSoundInstance2 = FMOD_StudioSystem.instance.GetEvent(
-      MetagameSoundContainer.instance.soundAssets[(int)MetagameSound.materializingSound]);
+      MetagameSoundContainer.instance.soundAssets[(int)MetagameSound.materialize]);
     AudioHandler.instance.SetEvent3DAttributes(materializingSoundInstance2, AudioHandler.instance.transform.position);
     materializingSoundInstance2.start();
   }
@@ -169,7 +169,7 @@ public class ReplicatorManager: Singleton<ReplicatorManager> {
     if (item is InventoryMatterPacketMiscItem || item is InventoryFuelPacketMiscItem) {
       isSpecial = true;
     }
-    MonoSingletonMultiScene<GameManager>.instance.ship.RemoveMatter(item.MatterToReplicate(special: isSpecial));
+    MonoSingletonMultiScene<GameManager>.instance.ship.RemoveMatter(item.MatterToReplicate(isFuelOrMatterItem: isSpecial));
   }
 
   /// <summary>

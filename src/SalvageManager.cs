@@ -99,7 +99,7 @@ public class SalvageManager: MonoBehaviour {
     NGUITools.SetActive(salvageButton, false);
     NGUITools.SetActive(exitButton, false);
     MonoSingletonMultiScene<LootTableHandler>.instance.ParseLootTables(
-      combatDifficulty: 100);
+      level: 100);
       // One roll group with weight 100, so drops[0] holds all results.
       var drops = MonoSingletonMultiScene<LootTableHandler>.instance.GetRandomLoot("salvage_table",
       new int[][] {

@@ -387,7 +387,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 	/// Returns defaultVal whenever the field is absent for this file's version or no reader is
 	/// open.
 	/// </summary>
-	internal void Read(out sbyte value, int version, int deprecatedVersion = -1, sbyte defaultVal = 0) {
+	internal void Read(out sbyte value, int version = 1, int deprecatedVersion = -1, sbyte defaultVal = 0) {
 		value = defaultVal;
 		// A negative deprecatedVersion means the field is still current; Int32.MaxValue makes the
 		// "version >= deprecatedVersion" test always false.
@@ -409,7 +409,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadSByte();
 	}
 	
-	internal void Read(out char value, int version, int deprecatedVersion = -1, char defaultVal = '\0') {
+	internal void Read(out char value, int version = 1, int deprecatedVersion = -1, char defaultVal = '\0') {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -424,7 +424,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadChar();
 	}
 	
-	internal void Read(out short value, int version, int deprecatedVersion = -1, short defaultVal = 0) {
+	internal void Read(out short value, int version = 1, int deprecatedVersion = -1, short defaultVal = 0) {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -439,7 +439,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadInt16();
 	}
 	
-	internal void Read(out int value, int version, int deprecatedVersion = -1, int defaultVal = 0) {
+	internal void Read(out int value, int version = 1, int deprecatedVersion = -1, int defaultVal = 0) {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -454,7 +454,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadInt32();
 	}
 	
-	internal void Read(out byte value, int version, int deprecatedVersion = -1, byte defaultVal = 0) {
+	internal void Read(out byte value, int version = 1, int deprecatedVersion = -1, byte defaultVal = 0) {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -469,7 +469,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadByte();
 	}
 	
-	internal void Read(out ushort value, int version, int deprecatedVersion = -1, ushort defaultVal = 0) {
+	internal void Read(out ushort value, int version = 1, int deprecatedVersion = -1, ushort defaultVal = 0) {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -484,7 +484,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadUInt16();
 	}
 	
-	internal void Read(out uint value, int version, int deprecatedVersion = -1, uint defaultVal = 0) {
+	internal void Read(out uint value, int version = 1, int deprecatedVersion = -1, uint defaultVal = 0) {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -499,7 +499,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadUInt32();
 	}
 	
-	internal void Read(out float value, int version, int deprecatedVersion = -1, float defaultVal = 0.0f) {
+	internal void Read(out float value, int version = 1, int deprecatedVersion = -1, float defaultVal = 0.0f) {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -514,7 +514,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadSingle();
 	}
 	
-	internal void Read(out bool value, int version, int deprecatedVersion = -1, bool defaultVal = false) {
+	internal void Read(out bool value, int version = 1, int deprecatedVersion = -1, bool defaultVal = false) {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -529,7 +529,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadBoolean();
 	}
 	
-	internal void Read(out string value, int version, int deprecatedVersion = -1, string defaultVal = null) {
+	internal void Read(out string value, int version = 1, int deprecatedVersion = -1, string defaultVal = null) {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -542,6 +542,40 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		}
 		
 		value = reader.ReadString();
+	}
+	
+	internal void Read(out UnityEngine.Vector2 value, int version, int deprecatedVersion = -1, UnityEngine.Vector2 defaultVal = default(UnityEngine.Vector2)) {
+		value = defaultVal;
+		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
+		if(reader == null) { return; }
+		
+		if(myHeader.version < version) {
+			return;
+		}
+		if(myHeader.version >= deprecatedVersion) {
+			return;
+		}
+		
+		value.x = reader.ReadSingle();
+		value.y = reader.ReadSingle();
+	}
+	
+	internal void Read(out UnityEngine.Color value, int version, int deprecatedVersion = -1, UnityEngine.Color defaultVal = default(UnityEngine.Color)) {
+		value = defaultVal;
+		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
+		if(reader == null) { return; }
+		
+		if(myHeader.version < version) {
+			return;
+		}
+		if(myHeader.version >= deprecatedVersion) {
+			return;
+		}
+		
+		value.r = reader.ReadSingle();
+		value.g = reader.ReadSingle();
+		value.b = reader.ReadSingle();
+		value.a = reader.ReadSingle();
 	}
 	
 	internal BitField ReadBitfield(int version, int deprecatedVersion = -1) {

@@ -267,7 +267,7 @@ public class SaveManager : Singleton<SaveManager>
         file.Write((byte)8);
         // The count byte above is a literal; it must equal the number of flags this loop writes,
         // because LoadGameState reads exactly that many before the encounter data.
-        for (StoryLineEvent e = StoryLineEvent.strangerEncounter; e < StoryLineEvent.numStoryEvents; ++e) {
+        for (StoryLineEvent e = StoryLineEvent.strangerEncounter; e < StoryLineEvent.numEvents; ++e) {
             file.Write(ProgressManager.instance.GetEventFlags(e));
         }
 
@@ -275,7 +275,7 @@ public class SaveManager : Singleton<SaveManager>
         file.Write((byte)9);
         // As with the story count, the literal above must match the number of groups this loop
         // writes. Each group is a bool and a planet value that the loader reads as a ushort.
-        for (EnemyEncounterGroup e = EnemyEncounterGroup.forestNative; e < EnemyEncounterGroup.numEncounterGroups; ++e) {
+        for (EnemyEncounterGroup e = EnemyEncounterGroup.forestNative; e < EnemyEncounterGroup.numGroups; ++e) {
             file.Write(FirstEncounterHandler.instance.HasBeenEncountered(e, true));
             file.Write(FirstEncounterHandler.instance.GetEncounterPlanet(e, true));
         }
@@ -805,15 +805,15 @@ public class SaveManager : Singleton<SaveManager>
         //Save quests, we do not need to save the local quest data since they will simply be regenerated
         bool saveQuest = target.quest != null && (!target.quest.completed || (target.rewardChest != null && !target.rewardChest.used));
         // A quest is fully saved while open, or when completed with a reward chest that exists and
-        // has not been used. Otherwise only the flags, name and completion are written, and the
+        // has not been used. Otherwise only the flags and name are written, and the
         // quest is set up again from its name.
         file.Write(target.quest != null);
         if (target.quest != null) {
             file.Write(saveQuest);
             file.Write(target.quest.data.name);
-            file.Write(target.quest.completed);
+            file.Write(target.quest.recentlyRequested);
             if (saveQuest) {
-                file.Write(target.quest.recentlyRequested);
+                file.Write(target.quest.completed);
                 file.Write(target.quest.questSeed);
                 file.Write(target.quest.questLevel);
                 file.Write((byte) target.quest.questGiver);
@@ -921,8 +921,9 @@ public class SaveManager : Singleton<SaveManager>
         SettingsManager.instance.loadFuelWarningDisabled = loadFuelWarning;
         SettingsManager.instance.dismissCrewMemberWarningDisabled = dismissCrewMemberWarning;
         SettingsManager.instance.sellAllWarningDisabled = sellAllWarning;
+        SettingsManager.instance.sellReplicasWarningDisabled = sellReplicasWarning;
         SettingsManager.instance.fuelConversionWarningDisabled = fuelConversionWarning;
-        file.Read(out char landingPartyFormation, 1, -1, (char) Formation.line);
+        file.Read(out char landingPartyFormation, 1, -1, (char) Formation.line1);
         // A single tightness value from files before 11 is read only to step past it. From 11 on,
         // each formation has its own value, defaulting to 0.25.
         file.Read(out float formationTightness, 1, 11);
@@ -935,7 +936,7 @@ public class SaveManager : Singleton<SaveManager>
         SettingsManager.instance.ASSLevel = (ASSLevel) assLevel;
 
         file.Read(out byte inventorySortFlags, 27, -1, (byte) 2);
-        file.Read(out byte inventorySortType, 27, -1, (byte)SortType.byQualityAndType);
+        file.Read(out byte inventorySortType, 27, -1, (byte)SortType.quality);
         SettingsManager.instance.inventorySortFlags = (SortTypeFlags) inventorySortFlags;
         SettingsManager.instance.inventorySortType = (SortType) inventorySortType;
 
@@ -1024,7 +1025,7 @@ public class SaveManager : Singleton<SaveManager>
             // Entry i maps to (StoryLineEvent)i, so the enum order is part of the file layout.
             // Entries beyond the current enum are read and dropped, and a file with fewer entries
             // leaves the rest untouched.
-            if (i < (int) StoryLineEvent.numStoryEvents) {
+            if (i < (int) StoryLineEvent.numEvents) {
                 ProgressManager.instance.SetEventFlags((StoryLineEvent) i, flags);
             }
         }
@@ -1037,7 +1038,7 @@ public class SaveManager : Singleton<SaveManager>
             file.Read(out ushort encounteredPlanet, 89);
             // Same rule as the story events: the enum order is part of the layout and surplus
             // groups are read and dropped.
-            if (i < (int) EnemyEncounterGroup.numEncounterGroups) {
+            if (i < (int) EnemyEncounterGroup.numGroups) {
                 FirstEncounterHandler.instance.SetGroupEncountered((EnemyEncounterGroup) i, encountered, encounteredPlanet, true);
             }
         }
@@ -1553,6 +1554,7 @@ public class SaveManager : Singleton<SaveManager>
             loadedItem.fake = isFake;
             loadedItem.favourite = (flags & InventoryItem.Flags.favourite) != 0;
             loadedItem.unidentified = savedUnidentified;
+            loadedItem.isQualityRevealedInBM = revealed;
             loadedItem.viewedInInventory = true;
             if (hasStack) {
                 loadedItem.stack = stack;
@@ -1670,7 +1672,7 @@ public class SaveManager : Singleton<SaveManager>
         bool dead = false;
         file.Read(out name, 1);
         file.Read(out cloneGeneration, 1);
-        file.Read(out gender, 1, -1, (byte)EntityGender.Male);
+        file.Read(out gender, 1, -1, (byte)EntityGender.male);
         file.Read(out dead, 29);
         file.Read(out freeTP, 1);
         file.Read(out level, 1);
@@ -2246,7 +2248,7 @@ public class SaveManager : Singleton<SaveManager>
             file.Read(out type, 56, 74, (byte) 0);
             file.Read(out chestSeed, 56);
             file.Read(out chestOpened, 56);
-            file.Read(out questRewardType, 74, -1, (byte) QuestRewardType.items);
+            file.Read(out questRewardType, 74, -1, (byte) QuestRewardType.loot);
             file.Read(out questGiver, 75);
             file.Read(out chestUsed, 80, -1, true);
             target.SetRewardChest(new MapTarget.RewardChest((QuestRewardType) questRewardType, (QuestGiverType) questGiver, room, chestOpened, chestSeed));

@@ -150,7 +150,7 @@ public class ScienceLabScreen : MetaGameScreen
         base.Update();
 
         Vector3 mouse = Input.mousePosition;
-        bool anchored = mouse.y < Screen.height / 2;
+        bool anchored = mouse.y < UnityEngine.Screen.height / 2;
         anchored = false;
 
         if (displayedTechnology != null && techPopup != null && techPopup.visible)

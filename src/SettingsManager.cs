@@ -565,7 +565,7 @@ public class SettingsManager : Singleton<SettingsManager>
             // Video defaults take whatever the screen currently reports rather than fixed numbers.
             screenResWidth = Screen.width;
             screenResHeight = Screen.height;
-            screenWindowMode = Screen.fullScreen ? WindowMode.fullScreen : WindowMode.window;
+            screenWindowMode = Screen.fullScreen ? WindowMode.fullScreen : WindowMode.windowed;
             bloomEnabled = true;
 
             useBackgroundStars = true;
@@ -651,13 +651,13 @@ public class SettingsManager : Singleton<SettingsManager>
 
             // Disconnecting only happens outside an actual multiplayer session;
             // SetNetworkVisibility already stops a host in multiplayer from choosing off.
-            if (!MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer && networkVisibilitySetting == NetworkVisibility.off)
+            if (!MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer && networkVisibilitySetting == NetworkVisibility.offline)
             {
                 MonoSingletonMultiScene<NetworkManager>.instance.DisconnectAll();
             }
 
             // The lobby visibility is left unchanged when the setting is off.
-            if (networkVisibilitySetting != NetworkVisibility.off)
+            if (networkVisibilitySetting != NetworkVisibility.offline)
             {
                 MonoSingletonMultiScene<NetworkManager>.instance.host.lobby.SetVisibility(networkVisibilitySetting);
             }
@@ -1096,7 +1096,7 @@ public class SettingsManager : Singleton<SettingsManager>
     {
         // Only a host already in a multiplayer session is prevented from choosing off; it is
         // turned into invite-only instead.
-        if (MonoSingletonMultiScene<NetworkManager>.instance.isHost && MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer && visibility == NetworkVisibility.off)
+        if (MonoSingletonMultiScene<NetworkManager>.instance.isHost && MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer && visibility == NetworkVisibility.offline)
         {
             // host CANNOT be invisible during multiplayer
             visibility = NetworkVisibility.inviteOnly;

@@ -517,7 +517,7 @@ public class Ship : MonoBehaviour
             if ((Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Space) || (Input.GetMouseButtonUp(1) && mouseInArea))
                 && !MonoSingletonMultiScene<NetworkManager>.instance.isClient
                 && !Singleton<InputManager>.instance.IsAnyInputBoxActive()
-                && MonoSingletonMultiScene<ChatWindow>.instance.ViewState == ChatWindow.e_ViewState.Minimized)
+                && MonoSingletonMultiScene<ChatWindow>.instance.ViewState == ChatWindow.ViewStates.FadeMessages)
             {
                 playerWantsToStopShipMovement = true;
             }

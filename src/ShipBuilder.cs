@@ -211,9 +211,9 @@ public class ShipBuilder : MonoSingleton<ShipBuilder>
 				CautionBox.instance.Display("REDUCED CREW CAPACITY",
 					"Replacing this room will reduce the ship's crew capacity below the size of the current crew. Your ship will not be able to move until you rectify the situation.",
 					ChangeRoom,
-					proceedText: "PROCEED",
+					acceptText: "PROCEED",
 					cancelText: Language.GetTranslationByOriginal("CANCEL"),
-					invertOrder: false);
+					showCheckbox: false);
 				// Each warning returns early, so the no-refund notice below shows only when
 				// neither capacity warning applied.
 				return;
@@ -221,9 +221,9 @@ public class ShipBuilder : MonoSingleton<ShipBuilder>
 				CautionBox.instance.Display("REDUCED INVENTORY CAPACITY",
 					"Replacing this room will result in one or more of the ship's inventory tabs to become overburdened. Your ship will not be able to move until you rectify the situation.",
 					ChangeRoom,
-					proceedText: "PROCEED",
+					acceptText: "PROCEED",
 					cancelText: Language.GetTranslationByOriginal("CANCEL"),
-					invertOrder: false);
+					showCheckbox: false);
 				return;
 			}
 		}
@@ -234,9 +234,9 @@ public class ShipBuilder : MonoSingleton<ShipBuilder>
 			CautionBox.instance.Display(Language.GetTranslationByOriginal("REPLACE ROOM"),
 				Language.GetTranslationByOriginal("Replacing this room will remove the previous module from your ship. The old module will not be refunded."),
 				ChangeRoom,
-				proceedText: Language.GetTranslationByOriginal("PROCEED"),
+				acceptText: Language.GetTranslationByOriginal("PROCEED"),
 				cancelText: Language.GetTranslationByOriginal("CANCEL"),
-				invertOrder: false);
+				showCheckbox: false);
 		}
 		else {
 			ChangeRoom();

@@ -107,7 +107,7 @@ public class ShipConsumable_TrainingCodex : ShipConsumableHandler
             string message = String.Format(Language.GetTranslationByOriginal("Using a {0} on {1} will give {2} 2 additional training points and consume the item."),
                                             item.baseName,
                                             selectedMember.name,
-                                            selectedMember.stats.gender == Gender.Male ? "him" : "her");
+                                            selectedMember.stats.gender == EntityGender.male ? "him" : "her");
             string message2 = Language.GetTranslationByOriginal("Do you want to proceed?");
             string finalMessage = String.Format("{0}\n\n {1}", message, message2);
 

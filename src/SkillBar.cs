@@ -856,7 +856,7 @@ public class SkillBar : MonoBehaviour
         if (MonoSingleton<ConversationManager>.instance.HasConversation) return;
 
         // Pausing is ignored while a teleport is in progress.
-        if (MonoSingleton<LandingPartyHandler>.instance.teleportState == LandingPartyHandler.TeleportState.none)
+        if (MonoSingleton<LandingPartyHandler>.instance.teleportState == LandingPartyHandler.TransporterState.idle)
         {
             MonoSingletonMultiScene<GameManager>.instance.SetPaused(!MonoSingletonMultiScene<GameManager>.instance.actuallyPaused);
         }

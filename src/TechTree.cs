@@ -487,8 +487,7 @@ public class TechTree
 		vanguard_VII = new Technology(161, Language.GetTranslationByOriginal("Gravitonal Cell Migration"), Language.GetTranslationByOriginal("Tractor beam transfers part of the beam targets health to vanguard over time. Beam is unable to transfer health from enemies whose health is below 35%."), 0, 0, 0, 0, 68, 0, -1);
 		vanguard_VIII = new Technology(162, Language.GetTranslationByOriginal("Enhanced Muscle Recovery"), Language.GetTranslationByOriginal("Vanguards are able to dash twice as often."), 0, 0, 0, 0, 70, 0, -1);
 		vanguard_IX = new Technology(163, Language.GetTranslationByOriginal("Melee Auto-Retaliator"), Language.GetTranslationByOriginal("Vanguard has a chance to retaliate when hit with melee attacks. Chance is scaled by weapon attack rate."), 0, 0, 0, 0, 72, 0, -1);
-		// Shorter overloads leave out trailing arguments. Keep each new entry's argument count
-		// consistent with the overload it is meant to call.
+		// Shorter calls leave out trailing requirements, which default to 0 (preq -1).
 		marine_I = new Technology(164, Language.GetTranslationByOriginal("Perspective Transmission System"), Language.GetTranslationByOriginal("Marines gain an ability to also consume sniper's aim effects to use their abilities."), 0, 50);
 		marine_II = new Technology(165, Language.GetTranslationByOriginal("Intracranial Combo Assister"), Language.GetTranslationByOriginal("Marines generate strike combinations 25% faster."), 0, 52);
 		marine_III = new Technology(166, Language.GetTranslationByOriginal("Isochronous Momentum Persistor"), Language.GetTranslationByOriginal("Marines are able to transfer strike combinations to the next target the marine hits within 3s."), 0, 54);

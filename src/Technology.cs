@@ -96,7 +96,7 @@ public class Technology {
     }
 
     // Constructor
-    internal Technology(int id, string name, string descr, int level, int cheReq, int socReq, int bioReq, int phyReq, int itReq, int preq = -1, bool register = true) {
+    internal Technology(int id, string name, string descr, int level, int cheReq = 0, int socReq = 0, int bioReq = 0, int phyReq = 0, int itReq = 0, int preq = -1, bool register = true) {
 
         // Save important infos
         this.id = id;
@@ -151,7 +151,7 @@ public class Technology {
     public bool IsAvailable(TechTree tree) {
         if (hasBeenAchieved)
             return false;
-        if(MonoSingletonMultiScene<GameManager>.instance.difficulty == GameManager.Difficulty.TUTORIAL)
+        if(MonoSingletonMultiScene<GameManager>.instance.currentlyInTutorialGalaxy)
             return true;
         // Each gap must be at most ViewableLevelRange. With the range at 5 and a requirement of
         // 12, a level of 7 shows the technology and a level of 6 hides it.

@@ -21,7 +21,7 @@ public class TeleportFailureHandler : MonoSingleton<TeleportFailureHandler>
         // Only the host or a single-player game rolls for failure; clients learn of it from the
         // host's messages.
         if (MonoSingletonMultiScene<NetworkManager>.instance.isClient) { return; }
-        if (MonoSingletonMultiScene<GameManager>.instance.difficulty == Difficulty.Easy) { return; }
+        if (MonoSingletonMultiScene<GameManager>.instance.difficulty == Difficulty.normal) { return; }
 
         // The roll happens only after a teleport into a room whose state is false, meaning
         // unsecured.
@@ -136,7 +136,7 @@ public class TeleportFailureHandler : MonoSingleton<TeleportFailureHandler>
 
     IEnumerator DestroyItem()
     {
-        List<CrewMember> crew = MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer ? MonoSingletonMultiScene<LandingPartyInstantiator>.instance.GetAllMultiplayerLandingPartyMembers() : MonoSingletonMultiScene<LandingPartyInstantiator>.instance.GetLandingPartyList();
+        List<CrewMember> crew = MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer ? MonoSingletonMultiScene<LandingPartyInstantiator>.instance.GetAllMultiplayerLandingPartyMembers() : MonoSingletonMultiScene<LandingPartyInstantiator>.instance.GetLandingPartyList(null);
 
         CrewMember member = null;
         InventoryItem.Type itemType = InventoryItem.Type.numTypes;

@@ -579,7 +579,7 @@ public class TutorialManager : MonoBehaviour {
 		if(metaGameArrow == null) {
 			metaGameArrow = PointyArrowSystem.instance.PointAt(target, null, rotationMode);
 		} else {
-			metaGameArrow.SetTarget(target);
+			metaGameArrow.SetTarget(target, null);
 		}
 	}
 	

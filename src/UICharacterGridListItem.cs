@@ -253,7 +253,7 @@ public class UICharacterGridListItem : UIDragDropItem
                 // The member joins the party only from the crew grid, when the party is not full
                 // and the class limit allows it. Any other click sends the member back to the crew
                 // list.
-                if (transform.parent == QuestScreen.instance.crewGrid.transform && !MonoSingletonMultiScene<LandingPartyInstantiator>.instance.IsLandingPartyFull() && MonoSingletonMultiScene<LandingPartyInstantiator>.instance.CanLandingPartyFitClass(character)) {
+                if (transform.parent == QuestScreen.instance.crewGrid.transform && !MonoSingletonMultiScene<LandingPartyInstantiator>.instance.IsLandingPartyFull(null) && MonoSingletonMultiScene<LandingPartyInstantiator>.instance.CanLandingPartyFitClass(character)) {
                     OnDragDropRelease(QuestScreen.instance.landingPartyScrollView.transform.parent.gameObject);
                 }
                 else {

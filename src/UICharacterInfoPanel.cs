@@ -430,7 +430,7 @@ public class UICharacterInfoPanel : MonoBehaviour
 		if(member.tool.usageContainer.type == ToolUsage.nanobot_injection)
 			actualHealAmount = ((NanobotInjection)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats);
 		else if(displayedCrewMember.tool.usageContainer.type == ToolUsage.tissue_repair)
-			actualHealAmount = ((TissueRepair)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats);
+			actualHealAmount = ((TissueRepair)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats, null);
 		else if(displayedCrewMember.tool.usageContainer.type == ToolUsage.mphaseboost)
 			actualHealAmount = ((MPhaseBooster)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats);
 		}
@@ -1012,7 +1012,7 @@ public class UICharacterInfoPanel : MonoBehaviour
 			if(displayedCrewMember.tool.usageContainer.type == ToolUsage.nanobot_injection)
 				currentHealBonus = ((NanobotInjection)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats);
 			else if(displayedCrewMember.tool.usageContainer.type == ToolUsage.tissue_repair)
-				currentHealBonus = ((TissueRepair)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats);
+				currentHealBonus = ((TissueRepair)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats, null);
 			else if(displayedCrewMember.tool.usageContainer.type == ToolUsage.mphaseboost)
 				currentHealBonus = ((MPhaseBooster)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats);
 			else if(displayedCrewMember.tool.usageContainer.type == ToolUsage.cast_shield)
@@ -1059,7 +1059,7 @@ public class UICharacterInfoPanel : MonoBehaviour
 			if(displayedCrewMember.tool.usageContainer.type == ToolUsage.nanobot_injection)
 				actualHealBonus = ((NanobotInjection)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats);
 			else if(displayedCrewMember.tool.usageContainer.type == ToolUsage.tissue_repair)
-				actualHealBonus = ((TissueRepair)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats);
+				actualHealBonus = ((TissueRepair)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats, null);
 			else if(displayedCrewMember.tool.usageContainer.type == ToolUsage.mphaseboost)
 				actualHealBonus = ((MPhaseBooster)displayedCrewMember.tool.usageContainer).ActualTotalHeal(displayedCrewMember.actualStats);
 			else if(displayedCrewMember.tool.usageContainer.type == ToolUsage.cast_shield)

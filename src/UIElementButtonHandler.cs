@@ -21,7 +21,7 @@ public class UIElementButtonHandler : MonoBehaviour {
 		}
 		
 		// The chat button follows the same rules, keyed to the chat window being closed.
-		bool chatVisibility = ChatWindow.instance.ViewState == ChatWindow.View.Closed && NetworkManager.instance.isInMultiplayer && (CombatUI.instance == null || CombatUI.instance.screenshotMode == false);
+		bool chatVisibility = ChatWindow.instance.ViewState == ChatWindow.ViewStates.FadeMessages && NetworkManager.instance.isInMultiplayer && (CombatUI.instance == null || CombatUI.instance.screenshotMode == false);
 		if(chatButtonObject.activeInHierarchy != chatVisibility) {
 			NGUITools.SetActive(chatButtonObject, chatVisibility);
 		}

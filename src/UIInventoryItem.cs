@@ -890,7 +890,7 @@ public class UIInventoryItem : UIItem
 						
 			//Crew inventory drop point
 			UIInventoryDragDropSurface surf = surfaceObj.GetComponent<UIInventoryDragDropSurface>();
-			if(surf != null && surf.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), item) == UIInventoryDragDropSurface.DropItemStatus.CanDrop)
+			if(surf != null && surf.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), item) == InventoryDragDropFailure.none)
 			{
 				Debug.Log("crew equipment slot as drop target");
 				
@@ -941,7 +941,7 @@ public class UIInventoryItem : UIItem
 
 				// Grid placement from crew gear is allowed only if the crew member's gear stays
 				// valid, no crew member is selected, or the game is in combat mode.
-				if(CrewScreen.instance.SelectedCrewMemberHasValidGear() || CrewScreen.instance.GetSelectedCharacter() == null || MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode)
+				if(CrewScreen.instance.SelectedCrewMemberHasValidGear(null) || CrewScreen.instance.GetSelectedCharacter() == null || MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode)
 				{
 					if (slot.container.CanPlace(item))
 					{
@@ -1097,7 +1097,7 @@ public class UIInventoryItem : UIItem
 			}
 			UIInventoryDragDropSurface storedSurface = (newItem.previousParent == null ? newItem.GetDragDropSurface() : newItem.GetPreviousDragDropSurface());
 			
-			if(storedSurface.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), storedItem.item) == UIInventoryDragDropSurface.DropItemStatus.CanDrop)
+			if(storedSurface.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), storedItem.item) == InventoryDragDropFailure.none)
 			{
 				return true;
 			}
@@ -1113,7 +1113,7 @@ public class UIInventoryItem : UIItem
 				UIInventoryDragDropSurface surface1 = (item1.previousParent == null ? item1.GetDragDropSurface () : item1.GetPreviousDragDropSurface());
 				UIInventoryDragDropSurface surface2 = (item2.previousParent == null ? item2.GetDragDropSurface () : item2.GetPreviousDragDropSurface());
 				
-				if(surface1.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), item2.item) == UIInventoryDragDropSurface.DropItemStatus.CanDrop && surface2.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), item1.item) == UIInventoryDragDropSurface.DropItemStatus.CanDrop)
+				if(surface1.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), item2.item) == InventoryDragDropFailure.none && surface2.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), item1.item) == InventoryDragDropFailure.none)
 				{	
 					return true;
 				}
@@ -1195,7 +1195,7 @@ public class UIInventoryItem : UIItem
 			
 			UIInventoryDragDropSurface storedSurface = (newItem.previousParent == null ? newItem.GetDragDropSurface() : newItem.GetPreviousDragDropSurface());
 			
-			if(storedSurface.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), storedItem.item) == UIInventoryDragDropSurface.DropItemStatus.CanDrop)
+			if(storedSurface.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), storedItem.item) == InventoryDragDropFailure.none)
 			{
 				CrewScreen.instance.ProcessInventoryItemRemove (newItem);
 				// Removing storedItem frees its slot for newItem. If the slot is still occupied
@@ -1274,8 +1274,8 @@ public class UIInventoryItem : UIItem
 			UIInventoryDragDropSurface itemSurf1 = (item1.previousParent == null ? item1.GetDragDropSurface() : item1.GetPreviousDragDropSurface ());
 			UIInventoryDragDropSurface itemSurf2 = (item2.previousParent == null ? item2.GetDragDropSurface() : item2.GetPreviousDragDropSurface ());			
 
-			if(itemSurf1.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), item2.item) == UIInventoryDragDropSurface.DropItemStatus.CanDrop
-			   && itemSurf2.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), item1.item) == UIInventoryDragDropSurface.DropItemStatus.CanDrop)
+			if(itemSurf1.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), item2.item) == InventoryDragDropFailure.none
+			   && itemSurf2.CanDropItemType(CrewScreen.instance.GetSelectedCharacter(), item1.item) == InventoryDragDropFailure.none)
 			{
 				Transform parent1 = (item1.previousParent == null ? item1.transform.parent : item1.previousParent);
 				Transform parent2 = (item2.previousParent == null ? item2.transform.parent : item2.previousParent);
@@ -1424,7 +1424,7 @@ public class UIInventoryItem : UIItem
 		{
 			// Grid items can be used or equipped only from the crew's combined ship-storage grid
 			// while it is not disintegrating.
-			if (parentGrid.DisplayStorageType != InventoryItemContainerGrid.DisplayStorageTypes.CombinedShipStorage 
+			if (parentGrid.DisplayStorageType != UIInventoryItemContainerGrid.StorageTypes.Inventory 
 			    || parentGrid.isDisintegrating
 			    || parentGrid != CrewScreen.instance.inventoryGrid)
 				return;
@@ -1489,7 +1489,7 @@ public class UIInventoryItem : UIItem
 			var shipConsumableItem = (InventoryShipConsumableMiscItem)item;
 			shipConsumableItem.consumableStats.usage.Use(shipConsumableItem, CrewScreen.instance.GetSelectedCharacter());
 		}
-		else if (UICharacterInfoPanel.instance != null && UICharacterInfoPanel.instance.CurrentTab == UICharacterInfoPanel.Tabs.EquipmentTab && dragDropActivated && CrewScreen.instance.GetSelectedCharacter() != null)
+		else if (UICharacterInfoPanel.instance != null && UICharacterInfoPanel.instance.CurrentTab == UICharacterInfoPanel.InfoPanelTabs.Character && dragDropActivated && CrewScreen.instance.GetSelectedCharacter() != null)
 		{	
 			// Equips from the grid, or unequips from a crew slot, and only on the equipment tab.
 			ItemSlotTypes previousParentType = GetParentSlotType();

@@ -125,7 +125,7 @@ public class UIItem : UIDragDropItem {
 
     protected virtual string GetBorderSprite() {
         // Common and Uncommon items get no border sprite.
-        if (inventoryItem.actualQuality == ItemQuality.common || inventoryItem.actualQuality == ItemQuality.Uncommon) {
+        if (inventoryItem.actualQuality == ItemQuality.common || inventoryItem.actualQuality == ItemQuality.uncommon) {
             return string.Empty;
         }
         return "item border02";

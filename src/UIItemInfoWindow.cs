@@ -435,7 +435,7 @@ public class UIItemInfoWindow : MonoBehaviour
 	/// dropped when its type differs. A null item only clears the current item and leaves the panel
 	/// as it is.
 	/// </summary>
-	public void SetItem(InventoryItem item, InventoryItem itemToCompareTo)
+	public void SetItem(InventoryItem item, InventoryItem itemToCompareTo = null)
 	{
 		if (item == null)
 		{
@@ -560,7 +560,7 @@ public class UIItemInfoWindow : MonoBehaviour
 		// crew screen exists.
 		InventoryDragDropFailure idddf = CrewScreen.instance.CanEquipWithCheese(item);
 
-		if (CrewScreen.instance != null && CrewScreen.instance.gameObject.activeInHierarchy && idddf != InventoryDragDropFailure.success)
+		if (CrewScreen.instance != null && CrewScreen.instance.gameObject.activeInHierarchy && idddf != InventoryDragDropFailure.none)
 		{
 			string failureText = CrewScreen.instance.GetInventoryDragDropFailureText(item, idddf);
 

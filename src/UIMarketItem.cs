@@ -265,7 +265,7 @@ public class UIMarketItem : UIItem {
 	}
 
     /// <summary>
-    /// Sold items always get the border; common, corroded, or unidentified-without-research items
+    /// Sold items always get the border; common, poor, or unidentified-without-research items
     /// get none.
     /// </summary>
     protected override string GetBorderSprite() {
@@ -273,7 +273,7 @@ public class UIMarketItem : UIItem {
 		    return "border10";
 	    }
 
-	    if (inventoryItem.actualQuality == ItemQuality.common || inventoryItem.actualQuality == ItemQuality.corroded || (inventoryItem.unidentified && !TechTree.local.parahistoricEval.achieved)) {
+	    if (inventoryItem.actualQuality == ItemQuality.common || inventoryItem.actualQuality == ItemQuality.poor || (inventoryItem.unidentified && !TechTree.local.parahistoricEval.achieved)) {
 			return string.Empty;
 		}
 

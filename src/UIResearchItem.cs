@@ -64,9 +64,9 @@ public class UIResearchItem : UIItem
                 // aspect ratio. A 72x36 sprite has aspect 2, giving 36x18.
                 int targetSize = 36;
 
-                // Diamond icons are turned 45 degrees and given a larger box, since a rotated
+                // Weapon icons are turned 45 degrees and given a larger box, since a rotated
                 // square looks smaller inside the same frame.
-                if (item.type == InventoryItem.Type.diamond)
+                if (item.type == InventoryItem.Type.weapon)
                 {
                     newIcon.transform.rotation = Quaternion.Euler (0, 0, 45);
                     targetSize = 48;
