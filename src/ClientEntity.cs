@@ -360,7 +360,7 @@ public class ClientEntity : NetEntity
         }
         if (FlagChanged(SyncFlags.aggroed))
         {
-            entity.ai.SetState(GetState(SyncFlags.aggroed) ? EntityAI.State.defend : EntityAI.State.unaware);
+            entity.ai.SetState(GetState(SyncFlags.aggroed) ? EntityAI.State.aggro : EntityAI.State.idle);
         }
         if (!entity.isNPC && entity.IsType(GameEntityType.crewMember))
         {
@@ -431,7 +431,7 @@ public class ClientEntity : NetEntity
 
 		if (FlagChanged(SyncFlags.aggroed))
 		{
-			entity.ai.SetState(GetState(SyncFlags.aggroed) ? EntityAI.State.defend : EntityAI.State.unaware);
+			entity.ai.SetState(GetState(SyncFlags.aggroed) ? EntityAI.State.aggro : EntityAI.State.idle);
 		}
 
         SyncData data = new SyncData(0, 0f);

@@ -296,7 +296,7 @@ public class GameEntitySnapshot : SyncSnapshot
 			Room room = entity.currentRoom;
 			if (!isInAir && (Object)room != (Object)null && (!room.IsElevator() || !((ElevatorShaft)(object)room).fullSizePlatform))
 			{
-				position.y = room.FloorHeight(position.x, position.y) + floorOffset + MonoSingletonMultiScene<NetworkManager>.instance.entityMagicConstant;
+				position.y = room.FloorHeight(position.x, position.y, isOnPlatform) + floorOffset + MonoSingletonMultiScene<NetworkManager>.instance.entityMagicConstant;
 			}
 		}
 	}

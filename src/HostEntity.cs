@@ -134,7 +134,7 @@ public class HostEntity : NetEntity
 		// A target is written first; reload progress and tool progress are sent only when no
 		// target or attack bit is set, and at most one of them.
 		if (GetState(SyncFlags.hasTarget | SyncFlags.attackingPrimary | SyncFlags.attackingSecondary))
-			p.Write(entity.target);
+			p.Write((ISyncObject)entity.target);
 		else if (GetState(SyncFlags.reloadingPrimary | SyncFlags.reloadingSecondary))
 		{
 			if (GetState(SyncFlags.reloadingPrimary))
@@ -183,7 +183,7 @@ public class HostEntity : NetEntity
 			p.Write(NetUtils.CompressFloatToByte(syncTransform.position.z, -5, 0));
 
 		if (GetState(SyncFlags.hasTarget | SyncFlags.attackingPrimary | SyncFlags.attackingSecondary))
-			p.Write(entity.target);
+			p.Write((ISyncObject)entity.target);
 
 		if (entity.IsType(GameEntityType.turret))
 		{

@@ -83,7 +83,7 @@ public class JoinGamePanelHandler : MonoSingleton<JoinGamePanelHandler> {
         visibilityList.value = Language.GetTranslationByOriginal("Friends only");
 
         difficultyList.Clear();
-        for (Difficulty d = Difficulty.normal; (int)d <= (int)Difficulty.nightmare; d++)
+        for (Difficulty d = Difficulty.normal; (int)d <= (int)Difficulty.any; d++)
         {
             difficultyList.AddItem(GameManager.GetDifficultyName(d));
         }
@@ -674,7 +674,7 @@ public class JoinGamePanelHandler : MonoSingleton<JoinGamePanelHandler> {
         Difficulty previousDifficulty = difficulty;
         // Any value that matches no difficulty name falls back to "any".
         difficulty = Difficulty.any;
-        for (Difficulty d = Difficulty.normal; (int)d <= (int)Difficulty.nightmare; d++)
+        for (Difficulty d = Difficulty.normal; (int)d <= (int)Difficulty.any; d++)
         {
             if (difficultyList.value == GameManager.GetDifficultyName(d))
             {

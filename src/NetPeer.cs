@@ -445,7 +445,7 @@ public abstract class NetPeer {
 
 	public void ResetStateFromEveryone(NetPlayer.State state)
 	{
-		playerList.ForEach((p) => { p.SetState(state); } );
+		playerList.ForEach((p) => { p.SetState(state, false); } );
 	}
 
 	private void HandleIncomingData(NetPlayer player, byte[] data, uint size, int channel)

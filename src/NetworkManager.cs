@@ -96,7 +96,7 @@ public class NetworkManager : MonoSingletonMultiScene<NetworkManager>
     {
         get
         {
-	        return Singleton<SettingsManager>.instance.networkVisibility != SettingsManager.NetworkVisibility.offline && !isInMultiplayer && !MonoSingletonMultiScene<GameManager>.instance.currentlyInTutorialGalaxy;
+	        return Singleton<SettingsManager>.instance.networkVisibility != NetworkVisibility.offline && !isInMultiplayer && !MonoSingletonMultiScene<GameManager>.instance.currentlyInTutorialGalaxy;
         }
     }
 
@@ -477,7 +477,7 @@ public class NetworkManager : MonoSingletonMultiScene<NetworkManager>
             90,
             SettingsManager.instance.LobbyPasswordEnabled,
             0u);
-        host.localPlayer.SetState(NetPlayer.State.loadedMetaGame);
+        host.localPlayer.SetState(NetPlayer.State.loadedMetaGame, true);
     }
 
     void OnGameLobbyJoinRequested(GameLobbyJoinRequested_t args)

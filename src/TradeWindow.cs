@@ -500,7 +500,7 @@ public class TradeWindow : MonoSingleton<TradeWindow>
         if (uiItem != null)
         {
             // Item is already in this pane
-            if (uiItem.GetPreviousParentSlotType() == UIInventoryItem.ItemSlotTypes.QuestTradeItemList) // Item now in ship inventory
+            if (uiItem.GetPreviousParentSlotType() == UIInventoryItem.ItemSlotTypes.UIInventoryGrid) // Item now in ship inventory
                 return;
 
             OnDropInventoryItem(uiItem, slot.gameObject);

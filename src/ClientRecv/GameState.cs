@@ -123,7 +123,7 @@ namespace ClientRecv
             {
                 bool encountered = p.ReadBool();
                 ushort numEncounters = p.ReadUShort();
-                if (i < (int)EnemyEncounterGroup.numEncounters)
+                if (i < (int)EnemyEncounterGroup.numGroups)
                 {
                     FirstEncounterHandler.instance.SetMultiplayerEncountered((EnemyEncounterGroup)i, encountered, numEncounters);
                 }
@@ -933,7 +933,7 @@ namespace ClientRecv
 
         static void ReputationTable(NetPacket p)
         {
-            for (Faction faction = Faction.none; faction < Faction.wrecked; faction++)
+            for (Faction faction = Faction.none; faction < Faction.numFactions; faction++)
             {
                 float reputation = p.ReadFloat();
                 GameManager.instance.ship.SetReputation(faction, reputation, false);

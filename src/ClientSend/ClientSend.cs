@@ -175,7 +175,7 @@ namespace ClientSend
 			// The local team is sorted before the list is read, so the ids and order values go out
 			// in sorted order.
 			LandingPartyInstantiator.instance.SortLocalTeam();
-			List<CrewMember> landingParty = LandingPartyInstantiator.instance.GetLandingPartyList();
+			List<CrewMember> landingParty = LandingPartyInstantiator.instance.GetLandingPartyList(null);
 			// Count is sent as one byte, so a landing party above 255 members would wrap.
 			output.Write((byte)landingParty.Count);
 			

@@ -48,7 +48,7 @@ namespace HostRecv
 		static void WorldSnapshotAck(NetPlayer player, NetPacket p)
 		{
 			uint snapshotIndex = p.ReadUInt();
-			if(SyncManager.instance)
+			if(SyncManager.instance != null)
 				SyncManager.instance.PlayerAcknowledgeSnapshot(player, snapshotIndex);
 		}
 
@@ -433,7 +433,7 @@ namespace HostRecv
 			if (formation == null) return;
 			if (entity != null)
 			{
-				if (flag == ClientSend.EntitySync.MovementFlag.idle)
+				if (flag == ClientSend.EntitySync.MovementFlag.holdPosition)
 				{
 					entity.SetState(Entity.State.holdPosition, value);
 					entity.RemoveAllControlTasks();
@@ -448,7 +448,7 @@ namespace HostRecv
 			}
 			else
 			{
-				if (flag == ClientSend.EntitySync.MovementFlag.idle) party.SetHoldPositionForSelected(value);
+				if (flag == ClientSend.EntitySync.MovementFlag.holdPosition) party.SetHoldPositionForSelected(value);
 				else if (flag == ClientSend.EntitySync.MovementFlag.stopMovement) party.StopMovement(value);
 			}
 			HostSend.EntitySync.SetEntityMovementFlag(player, entity, flag, value);

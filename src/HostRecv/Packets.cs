@@ -81,7 +81,7 @@ namespace HostRecv {
 
             //wrong version
             if (netcodeVersion != 90u) {
-                var reason = netcodeVersion < 90u ? ConnectionFailure.outdatedVersion : ConnectionFailure.outdatedHostVersion;
+                var reason = netcodeVersion < 90u ? ConnectionFailure.oldNetcode : ConnectionFailure.newNetcode;
                 Logger.Write("Player " + player.name + " attempted to join with an incorrect game version (netcode version:" + netcodeVersion + ", host: " + 90 + ")");
                 NetworkManager.instance.host.DisconnectPlayer(player, reason);
                 return;

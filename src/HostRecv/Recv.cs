@@ -192,7 +192,7 @@ public static class GameState {
         bool ready = p.ReadBool();
         player.SetState(NetPlayer.State.readyForTeleport, ready);
         QuestScreen.instance.UpdateStartMissionButton();
-        HostSend.Misc.SystemMessage(player, true, ready ? SystemMessageDisplay.Message.PlayerReady : SystemMessageDisplay.Message.PlayerNotReady, false);
+        HostSend.Misc.SystemMessage(player, true, ready ? SystemMessageDisplay.Message.PlayerIsReady : SystemMessageDisplay.Message.PlayerIsNotReady, false);
         HostSend.GameState.ReadyToBeTeleported(player, ready);
     }
 
@@ -210,7 +210,7 @@ public static class GameState {
     
     static void TechnologyTree(NetPlayer player, NetPacket p) {
         BitField technologies = p.ReadBitField();
-        TechTree tree = TechTree.GetPlayerTechTree(player) ?? TechTree.Create(player: player);
+        TechTree tree = TechTree.GetPlayerTechTree(player) ?? TechTree.Create(0, player);
 
         if (tree != null) {
             tree.RestoreTechStates(technologies);
@@ -243,7 +243,7 @@ public static class GameState {
         Formation formation = (Formation)p.ReadByte();
         float innerSpacing = p.ReadFloat();
 
-        if (formation == Formation.None) {
+        if (formation == Formation.none) {
             formation = Formation.triangle;
         }
 

@@ -19,14 +19,14 @@ namespace HostSend
             // One flag entry per story line event, from strangerEncounter up to but not including
             // count. Adding an enum value before count adds an entry, so the receiver must loop
             // over the same range.
-            for (StoryLineEvent storyLineEvent = StoryLineEvent.strangerEncounter; storyLineEvent < StoryLineEvent.count; storyLineEvent++)
+            for (StoryLineEvent storyLineEvent = StoryLineEvent.strangerEncounter; storyLineEvent < StoryLineEvent.numEvents; storyLineEvent++)
             {
                 netPacket.Write(ProgressManager.instance.GetEventFlags(storyLineEvent));
             }
             netPacket.Write((byte) 9);
             // Each encounter group writes two values in a fixed order: encountered first, then
             // planet. The receiver reads them in pairs over the same enum range.
-            for (EnemyEncounterGroup enemyEncounterGroup = EnemyEncounterGroup.forestNative; enemyEncounterGroup < EnemyEncounterGroup.count; enemyEncounterGroup++)
+            for (EnemyEncounterGroup enemyEncounterGroup = EnemyEncounterGroup.forestNative; enemyEncounterGroup < EnemyEncounterGroup.numGroups; enemyEncounterGroup++)
             {
                 netPacket.Write(FirstEncounterHandler.instance.HasBeenEncountered(enemyEncounterGroup, false));
                 netPacket.Write(FirstEncounterHandler.instance.GetEncounterPlanet(enemyEncounterGroup, false));
@@ -135,7 +135,7 @@ namespace HostSend
 
             // Planet stats are appended only for planet targets. The reader decides on the type it
             // already knows for this target ID.
-            if (target.targetType == MapTarget.Type.planet)
+            if (target.targetType == MapTargetType.planet)
             {
                 // The cast relies on the targetType check above. A planet type on a
                 // non-PlanetTarget object would throw InvalidCastException.
@@ -736,7 +736,7 @@ namespace HostSend
 
             // One reputation value per faction, starting with none and stopping before count. The
             // receiver reads them in the same enum order with no explicit count.
-            for (Faction i = Faction.none; i < Faction.count; i++)
+            for (Faction i = Faction.none; i < Faction.numFactions; i++)
             {
                 netPacket.Write(GameManager.instance.ship.GetReputation(i, false));
             }

@@ -164,6 +164,7 @@ public class UIPopupList : UIWidgetContainer {
 		}
 	}
 
+	public void AddItem(string text) { AddItem(text, null); }
 	public void AddItem(string text, object data) { items.Add(text); itemData.Add(data); }
 	public void Clear() { items.Clear(); itemData.Clear(); }
 }
