@@ -49,7 +49,7 @@ public class BitStream : Stream {
 
     public override long Position {
         get {
-            throw new NotSupportedException();
+            return offset;
         }
         set {
             throw new NotSupportedException();

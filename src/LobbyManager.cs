@@ -264,9 +264,10 @@ public class LobbyManager : Singleton<LobbyManager>
 	// Timout countdown for lobby data updates
 	IEnumerator LobbyDataUpdateTimeOut()
 	{
-		// timesOut is set two seconds ahead and checked right away, before any yield, so the
-		// branch below is never reached.
+		// Waits two seconds, then completes the list with the replies that came in so far.
 		float timesOut = Time.time + 2f;
+		while (Time.time <= timesOut)
+			yield return null;
 
 		if (Time.time > timesOut)
 		{

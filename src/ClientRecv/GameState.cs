@@ -248,7 +248,7 @@ namespace ClientRecv
                 MarketStationTarget marketStationTarget = mapTarget as MarketStationTarget;
                 MapTargetMarket market = marketStationTarget.market;
                 bool hasMarket = p.ReadBool();
-                bool shipyardGenerated = p.ReadBool();
+                bool shipyardGenerated = hasMarket && p.ReadBool();
 
                 if (shipyardGenerated)
                 {
