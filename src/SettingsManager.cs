@@ -355,8 +355,8 @@ public class SettingsManager : Singleton<SettingsManager>
 
     public static string userPath
     {
-        // A trailing backslash is appended, so "config.xml" can be concatenated onto this path.
-        get { return Path.Combine(localGamePath, "User")+"\\"; }
+        // A trailing separator is appended, so "config.xml" can be concatenated onto this path.
+        get { return Path.Combine(localGamePath, "User") + Path.DirectorySeparatorChar; }
     }
 
     public static string savePath
@@ -371,7 +371,7 @@ public class SettingsManager : Singleton<SettingsManager>
             }
             else
             {
-                return Path.Combine(localGamePath, "Save") + "\\";
+                return Path.Combine(localGamePath, "Save") + Path.DirectorySeparatorChar;
             }
         }
     }
