@@ -129,8 +129,9 @@ namespace UnityEngine {
     public static T Load<T>(string path) where T : Object {
       if (Engine.prefabs.TryGetValue(path, out var p) && p is T t) return t;
       if (!typeof(T).IsAssignableFrom(typeof(TextAsset))) return null;
-      string full = Path.Combine(Resources.path, path), dir = Path.GetDirectoryName(full);
-      var file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(full) + ".*").OrderBy(f => f).FirstOrDefault() : null;
+      // Unity finds resources whatever the case of the path.
+      var file = Directory.Exists(Resources.path) ? Directory.EnumerateFiles(Resources.path, "*", SearchOption.AllDirectories).OrderBy(f => f)
+        .FirstOrDefault(f => string.Equals(Path.ChangeExtension(Path.GetRelativePath(Resources.path, f), null), path, StringComparison.OrdinalIgnoreCase)) : null;
       return file == null ? null : (T)(Object)new TextAsset { nm = Path.GetFileName(path), bytes = File.ReadAllBytes(file) };
     }
     public static T[] LoadAll<T>(string path) where T : Object => new T[0];
