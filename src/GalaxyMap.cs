@@ -1595,7 +1595,7 @@ public class GalaxyMap : MonoBehaviour
 		if (p.vectorPath.Count > 0)
 		{
 			Vector2 pathPos = PathToGridCoords(p.vectorPath[p.vectorPath.Count - 1]);
-			return new Vector2(Mathf.FloorToInt(pathPos.x), Mathf.FloorToInt(pathPos.y));
+			return new Vector2(Mathf.RoundToInt(pathPos.x), Mathf.RoundToInt(pathPos.y));
 		}
 
 		return Vector2.zero;
