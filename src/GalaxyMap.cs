@@ -960,7 +960,7 @@ public class GalaxyMap : MonoBehaviour
 		Vector3 hitPoint;
 
 		if (!SalvageManager.instance.salvagingActive && !SalvageManager.instance.shipBeingRemoved && !MonoSingleton<DistressHandler>.instance.distress && QuestScreen.instance.visible
-			&& QuestScreen.instance.curTab == QuestScreen.Tab.Map && CursorInsideMapArea(out hitPoint)
+			&& QuestScreen.instance.curTab == QuestScreen.Tab.map && CursorInsideMapArea(out hitPoint)
 			&& fogTextureCreated && !MonoSingletonMultiScene<ChatWindow>.instance.IsMouseOverActiveWindow && !MainScreenHandler.instance.OptionsPanel.activeInHierarchy
 			&& UICamera.hitObject.layer == gameObject.layer)
 		{

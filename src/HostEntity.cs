@@ -122,7 +122,7 @@ public class HostEntity : NetEntity
 			p.Write(NetUtils.CompressFloatToByte(Utils.WrapAngleDegrees(entity.transform.rotation.eulerAngles.z), 0, 360));
 		}
 
-		if (GetState(SyncFlags.overrideDepth | SyncFlags.aggroed))
+		if (GetState(SyncFlags.overrideDepth | SyncFlags.onPlatform))
 			p.Write(NetUtils.CompressFloatToByte(position.z, -5, 0));
 
 		if (GetState(SyncFlags.walking))
@@ -134,7 +134,7 @@ public class HostEntity : NetEntity
 		// A target is written first; reload progress and tool progress are sent only when no
 		// target or attack bit is set, and at most one of them.
 		if (GetState(SyncFlags.hasTarget | SyncFlags.attackingPrimary | SyncFlags.attackingSecondary))
-			p.Write(entity.target);
+			p.Write((ISyncObject)entity.target);
 		else if (GetState(SyncFlags.reloadingPrimary | SyncFlags.reloadingSecondary))
 		{
 			if (GetState(SyncFlags.reloadingPrimary))
@@ -179,11 +179,11 @@ public class HostEntity : NetEntity
 
 		p.Write(NetUtils.CompressFloorOffset(entity.floorOffset, entity.currentRoom));
 
-		if (GetState(SyncFlags.overrideDepth | SyncFlags.aggroed))
+		if (GetState(SyncFlags.overrideDepth | SyncFlags.onPlatform))
 			p.Write(NetUtils.CompressFloatToByte(syncTransform.position.z, -5, 0));
 
 		if (GetState(SyncFlags.hasTarget | SyncFlags.attackingPrimary | SyncFlags.attackingSecondary))
-			p.Write(entity.target);
+			p.Write((ISyncObject)entity.target);
 
 		if (entity.IsType(GameEntityType.turret))
 		{
