@@ -1,6 +1,65 @@
-// The start: the host's part that Unity plays.
+// The start: the host's part that Unity plays. It registers the scenes, loads scene 0 and runs the
+// frame loop at about 60 frames a second until the game quits or standard input ends. Each typed line
+// is input as the engine and NGUI's UICamera deliver it:
+//   click <object name or path>   a left click on the object (its OnPress and OnClick); name#n is
+//                                 the n-th shown object of that name
+//   key <KeyCode>                 a key pressed for one frame
+//   type <text>                   text typed into the selected input
+//   frames <n>                    n frames run
+//   quit                          Application.Quit
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+
 public static class Program {
   public static int Main(string[] args) {
+    RegisterScenes();
+    EngineHost.LoadScene(0);
+    var lines = new ConcurrentQueue<string>();
+    new Thread(() => { string line; while ((line = System.Console.ReadLine()) != null) lines.Enqueue(line); lines.Enqueue("quit"); }) { IsBackground = true }.Start();
+    while (!EngineHost.QuitRequested) {
+      while (lines.TryDequeue(out string line)) Execute(line);
+      EngineHost.RunFrame();
+      Thread.Sleep(16);
+    }
+    EngineHost.RunFrame();
     return 0;
+  }
+
+  // The scenes by the indices of GameManager.Scene, and the prefabs that the code loads from Resources.
+  public static void RegisterScenes() {
+    EngineHost.RegisterScene((int)GameManager.Scene.mainMenu, "testmainmenu", Scenes.MainMenu);
+    EngineHost.RegisterScene((int)GameManager.Scene.metaGame, "testmetagame", Scenes.MetaGame);
+    EngineHost.RegisterScene((int)GameManager.Scene.combatMode, "testscene", Scenes.Mission);
+    EngineHost.RegisterScene((int)GameManager.Scene.endCredits, "EndCredits", Scenes.EndCredits);
+    EngineHost.RegisterScene((int)GameManager.Scene.empty, "Empty", Scenes.Empty);
+    Scenes.RegisterPrefabs();
+  }
+
+  // One typed line, then a few frames for the game to react.
+  public static void Execute(string line) {
+    string[] part = line.Trim().Split(' ', 2);
+    string arg = part.Length > 1 ? part[1] : "";
+    GameObject target;
+    KeyCode key;
+    int n;
+    switch (part[0]) {
+      case "click" when (target = Find(arg.Trim())) != null: UICamera.Click(target, 0); break;
+      case "key" when Enum.TryParse(arg.Trim(), true, out key): EngineHost.PressKey(key); EngineHost.RunFrame(); EngineHost.ReleaseKey(key); break;
+      case "type": EngineHost.TypeText(arg); break;
+      case "frames" when int.TryParse(arg, out n): EngineHost.RunFrames(n); break;
+      case "quit": Application.Quit(); break;
+      case "": break;
+      default: System.Console.WriteLine("unknown command: " + line); return;
+    }
+    EngineHost.RunFrames(3);
+  }
+
+  static GameObject Find(string name) {
+    int hash = name.LastIndexOf('#'), n;
+    if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n)) return GameObject.Find(name);
+    return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name.Substring(0, hash)).ElementAtOrDefault(n - 1);
   }
 }

@@ -1,0 +1,33 @@
+using System.IO;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+
+public class PlayerTests {
+  // Behind the Steam check, the Player's scene 0 runs the main menu: settings, data, splash, then
+  // the new-game button opens the crew-name panel, which refuses an empty name.
+  [Fact]
+  public void MainMenuOpensTheCrewNamePanelAndRefusesAnEmptyName() {
+    SteamStandIn.SignInOwner(76561190000000001, "Tester");
+    EngineHost.Reset();
+    SettingsManager.DestroyInstance();
+    Program.RegisterScenes();
+    EngineHost.LoadScene(0);
+    EngineHost.RunFrames(70);
+    Program.Execute("key Escape");
+    Program.Execute("key Escape");
+
+    Assert.True(File.Exists(SettingsManager.userPath + "config.xml"));
+    Assert.True(SettingsManager.instance.splashScreenDisplayed);
+    Assert.All(GameDataManager.instance.handlers, h => Assert.NotEqual(0u, ((IDataHandler)h).checksum));
+    Assert.Null(GameObject.Find("Black"));
+    Assert.Equal(MusicPiece.mainThemeStartup, AudioHandler.instance.musicCurrentlyPlaying);
+
+    Program.Execute("click New Game");
+    Assert.True(NameCrewPanelHandler.instance.gameObject.activeInHierarchy);
+    Assert.Null(GameObject.Find("Main Panel"));
+    Program.Execute("key Return");
+    Assert.Equal("That's not a proper name!", GameObject.Find("Error Label").GetComponent<UILabel>().text);
+    Assert.Null(GameObject.Find("Questions Panel"));
+  }
+}
