@@ -15,6 +15,8 @@ using UnityEngine;
 
 public static class Program {
   public static int Main(string[] args) {
+    // The game reads its loose files (Language/, Data/) relative to its own folder, as a player does.
+    System.IO.Directory.SetCurrentDirectory(AppContext.BaseDirectory);
     RegisterScenes();
     EngineHost.LoadScene(0);
     var lines = new ConcurrentQueue<string>();

@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate {
 	public delegate void Callback();
 
+	[System.Serializable]
 	public class Parameter {
 		public Object obj;
 		public string field;
@@ -30,23 +32,30 @@ public class EventDelegate {
 
 	public Parameter[] parameters;
 	Callback mCall;
-	MonoBehaviour mTarget;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
 	MethodInfo mMethod;
 
 	public EventDelegate(Callback call) { mCall = call; parameters = new Parameter[0]; }
 
 	public EventDelegate(MonoBehaviour target, string methodName) {
 		mTarget = target;
-		for (System.Type t = target.GetType(); t != null && mMethod == null; t = t.BaseType)
-			mMethod = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-		int n = mMethod != null ? mMethod.GetParameters().Length : 0;
+		mMethodName = methodName;
+		int n = Method() != null ? mMethod.GetParameters().Length : 0;
 		parameters = new Parameter[n];
 		for (int i = 0; i < n; i++) parameters[i] = new Parameter();
 	}
 
+	// Looked up by name, so a copy made by Instantiate finds the method on its own target.
+	MethodInfo Method() {
+		for (System.Type t = mTarget.GetType(); t != null && mMethod == null; t = t.BaseType)
+			mMethod = t.GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+		return mMethod;
+	}
+
 	public bool Execute() {
 		if (mCall != null) { mCall(); return true; }
-		if (mMethod == null || mTarget == null) return false;
+		if (mTarget == null || Method() == null) return false;
 		object[] args = new object[parameters.Length];
 		for (int i = 0; i < args.Length; i++) args[i] = parameters[i] != null ? parameters[i].value : null;
 		mMethod.Invoke(mTarget, args);
