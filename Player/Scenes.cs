@@ -21,20 +21,19 @@ public static class Scenes {
     loading.LoadingScreenObjects = Hidden(new GameObject("Loading Screen Objects"));
     loading.loadingScreenUnityCamera = new GameObject("Loading Screen Camera").AddComponent<Camera>();
     loading.barRenderer = Add<SpriteRenderer>("Loading Bar", loading.LoadingScreenObjects.transform);
-    loading.barRenderer.sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
-    loading.barRenderer.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+    Art(loading.barRenderer);
 
     // EnemyStatHandler lists each enemy under the groups of its model, of which there are none yet.
     new GameObject("EntityModelManager").AddComponent<EntityModelManager>().modelPrefabs = new GameObject[0];
-    // ShipLayoutManager reads its layout sheets through the loader; the sheets are blank, of the
-    // loader's sheet size.
+    // ShipLayoutManager reads its layout sheets (the two templates, then the default ship) through
+    // the loader, whose colour table makes white pixels a room.
     var nodes = new GameObject("MapNodeLoader");
     nodes.AddComponent<MapNodeLoader>();
-    nodes.AddComponent<MapNodeColors>().colors = new TileMapRoomColor[0];
+    nodes.AddComponent<MapNodeColors>().colors = new[] { new TileMapRoomColor { type = TileMapRoomType.room, color = Color.white } };
     var data = new GameObject("GameDataManager");
     var ships = Data<ShipLayoutManager>(data, null, "shiptemplates");
-    ships.shipLayoutTextures = new Texture[] { new Texture2D(368, 356), new Texture2D(368, 356) };
-    ships.defaultLayoutTexture = new Texture2D(368, 356);
+    ships.shipLayoutTextures = new Texture[] { Layout(), Layout() };
+    ships.defaultLayoutTexture = Layout();
     // MapQuestManager first: LootHandler adds its quest items.
     data.AddComponent<GameDataManager>().handlers = new MonoBehaviour[] {
       Data<MapQuestManager>(data, null, "questitems", "questtexts"), Data<LootHandler>(data, null, "lootlist"),
@@ -138,18 +137,171 @@ public static class Scenes {
     menu.CreditsPanelGO = credits.gameObject;
   }
 
-  // Scenes 1 to 4 are filled by the jobs that play in them; until then they load empty.
-  public static void MetaGame() { }
+  // Scene 1, testmetagame: the game manager with the player's ship and the managers beside it,
+  // and under "UI Root" the meta game's screens, the galaxy map and the panels they reach.
+  public static void MetaGame() {
+    var game = new GameObject("GameManager");
+    var ship = game.AddComponent<Ship>();
+    game.AddComponent<ModifierHandler>();
+    Fill(game.AddComponent<ProgressManager>());
+    // One entry for each boss (BossType 0 to 9), none of them unique.
+    game.AddComponent<BossData>().data = Enumerable.Range(0, 10).Select(i => new BossDataContainer { type = (BossType)i }).ToArray();
+    Fill(game.AddComponent<GameManager>());
+    new GameObject("LandingPartyInstantiator").AddComponent(Type.GetType("LandingPartyInstantiator, Assembly-CSharp"));
+    new GameObject("CursorManager").AddComponent<CursorManager>();
+    new GameObject("NameGenerator").AddComponent<NameGenerator>();
+    new GameObject("PaperdollManager").AddComponent<PaperdollManager>();
+    Fill(new GameObject("TutorialManager").AddComponent<TutorialManager>());
+
+    // The prefabs: an item's popup, a crew member in a list (its paperdoll drawn by its own
+    // renderer, not into a texture), an inventory grid's slot and an item button.
+    var popup = Fill(Prefab<UIItemInfoWindow>("Item Popup"), true).gameObject;
+    var member = Prefab<UICharacterGridListItem>("Crew Member");
+    member.gridListItemPaperdoll = Go("Paperdoll", member.transform, true).AddComponent<CrewMemberPaperdoll>();
+    Art(member.gridListItemPaperdoll.gameObject.AddComponent<MeshRenderer>());
+    Fill(member, true);
+    var slot = Prefab<UIInventoryGridSlot>("Slot");
+    slot.gameObject.AddComponent<UIWidget>();
+    Fill(slot, true);
+    var item = Prefab<UIInventoryItem>("Item");
+    item.gameObject.AddComponent<UIWidget>();
+    Fill(item, true, "parentGrid");
+
+    // The screens. The UI root, on the meta game's UI layer, receives the pointer's events that
+    // hit no widget.
+    var ui = new GameObject("UI Root");
+    ui.layer = LayerMask.NameToLayer("UIMetagame");
+    ui.AddComponent<InputHandler>();
+    var meta = ui.AddComponent<MetaGameHandler>();
+    meta.uiRoot = ui;
+    var main = Add<MainScreenHandler>("Main Screen", ui.transform);
+    meta.mainScreenPanel = Fill(main);
+    main.matterLabel.gameObject.AddComponent<TweenScale>();
+    var quest = Add<QuestScreen>("Quest Screen", ui.transform);
+    quest.gridItemPrefab = member.gameObject;
+    meta.questScreenPanel = Fill(quest);
+    quest.distreassButton.gameObject.AddComponent<TweenScale>();
+    Fill(Add<FuelConverter>("Fuel Converter", quest.transform));
+    Fill(Add<LandingPartyClassUI>("Landing Party Classes", quest.transform));
+    var cube = Add<CraftingCube>("Crafting Cube", ui.transform);
+    cube.itemInfoPrefab = popup;
+    Fill(cube);
+    var crew = Add<CrewScreen>("Crew Screen", ui.transform);
+    crew.itemPopupPrefab = popup;
+    crew.gridItemPrefab = member.gameObject;
+    crew.itemButtonPrefab = item.gameObject;
+    meta.crewScreenPanel = Fill(crew);
+    meta.scienceLabScreenPanel = Fill(Add<ScienceLabScreen>("Science Lab Screen", ui.transform));
+    var research = Add<ItemResearchScreen>("Item Research Screen", ui.transform);
+    research.itemPopupPrefab = popup;
+    research.itemButtonPrefab = item.gameObject;
+    research.root = ui.AddComponent<UIRoot>();
+    meta.itemResearchScreenPanel = Fill(research);
+    var market = Add<MarketScreen>("Market Screen", ui.transform);
+    market.popupPrefab = popup;
+    market.characterItemPrefab = member.gameObject;
+    meta.marketScreenPanel = Fill(market);
+    var cloning = Add<CloningLabScreen>("Cloning Lab Screen", ui.transform);
+    cloning.crewMemberGridPrefab = member.gameObject;
+    meta.cloningLabScreenPanel = Fill(cloning);
+    var replicator = Add<ReplicatorScreen>("Replicator Screen", ui.transform);
+    replicator.itemPopupPrefab = popup;
+    replicator.itemButtonPrefab = item.gameObject;
+    meta.replicatorScreenPanel = Fill(replicator);
+    meta.shipyardScreenPanel = Fill(Add<ShipyardScreen>("Shipyard Screen", ui.transform));
+    Fill(meta);
+    foreach (var grid in ui.GetComponentsInChildren<UIInventoryItemContainerGrid>(true)) {
+      grid.itemSlotPrefab = slot.gameObject;
+      grid.itemButtonPrefab = item.gameObject;
+      Fill(grid);
+    }
+    Fill(Add<DistressHandler>("Distress Handler", ui.transform)).uiCamera = Add<UICamera>("Camera", ui.transform);
+    Fill(Add<SalvageManager>("Salvage", ui.transform));
+    var chat = new GameObject("Chat Window").AddComponent<ChatWindow>();
+    chat.uiRoot = ui;
+    chat.itemPopupPrefab = popup;
+    Fill(chat);
+
+    // The galaxy map: a target on it (planet, ship, stronghold, or a market that bobs, with a
+    // sprite for each market level and quest status; a wormhole is a sliced sprite), the overlays
+    // that the targets find by name, the minimap, and the player's ship with its distress signal.
+    var galaxy = Add<GalaxyMap>("Galaxy Map", ui.transform);
+    galaxy.lineRendererPrefab = Go("Line", Prefab<LineRenderer>("Line").transform, true).transform.parent.gameObject;
+    GameObject Target<T>(string name) where T : UIWidget {
+      var target = Prefab<GalaxyMapItemController>(name);
+      target.gameObject.AddComponent<T>();
+      Off(target.gameObject.AddComponent<TweenPosition>());
+      target.lineRendererPrefab = galaxy.lineRendererPrefab;
+      target.marketSprites = new[] { Blank(), Blank(), Blank() };
+      target.questSprites = new[] { Blank(), Blank() };
+      return Fill(target, true, "onHoveredSprite", "onSelectedSpriteBottom", "onSelectedSpriteTop", "galaxyMapTargeInfo").gameObject;
+    }
+    galaxy.planetPrefab = galaxy.abyssPrefab = galaxy.marketStationPrefab = Target<UI2DSprite>("Map Target");
+    galaxy.enemyShipPrefabs = Enumerable.Repeat(galaxy.planetPrefab, 14).ToArray();
+    galaxy.strongholdPrefabs = new[] { galaxy.planetPrefab };
+    galaxy.wormholePrefabs = new[] { Target<UISprite>("Wormhole") };
+    Go("GalaxyMapHoverSelection", galaxy.transform);
+    galaxy.onSelectedSpriteBottom = Go("GalaxyMapSelectedBottom", galaxy.transform);
+    galaxy.onSelectedSpriteTop = Go("GalaxyMapSelectedTop", galaxy.transform);
+    var info = Add<GalaxyMapTargetInfo>("GalaxyMapTargetInfo", galaxy.transform);
+    info.popupBackground = Add<UISprite>("Background", info.transform);
+    Add<UILabel>("Text", info.transform);
+    galaxy.galaxyMapTargeInfo = Fill(info).gameObject;
+    Fill(galaxy);
+    galaxy.shipCenterer = galaxy.scrollView.gameObject.AddComponent<GalaxyMapUICenterOnChild>();
+    Fill(Add<GalaxyMapMinimapHandler>("Minimap", galaxy.transform)).scanLabel.AddComponent<UILabel>();
+    var icon = Prefab<GalaxyMapPlayerShip>("Player Ship");
+    icon.gameObject.AddComponent<UI2DSprite>();
+    Go("Distress", icon.transform, true).AddComponent<ParticleSystem>();
+    ship.shipPrefab = Fill(icon, true).gameObject;
+    // The map's camera renders the map grid; a camera that follows the 3D view camera's panning
+    // tells what of the map is in view.
+    var render = galaxy.galaxyMapCamera.gameObject.AddComponent<GalaxyMapRenderCameraController>();
+    render.mapGrid = galaxy.mapSprite.gameObject;
+    var view = Add<GalaxyMapCameraController>("Map View", meta.viewCamera3D.transform);
+    view.parentCamera = meta.viewCamera3D;
+    view.parentPanner = meta.viewCamera3D.gameObject.AddComponent<MouseCameraPan>();
+    view.mapGrid = view.grid = render.mapGrid;
+    view.renderCamera = render;
+    view.renderCameraCam = galaxy.galaxyMapCamera;
+  }
+
+  // Scenes 2 to 4 are filled by the jobs that play in them; until then they load empty.
   public static void Mission() { }
   public static void EndCredits() { }
   public static void Empty() { }
 
-  // The prefabs that the code loads with Resources.Load.
+  // The prefabs and art that the code loads with Resources.Load and LoadAll: each paperdoll folder
+  // holds one blank sprite sheet with one sprite.
   public static void RegisterPrefabs() {
+    foreach (string part in new[] { "Body", "Faces", "Armors", "Armors2", "Actual_Light Armors", "Accessory", "Hair", "Helmets", "Helmets2", "SpaceHats", "Shields" }) {
+      var sheet = new Texture2D(1, 1);
+      EngineHost.RegisterPrefab("Paperdolls/Crew/" + part + "/Sheet", sheet);
+      EngineHost.RegisterPrefab("Paperdolls/Crew/" + part + "/Sheet_0", Sprite.Create(sheet, new Rect(0, 0, 1, 1), Vector2.zero));
+    }
     var arrows = Prefab<PointyArrowSystem>("PointyArrowSystem");
     arrows.PointyArrows = new List<GameObject>();
     EngineHost.RegisterPrefab("PointyArrowSystem", arrows.gameObject);
   }
+
+  // A ship layout sheet of the loader's size (368x356): its only tile is the first horizontal one
+  // (40x20 at 3,175, above the four rows of vertical tiles), holding one room that lies clear of
+  // the loader's connection probes (tile x 0, 9, 29 and 40), mirrored too.
+  static Texture2D Layout() {
+    var sheet = new Texture2D(368, 356);
+    for (int x = 15; x < 31; x++) for (int y = 175; y < 195; y++) sheet.SetPixel(x, y, Color.white);
+    return sheet;
+  }
+
+  // A renderer's blank placeholder art: the default sprite material and, for a sprite renderer, a
+  // blank sprite.
+  static T Art<T>(T renderer) where T : Renderer {
+    renderer.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+    if (renderer is SpriteRenderer sprite) sprite.sprite = Blank();
+    return renderer;
+  }
+
+  static Sprite Blank() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
 
   static GameObject Go(string name, Transform parent = null, bool prefab = false) {
     GameObject go = prefab ? EngineHost.NewPrefab(name, parent) : new GameObject(name);
@@ -198,23 +350,29 @@ public static class Scenes {
     return handler;
   }
 
-  static readonly Type[] widgets = { typeof(UIRect), typeof(UIWidgetContainer), typeof(UIScrollView), typeof(UIInput), typeof(UITweener), typeof(UIPlayTween) };
+  static readonly Type[] widgets = { typeof(UIRect), typeof(UIWidgetContainer), typeof(UIScrollView), typeof(UIInput), typeof(UITweener), typeof(UIPlayTween), typeof(UICenterOnChild), typeof(UIDragScrollView), typeof(ShowTooltip) };
+  // The game's own widgets, filled in turn.
+  static readonly Type[] parts = { typeof(Tooltip), typeof(UICharacterInfoPanel) };
 
   // The rest of a component's inspector as the editor leaves it: an array or list field not set is
-  // empty, and a GameObject, engine component or NGUI widget field not set points at a child named
-  // after the field (a scroll view with its panel, a button or popup list with its label).
-  static T Fill<T>(T component, bool prefab = false) where T : Component {
+  // empty, and a GameObject, engine component or widget field not set points at a child named
+  // after the field (a scroll view with its panel, a button or popup list with its label, a
+  // renderer with blank art).
+  static T Fill<T>(T component, bool prefab = false, params string[] unset) where T : Component {
     foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {
       Type type = field.FieldType;
-      if (field.GetValue(component) != null) continue;
-      if (type.IsArray) field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
+      if (field.GetValue(component) != null || unset.Contains(field.Name)) continue;
+      if (type.IsSZArray) field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
       else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Activator.CreateInstance(type));
       else if (type == typeof(GameObject)) field.SetValue(component, Go(field.Name, component.transform, prefab));
-      else if (typeof(Component).IsAssignableFrom(type) && (type.Assembly == typeof(GameObject).Assembly || widgets.Any(w => w.IsAssignableFrom(type)))) {
+      else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && (type.Assembly == typeof(GameObject).Assembly || widgets.Concat(parts).Any(w => w.IsAssignableFrom(type)))) {
         GameObject child = Go(field.Name, component.transform, prefab);
-        field.SetValue(component, child.AddComponent(type));
+        var part = child.AddComponent(type);
+        field.SetValue(component, part);
         if (type == typeof(UIScrollView)) child.AddComponent<UIPanel>();
+        if (part is Renderer renderer) Art(renderer);
         if (typeof(UIButton).IsAssignableFrom(type) || type == typeof(UIPopupList)) Go("Label", child.transform, prefab).AddComponent<UILabel>();
+        if (parts.Any(w => w.IsAssignableFrom(type))) Fill(part, prefab);
       }
     }
     return component;

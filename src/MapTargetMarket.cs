@@ -445,7 +445,7 @@ public class MapTargetMarket
 
         for(int i = 0 ; i < numDudesToGenerate; ++i )
         {
-            CrewMember dude = (CrewMember)Singleton<CrewManager>.instance.CreateRandom(level);
+            CrewMember dude = (CrewMember)Singleton<CrewManager>.instance.CreateRandom(level, false);
             hireableDudes.Add( dude );
             SetDudeIndex(dude);
         }

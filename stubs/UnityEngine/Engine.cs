@@ -30,7 +30,7 @@ namespace UnityEngine {
     internal static List<(Object o, float t)> destroys = new List<(Object, float)>();
     internal static List<Coroutine> coroutines = new List<Coroutine>();
     internal static Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
-    internal static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
+    internal static Dictionary<string, Object> prefabs = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
     internal static bool loadedOnce, quitSent;
     internal static int suspend;
     internal static int? pendingLevel;

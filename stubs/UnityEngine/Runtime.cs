@@ -134,7 +134,7 @@ namespace UnityEngine {
         .FirstOrDefault(f => string.Equals(Path.ChangeExtension(Path.GetRelativePath(Resources.path, f), null), path, StringComparison.OrdinalIgnoreCase)) : null;
       return file == null ? null : (T)(Object)new TextAsset { nm = Path.GetFileName(path), bytes = File.ReadAllBytes(file) };
     }
-    public static T[] LoadAll<T>(string path) where T : Object => new T[0];
+    public static T[] LoadAll<T>(string path) where T : Object => Engine.prefabs.Where(p => p.Key.StartsWith(path + "/", StringComparison.OrdinalIgnoreCase)).Select(p => p.Value).OfType<T>().ToArray();
     public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest { asset = Load<T>(path), isDone = true };
     public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
   }

@@ -4,18 +4,25 @@ using UnityEngine;
 using Xunit;
 
 public class PlayerTests {
-  // Behind the Steam check, the Player's scene 0 runs the main menu: settings, data, splash, then
-  // the new-game button opens the crew-name panel, which refuses an empty name.
-  [Fact]
-  public void MainMenuOpensTheCrewNamePanelAndRefusesAnEmptyName() {
+  // The Player behind the Steam check: scene 0 loaded, its settings, data and splash run, the splash
+  // skipped; log hears what the game logs from the start.
+  internal static void StartBehindSteam(Application.LogCallback log = null) {
     SteamStandIn.SignInOwner(76561190000000001, "Tester");
     EngineHost.Reset();
+    Application.RegisterLogCallback(log);
     SettingsManager.DestroyInstance();
     Program.RegisterScenes();
     EngineHost.LoadScene(0);
     EngineHost.RunFrames(70);
     Program.Execute("key Escape");
     Program.Execute("key Escape");
+  }
+
+  // Behind the Steam check, the Player's scene 0 runs the main menu: settings, data, splash, then
+  // the new-game button opens the crew-name panel, which refuses an empty name.
+  [Fact]
+  public void MainMenuOpensTheCrewNamePanelAndRefusesAnEmptyName() {
+    StartBehindSteam();
 
     Assert.True(File.Exists(SettingsManager.userPath + "config.xml"));
     Assert.True(SettingsManager.instance.splashScreenDisplayed);
