@@ -2174,7 +2174,7 @@ public class SaveManager : Singleton<SaveManager>
                 file.Read(out questLevel, 54, -1, 0);
                 file.Read(out questGiverType, 58, -1, (byte) 0);
                 eventData = MonoSingletonMultiScene<EventHandler>.instance.FindEvent(questName);
-                quest = target.SetQuest(eventData, (QuestGiverType) questGiverType, recentlyRequested, questCompleted, questSeed, questLevel);
+                quest = target.SetQuest(eventData, (QuestGiverType) questGiverType, questCompleted, recentlyRequested, questSeed, questLevel);
 
                 byte collectedItems;
                 byte[] collectedItemIndices = null;
@@ -2230,7 +2230,7 @@ public class SaveManager : Singleton<SaveManager>
                 // A quest that was not fully saved is recreated from its name, with giver
                 // numQuestGivers, not completed, seed 0 and level 1.
                 eventData = MonoSingletonMultiScene<EventHandler>.instance.FindEvent(questName);
-                quest = target.SetQuest(eventData, QuestGiverType.numQuestGivers, recentlyRequested, false, 0, 1);
+                quest = target.SetQuest(eventData, QuestGiverType.numQuestGivers, false, recentlyRequested, 0, 1);
             }
         }
 

@@ -10,6 +10,7 @@ public class MetaTests {
     new GameObject("steam").AddComponent(typeof(GameManager).Assembly.GetType("SteamManager"));
     var m = new GameObject("managers");
     m.AddComponent<NetworkManager>();
+    m.AddComponent<StartGameDialogData>();
     EngineHost.RunFrame();
     return m;
   }
@@ -27,8 +28,23 @@ public class MetaTests {
     var m = Menu();
     m.SetActive(false);
     m.AddComponent<ModifierHandler>();
+    // One ship layout: a bridge and two module rooms side by side in the first horizontal tile.
+    m.AddComponent<MapNodeLoader>();
+    m.AddComponent<MapNodeColors>().colors = new[] { new TileMapRoomColor { type = TileMapRoomType.shipBridge, color = new Color32(0, 255, 0, 255) },
+      new TileMapRoomColor { type = TileMapRoomType.room, color = new Color32(255, 0, 0, 255) } };
+    var sheet = new Texture2D(368, 356);
+    for (int x = 3; x < 43; x++)
+      for (int y = 175; y < 195; y++)
+        sheet.SetPixel(x, y, x < 13 ? Color.green : x == 27 ? Color.black : Color.red);
+    var ships = Data<ShipLayoutManager>(m, "shiptemplates");
+    ships.shipLayoutTextures = new Texture[] { sheet };
+    ships.defaultLayoutTexture = sheet;
     m.AddComponent<GameDataManager>().handlers = new MonoBehaviour[] { Data<MapQuestManager>(m, "questitems"),
-      Data<LootHandler>(m, "lootlist"), Data<LootTableHandler>(m, "loottables"), Data<ShipLayoutManager>(m, "shiptemplates") };
+      Data<LootHandler>(m, "lootlist"), Data<LootTableHandler>(m, "loottables"), Data<EventHandler>(m, "events"), ships };
+    var tutorial = m.AddComponent<TutorialManager>();
+    tutorial.uiTutorial = new GameObject("tutorial");
+    tutorial.enabled = false;
+    m.AddComponent<FirstEncounterHandler>().encounters = new FirstEncounter[(int)EnemyEncounterGroup.numGroups];
     m.AddComponent<NameGenerator>();
     m.AddComponent<PaperdollManager>();
     m.AddComponent<ProgressManager>();
@@ -39,9 +55,69 @@ public class MetaTests {
     g.AddComponent<Ship>();
     var gm = g.AddComponent<GameManager>();
     gm.enabled = false;
+    g.AddComponent(typeof(GameManager).Assembly.GetType("LandingPartyInstantiator"));
+    gm.mapPrefabs = new GameObject[(int)MapType.numTypes];
+    for (int i = 0; i < gm.mapPrefabs.Length; i++)
+      gm.mapPrefabs[i] = EngineHost.NewPrefab("map " + (MapType)i);
+    var forest = gm.mapPrefabs[(int)MapType.forestZone].AddComponent<OutsideMap>();
+    forest.zoneType = OutsideZoneType.forest;
+    forest.insideRoomTypes = new System.Collections.Generic.List<InsideRoomType> { InsideRoomType.cyborgBunkerLegacy };
     g.SetActive(true);
     TechTree.Create(1);
+    gm.ship.SetShipData(new ShipData(MonoSingletonMultiScene<ShipLayoutManager>.instance.GetShipTemplate(-1), "Sparrow"), false);
     return gm;
+  }
+
+  [Fact]
+  public void AGameSavedBySaveGameComesBackWholeThroughLoadGame() {
+    var ship = MetaGame().ship;
+    MonoSingletonMultiScene<StartGameDialogData>.instance.SetAnswerToQuestion(3, 3);
+    ship.SetCredits(1234);
+    ship.SetMatter(56f);
+    ship.SetOriginalPosition(12.5f, 30.5f);
+    ship.playerShip.rooms[1].ChangeRoomType(MainShipRoomType.scienceLab);
+    Singleton<ResearchManager>.instance.SetResearchPoints(345);
+    TechTree.local.superAcidFluids.SetAchieved(true);
+    Singleton<SettingsManager>.instance.sellReplicasWarningDisabled = true;
+    var crew = Singleton<CrewManager>.instance;
+    crew.CreateRandom(1);
+    crew.CreateRandom(1).cloneGeneration = 2;
+    var inventory = Singleton<InventoryManager>.instance;
+    var pistol = inventory.CreateRandomFromModel("Impact Pistol", 3);
+    pistol.isQualityRevealedInBM = true;
+    inventory.AddToInventory(pistol);
+    inventory.CraftingCube.AddInventoryItem(inventory.CreateRandomFromModel("QDT Research Report #1", 1));
+    var planet = MapTarget.Create(2, 10, 12, MapTargetType.planet);
+    planet.SetValues("Oxia", 99, 0, 3, true, MapTargetType.planet, (byte)MapType.forestZone, 0.5f);
+    planet.SetQuest(MonoSingletonMultiScene<EventHandler>.instance.FindEvent("quest_collect_drops"), QuestGiverType.theCompany, false, true, 77, 4);
+    Singleton<MapManager>.instance.originalGalaxy.AddTarget(planet);
+    var names = crew.crew.ConvertAll(c => c.name);
+    Singleton<SaveManager>.instance.SaveGame("Round Trip", 3600);
+
+    ship = MetaGame().ship;
+    var save = Singleton<SaveManager>.instance;
+    Assert.True(save.LoadGame(save.GetSaveFile("Round Trip")));
+    Assert.Equal(1234, ship.credits);
+    Assert.Equal(56f, ship.matter);
+    Assert.Equal(12.5f, ship.origMapX);
+    Assert.Equal("Sparrow", ship.playerShip.name);
+    Assert.Equal(MainShipRoomType.scienceLab, ship.playerShip.rooms[1].roomType);
+    Assert.Equal(345, Singleton<ResearchManager>.instance.researchPoints);
+    Assert.True(TechTree.local.superAcidFluids.achieved);
+    Assert.False(TechTree.local.quasiEmpiricism.achieved);
+    Assert.True(Singleton<SettingsManager>.instance.sellReplicasWarningDisabled);
+    Assert.Equal(names, Singleton<CrewManager>.instance.crew.ConvertAll(c => c.name));
+    var items = Singleton<InventoryManager>.instance.GetAllItems(ItemQuality.ultimate, false);
+    var loaded = items.Find(i => i.baseName == "Impact Pistol");
+    Assert.Equal(pistol.name, loaded.name);
+    Assert.Equal(pistol.itemLevel, loaded.itemLevel);
+    Assert.True(loaded.isQualityRevealedInBM);
+    Assert.Equal("QDT Research Report #1", Singleton<InventoryManager>.instance.CraftingCube[0].baseName);
+    var quest = Singleton<MapManager>.instance.originalGalaxy.planets[0].quest;
+    Assert.False(quest.completed);
+    Assert.True(quest.recentlyRequested);
+    Assert.Equal(77, quest.questSeed);
+    Assert.Equal(4, quest.questLevel);
   }
 
   [Fact]
