@@ -47,7 +47,7 @@ public class MetaTests {
     m.AddComponent<FirstEncounterHandler>().encounters = new FirstEncounter[(int)EnemyEncounterGroup.numGroups];
     m.AddComponent<NameGenerator>();
     m.AddComponent<PaperdollManager>();
-    m.AddComponent<ProgressManager>();
+    m.AddComponent<ProgressManager>().storyEvents = new ProgressManager.Event[0];
     m.SetActive(true);
     EngineHost.RunFrame();
     var g = new GameObject("game");
@@ -118,6 +118,87 @@ public class MetaTests {
     Assert.True(quest.recentlyRequested);
     Assert.Equal(77, quest.questSeed);
     Assert.Equal(4, quest.questLevel);
+  }
+
+  // As the game manager's Update drives it: one research cycle per second of game time.
+  static void Research(System.Func<bool> until) {
+    Time.timeScale = 60;
+    for (int i = 0; i < 2000 && !until(); i++) {
+      EngineHost.RunFrame();
+      Singleton<ResearchManager>.instance.Process();
+    }
+  }
+
+  [Fact]
+  public void ResearchingAnArtifactEarnsThePointsThatResearchingAnItemSpends() {
+    MetaGame();
+    MonoSingletonMultiScene<StartGameDialogData>.instance.SetAnswerToQuestion(2, 1);
+    var research = Singleton<ResearchManager>.instance;
+    var inventory = Singleton<InventoryManager>.instance;
+    var sample = inventory.CreateRandomFromModel("Alien Tissue Sample", 1);
+    var pistol = inventory.CreateRandomFromModel("Impact Pistol", 1);
+    sample.unidentified = pistol.unidentified = true;
+    research.AddNewResearch(pistol);
+    Research(() => Time.time > 10);
+    Assert.Equal(0, pistol.research.status);
+
+    research.AddNewResearch(sample);
+    Research(() => sample.research.completed && pistol.research.completed);
+    Assert.False(sample.unidentified);
+    Assert.False(pistol.unidentified);
+    Assert.Equal(sample.research.cost - pistol.research.cost, research.researchPoints);
+  }
+
+  // The galaxy map's inspector: each widget, camera or object it points at is a blank child.
+  static T Fill<T>(T c) where T : Component {
+    foreach (var f in typeof(T).GetFields()) {
+      if (f.IsStatic || f.GetValue(c) != null || !(f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType))) continue;
+      var go = new GameObject(f.Name);
+      go.transform.SetParent(c.transform, false);
+      if (f.FieldType == typeof(GameObject)) f.SetValue(c, go);
+      else if (f.FieldType.IsAbstract) continue;
+      else if (f.FieldType != typeof(GalaxyMapItemController)) f.SetValue(c, go.AddComponent(f.FieldType));
+      if (f.FieldType == typeof(UIScrollView)) go.AddComponent<UIPanel>();
+    }
+    return c;
+  }
+
+  [Fact]
+  public void TheShipFliesTheAStarPathToTheTileItWasSentTo() {
+    var gm = MetaGame();
+    var ui = new GameObject("galaxy");
+    ui.SetActive(false);
+    var map = ui.AddComponent<GalaxyMap>();
+    map.lineRendererPrefab = EngineHost.NewPrefab("line");
+    map.lineRendererPrefab.AddComponent<LineRenderer>();
+    EngineHost.NewPrefab("glow", map.lineRendererPrefab.transform);
+    map.pathSeeker = ui.AddComponent<Pathfinding.Seeker>();
+    Fill(map);
+    gm.ship.shipPrefab = EngineHost.NewPrefab("ship");
+    gm.ship.shipPrefab.AddComponent<UI2DSprite>();
+    EngineHost.NewPrefab("distress", gm.ship.shipPrefab.transform).AddComponent<ParticleSystem>();
+    Fill(ui.AddComponent<FuelConverter>());
+    Fill(ui.AddComponent<DistressHandler>());
+    Fill(ui.AddComponent<QuestScreen>()).enabled = false;
+    Fill(ui.AddComponent<ChatWindow>()).enabled = false;
+    ui.AddComponent<AudioHandler>();
+    ui.AddComponent<Rigidbody>();
+    gm.ship.cameraMovement = Fill(ui.AddComponent<MenuMoveCameraInSpace>());
+    ui.SetActive(true);
+    EngineHost.RunFrame();
+    gm.ship.SetOriginalPosition(20.5f, 20.5f);
+    gm.ship.SetOriginalFuel(100f);
+    map.CreateShipIcon();
+
+    Pathfinding.Path path = null;
+    map.pathSeeker.StartPath(map.GridToPathCoords(new Vector2(20, 20)), map.GridToPathCoords(new Vector2(27, 23)), p => path = p);
+    EngineHost.RunFrames(2);
+    Assert.Equal(new Vector2(27, 23), map.GetLastPathNodeGridPosition(path));
+    gm.ship.SetPath(path);
+    for (int i = 0; i < 3000 && !gm.ship.shipStationary; i++)
+      EngineHost.RunFrame();
+    Assert.Equal(new Vector2(27, 23), map.GetShipGridPosition());
+    Assert.True(gm.ship.fuel < 100f);
   }
 
   [Fact]
