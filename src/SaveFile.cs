@@ -387,7 +387,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 	/// Returns defaultVal whenever the field is absent for this file's version or no reader is
 	/// open.
 	/// </summary>
-	internal void Read(out sbyte value, int version = 1, int deprecatedVersion = -1, sbyte defaultVal = 0) {
+	internal void Read(out sbyte value, int version, int deprecatedVersion = -1, sbyte defaultVal = 0) {
 		value = defaultVal;
 		// A negative deprecatedVersion means the field is still current; Int32.MaxValue makes the
 		// "version >= deprecatedVersion" test always false.
@@ -409,7 +409,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadSByte();
 	}
 	
-	internal void Read(out char value, int version = 1, int deprecatedVersion = -1, char defaultVal = '\0') {
+	internal void Read(out char value, int version, int deprecatedVersion = -1, char defaultVal = '\0') {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -424,7 +424,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadChar();
 	}
 	
-	internal void Read(out short value, int version = 1, int deprecatedVersion = -1, short defaultVal = 0) {
+	internal void Read(out short value, int version, int deprecatedVersion = -1, short defaultVal = 0) {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -469,7 +469,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadByte();
 	}
 	
-	internal void Read(out ushort value, int version = 1, int deprecatedVersion = -1, ushort defaultVal = 0) {
+	internal void Read(out ushort value, int version, int deprecatedVersion = -1, ushort defaultVal = 0) {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
@@ -484,7 +484,7 @@ public class SaveFile <T> where T : SaveFile<T>.Header,new() {
 		value = reader.ReadUInt16();
 	}
 	
-	internal void Read(out uint value, int version = 1, int deprecatedVersion = -1, uint defaultVal = 0) {
+	internal void Read(out uint value, int version, int deprecatedVersion = -1, uint defaultVal = 0) {
 		value = defaultVal;
 		deprecatedVersion = deprecatedVersion < 0 ? Int32.MaxValue : deprecatedVersion;
 		if(reader == null) { return; }
