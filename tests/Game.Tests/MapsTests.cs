@@ -124,6 +124,12 @@ public class MapsTests {
       init.enabled = false;
       init.gameObject.AddComponent<TeleportFailureHandler>();
       init.gameObject.AddComponent<ColliderHandler>();
+      init.gameObject.AddComponent<ConversationManager>();
+      init.gameObject.AddComponent<LandingPartyControlUI>().enabled = false;
+      var messages = new GameObject("messages");
+      messages.SetActive(false);
+      messages.AddComponent<MessageDisplay>().waveTimerLabel = new GameObject("wave timer").AddComponent<UILabel>();
+      messages.SetActive(true);
       var go = new GameObject("map");
       go.AddComponent<MapNodeLoader>();
       new GameObject("camera").AddComponent<Camera>().tag = "MainCamera";
@@ -156,5 +162,38 @@ public class MapsTests {
     }
     Assert.Same(map.rooms[1], map.rooms[0].doors[0].GetOtherRoom(map.rooms[0]));
     Assert.Same(map.rooms[1], map.GetRoom(map.rooms[1].roomID));
+  }
+
+  // The second room's event (enemy_room) put its two enemies in the room when it was generated.
+  // Once triggered, as the host does when the landing party stands in the room, it stays open
+  // while its ending condition (no enemy left) does not hold.
+  [Fact]
+  public void ATriggeredEnemyRoomEventStaysOpenWhileItsEnemiesLive() {
+    var room = TrainingFacility().rooms[1];
+    var e = room.randomEvent;
+    Assert.Equal(2, e.entities.Count);
+    Assert.All(e.entities, x => Assert.Same(room, x.currentRoom));
+    Assert.False(e.triggered);
+    e.Trigger();
+    e.Process();
+    EngineHost.RunFrames(3);
+    Assert.True(e.triggered);
+    Assert.False(e.completed);
+  }
+
+  // A group without a line of its own speaks the common pool's quote, in its own colour; a line
+  // that neither has stays silent.
+  [Fact]
+  public void AGroupWithoutALineSpeaksTheCommonQuoteInItsOwnColour() {
+    EngineHost.Reset();
+    var d = new GameObject("dialogue").AddComponent<DialogueManager>();
+    EngineHost.RunFrame();
+    Color colour;
+    DialogueLine line;
+    Assert.Equal("Well done. The company thanks you.", d.GetLine(DialogueClass.forestNative, "company_bot_congratulate", out colour, out line));
+    Assert.Equal(d.GetGroupColor(DialogueClass.forestNative), colour);
+    Assert.NotEqual(d.GetGroupColor(DialogueClass.common), colour);
+    Assert.Null(d.GetLine(DialogueClass.forestNative, "panic", out colour, out line));
+    Assert.Equal("We need to get out of here!", d.GetLine(DialogueClass.crew, "panic", out colour, out line));
   }
 }
