@@ -834,7 +834,7 @@ public class Character : GameEntity
                 float coverWidth = GetCoverWidth();
                 // The cover is a vertical segment of GetCoverWidth height centred on the crewmate.
                 // It uses this character's cover width, not the crewmate's.
-                if (distance < closestDistance && Utils.SegmentsIntersect(ownPosition, attackerPosition, crewmatePosition + new Vector2(0f, coverWidth / 2f), crewmatePosition - new Vector2(0f, coverWidth / 2f), out intersection))
+                if (distance < closestDistance && MapNode.LineSegmentIntersectsLineSegment2(ownPosition, attackerPosition, crewmatePosition + new Vector2(0f, coverWidth / 2f), crewmatePosition - new Vector2(0f, coverWidth / 2f), out intersection))
                 {
                     blocker = crewmate;
                     closestDistance = distance;

@@ -858,7 +858,7 @@ public partial class MapNode {
 	/// Segments a1-a2 and b1-b2 meet where a1 + t*b equals b1 + u*d with both t and u in 0..1; the
 	/// point is written to intersection.
 	/// </summary>
-	public bool LineSegmentIntersectsLineSegment2(Vector2 a1,Vector2 a2,Vector2 b1,Vector2 b2,out Vector2 intersection){
+	public static bool LineSegmentIntersectsLineSegment2(Vector2 a1,Vector2 a2,Vector2 b1,Vector2 b2,out Vector2 intersection){
     
         intersection = Vector2.zero;
      

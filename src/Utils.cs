@@ -833,27 +833,6 @@ public static class Utils
         return false;
 	}
 
-    /// <summary>
-    /// True when segments a1-a2 and b1-b2 meet; the meeting point is written to intersection.
-    /// Parallel segments never meet.
-    /// </summary>
-    public static bool SegmentsIntersect(Vector2 a1, Vector2 a2, Vector2 b1, Vector2 b2, out Vector2 intersection)
-    {
-        intersection = Vector2.zero;
-        Vector2 b = a2 - a1;
-        Vector2 d = b2 - b1;
-        float bDotDPerp = b.x * d.y - b.y * d.x;
-        if (bDotDPerp == 0)
-            return false;
-        Vector2 c = b1 - a1;
-        float t = (c.x * d.y - c.y * d.x) / bDotDPerp;
-        float u = (c.x * b.y - c.y * b.x) / bDotDPerp;
-        if (t < 0 || t > 1 || u < 0 || u > 1)
-            return false;
-        intersection = a1 + t * b;
-        return true;
-    }
-
     private static bool isWithinRadius(Vector2 v, float radiusSquared)
     {
         return (v.x * v.x + v.y * v.y) <= radiusSquared;
