@@ -815,8 +815,8 @@ public class BossAbility_CorrosiveSmegma : BossAbilityHandler {
         base.Use(user, target);
         // Choose the nearest sides to spit from
         HydraHead selectedHead;
-        // Targets on the left get the left or up head, and others get the down or right head, each
-        // with an even chance.
+        // Targets on the left get the left or left-middle head, and others get the right-middle or
+        // right head, each with an even chance.
         if (hydra.IsToTheLeft(target)) {
             selectedHead = Utils.FlipCoin(0.5f)? HydraHead.left : HydraHead.leftMiddle;
         } else {

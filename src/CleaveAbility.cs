@@ -77,7 +77,7 @@ public class CleaveAbility : CharacterAbilityHandler
 				targetEntity.actualStatics.ConsumeStatusEffectsFromStack(user, statusEffectStackType, statusEffectStackRequirement);
 			}
 			// Runs only on the host; the effect and sound below play everywhere.
-			user.currentRoom.ForEachEntity(ProcessCleaveAttack);
+			user.currentRoom.ForEachEntity(ProcessCleaveAttack, true, true);
 		}
 		EntityEffect.Create(user, MonoSingleton<EffectContainer>.instance.cleavePrefab);
 		AudioHandler.instance.AttachSoundToGameObject(CombatSound.ability_cleave, user.gameObject);

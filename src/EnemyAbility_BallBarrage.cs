@@ -129,9 +129,9 @@ public class EnemyAbility_BallBarrage : EnemyAbilityHandler
 
 	private IEnumerator ReleaseBulletBarrage()
 	{
-		// Targets are living, non-incapacitated, non-NPC and non-friendly entities in the same
-		// room.
-		List<Entity> targets = parentEntity.currentRoom.GetEntities((Entity e) => e != parentEntity && !e.isNPC && !e.dead && !e.incapacitated && !parentEntity.IsFriendly(e));
+		// Targets are living, non-incapacitated, non-NPC and non-friendly entities in the room
+		// and the rooms behind its open doors.
+		List<Entity> targets = parentEntity.currentRoom.GetEntities((Entity e) => e != parentEntity && !e.isNPC && !e.dead && !e.incapacitated && !parentEntity.IsFriendly(e), true);
 		if (targets.Count == 0)
 		{
 			yield break;

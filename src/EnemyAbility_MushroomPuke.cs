@@ -79,7 +79,7 @@ public class EnemyAbility_MushroomPuke : EnemyAbilityHandler
 					// per second.
 					gameEntity.OnDamage(parentEntity, null, tickDamage, DamageType.corrosion);
 				}
-			});
+			}, true, true);
 		}
 	}
 }

@@ -68,7 +68,7 @@ public class EnemyAbility_SongAoeDamage : EnemyAbilityHandler
 	private bool IsSomeoneFriendlyWithinRange()
 	{
 		Vector3 position = parentEntity.transform.position;
-		return !parentEntity.currentRoom.IsTrueForEachEntity((Entity e) => e == parentEntity || !parentEntity.IsFriendly(e) || Vector2.Distance(e.transform.position, position) >= range);
+		return !parentEntity.currentRoom.IsTrueForEachEntity((Entity e) => e == parentEntity || !parentEntity.IsFriendly(e) || Vector2.Distance(e.transform.position, position) >= range, true, true);
 	}
 
 	public void ProcessDamage()
@@ -86,7 +86,7 @@ public class EnemyAbility_SongAoeDamage : EnemyAbilityHandler
 				{
 					gameEntity.OnDamage(parentEntity, null, tickAmount, DamageType.physical);
 				}
-			});
+			}, true, true);
 		}
 	}
 }

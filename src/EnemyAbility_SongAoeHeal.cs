@@ -59,7 +59,7 @@ public class EnemyAbility_SongAoeHeal : EnemyAbilityHandler
 			// Usable only if some living friendly entity within range is below 99 percent health.
 			// The caster itself counts.
 			return gameEntity.dead || !parentEntity.IsFriendly(gameEntity) || gameEntity.actualStatics.relativeHealth >= 0.99f || Vector2.Distance(gameEntity.transform.position, position) >= range;
-		});
+		}, true, true);
 	}
 
 	public void ProcessHeal()
@@ -87,6 +87,6 @@ public class EnemyAbility_SongAoeHeal : EnemyAbilityHandler
 				tickAmount = Mathf.Min(Entity.MaxHealingAmount(parent.stats.level, MonoSingleton<LandingPartyHandler>.instance.crewMemberTotalCount), 0.0666f * gameEntity.actualStatics.TotalMaxHealth());
 				gameEntity.OnHeal(parentEntity, tickAmount);
 			}
-		});
+		}, true, true);
 	}
 }

@@ -57,6 +57,6 @@ public class EnemyAbility_SongAoeResurrect : EnemyAbilityHandler
 			{
 				gameEntity.Revive(user, 0.4f * gameEntity.actualStatics.TotalMaxHealth());
 			}
-		});
+		}, true, true);
 	}
 }

@@ -45,7 +45,7 @@ public class EnemyAbility_SongDamageBuff : EnemyAbilityHandler
 		Vector3 position = parentEntity.transform.position;
 		// The caster itself is not counted, so the song needs at least one other living ally in
 		// range.
-		return !parentEntity.currentRoom.IsTrueForEachEntity((Entity e) => e == parentEntity || e.dead || !parentEntity.IsFriendly(e) || Vector2.Distance(e.transform.position, position) >= range);
+		return !parentEntity.currentRoom.IsTrueForEachEntity((Entity e) => e == parentEntity || e.dead || !parentEntity.IsFriendly(e) || Vector2.Distance(e.transform.position, position) >= range, true, true);
 	}
 
 	/// <summary>
@@ -63,6 +63,6 @@ public class EnemyAbility_SongDamageBuff : EnemyAbilityHandler
 				// The range value is passed as the effect's third argument.
 				gameEntity.actualStatics.AddNewStatusEffect(new SE_DamageAmplification(gameEntity, parentEntity, range));
 			}
-		});
+		}, true, true);
 	}
 }

@@ -80,7 +80,7 @@ public class EnemyAbility_TentacleBuffet : EnemyAbilityHandler
 					}
 				}
 			}
-		});
+		}, true, true);
 	}
 
 	private bool IsSomeoneWithinRange()

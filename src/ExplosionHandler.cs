@@ -334,7 +334,7 @@ public class ExplosionHandler : MonoSingleton<ExplosionHandler>
             for (int i = spidersToCreate - 1; i >= 0; --i)
             {
                 // Create subentity
-                var newSpider = SubEntity.SpawnSubEntity(subEntityModel, room, position, spawner, true) as GameEntity;
+                var newSpider = SubEntity.SpawnSubEntity(subEntityModel, room, position, spawner, true, true) as GameEntity;
                 Vector3 velocity = new Vector3(Random.Range(-1f, 1f), Random.Range(0.2f, 1.13f), 0);
                 newSpider.SetVelocity(velocity);
                 // Spiders give no loot or XP, so they can't be farmed by blowing them up.

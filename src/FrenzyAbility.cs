@@ -44,7 +44,7 @@ public class FrenzyAbility : CharacterAbilityHandler
 		}
 		// Iterated on every peer so heal visuals show locally; heals and fear are still applied
 		// only on the host.
-		user.currentRoom.ForEachEntity(ProcessFrenzy);
+		user.currentRoom.ForEachEntity(ProcessFrenzy, true, true);
 		EntityEffect.Create(user, MonoSingleton<EffectContainer>.instance.frenzyCastPrefab);
 		AudioHandler.instance.AttachSoundToGameObject(CombatSound.battleFrenzy, user.gameObject);
 	}

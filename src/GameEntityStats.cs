@@ -1222,7 +1222,7 @@ public class GameEntityStats {
     }
 
     public bool HasCorrosiveDebuff() {
-        if (typeSortedStatusEffects[(int)StatusEffectType.corrosiveGunk].Count != 0 || typeSortedStatusEffects[(int)StatusEffectType.noxiousSludge].Count != 0 || typeSortedStatusEffects[(int)StatusEffectType.xenoacidicDischarge].Count != 0) {
+        if (typeSortedStatusEffects[(int)StatusEffectType.polyoxidizing_jackets].Count != 0 || typeSortedStatusEffects[(int)StatusEffectType.toxic_residue].Count != 0 || typeSortedStatusEffects[(int)StatusEffectType.extended_dissociation].Count != 0) {
             return true;
         }
         return false;
@@ -1716,7 +1716,7 @@ public class GameEntityStats {
     }
 
     /// <summary>
-    /// Slow and the maze effect each multiply speed by 0.6 and stack, giving 0.36 together. Players
+    /// Tetrodotoxin and nerve gas each multiply speed by 0.6 and stack, giving 0.36 together. Players
     /// start from 0.55 plus 0.45 per 100 speed and multiply in each gear bonus. For example, speed
     /// 100 with no gear gives 1.0.
     /// </summary>
@@ -1725,7 +1725,7 @@ public class GameEntityStats {
         if (typeSortedStatusEffects[(int)StatusEffectType.tetrodotoxin].Count != 0) {
             m_MultiplierBeforeSpeed *= 0.6f;
         }
-        if (typeSortedStatusEffects[(int)StatusEffectType.factoryMazeEffect].Count != 0) {
+        if (typeSortedStatusEffects[(int)StatusEffectType.nerveGas].Count != 0) {
             m_MultiplierBeforeSpeed *= 0.6f;
         }
 
@@ -1842,13 +1842,13 @@ public class GameEntityStats {
     }
 
     /// <summary>
-    /// The maze effect multiplies reload time by 0.6, which makes reloads shorter. Speed takes off
+    /// Nerve gas multiplies reload time by 0.6, which makes reloads shorter. Speed takes off
     /// speed/70 seconds for NPCs and speed/40 for players, before the multiplier. With high speed
     /// and a short base reload, the result can go negative.
     /// </summary>
     public float TotalReloadTime(InventoryWeaponItem weapon) {
         float m_MultiplierBeforeReload = (float)entityReloadTimeMultiplier;
-        if (typeSortedStatusEffects[(int)StatusEffectType.factoryMazeEffect].Count != 0) {
+        if (typeSortedStatusEffects[(int)StatusEffectType.nerveGas].Count != 0) {
             m_MultiplierBeforeReload *= 0.6f;
         }
 
@@ -1917,7 +1917,7 @@ public class GameEntityStats {
         if (typeSortedStatusEffects[(int)StatusEffectType.tetrodotoxin].Count != 0) {
             m_MultiplierBeforeFireRate *= 0.6f;
         }
-        if (typeSortedStatusEffects[(int)StatusEffectType.factoryMazeEffect].Count != 0) {
+        if (typeSortedStatusEffects[(int)StatusEffectType.nerveGas].Count != 0) {
             m_MultiplierBeforeFireRate *= 0.6f;
         }
         // When both the haste aura and the child aura are present, only the larger haste applies.
@@ -2208,7 +2208,7 @@ public class GameEntityStats {
             float radiationMult = 0f;
             float fireMult = 0f;
 
-            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.corrosiveGunk].Count; i++) {
+            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.polyoxidizing_jackets].Count; i++) {
                 corrosionMult += 0.05f;
             }
             for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.radiationPoisoning].Count; i++) {
@@ -2243,7 +2243,7 @@ public class GameEntityStats {
             float fireMult = 0f;
             float radiationMult = 0f;
 
-            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.corrosiveGunk].Count; i++) {
+            for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.polyoxidizing_jackets].Count; i++) {
                 corrosionMult += 0.01f;
             }
             for (int i = 0; i < typeSortedStatusEffects[(int) StatusEffectType.burning].Count; i++) {
@@ -2259,7 +2259,7 @@ public class GameEntityStats {
             }
 
             // The marine talent scales gear armour only. The additive effect is added outside that
-            // factor, and war cry multiplies the total by 1.25.
+            // factor, and oxidelayers multiply the total by 1.25.
             float finalArmor = (float)armorMultiplier * ((additiveBuff * (armor + helmet + weapon + tool) + armorStatusEffect.value) * (1f - corrosionMult - fireMult - radiationMult) * multiplierBeforeArmor);
             if (crewMember.tool != null && crewMember.tool.usageContainer != null && crewMember.tool.usageContainer.type == ToolUsage.assault_frame) {
                 finalArmor *= techTree.vanguard_XI.achieved ? 1.2f : 1f;

@@ -1235,7 +1235,7 @@ public class LandingPartyHandler:MonoSingleton<LandingPartyHandler>
 	}
 
 	/// <summary>
-	/// Only janitor-class members are checked. True means a living healer other than excludeHealer
+	/// Only medic-class members are checked. True means a living healer other than excludeHealer
 	/// is healing this entity with a matching heal type.
 	/// </summary>
 	public bool IsEntityBeingHealed(GameEntity entity, GameEntity excludeHealer = null, HealingTool.HealType healType = HealingTool.HealType.any)
@@ -1251,7 +1251,7 @@ public class LandingPartyHandler:MonoSingleton<LandingPartyHandler>
 				if (healType == HealingTool.HealType.any || healType == tool.healType)
 				{
 					// This stops at the first matching healer. If that healer is the excluded one,
-					// the result is false even if another janitor is also healing.
+					// the result is false even if another medic is also healing.
 					return character != excludeHealer;
 				}
 			}

@@ -52,7 +52,7 @@ public class MedicAITask_Heal : GameEntityAITask_UseToolOnTarget<NanobotInjectio
         }
         bool isVanguardClass = target.stats.characterClass == CharacterClass.vanguard;
         // Vanguards are checked against defib healing, all others against normal healing.
-        potentialTargetIsBeingHealedBySomeoneElse = MonoSingleton<LandingPartyHandler>.instance.IsEntityBeingHealed(target, entity, isVanguardClass ? HealingTool.HealType.overTime : HealingTool.HealType.direct);
+        potentialTargetIsBeingHealedBySomeoneElse = MonoSingleton<LandingPartyHandler>.instance.IsEntityBeingHealed(target, entity, isVanguardClass ? HealingTool.HealType.direct : HealingTool.HealType.overTime);
         return !potentialTargetIsBeingHealedBySomeoneElse;
     }
 

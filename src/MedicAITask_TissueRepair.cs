@@ -37,7 +37,7 @@ public class MedicAITask_TissueRepair : GameEntityAITask_UseToolOnTarget<TissueR
             return true;
         }
         bool isVanguardClass = target.stats.characterClass == CharacterClass.vanguard;
-        potentialTargetIsBeingHealedBySomeoneElse = MonoSingleton<LandingPartyHandler>.instance.IsEntityBeingHealed(target, entity, isVanguardClass ? HealingTool.HealType.overTime : HealingTool.HealType.direct);
+        potentialTargetIsBeingHealedBySomeoneElse = MonoSingleton<LandingPartyHandler>.instance.IsEntityBeingHealed(target, entity, isVanguardClass ? HealingTool.HealType.direct : HealingTool.HealType.overTime);
         return !potentialTargetIsBeingHealedBySomeoneElse;
     }
 

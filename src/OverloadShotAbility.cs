@@ -146,7 +146,7 @@ public class OverloadShotAbility : CharacterAbilityHandler
 			splashDamage = damage;
 			if (hasSplash)
 			{
-				target.currentRoom.ForEachEntity(DealSplashDamage);
+				target.currentRoom.ForEachEntity(DealSplashDamage, true, true);
 			}
 			// Cleared so a stale target is not kept between shots.
 			currentTarget = null;

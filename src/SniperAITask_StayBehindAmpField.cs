@@ -40,7 +40,7 @@ public class SniperAITask_StayBehindAmpField : EntityAITask_Move
         // While crossing, only movement runs until ProcessComplete clears the flag on arrival.
         if (movingToOtherSide)
         {
-            SetTargetPosition(fieldPos); 
+            SetTargetPosition(fieldPos, true); 
             base.Process();
             return true;
         }
@@ -140,7 +140,7 @@ public class SniperAITask_StayBehindAmpField : EntityAITask_Move
                     {
                         entity.SetState(Entity.State.snare, false);
                         movingToOtherSide = true;
-                        SetTargetPosition(fieldPos);
+                        SetTargetPosition(fieldPos, true);
                     }
                 }
             }
@@ -158,7 +158,7 @@ public class SniperAITask_StayBehindAmpField : EntityAITask_Move
                 movingToOtherSide = true;
                 // Returning stops 0.2 units short of the field, on the sniper's own side.
                 fieldPos.x += right ? 0.2f : -0.2f;
-                SetTargetPosition(fieldPos);
+                SetTargetPosition(fieldPos, true);
             }
         }
 

@@ -186,7 +186,6 @@ public enum StatusEffectType
     appSabotageDifficulty = 183,
     appSabotageFatigue = 184,
     engSentryModePrimary = 185,
-    factoryMazeEffect = 186,
-    numEffects = 187,
-    invalidEffect = 187,
+    numEffects = 186,
+    invalidEffect = 186,
 }

@@ -833,6 +833,7 @@ public static class Utils
         return false;
 	}
 
+
     private static bool isWithinRadius(Vector2 v, float radiusSquared)
     {
         return (v.x * v.x + v.y * v.y) <= radiusSquared;

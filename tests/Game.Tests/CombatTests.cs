@@ -5,13 +5,6 @@ public class CombatTests {
   static GameObject prefab;
   static Room room;
 
-  static T Data<T>(GameObject m, string file) where T : DataHandler<T> {
-    var h = m.AddComponent<T>();
-    h.dataFiles = new[] { file };
-    h.ignoreFromChecksum = new string[0];
-    return h;
-  }
-
   // The objects a combat scene holds for its fights, as in EntitiesTests, with the effect,
   // explosion and projectile holders, the UI parts every entity reaches, and one room of the map.
   static void Scene() {
@@ -52,26 +45,19 @@ public class CombatTests {
     m.AddComponent<ColliderHandler>();
     m.AddComponent<ExplosionHandler>();
     m.AddComponent<PoolManager>();
+    m.AddComponent<EnemyModifierHandler>();
     var grenade = EngineHost.NewPrefab("grenade");
     grenade.AddComponent<Rigidbody>();
     grenade.AddComponent<Projectile>().explosion = ExplosionType.none;
     m.AddComponent<ProjectileContainer>().projectilePrefabs = new GameObject[(int)ProjectileModel.numProjectileModels];
     m.GetComponent<ProjectileContainer>().projectilePrefabs[(int)ProjectileModel.grenade] = grenade;
-    m.AddComponent<GameDataManager>().handlers = new MonoBehaviour[] { Data<MapQuestManager>(m, "questitems"),
-      Data<LootHandler>(m, "lootlist"), Data<EnemyStatHandler>(m, "enemylist") };
+    m.AddComponent<GameDataManager>().handlers = new MonoBehaviour[] { EntitiesTests.Data<MapQuestManager>(m, "questitems"),
+      EntitiesTests.Data<LootHandler>(m, "lootlist"), EntitiesTests.Data<EnemyStatHandler>(m, "enemylist") };
     m.AddComponent<EntityAIProfileManager>();
     m.AddComponent<BarManager>();
     m.SetActive(true);
     EngineHost.RunFrame();
-    var g = new GameObject("game");
-    g.SetActive(false);
-    g.AddComponent<Ship>();
-    g.AddComponent<GameManager>().enabled = false;
-    g.AddComponent(game.GetType("LandingPartyInstantiator"));
-    g.AddComponent<LandingPartyHandler>();
-    g.AddComponent<CombatIntensityAnalyzator>();
-    g.SetActive(true);
-    TechTree.Create(1);
+    EntitiesTests.Game();
     new GameObject("init").AddComponent<InitGame>().enabled = false;
     // The combat UI parts that every entity reaches: the skill bar's target and the aggro arrows.
     var ui = new GameObject("UI Root");
@@ -101,8 +87,8 @@ public class CombatTests {
     map.rooms.Add(room);
   }
 
-  static Enemy Spawn(float x) {
-    var e = (Enemy)Enemy.Spawn(prefab, EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), room, new Vector3(x, 0.2f, 0), 0.1f, overrideLevel: 1);
+  static Enemy Spawn(float x, int level = 1) {
+    var e = (Enemy)Enemy.Spawn(prefab, EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), room, new Vector3(x, 0.2f, 0), 0.1f, overrideLevel: level);
     e.disabled = false; // as the map does once its start-up is over
     return e;
   }
@@ -118,6 +104,24 @@ public class CombatTests {
     EngineHost.RunFrames(90);
     Assert.False(e.actualStatics.HasDebuffOfType(StatusEffectType.stunned));
     Assert.False(e.GetState(Entity.State.incapacitated));
+  }
+
+  // As their texts say: each application of polyoxidized jackets takes 5% off the armour of an
+  // enemy (a heavy-armoured one of level 20 here), and nerve gas cuts movement speed by 40%.
+  [Fact]
+  public void DebuffsWeakenTheStatsTheirTextsName() {
+    Scene();
+    var e = Spawn(0, 20);
+    var caster = Spawn(1);
+    EnemyModifierHandler.instance.GetModifier("Heavy Armor").Apply(e);
+    float armor = e.actualStatics.TotalArmor(), speed = e.actualStatics.ActualMovementSpeed();
+    Assert.True(armor > 0);
+    e.actualStatics.AddNewStatusEffect(new SE_PolyoxidizingJackets(e, caster));
+    e.actualStatics.AddNewStatusEffect(new SE_PolyoxidizingJackets(e, caster));
+    e.actualStatics.AddNewStatusEffect(new SE_NerveGas(e, caster, 1f, 10f));
+    EngineHost.RunFrames(2);
+    Assert.Equal(0.9f * armor, e.actualStatics.TotalArmor(), 3);
+    Assert.Equal(0.6f * speed, e.actualStatics.ActualMovementSpeed(), 3);
   }
 
   [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 public class EntitiesTests {
   static GameObject prefab;
 
-  static T Data<T>(GameObject m, string file) where T : DataHandler<T> {
+  internal static T Data<T>(GameObject m, string file) where T : DataHandler<T> {
     var h = m.AddComponent<T>();
     h.dataFiles = new[] { file };
     h.ignoreFromChecksum = new string[0];
@@ -41,11 +41,15 @@ public class EntitiesTests {
     m.AddComponent<BarManager>();
     m.SetActive(true);
     EngineHost.RunFrame();
+    Game();
+  }
+
+  internal static void Game() {
     var g = new GameObject("game");
     g.SetActive(false);
     g.AddComponent<Ship>();
     g.AddComponent<GameManager>().enabled = false;
-    g.AddComponent(game.GetType("LandingPartyInstantiator"));
+    g.AddComponent(typeof(GameManager).Assembly.GetType("LandingPartyInstantiator"));
     g.AddComponent<LandingPartyHandler>();
     g.AddComponent<CombatIntensityAnalyzator>();
     g.SetActive(true);
