@@ -1864,6 +1864,7 @@ public class SaveManager : Singleton<SaveManager>
         }
 
         target.mapGenerationInitialDangerLevel = mapGenerationInitialDangerLevel;
+        target.artifactsToBeGenerated = artifactsToBeGenerated;
         target.SetBoss((BossType) bossType);
         if (spawnsBoss) {
             target.ActivateBoss();

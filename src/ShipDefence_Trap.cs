@@ -15,7 +15,7 @@ public abstract class ShipDefence_Trap : ShipDefenceObject
         MainShipRoom room = hardpoint.room;
         
         Vector3 position = hardpoint.position;
-        float floorHeight = room.FloorHeight(position.x, position.y, false);
+        float floorHeight = room.FloorHeight(position.x, position.y);
         // The z value comes from how high the hardpoint sits above the floor, so the trap sorts by
         // its depth in the room.
         float floorOffset = position.y - floorHeight;

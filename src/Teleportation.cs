@@ -37,7 +37,7 @@ public class Teleportation : EnemySkillHandler
             }
         } while (tries++ < 20);
         // Static entities sit a fixed 0.075 above the floor; others use their own floor offset.
-        newPos.y = pickedRoom.FloorHeight(newPos.x, newPos.y, false) + (user.isStatic ? 0.075f : user.floorOffset);
+        newPos.y = pickedRoom.FloorHeight(newPos.x, newPos.y) + (user.isStatic ? 0.075f : user.floorOffset);
         return newPos;
     }
 

@@ -89,6 +89,7 @@ public class MetaTests {
     inventory.CraftingCube.AddInventoryItem(inventory.CreateRandomFromModel("QDT Research Report #1", 1));
     var planet = MapTarget.Create(2, 10, 12, MapTargetType.planet);
     planet.SetValues("Oxia", 99, 0, 3, true, MapTargetType.planet, (byte)MapType.forestZone, 0.5f);
+    planet.artifactsToBeGenerated = 3;
     planet.SetQuest(MonoSingletonMultiScene<EventHandler>.instance.FindEvent("quest_collect_drops"), QuestGiverType.theCompany, false, true, 77, 4);
     Singleton<MapManager>.instance.originalGalaxy.AddTarget(planet);
     var names = crew.crew.ConvertAll(c => c.name);
@@ -113,6 +114,7 @@ public class MetaTests {
     Assert.Equal(pistol.itemLevel, loaded.itemLevel);
     Assert.True(loaded.isQualityRevealedInBM);
     Assert.Equal("QDT Research Report #1", Singleton<InventoryManager>.instance.CraftingCube[0].baseName);
+    Assert.Equal(3, Singleton<MapManager>.instance.originalGalaxy.planets[0].artifactsToBeGenerated);
     var quest = Singleton<MapManager>.instance.originalGalaxy.planets[0].quest;
     Assert.False(quest.completed);
     Assert.True(quest.recentlyRequested);
