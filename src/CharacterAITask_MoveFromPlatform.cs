@@ -58,7 +58,7 @@ public class CharacterAITask_MoveFromPlatform : EntityAITask
 			Complete();
 			position.y = targetPosition.y;
 			character.transform.position = position;
-			character.floorOffset = position.y - character.currentRoom.FloorHeight(position.x, position.y, character.onPlatform);
+			character.floorOffset = position.y - character.currentRoom.FloorHeight(position.x, position.y);
 		}
 		else
 		{

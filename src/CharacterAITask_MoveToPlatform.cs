@@ -137,7 +137,7 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 				Complete();
 				position.y = platformPosition.y;
 				character.transform.position = position;
-				character.floorOffset = position.y - character.currentRoom.FloorHeight(position.x, position.y, character.onPlatform);
+				character.floorOffset = position.y - character.currentRoom.FloorHeight(position.x, position.y);
 			}
 			else
 			{
@@ -148,7 +148,7 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 				vector *= num;
 				Vector3 position2 = new Vector3(position.x + vector.x, position.y + vector.y, position.z);
 				character.transform.position = position2;
-				character.floorOffset = position2.y - character.currentRoom.FloorHeight(position2.x, position2.y, character.onPlatform);
+				character.floorOffset = position2.y - character.currentRoom.FloorHeight(position2.x, position2.y);
 			}
 		}
 		else

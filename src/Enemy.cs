@@ -638,7 +638,7 @@ public class Enemy : GameEntity
         // Picks a random x in one half of the room. This value is overwritten by every branch
         // below.
         xPos = room.boundaries.x + (right ? Random.Range(width / 2, width - 2 * room.thicknessOfWalls) : Random.Range(0, width / 2));
-        yPos = spawnFromCeiling ? room.boundaries.y + room.boundaries.height - 2 * room.thicknessOfWalls : room.FloorHeight(xPos, room.boundaries.y + floorOffset, false) + floorOffset;
+        yPos = spawnFromCeiling ? room.boundaries.y + room.boundaries.height - 2 * room.thicknessOfWalls : room.FloorHeight(xPos, room.boundaries.y + floorOffset) + floorOffset;
 
         // A negative value means that axis was not given. If either axis is given, the floor point
         // is used; otherwise the position is random.
@@ -653,7 +653,7 @@ public class Enemy : GameEntity
             if (FloorPositionY >= 0)
             {
                 yPos = FloorPoint.y + yOffset;
-                floorOffset = yPos - room.FloorHeight(xPos, yPos, false);
+                floorOffset = yPos - room.FloorHeight(xPos, yPos);
             }
         }
         else
@@ -661,7 +661,7 @@ public class Enemy : GameEntity
             Vector3 pos = room.GetRandomPositionOnFloor();
             xPos = pos.x;
             yPos = pos.y;
-            floorOffset = yPos - room.FloorHeight(xPos, yPos, false);
+            floorOffset = yPos - room.FloorHeight(xPos, yPos);
         }
 
         // Spawning off camera only happens in multiplayer. It puts the enemy 0.2 units beyond the

@@ -727,7 +727,7 @@ public class EnemyAITask_TumorAttach : EntityAITask
                     Room elevatorRoom = room.GetRoomAtDirection(true);
                     roomHeight = elevatorRoom.boundaries.height;
                 }
-                float fH = room.FloorHeight(room.boundaries.x + hysteresis, room.floorBoundaries.y, false);
+                float fH = room.FloorHeight(room.boundaries.x + hysteresis, room.floorBoundaries.y);
                 // Height is random between 0.5 above the floor and the room height, minus two wall
                 // thicknesses and hysteresis. Rotation turns the body to face the wall.
                 attachPosition = new Vector3(room.boundaries.x + hysteresis, UnityEngine.Random.Range(fH + 0.5f, fH + roomHeight - 2f * thickness - hysteresis), 0f);
@@ -741,7 +741,7 @@ public class EnemyAITask_TumorAttach : EntityAITask
                     roomHeight = elevatorRoom.boundaries.height;
                 }
 
-                fH = room.FloorHeight(room.boundaries.x + room.boundaries.width - thickness - hysteresis, room.floorBoundaries.y, false);
+                fH = room.FloorHeight(room.boundaries.x + room.boundaries.width - thickness - hysteresis, room.floorBoundaries.y);
                 attachPosition = new Vector3(room.boundaries.x + room.boundaries.width - thickness - hysteresis, UnityEngine.Random.Range(fH + 0.5f, fH + roomHeight - 2f * thickness - hysteresis), 0f);
                 attachRotation = Quaternion.Euler(0f, 0f, 90f);
                 break;

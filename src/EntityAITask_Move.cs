@@ -190,7 +190,7 @@ public class EntityAITask_Move : EntityAITask
                     Room r2 = null;
                     if(altRoomRequired){
                         Vector3 pos = entity.transform.position;
-                        r2 = r.GetRoomAtDirection(movingLeft,true,true,r.FloorHeight(pos.x,pos.y,entity.onPlatform));
+                        r2 = r.GetRoomAtDirection(movingLeft,true,true,r.FloorHeight(pos.x,pos.y));
                     }else
                         r2 = r.GetRoomAtDirection(movingLeft);
                     if(r2 == null || !r.IsDoorBetweenRoomsOpen(r2)){
@@ -248,7 +248,7 @@ public class EntityAITask_Move : EntityAITask
         float moveDist = frameTime * movementSpeedTarget.GetMovementSpeed() * movementSpeedMultiplier;
         // A nonzero target floor offset wins over the current one, so a requested height is used
         // when set.
-        float y = room.FloorHeight(target.x,pos.y,entity.onPlatform)+(entity.targetFloorOffset != 0 ? entity.targetFloorOffset : entity.floorOffset);
+        float y = room.FloorHeight(target.x,pos.y)+(entity.targetFloorOffset != 0 ? entity.targetFloorOffset : entity.floorOffset);
         bool reachedX = true;
         float offsettedHysteresis = hysteresis;
 
@@ -359,7 +359,7 @@ public class EntityAITask_Move : EntityAITask
         checkpoint.y = pos.y;
         bool doorBlockingPath = room.IsUnderDoor(checkpoint, true);
         if(!room.IsInRoom(checkpoint) || doorBlockingPath){
-            checkpoint.y = room.FloorHeight(checkpoint.x,checkpoint.y,entity.onPlatform)+entity.targetFloorOffset;
+            checkpoint.y = room.FloorHeight(checkpoint.x,checkpoint.y)+entity.targetFloorOffset;
             Room room2 = MonoSingleton<IMap>.instance.GetRoom(checkpoint);
             if(!doorBlockingPath && room2 != null){
                 // A probe leaving the room is fine only if it lands in this room or behind an open
@@ -497,8 +497,8 @@ public class EntityAITask_Move : EntityAITask
         Vector2 n1w = navGrid.GridToWorld(node);
         Vector2 n2w = navGrid.GridToWorld(end);
         float baseY = pathRoom.boundaries.y;
-        float y1 = pathRoom.FloorHeight(n1w.x,n1w.y,false) - baseY;
-        float y2 = pathRoom.FloorHeight(n2w.x,n2w.y,false) - baseY;
+        float y1 = pathRoom.FloorHeight(n1w.x,n1w.y) - baseY;
+        float y2 = pathRoom.FloorHeight(n2w.x,n2w.y) - baseY;
         float h1 = n1w.y - y1;
         float h2 = n2w.y - y2;
         // Slope cost is the tile difference in height above the floor times the grid Manhattan

@@ -811,7 +811,7 @@ public partial class GameEntity : Entity, IHackable {
 			y = floorPosition.y + offsetY;
 			// With an explicit y the floor offset is recomputed from the floor height at that
 			// point.
-			floorY = y - room.FloorHeight(x, y, false);
+			floorY = y - room.FloorHeight(x, y);
 		}
 		GameObject instance = (GameObject) GameObject.Instantiate(prefab, new Vector3(x,y,prefab.transform.position.z), Quaternion.identity);
 		// A prefab without a GameEntity yields null and leaves no instance behind.

@@ -82,7 +82,7 @@ public class GameEntityAITask_PlaybackMovement : EntityAITask
         position.y = Mathf.Lerp(source.y, target.y, value);
         Room currentRoom = entity.currentRoom;
         // Keeps the entity from sinking below the floor plus its offset.
-        float num2 = currentRoom.FloorHeight(position.x, position.y, entity.onPlatform);
+        float num2 = currentRoom.FloorHeight(position.x, position.y);
         if (position.y < num2 + entity.floorOffset)
         {
             position.y = num2 + entity.floorOffset;

@@ -623,7 +623,7 @@ class LandingPartyInstantiator : MonoSingletonMultiScene<LandingPartyInstantiato
         {
             // Places the team at the horizontal middle of the room, less the wall thickness. The
             // small lift above the floor keeps them from sitting exactly on it.
-            position = new Vector3(startRoom.boundaries.x + (startRoom.boundaries.width - startRoom.thicknessOfWalls) / 2f, startRoom.FloorHeight(startRoom.boundaries.x + (startRoom.boundaries.width - startRoom.thicknessOfWalls) / 2f, startRoom.boundaries.y, false) + 0.001f, characterPrefab.transform.position.z);
+            position = new Vector3(startRoom.boundaries.x + (startRoom.boundaries.width - startRoom.thicknessOfWalls) / 2f, startRoom.FloorHeight(startRoom.boundaries.x + (startRoom.boundaries.width - startRoom.thicknessOfWalls) / 2f, startRoom.boundaries.y) + 0.001f, characterPrefab.transform.position.z);
         }
         // The override applies to one spawn only.
         overrideStartPosition = null;
@@ -824,7 +824,7 @@ class LandingPartyInstantiator : MonoSingletonMultiScene<LandingPartyInstantiato
         // floor at that x.
         Room startRoom = MonoSingleton<IMap>.instance.rooms[Random.Range(0, MonoSingleton<IMap>.instance.rooms.Count)]; // startingRoom
         float xValue = startRoom.boundaries.x + Random.Range(startRoom.thicknessOfWalls, startRoom.boundaries.width - 2f * startRoom.thicknessOfWalls);
-        float heightValue = startRoom.FloorHeight(xValue, startRoom.boundaries.y, false) + Random.Range(0.1f, startRoom.floorBoundaries.height - 0.13f);
+        float heightValue = startRoom.FloorHeight(xValue, startRoom.boundaries.y) + Random.Range(0.1f, startRoom.floorBoundaries.height - 0.13f);
         Vector3 position = new Vector3(xValue, heightValue, characterPrefab.transform.position.z);
         #endregion
 
@@ -845,7 +845,7 @@ class LandingPartyInstantiator : MonoSingletonMultiScene<LandingPartyInstantiato
         Weapon currentWeapon = newMember.AddWeapon(null);
         newMember.SetCurrentWeapon(currentWeapon);
 
-        newMember.defaultFloorOffset = heightValue - startRoom.FloorHeight(xValue, heightValue, false);
+        newMember.defaultFloorOffset = heightValue - startRoom.FloorHeight(xValue, heightValue);
         newMember.floorOffset = newMember.defaultFloorOffset;
 
         newMember.IntantiateShipAbilities();
