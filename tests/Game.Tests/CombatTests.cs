@@ -8,13 +8,7 @@ public class CombatTests {
   // The objects a combat scene holds for its fights, as in EntitiesTests, with the effect,
   // explosion and projectile holders, the UI parts every entity reaches, and one room of the map.
   static void Scene() {
-    EngineHost.Reset();
-    Steamworks.SteamStandIn.SignInOwner(7656119, "Tester");
-    var game = typeof(GameManager).Assembly;
-    new GameObject("steam").AddComponent(game.GetType("SteamManager"));
-    var m = new GameObject("managers");
-    m.SetActive(false);
-    m.AddComponent<NetworkManager>();
+    var m = EntitiesTests.Managers();
     prefab = EngineHost.NewPrefab("spiky");
     // The entity wakes before its collision part, which sorts the body and hit boxes for it.
     var enemy = prefab.AddComponent<Enemy>();

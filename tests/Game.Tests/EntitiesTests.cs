@@ -13,17 +13,9 @@ public class EntitiesTests {
     return h;
   }
 
-  // The objects a combat scene holds for its enemies. The game manager comes over from the menu,
-  // where it started; it is kept disabled so its meta-game Update stays out. The local tech tree
-  // comes from the meta game.
+  // The objects a combat scene holds for its enemies.
   static void Scene() {
-    EngineHost.Reset();
-    Steamworks.SteamStandIn.SignInOwner(7656119, "Tester");
-    var game = typeof(GameManager).Assembly;
-    new GameObject("steam").AddComponent(game.GetType("SteamManager"));
-    var m = new GameObject("managers");
-    m.SetActive(false);
-    m.AddComponent<NetworkManager>();
+    var m = Managers();
     prefab = EngineHost.NewPrefab("spiky");
     prefab.AddComponent<BoxCollider>();
     prefab.AddComponent<CollisionEntity>();
@@ -44,6 +36,19 @@ public class EntitiesTests {
     Game();
   }
 
+  // Steam signed in, and the managers object, kept inactive while its parts are added.
+  internal static GameObject Managers() {
+    EngineHost.Reset();
+    Steamworks.SteamStandIn.SignInOwner(7656119, "Tester");
+    new GameObject("steam").AddComponent(typeof(GameManager).Assembly.GetType("SteamManager"));
+    var m = new GameObject("managers");
+    m.SetActive(false);
+    m.AddComponent<NetworkManager>();
+    return m;
+  }
+
+  // The game manager comes over from the menu, where it started; it is kept disabled so its
+  // meta-game Update stays out. The local tech tree comes from the meta game.
   internal static void Game() {
     var g = new GameObject("game");
     g.SetActive(false);
