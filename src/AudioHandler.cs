@@ -63,12 +63,6 @@ public class AudioHandler : MonoSingletonMultiScene<AudioHandler>
 
     private List<AttachedSound> attachedSounds = new List<AttachedSound>();
 
-    /// <summary>
-    /// Where each kept event sounds from, as last given by SetEvent3DAttributes or by the object it
-    /// is attached to.
-    /// </summary>
-    private Dictionary<FMOD.Studio.EventInstance, Vector3> eventPositions = new Dictionary<FMOD.Studio.EventInstance, Vector3>();
-
     public MusicPiece musicCurrentlyPlaying
     {
         get { return currentMusic; }
@@ -160,7 +154,6 @@ public class AudioHandler : MonoSingletonMultiScene<AudioHandler>
         }
 
         UpdateAttachedSounds();
-        ForgetEndedEvents();
     }
 
     private float CurrentMusicLevel()
@@ -169,8 +162,8 @@ public class AudioHandler : MonoSingletonMultiScene<AudioHandler>
     }
 
     /// <summary>
-    /// Attached sounds follow their object; when it is gone or inactive they stop. Sounds whose
-    /// event has ended and been freed are dropped.
+    /// Attached sounds stop when their object is gone or inactive. Sounds whose event has ended
+    /// and been freed are dropped.
     /// </summary>
     private void UpdateAttachedSounds()
     {
@@ -179,7 +172,6 @@ public class AudioHandler : MonoSingletonMultiScene<AudioHandler>
             AttachedSound attached = attachedSounds[i];
             if (!IsValid(attached.instance))
             {
-                eventPositions.Remove(attached.instance);
                 attachedSounds.RemoveAt(i);
             }
             else if (attached.target == null || !attached.target.activeInHierarchy)
@@ -187,29 +179,6 @@ public class AudioHandler : MonoSingletonMultiScene<AudioHandler>
                 StopAndRelease(attached.instance, FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
                 attachedSounds.RemoveAt(i);
             }
-            else
-            {
-                eventPositions[attached.instance] = attached.target.transform.position;
-            }
-        }
-    }
-
-    private void ForgetEndedEvents()
-    {
-        List<FMOD.Studio.EventInstance> ended = null;
-        foreach (FMOD.Studio.EventInstance instance in eventPositions.Keys)
-        {
-            if (!IsValid(instance))
-            {
-                if (ended == null)
-                    ended = new List<FMOD.Studio.EventInstance>();
-                ended.Add(instance);
-            }
-        }
-        if (ended != null)
-        {
-            foreach (FMOD.Studio.EventInstance instance in ended)
-                eventPositions.Remove(instance);
         }
     }
 
@@ -226,7 +195,6 @@ public class AudioHandler : MonoSingletonMultiScene<AudioHandler>
     {
         instance.stop(mode);
         instance.release();
-        eventPositions.Remove(instance);
     }
 
     private static FMODAsset GetAsset(FMODAsset[] assets, int index)
@@ -269,13 +237,14 @@ public class AudioHandler : MonoSingletonMultiScene<AudioHandler>
         if (instance != null)
         {
             instance.release();
-            eventPositions.Remove(instance);
         }
     }
 
+    /// <summary>
+    /// The FMOD stand-in places no sound in space, so the position is not kept.
+    /// </summary>
     public void SetEvent3DAttributes(FMOD.Studio.EventInstance instance, Vector3 position)
     {
-        eventPositions[instance] = position;
     }
 
     public void PlaySoundFromGO(GameObject go, CombatSound sound)

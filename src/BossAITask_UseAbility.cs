@@ -24,7 +24,7 @@ public class BossAITask_UseAbility : EntityAITask
 
     public BossAITask_UseAbility(EntityAI ai) : base(ai)
     {
-        taskType = 700;
+        taskType = BossAITask.bossUseAbility;
         ignoreIdleTimers = true;
         boss = ai.entity as Boss;
         ability = boss != null ? boss.nextAbility : null;

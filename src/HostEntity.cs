@@ -122,7 +122,7 @@ public class HostEntity : NetEntity
 			p.Write(NetUtils.CompressFloatToByte(Utils.WrapAngleDegrees(entity.transform.rotation.eulerAngles.z), 0, 360));
 		}
 
-		if (GetState(SyncFlags.overrideDepth | SyncFlags.onPlatform))
+		if (GetState(SyncFlags.overrideDepth | SyncFlags.aggroed))
 			p.Write(NetUtils.CompressFloatToByte(position.z, -5, 0));
 
 		if (GetState(SyncFlags.walking))
@@ -179,7 +179,7 @@ public class HostEntity : NetEntity
 
 		p.Write(NetUtils.CompressFloorOffset(entity.floorOffset, entity.currentRoom));
 
-		if (GetState(SyncFlags.overrideDepth | SyncFlags.onPlatform))
+		if (GetState(SyncFlags.overrideDepth | SyncFlags.aggroed))
 			p.Write(NetUtils.CompressFloatToByte(syncTransform.position.z, -5, 0));
 
 		if (GetState(SyncFlags.hasTarget | SyncFlags.attackingPrimary | SyncFlags.attackingSecondary))

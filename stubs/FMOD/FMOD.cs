@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace FMOD
 {
     public enum RESULT { OK, ERR_DSP_DONTPROCESS, ERR_INVALID_HANDLE }
-    public enum CHANNELCONTROL_DSP_INDEX { HEAD = -1, FADER = -2, TAIL = -3 }
+    public enum CHANNELCONTROL_DSP_INDEX { FADER = -2 }
     public enum CHANNELMASK : uint { }
     public enum SPEAKERMODE { }
     public struct DSP_STATE { }
@@ -57,7 +57,7 @@ namespace FMOD
 
         public RESULT addDSP(CHANNELCONTROL_DSP_INDEX index, DSP dsp)
         {
-            dsps.Insert(index == CHANNELCONTROL_DSP_INDEX.TAIL ? dsps.Count : 0, dsp);
+            dsps.Add(dsp);
             return RESULT.OK;
         }
 
@@ -100,12 +100,9 @@ namespace FMOD.Studio
 
     public class EventInstance
     {
-        public readonly string path;
         bool playing, released;
         float volume = 1f;
         int timelinePosition;
-
-        public EventInstance(string path) { this.path = path; }
 
         // A released instance is freed once it stops playing; its handle is invalid from then on.
         bool freed { get { return released && !playing; } }

@@ -1,10 +1,9 @@
 // Stand-in for FMOD Studio's Unity integration (FMOD_StudioSystem, FMODAsset): events are made
-// by path and keep their state; no sound is played.
+// for an asset and keep their state; no sound is played.
 using UnityEngine;
 
 public class FMODAsset : ScriptableObject
 {
-    public string path;
 }
 
 public class FMOD_StudioSystem : MonoBehaviour
@@ -28,25 +27,15 @@ public class FMOD_StudioSystem : MonoBehaviour
 
     public FMOD.Studio.System System { get { return system; } }
 
-    public FMOD.Studio.EventInstance GetEvent(string path)
-    {
-        return new FMOD.Studio.EventInstance(path);
-    }
-
     public FMOD.Studio.EventInstance GetEvent(FMODAsset asset)
     {
-        return GetEvent(asset.path);
-    }
-
-    public void PlayOneShot(string path, Vector3 position)
-    {
-        FMOD.Studio.EventInstance oneShot = GetEvent(path);
-        oneShot.start();
-        oneShot.release();
+        return new FMOD.Studio.EventInstance();
     }
 
     public void PlayOneShot(FMODAsset asset, Vector3 position)
     {
-        PlayOneShot(asset.path, position);
+        FMOD.Studio.EventInstance oneShot = GetEvent(asset);
+        oneShot.start();
+        oneShot.release();
     }
 }

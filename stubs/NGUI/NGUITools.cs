@@ -119,17 +119,14 @@ public static class NGUIMath {
 }
 
 public static class NGUIText {
-	public enum Alignment { Automatic, Left, Center, Right, Justified }
+	public enum Alignment { Center, Right }
 
 	static Regex mSymbols = new Regex(@"\[(?:[0-9a-fA-F]{6}(?:[0-9a-fA-F]{2})?|-|/?[bisuc]|/?sub|/?sup|url=[^\]]*|/url)\]");
 
-	public static string EncodeColor(Color c) { return EncodeColor24(c); }
-
 	// The text in the colour c, as label markup.
-	public static string EncodeColor(string text, Color c) { return "[" + EncodeColor24(c) + "]" + text + "[-]"; }
-
-	public static string EncodeColor24(Color c) {
-		return (Mathf.RoundToInt(Mathf.Clamp01(c.r) * 255f) << 16 | Mathf.RoundToInt(Mathf.Clamp01(c.g) * 255f) << 8 | Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255f)).ToString("X6");
+	public static string EncodeColor(string text, Color c) {
+		int rgb = Mathf.RoundToInt(Mathf.Clamp01(c.r) * 255f) << 16 | Mathf.RoundToInt(Mathf.Clamp01(c.g) * 255f) << 8 | Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255f);
+		return "[" + rgb.ToString("X6") + "]" + text + "[-]";
 	}
 
 	public static string EncodeColor2(string text, Color c) { return EncodeColor(text, c); }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour {
-	public enum ControlScheme { Mouse, Touch, Controller }
+	public enum ControlScheme { Mouse, Controller }
 	public enum ClickNotification { None, Always, BasedOnDelta }
 
 	public class MouseOrTouch {

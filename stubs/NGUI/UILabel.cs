@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class UIBasicSprite : UIWidget {
-	public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
-	public enum Flip { Nothing, Horizontally, Vertically, Both }
+	public enum Type { Simple }
+	public enum Flip { Nothing, Vertically }
 
 	public Type type;
 	public Flip flip;
@@ -47,8 +47,8 @@ public class UIFont : MonoBehaviour {
 }
 
 public class UILabel : UIWidget {
-	public enum Effect { None, Shadow, Outline, Outline8 }
-	public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
+	public enum Effect { None, Shadow }
+	public enum Overflow { ShrinkContent, ResizeFreely, ResizeHeight }
 
 	public UIFont bitmapFont;
 	public Font trueTypeFont;

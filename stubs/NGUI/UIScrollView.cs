@@ -155,12 +155,9 @@ public class UIDragScrollView : MonoBehaviour {
 }
 
 public class UIGrid : UIWidgetContainer {
-	public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
-	public enum Arrangement { Horizontal, Vertical }
+	public enum Sorting { None, Custom }
 
-	public Arrangement arrangement;
 	public Sorting sorting;
-	public int maxPerLine;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public Comparison<Transform> onCustomSort;
@@ -178,10 +175,7 @@ public class UIGrid : UIWidgetContainer {
 			Transform t = transform.GetChild(i);
 			if (t.gameObject.activeSelf) list.Add(t);
 		}
-		if (sorting == Sorting.Alphabetic) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-		else if (sorting == Sorting.Horizontal) list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-		else if (sorting == Sorting.Vertical) list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
-		else if (sorting == Sorting.Custom && onCustomSort != null) list.Sort(onCustomSort);
+		if (sorting == Sorting.Custom && onCustomSort != null) list.Sort(onCustomSort);
 		return list;
 	}
 
@@ -190,33 +184,24 @@ public class UIGrid : UIWidgetContainer {
 		Reposition();
 	}
 
-	// Cells run left to right (or top to bottom), maxPerLine to a line (0: one line).
+	// Cells run left to right in one line.
 	public void Reposition() {
 		mReposition = false;
-		int x = 0, y = 0;
-		foreach (Transform t in GetChildList()) {
-			Vector3 pos = arrangement == Arrangement.Horizontal ? new Vector3(cellWidth * x, -cellHeight * y, 0f) : new Vector3(cellWidth * y, -cellHeight * x, 0f);
-			t.localPosition = new Vector3(pos.x, pos.y, t.localPosition.z);
-			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; y++; }
-		}
+		int x = 0;
+		foreach (Transform t in GetChildList()) t.localPosition = new Vector3(cellWidth * x++, 0f, t.localPosition.z);
 	}
 }
 
 public class UITable : UIWidgetContainer {
-	public int columns;
-
-	// Children in sibling order, each as large as its widgets, columns to a row (0: one row).
+	// Children in sibling order, each as large as its widgets, in one row.
 	public void Reposition() {
-		float x = 0f, y = 0f, rowHeight = 0f;
-		int col = 0;
+		float x = 0f;
 		for (int i = 0; i < transform.childCount; i++) {
 			Transform t = transform.GetChild(i);
 			if (!t.gameObject.activeSelf) continue;
 			Bounds b = NGUIMath.CalculateRelativeWidgetBounds(t);
-			t.localPosition = new Vector3(x - b.min.x, y - b.max.y, t.localPosition.z);
+			t.localPosition = new Vector3(x - b.min.x, -b.max.y, t.localPosition.z);
 			x += b.size.x;
-			rowHeight = Mathf.Max(rowHeight, b.size.y);
-			if (++col == columns) { col = 0; x = 0f; y -= rowHeight; rowHeight = 0f; }
 		}
 	}
 }

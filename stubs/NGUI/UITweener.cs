@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour {
-	public enum Style { Once, Loop, PingPong }
+	public enum Style { Once }
 
 	public Style style;
 	public AnimationCurve animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
@@ -16,10 +16,7 @@ public abstract class UITweener : MonoBehaviour {
 
 	void Update() {
 		mFactor += (duration > 0f ? Time.unscaledDeltaTime / duration : 1f) * mDirection;
-		if (style == Style.Loop) mFactor -= Mathf.Floor(mFactor);
-		else if (style == Style.PingPong && mFactor > 1f) { mFactor = 2f - mFactor; mDirection = -1f; }
-		else if (style == Style.PingPong && mFactor < 0f) { mFactor = -mFactor; mDirection = 1f; }
-		bool finished = style == Style.Once && (mFactor > 1f || mFactor < 0f);
+		bool finished = mFactor > 1f || mFactor < 0f;
 		mFactor = Mathf.Clamp01(mFactor);
 		Sample(mFactor, finished);
 		if (!finished) return;

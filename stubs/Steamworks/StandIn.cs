@@ -7,15 +7,13 @@ namespace Steamworks {
 		internal static bool owner;
 		internal static ulong user;
 		internal static string name = "";
-		static string folder;
 
 		/// <summary>Port on 127.0.0.1 where the lobby host process listens for its members.</summary>
 		public static int LobbyPort { get; set; } = 27100;
 
-		/// <summary>Folder of the RemoteStorage (cloud) files; by default SteamCloud/&lt;SteamID&gt; beside the running program.</summary>
-		public static string RemoteStorageFolder {
-			get { return folder ?? Path.Combine(AppContext.BaseDirectory, "SteamCloud", user.ToString()); }
-			set { folder = value; }
+		/// <summary>Folder of the RemoteStorage (cloud) files: SteamCloud/&lt;SteamID&gt; beside the running program.</summary>
+		internal static string RemoteStorageFolder {
+			get { return Path.Combine(AppContext.BaseDirectory, "SteamCloud", user.ToString()); }
 		}
 
 		/// <summary>
@@ -26,6 +24,11 @@ namespace Steamworks {
 			user = steamID;
 			name = personaName ?? "";
 			owner = true;
+		}
+
+		/// <summary>Back to a game not started through Steam, as before SignInOwner.</summary>
+		public static void SignOut() {
+			owner = false;
 		}
 	}
 }

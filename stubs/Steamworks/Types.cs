@@ -49,7 +49,7 @@ namespace Steamworks {
 	public enum EChatRoomEnterResponse {
 		k_EChatRoomEnterResponseSuccess = 1, k_EChatRoomEnterResponseDoesntExist, k_EChatRoomEnterResponseNotAllowed,
 		k_EChatRoomEnterResponseFull, k_EChatRoomEnterResponseError, k_EChatRoomEnterResponseBanned,
-		k_EChatRoomEnterResponseLimited, k_EChatRoomEnterResponseClanDisabled, k_EChatRoomEnterResponseCommunityBan,
+		k_EChatRoomEnterResponseCommunityBan,
 		k_EChatRoomEnterResponseMemberBlockedYou, k_EChatRoomEnterResponseYouBlockedMember
 	}
 

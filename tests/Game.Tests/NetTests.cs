@@ -215,7 +215,7 @@ public class NetTests {
   public void SteamManagerQuitsTheGameWhenNotStartedThroughSteam() {
     EngineHost.Reset();
     // Back to a start not through Steam, whatever an earlier test of this process signed in.
-    typeof(Steamworks.SteamStandIn).GetField("owner", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+    Steamworks.SteamStandIn.SignOut();
     new GameObject("steam").AddComponent(steamManager);
     EngineHost.RunFrame();
     Assert.True(EngineHost.QuitRequested);
