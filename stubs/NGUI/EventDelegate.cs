@@ -9,25 +9,10 @@ public class EventDelegate {
 
 	[System.Serializable]
 	public class Parameter {
-		public Object obj;
-		public string field;
-		object mValue;
+		public object value;
 
 		public Parameter() { }
-		public Parameter(object value) { mValue = value; }
-
-		public object value {
-			get {
-				if (obj != null && !string.IsNullOrEmpty(this.field)) {
-					FieldInfo f = obj.GetType().GetField(this.field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-					if (f != null) return f.GetValue(obj);
-					PropertyInfo p = obj.GetType().GetProperty(this.field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-					if (p != null) return p.GetValue(obj, null);
-				}
-				return mValue != null ? mValue : obj;
-			}
-			set { mValue = value; }
-		}
+		public Parameter(object value) { this.value = value; }
 	}
 
 	public Parameter[] parameters;
