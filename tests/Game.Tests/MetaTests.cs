@@ -221,7 +221,7 @@ public class MetaTests {
     Menu();
     Singleton<SettingsManager>.DestroyInstance();
     Singleton<InputManager>.DestroyInstance();
-    File.Delete(SettingsManager.userPath + "config.xml");
+    if (Directory.Exists(SettingsManager.userPath)) File.Delete(SettingsManager.userPath + "config.xml");
     var s = Singleton<SettingsManager>.CreateInstance();
     Assert.Equal(0.6f, s.musicLevel);
     s.SetSoundOptions(0.25f, 0.75f);
