@@ -222,11 +222,14 @@ public static class Scenes {
     chat.itemPopupPrefab = popup;
     Fill(chat);
 
-    // The galaxy map: a target on it (planet, ship, stronghold, or a market that bobs, with a
-    // sprite for each market level and quest status; a wormhole is a sliced sprite), the overlays
-    // that the targets find by name, the minimap, and the player's ship with its distress signal.
+    // The galaxy map: its path line (with the child it hides), a target on it (planet, ship,
+    // stronghold, or a market that bobs, with a sprite for each market level and quest status; a
+    // wormhole is a sliced sprite), the overlays that the targets find by name, the minimap, and the
+    // player's ship with its distress signal.
     var galaxy = Add<GalaxyMap>("Galaxy Map", ui.transform);
-    galaxy.lineRendererPrefab = Go("Line", Prefab<LineRenderer>("Line").transform, true).transform.parent.gameObject;
+    var line = Prefab<LineRenderer>("Line");
+    Go("End", line.transform, true);
+    galaxy.lineRendererPrefab = line.gameObject;
     GameObject Target<T>(string name) where T : UIWidget {
       var target = Prefab<GalaxyMapItemController>(name);
       target.gameObject.AddComponent<T>();
