@@ -151,7 +151,13 @@ public static class Scenes {
     new GameObject("CursorManager").AddComponent<CursorManager>();
     new GameObject("NameGenerator").AddComponent<NameGenerator>();
     new GameObject("PaperdollManager").AddComponent<PaperdollManager>();
-    Fill(new GameObject("TutorialManager").AddComponent<TutorialManager>());
+    // The tutorial's icons go under "UI Tutorial", found by name.
+    var tutorial = new GameObject("TutorialManager").AddComponent<TutorialManager>();
+    (tutorial.uiTutorial = new GameObject("UI Tutorial")).AddComponent<UIPanel>();
+    var icon = Prefab<TutorialIconController>("Tutorial Icon");
+    icon.tutorialWindowPrefab = Fill(Prefab<TutorialWindowController>("Tutorial Window"), true).gameObject;
+    tutorial.tutorialIconPrefab = Fill(icon, true).gameObject;
+    Fill(tutorial);
 
     // The prefabs: an item's popup, a crew member in a list (its paperdoll drawn by its own
     // renderer, not into a texture), an inventory grid's slot and an item button.
@@ -253,10 +259,10 @@ public static class Scenes {
     Fill(galaxy);
     galaxy.shipCenterer = galaxy.scrollView.gameObject.AddComponent<GalaxyMapUICenterOnChild>();
     Fill(Add<GalaxyMapMinimapHandler>("Minimap", galaxy.transform)).scanLabel.AddComponent<UILabel>();
-    var icon = Prefab<GalaxyMapPlayerShip>("Player Ship");
-    icon.gameObject.AddComponent<UI2DSprite>();
-    Go("Distress", icon.transform, true).AddComponent<ParticleSystem>();
-    ship.shipPrefab = Fill(icon, true).gameObject;
+    var mark = Prefab<GalaxyMapPlayerShip>("Player Ship");
+    mark.gameObject.AddComponent<UI2DSprite>();
+    Go("Distress", mark.transform, true).AddComponent<ParticleSystem>();
+    ship.shipPrefab = Fill(mark, true).gameObject;
     // The map's camera renders the map grid; a camera that follows the 3D view camera's panning
     // tells what of the map is in view.
     var render = galaxy.galaxyMapCamera.gameObject.AddComponent<GalaxyMapRenderCameraController>();
@@ -353,7 +359,7 @@ public static class Scenes {
     return handler;
   }
 
-  static readonly Type[] widgets = { typeof(UIRect), typeof(UIWidgetContainer), typeof(UIScrollView), typeof(UIInput), typeof(UITweener), typeof(UIPlayTween), typeof(UICenterOnChild), typeof(UIDragScrollView), typeof(ShowTooltip) };
+  static readonly Type[] widgets = { typeof(UIRect), typeof(UIWidgetContainer), typeof(UIScrollView), typeof(UIInput), typeof(UITweener), typeof(UIPlayTween), typeof(UICenterOnChild), typeof(UIDragScrollView), typeof(UIDragObject), typeof(ShowTooltip) };
   // The game's own widgets, filled in turn.
   static readonly Type[] parts = { typeof(Tooltip), typeof(UICharacterInfoPanel) };
 
