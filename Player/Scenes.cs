@@ -146,13 +146,24 @@ public static class Scenes {
     Fill(game.AddComponent<ProgressManager>());
     // One entry for each boss (BossType 0 to 9), none of them unique.
     game.AddComponent<BossData>().data = Enumerable.Range(0, 10).Select(i => new BossDataContainer { type = (BossType)i }).ToArray();
-    Fill(game.AddComponent<GameManager>());
-    new GameObject("LandingPartyInstantiator").AddComponent(Type.GetType("LandingPartyInstantiator, Assembly-CSharp"));
+    // The tutorial's target is a starting zone: the training facility.
+    game.AddComponent<GameManager>().mapPrefabs = new GameObject[(int)MapType.numTypes];
+    game.GetComponent<GameManager>().mapPrefabs[(int)MapType.startingZone] = TrainingFacility();
+    Fill(game.GetComponent<GameManager>());
+    var party = new GameObject("LandingPartyInstantiator").AddComponent(Type.GetType("LandingPartyInstantiator, Assembly-CSharp"));
+    // A crew member: its paperdoll drawn by its own renderer, and its cold breath's particles.
+    var character = Body<Character>("Character");
+    character.paperDoll = Go("Paperdoll", Go("Body", character.transform, true).transform, true).AddComponent<CrewMemberPaperdoll>();
+    character.paperDoll.theRealActualRenderer = Art(character.paperDoll.gameObject.AddComponent<MeshRenderer>());
+    character.paperDoll.outlineRenderer = Art(Go("Outline", character.paperDoll.transform, true).AddComponent<MeshRenderer>());
+    Go("Particles", character.coldBreath.transform, true).AddComponent<ParticleSystem>();
+    party.GetType().GetField("characterPrefab").SetValue(party, character.gameObject);
     new GameObject("CursorManager").AddComponent<CursorManager>();
     new GameObject("NameGenerator").AddComponent<NameGenerator>();
     new GameObject("PaperdollManager").AddComponent<PaperdollManager>();
-    // The tutorial's icons go under "UI Tutorial", found by name.
-    var tutorial = new GameObject("TutorialManager").AddComponent<TutorialManager>();
+    // The tutorial goes on into the mission with the game manager; its icons go under "UI
+    // Tutorial", found by name.
+    var tutorial = game.AddComponent<TutorialManager>();
     (tutorial.uiTutorial = new GameObject("UI Tutorial")).AddComponent<UIPanel>();
     var icon = Prefab<TutorialIconController>("Tutorial Icon");
     icon.tutorialWindowPrefab = Fill(Prefab<TutorialWindowController>("Tutorial Window"), true).gameObject;
@@ -275,10 +286,152 @@ public static class Scenes {
     view.renderCameraCam = galaxy.galaxyMapCamera;
   }
 
-  // Scenes 2 to 4 are filled by the jobs that play in them; until then they load empty.
-  public static void Mission() { }
+  // Scene 2, testscene: a mission, started by InitGame from the game manager's map prefab.
+  public static void Mission() {
+    var init = new GameObject("InitGame").AddComponent<InitGame>();
+    init.inspectorMapContainer = new GameObject("Map Container");
+    init.paperdollCamera = Add<Camera>("Paperdoll Camera");
+    var camera = Add<Camera>("Main Camera");
+    camera.tag = "MainCamera";
+    // The arrow at the screen's edge that points at a fighter out of view, under "UI Root".
+    var arrow = Prefab<UIAggroArrow>("Aggro Arrow");
+    camera.gameObject.AddComponent<LandingPartyCamera>().aggroArrowPrefab = Fill(arrow, true).gameObject;
+    camera.gameObject.AddComponent<PixelPerfectCam>();
+    var managers = new GameObject("Managers");
+    var ui = new GameObject("UI Root");
+    ui.AddComponent<UIRoot>();
+    ui.AddComponent<UIPanel>();
+    ui.AddComponent<InputHandler>();
+    var combat = Add<CombatUI>("Combat UI", ui.transform);
+    var skills = combat.skillBar = Add<SkillBar>("Skill Bar", ui.transform);
+    // The character's stats panel shows only once a character is picked.
+    skills.characterStats = Hidden(Go("characterStats", skills.transform)).AddComponent<SkillBarCharacterStats>();
+    Fill(skills.characterStats);
+    Fill(skills);
+    Fill(combat);
+    Fill(ui.AddComponent<LandingPartyControlUI>()).mainCamera = camera;
+    // The landing party's buttons in a grid of slots, one grid for each of four players.
+    var grid = Add<LandingPartyGrid>("Landing Party Grid", ui.transform);
+    grid.uiRoot = ui;
+    grid.containingWidgets = Enumerable.Range(0, 4).Select(i => Add<UIWidget>("Party", grid.transform)).ToArray();
+    grid.nameLabels = grid.containingWidgets.Select(w => Add<UILabel>("Name", w.transform)).ToArray();
+    grid.formationIcons = grid.containingWidgets.Select(w => Add<UISprite>("Formation", w.transform)).ToArray();
+    grid.gridButtonPrefab = Fill(Prefab<UILandingPartyGridButton>("Party Button"), true).gameObject;
+    grid.gridBackgroundPrefab = Fill(Prefab<UILandingPartyGridSlot>("Party Slot"), true).gameObject;
+    grid.gridBackgroundPrefab.AddComponent<UISprite>();
+    Fill(grid);
+    // The dialogue's answers, labels in a grid.
+    var talk = Add<ConversationManager>("Conversation", ui.transform);
+    talk.uiRoot = ui.GetComponent<UIRoot>();
+    talk.conversationLabelParent = Go("Answers", talk.transform);
+    talk.conversationLabelParent.AddComponent<UIGrid>();
+    talk.conversationLabelPrefab = Fill(Prefab<UIConversationLabel>("Answer"), true).gameObject;
+    Fill(talk);
+    var messages = Add<MessageDisplay>("Messages", ui.transform);
+    messages.uiRoot = ui;
+    Fill(messages, false, "bubblePrefab", "objectivePrefab", "dropletLabelPrefab");
+    var location = Add<CombatLocationLabel>("Location", ui.transform);
+    location.locationTweener = Add<UILabel>("Location Label", location.transform).gameObject.AddComponent<UIPlayTween>();
+    Fill(location);
+    // The minimap draws each room as a quad.
+    var minimap = Add<CombatMiniMap>("Minimap", ui.transform);
+    minimap.roomPrefab = minimap.roomCompletedPrefab = minimap.outsideRoomPrefab = minimap.outsideRoomCompletedPrefab = Art(Prefab<MeshRenderer>("Minimap Room")).gameObject;
+    minimap.markerPrefabs = Enumerable.Repeat(Tile("Marker", 0.1f, 0.1f), 11).ToArray();
+    Fill(minimap);
+    Fill(Add<MinimapPanelManager>("Minimap Panel", ui.transform));
+    Fill(Add<ItemTagHandler>("Item Tags", ui.transform));
+    var bars = managers.AddComponent<BarManager>();
+    bars.uiRoot = ui;
+    // An entity's health bar on its panel, and the panic bar with its balls.
+    var bar = Prefab<BarHandler>("Bars");
+    bar.gameObject.AddComponent<UIPanel>();
+    bar.friendlyHPBar = Go("Friendly HP", bar.transform, true);
+    bar.friendlyHPBar.AddComponent<UISprite>();
+    bar.MouseHoverIndicator = Go("Hover", bar.transform, true);
+    bar.MouseHoverIndicator.AddComponent<UISprite>();
+    bars.barHandlerPrefab = Fill(bar, true).gameObject;
+    var panic = Prefab<PanicBar>("Panic Bar");
+    (panic.backgroundGO = Go("Background", panic.transform, true)).AddComponent<UIEventForwarder>();
+    panic.ballPrefab = Prefab<UISprite>("Ball").gameObject;
+    panic.buttonPrefab = Prefab<PanicButton>("Panic Button").gameObject;
+    panic.buttonPrefab.AddComponent<UIEventForwarder>();
+    bars.panicBarPrefab = Fill(panic, true).gameObject;
+    Fill(bars);
+    var inventory = Add<InGameInventoryHandler>("Inventory", ui.transform);
+    inventory.itemInfoPrefab = Fill(Prefab<UIItemInfoWindow>("Item Popup"), true).gameObject;
+    Fill(inventory);
+    // The enemy the tutorial spawns, picked by its model's name.
+    var spiky = Body<Enemy>("forest_spiky");
+    var info = spiky.gameObject.AddComponent<ModelInfo>();
+    info.modelName = "forest_spiky";
+    info.modelGroups = new[] { "forest_native" };
+    managers.AddComponent<EntityModelManager>().modelPrefabs = new[] { spiky.gameObject };
+    // A weapon's loot on the floor: a blank sprite that sparkles.
+    var loot = Tile("Loot", 0.1f, 0.1f).AddComponent<LootItem>();
+    loot.gameObject.AddComponent<Rigidbody>();
+    loot.collisionEntity = loot.gameObject.AddComponent<CollisionEntity>();
+    loot.nirppu = Go("Sparkle", loot.transform, true).AddComponent<ParticleSystem>();
+    Fill(managers.AddComponent<WeaponModelManager>()).weaponLootPrefab = loot.gameObject;
+    managers.AddComponent<EntityAIProfileManager>();
+    managers.AddComponent<EnemyModifierHandler>();
+    managers.AddComponent<LandingPartyHandler>();
+    Fill(managers.AddComponent<CombatIntensityAnalyzator>());
+    Fill(managers.AddComponent<EffectContainer>());
+    Fill(managers.AddComponent<ProjectileContainer>());
+    managers.AddComponent<DebugDisplay>();
+    managers.AddComponent<ColliderHandler>();
+    managers.AddComponent<ExplosionHandler>();
+    // The pools of the aggro flash, the damage numbers and the picked-up money's label.
+    var pools = managers.AddComponent<PoolManager>();
+    var droplet = Fill(Prefab<DropletLabelController>("Droplet"), true).gameObject;
+    foreach (var (type, prefab) in new[] { (PoolManager.PooledObjectTypes.aggroEffect, EngineHost.NewPrefab("Aggro")), (PoolManager.PooledObjectTypes.dropletLabel, droplet),
+        (PoolManager.PooledObjectTypes.dropletCritLabel, droplet), (PoolManager.PooledObjectTypes.moneyLabel, Fill(Prefab<MoneyPickupLabel>("Money"), true).gameObject) })
+      pools.pooledObjectData.Add(new PooledObjectData { objectType = type, prefab = prefab, startPoolSize = 1, canGrow = true });
+    managers.AddComponent<TeleportFailureHandler>();
+  }
+
+  // Scenes 3 and 4 are filled by the jobs that play in them; until then they load empty.
   public static void EndCredits() { }
   public static void Empty() { }
+
+  // A fighter's prefab: a blank sprite, tinted, with its body box, its hit box (a trigger), the
+  // collision part that sorts them and its AI.
+  static T Body<T>(string name) where T : GameEntity {
+    var body = Prefab<T>(name);
+    body.gameObject.AddComponent<BoxCollider>();
+    body.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+    body.gameObject.AddComponent<Rigidbody>();
+    body.gameObject.AddComponent<TintableEntity>().renderers = new Renderer[] { Art(body.gameObject.AddComponent<SpriteRenderer>()) };
+    body.gameObject.AddComponent<CollisionEntity>();
+    body.gameObject.AddComponent<EntityAI>();
+    // The outline drawn around it when it is picked; arms only where the model has them.
+    body.outlineObject = Art(Prefab<SpriteRenderer>("Outline")).gameObject;
+    body.outlineObject.transform.SetParent(body.transform, false);
+    return Fill(body, true, "leftArm", "rightArm");
+  }
+
+  // The training facility's map (its room and tiles) and the map prefab manager that measures
+  // the tiles.
+  static GameObject TrainingFacility() {
+    var prefabs = new GameObject("MapPrefabManager").AddComponent<MapPrefabManager>();
+    prefabs.roomElementPrefabs = Enumerable.Range(0, 53).Select(i => Tile("Element", 0.24f, 0.5f)).ToArray();
+    prefabs.CompanyTrainingFacilityPrefabs = Enumerable.Range(0, 9).Select(i => Tile("CTF", 0.2f, 0.2f)).ToArray();
+    for (int i = 3; i < 6; i++) prefabs.CompanyTrainingFacilityPrefabs[i].AddComponent<PropSizeContainer>().propSize = new Vector2(4.6f, 2.26f);
+    Fill(prefabs.CompanyTrainingFacilityPrefabs[7].AddComponent<DoorOpenAutomatic>(), true);
+    Fill(prefabs);
+    var map = Prefab<CTFMap>("Training Facility");
+    map.gameObject.AddComponent<MapNodeLoader>();
+    map.roomPrefabs = new[] { Prefab<CTFRoom>("Room").gameObject };
+    map.roomElementPrefabs = prefabs.roomElementPrefabs;
+    return Fill(map, true).gameObject;
+  }
+
+  // A tile whose blank sprite is w x h world units.
+  static GameObject Tile(string name, float w, float h) {
+    var tile = Art(Prefab<SpriteRenderer>(name));
+    tile.sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, w * 100, h * 100), new Vector2(0.5f, 0.5f));
+    return tile.gameObject;
+  }
 
   // The prefabs and art that the code loads with Resources.Load and LoadAll: each paperdoll folder
   // holds one blank sprite sheet with one sprite.
@@ -288,6 +441,7 @@ public static class Scenes {
       EngineHost.RegisterPrefab("Paperdolls/Crew/" + part + "/Sheet", sheet);
       EngineHost.RegisterPrefab("Paperdolls/Crew/" + part + "/Sheet_0", Sprite.Create(sheet, new Rect(0, 0, 1, 1), Vector2.zero));
     }
+    EngineHost.RegisterPrefab("Haxx", Prefab<Haxx>("Haxx").gameObject);
     var arrows = Prefab<PointyArrowSystem>("PointyArrowSystem");
     arrows.PointyArrows = new List<GameObject>();
     EngineHost.RegisterPrefab("PointyArrowSystem", arrows.gameObject);
@@ -359,9 +513,10 @@ public static class Scenes {
     return handler;
   }
 
-  static readonly Type[] widgets = { typeof(UIRect), typeof(UIWidgetContainer), typeof(UIScrollView), typeof(UIInput), typeof(UITweener), typeof(UIPlayTween), typeof(UICenterOnChild), typeof(UIDragScrollView), typeof(UIDragObject), typeof(ShowTooltip) };
+  static readonly Type[] widgets = { typeof(UIRect), typeof(UIWidgetContainer), typeof(UIScrollView), typeof(UIInput), typeof(UIGrid), typeof(UITweener), typeof(UIPlayTween), typeof(UICenterOnChild), typeof(UIDragScrollView), typeof(UIDragObject), typeof(ShowTooltip) };
   // The game's own widgets, filled in turn.
-  static readonly Type[] parts = { typeof(Tooltip), typeof(UICharacterInfoPanel) };
+  static readonly Type[] parts = { typeof(Tooltip), typeof(UICharacterInfoPanel), typeof(SkillBarCharacterStats), typeof(SkillBarEnemyStats),
+    typeof(StatusEffectIconPopup), typeof(SimpleTooltip), typeof(FormationPanel), typeof(SkillBarAbilityButton), typeof(SkillBarConsumableButton), typeof(SkillBarButton), typeof(UIInventoryItem) };
 
   // The rest of a component's inspector as the editor leaves it: an array or list field not set is
   // empty, and a GameObject, engine component or widget field not set points at a child named
@@ -371,7 +526,8 @@ public static class Scenes {
     foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) {
       Type type = field.FieldType;
       if (field.GetValue(component) != null || unset.Contains(field.Name)) continue;
-      if (type.IsSZArray) field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
+      if (type == typeof(Material)) field.SetValue(component, new Material(Shader.Find("Sprites/Default")));
+      else if (type.IsSZArray) field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
       else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(component, Activator.CreateInstance(type));
       else if (type == typeof(GameObject)) field.SetValue(component, Go(field.Name, component.transform, prefab));
       else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && (type.Assembly == typeof(GameObject).Assembly || widgets.Concat(parts).Any(w => w.IsAssignableFrom(type)))) {
@@ -380,6 +536,7 @@ public static class Scenes {
         field.SetValue(component, part);
         if (type == typeof(UIScrollView)) child.AddComponent<UIPanel>();
         if (part is Renderer renderer) Art(renderer);
+        if (part is UITexture texture) texture.material = new Material(Shader.Find("Sprites/Default"));
         if (typeof(UIButton).IsAssignableFrom(type) || type == typeof(UIPopupList)) Go("Label", child.transform, prefab).AddComponent<UILabel>();
         if (parts.Any(w => w.IsAssignableFrom(type))) Fill(part, prefab);
       }

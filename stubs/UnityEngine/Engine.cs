@@ -14,6 +14,7 @@ namespace UnityEngine {
   public sealed class WaitForEndOfFrame : YieldInstruction { }
   public sealed class WaitForFixedUpdate : YieldInstruction { }
   public class AsyncOperation : YieldInstruction {
+    internal int frame = Time.frameCount;
     public bool isDone { get; internal set; }
     public float progress => isDone ? 1 : 0;
   }
@@ -245,7 +246,8 @@ namespace UnityEngine {
     internal static void Frame() {
       if (Quit()) return;
       Input.NewFrame();
-      if (pendingLevel is int i) {
+      // A level loaded in the background comes in a frame later: the old one plays on meanwhile.
+      if (pendingLevel is int i && (pendingOp == null || pendingOp.frame < Time.frameCount)) {
         pendingLevel = null;
         LoadNow(i);
         if (pendingOp != null) pendingOp.isDone = true;

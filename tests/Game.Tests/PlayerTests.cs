@@ -9,10 +9,11 @@ public class PlayerTests {
   internal static void StartBehindSteam(Application.LogCallback log = null) {
     SteamStandIn.SignInOwner(76561190000000001, "Tester");
     EngineHost.Reset();
-    Application.RegisterLogCallback(log);
     SettingsManager.DestroyInstance();
     Program.RegisterScenes();
     EngineHost.LoadScene(0);
+    EngineHost.RunFrame();
+    Application.RegisterLogCallback(log);
     EngineHost.RunFrames(70);
     Program.Execute("key Escape");
     Program.Execute("key Escape");
