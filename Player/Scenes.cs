@@ -325,11 +325,20 @@ public static class Scenes {
     talk.uiRoot = ui.GetComponent<UIRoot>();
     talk.conversationLabelParent = Go("Answers", talk.transform);
     talk.conversationLabelParent.AddComponent<UIGrid>();
-    talk.conversationLabelPrefab = Fill(Prefab<UIConversationLabel>("Answer"), true).gameObject;
+    var answer = Prefab<UIConversationLabel>("Answer");
+    Click(answer.button = answer.gameObject.AddComponent<UIButton>(), answer, "OnClickOption");
+    talk.conversationLabelPrefab = Fill(answer, true).gameObject;
     Fill(talk);
+    // The box of a line to confirm, with the speaker's face in view of the avatar camera.
+    Fill(Add<DialogBox>("Dialog Box", ui.transform));
+    Fill(Add<AvatarCameraManager>("Avatar Camera", ui.transform));
     var messages = Add<MessageDisplay>("Messages", ui.transform);
     messages.uiRoot = ui;
-    Fill(messages, false, "bubblePrefab", "objectivePrefab", "dropletLabelPrefab");
+    // A line's speech bubble, which removes itself once read.
+    var bubble = Prefab<SpeechBubble>("Speech Bubble");
+    bubble.timedDestroy = bubble.gameObject.AddComponent<TimedDestroy>();
+    messages.bubblePrefab = Fill(bubble, true).gameObject;
+    Fill(messages, false, "objectivePrefab", "dropletLabelPrefab");
     var location = Add<CombatLocationLabel>("Location", ui.transform);
     location.locationTweener = Add<UILabel>("Location Label", location.transform).gameObject.AddComponent<UIPlayTween>();
     Fill(location);
@@ -388,6 +397,15 @@ public static class Scenes {
         (PoolManager.PooledObjectTypes.dropletCritLabel, droplet), (PoolManager.PooledObjectTypes.moneyLabel, Fill(Prefab<MoneyPickupLabel>("Money"), true).gameObject) })
       pools.pooledObjectData.Add(new PooledObjectData { objectType = type, prefab = prefab, startPoolSize = 1, canGrow = true });
     managers.AddComponent<TeleportFailureHandler>();
+    managers.AddComponent<DialogueManager>();
+    // The decals that blood and blasts leave on the floor: blank sprites that grow in.
+    var decals = managers.AddComponent<DecalPooler>();
+    foreach (DecalSprite tag in Enum.GetValues(typeof(DecalSprite))) {
+      var decal = Prefab<FloorDecal>("Decal");
+      decal.spriteRenderer = Art(decal.gameObject.AddComponent<SpriteRenderer>());
+      decal.gameObject.AddComponent<TweenScale>();
+      decals.Prefabs.Add(new PoolerPrefabData { Prefab = decal.gameObject, Tag = tag, amount = 10 });
+    }
   }
 
   // Scenes 3 and 4 are filled by the jobs that play in them; until then they load empty.
@@ -407,6 +425,10 @@ public static class Scenes {
     // The outline drawn around it when it is picked; arms only where the model has them.
     body.outlineObject = Art(Prefab<SpriteRenderer>("Outline")).gameObject;
     body.outlineObject.transform.SetParent(body.transform, false);
+    // Its blood: a spray that takes the hit's push, with its floor, left wall and right wall blood.
+    body.bloodPrefab = Prefab<ParticleSystem>("Blood").gameObject;
+    body.bloodPrefab.AddComponent<ParticleAddVelocity>();
+    foreach (string part in new[] { "Floor", "Left Wall", "Right Wall" }) Go(part, body.bloodPrefab.transform, true);
     return Fill(body, true, "leftArm", "rightArm");
   }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -5,84 +6,18 @@ public class CombatTests {
   static GameObject prefab;
   static Room room;
 
-  // The objects a combat scene holds for its fights, as in EntitiesTests, with the effect,
-  // explosion and projectile holders, the UI parts every entity reaches, and one room of the map.
+  // The tutorial mission of a new game (NewGameTests), its opening conversation answered (nobody
+  // is hurt while one goes on): its enemy model, and a room of the training facility with nobody
+  // in it, where the fights take place.
   static void Scene() {
-    var m = EntitiesTests.Managers();
-    prefab = EngineHost.NewPrefab("spiky");
-    // The entity wakes before its collision part, which sorts the body and hit boxes for it.
-    var enemy = prefab.AddComponent<Enemy>();
-    enemy.damageSourceMultipliers = new DamageSourceMultiplierContainer[0];
-    // No damage numbers or health bar over it: the scene holds no labels and bars for them.
-    enemy.hideDropletMessages = enemy.hideHealthBar = true;
-    prefab.AddComponent<BoxCollider>();
-    prefab.AddComponent<BoxCollider>().isTrigger = true;
-    prefab.AddComponent<Rigidbody>();
-    var body = prefab.AddComponent<SpriteRenderer>();
-    body.sharedMaterial = new Material((Shader)null);
-    prefab.AddComponent<TintableEntity>().renderers = new Renderer[] { body };
-    prefab.AddComponent<CollisionEntity>();
-    prefab.AddComponent<EntityAI>();
-    var info = prefab.AddComponent<ModelInfo>();
-    info.modelName = "forest_spiky";
-    info.modelGroups = new[] { "forest_native" };
-    m.AddComponent<EntityModelManager>().modelPrefabs = new[] { prefab };
-    m.AddComponent<WeaponModelManager>().modelPrefabs = new GameObject[0];
-    m.AddComponent<ModifierHandler>();
-    // Blank art for every effect that the container holds.
-    var effects = m.AddComponent<EffectContainer>();
-    var blank = EngineHost.NewPrefab("effect");
-    foreach (var f in typeof(EffectContainer).GetFields())
-      if (f.FieldType == typeof(GameObject)) f.SetValue(effects, blank);
-    m.AddComponent<AudioHandler>();
-    m.AddComponent<DebugDisplay>();
-    m.AddComponent<ColliderHandler>();
-    m.AddComponent<ExplosionHandler>();
-    m.AddComponent<PoolManager>();
-    m.AddComponent<EnemyModifierHandler>();
-    var grenade = EngineHost.NewPrefab("grenade");
-    grenade.AddComponent<Rigidbody>();
-    grenade.AddComponent<Projectile>().explosion = ExplosionType.none;
-    m.AddComponent<ProjectileContainer>().projectilePrefabs = new GameObject[(int)ProjectileModel.numProjectileModels];
-    m.GetComponent<ProjectileContainer>().projectilePrefabs[(int)ProjectileModel.grenade] = grenade;
-    m.AddComponent<GameDataManager>().handlers = new MonoBehaviour[] { EntitiesTests.Data<MapQuestManager>(m, "questitems"),
-      EntitiesTests.Data<LootHandler>(m, "lootlist"), EntitiesTests.Data<EnemyStatHandler>(m, "enemylist") };
-    m.AddComponent<EntityAIProfileManager>();
-    m.AddComponent<BarManager>();
-    m.SetActive(true);
-    EngineHost.RunFrame();
-    EntitiesTests.Game();
-    new GameObject("init").AddComponent<InitGame>().enabled = false;
-    // The combat UI parts that every entity reaches: the skill bar's target and the aggro arrows.
-    var ui = new GameObject("UI Root");
-    ui.SetActive(false);
-    var bar = ui.AddComponent<SkillBar>();
-    bar.errorLabel = ui.AddComponent<UILabel>();
-    bar.enemyStats = ui.AddComponent<SkillBarEnemyStats>();
-    var arrow = EngineHost.NewPrefab("arrow");
-    arrow.AddComponent<UIAggroArrow>().arrowSprite = arrow.AddComponent<UISprite>();
-    ui.AddComponent<LandingPartyCamera>().aggroArrowPrefab = arrow;
-    bar.enabled = bar.enemyStats.enabled = ui.GetComponent<LandingPartyCamera>().enabled = false;
-    ui.SetActive(true);
-    // One room of the map, 10 wide and 3 high, its tiles 1 by 0.5.
-    var map = new GameObject("map").AddComponent<GameMap>();
-    map.enabled = false;
-    Singleton<PathFinding>.CreateInstance(); // as the map's start does
-    map.roomElementPrefabs = new GameObject[12];
-    for (int i = 0; i < 12; i++) {
-      map.roomElementPrefabs[i] = EngineHost.NewPrefab("tile");
-      map.roomElementPrefabs[i].AddComponent<SpriteRenderer>().sprite = Sprite.Create(null, new Rect(0, 0, 100, 50), Vector2.zero);
-    }
-    room = new GameObject("room").AddComponent<TestRoom>();
-    room.SetParentMap(map);
-    room.SetDimensions(-5, 0, 10, 3);
-    room.Generate();
-    room.GenerateNavGrid();
-    map.rooms.Add(room);
+    room = NewGameTests.Tutorial().rooms.First(r => r.entities.Count == 0);
+    foreach (string line in new[] { "key I", "click Answer(Clone)", "frames 60", "key I" })
+      Program.Execute(line);
+    prefab = EntityModelManager.instance.GetModel("forest_spiky");
   }
 
   static Enemy Spawn(float x, int level = 1) {
-    var e = (Enemy)Enemy.Spawn(prefab, EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), room, new Vector3(x, 0.2f, 0), 0.1f, overrideLevel: level);
+    var e = (Enemy)Enemy.Spawn(prefab, EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), room, new Vector3(room.boundaries.center.x + x, room.boundaries.y + 0.2f, 0), 0.1f, overrideLevel: level);
     e.disabled = false; // as the map does once its start-up is over
     return e;
   }
@@ -136,15 +71,20 @@ public class CombatTests {
   [Fact]
   public void AGrenadeThrownAtAHostileEnemyBlowsUpOnItAndHurtsIt() {
     Scene();
+    var grenade = EngineHost.NewPrefab("grenade");
+    grenade.AddComponent<Rigidbody>();
+    grenade.AddComponent<Projectile>().explosion = ExplosionType.none;
+    ProjectileContainer.instance.projectilePrefabs = new GameObject[(int)ProjectileModel.numProjectileModels];
+    ProjectileContainer.instance.projectilePrefabs[(int)ProjectileModel.grenade] = grenade;
     var thrower = Spawn(-2);
     var target = Spawn(2);
     target.SetOverrideFaction(Faction.cyborg);
     EngineHost.RunFrame();
     float throwerHealth = thrower.actualStatics.health, targetHealth = target.actualStatics.health;
-    var grenade = Projectile.Spawn(thrower, ProjectileModel.grenade, thrower.transform.position);
-    grenade.FireProjectile(thrower, target, null, 10f);
+    var thrown = Projectile.Spawn(thrower, ProjectileModel.grenade, thrower.transform.position);
+    thrown.FireProjectile(thrower, target, null, 10f);
     EngineHost.RunFrames(600);
-    Assert.False(grenade.gameObject.activeSelf);
+    Assert.False(thrown.gameObject.activeSelf);
     Assert.True(target.actualStatics.health < targetHealth);
     Assert.Equal(throwerHealth, thrower.actualStatics.health);
   }

@@ -6,59 +6,10 @@ using Xunit;
 public class EntitiesTests {
   static GameObject prefab;
 
-  internal static T Data<T>(GameObject m, string file) where T : DataHandler<T> {
-    var h = m.AddComponent<T>();
-    h.dataFiles = new[] { file };
-    h.ignoreFromChecksum = new string[0];
-    return h;
-  }
-
-  // The objects a combat scene holds for its enemies.
+  // The enemy model of the tutorial mission of a new game (NewGameTests).
   static void Scene() {
-    var m = Managers();
-    prefab = EngineHost.NewPrefab("spiky");
-    prefab.AddComponent<BoxCollider>();
-    prefab.AddComponent<CollisionEntity>();
-    prefab.AddComponent<EntityAI>();
-    var info = prefab.AddComponent<ModelInfo>();
-    info.modelName = "forest_spiky";
-    info.modelGroups = new[] { "forest_native" };
-    prefab.AddComponent<Enemy>();
-    m.AddComponent<EntityModelManager>().modelPrefabs = new[] { prefab };
-    m.AddComponent<WeaponModelManager>().modelPrefabs = new GameObject[0];
-    m.AddComponent<ModifierHandler>();
-    m.AddComponent<GameDataManager>().handlers = new MonoBehaviour[] { Data<MapQuestManager>(m, "questitems"),
-      Data<LootHandler>(m, "lootlist"), Data<EnemyStatHandler>(m, "enemylist") };
-    m.AddComponent<EntityAIProfileManager>();
-    m.AddComponent<BarManager>();
-    m.SetActive(true);
-    EngineHost.RunFrame();
-    Game();
-  }
-
-  // Steam signed in, and the managers object, kept inactive while its parts are added.
-  internal static GameObject Managers() {
-    EngineHost.Reset();
-    Steamworks.SteamStandIn.SignInOwner(7656119, "Tester");
-    new GameObject("steam").AddComponent(typeof(GameManager).Assembly.GetType("SteamManager"));
-    var m = new GameObject("managers");
-    m.SetActive(false);
-    m.AddComponent<NetworkManager>();
-    return m;
-  }
-
-  // The game manager comes over from the menu, where it started; it is kept disabled so its
-  // meta-game Update stays out. The local tech tree comes from the meta game.
-  internal static void Game() {
-    var g = new GameObject("game");
-    g.SetActive(false);
-    g.AddComponent<Ship>();
-    g.AddComponent<GameManager>().enabled = false;
-    g.AddComponent(typeof(GameManager).Assembly.GetType("LandingPartyInstantiator"));
-    g.AddComponent<LandingPartyHandler>();
-    g.AddComponent<CombatIntensityAnalyzator>();
-    g.SetActive(true);
-    TechTree.Create(1);
+    NewGameTests.Tutorial();
+    prefab = EntityModelManager.instance.GetModel("forest_spiky");
   }
 
   // As Enemy.Spawn sets up a new enemy.

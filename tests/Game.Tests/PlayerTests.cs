@@ -5,10 +5,13 @@ using Xunit;
 
 public class PlayerTests {
   // The Player behind the Steam check: scene 0 loaded, its settings, data and splash run, the splash
-  // skipped; log hears what the game logs from the start.
+  // skipped; log hears what the game logs once its logger has taken the log. The engine's random
+  // numbers start from one seed, so that each run deals the same (a tutorial mission then lands
+  // the crew in the training facility's first room, where the tutorial begins).
   internal static void StartBehindSteam(Application.LogCallback log = null) {
     SteamStandIn.SignInOwner(76561190000000001, "Tester");
     EngineHost.Reset();
+    Random.seed = 4;
     SettingsManager.DestroyInstance();
     Program.RegisterScenes();
     EngineHost.LoadScene(0);
