@@ -6,8 +6,7 @@ using Xunit;
 public class PlayerTests {
   // The Player behind the Steam check: scene 0 loaded, its settings, data and splash run, the splash
   // skipped; log hears what the game logs once its logger has taken the log. The engine's random
-  // numbers start from one seed, so that each run deals the same (a tutorial mission then lands
-  // the crew in the training facility's first room, where the tutorial begins).
+  // numbers start from one seed, so that each run deals the same maps and rolls.
   internal static void StartBehindSteam(Application.LogCallback log = null) {
     SteamStandIn.SignInOwner(76561190000000001, "Tester");
     EngineHost.Reset();
