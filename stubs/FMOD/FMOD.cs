@@ -44,7 +44,6 @@ namespace FMOD
     {
         readonly List<ChannelGroup> groups = new List<ChannelGroup>();
         readonly List<DSP> dsps = new List<DSP>();
-        bool mute;
 
         // No banks define the mixer here, so a sub-group exists once it is asked for.
         public RESULT getGroup(int index, out ChannelGroup group)
@@ -68,7 +67,6 @@ namespace FMOD
 
         public RESULT setMute(bool mute)
         {
-            this.mute = mute;
             return RESULT.OK;
         }
     }

@@ -26,7 +26,7 @@ public class UI2DSprite : UIBasicSprite {
 	[SerializeField] Sprite mSprite;
 
 	public Sprite sprite2D { get { return mSprite; } set { mSprite = value; } }
-	public override Texture mainTexture { get { return mSprite != null ? mSprite.texture : mTexture; } set { mTexture = value; } }
+	public override Texture mainTexture { get { return mSprite != null ? mSprite.texture : mTexture; } }
 }
 
 public class UITexture : UIBasicSprite {

@@ -247,7 +247,7 @@ public class UIPanel : UIRect {
 }
 
 public class UIDrawCall : MonoBehaviour {
-	public enum Clipping { None, SoftClip }
+	public enum Clipping { None }
 
 	public Material dynamicMaterial;
 	public int renderQueue;

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class UIScrollView : MonoBehaviour {
 	public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
-	public enum DragEffect { None, Momentum, MomentumAndSpring }
+	public enum DragEffect { None, MomentumAndSpring }
 	public delegate void OnDragNotification();
 
 	public Movement movement = Movement.Horizontal;
@@ -150,8 +150,6 @@ public class UIDragScrollView : MonoBehaviour {
 	public UIScrollView scrollView;
 
 	void OnPress(bool pressed) { if (scrollView != null) scrollView.Press(pressed); }
-	void OnDrag(Vector2 delta) { if (scrollView != null) scrollView.Drag(); }
-	void OnScroll(float delta) { if (scrollView != null) scrollView.Scroll(delta); }
 }
 
 public class UIGrid : UIWidgetContainer {
@@ -231,10 +229,6 @@ public class UIDragDropItem : MonoBehaviour {
 	protected virtual void OnDragStart() {
 		if (enabled) OnDragDropStart();
 	}
-
-	void OnDrag(Vector2 delta) { if (enabled) OnDragDropMove(delta); }
-
-	void OnDragEnd() { if (enabled) OnDragDropRelease(UICamera.hoveredObject); }
 
 	protected virtual void OnDragDropStart() {
 		mParent = mTrans.parent;

@@ -16,7 +16,7 @@ namespace UnityEngine {
       get { if (!own && shared != null) { shared = new Material(shared); own = true; } return shared; }
       set { shared = value; own = true; }
     }
-    public Material[] materials { get => shared == null ? new Material[0] : new[] { material }; set => material = value.FirstOrDefault(); }
+    public Material[] materials => shared == null ? new Material[0] : new[] { material };
     public bool isVisible => enabled && go.activeInHierarchy;
     internal virtual Vector3 size => Vector3.one;
     public Bounds bounds => new Bounds(transform.position, Vector3.Scale(transform.lossyScale, size));
@@ -32,17 +32,15 @@ namespace UnityEngine {
 
   public class LineRenderer : Renderer {
     internal Vector3[] points = new Vector3[0];
-    internal Color startColor = Color.white, endColor = Color.white;
-    internal float startWidth = 1, endWidth = 1;
     public bool useWorldSpace { get; set; } = true;
     public void SetVertexCount(int count) => Array.Resize(ref points, count);
     public void SetPosition(int index, Vector3 position) => points[index] = position;
-    public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-    public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+    public void SetColors(Color start, Color end) { }
+    public void SetWidth(float start, float end) { }
   }
 
   public class TrailRenderer : Renderer {
-    public float time { get; set; } = 5;
+    public float time { get; } = 5;
     public float startWidth { get; set; } = 1;
     public float endWidth { get; set; } = 1;
   }
@@ -65,19 +63,19 @@ namespace UnityEngine {
   }
   public class MeshCollider : Collider { }
 
-  public struct ContactPoint { public Collider otherCollider { get; set; } }
+  public struct ContactPoint { public Collider otherCollider { get; } }
   public class Collision {
-    public Collider collider { get; set; }
-    public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
+    public Collider collider { get; }
+    public ContactPoint[] contacts { get; } = new ContactPoint[0];
   }
 
   public enum ForceMode { Force = 0, Impulse = 1 }
-  [Flags] public enum RigidbodyConstraints { None = 0, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeAll = 126 }
+  [Flags] public enum RigidbodyConstraints { FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeAll = 126 }
 
   public class Rigidbody : Component {
     public Vector3 velocity { get; set; }
     public Vector3 angularVelocity { get; set; }
-    public float mass { get; set; } = 1;
+    public float mass { get; } = 1;
     public float drag { get; set; }
     public float angularDrag { get; set; } = 0.05f;
     public bool useGravity { get; set; } = true;
@@ -156,7 +154,7 @@ namespace UnityEngine {
   }
 
   public enum LightType { Spot = 0, Point = 2 }
-  public enum LightRenderMode { Auto, ForcePixel }
+  public enum LightRenderMode { ForcePixel = 1 }
   public class Light : Behaviour {
     public LightType type { get; set; } = LightType.Point;
     public Color color { get; set; } = Color.white;
@@ -170,7 +168,7 @@ namespace UnityEngine {
   public class ParticleSystem : Component {
     public struct Particle {
       public float lifetime { get; set; }
-      public float startLifetime { get; set; }
+      public float startLifetime { get; }
       public Vector3 velocity { get; set; }
     }
     public bool isPlaying { get; private set; }
@@ -200,7 +198,6 @@ namespace UnityEngine {
   }
 
   public class Animator : Behaviour {
-    readonly Dictionary<string, object> values = new Dictionary<string, object>();
     int state; float time;
     public float speed { get; set; } = 1;
     public int layerCount => 1;
@@ -209,16 +206,15 @@ namespace UnityEngine {
     public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0) { state = stateNameHash; time = normalizedTime; }
     public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = 0) => Play(stateName, layer, normalizedTime);
     public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { hash = state, time = time };
-    public void SetBool(string name, bool value) => values[name] = value;
-    public void SetInteger(string name, int value) => values[name] = value;
-    public void SetTrigger(string name) => values[name] = true;
+    public void SetBool(string name, bool value) { }
+    public void SetInteger(string name, int value) { }
+    public void SetTrigger(string name) { }
   }
 
-  public enum WrapMode { Default = 0, Once = 1 }
+  public enum WrapMode { Once = 1 }
   public enum AnimationBlendMode { Blend }
   public class AnimationClip : Object {
-    internal readonly List<(string path, Type type, string property, AnimationCurve curve)> curves = new List<(string, Type, string, AnimationCurve)>();
-    public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) => curves.Add((relativePath, type, propertyName, curve));
+    public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { }
   }
   public class AnimationState {
     public AnimationClip clip { get; internal set; }

@@ -11,7 +11,6 @@ namespace UnityEngine {
     public static Vector2 up => new Vector2(0, 1);
     public float sqrMagnitude => x * x + y * y;
     public float magnitude => (float)Math.Sqrt(sqrMagnitude);
-    public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
     public void Normalize() { float m = magnitude; this = m > 1e-5f ? this / m : zero; }
     public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
     public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
@@ -80,14 +79,10 @@ namespace UnityEngine {
     public static Vector4 zero => new Vector4(0, 0, 0, 0);
     public static Vector4 operator +(Vector4 a, Vector4 b) => new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
     public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-    public static Vector4 operator *(Vector4 a, float d) => new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
-    public static Vector4 operator *(float d, Vector4 a) => a * d;
     public static bool operator ==(Vector4 a, Vector4 b) { var d = a - b; return d.x * d.x + d.y * d.y + d.z * d.z + d.w * d.w < 1e-10f; }
     public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
     public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0);
     public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
-    public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0, 0);
-    public static implicit operator Vector2(Vector4 v) => new Vector2(v.x, v.y);
     public override bool Equals(object o) => o is Vector4 v && this == v;
     public override int GetHashCode() => HashCode.Combine(x, y, z, w);
     public override string ToString() => $"({x:F1}, {y:F1}, {z:F1}, {w:F1})";
@@ -112,7 +107,6 @@ namespace UnityEngine {
         else { ex = Math.Asin(-m12); ey = Math.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y)); ez = Math.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z)); }
         return new Vector3(Deg(ex), Deg(ey), Deg(ez));
       }
-      set { this = Euler(value); }
     }
     static float Deg(double r) { float d = (float)(r * 180 / Math.PI) % 360; return d < 0 ? d + 360 : d; }
     public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
@@ -152,8 +146,6 @@ namespace UnityEngine {
       Vector3 t = Vector3.Cross(u, v) * 2;
       return v + t * q.w + Vector3.Cross(u, t);
     }
-    public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-    public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
     public override bool Equals(object o) => o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
     public override int GetHashCode() => HashCode.Combine(x, y, z, w);
     public override string ToString() => $"({x:F1}, {y:F1}, {z:F1}, {w:F1})";
@@ -232,7 +224,6 @@ namespace UnityEngine {
     public static bool operator ==(Color a, Color b) => (Vector4)a == (Vector4)b;
     public static bool operator !=(Color a, Color b) => !(a == b);
     public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-    public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
     public override bool Equals(object o) => o is Color c && this == c;
     public override int GetHashCode() => HashCode.Combine(r, g, b, a);
     public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
@@ -250,15 +241,15 @@ namespace UnityEngine {
     public float x, y, width, height;
     public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
     public Rect(Rect source) : this(source.x, source.y, source.width, source.height) { }
-    public float xMin { get => x; set { width += x - value; x = value; } }
+    public float xMin => x;
     public float yMin { get => y; set { height += y - value; y = value; } }
-    public float xMax { get => x + width; set => width = value - x; }
+    public float xMax => x + width;
     public float yMax { get => y + height; set => height = value - y; }
-    public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
-    public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
-    public Vector2 center { get => new Vector2(x + width / 2, y + height / 2); set { x = value.x - width / 2; y = value.y - height / 2; } }
-    public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
-    public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
+    public Vector2 position => new Vector2(x, y);
+    public Vector2 size => new Vector2(width, height);
+    public Vector2 center => new Vector2(x + width / 2, y + height / 2);
+    public Vector2 min => new Vector2(xMin, yMin);
+    public Vector2 max => new Vector2(xMax, yMax);
     public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
     public bool Contains(Vector3 p) => Contains((Vector2)p);
     public bool Overlaps(Rect o) => o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax;
@@ -268,9 +259,9 @@ namespace UnityEngine {
   public struct Bounds {
     public Vector3 center, extents;
     public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-    public Vector3 size { get => extents * 2; set => extents = value * 0.5f; }
-    public Vector3 min { get => center - extents; set => SetMinMax(value, max); }
-    public Vector3 max { get => center + extents; set => SetMinMax(min, value); }
+    public Vector3 size => extents * 2;
+    public Vector3 min => center - extents;
+    public Vector3 max => center + extents;
     public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
     public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z; }
     public void Encapsulate(Vector3 p) {
@@ -289,7 +280,7 @@ namespace UnityEngine {
   public struct Ray {
     Vector3 dir;
     public Vector3 origin;
-    public Vector3 direction { get => dir; set => dir = value.normalized; }
+    public Vector3 direction => dir;
     public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
     public Vector3 GetPoint(float d) => origin + dir * d;
   }
@@ -306,8 +297,8 @@ namespace UnityEngine {
   }
 
   public struct RaycastHit {
-    public Vector3 point { get; set; }
-    public Collider collider { get; set; }
+    public Vector3 point { get; }
+    public Collider collider { get; }
   }
 
   public struct Keyframe {
@@ -353,7 +344,6 @@ namespace UnityEngine {
     public static float Sqrt(float f) => (float)Math.Sqrt(f);
     public static float Pow(float f, float p) => (float)Math.Pow(f, p);
     public static float Exp(float p) => (float)Math.Exp(p);
-    public static float Log(float f) => (float)Math.Log(f);
     public static float Log(float f, float p) => (float)Math.Log(f, p);
     public static float Log10(float f) => (float)Math.Log10(f);
     public static float Max(float a, float b) => a > b ? a : b;
@@ -362,7 +352,6 @@ namespace UnityEngine {
     public static float Max(params float[] v) { float r = v.Length > 0 ? v[0] : 0; foreach (float f in v) r = Max(r, f); return r; }
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
-    public static int Min(params int[] v) { int r = v.Length > 0 ? v[0] : 0; foreach (int i in v) r = Min(r, i); return r; }
     public static float Min(params float[] v) { float r = v.Length > 0 ? v[0] : 0; foreach (float f in v) r = Min(r, f); return r; }
     public static float Floor(float f) => (float)Math.Floor(f);
     public static float Ceil(float f) => (float)Math.Ceiling(f);

@@ -22,8 +22,6 @@ namespace UnityEngine {
     public static void Destroy(Object obj, float t) { if (obj) Engine.destroys.Add((obj, Time.time + t)); }
     public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
     public static void DontDestroyOnLoad(Object obj) { var g = obj as GameObject ?? (obj as Component)?.go; if (g) g.keep = true; }
-    public static Object Instantiate(Object original) => Engine.Clone(original, null, null);
-    public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, rotation);
     public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, position, rotation);
     public static Object[] FindObjectsOfType(Type type) =>
@@ -112,8 +110,6 @@ namespace UnityEngine {
     public Component GetComponent(Type type) => go.GetComponent(type);
     public T GetComponent<T>() => go.GetComponent<T>();
     public T[] GetComponents<T>() => go.GetComponents<T>();
-    public Component[] GetComponents(Type type) => go.GetComponents(type);
-    public Component GetComponentInChildren(Type type) => go.GetComponentInChildren(type);
     public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     public T GetComponentInParent<T>() => go.GetComponentInParent<T>();

@@ -71,9 +71,9 @@ namespace UnityEngine {
 
   public static class Input {
     internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), nextDown = new HashSet<KeyCode>(), nextUp = new HashSet<KeyCode>();
-    internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
     internal static string nextText = "";
-    public static Vector3 mousePosition { get; internal set; }
+    // The host moves no pointer and feeds no axes.
+    public static Vector3 mousePosition => Vector3.zero;
     public static string inputString { get; private set; } = "";
     public static bool anyKey => held.Count > 0;
     public static bool GetKey(KeyCode key) => held.Contains(key);
@@ -82,13 +82,13 @@ namespace UnityEngine {
     public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
     public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
     public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-    public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0;
+    public static float GetAxis(string axisName) => 0;
     internal static void NewFrame() {
       down.UnionWith(nextDown); up.UnionWith(nextUp); nextDown.Clear(); nextUp.Clear();
       inputString = nextText; nextText = "";
     }
     internal static void EndFrame() { down.Clear(); up.Clear(); inputString = ""; }
-    internal static void Reset() { held.Clear(); EndFrame(); nextDown.Clear(); nextUp.Clear(); axes.Clear(); nextText = ""; mousePosition = Vector3.zero; }
+    internal static void Reset() { held.Clear(); EndFrame(); nextDown.Clear(); nextUp.Clear(); nextText = ""; }
   }
 
   public struct Resolution {
@@ -115,7 +115,7 @@ namespace UnityEngine {
   }
 
   public static class Physics {
-    public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+    public static Vector3 gravity { get; } = new Vector3(0, -9.81f, 0);
     public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default; return false; }
     public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) => Raycast(ray, out hitInfo);
     public static RaycastHit[] RaycastAll(Ray ray) => new RaycastHit[0];
@@ -125,7 +125,6 @@ namespace UnityEngine {
 
   public static class Resources {
     internal static string path = Path.Combine(AppContext.BaseDirectory, "Resources");
-    public static Object Load(string path) => Load<Object>(path);
     public static T Load<T>(string path) where T : Object {
       if (Engine.prefabs.TryGetValue(path, out var p) && p is T t) return t;
       if (!typeof(T).IsAssignableFrom(typeof(TextAsset))) return null;
@@ -170,11 +169,11 @@ namespace UnityEngine {
     public bool isMouse => type == EventType.MouseUp;
   }
 
-  public enum TextAnchor { UpperLeft, MiddleCenter = 4 }
-  public enum FontStyle { Normal, Bold }
+  public enum TextAnchor { MiddleCenter = 4 }
+  public enum FontStyle { Bold = 1 }
   public class GUIStyleState { public Color textColor { get; set; } = Color.black; }
   public class GUIStyle {
-    public GUIStyleState normal { get; set; } = new GUIStyleState();
+    public GUIStyleState normal { get; } = new GUIStyleState();
     public Font font { get; set; }
     public int fontSize { get; set; }
     public FontStyle fontStyle { get; set; }
