@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): assets (textures, materials, shaders, meshes, sprites,
 // text) that keep what is set on them; nothing is drawn.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -90,8 +89,9 @@ namespace UnityEngine {
     public Rect rect { get; private set; }
     public Rect textureRect => rect;
     public Bounds bounds { get; private set; }
-    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) {
-      var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0);
+    // 100 pixels a unit
+    public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) {
+      var size = new Vector3(rect.width / 100, rect.height / 100, 0);
       return new Sprite { texture = texture, rect = rect, bounds = new Bounds(new Vector3((0.5f - pivot.x) * size.x, (0.5f - pivot.y) * size.y), size) };
     }
   }

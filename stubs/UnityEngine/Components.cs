@@ -183,7 +183,7 @@ namespace UnityEngine {
     IEnumerable<ParticleSystem> All(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
     public void Play(bool withChildren = true) { foreach (var p in All(withChildren)) p.isPlaying = true; }
     public void Stop(bool withChildren = true) { foreach (var p in All(withChildren)) p.isPlaying = false; }
-    public void Pause(bool withChildren = true) { foreach (var p in All(withChildren)) p.isPlaying = false; }
+    public void Pause() { foreach (var p in All(true)) p.isPlaying = false; }
     public void Clear(bool withChildren = true) { }
     public void Simulate(float t, bool withChildren = true, bool restart = true) { }
     public int GetParticles(Particle[] particles) => 0;
@@ -202,9 +202,9 @@ namespace UnityEngine {
     public float speed { get; set; } = 1;
     public int layerCount => 1;
     internal static int Hash(string s) { uint h = 2166136261; foreach (char c in s) h = (h ^ c) * 16777619; return (int)h; }
-    public void Play(string stateName, int layer = -1, float normalizedTime = 0) => Play(Hash(stateName), layer, normalizedTime);
+    public void Play(string stateName, int layer = -1) => Play(Hash(stateName), layer);
     public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0) { state = stateNameHash; time = normalizedTime; }
-    public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = 0) => Play(stateName, layer, normalizedTime);
+    public void CrossFade(string stateName, float transitionDuration, int layer = -1) => Play(stateName, layer);
     public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { hash = state, time = time };
     public void SetBool(string name, bool value) { }
     public void SetInteger(string name, int value) { }

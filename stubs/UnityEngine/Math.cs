@@ -53,10 +53,9 @@ namespace UnityEngine {
     public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
     public void Scale(Vector3 scale) => this = Scale(this, scale);
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-    public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed = float.PositiveInfinity) => SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-    public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime) {
+    public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime) {
       var r = zero;
-      for (int i = 0; i < 3; i++) { float v = currentVelocity[i]; r[i] = Mathf.SmoothDamp(current[i], target[i], ref v, smoothTime, maxSpeed, deltaTime); currentVelocity[i] = v; }
+      for (int i = 0; i < 3; i++) { float v = currentVelocity[i]; r[i] = Mathf.SmoothDamp(current[i], target[i], ref v, smoothTime); currentVelocity[i] = v; }
       return r;
     }
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -366,12 +365,11 @@ namespace UnityEngine {
     public static float DeltaAngle(float current, float target) { float d = (target - current) % 360; if (d < 0) d += 360; return d > 180 ? d - 360 : d; }
     public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
     public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8);
-    public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed = float.PositiveInfinity) => SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-    public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime) {
+    public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) {
+      float deltaTime = Time.deltaTime;
       smoothTime = Max(0.0001f, smoothTime);
       float omega = 2 / smoothTime, x = omega * deltaTime, e = 1 / (1 + x + 0.48f * x * x + 0.235f * x * x * x);
-      float change = current - target, to = target, maxChange = maxSpeed * smoothTime;
-      change = Clamp(change, -maxChange, maxChange);
+      float change = current - target, to = target;
       target = current - change;
       float temp = (currentVelocity + omega * change) * deltaTime;
       currentVelocity = (currentVelocity - omega * temp) * e;
