@@ -29,7 +29,6 @@ public class PlayerTests {
 
     Assert.True(File.Exists(SettingsManager.userPath + "config.xml"));
     Assert.True(SettingsManager.instance.splashScreenDisplayed);
-    Assert.All(GameDataManager.instance.handlers, h => Assert.NotEqual(0u, ((IDataHandler)h).checksum));
     Assert.Null(GameObject.Find("Black"));
     Assert.Equal(MusicPiece.mainThemeStartup, AudioHandler.instance.musicCurrentlyPlaying);
 
@@ -39,5 +38,21 @@ public class PlayerTests {
     Program.Execute("key Return");
     Assert.Equal("That's not a proper name!", GameObject.Find("Error Label").GetComponent<UILabel>().text);
     Assert.Null(GameObject.Find("Questions Panel"));
+  }
+
+  // The menu's GameDataManager loads the shipped data through its handlers, each with its checksum:
+  // the items, loot tables, event tables and ship templates that a new game and its tutorial use.
+  [Fact]
+  public void TheMenuLoadsTheDataThatANewGameUses() {
+    StartBehindSteam();
+
+    Assert.All(GameDataManager.instance.handlers, h => Assert.NotEqual(0u, ((IDataHandler)h).checksum));
+    Assert.Equal("QDT Research Report #1", LootHandler.instance.GetItemTemplate("QDT Research Report #1").lootName);
+    // The meta game parses the loot tables again for its crew's level (at the menu's level 0 they
+    // offer no item).
+    LootTableHandler.instance.ParseLootTables(1);
+    Assert.Equal(LootType.weapon, LootTableHandler.instance.GetLootTable("weapons").GetRandomItem().type);
+    Assert.NotEmpty(EventTableHandler.instance.GetTable("tut_room1").entries);
+    Assert.Equal("Sparrow", ShipLayoutManager.instance.GetShipTemplate(-1).modelName);
   }
 }
