@@ -384,7 +384,10 @@ public static class Scenes {
     managers.AddComponent<EntityAIProfileManager>();
     managers.AddComponent<EnemyModifierHandler>();
     managers.AddComponent<LandingPartyHandler>();
-    Fill(managers.AddComponent<CombatIntensityAnalyzator>());
+    // The combat intensity's debug readout: a label and a bar.
+    var intensity = Fill(managers.AddComponent<CombatIntensityAnalyzator>());
+    intensity.labelGO.AddComponent<UILabel>();
+    intensity.progressBarGO.AddComponent<UIProgressBar>();
     Fill(managers.AddComponent<EffectContainer>());
     Fill(managers.AddComponent<ProjectileContainer>());
     managers.AddComponent<DebugDisplay>();
