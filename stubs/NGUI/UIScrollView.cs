@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class UIScrollView : MonoBehaviour {
-	public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
+	public enum Movement { Horizontal, Vertical, Unrestricted }
 	public enum DragEffect { None, MomentumAndSpring }
 	public delegate void OnDragNotification();
 
@@ -43,11 +43,11 @@ public class UIScrollView : MonoBehaviour {
 	}
 
 	public bool canMoveHorizontally {
-		get { return movement == Movement.Horizontal || movement == Movement.Unrestricted || (movement == Movement.Custom && customMovement.x != 0f); }
+		get { return movement == Movement.Horizontal || movement == Movement.Unrestricted; }
 	}
 
 	public bool canMoveVertically {
-		get { return movement == Movement.Vertical || movement == Movement.Unrestricted || (movement == Movement.Custom && customMovement.y != 0f); }
+		get { return movement == Movement.Vertical || movement == Movement.Unrestricted; }
 	}
 
 	// The content only moves when it is larger than the clipped area (or nothing restricts it).
@@ -140,8 +140,7 @@ public class UIScrollView : MonoBehaviour {
 			if (onDragStarted != null) onDragStarted();
 		}
 		Vector2 d = UICamera.currentTouch.delta;
-		Vector2 m = movement == Movement.Custom ? customMovement : new Vector2(canMoveHorizontally ? 1f : 0f, canMoveVertically ? 1f : 0f);
-		MoveRelative(new Vector3(d.x * m.x, d.y * m.y, 0f));
+		MoveRelative(new Vector3(canMoveHorizontally ? d.x : 0f, canMoveVertically ? d.y : 0f, 0f));
 		if (restrictWithinPanel && mPanel.clipping != UIDrawCall.Clipping.None) RestrictWithinBounds(true, canMoveHorizontally, canMoveVertically);
 	}
 }

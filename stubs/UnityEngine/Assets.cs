@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-  public enum FilterMode { Point, Bilinear, Trilinear }
+  public enum FilterMode { Point, Trilinear = 2 }
   public enum TextureWrapMode { Repeat, Clamp }
   public enum TextureFormat { ARGB32 = 5 }
   public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
@@ -13,7 +13,7 @@ namespace UnityEngine {
     public int width { get; set; }
     public int height { get; set; }
     public int anisoLevel { get; set; } = 1;
-    public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+    public FilterMode filterMode { get; set; }
     public TextureWrapMode wrapMode { get; set; }
   }
 

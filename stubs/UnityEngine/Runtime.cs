@@ -27,7 +27,7 @@ namespace UnityEngine {
   }
 
   public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
-  public enum ThreadPriority { Low = 0, Normal = 2 }
+  public enum ThreadPriority { Low = 0 }
   public enum LogType { Error, Assert, Warning, Log, Exception }
 
   public static class Application {
@@ -39,7 +39,7 @@ namespace UnityEngine {
     public static bool isEditor => false;
     public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
     public static string dataPath => Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Data")).FullName;
-    public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
+    public static ThreadPriority backgroundLoadingPriority { get; set; }
     public static void RegisterLogCallback(LogCallback handler) => log = handler;
     public static void Quit() => quit = true;
     public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
