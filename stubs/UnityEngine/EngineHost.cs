@@ -15,6 +15,10 @@ namespace UnityEngine {
     public static void RegisterPrefab(string path, Object asset) => Engine.prefabs[path] = asset;
     public static void PressKey(KeyCode key) { if (Input.held.Add(key)) Input.nextDown.Add(key); }
     public static void ReleaseKey(KeyCode key) { if (Input.held.Remove(key)) Input.nextUp.Add(key); }
+    public static void PressMouseButton(int button) => PressKey(KeyCode.Mouse0 + button);
+    public static void ReleaseMouseButton(int button) => ReleaseKey(KeyCode.Mouse0 + button);
+    public static Vector3 MousePosition { get => Input.mousePosition; set => Input.mousePosition = value; }
     public static void TypeText(string text) => Input.nextText += text;
+    public static void SetAxis(string axisName, float value) => Input.axes[axisName] = value;
   }
 }

@@ -71,9 +71,9 @@ namespace UnityEngine {
 
   public static class Input {
     internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), nextDown = new HashSet<KeyCode>(), nextUp = new HashSet<KeyCode>();
+    internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
     internal static string nextText = "";
-    // The host moves no pointer and feeds no axes.
-    public static Vector3 mousePosition => Vector3.zero;
+    public static Vector3 mousePosition { get; internal set; }
     public static string inputString { get; private set; } = "";
     public static bool anyKey => held.Count > 0;
     public static bool GetKey(KeyCode key) => held.Contains(key);
@@ -82,13 +82,13 @@ namespace UnityEngine {
     public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
     public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
     public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-    public static float GetAxis(string axisName) => 0;
+    public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0;
     internal static void NewFrame() {
       down.UnionWith(nextDown); up.UnionWith(nextUp); nextDown.Clear(); nextUp.Clear();
       inputString = nextText; nextText = "";
     }
     internal static void EndFrame() { down.Clear(); up.Clear(); inputString = ""; }
-    internal static void Reset() { held.Clear(); EndFrame(); nextDown.Clear(); nextUp.Clear(); nextText = ""; }
+    internal static void Reset() { held.Clear(); EndFrame(); nextDown.Clear(); nextUp.Clear(); axes.Clear(); nextText = ""; mousePosition = Vector3.zero; }
   }
 
   public struct Resolution {
