@@ -146,9 +146,17 @@ public static class Scenes {
     Fill(game.AddComponent<ProgressManager>());
     // One entry for each boss (BossType 0 to 9), none of them unique.
     game.AddComponent<BossData>().data = Enumerable.Range(0, 10).Select(i => new BossDataContainer { type = (BossType)i }).ToArray();
+    // One first encounter for each enemy group, in their order, on no zone or room yet.
+    game.AddComponent<FirstEncounterHandler>().encounters = Enumerable.Range(0, (int)EnemyEncounterGroup.numGroups)
+      .Select(i => new FirstEncounter { encounteredGroup = (EnemyEncounterGroup)i, zoneType = new OutsideZoneType[0], roomType = new InsideRoomType[0] }).ToArray();
     // The tutorial's target is a starting zone: the training facility.
     game.AddComponent<GameManager>().mapPrefabs = new GameObject[(int)MapType.numTypes];
     game.GetComponent<GameManager>().mapPrefabs[(int)MapType.startingZone] = TrainingFacility();
+    // A forest planet's map: its zone and bunkers tell a quest there which enemies it is about.
+    var forest = Prefab<OutsideMap>("Forest Zone");
+    forest.zoneType = OutsideZoneType.forest;
+    forest.insideRoomTypes = new List<InsideRoomType> { InsideRoomType.cyborgBunkerLegacy };
+    game.GetComponent<GameManager>().mapPrefabs[(int)MapType.forestZone] = forest.gameObject;
     Fill(game.GetComponent<GameManager>());
     var party = new GameObject("LandingPartyInstantiator").AddComponent(Type.GetType("LandingPartyInstantiator, Assembly-CSharp"));
     // A crew member: its paperdoll drawn by its own renderer, and its cold breath's particles.
@@ -183,6 +191,15 @@ public static class Scenes {
     var item = Prefab<UIInventoryItem>("Item");
     item.gameObject.AddComponent<UIWidget>();
     Fill(item, true, "parentGrid");
+
+    // The space behind the screens: the main camera, whose image effects warp while the ship flies.
+    var space = ship.cameraMovement = Add<MenuMoveCameraInSpace>("Main Camera");
+    space.gameObject.AddComponent<Camera>();
+    space.gameObject.AddComponent<Rigidbody>();
+    space.motionBlur = Off(space.gameObject.AddComponent<MotionBlur>());
+    space.BCG = Off(space.gameObject.AddComponent<CC_BrightnessContrastGamma>());
+    space.radialBlur = Off(space.gameObject.AddComponent<CC_RadialBlur>());
+    space.distortion = Off(space.gameObject.AddComponent<CC_AnalogTV>());
 
     // The screens. The UI root, on the meta game's UI layer, receives the pointer's events that
     // hit no widget.
@@ -234,6 +251,15 @@ public static class Scenes {
     }
     Fill(Add<DistressHandler>("Distress Handler", ui.transform)).uiCamera = Add<UICamera>("Camera", ui.transform);
     Fill(Add<SalvageManager>("Salvage", ui.transform));
+    // The caution box, under a root of its own that it keeps across scenes; each answer is a
+    // button with its label.
+    var caution = Add<CautionBox>("Caution Box", Go("Caution Box Root").transform);
+    caution.boxGameObject = Go("Box", caution.transform);
+    caution.acceptButton = Add<UILabel>("Label", Button("Accept", caution.boxGameObject, caution, "OnPressDoItButton").transform);
+    caution.cancelButton = Add<UILabel>("Label", Button("Cancel", caution.boxGameObject, caution, "OnPressDontDoItButton").transform);
+    caution.okButton = Add<UILabel>("Label", Button("OK", caution.boxGameObject, caution, "OnPressOKButton").transform);
+    Fill(caution).playAlphaTween.gameObject.AddComponent<BoxCollider>();
+    Click(caution.checkbox, caution, "OnPressCheckbox");
     var chat = new GameObject("Chat Window").AddComponent<ChatWindow>();
     chat.uiRoot = ui;
     chat.itemPopupPrefab = popup;
@@ -267,6 +293,8 @@ public static class Scenes {
     info.popupBackground = Add<UISprite>("Background", info.transform);
     Add<UILabel>("Text", info.transform);
     galaxy.galaxyMapTargeInfo = Fill(info).gameObject;
+    // The seeker that searches the ship's route over the game manager's A* grid.
+    galaxy.pathSeeker = galaxy.gameObject.AddComponent<Pathfinding.Seeker>();
     Fill(galaxy);
     galaxy.shipCenterer = galaxy.scrollView.gameObject.AddComponent<GalaxyMapUICenterOnChild>();
     Fill(Add<GalaxyMapMinimapHandler>("Minimap", galaxy.transform)).scanLabel.AddComponent<UILabel>();
