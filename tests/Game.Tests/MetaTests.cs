@@ -1,145 +1,89 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class MetaTests {
-  // Steam and the network manager, which the menu holds before any of the meta game's managers.
-  static GameObject Menu() {
-    EngineHost.Reset();
-    Steamworks.SteamStandIn.SignInOwner(7656119, "Tester");
-    new GameObject("steam").AddComponent(typeof(GameManager).Assembly.GetType("SteamManager"));
-    var m = new GameObject("managers");
-    m.AddComponent<NetworkManager>();
-    m.AddComponent<StartGameDialogData>();
-    EngineHost.RunFrame();
-    return m;
-  }
-
-  static T Data<T>(GameObject m, string file) where T : DataHandler<T> {
-    var h = m.AddComponent<T>();
-    h.dataFiles = new[] { file };
-    h.ignoreFromChecksum = new string[0];
-    return h;
-  }
-
-  // The objects of the meta game that its managers look up: data handlers, the game manager with
-  // the ship (disabled, so its Start that lays out the galaxy map stays out) and the local tech tree.
-  static GameManager MetaGame() {
-    var m = Menu();
-    m.SetActive(false);
-    m.AddComponent<ModifierHandler>();
-    // One ship layout: a bridge and two module rooms side by side in the first horizontal tile.
-    m.AddComponent<MapNodeLoader>();
-    m.AddComponent<MapNodeColors>().colors = new[] { new TileMapRoomColor { type = TileMapRoomType.shipBridge, color = new Color32(0, 255, 0, 255) },
-      new TileMapRoomColor { type = TileMapRoomType.room, color = new Color32(255, 0, 0, 255) } };
-    var sheet = new Texture2D(368, 356);
-    for (int x = 3; x < 43; x++)
-      for (int y = 175; y < 195; y++)
-        sheet.SetPixel(x, y, x < 13 ? Color.green : x == 27 ? Color.black : Color.red);
-    var ships = Data<ShipLayoutManager>(m, "shiptemplates");
-    ships.shipLayoutTextures = new Texture[] { sheet };
-    ships.defaultLayoutTexture = sheet;
-    m.AddComponent<GameDataManager>().handlers = new MonoBehaviour[] { Data<MapQuestManager>(m, "questitems"),
-      Data<LootHandler>(m, "lootlist"), Data<LootTableHandler>(m, "loottables"), Data<EventHandler>(m, "events"), ships };
-    var tutorial = m.AddComponent<TutorialManager>();
-    tutorial.uiTutorial = new GameObject("tutorial");
-    tutorial.enabled = false;
-    m.AddComponent<FirstEncounterHandler>().encounters = new FirstEncounter[(int)EnemyEncounterGroup.numGroups];
-    m.AddComponent<NameGenerator>();
-    m.AddComponent<PaperdollManager>();
-    m.AddComponent<ProgressManager>().storyEvents = new ProgressManager.Event[0];
-    m.SetActive(true);
-    EngineHost.RunFrame();
-    var g = new GameObject("game");
-    g.SetActive(false);
-    g.AddComponent<Ship>();
-    var gm = g.AddComponent<GameManager>();
-    gm.enabled = false;
-    g.AddComponent(typeof(GameManager).Assembly.GetType("LandingPartyInstantiator"));
-    gm.mapPrefabs = new GameObject[(int)MapType.numTypes];
-    for (int i = 0; i < gm.mapPrefabs.Length; i++)
-      gm.mapPrefabs[i] = EngineHost.NewPrefab("map " + (MapType)i);
-    var forest = gm.mapPrefabs[(int)MapType.forestZone].AddComponent<OutsideMap>();
-    forest.zoneType = OutsideZoneType.forest;
-    forest.insideRoomTypes = new System.Collections.Generic.List<InsideRoomType> { InsideRoomType.cyborgBunkerLegacy };
-    g.SetActive(true);
-    TechTree.Create(1);
-    gm.ship.SetShipData(new ShipData(MonoSingletonMultiScene<ShipLayoutManager>.instance.GetShipTemplate(-1), "Sparrow"), false);
-    return gm;
-  }
-
+  // A game saved in the meta game of a new game (NewGameTests) comes back when the Player starts
+  // again and the save is picked from the main menu's load list.
   [Fact]
-  public void AGameSavedBySaveGameComesBackWholeThroughLoadGame() {
-    var ship = MetaGame().ship;
-    MonoSingletonMultiScene<StartGameDialogData>.instance.SetAnswerToQuestion(3, 3);
+  public void AGameSavedBySaveGameComesBackWholeThroughTheLoadList() {
+    NewGameTests.NewGame(false, 60);
+    var ship = GameManager.instance.ship;
+    StartGameDialogData.instance.SetAnswerToQuestion(3, 3);
     ship.SetCredits(1234);
     ship.SetMatter(56f);
     ship.SetOriginalPosition(12.5f, 30.5f);
-    ship.playerShip.rooms[1].ChangeRoomType(MainShipRoomType.scienceLab);
-    Singleton<ResearchManager>.instance.SetResearchPoints(345);
+    ship.playerShip.rooms[0].ChangeRoomType(MainShipRoomType.scienceLab);
+    ResearchManager.instance.SetResearchPoints(345);
     TechTree.local.superAcidFluids.SetAchieved(true);
-    Singleton<SettingsManager>.instance.sellReplicasWarningDisabled = true;
-    var crew = Singleton<CrewManager>.instance;
-    crew.CreateRandom(1);
-    crew.CreateRandom(1).cloneGeneration = 2;
-    var inventory = Singleton<InventoryManager>.instance;
+    SettingsManager.instance.sellReplicasWarningDisabled = true;
+    CrewManager.instance.crew[1].cloneGeneration = 2;
+    var inventory = InventoryManager.instance;
     var pistol = inventory.CreateRandomFromModel("Impact Pistol", 3);
     pistol.isQualityRevealedInBM = true;
     inventory.AddToInventory(pistol);
-    inventory.CraftingCube.AddInventoryItem(inventory.CreateRandomFromModel("QDT Research Report #1", 1));
-    var planet = MapTarget.Create(2, 10, 12, MapTargetType.planet);
-    planet.SetValues("Oxia", 99, 0, 3, true, MapTargetType.planet, (byte)MapType.forestZone, 0.5f);
+    // A forest planet of the new game's galaxy takes a quest.
+    var planets = MapManager.instance.originalGalaxy.planets;
+    int n = planets.IndexOf(planets.First(p => p.mapType == MapType.forestZone));
+    var planet = planets[n];
     planet.artifactsToBeGenerated = 3;
-    planet.SetQuest(MonoSingletonMultiScene<EventHandler>.instance.FindEvent("quest_collect_drops"), QuestGiverType.theCompany, false, true, 77, 4);
-    Singleton<MapManager>.instance.originalGalaxy.AddTarget(planet);
-    var names = crew.crew.ConvertAll(c => c.name);
-    Singleton<SaveManager>.instance.SaveGame("Round Trip", 3600);
+    planet.SetQuest(EventHandler.instance.FindEvent("quest_collect_drops"), QuestGiverType.theCompany, false, true, 77, 4);
+    string shipName = ship.playerShip.name, planetName = planet.targetName;
+    var names = CrewManager.instance.crew.ConvertAll(c => c.name);
+    SaveManager.instance.SaveGame("Round Trip", 3600);
 
-    ship = MetaGame().ship;
-    var save = Singleton<SaveManager>.instance;
-    Assert.True(save.LoadGame(save.GetSaveFile("Round Trip")));
+    PlayerTests.StartBehindSteam();
+    foreach (string line in new[] { "click Load Game", "click Save Slot(Clone)", "click loadGameButton", "frames 60" })
+      Program.Execute(line);
+    Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
+    ship = GameManager.instance.ship;
     Assert.Equal(1234, ship.credits);
     Assert.Equal(56f, ship.matter);
     Assert.Equal(12.5f, ship.origMapX);
-    Assert.Equal("Sparrow", ship.playerShip.name);
-    Assert.Equal(MainShipRoomType.scienceLab, ship.playerShip.rooms[1].roomType);
-    Assert.Equal(345, Singleton<ResearchManager>.instance.researchPoints);
+    Assert.Equal(shipName, ship.playerShip.name);
+    Assert.Equal(MainShipRoomType.scienceLab, ship.playerShip.rooms[0].roomType);
+    Assert.Equal(345, ResearchManager.instance.researchPoints);
     Assert.True(TechTree.local.superAcidFluids.achieved);
     Assert.False(TechTree.local.quasiEmpiricism.achieved);
-    Assert.True(Singleton<SettingsManager>.instance.sellReplicasWarningDisabled);
-    Assert.Equal(names, Singleton<CrewManager>.instance.crew.ConvertAll(c => c.name));
-    var items = Singleton<InventoryManager>.instance.GetAllItems(ItemQuality.ultimate, false);
+    Assert.True(SettingsManager.instance.sellReplicasWarningDisabled);
+    Assert.Equal(names, CrewManager.instance.crew.ConvertAll(c => c.name));
+    var items = InventoryManager.instance.GetAllItems(ItemQuality.ultimate, false);
     var loaded = items.Find(i => i.baseName == "Impact Pistol");
     Assert.Equal(pistol.name, loaded.name);
     Assert.Equal(pistol.itemLevel, loaded.itemLevel);
     Assert.True(loaded.isQualityRevealedInBM);
-    Assert.Equal("QDT Research Report #1", Singleton<InventoryManager>.instance.CraftingCube[0].baseName);
-    Assert.Equal(3, Singleton<MapManager>.instance.originalGalaxy.planets[0].artifactsToBeGenerated);
-    var quest = Singleton<MapManager>.instance.originalGalaxy.planets[0].quest;
-    Assert.False(quest.completed);
-    Assert.True(quest.recentlyRequested);
-    Assert.Equal(77, quest.questSeed);
-    Assert.Equal(4, quest.questLevel);
+    Assert.Equal("QDT Research Report #1", InventoryManager.instance.CraftingCube[0].baseName);
+    planet = MapManager.instance.originalGalaxy.planets[n];
+    Assert.Equal(planetName, planet.targetName);
+    Assert.Equal(3, planet.artifactsToBeGenerated);
+    Assert.False(planet.quest.completed);
+    Assert.True(planet.quest.recentlyRequested);
+    Assert.Equal(77, planet.quest.questSeed);
+    Assert.Equal(4, planet.quest.questLevel);
   }
 
-  // As the game manager's Update drives it: one research cycle per second of game time.
+  // The game manager's Update runs one research cycle per second of game time: here one a frame,
+  // with one physics step a frame. Two techs make each cycle thirteen times faster, which leaves
+  // the points that a research earns or spends as they are.
   static void Research(System.Func<bool> until) {
     Time.timeScale = 60;
-    for (int i = 0; i < 2000 && !until(); i++) {
+    Time.fixedDeltaTime = 1;
+    for (int i = 0; i < 2000 && !until(); i++)
       EngineHost.RunFrame();
-      Singleton<ResearchManager>.instance.Process();
-    }
   }
 
   [Fact]
   public void ResearchingAnArtifactEarnsThePointsThatResearchingAnItemSpends() {
-    MetaGame();
-    MonoSingletonMultiScene<StartGameDialogData>.instance.SetAnswerToQuestion(2, 1);
-    var research = Singleton<ResearchManager>.instance;
-    var inventory = Singleton<InventoryManager>.instance;
+    NewGameTests.NewGame(false, 60);
+    var research = ResearchManager.instance;
+    var inventory = InventoryManager.instance;
     var sample = inventory.CreateRandomFromModel("Alien Tissue Sample", 1);
     var pistol = inventory.CreateRandomFromModel("Impact Pistol", 1);
     sample.unidentified = pistol.unidentified = true;
+    TechTree.local.sciTechSoc.SetAchieved(true);
+    TechTree.local.impQuantCoher.SetAchieved(true);
+    int points = research.researchPoints;
     research.AddNewResearch(pistol);
     Research(() => Time.time > 10);
     Assert.Equal(0, pistol.research.status);
@@ -148,77 +92,52 @@ public class MetaTests {
     Research(() => sample.research.completed && pistol.research.completed);
     Assert.False(sample.unidentified);
     Assert.False(pistol.unidentified);
-    Assert.Equal(sample.research.cost - pistol.research.cost, research.researchPoints);
+    Assert.Equal(points + sample.research.cost - pistol.research.cost, research.researchPoints);
   }
 
-  // The galaxy map's inspector: each widget, camera or object it points at is a blank child.
-  static T Fill<T>(T c) where T : Component {
-    foreach (var f in typeof(T).GetFields()) {
-      if (f.IsStatic || f.GetValue(c) != null || !(f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType))) continue;
-      var go = new GameObject(f.Name);
-      go.transform.SetParent(c.transform, false);
-      if (f.FieldType == typeof(GameObject)) f.SetValue(c, go);
-      else if (f.FieldType.IsAbstract) continue;
-      else if (f.FieldType != typeof(GalaxyMapItemController)) f.SetValue(c, go.AddComponent(f.FieldType));
-      if (f.FieldType == typeof(UIScrollView)) go.AddComponent<UIPanel>();
-    }
-    return c;
-  }
-
+  // The ship of a new game flies over the Player's galaxy map, along the route that the map's
+  // seeker finds to a free tile three across and one up or down: a hop well short of the six
+  // tiles after which a random encounter may stop the ship on its way.
   [Fact]
   public void TheShipFliesTheAStarPathToTheTileItWasSentTo() {
-    var gm = MetaGame();
-    var ui = new GameObject("galaxy");
-    ui.SetActive(false);
-    var map = ui.AddComponent<GalaxyMap>();
-    map.lineRendererPrefab = EngineHost.NewPrefab("line");
-    map.lineRendererPrefab.AddComponent<LineRenderer>();
-    EngineHost.NewPrefab("glow", map.lineRendererPrefab.transform);
-    map.pathSeeker = ui.AddComponent<Pathfinding.Seeker>();
-    Fill(map);
-    gm.ship.shipPrefab = EngineHost.NewPrefab("ship");
-    gm.ship.shipPrefab.AddComponent<UI2DSprite>();
-    EngineHost.NewPrefab("distress", gm.ship.shipPrefab.transform).AddComponent<ParticleSystem>();
-    Fill(ui.AddComponent<FuelConverter>());
-    Fill(ui.AddComponent<DistressHandler>());
-    Fill(ui.AddComponent<QuestScreen>()).enabled = false;
-    Fill(ui.AddComponent<ChatWindow>()).enabled = false;
-    ui.AddComponent<AudioHandler>();
-    ui.AddComponent<Rigidbody>();
-    gm.ship.cameraMovement = Fill(ui.AddComponent<MenuMoveCameraInSpace>());
-    ui.SetActive(true);
-    EngineHost.RunFrame();
-    gm.ship.SetOriginalPosition(20.5f, 20.5f);
-    gm.ship.SetOriginalFuel(100f);
-    map.CreateShipIcon();
+    NewGameTests.NewGame(false, 60);
+    var ship = GameManager.instance.ship;
+    var map = GalaxyMap.instance;
+    Vector2 from = map.GetShipGridPosition();
+    Vector2 to = new[] { new Vector2(3, 1), new Vector2(-3, 1), new Vector2(3, -1), new Vector2(-3, -1) }.Select(d => from + d).First(map.PointWalkable);
+    float fuel = ship.fuel;
 
     Pathfinding.Path path = null;
-    map.pathSeeker.StartPath(map.GridToPathCoords(new Vector2(20, 20)), map.GridToPathCoords(new Vector2(27, 23)), p => path = p);
+    map.pathSeeker.StartPath(map.GridToPathCoords(from), map.GridToPathCoords(to), p => path = p);
     EngineHost.RunFrames(2);
-    Assert.Equal(new Vector2(27, 23), map.GetLastPathNodeGridPosition(path));
-    gm.ship.SetPath(path);
-    for (int i = 0; i < 3000 && !gm.ship.shipStationary; i++)
+    Assert.Equal(to, map.GetLastPathNodeGridPosition(path));
+    ship.SetPath(path);
+    // Ten times as fast, with one physics step a second.
+    Time.timeScale = 10;
+    Time.fixedDeltaTime = 1;
+    for (int i = 0; i < 3000 && !ship.shipStationary; i++)
       EngineHost.RunFrame();
-    Assert.Equal(new Vector2(27, 23), map.GetShipGridPosition());
-    Assert.True(gm.ship.fuel < 100f);
+    Assert.Equal(to, map.GetShipGridPosition());
+    Assert.True(ship.fuel < fuel);
   }
 
   [Fact]
   public void ANewCrewMemberGetsAClassAndGearWithinWhatTheyCanCarry() {
-    MetaGame();
+    NewGameTests.NewGame(false, 60);
     for (int i = 0; i < 10; i++) {
-      var c = Singleton<CrewManager>.instance.CreateRandom(1);
+      var c = CrewManager.instance.CreateRandom(1);
       Assert.NotEqual(CharacterClass.none, c.stats.characterClass);
       Assert.NotEqual(InventoryWeaponItem.empty, c.weapon);
       Assert.True(c.actualStats.RemainingWeight() >= 0, c.name);
       Assert.False(string.IsNullOrEmpty(c.name));
     }
-    Assert.Equal(10, Singleton<CrewManager>.instance.crew.Count);
+    // The new game's two crew members and the ten new ones.
+    Assert.Equal(12, CrewManager.instance.crew.Count);
   }
 
   [Fact]
   public void OptionsAppliedInTheMenuComeBackFromConfigXmlOnTheNextStart() {
-    Menu();
+    PlayerTests.StartBehindSteam();
     Singleton<SettingsManager>.DestroyInstance();
     Singleton<InputManager>.DestroyInstance();
     if (Directory.Exists(SettingsManager.userPath)) File.Delete(SettingsManager.userPath + "config.xml");
