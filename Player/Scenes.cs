@@ -85,11 +85,7 @@ public static class Scenes {
     questions.nameCrewPanel = crew.gameObject;
     questions.dialogData = dialogData;
     questions.backButton = Button("Back", questions.gameObject, questions, "OnClickBack").gameObject.AddComponent<UI2DSprite>();
-    questions.dialogBoxPrefab = EngineHost.NewPrefab("Dialog Box");
-    questions.dialogBoxPrefab.AddComponent<UILabel>();
-    var answer = EngineHost.NewPrefab("Button", questions.dialogBoxPrefab.transform);
-    answer.AddComponent<UI2DSprite>();
-    answer.AddComponent<UIButton>().onClick.Add(new EventDelegate(answer.AddComponent<QuestionButtonController>(), "OnChooseAnswer"));
+    questions.dialogBoxPrefab = DialogBox();
     Fill(questions);
     crew.questionsPanelGO = questions.gameObject;
 
@@ -243,6 +239,11 @@ public static class Scenes {
     replicator.itemButtonPrefab = item.gameObject;
     meta.replicatorScreenPanel = Fill(replicator);
     meta.shipyardScreenPanel = Fill(Add<ShipyardScreen>("Shipyard Screen", ui.transform));
+    // A new game's start questions (its crew's perks), hidden until the meta game asks them.
+    var questions = Add<QuestionPanelHandler>("Start Questions", ui.transform);
+    questions.backButton = Button("Back", questions.gameObject, questions, "OnClickBack").gameObject.AddComponent<UI2DSprite>();
+    questions.dialogBoxPrefab = DialogBox();
+    meta.startGameQuestions = Hidden(Fill(questions).gameObject);
     Fill(meta);
     foreach (var grid in ui.GetComponentsInChildren<UIInventoryItemContainerGrid>(true)) {
       grid.itemSlotPrefab = slot.gameObject;
@@ -260,10 +261,20 @@ public static class Scenes {
     caution.okButton = Add<UILabel>("Label", Button("OK", caution.boxGameObject, caution, "OnPressOKButton").transform);
     Fill(caution).playAlphaTween.gameObject.AddComponent<BoxCollider>();
     Click(caution.checkbox, caution, "OnPressCheckbox");
+    // The chat window: its lines' scroll view, a line's prefab (a label that fades, with its
+    // collider), and its input, which sends the typed line.
     var chat = new GameObject("Chat Window").AddComponent<ChatWindow>();
     chat.uiRoot = ui;
     chat.itemPopupPrefab = popup;
+    chat.ScrollViewRect = Add<UIPanel>("Chat Scroll View", chat.transform);
+    chat.ScrollViewRect.gameObject.AddComponent<UIScrollView>();
+    var chatLine = Prefab<ChatMessage>("Chat Line");
+    chatLine.label = chatLine.gameObject.AddComponent<UILabel>();
+    chatLine.alphaTweener = chatLine.gameObject.AddComponent<TweenAlpha>();
+    chatLine.gameObject.AddComponent<BoxCollider>();
+    chat.chatLabelPrefab = chatLine.gameObject;
     Fill(chat);
+    chat.chatInput.onSubmit.Add(new EventDelegate(chat, "OnChatMessageSubmit"));
 
     // The galaxy map: its path line (with the child it hides), a target on it (planet, ship,
     // stronghold, or a market that bobs, with a sprite for each market level and quest status; a
@@ -437,6 +448,16 @@ public static class Scenes {
       decal.gameObject.AddComponent<TweenScale>();
       decals.Prefabs.Add(new PoolerPrefabData { Prefab = decal.gameObject, Tag = tag, amount = 10 });
     }
+  }
+
+  // A question's box, a label, whose answers are buttons that choose their answer.
+  static GameObject DialogBox() {
+    var box = EngineHost.NewPrefab("Dialog Box");
+    box.AddComponent<UILabel>();
+    var answer = EngineHost.NewPrefab("Button", box.transform);
+    answer.AddComponent<UI2DSprite>();
+    answer.AddComponent<UIButton>().onClick.Add(new EventDelegate(answer.AddComponent<QuestionButtonController>(), "OnChooseAnswer"));
+    return box;
   }
 
   // Scenes 3 and 4 are filled by the jobs that play in them; until then they load empty.

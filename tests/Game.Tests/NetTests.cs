@@ -9,18 +9,12 @@ using UnityEngine;
 using Xunit;
 
 public class NetTests {
-  static readonly System.Type steamManager = typeof(NetworkManager).Assembly.GetType("SteamManager");
-
-  // Steam signed in, lobbies on a free port of this machine, and the managers the network code uses.
-  static void Steam() {
-    EngineHost.Reset();
-    Steamworks.SteamStandIn.SignInOwner(7656119, "Hoster");
+  // Lobbies on a free port of this machine.
+  static void FreePort() {
     var port = new TcpListener(IPAddress.Loopback, 0);
     port.Start();
     Steamworks.SteamStandIn.LobbyPort = ((IPEndPoint)port.LocalEndpoint).Port;
     port.Stop();
-    new GameObject("steam").AddComponent(steamManager);
-    new GameObject("network").AddComponent<NetworkManager>();
   }
 
   static bool RunUntil(System.Func<bool> done) {
@@ -28,36 +22,11 @@ public class NetTests {
     return done();
   }
 
-  // The meta game's objects that hosting reads, and the chat window with its line prefab.
-  static ChatWindow Host() {
-    Steam();
-    var game = new GameObject("game");
-    game.SetActive(false);
-    game.AddComponent<GameManager>().enabled = false;
-    game.AddComponent<StartGameDialogData>();
-    game.SetActive(true);
-    var ui = new GameObject("chat");
-    var chat = ui.AddComponent<ChatWindow>();
-    chat.uiCamera = ui.AddComponent<Camera>();
-    chat.ScrollViewRect = ui.AddComponent<UIPanel>();
-    ui.AddComponent<UIScrollView>();
-    chat.chatInput = new GameObject("input").AddComponent<UIInput>();
-    chat.chatInput.onSubmit.Add(new EventDelegate(chat.OnChatMessageSubmit));
-    chat.chatMessagesTable = new GameObject("lines").AddComponent<UITable>();
-    chat.chatLabelPrefab = EngineHost.NewPrefab("line");
-    chat.chatLabelPrefab.AddComponent<UILabel>();
-    chat.chatLabelPrefab.AddComponent<BoxCollider>();
-    var line = chat.chatLabelPrefab.AddComponent<ChatMessage>();
-    line.label = chat.chatLabelPrefab.GetComponent<UILabel>();
-    line.alphaTweener = chat.chatLabelPrefab.AddComponent<TweenAlpha>();
-    chat.itemPopupPrefab = EngineHost.NewPrefab("popup");
-    chat.itemPopupPrefab.AddComponent<UIItemInfoWindow>().icon = chat.itemPopupPrefab.AddComponent<SpriteRenderer>();
-    chat.uiRoot = ui;
-    chat.dragResizeWidget = chat.ChatWindowWidget = ui.AddComponent<UIWidget>();
-    chat.windowBackground = chat.chatBackground = ui.AddComponent<UISprite>();
-    NetworkManager.instance.HostGame();
+  // A new game's meta game, whose game manager starts hosting its lobby once the scene is loaded.
+  static void Host() {
+    FreePort();
+    NewGameTests.NewGame(false, 60);
     Assert.True(RunUntil(() => NetworkManager.instance.isHost));
-    return chat;
   }
 
   [Fact]
@@ -98,26 +67,25 @@ public class NetTests {
     Assert.Throws<EndOfStreamException>(() => new NetPacket(cut.GetBuffer(out size)).ReadBitField());
   }
 
-  static void Say(UIInput input, string text) {
-    input.isSelected = true;
-    EngineHost.TypeText(text);
-    EngineHost.PressKey(KeyCode.Return);
-    EngineHost.RunFrame();
-    EngineHost.ReleaseKey(KeyCode.Return);
+  // A line typed into the meta game's chat window, as a player does: a click on its input, the
+  // text, Return.
+  static void Say(string text) {
+    foreach (string line in new[] { "click chatInput", "type " + text, "key Return" }) Program.Execute(line);
   }
 
   [Fact]
   public void ChatTypedByTheHostComesBackAsChatLines() {
-    var chat = Host();
+    Host();
+    var chat = ChatWindow.instance;
     // A second lobby member, as the member-entered callback adds it, makes it a multiplayer game.
     NetworkManager.instance.host.AddPlayer(7656120);
-    Say(chat.chatInput, "hello crew");
-    Say(chat.chatInput, "/me waves");
+    Say("hello crew");
+    Say("/me waves");
 
     var lines = chat.chatMessageQueue.Select(m => m.GetComponent<UILabel>().text).ToArray();
     Assert.Equal(2, lines.Length);
-    Assert.EndsWith("]Hoster:[ffffff] hello crew", lines[0]);
-    Assert.EndsWith("] * Hoster waves", lines[1]);
+    Assert.EndsWith("]Tester:[ffffff] hello crew", lines[0]);
+    Assert.EndsWith("] * Tester waves", lines[1]);
     Assert.Equal("", chat.chatInput.value);
   }
 
@@ -141,7 +109,8 @@ public class NetTests {
 
   [Fact]
   public void LobbyLookupGivesUpAfterTwoSecondsWithoutAnswer() {
-    Steam();
+    FreePort();
+    PlayerTests.StartBehindSteam();
     bool listed = false;
     LobbyManager.instance.GetLobbyData(4242, () => listed = true);
     EngineHost.RunFrames(100);
@@ -151,51 +120,55 @@ public class NetTests {
     Assert.Empty(LobbyManager.instance.lobbyList);
   }
 
-  // A second copy of the game (its own engine, Steam user and managers) in this process, as a
+  // A second copy of the game (its own engine, Steam user and Player) in this process, as a
   // second player's machine.
   class Machine : AssemblyLoadContext {
     static readonly string dir = Path.GetDirectoryName(typeof(NetTests).Assembly.Location);
     protected override Assembly Load(AssemblyName name) {
       string file = Path.Combine(dir, name.Name + ".dll");
-      return new[] { "Assembly-CSharp", "UnityEngine", "Game.Tests" }.Contains(name.Name) ? LoadFromAssemblyPath(file) : null;
+      return new[] { "Assembly-CSharp", "UnityEngine", "Player", "Game.Tests" }.Contains(name.Name) ? LoadFromAssemblyPath(file) : null;
     }
     public MethodInfo Method(string name) { return Load(typeof(NetTests).Assembly.GetName()).GetType("NetTests").GetMethod(name); }
   }
 
-  static string failure;
-
-  // The joining machine: a crew picked in the join panel, then a join of the host's lobby.
+  // The joining machine: the Player behind the Steam check, signed in as another user, whose crew
+  // comes from a new game of its own (its start questions answered, saved as the game quits).
+  // Started again, an invite to the host's lobby opens the multiplayer panel, which looks the
+  // lobby up and picks it; the crew is picked there.
   public static void Join(int port, ulong lobby) {
-    EngineHost.Reset();
     Steamworks.SteamStandIn.SignInOwner(7656120, "Joiner");
     Steamworks.SteamStandIn.LobbyPort = port;
-    new GameObject("steam").AddComponent(steamManager);
-    new GameObject("network").AddComponent<NetworkManager>();
-    new GameObject("data").AddComponent<GameDataManager>().handlers = new MonoBehaviour[0];
-    Singleton<SettingsManager>.CreateInstance();
-    var ui = new GameObject("join");
-    ui.SetActive(false);
-    var join = ui.AddComponent<JoinGamePanelHandler>();
-    join.visibilityList = ui.AddComponent<UIPopupList>();
-    join.difficultyList = join.levelRangeList = ui.AddComponent<UIPopupList>();
-    join.noPasswordCheckbox = ui.AddComponent<UIToggle>();
-    join.NoTeamSelectedLabel = ui.AddComponent<UILabel>();
-    join.joinGameButton = ui.AddComponent<UIButton>();
-    join.enabled = false;
-    ui.SetActive(true);
-    var slot = ui.AddComponent<UICrewSlot>();
-    slot.nameLabel = slot.levelLabel = join.NoTeamSelectedLabel;
-    slot.button = ui.AddComponent<UIToggleableButton>();
-    var save = new SaveFile<PrivateersSaveHeader>("crew", false);
-    save.header.saveName = "Joiners";
-    slot.SetFile(save);
-    join.OnSelectCrewSlot(slot);
-    NetworkManager.instance.JoinGame(new Lobby(new Steamworks.CSteamID(lobby), 1, 4), null, reason => failure = reason);
+    Menu();
+    // The crew of an earlier run goes, so that the new game may take its name.
+    Singleton<SaveManager>.instance.DeleteSave("Joiners");
+    foreach (string line in new[] { "click New Game", "click Crew Name", "type Joiners", "key Return", "click Button#2", "click Button#3", "frames 60",
+        "click Button#2", "click Button#2", "click Button#2", "quit" })
+      Program.Execute(line);
+    EngineHost.RunFrame();
+    Menu();
+    NetworkManager.instance.inviteLobby = lobby;
+    foreach (string line in new[] { "click Multiplayer", "click Crew Slot(Clone)" }) Program.Execute(line);
+    // The lookup is answered through Steam's callbacks; the lobby picked, the join button is enabled.
+    for (int i = 0; i < 300 && !JoinGamePanelHandler.instance.joinGameButton.isEnabled; i++) { EngineHost.RunFrame(); Thread.Sleep(5); }
   }
 
+  // The Player's scene 0 as PlayerTests.StartBehindSteam starts it, for the user signed in.
+  static void Menu() {
+    EngineHost.Reset();
+    SettingsManager.DestroyInstance();
+    Program.RegisterScenes();
+    EngineHost.LoadScene(0);
+    EngineHost.RunFrames(71);
+    foreach (string line in new[] { "key Escape", "key Escape" }) Program.Execute(line);
+  }
+
+  public static void Execute(string line) { Program.Execute(line); }
+
+  // A frame of the joining machine; then what its message box shows.
   public static string Frame() {
     EngineHost.RunFrame();
-    return failure;
+    var box = MainMenuMessageBox.instance;
+    return box.gameObject.activeInHierarchy ? box.messageLabel.text : null;
   }
 
   [Fact]
@@ -204,10 +177,12 @@ public class NetTests {
     NetworkManager.instance.host.lobby.SetPassword("secret");
     var joiner = new Machine();
     joiner.Method("Join").Invoke(null, new object[] { Steamworks.SteamStandIn.LobbyPort, NetworkManager.instance.host.lobby.steamID.m_SteamID });
+    // The join button clicked, and the password box answered with none.
+    foreach (string line in new[] { "click joinGameButton", "click buttonOK" }) joiner.Method("Execute").Invoke(null, new object[] { line });
     var frame = joiner.Method("Frame");
     string reason = null;
-    Assert.True(RunUntil(() => (reason = (string)frame.Invoke(null, null)) != null));
-    Assert.Equal("Disconnected - password was incorrect", reason);
+    Assert.True(RunUntil(() => (reason = (string)frame.Invoke(null, null))?.StartsWith("Connection failed") == true));
+    Assert.Equal("Connection failed (Disconnected - password was incorrect)", reason);
     Assert.True(NetworkManager.instance.host.playerList.Single(p => !p.local).disconnected);
   }
 
@@ -216,7 +191,8 @@ public class NetTests {
     EngineHost.Reset();
     // Back to a start not through Steam, whatever an earlier test of this process signed in.
     Steamworks.SteamStandIn.SignOut();
-    new GameObject("steam").AddComponent(steamManager);
+    Program.RegisterScenes();
+    EngineHost.LoadScene(0);
     EngineHost.RunFrame();
     Assert.True(EngineHost.QuitRequested);
   }
