@@ -136,30 +136,19 @@ public class NetTests {
   // Started again, an invite to the host's lobby opens the multiplayer panel, which looks the
   // lobby up and picks it; the crew is picked there.
   public static void Join(int port, ulong lobby) {
-    Steamworks.SteamStandIn.SignInOwner(7656120, "Joiner");
     Steamworks.SteamStandIn.LobbyPort = port;
-    Menu();
+    PlayerTests.StartBehindSteam(null, 7656120, "Joiner");
     // The crew of an earlier run goes, so that the new game may take its name.
     Singleton<SaveManager>.instance.DeleteSave("Joiners");
     foreach (string line in new[] { "click New Game", "click Crew Name", "type Joiners", "key Return", "click Button#2", "click Button#3", "frames 60",
         "click Button#2", "click Button#2", "click Button#2", "quit" })
       Program.Execute(line);
     EngineHost.RunFrame();
-    Menu();
+    PlayerTests.StartBehindSteam(null, 7656120, "Joiner");
     NetworkManager.instance.inviteLobby = lobby;
     foreach (string line in new[] { "click Multiplayer", "click Crew Slot(Clone)" }) Program.Execute(line);
     // The lookup is answered through Steam's callbacks; the lobby picked, the join button is enabled.
     for (int i = 0; i < 300 && !JoinGamePanelHandler.instance.joinGameButton.isEnabled; i++) { EngineHost.RunFrame(); Thread.Sleep(5); }
-  }
-
-  // The Player's scene 0 as PlayerTests.StartBehindSteam starts it, for the user signed in.
-  static void Menu() {
-    EngineHost.Reset();
-    SettingsManager.DestroyInstance();
-    Program.RegisterScenes();
-    EngineHost.LoadScene(0);
-    EngineHost.RunFrames(71);
-    foreach (string line in new[] { "key Escape", "key Escape" }) Program.Execute(line);
   }
 
   public static void Execute(string line) { Program.Execute(line); }
