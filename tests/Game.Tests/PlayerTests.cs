@@ -5,9 +5,9 @@ using Xunit;
 
 public class PlayerTests {
   // The Player behind the Steam check, signed in as the given Steam user: scene 0 loaded, its
-  // settings, data and splash run, the splash
-  // skipped; log hears what the game logs once its logger has taken the log. The engine's random
-  // numbers start from one seed, so that each run deals the same maps and rolls.
+  // settings, data and splash run, the splash skipped; log hears what the game logs once its logger
+  // has taken the log. The engine's random numbers start from one seed, so that each run deals the
+  // same maps and rolls.
   internal static void StartBehindSteam(Application.LogCallback log = null, ulong steamID = 76561190000000001, string name = "Tester") {
     SteamStandIn.SignInOwner(steamID, name);
     EngineHost.Reset();
