@@ -84,10 +84,7 @@ public static class Scenes {
     questions.isMainMenu = true;
     questions.nameCrewPanel = crew.gameObject;
     questions.dialogData = dialogData;
-    questions.backButton = Button("Back", questions.gameObject, questions, "OnClickBack").gameObject.AddComponent<UI2DSprite>();
-    questions.dialogBoxPrefab = DialogBox();
-    Fill(questions);
-    crew.questionsPanelGO = questions.gameObject;
+    crew.questionsPanelGO = Questions(questions).gameObject;
 
     var load = Panel<LoadGameListHandler>("Load Game Panel", main);
     load.gameSlotPrefab = Fill(Prefab<UISaveGameSlot>("Save Slot"), true).gameObject;
@@ -240,10 +237,7 @@ public static class Scenes {
     meta.replicatorScreenPanel = Fill(replicator);
     meta.shipyardScreenPanel = Fill(Add<ShipyardScreen>("Shipyard Screen", ui.transform));
     // A new game's start questions (its crew's perks), hidden until the meta game asks them.
-    var questions = Add<QuestionPanelHandler>("Start Questions", ui.transform);
-    questions.backButton = Button("Back", questions.gameObject, questions, "OnClickBack").gameObject.AddComponent<UI2DSprite>();
-    questions.dialogBoxPrefab = DialogBox();
-    meta.startGameQuestions = Hidden(Fill(questions).gameObject);
+    meta.startGameQuestions = Hidden(Questions(Add<QuestionPanelHandler>("Start Questions", ui.transform)).gameObject);
     Fill(meta);
     foreach (var grid in ui.GetComponentsInChildren<UIInventoryItemContainerGrid>(true)) {
       grid.itemSlotPrefab = slot.gameObject;
@@ -450,14 +444,16 @@ public static class Scenes {
     }
   }
 
-  // A question's box, a label, whose answers are buttons that choose their answer.
-  static GameObject DialogBox() {
-    var box = EngineHost.NewPrefab("Dialog Box");
-    box.AddComponent<UILabel>();
-    var answer = EngineHost.NewPrefab("Button", box.transform);
+  // A question panel: its back button, and a question's box, a label whose answers are buttons
+  // that choose their answer.
+  static QuestionPanelHandler Questions(QuestionPanelHandler questions) {
+    questions.backButton = Button("Back", questions.gameObject, questions, "OnClickBack").gameObject.AddComponent<UI2DSprite>();
+    questions.dialogBoxPrefab = EngineHost.NewPrefab("Dialog Box");
+    questions.dialogBoxPrefab.AddComponent<UILabel>();
+    var answer = EngineHost.NewPrefab("Button", questions.dialogBoxPrefab.transform);
     answer.AddComponent<UI2DSprite>();
-    answer.AddComponent<UIButton>().onClick.Add(new EventDelegate(answer.AddComponent<QuestionButtonController>(), "OnChooseAnswer"));
-    return box;
+    Click(answer.AddComponent<UIButton>(), answer.AddComponent<QuestionButtonController>(), "OnChooseAnswer");
+    return Fill(questions);
   }
 
   // Scenes 3 and 4 are filled by the jobs that play in them; until then they load empty.

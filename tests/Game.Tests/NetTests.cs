@@ -148,7 +148,7 @@ public class NetTests {
     NetworkManager.instance.inviteLobby = lobby;
     foreach (string line in new[] { "click Multiplayer", "click Crew Slot(Clone)" }) Program.Execute(line);
     // The lookup is answered through Steam's callbacks; the lobby picked, the join button is enabled.
-    for (int i = 0; i < 300 && !JoinGamePanelHandler.instance.joinGameButton.isEnabled; i++) { EngineHost.RunFrame(); Thread.Sleep(5); }
+    RunUntil(() => JoinGamePanelHandler.instance.joinGameButton.isEnabled);
   }
 
   public static void Execute(string line) { Program.Execute(line); }
