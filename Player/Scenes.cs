@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
-public static class Scenes {
+public static partial class Scenes {
   // Scene 0, testmainmenu: Steam, the network and loading screen, the new-game data, the data
   // handlers, the audio, the splash and the main menu with its panels.
   public static void MainMenu() {

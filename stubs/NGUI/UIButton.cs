@@ -167,6 +167,32 @@ public class UIPopupList : UIWidgetContainer {
 	public void AddItem(string text) { AddItem(text, null); }
 	public void AddItem(string text, object data) { items.Add(text); itemData.Add(data); }
 	public void Clear() { items.Clear(); itemData.Clear(); }
+
+	GameObject mChild;
+
+	// A click opens the drop-down list under the popup: a label for each item, named after it, which a
+	// click picks; a click on the popup again closes it.
+	void OnClick() {
+		if (mChild != null) { Close(); return; }
+		if (!enabled || items.Count == 0) return;
+		mChild = new GameObject("Drop-down List");
+		mChild.transform.SetParent(transform, false);
+		foreach (string item in items) {
+			GameObject go = new GameObject(item);
+			go.transform.SetParent(mChild.transform, false);
+			go.AddComponent<UILabel>().text = item;
+			go.AddComponent<Item>().list = this;
+		}
+	}
+
+	void Close() { Destroy(mChild); mChild = null; }
+
+	void OnDisable() { if (mChild != null) Close(); }
+
+	class Item : MonoBehaviour {
+		internal UIPopupList list;
+		void OnClick() { list.Close(); list.value = name; }
+	}
 }
 
 // The selected input takes the frame's typed text (Input.inputString); Backspace deletes, Return runs onSubmit.
@@ -174,9 +200,18 @@ public class UIInput : MonoBehaviour {
 	public static UIInput selection;
 	public string defaultText;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] string mValue = "";
 
-	public string value { get { return mValue; } set { mValue = value ?? ""; } }
+	// A changed value runs onChange.
+	public string value {
+		get { return mValue; }
+		set {
+			if (mValue == (value ?? "")) return;
+			mValue = value ?? "";
+			EventDelegate.Execute(onChange);
+		}
+	}
 
 	public bool isSelected {
 		get { return selection == this; }
@@ -193,8 +228,10 @@ public class UIInput : MonoBehaviour {
 
 	void Update() {
 		if (selection != this) return;
-		if (Input.GetKeyDown(KeyCode.Backspace) && mValue.Length > 0) mValue = mValue.Substring(0, mValue.Length - 1);
-		foreach (char c in Input.inputString) if (c >= ' ') mValue += c;
+		string typed = mValue;
+		if (Input.GetKeyDown(KeyCode.Backspace) && typed.Length > 0) typed = typed.Substring(0, typed.Length - 1);
+		foreach (char c in Input.inputString) if (c >= ' ') typed += c;
+		value = typed;
 		if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) EventDelegate.Execute(onSubmit);
 	}
 }
