@@ -26,14 +26,15 @@ public static partial class Scenes {
     // EnemyStatHandler lists each enemy under the groups of its model, of which there are none yet.
     new GameObject("EntityModelManager").AddComponent<EntityModelManager>().modelPrefabs = new GameObject[0];
     // ShipLayoutManager reads its layout sheets (the two templates, then the default ship) through
-    // the loader, whose colour table makes white pixels a room.
+    // the loader, whose colour table makes white pixels a room and the ship's rooms coloured (see
+    // Scenes.Ships.cs).
     var nodes = new GameObject("MapNodeLoader");
     nodes.AddComponent<MapNodeLoader>();
-    nodes.AddComponent<MapNodeColors>().colors = new[] { new TileMapRoomColor { type = TileMapRoomType.room, color = Color.white } };
+    nodes.AddComponent<MapNodeColors>().colors = layoutColors;
     var data = new GameObject("GameDataManager");
     var ships = Data<ShipLayoutManager>(data, null, "shiptemplates");
-    ships.shipLayoutTextures = new Texture[] { Layout(), Layout() };
-    ships.defaultLayoutTexture = Layout();
+    ships.shipLayoutTextures = new Texture[] { ShipLayout(), ShipLayout() };
+    ships.defaultLayoutTexture = ShipLayout();
     // MapQuestManager first: LootHandler adds its quest items.
     data.AddComponent<GameDataManager>().handlers = new MonoBehaviour[] {
       Data<MapQuestManager>(data, null, "questitems", "questtexts"), Data<LootHandler>(data, null, "lootlist"),
@@ -150,6 +151,7 @@ public static partial class Scenes {
     forest.zoneType = OutsideZoneType.forest;
     forest.insideRoomTypes = new List<InsideRoomType> { InsideRoomType.cyborgBunkerLegacy };
     game.GetComponent<GameManager>().mapPrefabs[(int)MapType.forestZone] = forest.gameObject;
+    Ships(game.GetComponent<GameManager>());
     Fill(game.GetComponent<GameManager>());
     var party = new GameObject("LandingPartyInstantiator").AddComponent(Type.GetType("LandingPartyInstantiator, Assembly-CSharp"));
     // A crew member: its paperdoll drawn by its own renderer, and its cold breath's particles.
@@ -203,6 +205,7 @@ public static partial class Scenes {
     meta.uiRoot = ui;
     var main = Add<MainScreenHandler>("Main Screen", ui.transform);
     meta.mainScreenPanel = Fill(main);
+    Click(main.shipButton, main, "OnPressShipButton");
     main.matterLabel.gameObject.AddComponent<TweenScale>();
     var quest = Add<QuestScreen>("Quest Screen", ui.transform);
     quest.gridItemPrefab = member.gameObject;
@@ -442,6 +445,7 @@ public static partial class Scenes {
       decal.gameObject.AddComponent<TweenScale>();
       decals.Prefabs.Add(new PoolerPrefabData { Prefab = decal.gameObject, Tag = tag, amount = 10 });
     }
+    ShipVisit(ui);
   }
 
   // A question panel: its back button, and a question's box, a label whose answers are buttons
@@ -515,15 +519,6 @@ public static partial class Scenes {
     var arrows = Prefab<PointyArrowSystem>("PointyArrowSystem");
     arrows.PointyArrows = new List<GameObject>();
     EngineHost.RegisterPrefab("PointyArrowSystem", arrows.gameObject);
-  }
-
-  // A ship layout sheet of the loader's size (368x356): its only tile is the first horizontal one
-  // (40x20 at 3,175, above the four rows of vertical tiles), holding one room that lies clear of
-  // the loader's connection probes (tile x 0, 9, 29 and 40), mirrored too.
-  static Texture2D Layout() {
-    var sheet = new Texture2D(368, 356);
-    for (int x = 15; x < 31; x++) for (int y = 175; y < 195; y++) sheet.SetPixel(x, y, Color.white);
-    return sheet;
   }
 
   // A renderer's blank placeholder art: the default sprite material and, for a sprite renderer, a

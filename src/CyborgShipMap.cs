@@ -24,6 +24,12 @@ public class CyborgShipMap : GameMap
 		}
 
 		seed = mapSeed;
+		// The initial danger level is recorded once, while it is still zero, so that a later load
+		// builds the events of the same level.
+		if (mapTarget.mapGenerationInitialDangerLevel == 0)
+		{
+			mapTarget.mapGenerationInitialDangerLevel = mapTarget.dangerLevel;
+		}
 		UnityEngine.Random.seed = seed;
 		
 		MapNodeLoader.instance.SetPixelSizeInWorldUnits((prefabDimensions[49].height+prefabDimensions[4].width)/2);
@@ -64,6 +70,12 @@ public class CyborgShipMap : GameMap
 		CreateLockedDoors();
 		
 		SetSpecialEnemyMaxCoun(rooms.Count / 5);
+		
+		// Each room's events come from a random event table made for its room type.
+		foreach (Room room in roomList)
+		{
+			room.SetEventTableTemplate(MonoSingletonMultiScene<EventTableHandler>.instance.GetRandomTable(room.type));
+		}
 		
 		yield return StartCoroutine(GenerateEvents());
 		

@@ -1629,7 +1629,7 @@ public class GameMap : IMap
 		{
 			ClientSend.GameState.MapLoadReady();
 		}
-		else
+		else if (!MonoSingletonMultiScene<GameManager>.instance.shipBuilder)
 		{
 			this.FinishedStartup();
 		}
@@ -3237,7 +3237,7 @@ public class GameMap : IMap
 
 	protected Vector2 atlasSizeInWorlUnits;
 
-	protected Texture2D[] mapNodeTextures;
+	public Texture2D[] mapNodeTextures;
 
 	public MapTarget mapTarget;
 

@@ -1698,10 +1698,11 @@ public abstract class Room : MonoBehaviour
 
     /// <summary>
     /// Spots already taken through AddOccupiedRoofSpot, matched within 0.05 in x, are skipped.
+    /// Roof props come from an outside map's zone, so rooms of other maps get none.
     /// </summary>
     public void ProcessRoofProps()
     {
-        if(roofPropSpots == null)
+        if(roofPropSpots == null || !(parentMap is OutsideMap))
         {
             return;
         }

@@ -16,7 +16,19 @@ namespace UnityEngine {
       get { if (!own && shared != null) { shared = new Material(shared); own = true; } return shared; }
       set { shared = value; own = true; }
     }
-    public Material[] materials => shared == null ? new Material[0] : new[] { material };
+    // The materials after the first, for a mesh with several submeshes; instanced on first use too.
+    Material[] rest = new Material[0];
+    [NonSerialized] bool ownRest;
+    public Material[] sharedMaterials {
+      get => shared == null ? new Material[0] : new[] { shared }.Concat(rest).ToArray();
+      set { sharedMaterial = value.FirstOrDefault(); rest = value.Skip(1).ToArray(); ownRest = false; }
+    }
+    public Material[] materials {
+      get {
+        if (!ownRest) { rest = rest.Select(m => new Material(m)).ToArray(); ownRest = true; }
+        return shared == null ? new Material[0] : new[] { material }.Concat(rest).ToArray();
+      }
+    }
     public bool isVisible => enabled && go.activeInHierarchy;
     internal virtual Vector3 size => Vector3.one;
     public Bounds bounds => new Bounds(transform.position, Vector3.Scale(transform.lossyScale, size));

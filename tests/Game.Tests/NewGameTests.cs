@@ -33,7 +33,7 @@ public class NewGameTests {
     Assert.False(GameManager.instance.currentlyInTutorialGalaxy);
     ShipTemplateData layout = GameManager.instance.ship.playerShip.layout;
     Assert.Equal("Sparrow", layout.modelName);
-    Assert.Single(layout.layout.rooms);
+    Assert.Equal(5, layout.layout.rooms.Count);
     Assert.Equal(2, CrewManager.instance.crew.Count);
     Assert.Equal(Enumerable.Range(1, 4).Select(i => "QDT Research Report #" + i), InventoryManager.instance.CraftingCube.GetAllItems().Select(i => i.baseName));
   }
