@@ -2,66 +2,119 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class ShipsTests : System.IDisposable {
-  // The visit saves the game: its save goes, so that the next new game may take the name again.
+  // A visit or a launch saves the game: its save goes, so that the next new game may take the name
+  // again.
   public void Dispose() => Singleton<SaveManager>.instance?.DeleteSave("Star Crew");
 
-  readonly ITestOutputHelper output;
-  public ShipsTests(ITestOutputHelper output) { this.output = output; }
-
-  [Fact]
-  public void Explore() {
+  // The meta game of a new game (NewGameTests) with its three start questions answered; returns
+  // the errors logged on the way.
+  static List<string> MetaGame() {
     var errors = NewGameTests.NewGame(false, 60);
-    foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2", "frames 20" }) Program.Execute(line);
-    var yard = (MarketStationTarget)MapManager.instance.galaxy.marketStations.First(m => ((MarketStationTarget)m).shipyardAvailable);
+    foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2", "frames 20" })
+      Program.Execute(line);
+    return errors;
+  }
+
+  static void SelectWholeCrew() {
+    var instantiator = System.Type.GetType("LandingPartyInstantiator, Assembly-CSharp");
+    instantiator.GetMethod("SelectAll").Invoke(Object.FindObjectOfType(instantiator), null);
+  }
+
+  // At a market with a shipyard the ship button opens the own ship in the builder: its rooms from
+  // the default layout, a button on each module room. A module from the inventory, picked from a
+  // room's menu, replaces the room; the return button goes back to the meta game, and the module
+  // stays in the ship and in the save.
+  [Fact]
+  public void TheShipButtonOpensTheBuilderWhoseModuleStaysInTheShipAndTheSave() {
+    var errors = MetaGame();
+    var yard = MapManager.instance.galaxy.marketStations.First(m => ((MarketStationTarget)m).shipyardAvailable);
     GameManager.instance.ship.SetPosition(yard.x + 0.5f, yard.y + 0.5f);
     GameManager.instance.ship.AutoSelectMarket();
     InventoryManager.instance.GiveItem("Medical Bay Module");
-    output.WriteLine("stationary " + GameManager.instance.ship.shipStationary + " market " + MapManager.instance.inspectedMarket + " range " + GalaxyMap.instance.ShipInTradeRange() + " yard " + MapManager.instance.inspectedMarket?.ShipyardAvailable());
+
     Program.Execute("click shipButton");
-    Program.Execute("frames 300");
-    output.WriteLine("level " + Application.loadedLevel + " builder " + GameManager.instance.shipBuilder + " view " + GameManager.instance.mapViewMode);
-    var map = MonoSingleton<IMap>.instance as GameMap;
-    output.WriteLine("crew " + LandingPartyHandler.instance.crew.Count + " " + string.Join(",", LandingPartyHandler.instance.crew.Select(c => c.currentRoom?.name)));
-    output.WriteLine("map " + map + " rooms " + map?.rooms.Count + " ready " + InitGame.instance?.gameReady);
-    if (map != null) foreach (var r in map.rooms) output.WriteLine(" room " + r.name + " " + r.boundaries + " " + (r as MainShipRoom)?.mainShipRoomType);
-    output.WriteLine("buttons " + string.Join(",", Object.FindObjectsOfType<ShipBuilderButton>().Select(b => b.name + ":" + b.room?.name)));
+    Program.Execute("frames 120");
+    Assert.Equal((int)GameManager.Scene.combatMode, Application.loadedLevel);
+    Assert.True(GameManager.instance.shipBuilder);
+    var map = Assert.IsType<MainShipMap>(MonoSingleton<IMap>.instance);
+    Assert.Equal(new[] { MainShipRoomType.engineRoom, MainShipRoomType.empty, MainShipRoomType.commandBridge, MainShipRoomType.empty, MainShipRoomType.cantine },
+      map.rooms.Select(r => ((MainShipRoom)r).mainShipRoomType));
+    Assert.Equal(new[] { map.rooms[1], map.rooms[3] }, Object.FindObjectsOfType<ShipBuilderButton>().Select(b => (Room)b.room));
+
     Program.Execute("click Ship Builder Button(Clone)");
-    Program.Execute("frames 3");
-    output.WriteLine("menu " + string.Join(",", Object.FindObjectsOfType<UILabel>().Where(l => l.transform.parent?.name == "Menu Item(Clone)").Select(l => l.text)));
+    Assert.Equal("Medical Bay Module", GameObject.Find("Menu Item(Clone)").GetComponentInChildren<UILabel>().text);
     Program.Execute("click Menu Item(Clone)");
-    Program.Execute("frames 30");
-    output.WriteLine("types " + string.Join(",", GameManager.instance.ship.playerShip.rooms.Select(r => r.roomType)));
+    Assert.Equal(MainShipRoomType.medicalBay, ((MainShipRoom)map.rooms[1]).mainShipRoomType);
+    Assert.Empty(InventoryManager.instance.GetMiscItems(MiscItemType.shipModule));
+    Assert.Empty(errors);
+
     Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
-    Program.Execute("frames 100");
-    output.WriteLine("level " + Application.loadedLevel);
-    foreach (var e in errors.Distinct()) output.WriteLine("ERR " + e);
+    Program.Execute("frames 30");
+    Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
+    Assert.Equal(MainShipRoomType.medicalBay, GameManager.instance.ship.playerShip.rooms[1].roomType);
+
+    PlayerTests.StartBehindSteam();
+    foreach (string line in new[] { "click Load Game", "click Save Slot(Clone)", "click loadGameButton", "frames 60" })
+      Program.Execute(line);
+    Assert.Equal(MainShipRoomType.medicalBay, GameManager.instance.ship.playerShip.rooms[1].roomType);
   }
-}
-public class ShipsExplore2 : System.IDisposable {
-  readonly ITestOutputHelper output;
-  public ShipsExplore2(ITestOutputHelper output) { this.output = output; }
-  public void Dispose() => Singleton<SaveManager>.instance?.DeleteSave("Star Crew");
+
+  // Away from a shipyard the ship button shows the ship with its crew aboard, each in one of its
+  // rooms.
   [Fact]
-  public void Cyborg() {
-    var errors = NewGameTests.NewGame(false, 60);
-    foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2", "frames 20" }) Program.Execute(line);
-    var target = MapTarget.CreateRandom("Cyborg Ship", MapType.cyborgShip_0, 2, 5);
-    var cm = GameManager.instance.mapPrefabs[0].GetComponent<GameMap>();
-    output.WriteLine("el31 children " + cm.roomElementPrefabs[31].transform.childCount + " same " + (cm.roomElementPrefabs == MapPrefabManager.instance.roomElementPrefabs) + " " + cm.roomElementPrefabs[31].GetComponentsInChildren<SpriteRenderer>(true).Length);
-    output.WriteLine("target " + target.mapType + " " + target.targetName);
-    MapManager.instance.SetCurrentMap(target);
-    var lpi = System.Type.GetType("LandingPartyInstantiator, Assembly-CSharp");
-    lpi.GetMethod("SelectAll").Invoke(Object.FindObjectOfType(lpi), null);
+  public void AwayFromAShipyardTheShipButtonShowsTheCrewAboard() {
+    var errors = MetaGame();
+    Program.Execute("click shipButton");
+    Program.Execute("frames 120");
+    Assert.False(GameManager.instance.shipBuilder);
+    Assert.True(InitGame.instance.gameReady);
+    var crew = Object.FindObjectsOfType<Character>();
+    Assert.Equal(CrewManager.instance.crew.Select(c => c.name).OrderBy(n => n), crew.Select(c => c.crewMember.name).OrderBy(n => n));
+    Assert.All(crew, c => Assert.Contains(c.currentRoom, MonoSingleton<IMap>.instance.rooms));
+    Assert.Empty(errors);
+  }
+
+  // A cyborg ship's mission: the map from its layout sheet (three rooms joined by two corridors),
+  // each room with an event of its type's tables, the party in the start room; with this seed the
+  // last room holds the cyborgs' group.
+  [Fact]
+  public void ACyborgShipMissionGeneratesItsMapAndLandsTheParty() {
+    var errors = MetaGame();
+    MapManager.instance.SetCurrentMap(MapTarget.CreateRandom("Cyborg Ship", MapType.cyborgShip_0, 2, 2));
+    SelectWholeCrew();
     GameManager.instance.SetShipMode(GameManager.ShipMode.combat);
     GameManager.instance.LoadScene(GameManager.Scene.combatMode);
-    Program.Execute("frames 300");
-    var map = MonoSingleton<IMap>.instance as GameMap;
-    output.WriteLine("map " + map + " rooms " + map?.rooms.Count + " ready " + InitGame.instance?.gameReady);
-    if (map != null) foreach (var r in map.rooms) output.WriteLine(" room " + r.name + " " + r.boundaries + " " + r.randomEvent?.eventData?.name + " ents " + r.entities.Count + " walk " + r.IsNavGridWalkable());
-    output.WriteLine("party " + string.Join(",", LandingPartyHandler.instance.party.members.Select(c => c.currentRoom?.name)) + " start " + map?.startRoom?.name);
-    foreach (var e in errors.Distinct()) output.WriteLine("ERR " + e);
+    Program.Execute("frames 240");
+
+    var map = Assert.IsType<CyborgShipMap>(MonoSingleton<IMap>.instance);
+    Assert.True(InitGame.instance.gameReady);
+    Assert.Equal(new[] { RoomType.room, RoomType.corridor, RoomType.room, RoomType.corridor, RoomType.room }, map.rooms.Select(r => r.type));
+    Assert.All(map.rooms, r => Assert.True(r.IsNavGridWalkable()));
+    Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(map.startRoom, c.currentRoom));
+    Assert.Equal("cyborg_room", map.rooms[4].randomEvent.eventData.name);
+    Assert.Equal(new[] { "cyborg_zealot", "cyborg_zealot" }, map.rooms[4].randomEvent.entities.Select(e => ((GameEntity)e).model.modelName));
+    Assert.Empty(errors);
+  }
+
+  // A distress signal answered by boarders, launched with the whole crew: the party lands on the
+  // own ship in its start room (the bridge) and the boarders wait in the cantine.
+  [Fact]
+  public void BoardersOfADistressSignalMeetThePartyOnTheOwnShip() {
+    MetaGame();
+    DistressHandler.instance.ResolveDistress();
+    Assert.Equal("distress_boarders", GameManager.instance.shipEvent.name);
+    SelectWholeCrew();
+    QuestScreen.instance.StartQuest();
+    Program.Execute("frames 240");
+
+    var map = Assert.IsType<MainShipMap>(MonoSingleton<IMap>.instance);
+    Assert.False(GameManager.instance.mapViewMode);
+    var bridge = map.rooms.Single(r => ((MainShipRoom)r).mainShipRoomType == MainShipRoomType.commandBridge);
+    Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(bridge, c.currentRoom));
+    var cantine = map.rooms.Single(r => ((MainShipRoom)r).mainShipRoomType == MainShipRoomType.cantine);
+    Assert.Equal("enemy_room", cantine.randomEvent.eventData.name);
+    Assert.Equal(2, cantine.randomEvent.entities.Count);
   }
 }
