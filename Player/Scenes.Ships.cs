@@ -1,12 +1,13 @@
 // The maps of the ships and stations, as the editor sets them up: the own ship (MainShipMap, its
 // rooms from the ship's layout and the main ship's parts in the map prefab manager), the cyborg ship
-// (CyborgShipMap, one node of its layout sheet) and the cyborg space station. Blank placeholder art.
+// and the cyborg space station (CyborgShipMap, each the one node of its layout sheet), and what
+// scene 2 needs for them. Blank placeholder art.
 using System;
 using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes {
-  // The map prefabs of the ships and stations, beside the others in the game manager's list.
+  // Scene 1: the map prefabs of the ships and stations, beside the others in the game manager's list.
   static void Ships(GameManager game) {
     var prefabs = UnityEngine.Object.FindObjectOfType<MapPrefabManager>();
     // The main ship's parts in MainShipPrefabs' order: walls, doors, each room type's background
@@ -28,8 +29,8 @@ public static partial class Scenes {
   // colours, and its rooms, corridors and elevators (by RoomType) built from the station elements.
   static GameObject Cyborgs(string name, MapPrefabManager prefabs, Texture2D layout) {
     // The back wall's animated pieces draw their moving part as a child.
-    foreach (int animated in new[] { 31, 38, 45, 46 })
-      if (prefabs.roomElementPrefabs[animated].transform.childCount == 0) Art(Go("Blink", prefabs.roomElementPrefabs[animated].transform, true).AddComponent<SpriteRenderer>());
+    foreach (var animated in new[] { SpaceStationRoomElementType.A01, SpaceStationRoomElementType.O2_9, SpaceStationRoomElementType.O2_17, SpaceStationRoomElementType.O2_16 })
+      if (prefabs.roomElementPrefabs[(int)animated].transform.childCount == 0) Art(Go("Blink", prefabs.roomElementPrefabs[(int)animated].transform, true).AddComponent<SpriteRenderer>());
     // A corridor's ceiling lamp lights its room with a cone (a three-vertex mesh).
     var lamp = prefabs.roomElementPrefabs[(int)SpaceStationRoomElementType.ceilingLight];
     if (lamp.GetComponent<LampLight>() == null) {
@@ -89,13 +90,13 @@ public static partial class Scenes {
     return sheet;
   }
 
-  // Scene 2's part of the ships: the cyborg model, and for a visit to the own ship the builder's overlay (a button for each
-  // module room and hardpoint, whose menu lists the ship's modules and defences in the inventory,
-  // and the effect a built module plays) with the popup menu it opens, the event reward window the
-  // return asks about, and the skill bar's return button that ends the visit. What the mission
-  // scene wires already is left as it is.
+  // Scene 2's part of the ships: the cyborgs' model, and for a visit to the own ship the builder's
+  // overlay (a button for each module room and hardpoint, whose menu lists the ship's modules and
+  // defences in the inventory, and the effect a built module plays) with the popup menu it opens,
+  // the event reward window that the return asks about, and the skill bar's return button that
+  // ends the visit. What the mission scene has already is left as it is.
   static void ShipVisit(GameObject ui) {
-    // The cyborg the cyborgs' rooms spawn, picked by its model's name, beside the other models.
+    // The cyborg that the cyborgs' group spawns, picked by its model's name, beside the other models.
     var cyborg = Body<Enemy>("cyborg_zealot");
     var info = cyborg.gameObject.AddComponent<ModelInfo>();
     info.modelName = "cyborg_zealot";
