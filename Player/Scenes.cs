@@ -162,6 +162,7 @@ public static partial class Scenes {
     new GameObject("CursorManager").AddComponent<CursorManager>();
     new GameObject("NameGenerator").AddComponent<NameGenerator>();
     new GameObject("PaperdollManager").AddComponent<PaperdollManager>();
+    QuestModels();
     // The tutorial goes on into the mission with the game manager; its icons go under "UI
     // Tutorial", found by name.
     var tutorial = game.AddComponent<TutorialManager>();
@@ -206,7 +207,7 @@ public static partial class Scenes {
     main.matterLabel.gameObject.AddComponent<TweenScale>();
     var quest = Add<QuestScreen>("Quest Screen", ui.transform);
     quest.gridItemPrefab = member.gameObject;
-    meta.questScreenPanel = Fill(quest);
+    meta.questScreenPanel = Fill(Quest(quest));
     quest.distreassButton.gameObject.AddComponent<TweenScale>();
     Fill(Add<FuelConverter>("Fuel Converter", quest.transform));
     Fill(Add<LandingPartyClassUI>("Landing Party Classes", quest.transform));
@@ -244,7 +245,7 @@ public static partial class Scenes {
       grid.itemButtonPrefab = item.gameObject;
       Fill(grid);
     }
-    Fill(Add<DistressHandler>("Distress Handler", ui.transform)).uiCamera = Add<UICamera>("Camera", ui.transform);
+    Fill(Distress(Add<DistressHandler>("Distress Handler", ui.transform), quest)).uiCamera = Add<UICamera>("Camera", ui.transform);
     Fill(Add<SalvageManager>("Salvage", ui.transform));
     // The caution box, under a root of its own that it keeps across scenes; each answer is a
     // button with its label.
@@ -292,7 +293,7 @@ public static partial class Scenes {
     galaxy.strongholdPrefabs = new[] { galaxy.planetPrefab };
     galaxy.wormholePrefabs = new[] { Target<UISprite>("Wormhole") };
     Go("GalaxyMapHoverSelection", galaxy.transform);
-    galaxy.onSelectedSpriteBottom = Go("GalaxyMapSelectedBottom", galaxy.transform);
+    (galaxy.onSelectedSpriteBottom = Go("GalaxyMapSelectedBottom", galaxy.transform)).AddComponent<UI2DSprite>();
     galaxy.onSelectedSpriteTop = Go("GalaxyMapSelectedTop", galaxy.transform);
     var info = Add<GalaxyMapTargetInfo>("GalaxyMapTargetInfo", galaxy.transform);
     info.popupBackground = Add<UISprite>("Background", info.transform);
@@ -300,7 +301,7 @@ public static partial class Scenes {
     galaxy.galaxyMapTargeInfo = Fill(info).gameObject;
     // The seeker that searches the ship's route over the game manager's A* grid.
     galaxy.pathSeeker = galaxy.gameObject.AddComponent<Pathfinding.Seeker>();
-    Fill(galaxy);
+    Fill(QuestGivers(galaxy, quest));
     galaxy.shipCenterer = galaxy.scrollView.gameObject.AddComponent<GalaxyMapUICenterOnChild>();
     Fill(Add<GalaxyMapMinimapHandler>("Minimap", galaxy.transform)).scanLabel.AddComponent<UILabel>();
     var mark = Prefab<GalaxyMapPlayerShip>("Player Ship");

@@ -9,10 +9,24 @@ public class EventDelegate {
 
 	[System.Serializable]
 	public class Parameter {
-		public object value;
+		public Object obj;
+		public string field;
+		object mValue;
 
 		public Parameter() { }
-		public Parameter(object value) { this.value = value; }
+		public Parameter(object value) { mValue = value; }
+		// Bound in the inspector to a field or property of an object, read when the delegate runs
+		// (e.g. a popup list's value).
+		public Parameter(Object obj, string field) { this.obj = obj; this.field = field; }
+
+		public object value {
+			get {
+				if (obj == null || string.IsNullOrEmpty(this.field)) return mValue;
+				PropertyInfo property = obj.GetType().GetProperty(this.field);
+				return property != null ? property.GetValue(obj) : obj.GetType().GetField(this.field).GetValue(obj);
+			}
+			set { mValue = value; }
+		}
 	}
 
 	public Parameter[] parameters;

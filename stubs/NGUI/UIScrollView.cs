@@ -212,10 +212,11 @@ public class UIDragObject : MonoBehaviour {
 }
 
 public class UIDragDropContainer : MonoBehaviour {
+	public Transform reparentTarget;
 }
 
-// Dragged items follow the drag and are dropped into the UIDragDropContainer under the pointer,
-// or back into the parent they came from.
+// Dragged items follow the drag and are dropped into the UIDragDropContainer under the pointer (its
+// reparent target, if it has one), or back into the parent they came from.
 public class UIDragDropItem : MonoBehaviour {
 	protected Transform mTrans;
 	protected Transform mParent;
@@ -240,7 +241,7 @@ public class UIDragDropItem : MonoBehaviour {
 		UICamera.isDragging = false;
 		UIDragDropContainer container = surface != null ? NGUITools.FindInParents<UIDragDropContainer>(surface.transform) : null;
 		Transform old = mTrans.parent;
-		mTrans.parent = container != null ? container.transform : mParent;
+		mTrans.parent = container == null ? mParent : container.reparentTarget != null ? container.reparentTarget : container.transform;
 		Vector3 pos = mTrans.localPosition;
 		mTrans.localPosition = new Vector3(pos.x, pos.y, 0f);
 		Reposition(old);
