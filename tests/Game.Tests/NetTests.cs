@@ -10,7 +10,7 @@ using Xunit;
 
 public class NetTests {
   // Lobbies on a free port of this machine.
-  static void FreePort() {
+  internal static void FreePort() {
     var port = new TcpListener(IPAddress.Loopback, 0);
     port.Start();
     Steamworks.SteamStandIn.LobbyPort = ((IPEndPoint)port.LocalEndpoint).Port;
@@ -136,8 +136,8 @@ public class NetTests {
   // Started again, an invite to the host's lobby opens the multiplayer panel, which looks the
   // lobby up and picks it; the crew is picked there.
   public static void Join(int port, ulong lobby) {
-    Steamworks.SteamStandIn.LobbyPort = port;
     PlayerTests.StartBehindSteam(null, 7656120, "Joiner");
+    Steamworks.SteamStandIn.LobbyPort = port;
     // The crew of an earlier run goes, so that the new game may take its name.
     Singleton<SaveManager>.instance.DeleteSave("Joiners");
     foreach (string line in new[] { "click New Game", "click Crew Name", "type Joiners", "key Return", "click Button#2", "click Button#3", "frames 60",

@@ -4,6 +4,10 @@ using UnityEngine;
 using Xunit;
 
 public class PlayerTests {
+  // The lobbies that a new game's meta game hosts go on a free port of this machine, not on the
+  // stand-in's default, which other game processes may hold.
+  static PlayerTests() { NetTests.FreePort(); }
+
   // The Player behind the Steam check, signed in as the given Steam user: scene 0 loaded, its
   // settings, data and splash run, the splash skipped; log hears what the game logs once its logger
   // has taken the log. The engine's random numbers start from one seed, so that each run deals the
