@@ -134,6 +134,9 @@ public static partial class Scenes {
   // and under "UI Root" the meta game's screens, the galaxy map and the panels they reach.
   public static void MetaGame() {
     var game = new GameObject("GameManager");
+    // The game manager wakes first: back in the meta game, its copy removes this whole object
+    // before the other copies wake and take the singletons from those kept across scenes.
+    game.AddComponent<GameManager>();
     var ship = game.AddComponent<Ship>();
     game.AddComponent<ModifierHandler>();
     Fill(game.AddComponent<ProgressManager>());
@@ -143,7 +146,7 @@ public static partial class Scenes {
     game.AddComponent<FirstEncounterHandler>().encounters = Enumerable.Range(0, (int)EnemyEncounterGroup.numGroups)
       .Select(i => new FirstEncounter { encounteredGroup = (EnemyEncounterGroup)i, zoneType = new OutsideZoneType[0], roomType = new InsideRoomType[0] }).ToArray();
     // The tutorial's target is a starting zone: the training facility.
-    game.AddComponent<GameManager>().mapPrefabs = new GameObject[(int)MapType.numTypes];
+    game.GetComponent<GameManager>().mapPrefabs = new GameObject[(int)MapType.numTypes];
     game.GetComponent<GameManager>().mapPrefabs[(int)MapType.startingZone] = TrainingFacility();
     // A forest planet's map: its zone and bunkers tell a quest there which enemies it is about.
     var forest = Prefab<OutsideMap>("Forest Zone");
@@ -160,7 +163,9 @@ public static partial class Scenes {
     Go("Particles", character.coldBreath.transform, true).AddComponent<ParticleSystem>();
     party.GetType().GetField("characterPrefab").SetValue(party, character.gameObject);
     new GameObject("CursorManager").AddComponent<CursorManager>();
-    new GameObject("NameGenerator").AddComponent<NameGenerator>();
+    // The name generator stays with the game manager across scenes: New Game+ names its new
+    // galaxy's planets as the meta game loads, before the scene's Start.
+    game.AddComponent<NameGenerator>();
     new GameObject("PaperdollManager").AddComponent<PaperdollManager>();
     // The tutorial goes on into the mission with the game manager; its icons go under "UI
     // Tutorial", found by name.
@@ -207,6 +212,8 @@ public static partial class Scenes {
     var quest = Add<QuestScreen>("Quest Screen", ui.transform);
     quest.gridItemPrefab = member.gameObject;
     meta.questScreenPanel = Fill(quest);
+    // Its select-location button (CHOOSE TEAM, or USE WORMHOLE at the wormhole) opens the team tab.
+    Click(quest.selectLocButton, quest, "ProcessTeamTab");
     quest.distreassButton.gameObject.AddComponent<TweenScale>();
     Fill(Add<FuelConverter>("Fuel Converter", quest.transform));
     Fill(Add<LandingPartyClassUI>("Landing Party Classes", quest.transform));
@@ -218,7 +225,11 @@ public static partial class Scenes {
     crew.gridItemPrefab = member.gameObject;
     crew.itemButtonPrefab = item.gameObject;
     meta.crewScreenPanel = Fill(crew);
-    meta.scienceLabScreenPanel = Fill(Add<ScienceLabScreen>("Science Lab Screen", ui.transform));
+    // The science lab's tech tree (no bundles) and its tech popup.
+    var lab = Add<ScienceLabScreen>("Science Lab Screen", ui.transform);
+    lab.uiTechTree = Add<UITechTree>("Tech Tree", lab.transform);
+    lab.techPopupPrefab = Fill(Prefab<UITechnologyPopup>("Tech Popup"), true).gameObject;
+    meta.scienceLabScreenPanel = Fill(lab);
     var research = Add<ItemResearchScreen>("Item Research Screen", ui.transform);
     research.itemPopupPrefab = popup;
     research.itemButtonPrefab = item.gameObject;
@@ -227,6 +238,8 @@ public static partial class Scenes {
     var market = Add<MarketScreen>("Market Screen", ui.transform);
     market.popupPrefab = popup;
     market.characterItemPrefab = member.gameObject;
+    // A row of its lists, an item for sale or to sell.
+    market.marketItemPrefab = market.marketSellItemPrefab = Fill(Prefab<UIMarketItem>("Market Item"), true).gameObject;
     meta.marketScreenPanel = Fill(market);
     var cloning = Add<CloningLabScreen>("Cloning Lab Screen", ui.transform);
     cloning.crewMemberGridPrefab = member.gameObject;
@@ -293,6 +306,7 @@ public static partial class Scenes {
     galaxy.wormholePrefabs = new[] { Target<UISprite>("Wormhole") };
     Go("GalaxyMapHoverSelection", galaxy.transform);
     galaxy.onSelectedSpriteBottom = Go("GalaxyMapSelectedBottom", galaxy.transform);
+    galaxy.onSelectedSpriteBottom.AddComponent<UI2DSprite>();
     galaxy.onSelectedSpriteTop = Go("GalaxyMapSelectedTop", galaxy.transform);
     var info = Add<GalaxyMapTargetInfo>("GalaxyMapTargetInfo", galaxy.transform);
     info.popupBackground = Add<UISprite>("Background", info.transform);
@@ -456,8 +470,8 @@ public static partial class Scenes {
     return Fill(questions);
   }
 
-  // Scenes 3 and 4 are filled by the jobs that play in them; until then they load empty.
-  public static void EndCredits() { }
+  // Scene 4 is filled by the job that plays in it; until then it loads empty. Scene 3 (EndCredits)
+  // is in Scenes.EndCredits.cs.
   public static void Empty() { }
 
   // A fighter's prefab: a blank sprite, tinted, with its body box, its hit box (a trigger), the
