@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EndTests {
+  // The whole crew lands on the target, as the quest screen sends it, spends a second there once
+  // the mission is ready and comes back to the meta game.
+  static void Land(MapTarget target) {
+    QuestScreen.instance.SelectAllMembers();
+    MapManager.instance.SetCurrentMap(target);
+    GameManager.instance.LoadScene(GameManager.Scene.combatMode);
+    for (int i = 0; i < 2000 && !(InitGame.instance != null && InitGame.instance.gameReady); i++)
+      EngineHost.RunFrame();
+    EngineHost.RunFrames(60);
+    GameManager.instance.LoadScene(GameManager.Scene.metaGame);
+    EngineHost.RunFrames(60);
+  }
+
+  // The ship flies the map's route to the free tile beside the target nearest to it, ten times as
+  // fast.
+  static void FlyNextTo(MapTarget target) {
+    var map = GalaxyMap.instance;
+    Vector2 from = map.GetShipGridPosition();
+    Vector2 to = map.GetGridPointsAround(new Vector2(target.x, target.y)).OrderBy(p => Vector2.Distance(p, from)).First();
+    if (to == from)
+      return;
+    Pathfinding.Path path = null;
+    map.pathSeeker.StartPath(map.GridToPathCoords(from), map.GridToPathCoords(to), p => path = p);
+    EngineHost.RunFrames(2);
+    GameManager.instance.ship.SetPath(path);
+    Time.timeScale = 10;
+    for (int i = 0; i < 3000 && !GameManager.instance.ship.shipStationary; i++)
+      EngineHost.RunFrame();
+    Time.timeScale = 1;
+  }
+
+  // The story's end: a crew grown to level 5 gets the story's ship event on its next return to the
+  // meta game; its signal aboard switches the final boss on, and the abyss's quest then stabilizes
+  // the wormhole. The abyss's own map (issue 22) and the ship's (issue 23) are not there yet: the
+  // training facility stands in for both. Through the wormhole the credits roll, then New Game+
+  // begins in a new galaxy with the same crew.
+  [Fact]
+  public void TheStoryStabilizesTheWormholeWhoseCreditsLeadIntoNewGamePlus() {
+    NewGameTests.NewGame(false, 60);
+    var crew = CrewManager.instance.crew.ConvertAll(c => c.name);
+    foreach (var member in CrewManager.instance.crew) member.stats.level = 5;
+    var galaxy = MapManager.instance.galaxy;
+    var abyss = galaxy.abyssMapTarget;
+    Assert.Equal("final_destination", abyss.quest.data.name);
+    abyss.SetAsStartingZone();
+    Land(abyss);
+    Assert.Equal("story_abyss_signal", GameManager.instance.shipEvent.name);
+    Assert.False(galaxy.wormhole.stable);
+    Land(abyss);
+    Assert.True(ProgressManager.instance.IsEventCompleted(StoryLineEvent.finalBossActive));
+    Assert.True(galaxy.wormhole.stable);
+
+    var errors = new List<string>();
+    Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); });
+    FlyNextTo(galaxy.wormhole);
+    // Picked on the map as the pointer would (issue 20).
+    GalaxyMap.instance.FocusMapOnTarget(galaxy.wormhole);
+    Assert.Equal("USE WORMHOLE", QuestScreen.instance.selectLocationButtonText.text);
+    Program.Execute("click selectLocButton");
+    Program.Execute("frames 60");
+    Assert.Equal((int)GameManager.Scene.endCredits, Application.loadedLevel);
+    var lines = GameObject.Find("Credits Scroll View").GetComponentsInChildren<UILabel>().Select(l => l.text);
+    Assert.Equal(new[] { "Credits", "The development team", "Thanks", "Everyone who played" }, lines);
+    Program.Execute("frames 300");
+    Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
+    Assert.Equal(2, GameManager.instance.playthrough);
+    Assert.Equal(5, GameManager.instance.playthroughStartLevel);
+    Assert.False(GameManager.instance.loadingNGPlus);
+    Assert.NotSame(galaxy, MapManager.instance.galaxy);
+    Assert.NotEmpty(MapManager.instance.galaxy.planets);
+    Assert.False(MapManager.instance.galaxy.wormhole.stable);
+    Assert.False(ProgressManager.instance.IsEventCompleted(StoryLineEvent.finalBossActive));
+    Assert.Equal(crew, CrewManager.instance.crew.ConvertAll(c => c.name));
+    Assert.Empty(errors);
+  }
+}
