@@ -135,16 +135,21 @@ public static partial class Scenes {
   // and under "UI Root" the meta game's screens, the galaxy map and the panels they reach.
   public static void MetaGame() {
     var game = new GameObject("GameManager");
+    // The game manager wakes first: back in the meta game, its copy removes this whole object
+    // before the other copies wake and take the singletons from those kept across scenes.
+    game.AddComponent<GameManager>();
     var ship = game.AddComponent<Ship>();
     game.AddComponent<ModifierHandler>();
-    Fill(game.AddComponent<ProgressManager>());
+    // The story: once the crew has reached level 5, a signal aboard (its ship event) points the
+    // crew at the abyss, whose final boss, once beaten, stabilizes the wormhole.
+    game.AddComponent<ProgressManager>().storyEvents = new[] { new ProgressManager.Event { eventType = StoryLineEvent.finalBossActive, minLevel = 5, shipEvent = "story_abyss_signal" } };
     // One entry for each boss (BossType 0 to 9), none of them unique.
     game.AddComponent<BossData>().data = Enumerable.Range(0, 10).Select(i => new BossDataContainer { type = (BossType)i }).ToArray();
     // One first encounter for each enemy group, in their order, on no zone or room yet.
     game.AddComponent<FirstEncounterHandler>().encounters = Enumerable.Range(0, (int)EnemyEncounterGroup.numGroups)
       .Select(i => new FirstEncounter { encounteredGroup = (EnemyEncounterGroup)i, zoneType = new OutsideZoneType[0], roomType = new InsideRoomType[0] }).ToArray();
     // The tutorial's target is a starting zone: the training facility.
-    game.AddComponent<GameManager>().mapPrefabs = new GameObject[(int)MapType.numTypes];
+    game.GetComponent<GameManager>().mapPrefabs = new GameObject[(int)MapType.numTypes];
     game.GetComponent<GameManager>().mapPrefabs[(int)MapType.startingZone] = TrainingFacility();
     // A forest planet's map: its zone and bunkers tell a quest there which enemies it is about.
     var forest = Prefab<OutsideMap>("Forest Zone");
@@ -162,7 +167,9 @@ public static partial class Scenes {
     Go("Particles", character.coldBreath.transform, true).AddComponent<ParticleSystem>();
     party.GetType().GetField("characterPrefab").SetValue(party, character.gameObject);
     new GameObject("CursorManager").AddComponent<CursorManager>();
-    new GameObject("NameGenerator").AddComponent<NameGenerator>();
+    // The name generator stays with the game manager across scenes: New Game+ names its new
+    // galaxy's planets as the meta game loads, before the scene's Start.
+    game.AddComponent<NameGenerator>();
     new GameObject("PaperdollManager").AddComponent<PaperdollManager>();
     QuestModels();
     // The tutorial goes on into the mission with the game manager; its icons go under "UI
@@ -222,7 +229,11 @@ public static partial class Scenes {
     crew.gridItemPrefab = member.gameObject;
     crew.itemButtonPrefab = item.gameObject;
     meta.crewScreenPanel = Fill(crew);
-    meta.scienceLabScreenPanel = Fill(Add<ScienceLabScreen>("Science Lab Screen", ui.transform));
+    // The science lab's tech tree (no bundles) and its tech popup.
+    var lab = Add<ScienceLabScreen>("Science Lab Screen", ui.transform);
+    lab.uiTechTree = Add<UITechTree>("Tech Tree", lab.transform);
+    lab.techPopupPrefab = Fill(Prefab<UITechnologyPopup>("Tech Popup"), true).gameObject;
+    meta.scienceLabScreenPanel = Fill(lab);
     var research = Add<ItemResearchScreen>("Item Research Screen", ui.transform);
     research.itemPopupPrefab = popup;
     research.itemButtonPrefab = item.gameObject;
@@ -231,6 +242,8 @@ public static partial class Scenes {
     var market = Add<MarketScreen>("Market Screen", ui.transform);
     market.popupPrefab = popup;
     market.characterItemPrefab = member.gameObject;
+    // A row of its lists, an item for sale or to sell.
+    market.marketItemPrefab = market.marketSellItemPrefab = Fill(Prefab<UIMarketItem>("Market Item"), true).gameObject;
     meta.marketScreenPanel = Fill(market);
     var cloning = Add<CloningLabScreen>("Cloning Lab Screen", ui.transform);
     cloning.crewMemberGridPrefab = member.gameObject;
@@ -461,8 +474,8 @@ public static partial class Scenes {
     return Fill(questions);
   }
 
-  // Scenes 3 and 4 are filled by the jobs that play in them; until then they load empty.
-  public static void EndCredits() { }
+  // Scene 4 is filled by the job that plays in it; until then it loads empty. Scene 3 (EndCredits)
+  // is in Scenes.EndCredits.cs.
   public static void Empty() { }
 
   // A fighter's prefab: a blank sprite, tinted, with its body box, its hit box (a trigger), the
