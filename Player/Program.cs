@@ -3,7 +3,12 @@
 // is input as the engine and NGUI's UICamera deliver it:
 //   click <object name or path>   a left click on the object (its OnPress and OnClick); name#n is
 //                                 the n-th shown object of that name
-//   key <KeyCode>                 a key pressed for one frame
+//   point <x> <y>                 the pointer at that screen position in pixels (0 0 bottom left)
+//   point <object name or path>   the pointer over the shown object, where its camera shows it
+//   key <KeyCode>                 a key pressed for one frame; Mouse0, Mouse1, Mouse2: a click of the
+//                                 left, right, middle mouse button at the pointer
+//   press <KeyCode>, release <KeyCode>   a key or mouse button held down, let go
+//   doubleclick                   a double click of the left mouse button at the pointer
 //   type <text>                   text typed into the selected input
 //   frames <n>                    n frames run
 //   quit                          Application.Quit
@@ -49,7 +54,11 @@ public static class Program {
     int n;
     switch (part[0]) {
       case "click" when (target = Find(arg.Trim())) != null: UICamera.Click(target, 0); break;
+      case "point" when Point(arg.Trim()): break;
       case "key" when Enum.TryParse(arg.Trim(), true, out key): EngineHost.PressKey(key); EngineHost.RunFrame(); EngineHost.ReleaseKey(key); break;
+      case "press" when Enum.TryParse(arg.Trim(), true, out key): EngineHost.PressKey(key); break;
+      case "release" when Enum.TryParse(arg.Trim(), true, out key): EngineHost.ReleaseKey(key); break;
+      case "doubleclick": for (int i = 0; i < 4; i++) { if (i % 2 == 0) EngineHost.PressKey(KeyCode.Mouse0); else EngineHost.ReleaseKey(KeyCode.Mouse0); EngineHost.RunFrame(); } break;
       case "type": EngineHost.TypeText(arg); break;
       case "frames" when int.TryParse(arg, out n): EngineHost.RunFrames(n); break;
       case "quit": Application.Quit(); break;
@@ -57,6 +66,27 @@ public static class Program {
       default: System.Console.WriteLine("unknown command: " + line); return;
     }
     EngineHost.RunFrames(3);
+  }
+
+  // The pointer at "x y" in screen pixels, or over a shown object: at the middle of the part of it
+  // on the screen (a widget's rectangle, else its renderer's or collider's box) as the camera of its
+  // layer shows it. An object off the screen leaves the pointer where it is.
+  static bool Point(string arg) {
+    string[] xy = arg.Split(' ');
+    if (xy.Length == 2 && float.TryParse(xy[0], out float x) && float.TryParse(xy[1], out float y)) { EngineHost.MousePosition = new Vector3(x, y); return true; }
+    GameObject target = Find(arg);
+    if (target == null) return false;
+    Camera camera = NGUITools.FindCameraForLayer(target.layer) ?? Camera.main;
+    UIWidget widget = target.GetComponent<UIWidget>();
+    Renderer renderer = target.GetComponent<Renderer>();
+    Collider collider = target.GetComponent<Collider>();
+    Bounds box = renderer != null ? renderer.bounds : collider != null ? collider.bounds : new Bounds(target.transform.position, Vector3.zero);
+    Vector3[] screen = (widget != null ? widget.worldCorners : new[] { box.min, box.max }).Select(camera.WorldToScreenPoint).ToArray();
+    float left = Mathf.Max(0, screen.Min(p => p.x)), bottom = Mathf.Max(0, screen.Min(p => p.y));
+    float right = Mathf.Min(Screen.width, screen.Max(p => p.x)), top = Mathf.Min(Screen.height, screen.Max(p => p.y));
+    if (left > right || bottom > top) System.Console.WriteLine("not on the screen: " + arg);
+    else EngineHost.MousePosition = new Vector3((left + right) / 2, (bottom + top) / 2);
+    return true;
   }
 
   static GameObject Find(string name) {

@@ -152,11 +152,16 @@ public static partial class Scenes {
     game.GetComponent<GameManager>().mapPrefabs[(int)MapType.forestZone] = forest.gameObject;
     Fill(game.GetComponent<GameManager>());
     var party = new GameObject("LandingPartyInstantiator").AddComponent(Type.GetType("LandingPartyInstantiator, Assembly-CSharp"));
-    // A crew member: its paperdoll drawn by its own renderer, and its cold breath's particles.
+    // A crew member: its paperdoll drawn by its own renderer, its arms, and its cold breath's particles.
     var character = Body<Character>("Character");
     character.paperDoll = Go("Paperdoll", Go("Body", character.transform, true).transform, true).AddComponent<CrewMemberPaperdoll>();
     character.paperDoll.theRealActualRenderer = Art(character.paperDoll.gameObject.AddComponent<MeshRenderer>());
     character.paperDoll.outlineRenderer = Art(Go("Outline", character.paperDoll.transform, true).AddComponent<MeshRenderer>());
+    // Its arms, blank sprites: the left one holds the second weapon grip, for a weapon held beside
+    // a shield.
+    character.rightArm = Art(Go("Right Arm", character.transform, true).AddComponent<SpriteRenderer>()).gameObject;
+    character.leftArm = Art(Go("Left Arm", character.transform, true).AddComponent<SpriteRenderer>()).gameObject;
+    Go("Weapon Grip", character.leftArm.transform, true);
     Go("Particles", character.coldBreath.transform, true).AddComponent<ParticleSystem>();
     party.GetType().GetField("characterPrefab").SetValue(party, character.gameObject);
     new GameObject("CursorManager").AddComponent<CursorManager>();
@@ -188,7 +193,7 @@ public static partial class Scenes {
     // The space behind the screens: the main camera, whose image effects warp while the ship flies.
     var space = ship.cameraMovement = Add<MenuMoveCameraInSpace>("Main Camera");
     space.gameObject.AddComponent<Camera>();
-    space.gameObject.AddComponent<Rigidbody>();
+    space.gameObject.AddComponent<Rigidbody>().useGravity = false;
     space.motionBlur = Off(space.gameObject.AddComponent<MotionBlur>());
     space.BCG = Off(space.gameObject.AddComponent<CC_BrightnessContrastGamma>());
     space.radialBlur = Off(space.gameObject.AddComponent<CC_RadialBlur>());
@@ -341,8 +346,8 @@ public static partial class Scenes {
     skills.characterStats = Hidden(Go("characterStats", skills.transform)).AddComponent<SkillBarCharacterStats>();
     Fill(skills.characterStats);
     Fill(skills);
-    Fill(combat);
-    Fill(ui.AddComponent<LandingPartyControlUI>()).mainCamera = camera;
+    Fill(Markers(combat));
+    Fill(Controls(ui.AddComponent<LandingPartyControlUI>())).mainCamera = camera;
     // The landing party's buttons in a grid of slots, one grid for each of four players.
     var grid = Add<LandingPartyGrid>("Landing Party Grid", ui.transform);
     grid.uiRoot = ui;
@@ -410,8 +415,10 @@ public static partial class Scenes {
     managers.AddComponent<EntityModelManager>().modelPrefabs = new[] { spiky.gameObject };
     // A weapon's loot on the floor: a blank sprite that sparkles.
     var loot = Tile("Loot", 0.1f, 0.1f).AddComponent<LootItem>();
+    Feet(loot.gameObject, 0.1f, 0.1f, false);
+    Feet(loot.gameObject, 0.1f, 0.1f, true);
     loot.gameObject.AddComponent<Rigidbody>();
-    loot.collisionEntity = loot.gameObject.AddComponent<CollisionEntity>();
+    loot.collisionEntity = Floor(loot.gameObject.AddComponent<CollisionEntity>());
     loot.nirppu = Go("Sparkle", loot.transform, true).AddComponent<ParticleSystem>();
     Fill(managers.AddComponent<WeaponModelManager>()).weaponLootPrefab = loot.gameObject;
     managers.AddComponent<EntityAIProfileManager>();
@@ -442,6 +449,7 @@ public static partial class Scenes {
       decal.gameObject.AddComponent<TweenScale>();
       decals.Prefabs.Add(new PoolerPrefabData { Prefab = decal.gameObject, Tag = tag, amount = 10 });
     }
+    MissionUI(ui, camera, managers);
   }
 
   // A question panel: its back button, and a question's box, a label whose answers are buttons
@@ -461,14 +469,14 @@ public static partial class Scenes {
   public static void Empty() { }
 
   // A fighter's prefab: a blank sprite, tinted, with its body box, its hit box (a trigger), the
-  // collision part that sorts them and its AI.
+  // collision part that sorts them and stands it on the floor, and its AI.
   static T Body<T>(string name) where T : GameEntity {
     var body = Prefab<T>(name);
-    body.gameObject.AddComponent<BoxCollider>();
-    body.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+    Feet(body.gameObject, 0.1f, 0.15f, false);
+    Feet(body.gameObject, 0.1f, 0.15f, true);
     body.gameObject.AddComponent<Rigidbody>();
     body.gameObject.AddComponent<TintableEntity>().renderers = new Renderer[] { Art(body.gameObject.AddComponent<SpriteRenderer>()) };
-    body.gameObject.AddComponent<CollisionEntity>();
+    Floor(body.gameObject.AddComponent<CollisionEntity>());
     body.gameObject.AddComponent<EntityAI>();
     // The outline drawn around it when it is picked; arms only where the model has them.
     body.outlineObject = Art(Prefab<SpriteRenderer>("Outline")).gameObject;
@@ -487,7 +495,7 @@ public static partial class Scenes {
     prefabs.roomElementPrefabs = Enumerable.Range(0, 53).Select(i => Tile("Element", 0.24f, 0.5f)).ToArray();
     prefabs.CompanyTrainingFacilityPrefabs = Enumerable.Range(0, 9).Select(i => Tile("CTF", 0.2f, 0.2f)).ToArray();
     for (int i = 3; i < 6; i++) prefabs.CompanyTrainingFacilityPrefabs[i].AddComponent<PropSizeContainer>().propSize = new Vector2(4.6f, 2.26f);
-    Fill(prefabs.CompanyTrainingFacilityPrefabs[7].AddComponent<DoorOpenAutomatic>(), true);
+    Door(prefabs.CompanyTrainingFacilityPrefabs[7], prefabs.CompanyTrainingFacilityPrefabs[8]);
     Fill(prefabs);
     var map = Prefab<CTFMap>("Training Facility");
     map.gameObject.AddComponent<MapNodeLoader>();

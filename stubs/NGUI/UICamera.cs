@@ -1,5 +1,9 @@
-// Stand-in for NGUI (UI toolkit): UICamera, the event camera. No raycasts: the host tells what the
-// pointer is over (Hover) and clicks on objects (Click), which send NGUI's messages.
+// Stand-in for NGUI (UI toolkit): UICamera, the event camera. The first event camera follows the
+// host's pointer (Input.mousePosition) and mouse buttons: a ray from each event camera through the
+// pointer finds the collider under it (the highest widget depth, then the nearest), or the
+// fall-through receiver when it hits none, which gets OnHover; a button's press and release send
+// OnPress, OnSelect, OnDragStart/OnDrag/OnDragEnd, OnClick and OnDoubleClick as NGUI does. The host
+// can also click an object directly (Click), as if the pointer were over it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,12 +16,20 @@ public class UICamera : MonoBehaviour {
 		public Vector2 delta;
 		public Vector2 totalDelta;
 		public ClickNotification clickNotification = ClickNotification.Always;
+		internal GameObject pressed;
+		internal bool dragStarted;
+		internal float clickTime = -1f;
 	}
+
+	// A click of the mouse that moved this far while pressed is a drag (NGUI's mouse thresholds).
+	const float mouseDragThreshold = 4f, mouseClickThreshold = 10f, doubleClickTime = 0.35f;
 
 	static List<UICamera> list = new List<UICamera>();
 	static GameObject mSelected;
 	static float mHoverTime;
 	static bool mTooltip;
+	static MouseOrTouch[] mMouse = { new MouseOrTouch(), new MouseOrTouch(), new MouseOrTouch() };
+	static Vector2 mLastPos;
 
 	public static MouseOrTouch currentTouch;
 	// -1, -2, -3: left, right, middle mouse button; -100 outside an event.
@@ -42,10 +54,94 @@ public class UICamera : MonoBehaviour {
 	void OnDisable() { list.Remove(this); }
 
 	void Update() {
+		if (list[0] != this) return;
+		ProcessMouse();
 		if (hoveredObject != null && !mTooltip && Time.unscaledTime - mHoverTime >= tooltipDelay) {
 			mTooltip = true;
 			Notify(hoveredObject, "OnTooltip", true);
 		}
+	}
+
+	// The pointer's events of this frame: the hover when the pointer moved or a button changed
+	// (kept on the pressed object while a button is held), then each button's press, drag and release.
+	static void ProcessMouse() {
+		Vector2 pos = Input.mousePosition;
+		bool moved = pos != mLastPos, held = false, changed = false;
+		mLastPos = pos;
+		for (int b = 0; b < 3; b++) {
+			held |= Input.GetMouseButton(b) && !Input.GetMouseButtonDown(b);
+			changed |= Input.GetMouseButtonDown(b) || Input.GetMouseButtonUp(b);
+		}
+		if ((moved || changed) && !held) SetHover(Raycast(pos) ?? fallThrough);
+		for (int b = 0; b < 3; b++) {
+			MouseOrTouch touch = currentTouch = mMouse[b];
+			currentTouchID = -1 - b;
+			touch.delta = pos - touch.pos;
+			touch.pos = pos;
+			if (Input.GetMouseButtonDown(b)) {
+				touch.pressed = hoveredObject;
+				touch.totalDelta = Vector2.zero;
+				touch.dragStarted = false;
+				touch.clickNotification = ClickNotification.Always;
+				Notify(touch.pressed, "OnPress", true);
+				selectedObject = touch.pressed;
+			} else if (Input.GetMouseButton(b) && touch.pressed != null && touch.delta != Vector2.zero) {
+				touch.totalDelta += touch.delta;
+				if (!touch.dragStarted && touch.totalDelta.magnitude > mouseDragThreshold) {
+					touch.dragStarted = isDragging = true;
+					Notify(touch.pressed, "OnDragStart", null);
+				}
+				if (touch.dragStarted) Notify(touch.pressed, "OnDrag", touch.delta);
+			}
+			if (Input.GetMouseButtonUp(b) && touch.pressed != null) {
+				GameObject pressed = touch.pressed;
+				if (touch.dragStarted) Notify(pressed, "OnDragEnd", null);
+				Notify(pressed, "OnPress", false);
+				bool click = touch.clickNotification == ClickNotification.Always ||
+					(touch.clickNotification == ClickNotification.BasedOnDelta && touch.totalDelta.magnitude < mouseClickThreshold);
+				if (click && hoveredObject == pressed) {
+					Notify(pressed, "OnClick", null);
+					if (touch.clickTime + doubleClickTime > Time.unscaledTime) Notify(pressed, "OnDoubleClick", null);
+					touch.clickTime = Time.unscaledTime;
+				}
+				touch.pressed = null;
+				isDragging = false;
+			}
+		}
+		currentTouch = null;
+		currentTouchID = -100;
+	}
+
+	// The object whose collider is under the screen position, through the event cameras in turn:
+	// of the colliders on the camera's layers that its ray meets, the one with the highest widget
+	// depth, then the nearest. Null when none is hit.
+	static GameObject Raycast(Vector2 pos) {
+		foreach (UICamera cam in list) {
+			Camera c = cam.cachedCamera;
+			if (c == null || !c.enabled) continue;
+			Vector3 v = new Vector3(pos.x / Screen.width, pos.y / Screen.height);
+			if (!c.rect.Contains(v)) continue;
+			Ray ray = c.ScreenPointToRay(pos);
+			RaycastHit best = default;
+			int bestDepth = int.MinValue;
+			foreach (RaycastHit hit in Physics.RaycastAll(ray.origin, ray.direction, float.PositiveInfinity, c.cullingMask)) {
+				int depth = RaycastDepth(hit.collider.gameObject);
+				if (depth > bestDepth) { best = hit; bestDepth = depth; }
+			}
+			if (best.collider == null) continue;
+			lastWorldPosition = best.point;
+			return best.collider.gameObject;
+		}
+		return null;
+	}
+
+	// The depth of the object's own widget, or of the highest widget below it.
+	static int RaycastDepth(GameObject go) {
+		UIWidget w = go.GetComponent<UIWidget>();
+		if (w != null) return w.depth;
+		int depth = int.MinValue + 1;
+		foreach (UIWidget child in go.GetComponentsInChildren<UIWidget>()) depth = Mathf.Max(depth, child.depth);
+		return depth;
 	}
 
 	public static UICamera FindCameraForLayer(int layer) {
@@ -71,17 +167,22 @@ public class UICamera : MonoBehaviour {
 		if (go != null && go.activeInHierarchy) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
 	}
 
-	// The pointer is now over go (null: over nothing).
+	// The pointer is now over go (null: over nothing), at its widget's center.
 	public static void Hover(GameObject go) {
+		if (go != null && hoveredObject != go) {
+			UIWidget w = go.GetComponent<UIWidget>();
+			lastWorldPosition = w != null ? w.worldCenter : go.transform.position;
+		}
+		SetHover(go);
+	}
+
+	static void SetHover(GameObject go) {
 		if (hoveredObject == go) return;
 		if (mTooltip) Notify(hoveredObject, "OnTooltip", false);
 		Notify(hoveredObject, "OnHover", false);
 		hoveredObject = go;
 		mHoverTime = Time.unscaledTime;
 		mTooltip = false;
-		if (go == null) return;
-		UIWidget w = go.GetComponent<UIWidget>();
-		lastWorldPosition = w != null ? w.worldCenter : go.transform.position;
 		Notify(go, "OnHover", true);
 	}
 

@@ -15,7 +15,8 @@ namespace UnityEngine {
     Insert = 277, Home = 278, End = 279, PageUp = 280, PageDown = 281, F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287, F7 = 288, F8 = 289, F9
     = 290, F10 = 291, F11 = 292, F12 = 293, F13 = 294, F14 = 295, F15 = 296, Numlock = 300, CapsLock = 301, ScrollLock = 302, RightShift = 303, LeftShift
     = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308, RightCommand = 309, LeftCommand = 310, LeftWindows = 311, RightWindows =
-    312, AltGr = 313, Help = 315, Print = 316, Break = 318, Mouse0 = 323
+    312, AltGr = 313, Help = 315, Print = 316, Break = 318, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Mouse3 = 326, Mouse4 = 327,
+    Mouse5 = 328, Mouse6 = 329
   }
 
   public class PropertyAttribute : Attribute { }

@@ -47,26 +47,41 @@ namespace UnityEngine {
 
   public class MeshFilter : Component { public Mesh mesh { get; set; } }
 
+  // A collider's world bounds: its local box (center and size) through its transform.
   public class Collider : Component {
     public bool enabled { get; set; } = true;
     public bool isTrigger { get; set; }
     public PhysicMaterial material { get; set; }
-    public Bounds bounds => new Bounds(transform.position, Vector3.zero);
+    internal virtual Vector3 localCenter => Vector3.zero;
+    internal virtual Vector3 localSize => Vector3.zero;
+    public Bounds bounds {
+      get {
+        Vector3 c = localCenter, e = localSize * 0.5f;
+        var b = new Bounds(transform.TransformPoint(c - e), Vector3.zero);
+        for (int i = 1; i < 8; i++) b.Encapsulate(transform.TransformPoint(c + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
+        return b;
+      }
+    }
   }
   public class BoxCollider : Collider {
     public Vector3 center { get; set; }
     public Vector3 size { get; set; } = Vector3.one;
+    internal override Vector3 localCenter => center;
+    internal override Vector3 localSize => size;
   }
   public class SphereCollider : Collider {
     public Vector3 center { get; set; }
     public float radius { get; set; } = 0.5f;
+    internal override Vector3 localCenter => center;
+    internal override Vector3 localSize => Vector3.one * radius * 2;
   }
   public class MeshCollider : Collider { }
 
-  public struct ContactPoint { public Collider otherCollider { get; } }
+  public struct ContactPoint { public Collider otherCollider { get; internal set; } }
   public class Collision {
     public Collider collider { get; }
-    public ContactPoint[] contacts { get; } = new ContactPoint[0];
+    public ContactPoint[] contacts { get; }
+    internal Collision(Collider other) { collider = other; contacts = new[] { new ContactPoint { otherCollider = other } }; }
   }
 
   public enum ForceMode { Force = 0, Impulse = 1 }
@@ -81,7 +96,7 @@ namespace UnityEngine {
     public bool useGravity { get; set; } = true;
     public bool isKinematic { get; set; }
     public RigidbodyConstraints constraints { get; set; }
-    public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
+    public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += force / mass * (mode == ForceMode.Impulse ? 1 : Time.fixedDeltaTime);
   }
 
   public class Rigidbody2D : Component {

@@ -44,7 +44,7 @@ namespace UnityEngine {
       foreach (var g in prefabs.Values) g.dead = true;
       objects.Clear(); behaviours.Clear(); destroys.Clear(); coroutines.Clear(); scenes.Clear(); prefabs.Clear();
       loadedOnce = quitSent = false; suspend = 0; pendingLevel = null; pendingOp = null;
-      Time.Reset(); Input.Reset(); Application.Reset();
+      Time.Reset(); Input.Reset(); Application.Reset(); Physics.Reset();
     }
 
     static MethodInfo Method(Type t, string name) {
@@ -263,7 +263,7 @@ namespace UnityEngine {
       }
       while (Time.fixedDeltaTime > 0 && Time.ft + Time.fixedDeltaTime <= Time.t) {
         Time.ft += Time.fixedDeltaTime; Time.inFixed = true;
-        try { Each("FixedUpdate"); Resume(1); } finally { Time.inFixed = false; }
+        try { Each("FixedUpdate"); Physics.Step(Time.fixedDeltaTime); Resume(1); } finally { Time.inFixed = false; }
       }
       Each("Update"); Resume(0);
       Each("LateUpdate");

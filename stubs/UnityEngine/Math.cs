@@ -298,6 +298,8 @@ namespace UnityEngine {
   public struct RaycastHit {
     public Vector3 point { get; }
     public Collider collider { get; }
+    internal float distance { get; }
+    internal RaycastHit(Vector3 point, Collider collider, float distance) { this.point = point; this.collider = collider; this.distance = distance; }
   }
 
   public struct Keyframe {

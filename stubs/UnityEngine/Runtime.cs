@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Time, Application, Input, Debug, Screen, SystemInfo,
-// Physics (hits nothing), Resources, WWW and the immediate-mode GUI (draws nothing).
+// Physics (bodies that fall and collide, rays against the colliders' world boxes), Resources, WWW and the immediate-mode GUI (draws nothing).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -116,11 +116,81 @@ namespace UnityEngine {
 
   public static class Physics {
     public static Vector3 gravity { get; } = new Vector3(0, -9.81f, 0);
-    public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default; return false; }
-    public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) => Raycast(ray, out hitInfo);
-    public static RaycastHit[] RaycastAll(Ray ray) => new RaycastHit[0];
-    public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) => new RaycastHit[0];
-    public static void IgnoreCollision(Collider collider1, Collider collider2) { }
+    const int defaultRaycastLayers = ~(1 << 2);
+    public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, float.PositiveInfinity, defaultRaycastLayers);
+    public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) {
+      hitInfo = RaycastAll(ray.origin, ray.direction, distance, layerMask).FirstOrDefault();
+      return hitInfo.collider != null;
+    }
+    public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray.origin, ray.direction, float.PositiveInfinity, defaultRaycastLayers);
+    // The enabled colliders of shown objects on the layers of the mask that the ray enters within
+    // distance (not those it starts inside), nearest first; each collider is its world bounds.
+    public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) {
+      var hits = new List<RaycastHit>();
+      Vector3 d = direction.normalized;
+      foreach (GameObject g in Engine.objects.Where(g => (layerMask & (1 << g.layer)) != 0 && !g.dead && g.activeInHierarchy).ToList())
+        foreach (Collider c in g.comps.OfType<Collider>()) {
+          if (!c.enabled) continue;
+          Bounds b = c.bounds;
+          float enter = 0, exit = float.PositiveInfinity;
+          for (int i = 0; i < 3 && enter <= exit; i++) {
+            if (Mathf.Approximately(d[i], 0)) { if (origin[i] < b.min[i] || origin[i] > b.max[i]) exit = -1; continue; }
+            float t0 = (b.min[i] - origin[i]) / d[i], t1 = (b.max[i] - origin[i]) / d[i];
+            enter = Mathf.Max(enter, Mathf.Min(t0, t1));
+            exit = Mathf.Min(exit, Mathf.Max(t0, t1));
+          }
+          if (enter <= exit && enter <= distance && !b.Contains(origin)) hits.Add(new RaycastHit(origin + d * enter, c, enter));
+        }
+      return hits.OrderBy(h => h.distance).ToArray();
+    }
+    static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
+    static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+    public static void IgnoreCollision(Collider collider1, Collider collider2) { ignored.Add((collider1, collider2)); ignored.Add((collider2, collider1)); }
+
+    // One physics step: each moving body (a rigidbody that is not kinematic) falls by gravity and
+    // moves by its velocity; its solid colliders are pushed out of the other solid colliders they
+    // overlap (not the ignored pairs), along the shortest way, which stops the velocity that way.
+    // The pairs in contact get OnCollisionEnter, OnCollisionStay and OnCollisionExit.
+    internal static void Reset() { ignored.Clear(); touching.Clear(); }
+    internal static void Step(float dt) {
+      var solids = Object.FindObjectsOfType<Collider>().Where(c => c.enabled && !c.isTrigger).ToList();
+      var now = new HashSet<(Collider, Collider)>();
+      foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) {
+        if (body.isKinematic) continue;
+        Vector3 v = body.velocity;
+        if (body.useGravity) v += gravity * dt;
+        v *= Mathf.Clamp01(1 - body.drag * dt);
+        Transform t = body.transform;
+        t.position += v * dt;
+        foreach (Collider own in solids.Where(c => c.GetComponentInParent<Rigidbody>() == body))
+          foreach (Collider other in solids) {
+            if (other.GetComponentInParent<Rigidbody>() == body || ignored.Contains((own, other))) continue;
+            Bounds a = own.bounds, b = other.bounds;
+            Vector3 push = Vector3.zero;
+            float least = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++) {
+              float up = b.max[i] - a.min[i], down = a.max[i] - b.min[i];
+              if (up <= 0 || down <= 0) { least = -1; break; }
+              if (Mathf.Min(up, down) < least) { least = Mathf.Min(up, down); push = Vector3.zero; push[i] = up < down ? up : -down; }
+            }
+            if (least < 0) continue;
+            t.position += push;
+            for (int i = 0; i < 3; i++) if (push[i] != 0 && v[i] * push[i] < 0) v[i] = 0;
+            now.Add((own, other));
+          }
+        body.velocity = v;
+      }
+      foreach (var (own, other) in now) {
+        string message = touching.Contains((own, other)) ? "OnCollisionStay" : "OnCollisionEnter";
+        own.SendMessage(message, new Collision(other), SendMessageOptions.DontRequireReceiver);
+        other.SendMessage(message, new Collision(own), SendMessageOptions.DontRequireReceiver);
+      }
+      foreach (var (own, other) in touching.Where(p => !now.Contains(p) && p.Item1 && p.Item2)) {
+        own.SendMessage("OnCollisionExit", new Collision(other), SendMessageOptions.DontRequireReceiver);
+        other.SendMessage("OnCollisionExit", new Collision(own), SendMessageOptions.DontRequireReceiver);
+      }
+      touching = now;
+    }
   }
 
   public static class Resources {

@@ -72,7 +72,7 @@ public class CombatTests {
   public void AGrenadeThrownAtAHostileEnemyBlowsUpOnItAndHurtsIt() {
     Scene();
     var grenade = EngineHost.NewPrefab("grenade");
-    grenade.AddComponent<Rigidbody>();
+    grenade.AddComponent<Rigidbody>().isKinematic = true; // it flies by its own path, not by physics
     grenade.AddComponent<Projectile>().explosion = ExplosionType.none;
     ProjectileContainer.instance.projectilePrefabs = new GameObject[(int)ProjectileModel.numProjectileModels];
     ProjectileContainer.instance.projectilePrefabs[(int)ProjectileModel.grenade] = grenade;
