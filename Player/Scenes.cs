@@ -23,8 +23,8 @@ public static partial class Scenes {
     loading.barRenderer = Add<SpriteRenderer>("Loading Bar", loading.LoadingScreenObjects.transform);
     Art(loading.barRenderer);
 
-    // EnemyStatHandler lists each enemy under the groups of its model, of which there are none yet.
-    new GameObject("EntityModelManager").AddComponent<EntityModelManager>().modelPrefabs = new GameObject[0];
+    // EnemyStatHandler lists each enemy under the groups of its model: the mission's enemies.
+    new GameObject("EntityModelManager").AddComponent<EntityModelManager>().modelPrefabs = Enemies();
     // ShipLayoutManager reads its layout sheets (the two templates, then the default ship) through
     // the loader, whose colour table makes white pixels a room.
     var nodes = new GameObject("MapNodeLoader");
@@ -145,11 +145,9 @@ public static partial class Scenes {
     // The tutorial's target is a starting zone: the training facility.
     game.AddComponent<GameManager>().mapPrefabs = new GameObject[(int)MapType.numTypes];
     game.GetComponent<GameManager>().mapPrefabs[(int)MapType.startingZone] = TrainingFacility();
-    // A forest planet's map: its zone and bunkers tell a quest there which enemies it is about.
-    var forest = Prefab<OutsideMap>("Forest Zone");
-    forest.zoneType = OutsideZoneType.forest;
-    forest.insideRoomTypes = new List<InsideRoomType> { InsideRoomType.cyborgBunkerLegacy };
-    game.GetComponent<GameManager>().mapPrefabs[(int)MapType.forestZone] = forest.gameObject;
+    // The outdoor planets' maps, with what this scene's map prefab manager (the last made; one kept from
+    // an earlier visit comes first) holds for them.
+    Zones(game.GetComponent<GameManager>(), UnityEngine.Object.FindObjectsOfType<MapPrefabManager>().Last());
     Fill(game.GetComponent<GameManager>());
     var party = new GameObject("LandingPartyInstantiator").AddComponent(Type.GetType("LandingPartyInstantiator, Assembly-CSharp"));
     // A crew member: its paperdoll drawn by its own renderer, and its cold breath's particles.
@@ -372,6 +370,7 @@ public static partial class Scenes {
     bubble.timedDestroy = bubble.gameObject.AddComponent<TimedDestroy>();
     messages.bubblePrefab = Fill(bubble, true).gameObject;
     Fill(messages, false, "objectivePrefab", "dropletLabelPrefab");
+    Objectives(messages);
     var location = Add<CombatLocationLabel>("Location", ui.transform);
     location.locationTweener = Add<UILabel>("Location Label", location.transform).gameObject.AddComponent<UIPlayTween>();
     Fill(location);
@@ -407,7 +406,7 @@ public static partial class Scenes {
     var info = spiky.gameObject.AddComponent<ModelInfo>();
     info.modelName = "forest_spiky";
     info.modelGroups = new[] { "forest_native" };
-    managers.AddComponent<EntityModelManager>().modelPrefabs = new[] { spiky.gameObject };
+    managers.AddComponent<EntityModelManager>().modelPrefabs = Enemies(spiky.gameObject);
     // A weapon's loot on the floor: a blank sprite that sparkles.
     var loot = Tile("Loot", 0.1f, 0.1f).AddComponent<LootItem>();
     loot.gameObject.AddComponent<Rigidbody>();
@@ -515,6 +514,7 @@ public static partial class Scenes {
     var arrows = Prefab<PointyArrowSystem>("PointyArrowSystem");
     arrows.PointyArrows = new List<GameObject>();
     EngineHost.RegisterPrefab("PointyArrowSystem", arrows.gameObject);
+    RegisterZones();
   }
 
   // A ship layout sheet of the loader's size (368x356): its only tile is the first horizontal one

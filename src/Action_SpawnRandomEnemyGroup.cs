@@ -49,6 +49,8 @@ public class Action_SpawnRandomEnemyGroup : Action_EnemySpawnParent
 				{
 					continue;
 				}
+				list.Add(random);
+				break;
 			}
 		}
 		if (list.Count == 0)

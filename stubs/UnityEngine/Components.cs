@@ -7,16 +7,18 @@ using System.Linq;
 
 namespace UnityEngine {
   public class Renderer : Component {
-    Material shared;
+    // One material for each submesh; the first is the renderer's material. Reading material or
+    // materials gives the renderer its own copies of the shared ones, once.
+    Material[] shared = new Material[0];
     [NonSerialized] bool own;
     public bool enabled { get; set; } = true;
     public string sortingLayerName { get; set; } = "Default";
-    public Material sharedMaterial { get => shared; set { shared = value; own = false; } }
-    public Material material {
-      get { if (!own && shared != null) { shared = new Material(shared); own = true; } return shared; }
-      set { shared = value; own = true; }
+    public Material sharedMaterial { get => shared.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
+    public Material[] sharedMaterials { get => (Material[])shared.Clone(); set { shared = (Material[])value.Clone(); own = false; } }
+    public Material material { get => materials.FirstOrDefault(); set { shared = new[] { value }; own = true; } }
+    public Material[] materials {
+      get { if (!own) { shared = shared.Select(m => m == null ? null : new Material(m)).ToArray(); own = true; } return (Material[])shared.Clone(); }
     }
-    public Material[] materials => shared == null ? new Material[0] : new[] { material };
     public bool isVisible => enabled && go.activeInHierarchy;
     internal virtual Vector3 size => Vector3.one;
     public Bounds bounds => new Bounds(transform.position, Vector3.Scale(transform.lossyScale, size));

@@ -1,0 +1,164 @@
+// The outdoor zones: the map prefab of each planet type that the galaxy offers (OutsideMap), the
+// bunkers, caves, corridors and elevators that MapPrefabManager hands their generator, and the
+// backgrounds that it loads by name. Blank placeholder art throughout.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Scenes {
+  // Each outdoor planet type: its map's zone and the bunker themes that its rooms and corridors
+  // take (a quest there reads its enemies from them).
+  static readonly (MapType map, OutsideZoneType zone, InsideRoomType[] bunkers)[] zones = {
+    (MapType.forestZone, OutsideZoneType.forest, new[] { InsideRoomType.cyborgBunkerBlue, InsideRoomType.pacifierBunker }),
+    (MapType.palmDesertZone, OutsideZoneType.palmDesert, new[] { InsideRoomType.templeBunkerWarm, InsideRoomType.cyborgBunkerRed }),
+    (MapType.snowZone, OutsideZoneType.snow, new[] { InsideRoomType.templeBunkerCool, InsideRoomType.cyborgBunkerGreen }),
+    (MapType.ruinedCity, OutsideZoneType.ruinedCity, new[] { InsideRoomType.imperiumSafeHouse, InsideRoomType.pacifierBunker }),
+    (MapType.mushroomForest, OutsideZoneType.mushroomForest, new[] { InsideRoomType.gloriousBunker, InsideRoomType.gloriousBunkerGreen, InsideRoomType.gloriousBunkerPurple }),
+    (MapType.tutorialForest, OutsideZoneType.tutorialForest, new[] { InsideRoomType.cyborgBunkerBlue }),
+    (MapType.trychForest, OutsideZoneType.trychForest, new[] { InsideRoomType.cyborgBunkerRed, InsideRoomType.mine }),
+    (MapType.abyss, OutsideZoneType.abyss, new[] { InsideRoomType.cyborgBunkerBlue }),
+    (MapType.asteroid, OutsideZoneType.asteroid, new[] { InsideRoomType.cyborgBunkerBlue }),
+  };
+
+  // The enemies of the zones and bunkers, each in its model group (enemylist.xml gives their stats).
+  static readonly (string model, string group)[] zoneEnemies = { ("desert_crawler", "desert_native"), ("snow_stalker", "snow_native"),
+    ("trych_warrior", "trychfilian"), ("glorious_soldier", "glorious"), ("imperium_guard", "imperium"), ("pacifier_drone", "pacifier"), ("cyborg_trooper", "cyborg") };
+
+  // The backgrounds that MapPrefabManager.LoadOutsideMapPrefabs loads for each zone.
+  static readonly string[] zoneBackgrounds = { "ForestBGElements", "DesertBGElements", "DesertBGElements 2", "DesertBGElements 3", "SnowBGElements",
+    "SnowBGElements 1", "RuinedCityBGElements 2", "MutantForestBGElements 1", "TrychForestBGElements", "AbyssBGElements", "Asteroid_Fuel", "Asteroid_Matter" };
+
+  // Scene 1: the map prefab of each outdoor planet type, and what the map prefab manager holds for
+  // their generation: a bunker's elements for each inside room type, the rooms, corridors, elevators
+  // and slope that take them, and each zone's image effect parameters.
+  static void Zones(GameManager game, MapPrefabManager prefabs) {
+    // A bunker's elements in the order of InsidePrefabs: blank tiles a wall across; its doors open
+    // by themselves, its door and elevator panels are controls.
+    var wall = Enumerable.Range(0, (int)InsidePrefabs.numPrefabs).Select(i => Tile(((InsidePrefabs)i).ToString(), 0.48f, 0.48f)).ToArray();
+    foreach (var door in new[] { InsidePrefabs.door, InsidePrefabs.lockedDoor }) {
+      wall[(int)door].AddComponent<BoxCollider>().isTrigger = true;
+      Fill(wall[(int)door].AddComponent<DoorOpenAutomatic>(), true);
+    }
+    Control<DoorControl>(wall[(int)InsidePrefabs.doorPanel]);
+    Control<ElevatorControl>(wall[(int)InsidePrefabs.elevatorPanel]);
+    var sheet = Bunker();
+    prefabs.insideElementPrefabs = Enumerable.Range(0, (int)InsideRoomType.numTypes).Select(i => {
+      var bunker = Prefab<InsideRoomElementContainer>(((InsideRoomType)i).ToString());
+      bunker.standardPrefabs = wall;
+      bunker.mapNodeTextures = new[] { sheet };
+      bunker.roomBackgrounds = bunker.corridorBackgrounds = bunker.slopeBackgrounds = new[] { Prop("Bunker Background", 0.48f, 0.48f) };
+      return Fill(bunker, true, "overrideWallPrefab");
+    }).ToArray();
+    prefabs.insideRoomPrefabs = new[] { Room<InsideRoom>("Inside Room"), Room<InsideRoom>("Inside Room") };
+    prefabs.insideCorridorPrefabs = new[] { Room<InsideCorridor>("Inside Corridor"), Room<InsideCorridor>("Inside Corridor") };
+    prefabs.insideElevatorPrefabs = new[] { Room<InsideElevator>("Inside Elevator"), Room<InsideElevator>("Inside Elevator") };
+    prefabs.insideSlopePrefab = Room<InsideSlopeRoom>("Inside Slope");
+    prefabs.forestOutsideParameters = new[] { Parameters() };
+    prefabs.palmDesertOutsideParameters = new[] { Parameters() };
+    prefabs.snowOutsideParameters = new[] { Parameters() };
+    prefabs.ruinedCityOutsideParameters = new[] { Parameters() };
+    prefabs.mushroomForestOutsideParameters = new[] { Parameters() };
+    prefabs.trychForestOutsideParameters = new[] { Parameters() };
+    prefabs.abyssOutsideParameters = new[] { Parameters() };
+    prefabs.asteroidOutsideParameters = new[] { Parameters() };
+
+    // A quest that the meta game hands out for a planet reads the models of its enemies' group.
+    new GameObject("EntityModelManager").AddComponent<EntityModelManager>().modelPrefabs = Enemies();
+    var outside = Room<OutsideRoom>("Outside Room");
+    foreach (var (type, zone, bunkers) in zones) {
+      var map = Prefab<OutsideMap>(type.ToString());
+      // Its node loader reads the bunkers' sheets, of one horizontal tile.
+      var loader = map.gameObject.AddComponent<MapNodeLoader>();
+      loader.verticalTilesX = loader.verticalTilesY = 0;
+      loader.horizTilesX = loader.horizTilesY = 1;
+      map.gameObject.AddComponent<MapNodeColors>().colors = new[] { (TileMapRoomType.room, Color.white), (TileMapRoomType.corridor, Color.blue),
+        (TileMapRoomType.elevator, Color.red), (TileMapRoomType.entrance, Color.yellow) }.Select(c => new TileMapRoomColor { type = c.Item1, color = c.Item2 }).ToArray();
+      map.zoneType = zone;
+      map.insideRoomTypes = bunkers.ToList();
+      map.roomPrefabs = new[] { outside };
+      map.roomElementPrefabs = prefabs.roomElementPrefabs;
+      map.atlas = new Texture2D(1, 1);
+      game.mapPrefabs[(int)type] = Fill(map, true).gameObject;
+    }
+  }
+
+  // A room's prefab, with the shadow that it lays over itself: a mesh of two parts, upper and lower,
+  // each with its material, before a darkened background.
+  static GameObject Room<T>(string name) where T : Room {
+    var room = Prefab<T>(name);
+    var shadow = Prefab<RoomShadow>("Room Shadow");
+    (shadow.meshFilter = shadow.gameObject.AddComponent<MeshFilter>()).mesh = new Mesh();
+    shadow.meshRenderer = shadow.gameObject.AddComponent<MeshRenderer>();
+    shadow.meshRenderer.sharedMaterials = new[] { new Material(Shader.Find("Sprites/Default")), new Material(Shader.Find("Sprites/Default")) };
+    room.shadowPrefab = Fill(shadow, true).gameObject;
+    return Fill(room, true).gameObject;
+  }
+
+  // A panel that a crew member uses: its control, with the collider that it is picked by and the
+  // sprite that lights up while it is hovered.
+  static void Control<T>(GameObject panel) where T : MonoBehaviour {
+    panel.AddComponent<BoxCollider>();
+    var control = Fill(panel.AddComponent<RoomControl>(), true);
+    Art(control.interactObject.AddComponent<SpriteRenderer>());
+    typeof(T).GetField("roomControl").SetValue(Fill(panel.AddComponent<T>(), true), control);
+  }
+
+  // A zone's image effect parameters: its map material's colour channels.
+  static MapImageEffectParameterContainer Parameters() {
+    var parameters = Prefab<MapImageEffectParameterContainer>("Parameters");
+    parameters.mapMaterial = new Material(Shader.Find("Sprites/Default"));
+    foreach (string channel in new[] { "_Red", "_Green", "_Blue", "_Constant" }) parameters.mapMaterial.SetVector(channel, new Vector4(1, 1, 1, 1));
+    return parameters;
+  }
+
+  // A bunker's node sheet: one horizontal tile (40x20 pixels at 3,3) holding an entrance, a
+  // corridor, a room, a corridor and an entrance side by side, clear of the tile's connection probes.
+  static Texture2D Bunker() {
+    var sheet = new Texture2D(46, 26);
+    void Paint(int x, int w, int h, Color c) { for (int i = x; i < x + w; i++) for (int j = 2; j < 2 + h; j++) sheet.SetPixel(3 + i, 3 + j, c); }
+    Paint(2, 4, 4, Color.yellow);
+    Paint(6, 6, 2, Color.blue);
+    Paint(12, 8, 6, Color.white);
+    Paint(20, 6, 2, Color.blue);
+    Paint(26, 4, 4, Color.yellow);
+    return sheet;
+  }
+
+  // Scene 2: a map quest's objective, shown under the messages' anchor: the quest's name and what is
+  // left to do.
+  static void Objectives(MessageDisplay messages) => messages.objectivePrefab = Fill(Prefab<UIObjectiveText>("Objective"), true).gameObject;
+
+  // The enemy models that the spawner picks by name or group (and a quest by its enemies' group): the
+  // tutorial's forest enemy (the mission makes its own) and the zones' and bunkers' fighters.
+  static GameObject[] Enemies(GameObject forest = null) => new[] { forest ?? Model(EngineHost.NewPrefab("forest_spiky"), "forest_spiky", "forest_native") }.Concat(zoneEnemies.Select(e => Model(Body<Enemy>(e.model).gameObject, e.model, e.group))).ToArray();
+
+  static GameObject Model(GameObject model, string name, params string[] groups) {
+    var info = model.AddComponent<ModelInfo>();
+    info.modelName = name;
+    info.modelGroups = groups;
+    return model;
+  }
+
+  // A prop laid in a row of its kind (a background layer's piece): a blank sprite of its size.
+  static GameObject Prop(string name, float w, float h) {
+    var prop = Tile(name, w, h);
+    prop.AddComponent<PropSizeContainer>().propSize = new Vector2(w, h);
+    return prop;
+  }
+
+  // The backgrounds that the zones load by name: one blank element in each layer.
+  static void RegisterZones() {
+    foreach (string name in zoneBackgrounds) {
+      var backgrounds = Prefab<BackgroundElementContainer>(name);
+      backgrounds.BG_Floor_Layer = new[] { Prop("Floor", 5.76f, 0.5f) };
+      backgrounds.nearLayer = new[] { Prop("Near", 5.76f, 1f) };
+      backgrounds.middleLayer = new[] { Prop("Middle", 5.76f, 1f) };
+      backgrounds.farLayer = new[] { Prop("Far", 5.76f, 1f) };
+      foreach (var layer in backgrounds.middleLayer.Concat(backgrounds.farLayer)) layer.AddComponent<CameraPerspectiveDisplacement>();
+      backgrounds.endingProps = new[] { Tile("End", 1f, 1f) };
+      backgrounds.endingProps[0].AddComponent<BoxCollider>();
+      backgrounds.roofBiomeProps = new[] { Tile("Roof", 1f, 0.5f) };
+      EngineHost.RegisterPrefab(name, backgrounds.gameObject);
+    }
+  }
+}

@@ -1,0 +1,54 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ZonesTests {
+  // The planet types that the galaxy offers, outdoor zones all (OutsideMap). A new game's galaxy
+  // holds the abyss (its planet nearest the ship's start) and planets of the six other zones; the
+  // tutorial forest (the tutorial galaxy's) and the asteroid (no galaxy's) are given to one of them.
+  static readonly MapType[] types = { MapType.forestZone, MapType.palmDesertZone, MapType.snowZone, MapType.ruinedCity, MapType.mushroomForest,
+    MapType.tutorialForest, MapType.trychForest, MapType.abyss, MapType.asteroid };
+
+  // A new game's crew, all selected on the quest screen, goes on a mission to a planet of each type
+  // in turn, launched as the quest screen's start launches one: the planet set as the current map
+  // (with a quest requested for it, but for the abyss and the asteroid, where no quest giver sends
+  // the crew) and the mission scene loaded. InitGame generates the map from the type's prefab: its
+  // rooms built, enemies in some (but on the asteroid), the quest placed, and the crew landed in the start room, with no
+  // error logged from the scene's load on (the last mission's end is the mission scene's job).
+  [Fact]
+  public void AMissionOnEachPlanetTypeGeneratesItsMapAndLandsTheCrew() {
+    var errors = NewGameTests.NewGame(false, 30);
+    QuestScreen.instance.SelectAllMembers();
+    var planets = MapManager.instance.originalGalaxy.planets;
+    foreach (MapType type in types) {
+      var planet = planets.Where(p => p.mapType == type && !p.HasPotentialBoss()).OrderBy(p => p.dangerLevel).FirstOrDefault();
+      if (planet == null) {
+        planet = planets.First(p => p.mapType == MapType.forestZone && p.quest == null && !p.HasPotentialBoss());
+        planet.SetValues(planet.targetName, planet.seed, planet.population, planet.dangerLevel, false, MapTargetType.planet, (byte)type, 0);
+      }
+      if (type != MapType.abyss && type != MapType.asteroid)
+        planet.GenerateRandomQuest(QuestGiverType.theCompany);
+      MapManager.instance.SetCurrentMap(planet);
+      var last = InitGame.instance;
+      GameManager.instance.LoadScene(GameManager.Scene.combatMode);
+      while (InitGame.instance == last || InitGame.instance == null)
+        EngineHost.RunFrame();
+      errors.Clear();
+      for (int i = 0; i < 300 && !InitGame.instance.gameReady; i++)
+        EngineHost.RunFrame();
+
+      var map = Assert.IsType<OutsideMap>(MonoSingleton<IMap>.instance);
+      Assert.Same(planet, map.mapTarget);
+      Assert.Equal(planet.GetDeterministicZoneType(), map.zoneType);
+      Assert.NotEmpty(map.rooms);
+      Assert.All(map.rooms, r => Assert.True(r.instantiated));
+      // The asteroid is one room, the start room, where nothing waits.
+      Assert.Equal(type != MapType.asteroid, map.rooms.Any(r => r.randomEvent.entities.Any(e => e is Enemy)));
+      Assert.Equal(planet.quest?.data, map.questEvent?.eventData);
+      var party = LandingPartyHandler.instance.party.members;
+      Assert.Equal(2, party.Count);
+      Assert.All(party, c => Assert.Same(map.startRoom, c.currentRoom));
+      Assert.Empty(errors);
+    }
+  }
+}
