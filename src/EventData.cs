@@ -238,7 +238,7 @@ public class EventData {
 			OutsideMap om = MonoSingletonMultiScene<GameManager>.instance.mapPrefabs[(int)mapType].GetComponent<OutsideMap>();
 			if(om == null) return false;
 			OutsideZoneType ozt = om.zoneType;
-			InsideRoomType irt = om.mapTarget.GetDeterministicBunkerType();
+			InsideRoomType irt = target.GetDeterministicBunkerType();
 			// Every collectible must be spawnable in the zone and bunker type of this map,
 			// otherwise the quest cannot be placed.
 			foreach(EventQuest.Collectible collectible in eventQuest.collectibles)
