@@ -7,17 +7,27 @@ using System.Linq;
 
 namespace UnityEngine {
   public class Renderer : Component {
-    // One material for each submesh; the first is the renderer's material. Reading material or
-    // materials gives the renderer its own copies of the shared ones, once.
-    Material[] shared = new Material[0];
+    Material shared;
     [NonSerialized] bool own;
     public bool enabled { get; set; } = true;
     public string sortingLayerName { get; set; } = "Default";
-    public Material sharedMaterial { get => shared.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
-    public Material[] sharedMaterials { get => (Material[])shared.Clone(); set { shared = (Material[])value.Clone(); own = false; } }
-    public Material material { get => materials.FirstOrDefault(); set { shared = new[] { value }; own = true; } }
+    public Material sharedMaterial { get => shared; set { shared = value; own = false; } }
+    public Material material {
+      get { if (!own && shared != null) { shared = new Material(shared); own = true; } return shared; }
+      set { shared = value; own = true; }
+    }
+    // The materials after the first, for a mesh with several submeshes; instanced on first use too.
+    Material[] rest = new Material[0];
+    [NonSerialized] bool ownRest;
+    public Material[] sharedMaterials {
+      get => shared == null ? new Material[0] : new[] { shared }.Concat(rest).ToArray();
+      set { sharedMaterial = value.FirstOrDefault(); rest = value.Skip(1).ToArray(); ownRest = false; }
+    }
     public Material[] materials {
-      get { if (!own) { shared = shared.Select(m => m == null ? null : new Material(m)).ToArray(); own = true; } return (Material[])shared.Clone(); }
+      get {
+        if (!ownRest) { rest = rest.Select(m => new Material(m)).ToArray(); ownRest = true; }
+        return shared == null ? new Material[0] : new[] { material }.Concat(rest).ToArray();
+      }
     }
     public bool isVisible => enabled && go.activeInHierarchy;
     internal virtual Vector3 size => Vector3.one;
