@@ -1,7 +1,6 @@
 // The outdoor zones: the map prefab of each planet type that the galaxy offers (OutsideMap), the
 // bunkers, caves, corridors and elevators that MapPrefabManager hands their generator, and the
 // backgrounds that it loads by name. Blank placeholder art throughout.
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -130,7 +129,9 @@ public static partial class Scenes {
 
   // The enemy models that the spawner picks by name or group (and a quest by its enemies' group): the
   // tutorial's forest enemy (the mission makes its own) and the zones' and bunkers' fighters.
-  static GameObject[] Enemies(GameObject forest = null) => new[] { forest ?? Model(EngineHost.NewPrefab("forest_spiky"), "forest_spiky", "forest_native") }.Concat(zoneEnemies.Select(e => Model(Body<Enemy>(e.model).gameObject, e.model, e.group))).ToArray();
+  static GameObject[] Enemies(GameObject forest = null) =>
+    new[] { forest ?? Model(EngineHost.NewPrefab("forest_spiky"), "forest_spiky", "forest_native") }
+      .Concat(zoneEnemies.Select(e => Model(Body<Enemy>(e.model).gameObject, e.model, e.group))).ToArray();
 
   static GameObject Model(GameObject model, string name, params string[] groups) {
     var info = model.AddComponent<ModelInfo>();
