@@ -4,15 +4,6 @@
 using UnityEngine;
 
 public static partial class Scenes {
-  // The enemy models that a kill quest counts, found by name and group (only their names here; the
-  // mission scene has the fighters).
-  static void QuestModels() {
-    var spiky = Prefab<ModelInfo>("forest_spiky");
-    spiky.modelName = "forest_spiky";
-    spiky.modelGroups = new[] { "forest_native" };
-    new GameObject("EntityModelManager").AddComponent<EntityModelManager>().modelPrefabs = new[] { spiky.gameObject };
-  }
-
   // Before the rest of the quest screen is filled: its two tabs' panels and what the player works
   // on them.
   static QuestScreen Quest(QuestScreen quest) {
