@@ -173,7 +173,7 @@ public static partial class Scenes {
 
     // The prefabs: an item's popup, a crew member in a list (its paperdoll drawn by its own
     // renderer, not into a texture), an inventory grid's slot and an item button.
-    var popup = Fill(Prefab<UIItemInfoWindow>("Item Popup"), true).gameObject;
+    var popup = ItemPopup(Fill(Prefab<UIItemInfoWindow>("Item Popup"), true));
     var member = Prefab<UICharacterGridListItem>("Crew Member");
     member.gridListItemPaperdoll = Go("Paperdoll", member.transform, true).AddComponent<CrewMemberPaperdoll>();
     Art(member.gridListItemPaperdoll.gameObject.AddComponent<MeshRenderer>());
@@ -183,7 +183,8 @@ public static partial class Scenes {
     Fill(slot, true);
     var item = Prefab<UIInventoryItem>("Item");
     item.gameObject.AddComponent<UIWidget>();
-    Fill(item, true, "parentGrid");
+    item.gameObject.AddComponent<BoxCollider>();
+    Fill(item, true, "parentGrid", "previousParent");
 
     // The space behind the screens: the main camera, whose image effects warp while the ship flies.
     var space = ship.cameraMovement = Add<MenuMoveCameraInSpace>("Main Camera");
@@ -202,7 +203,7 @@ public static partial class Scenes {
     var meta = ui.AddComponent<MetaGameHandler>();
     meta.uiRoot = ui;
     var main = Add<MainScreenHandler>("Main Screen", ui.transform);
-    meta.mainScreenPanel = Fill(main);
+    meta.mainScreenPanel = MainScreenTabs(Fill(main, false, "galaxyMapButton"));
     main.matterLabel.gameObject.AddComponent<TweenScale>();
     var quest = Add<QuestScreen>("Quest Screen", ui.transform);
     quest.gridItemPrefab = member.gameObject;
@@ -217,7 +218,7 @@ public static partial class Scenes {
     crew.itemPopupPrefab = popup;
     crew.gridItemPrefab = member.gameObject;
     crew.itemButtonPrefab = item.gameObject;
-    meta.crewScreenPanel = Fill(crew);
+    meta.crewScreenPanel = Crew(crew);
     meta.scienceLabScreenPanel = Fill(Add<ScienceLabScreen>("Science Lab Screen", ui.transform));
     var research = Add<ItemResearchScreen>("Item Research Screen", ui.transform);
     research.itemPopupPrefab = popup;
@@ -230,7 +231,7 @@ public static partial class Scenes {
     meta.marketScreenPanel = Fill(market);
     var cloning = Add<CloningLabScreen>("Cloning Lab Screen", ui.transform);
     cloning.crewMemberGridPrefab = member.gameObject;
-    meta.cloningLabScreenPanel = Fill(cloning);
+    meta.cloningLabScreenPanel = CloningLab(cloning);
     var replicator = Add<ReplicatorScreen>("Replicator Screen", ui.transform);
     replicator.itemPopupPrefab = popup;
     replicator.itemButtonPrefab = item.gameObject;
@@ -245,6 +246,7 @@ public static partial class Scenes {
       Fill(grid);
     }
     Fill(Add<DistressHandler>("Distress Handler", ui.transform)).uiCamera = Add<UICamera>("Camera", ui.transform);
+    MetaGameEffects(ui);
     Fill(Add<SalvageManager>("Salvage", ui.transform));
     // The caution box, under a root of its own that it keeps across scenes; each answer is a
     // button with its label.

@@ -7,12 +7,27 @@ using UnityEngine;
 public class EventDelegate {
 	public delegate void Callback();
 
+	// A fixed value, or the field or property of an object, read when the delegate runs.
 	[System.Serializable]
 	public class Parameter {
-		public object value;
+		public Object obj;
+		public string field;
+		[SerializeField] object mValue;
+
+		public object value {
+			get {
+				if (mValue != null || obj == null) return mValue;
+				if (string.IsNullOrEmpty(this.field)) return obj;
+				System.Type t = obj.GetType();
+				PropertyInfo p = t.GetProperty(this.field);
+				return p != null ? p.GetValue(obj) : t.GetField(this.field).GetValue(obj);
+			}
+			set { mValue = value; }
+		}
 
 		public Parameter() { }
-		public Parameter(object value) { this.value = value; }
+		public Parameter(object value) { mValue = value; }
+		public Parameter(Object obj, string field) { this.obj = obj; this.field = field; }
 	}
 
 	public Parameter[] parameters;

@@ -202,6 +202,8 @@ public class UIInput : MonoBehaviour {
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] string mValue = "";
+	// Focus selects the whole text, which the first typed text or Backspace replaces.
+	bool mAllSelected;
 
 	// A changed value runs onChange.
 	public string value {
@@ -221,7 +223,7 @@ public class UIInput : MonoBehaviour {
 	public void RemoveFocus() { isSelected = false; }
 
 	void OnSelect(bool isSelected) {
-		if (isSelected) selection = this; else if (selection == this) selection = null;
+		if (isSelected) { selection = this; mAllSelected = true; } else if (selection == this) selection = null;
 	}
 
 	void OnDisable() { RemoveFocus(); }
@@ -229,7 +231,8 @@ public class UIInput : MonoBehaviour {
 	void Update() {
 		if (selection != this) return;
 		string typed = mValue;
-		if (Input.GetKeyDown(KeyCode.Backspace) && typed.Length > 0) typed = typed.Substring(0, typed.Length - 1);
+		if (mAllSelected && (Input.GetKeyDown(KeyCode.Backspace) || Input.inputString.Length > 0)) { mAllSelected = false; typed = ""; }
+		else if (Input.GetKeyDown(KeyCode.Backspace) && typed.Length > 0) typed = typed.Substring(0, typed.Length - 1);
 		foreach (char c in Input.inputString) if (c >= ' ') typed += c;
 		value = typed;
 		if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) EventDelegate.Execute(onSubmit);

@@ -10,7 +10,7 @@ using Xunit;
 
 public class NetTests {
   // Lobbies on a free port of this machine.
-  static void FreePort() {
+  internal static void FreePort() {
     var port = new TcpListener(IPAddress.Loopback, 0);
     port.Start();
     Steamworks.SteamStandIn.LobbyPort = ((IPEndPoint)port.LocalEndpoint).Port;

@@ -1,0 +1,139 @@
+// Scene 1's screens behind the main screen's tabs, as the editor set them: the tabs and buttons
+// with their onClick lists, and what each screen's code finds.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static partial class Scenes {
+  // The main screen: each tab shows its screen, the tab itself the handler's parameter; the galaxy
+  // map's tab is the button the ship button falls back on; the ship, main menu and options buttons.
+  static MainScreenHandler MainScreenTabs(MainScreenHandler main) {
+    main.galaxyMapButton = main.galaxyMapTab.gameObject;
+    foreach (var (tab, method) in new[] { (main.galaxyMapTab, "DisplayQuestScreen"), (main.crewScreenButton, "DisplayCrewScreen"),
+        (main.marketButton, "DisplayMarketScreen"), (main.shipyardButton, "DisplayShipyardScreen"), (main.itemResearchButton, "DisplayItemResearchScreen"),
+        (main.scienceLabButton, "DisplayScienceLabScreen"), (main.cloningLabButton, "DisplayCloningLabScreen"), (main.replicatorButton, "DisplayReplicatorScreen") })
+      Click(tab, main, method, tab.gameObject);
+    Click(main.shipButton, main, "OnPressShipButton");
+    Button("Main Menu", main.gameObject, main, "OnPressMainMenuButton");
+    Button("Options", main.gameObject, main, "OnPressOptionsButton");
+    return main;
+  }
+
+  // The UI camera's camera, which renders the UI's layers (where the inventory items find it) and
+  // through which the 3D UI handler finds the pointer on the UI; the meta game's sounds (one asset
+  // for each), and the trails that fly from an item to the label of what it gave (fuel, matter,
+  // research).
+  static void MetaGameEffects(GameObject ui) {
+    var ui3D = Add<MetaGame3DUIHandler>("3D UI", ui.transform);
+    ui3D.uiCamera = ui.GetComponentInChildren<UICamera>();
+    ui3D.metaGameUICamera = ui3D.uiCamera.gameObject.AddComponent<Camera>();
+    Add<MetagameSoundContainer>("Metagame Sounds", ui.transform).soundAssets = Enumerable.Range(0, (int)MetagameSound.numSounds).Select(i => new FMODAsset()).ToArray();
+    Add<NotifyParticleSystem>("Notify Particles", ui.transform).trailPrefabs = Enum.GetNames(typeof(NotifyParticleSystem.Effects)).Select(n => EngineHost.NewPrefab(n + " Trail")).ToArray();
+  }
+
+  // An item's popup: a blank icon until the item's own, and the replica mark's sprite.
+  static GameObject ItemPopup(UIItemInfoWindow popup) {
+    popup.actualIcon.sprite2D = Blank();
+    popup.ReplicatedIndicator.AddComponent<UISprite>();
+    return popup.gameObject;
+  }
+
+  // The crew screen: its crew grid sorts its members, the inventory grid is its item grid, whose
+  // disintegration button is the screen's; the character panel with its tabs, paperdoll, gear slots
+  // and stat training, the ability tab, the rename box and the stack split window.
+  static CrewScreen Crew(CrewScreen crew) {
+    crew.crewGrid = Add<UISortableGrid>("crewGrid", crew.transform);
+    crew.crewGrid.sorting = UIGrid.Sorting.Custom;
+    crew.inventoryPanel = Go("inventoryPanel", crew.transform);
+    crew.inventoryPanel.AddComponent<UISprite>();
+    crew.itemGrid = crew.inventoryGrid = Add<UIInventoryItemContainerGrid>("inventoryGrid", crew.inventoryPanel.transform);
+    crew.renameBoxWidget = Add<UIWidget>("Rename Box", crew.transform);
+    crew.renameLabel = Add<UILabel>("Rename Label", crew.renameBoxWidget.transform);
+    crew.renameInput = Add<UIInput>("Rename Input", crew.renameBoxWidget.transform);
+    crew.renameInputLabel = Add<UILabel>("Label", crew.renameInput.transform);
+    crew.renameDudeButton = Button("Rename OK", crew.renameBoxWidget.gameObject, crew, "OnRenameCrewMember");
+    crew.cancelRenameButton = Button("Rename Cancel", crew.renameBoxWidget.gameObject, crew, "OnCancelRename");
+    crew.renameInput.onSubmit.Add(new EventDelegate(crew, "OnRenameCrewMember"));
+    crew.charInfoPanel = InfoPanel(Add<UICharacterInfoPanel>("charInfoPanel", crew.transform));
+    Fill(crew);
+    crew.inventoryGrid.disintegrationButton = crew.disintegrationButton;
+    foreach (var (button, method) in new[] { (crew.dismissButton, "DismissCharacter"), (crew.hireButton, "HireCharacter"), (crew.tabInventory, "PressInventoryTab"),
+        (crew.tabHire, "PressHireWindowTab"), (crew.sortButton, "OnClickSortButton"), (crew.disintegrationButton, "OnClickDisintegrateButton"),
+        (crew.fuelConversionButton, "OnClickFuelToMatterButton"), (crew.renameButton, "OnClickRenameButton") })
+      Click(button, crew, method);
+    foreach (var sort in new[] { crew.sortArmor, crew.sortWeapon, crew.sortHelmet, crew.sortTool })
+      Click(sort, crew, "OnClickSortTypeButton", sort);
+    foreach (var sort in new[] { crew.sortName, crew.sortQuality, crew.sortLevel, crew.sortPrimaryStat, crew.sortPrice })
+      Click(sort, crew, "OnClickSortByButton", sort);
+    var split = Add<StackSplitWindow>("Stack Split Window", crew.transform);
+    Fill(split);
+    Button("OK", split.gameObject, split, "OnOKButtonPressed");
+    Button("Cancel", split.gameObject, split, "OnCancelButtonPressed");
+    return crew;
+  }
+
+  // The character panel: a gear slot's background is its drop surface, alone under its own parent,
+  // where the item's button goes; the compared member's slots take no drops. Its tabs, stat pages,
+  // training buttons, the paperdoll in its avatar and the ability tab.
+  static UICharacterInfoPanel InfoPanel(UICharacterInfoPanel panel) {
+    UISprite Slot(string name, InventoryItem.Type type, bool active) {
+      var bg = Add<UISprite>(name, Go(name + " Slot", panel.transform).transform);
+      var surface = bg.gameObject.AddComponent<UIInventoryDragDropSurface>();
+      surface.slotType = type;
+      surface.isActive = active;
+      return bg;
+    }
+    panel.armourSurface = (panel.armourBG = Slot("armourBG", InventoryItem.Type.armour, true)).GetComponent<UIInventoryDragDropSurface>();
+    panel.weaponSurface = (panel.weaponBG = Slot("weaponBG", InventoryItem.Type.weapon, true)).GetComponent<UIInventoryDragDropSurface>();
+    panel.toolSurface = (panel.toolBG = Slot("toolBG", InventoryItem.Type.tool, true)).GetComponent<UIInventoryDragDropSurface>();
+    panel.helmetSurface = (panel.helmetBG = Slot("helmetBG", InventoryItem.Type.helmet, true)).GetComponent<UIInventoryDragDropSurface>();
+    panel.armourBG2 = Slot("armourBG2", InventoryItem.Type.armour, false);
+    panel.weaponBG2 = Slot("weaponBG2", InventoryItem.Type.weapon, false);
+    panel.toolBG2 = Slot("toolBG2", InventoryItem.Type.tool, false);
+    panel.helmetBG2 = Slot("helmetBG2", InventoryItem.Type.helmet, false);
+    panel.avatar = Go("avatar", panel.transform);
+    panel.infoPanelPaperdoll = Go("Paperdoll", panel.avatar.transform).AddComponent<CrewMemberPaperdoll>();
+    Art(panel.infoPanelPaperdoll.gameObject.AddComponent<MeshRenderer>());
+    panel.mechanoArm = Blank();
+    Fill(panel);
+    panel.classIcon.gameObject.AddComponent<UIToolTipper>();
+    foreach (var (button, method) in new[] { (panel.characterTab, "ShowCharacterTab"), (panel.upgradesTab, "ShowTpAllocTab"),
+        (panel.previousStatScreen, "ShowPreviousStatScreen"), (panel.nextStatScreen, "ShowNextStatScreen"), (panel.confirmButton, "ConfirmChanges"),
+        (panel.incStrengthButton, "IncreaseStrengthLevel"), (panel.decStrengthButton, "DecreaseStrengthLevel"), (panel.incAgilityButton, "IncreaseAgilityLevel"),
+        (panel.decAgilityButton, "DecreaseAgilityLevel"), (panel.incSpeedButton, "IncreaseSpeedLevel"), (panel.decSpeedButton, "DecreaseSpeedLevel"),
+        (panel.incStaminaButton, "IncreaseStaminaLevel"), (panel.decStaminaButton, "DecreaseStaminaLevel"), (panel.incWillpowerButton, "IncreaseWillpowerLevel"),
+        (panel.decWillpowerButton, "DecreaseWillpowerLevel"), (panel.incIntelligenceButton, "IncreaseIntelligenceLevel"), (panel.decIntelligenceButton, "DecreaseIntelligenceLevel") })
+      Click(button, panel, method);
+    var abilities = Add<AbilityTab>("Ability Tab", panel.transform);
+    abilities.TabButton = panel.abilitiesTab;
+    abilities.AbilityTabObject = Go("Abilities", abilities.transform);
+    abilities.abilityButtons = Enumerable.Range(1, 3).Select(i => Fill(Add<AbilityTabButton>("Ability " + i, abilities.AbilityTabObject.transform))).ToList();
+    Click(panel.abilitiesTab, abilities, "OnAbilityTabButtonClicked");
+    return panel;
+  }
+
+  // The cloning lab: its paperdoll under its own parent, the refund tech's toggle, the auto-clone
+  // toggle that passes its value, and its buttons.
+  static CloningLabScreen CloningLab(CloningLabScreen cloning) {
+    cloning.paperDoll = Go("Paperdoll", Go("Clone", cloning.transform).transform).AddComponent<CrewMemberPaperdoll>();
+    Art(cloning.paperDoll.gameObject.AddComponent<MeshRenderer>());
+    Fill(cloning);
+    Add<UIToggle>("Refund Toggle", cloning.refundPointsTechLabel.transform);
+    cloning.resurrectAllButton.gameObject.AddComponent<ShowTooltip>();
+    var toggle = new EventDelegate(cloning, "OnAutoCloneToggle");
+    toggle.parameters[0] = new EventDelegate.Parameter(cloning.autoCloneToggle, "value");
+    cloning.autoCloneToggle.onChange.Add(toggle);
+    foreach (var (button, method) in new[] { (cloning.cloneButton, "OnClickCloneButton"), (cloning.hireButton, "HireClone"),
+        (cloning.resurrectAllButton, "OnClickResurrectAllButton"), (cloning.incCopiesButton, "IncCopies"), (cloning.decCopiesButton, "DecCopies") })
+      Click(button, cloning, method);
+    return cloning;
+  }
+
+  // A button's onClick calls method on target with the given parameter (the editor's argument).
+  static void Click(UIButton button, MonoBehaviour target, string method, object parameter) {
+    var call = new EventDelegate(target, method);
+    call.parameters[0].value = parameter;
+    button.onClick.Add(call);
+  }
+}
