@@ -22,14 +22,19 @@ public static partial class Scenes {
 
   // The UI camera's camera, which renders the UI's layers (where the inventory items find it) and
   // through which the 3D UI handler finds the pointer on the UI; the meta game's sounds (one asset
-  // for each), and the trails that fly from an item to the label of what it gave (fuel, matter,
-  // research).
+  // for each) and the generic ones (an asset named after each), and the trails that fly from an
+  // item to the label of what it gave (fuel, matter, research).
   static void MetaGameEffects(GameObject ui) {
     var ui3D = Add<MetaGame3DUIHandler>("3D UI", ui.transform);
     ui3D.uiCamera = ui.GetComponentInChildren<UICamera>();
     ui3D.metaGameUICamera = ui3D.uiCamera.gameObject.AddComponent<Camera>();
     Add<MetagameSoundContainer>("Metagame Sounds", ui.transform).soundAssets = Enumerable.Range(0, (int)MetagameSound.numSounds).Select(i => new FMODAsset()).ToArray();
     Add<NotifyParticleSystem>("Notify Particles", ui.transform).trailPrefabs = Enum.GetNames(typeof(NotifyParticleSystem.Effects)).Select(n => EngineHost.NewPrefab(n + " Trail")).ToArray();
+    var sounds = Add<SoundContainer>("Sounds", ui.transform);
+    sounds.soundAssets = new List<GenericSoundDefinition>();
+    sounds.FMODAssets = Enum.GetNames(typeof(GenericSound)).Select(n => new FMODAsset { name = n }).ToList();
+    // The item icons: a blank sprite under each icon name that the item data gives.
+    Add<IconManager>("Icons").icons = LootHandler.instance.GetTemplates(l => true).Select(l => l.iconName).Distinct().Select(n => { var icon = Blank(); icon.name = n; return icon; }).ToList();
   }
 
   // An item's popup: a blank icon until the item's own, and the replica mark's sprite.
@@ -128,6 +133,111 @@ public static partial class Scenes {
         (cloning.resurrectAllButton, "OnClickResurrectAllButton"), (cloning.incCopiesButton, "IncCopies"), (cloning.decCopiesButton, "DecCopies") })
       Click(button, cloning, method);
     return cloning;
+  }
+
+  // The market: its item rows (for sale and to sell), a row's add-to-storage button after a black
+  // market purchase; its category, buy/sell and market/black market tabs and buttons.
+  static MarketScreen Market(MarketScreen market) {
+    GameObject Row(string name) {
+      var row = Prefab<UIMarketItem>(name);
+      row.gameObject.AddComponent<UISprite>();
+      row.gameObject.AddComponent<UIButton>();
+      row.gameObject.AddComponent<BoxCollider>();
+      row.AddToInventoryButton = Go("AddToInventoryButton", row.transform, true);
+      Click(row.AddToInventoryButton.AddComponent<UIButton>(), row, "OnClickAddToInventoryButton");
+      return Fill(row, true).gameObject;
+    }
+    market.marketItemPrefab = Row("Market Item");
+    market.marketSellItemPrefab = Row("Sell Item");
+    Fill(market);
+    foreach (var (button, method) in new[] { (market.buyButton, "OnBuyItem"), (market.sellButton, "OnSellItem"), (market.sellAllButton, "OnSellAllItems"),
+        (market.buyTab, "SelectBuyTab"), (market.sellTab, "SelectSellTab"), (market.marketTab, "SelectMarketTab"), (market.blackMarketTab, "SelectBlackMarketTab") })
+      Click(button, market, method);
+    foreach (var (button, method) in new[] { (market.categoryWeapon, "SelectWeaponCategory"), (market.categoryArmor, "SelectArmorCategory"),
+        (market.categoryHelmet, "SelectHelmetCategory"), (market.categoryTool, "SelectToolCategory"), (market.categoryMisc, "SelectMiscCategory") })
+      Click(button, market, method, button);
+    return market;
+  }
+
+  // The shipyard: a ship's entry (the current ship's too, which the list shows first; its old
+  // container stays hidden) and the purchase button.
+  static ShipyardScreen Shipyard(ShipyardScreen shipyard) {
+    shipyard.CurrentShipContainer = Hidden(Go("CurrentShipContainer", shipyard.transform));
+    var entry = Prefab<UIShipItem>("Ship Item");
+    entry.gameObject.AddComponent<BoxCollider>();
+    shipyard.shipButtonPrefab = shipyard.currentShipItemPrefab = Fill(entry, true).gameObject;
+    Fill(shipyard);
+    Click(shipyard.ShipDisplayPurchaseButton, shipyard, "OnShipPurchaseButtonClick");
+    return shipyard;
+  }
+
+  // Item research: the unidentified items' grid shows the research storage and, as the archive's
+  // grid, lies two levels below the screen; a research row with its pause and add-to-cargo buttons;
+  // the tabs and the pause, resume, identify all and disintegrate buttons.
+  static ItemResearchScreen ItemResearch(ItemResearchScreen research) {
+    research.itemGrid = Add<UIInventoryItemContainerGrid>("itemGrid", Go("Items", research.transform).transform);
+    research.itemGrid.DisplayStorageType = UIInventoryItemContainerGrid.StorageTypes.Research;
+    research.archivesInventory = Go("archivesInventory", research.transform);
+    research.archivesGrid = Add<UIInventoryItemContainerGrid>("archivesGrid", research.archivesInventory.transform);
+    var row = Prefab<UIResearchItem>("Research Item");
+    row.gameObject.AddComponent<UISprite>();
+    row.gameObject.AddComponent<BoxCollider>();
+    Fill(row, true);
+    Click(row.pauseButton, row, "OnPausePlayButtonPressed");
+    Click(row.addToCargoButton, row, "OnAddToCargoButtonPressed");
+    research.researchButtonPrefab = row.gameObject;
+    Fill(research);
+    research.itemGrid.disintegrationButton = research.disintegrationButton;
+    foreach (var (button, method) in new[] { (research.unidentifiedTab, "SelectUnidentifiedTab"), (research.artifactTab, "SelectArtifactTab"), (research.archivesTab, "SelectArchiveTab"),
+        (research.disintegrationButton, "OnClickDisintegrateButton"), (research.pauseResearchAllButton, "OnClickPauseAllButton"),
+        (research.resumeResearchAllButton, "OnClickResumeAllButton"), (research.identifyAllButton, "OnClickIdentifyAllButton") })
+      Click(button, research, method);
+    return research;
+  }
+
+  // The science lab: the tech tree's one cluster, a generic tier one bundle whose major tech
+  // (science, technology and society) opens two minor ones (improved quantum coherence and
+  // quasi-empiricism), each a node named after its tech; the cost popup (hidden), the tech popup
+  // and the confirm and reset buttons.
+  static ScienceLabScreen ScienceLab(ScienceLabScreen lab) {
+    var tree = lab.uiTechTree = Add<UITechTree>("uiTechTree", lab.transform);
+    var bundle = Add<TechBundle>("Bundle", tree.transform);
+    UITechnology Node(string name, int id, bool major) {
+      var node = Add<UITechnology>(name, bundle.transform);
+      node.button = node.gameObject.AddComponent<UIButton>();
+      node.TechIndex = id;
+      node.bundle = bundle;
+      node.PrimaryTech = major;
+      return Fill(node);
+    }
+    bundle.PrimaryTech = Node("Science, Technology and Society", 63, true);
+    bundle.SecondaryTechs = new List<UITechnology> { Node("Improved Quantum Coherence", 21, false), Node("Quasi-empiricism", 2, false) };
+    tree.TechBundles.Add(Fill(bundle));
+    lab.costPopupLabel = Add<UILabel>("costPopupLabel", Hidden(Go("Cost Popup", lab.transform)).transform);
+    lab.costPopupLabel.transform.parent.gameObject.AddComponent<UIWidget>();
+    lab.techPopupPrefab = Fill(Prefab<UITechnologyPopup>("Tech Popup"), true).gameObject;
+    Fill(lab);
+    Click(lab.confirmButton, lab, "ConfirmChanges");
+    Click(lab.resetButton, lab, "OnResetButtonPressed");
+    return lab;
+  }
+
+  // The replicator: its inventory grid two levels below the screen; the replicate and copies
+  // buttons.
+  static ReplicatorScreen Replicator(ReplicatorScreen replicator) {
+    replicator.inventoryGrid = Add<UIInventoryItemContainerGrid>("inventoryGrid", Go("Items", replicator.transform).transform);
+    Fill(replicator);
+    foreach (var (button, method) in new[] { (replicator.replicateButton, "OnPressReplicateButton"), (replicator.incCopiesButton, "IncCopies"), (replicator.decCopiesButton, "DecCopies") })
+      Click(button, replicator, method);
+    return replicator;
+  }
+
+  // The crafting cube: its activate and close buttons.
+  static CraftingCube Cube(CraftingCube cube) {
+    Fill(cube);
+    Button("Activate", cube.gameObject, cube, "OnActivateCube");
+    Button("Close", cube.gameObject, cube, "Hide");
+    return cube;
   }
 
   // A button's onClick calls method on target with the given parameter (the editor's argument).

@@ -182,9 +182,10 @@ public static partial class Scenes {
     slot.gameObject.AddComponent<UIWidget>();
     Fill(slot, true);
     var item = Prefab<UIInventoryItem>("Item");
-    item.gameObject.AddComponent<UIWidget>();
+    item.gameObject.AddComponent<UISprite>();
     item.gameObject.AddComponent<BoxCollider>();
     Fill(item, true, "parentGrid", "previousParent");
+    item.firstTimeViewingIndicator.AddComponent<TweenAlpha>();
 
     // The space behind the screens: the main camera, whose image effects warp while the ship flies.
     var space = ship.cameraMovement = Add<MenuMoveCameraInSpace>("Main Camera");
@@ -213,30 +214,30 @@ public static partial class Scenes {
     Fill(Add<LandingPartyClassUI>("Landing Party Classes", quest.transform));
     var cube = Add<CraftingCube>("Crafting Cube", ui.transform);
     cube.itemInfoPrefab = popup;
-    Fill(cube);
+    Cube(cube);
     var crew = Add<CrewScreen>("Crew Screen", ui.transform);
     crew.itemPopupPrefab = popup;
     crew.gridItemPrefab = member.gameObject;
     crew.itemButtonPrefab = item.gameObject;
     meta.crewScreenPanel = Crew(crew);
-    meta.scienceLabScreenPanel = Fill(Add<ScienceLabScreen>("Science Lab Screen", ui.transform));
+    meta.scienceLabScreenPanel = ScienceLab(Add<ScienceLabScreen>("Science Lab Screen", ui.transform));
     var research = Add<ItemResearchScreen>("Item Research Screen", ui.transform);
     research.itemPopupPrefab = popup;
     research.itemButtonPrefab = item.gameObject;
     research.root = ui.AddComponent<UIRoot>();
-    meta.itemResearchScreenPanel = Fill(research);
+    meta.itemResearchScreenPanel = ItemResearch(research);
     var market = Add<MarketScreen>("Market Screen", ui.transform);
     market.popupPrefab = popup;
     market.characterItemPrefab = member.gameObject;
-    meta.marketScreenPanel = Fill(market);
+    meta.marketScreenPanel = Market(market);
     var cloning = Add<CloningLabScreen>("Cloning Lab Screen", ui.transform);
     cloning.crewMemberGridPrefab = member.gameObject;
     meta.cloningLabScreenPanel = CloningLab(cloning);
     var replicator = Add<ReplicatorScreen>("Replicator Screen", ui.transform);
     replicator.itemPopupPrefab = popup;
     replicator.itemButtonPrefab = item.gameObject;
-    meta.replicatorScreenPanel = Fill(replicator);
-    meta.shipyardScreenPanel = Fill(Add<ShipyardScreen>("Shipyard Screen", ui.transform));
+    meta.replicatorScreenPanel = Replicator(replicator);
+    meta.shipyardScreenPanel = Shipyard(Add<ShipyardScreen>("Shipyard Screen", ui.transform));
     // A new game's start questions (its crew's perks), hidden until the meta game asks them.
     meta.startGameQuestions = Hidden(Questions(Add<QuestionPanelHandler>("Start Questions", ui.transform)).gameObject);
     Fill(meta);
@@ -412,6 +413,7 @@ public static partial class Scenes {
     managers.AddComponent<EntityModelManager>().modelPrefabs = new[] { spiky.gameObject };
     // A weapon's loot on the floor: a blank sprite that sparkles.
     var loot = Tile("Loot", 0.1f, 0.1f).AddComponent<LootItem>();
+    loot.spriteRenderer = loot.GetComponent<SpriteRenderer>();
     loot.gameObject.AddComponent<Rigidbody>();
     loot.collisionEntity = loot.gameObject.AddComponent<CollisionEntity>();
     loot.nirppu = Go("Sparkle", loot.transform, true).AddComponent<ParticleSystem>();

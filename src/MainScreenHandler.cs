@@ -184,6 +184,9 @@ public class MainScreenHandler : MetaGameScreen
 
         base.Update();
 
+		UpdateCreditsLabel();
+		UpdateMatterLabel();
+
 		// The distress button pulses for as long as fuel or matter is low. Resetting the tween
 		// when it stops puts the button back at its normal scale.
 		if (MonoSingletonMultiScene<GameManager>.instance.ship.lowFuel || MonoSingletonMultiScene<GameManager>.instance.ship.lowMatter)

@@ -58,7 +58,9 @@ public class EventDelegate {
 		if (mTarget == null || Method() == null) return false;
 		object[] args = new object[parameters.Length];
 		for (int i = 0; i < args.Length; i++) args[i] = parameters[i] != null ? parameters[i].value : null;
-		mMethod.Invoke(mTarget, args);
+		// The method's own exception goes on, as from a direct call.
+		try { mMethod.Invoke(mTarget, args); }
+		catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
 		return true;
 	}
 

@@ -69,4 +69,151 @@ public class ScreensTests {
     Assert.Equal(member.baseName, CrewManager.instance.crew[2].baseName);
     Assert.Empty(errors);
   }
+
+  // The ship flown, as the galaxy map sends it, to a free tile beside the nearest market station
+  // (one with a shipyard if asked), where it stops and inspects the market.
+  static MarketStationTarget FlyToAMarket(bool shipyard = false) {
+    var map = GalaxyMap.instance;
+    var ship = GameManager.instance.ship;
+    Vector2 from = map.GetShipGridPosition();
+    Vector2 to = MapManager.instance.galaxy.marketStations.Cast<MarketStationTarget>().Where(m => !shipyard || m.ShipyardAvailable())
+      .SelectMany(m => new[] { new Vector2(m.x + 1, m.y), new Vector2(m.x - 1, m.y), new Vector2(m.x, m.y + 1), new Vector2(m.x, m.y - 1) })
+      .Where(map.PointWalkable).OrderBy(t => (t - from).sqrMagnitude).First();
+    Pathfinding.Path path = null;
+    map.pathSeeker.StartPath(map.GridToPathCoords(from), map.GridToPathCoords(to), p => path = p);
+    EngineHost.RunFrames(2);
+    ship.SetPath(path);
+    Time.timeScale = 10;
+    for (int i = 0; i < 3000 && !ship.shipStationary; i++)
+      EngineHost.RunFrame();
+    Time.timeScale = 1;
+    return MapManager.instance.inspectedMarket;
+  }
+
+  // At a market the market tab opens its screen: a row the credits don't cover is refused; on the
+  // sell tab a row of the inventory sells for half its price; back on the buy tab two rows picked
+  // and bought go to the inventory for their price.
+  [Fact]
+  public void TheMarketScreenSellsAndBuysItems() {
+    var errors = MetaGame();
+    Assert.NotNull(FlyToAMarket());
+    Program.Execute("click marketButton");
+    Assert.Same(MarketScreen.instance, MetaGameHandler.instance.visibleScreen);
+    var ship = GameManager.instance.ship;
+    int credits = ship.credits;
+    var dear = UnityEngine.Object.FindObjectsOfType<UIMarketItem>().First(r => r.price > credits).item;
+    Buy(dear);
+    Assert.Equal(credits, ship.credits);
+
+    Program.Execute("click sellTab");
+    var sold = UnityEngine.Object.FindObjectsOfType<UIMarketItem>().OrderBy(r => r.price).Last().item;
+    Program.Execute("click Sell Item(Clone)#" + Nth<UIMarketItem>("Sell Item(Clone)", r => r.item == sold));
+    Program.Execute("click sellButton");
+    Assert.Equal(credits + (int)(0.5f * sold.ActualPrice()), ship.credits);
+
+    credits = ship.credits;
+    Program.Execute("click buyTab");
+    var cheap = UnityEngine.Object.FindObjectsOfType<UIMarketItem>().OrderBy(r => r.price).Take(2).ToList();
+    int price = cheap.Sum(r => r.price);
+    foreach (var item in cheap.Select(r => r.item).ToList())
+      Buy(item);
+    Assert.Equal(credits - price, ship.credits);
+    var inventory = InventoryManager.instance.GetAllItems(ItemQuality.ultimate, false);
+    Assert.All(cheap, r => Assert.Contains(r.item, inventory));
+    Assert.DoesNotContain(dear, inventory);
+    Assert.DoesNotContain(sold, inventory);
+    Program.Execute("frames 60");
+    Assert.Equal("$" + ship.credits.ToString("N0"), MainScreenHandler.instance.creditsLabel.text);
+    Assert.Empty(errors);
+  }
+
+  static void Buy(InventoryItem item) {
+    Program.Execute("click Market Item(Clone)#" + Nth<UIMarketItem>("Market Item(Clone)", r => r.item == item));
+    Program.Execute("click buyButton");
+  }
+
+  // A pistol found unidentified waits in the research storage, beside an alien sample whose
+  // research starts by itself and earns the points that identifying the pistol spends. A click
+  // starts the pistol's research, which runs to its end: the pistol is identified and goes to the
+  // ship's storage.
+  [Fact]
+  public void ItemResearchIdentifiesAnItemToItsEnd() {
+    var errors = MetaGame();
+    var inventory = InventoryManager.instance;
+    var pistol = inventory.CreateRandomFromModel("Impact Pistol", 1);
+    var sample = inventory.CreateRandomFromModel("Alien Tissue Sample", 1);
+    foreach (var found in new[] { pistol, sample }) {
+      found.unidentified = true;
+      inventory.AddToUnidentifiedItems(found);
+    }
+    Program.Execute("click itemResearchButton");
+    Program.Execute("click Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item == pistol));
+    Assert.NotNull(pistol.research);
+    Assert.Single(UnityEngine.Object.FindObjectsOfType<UIResearchItem>());
+    for (int i = 0; i < 3000 && pistol.unidentified; i++)
+      EngineHost.RunFrame();
+    Assert.False(pistol.unidentified);
+    Assert.Contains(pistol, inventory.GetAllItems(ItemQuality.ultimate, false));
+    Assert.DoesNotContain(pistol, inventory.GetAllItems(ItemQuality.ultimate, true));
+    Assert.Empty(errors);
+  }
+
+  // In the replicator an item picked from the inventory is replicated for the matter it costs: a
+  // copy of it joins the inventory.
+  [Fact]
+  public void TheReplicatorReplicatesAnItemForItsMatter() {
+    var errors = MetaGame();
+    Program.Execute("click replicatorButton");
+    var original = UnityEngine.Object.FindObjectsOfType<UIInventoryItem>().Select(i => i.item).First(i => i.IsReplicable && i.type == InventoryItem.Type.tool);
+    Program.Execute("click Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item == original));
+    float matter = GameManager.instance.ship.matter, cost = ReplicatorManager.instance.GetReplicaMatterCost(original);
+    Assert.Equal(cost.ToString("N1") + " KG", ReplicatorScreen.instance.costLabel.text);
+    int copies = InventoryManager.instance.GetItemsByName(original.name).Count;
+    foreach (string line in new[] { "click replicateButton", "frames 300" })
+      Program.Execute(line);
+    Assert.Equal(copies + 1, InventoryManager.instance.GetItemsByName(original.name).Count);
+    Assert.Equal(matter - cost, GameManager.instance.ship.matter, 3);
+    Assert.Empty(errors);
+  }
+
+  // In the science lab the tier one major tech is open: picked, it costs the first level's points
+  // (reset gives them back); picked again and confirmed, it is researched for them.
+  [Fact]
+  public void TheScienceLabResearchesATechForItsPoints() {
+    var errors = MetaGame();
+    ResearchManager.instance.AddResearchPoints(500);
+    var tech = TechTree.local.sciTechSoc;
+    int cost = TechTree.local.GetTechCost(1);
+    foreach (string line in new[] { "click scienceLabButton", "click Science, Technology and Society", "click resetButton", "click Science, Technology and Society" })
+      Program.Execute(line);
+    Assert.False(tech.achieved);
+    Assert.Contains("RP LEFT: [[000000]" + (500 - cost) + "[", ScienceLabScreen.instance.researchPoints.text);
+    foreach (string line in new[] { "click confirmButton", "click galaxyMapTab" })
+      Program.Execute(line);
+    Assert.True(tech.achieved);
+    Assert.Equal(500 - cost, ResearchManager.instance.researchPoints);
+    Assert.Empty(errors);
+  }
+
+  // The transmutor, pointed at with the equip key on the crew screen, opens the crafting cube with
+  // the new game's four research reports in it; activated, the cube turns them into a research
+  // paper, which the equip key takes out to the ship's storage.
+  [Fact]
+  public void TheCraftingCubeTurnsTheFourReportsIntoAPaper() {
+    var errors = MetaGame();
+    var inventory = InventoryManager.instance;
+    var transmutor = inventory.CreateRandomFromModel("Quantum Dissonance Transmutor", 1);
+    inventory.AddToInventory(transmutor);
+    Program.Execute("click crewScreenButton");
+    foreach (string line in new[] { "click Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item == transmutor), "key T", "click Activate", "frames 90" })
+      Program.Execute(line);
+    Assert.True(CraftingCube.instance.isVisible);
+    var paper = inventory.CraftingCube.GetAllItems().Single();
+    Assert.Equal("Ultra-fine quality research paper", paper.baseName);
+    foreach (string line in new[] { "click Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item == paper), "key T" })
+      Program.Execute(line);
+    Assert.Empty(inventory.CraftingCube.GetAllItems());
+    Assert.Contains(paper, inventory.GetItemsByName(paper.name));
+    Assert.Empty(errors);
+  }
 }
