@@ -45,7 +45,7 @@ public static partial class Scenes {
   }
 
   // The crew screen: its crew grid sorts its members, the inventory grid is its item grid, whose
-  // disintegration button is the screen's; the character panel with its tabs, paperdoll, gear slots
+  // disintegration button is the screen's and whose sort popup sorts it by the value picked; the character panel with its tabs, paperdoll, gear slots
   // and stat training, the ability tab, the rename box and the stack split window.
   static CrewScreen Crew(CrewScreen crew) {
     crew.crewGrid = Add<UISortableGrid>("crewGrid", crew.transform);
@@ -53,6 +53,11 @@ public static partial class Scenes {
     crew.inventoryPanel = Go("inventoryPanel", crew.transform);
     crew.inventoryPanel.AddComponent<UISprite>();
     crew.itemGrid = crew.inventoryGrid = Add<UIInventoryItemContainerGrid>("inventoryGrid", crew.inventoryPanel.transform);
+    var sorter = crew.inventoryGrid.sortPopupList = Add<UIPopupList>("sortPopupList", crew.inventoryPanel.transform);
+    Add<UILabel>("Label", sorter.transform);
+    var sortBy = new EventDelegate(crew.inventoryGrid, "OnSortDropdownValueChanged");
+    sortBy.parameters[0] = new EventDelegate.Parameter(sorter, "value");
+    sorter.onChange.Add(sortBy);
     crew.renameBoxWidget = Add<UIWidget>("Rename Box", crew.transform);
     crew.renameLabel = Add<UILabel>("Rename Label", crew.renameBoxWidget.transform);
     crew.renameInput = Add<UIInput>("Rename Input", crew.renameBoxWidget.transform);
