@@ -71,8 +71,12 @@ public class ScreensTests {
   }
 
   // The ship flown, as the galaxy map sends it, to a free tile beside the nearest market station
-  // (one with a shipyard if asked), where it stops and inspects the market.
+  // (one with a shipyard if asked), where it stops and inspects the market; if it is not already
+  // beside one.
   static MarketStationTarget FlyToAMarket(bool shipyard = false) {
+    var market = MapManager.instance.inspectedMarket;
+    if (market != null && (!shipyard || market.ShipyardAvailable()))
+      return market;
     var map = GalaxyMap.instance;
     var ship = GameManager.instance.ship;
     Vector2 from = map.GetShipGridPosition();
