@@ -185,7 +185,7 @@ public static partial class Scenes {
 
     // The prefabs: an item's popup, a crew member in a list (its paperdoll drawn by its own
     // renderer, not into a texture), an inventory grid's slot and an item button.
-    var popup = Fill(Prefab<UIItemInfoWindow>("Item Popup"), true).gameObject;
+    var popup = ItemPopup(Fill(Prefab<UIItemInfoWindow>("Item Popup"), true));
     var member = Prefab<UICharacterGridListItem>("Crew Member");
     member.gridListItemPaperdoll = Go("Paperdoll", member.transform, true).AddComponent<CrewMemberPaperdoll>();
     Art(member.gridListItemPaperdoll.gameObject.AddComponent<MeshRenderer>());
@@ -194,8 +194,10 @@ public static partial class Scenes {
     slot.gameObject.AddComponent<UIWidget>();
     Fill(slot, true);
     var item = Prefab<UIInventoryItem>("Item");
-    item.gameObject.AddComponent<UIWidget>();
-    Fill(item, true, "parentGrid");
+    item.gameObject.AddComponent<UISprite>();
+    item.gameObject.AddComponent<BoxCollider>();
+    Fill(item, true, "parentGrid", "previousParent");
+    item.firstTimeViewingIndicator.AddComponent<TweenAlpha>();
 
     // The space behind the screens: the main camera, whose image effects warp while the ship flies.
     var space = ship.cameraMovement = Add<MenuMoveCameraInSpace>("Main Camera");
@@ -214,8 +216,7 @@ public static partial class Scenes {
     var meta = ui.AddComponent<MetaGameHandler>();
     meta.uiRoot = ui;
     var main = Add<MainScreenHandler>("Main Screen", ui.transform);
-    meta.mainScreenPanel = Fill(main);
-    Click(main.shipButton, main, "OnPressShipButton");
+    meta.mainScreenPanel = MainScreenTabs(Fill(main, false, "galaxyMapButton"));
     main.matterLabel.gameObject.AddComponent<TweenScale>();
     var quest = Add<QuestScreen>("Quest Screen", ui.transform);
     quest.gridItemPrefab = member.gameObject;
@@ -225,36 +226,30 @@ public static partial class Scenes {
     Fill(Add<LandingPartyClassUI>("Landing Party Classes", quest.transform));
     var cube = Add<CraftingCube>("Crafting Cube", ui.transform);
     cube.itemInfoPrefab = popup;
-    Fill(cube);
+    Cube(cube);
     var crew = Add<CrewScreen>("Crew Screen", ui.transform);
     crew.itemPopupPrefab = popup;
     crew.gridItemPrefab = member.gameObject;
     crew.itemButtonPrefab = item.gameObject;
-    meta.crewScreenPanel = Fill(crew);
-    // The science lab's tech tree (no bundles) and its tech popup.
-    var lab = Add<ScienceLabScreen>("Science Lab Screen", ui.transform);
-    lab.uiTechTree = Add<UITechTree>("Tech Tree", lab.transform);
-    lab.techPopupPrefab = Fill(Prefab<UITechnologyPopup>("Tech Popup"), true).gameObject;
-    meta.scienceLabScreenPanel = Fill(lab);
+    meta.crewScreenPanel = Crew(crew);
+    meta.scienceLabScreenPanel = ScienceLab(Add<ScienceLabScreen>("Science Lab Screen", ui.transform));
     var research = Add<ItemResearchScreen>("Item Research Screen", ui.transform);
     research.itemPopupPrefab = popup;
     research.itemButtonPrefab = item.gameObject;
     research.root = ui.AddComponent<UIRoot>();
-    meta.itemResearchScreenPanel = Fill(research);
+    meta.itemResearchScreenPanel = ItemResearch(research);
     var market = Add<MarketScreen>("Market Screen", ui.transform);
     market.popupPrefab = popup;
     market.characterItemPrefab = member.gameObject;
-    // A row of its lists, an item for sale or to sell.
-    market.marketItemPrefab = market.marketSellItemPrefab = Fill(Prefab<UIMarketItem>("Market Item"), true).gameObject;
-    meta.marketScreenPanel = Fill(market);
+    meta.marketScreenPanel = Market(market);
     var cloning = Add<CloningLabScreen>("Cloning Lab Screen", ui.transform);
     cloning.crewMemberGridPrefab = member.gameObject;
-    meta.cloningLabScreenPanel = Fill(cloning);
+    meta.cloningLabScreenPanel = CloningLab(cloning);
     var replicator = Add<ReplicatorScreen>("Replicator Screen", ui.transform);
     replicator.itemPopupPrefab = popup;
     replicator.itemButtonPrefab = item.gameObject;
-    meta.replicatorScreenPanel = Fill(replicator);
-    meta.shipyardScreenPanel = Fill(Add<ShipyardScreen>("Shipyard Screen", ui.transform));
+    meta.replicatorScreenPanel = Replicator(replicator);
+    meta.shipyardScreenPanel = Shipyard(Add<ShipyardScreen>("Shipyard Screen", ui.transform));
     // A new game's start questions (its crew's perks), hidden until the meta game asks them.
     meta.startGameQuestions = Hidden(Questions(Add<QuestionPanelHandler>("Start Questions", ui.transform)).gameObject);
     Fill(meta);
@@ -264,6 +259,7 @@ public static partial class Scenes {
       Fill(grid);
     }
     Fill(Distress(Add<DistressHandler>("Distress Handler", ui.transform), quest)).uiCamera = Add<UICamera>("Camera", ui.transform);
+    MetaGameEffects(ui);
     Fill(Add<SalvageManager>("Salvage", ui.transform));
     // The caution box, under a root of its own that it keeps across scenes; each answer is a
     // button with its label.
@@ -432,6 +428,7 @@ public static partial class Scenes {
     var loot = Tile("Loot", 0.1f, 0.1f).AddComponent<LootItem>();
     Feet(loot.gameObject, 0.1f, 0.1f, false);
     Feet(loot.gameObject, 0.1f, 0.1f, true);
+    loot.spriteRenderer = loot.GetComponent<SpriteRenderer>();
     loot.gameObject.AddComponent<Rigidbody>();
     loot.collisionEntity = Floor(loot.gameObject.AddComponent<CollisionEntity>());
     loot.nirppu = Go("Sparkle", loot.transform, true).AddComponent<ParticleSystem>();

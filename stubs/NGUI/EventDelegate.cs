@@ -7,26 +7,27 @@ using UnityEngine;
 public class EventDelegate {
 	public delegate void Callback();
 
+	// A fixed value, or the field or property of an object, read when the delegate runs.
 	[System.Serializable]
 	public class Parameter {
 		public Object obj;
 		public string field;
-		object mValue;
-
-		public Parameter() { }
-		public Parameter(object value) { mValue = value; }
-		// Bound in the inspector to a field or property of an object, read when the delegate runs
-		// (e.g. a popup list's value).
-		public Parameter(Object obj, string field) { this.obj = obj; this.field = field; }
+		[SerializeField] object mValue;
 
 		public object value {
 			get {
-				if (obj == null || string.IsNullOrEmpty(this.field)) return mValue;
-				PropertyInfo property = obj.GetType().GetProperty(this.field);
-				return property != null ? property.GetValue(obj) : obj.GetType().GetField(this.field).GetValue(obj);
+				if (mValue != null || obj == null) return mValue;
+				if (string.IsNullOrEmpty(this.field)) return obj;
+				System.Type t = obj.GetType();
+				PropertyInfo p = t.GetProperty(this.field);
+				return p != null ? p.GetValue(obj) : t.GetField(this.field).GetValue(obj);
 			}
 			set { mValue = value; }
 		}
+
+		public Parameter() { }
+		public Parameter(object value) { mValue = value; }
+		public Parameter(Object obj, string field) { this.obj = obj; this.field = field; }
 	}
 
 	public Parameter[] parameters;
@@ -57,7 +58,9 @@ public class EventDelegate {
 		if (mTarget == null || Method() == null) return false;
 		object[] args = new object[parameters.Length];
 		for (int i = 0; i < args.Length; i++) args[i] = parameters[i] != null ? parameters[i].value : null;
-		mMethod.Invoke(mTarget, args);
+		// The method's own exception goes on, as from a direct call.
+		try { mMethod.Invoke(mTarget, args); }
+		catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
 		return true;
 	}
 
