@@ -69,6 +69,27 @@ public static partial class Scenes {
     return combat;
   }
 
+  // The name tags of loot on the floor, on the UI layer: a label, which zips in as it shows up,
+  // over a background, a button that sends the item to the ship; and the line from the hovered
+  // tag to its item.
+  static ItemTagHandler Tags(ItemTagHandler tags) {
+    GameObject Tag(string name) {
+      var tag = Prefab<ItemTag>(name);
+      tag.label = tag.gameObject.AddComponent<UILabel>();
+      tag.showUpCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+      var background = Go("Background", tag.transform, true);
+      tag.sprite = background.AddComponent<UISprite>();
+      background.AddComponent<BoxCollider>();
+      Click(background.AddComponent<UIButton>(), tag, "TeleportItemToShipInventory");
+      tag.gameObject.layer = background.layer = LayerMask.NameToLayer("UICombat");
+      return tag.gameObject;
+    }
+    tags.itemNameTagPrefab = Tag("Item Tag");
+    tags.itemNameTagSpecialPrefab = Tag("Special Item Tag");
+    tags.lineRendererPrefab = Art(Prefab<LineRenderer>("Tag Line")).gameObject;
+    return tags;
+  }
+
   // The UI's event camera, which shows the UI layer at one unit a pixel (the UI root is not
   // scaled), and the menus and windows of the mission's UI, all on the UI layer.
   static void MissionUI(GameObject ui, Camera main, GameObject managers) {
@@ -90,14 +111,22 @@ public static partial class Scenes {
     var menu = Add<CombatMenuPanel>("Combat Menu", ui.transform);
     var exit = menu.exitWindowHandler = Add<ExitWindowHandler>("Exit Window", menu.transform);
     exit.confirmationWindowGO = Hidden(Go("Confirmation", exit.transform));
-    Button("Yes", exit.confirmationWindowGO, exit, "ExitGame");
-    Button("No", exit.confirmationWindowGO, exit, "DisableConfirmationWindow");
+    Button("Exit Yes", exit.confirmationWindowGO, exit, "ExitGame");
+    Button("Exit No", exit.confirmationWindowGO, exit, "DisableConfirmationWindow");
     menu.OptionsMenuWindow = Hidden(MissionOptions(ui).gameObject);
     Fill(menu);
     Click(menu.exitGameButton, menu, "OnPressExitGame");
     Button("Main Menu", menu.gameObject, menu, "OnPressMainMenu");
     Button("Options", menu.gameObject, menu, "OnPressOptions");
     Button("Quit", menu.gameObject, exit, "EnableConfirmationWindow");
+
+    // The window of an event's rewards: a reward is a button that picks it, its title and text.
+    var rewards = Add<EventRewardWindow>("Event Rewards", ui.transform);
+    var reward = Prefab<EventRewardLabel>("Reward");
+    Fill(reward, true);
+    Click(reward.gameObject.AddComponent<UIButton>(), reward, "OnSelectReward");
+    rewards.rewardLabelPrefab = reward.gameObject;
+    Fill(rewards);
 
     var popup = Add<CombatPopupWindow>("Combat Popup", ui.transform);
     Fill(popup);
@@ -107,12 +136,48 @@ public static partial class Scenes {
     for (int i = 0; i < 4; i++) meter.dudeBars.Add(Fill(Add<DamageMeterBar>("Bar", meter.window.transform)));
     Button("Clear", meter.window, meter, "OnClearDataButtonPressed");
     Button("Mode", meter.window, meter, "OnModeChangeButtonPressed");
-    Button("Yes", meter.confirmDialog, meter, "OnConfirmClearData");
-    Button("No", meter.confirmDialog, meter, "OnCancelClearData");
+    Hidden(meter.confirmDialog);
+    Button("Clear Yes", meter.confirmDialog, meter, "OnConfirmClearData");
+    Button("Clear No", meter.confirmDialog, meter, "OnCancelClearData");
 
-    // The skill bar's "can't do that" message shows, then fades out.
-    var unavailable = Off(ui.GetComponentInChildren<SkillBar>().AbilityUnavailableMessageLabel.gameObject.AddComponent<TweenAlpha>());
-    unavailable.to = 0;
+    // The skill bar: its "can't do that" message shows, then fades out; the tool's and the three
+    // abilities' buttons, the three consumables' buttons (on a widget, which their tooltips
+    // follow) and the mission consumable's button use theirs; the other buttons call the bar.
+    var bar = ui.GetComponentInChildren<SkillBar>();
+    Off(bar.AbilityUnavailableMessageLabel.gameObject.AddComponent<TweenAlpha>()).to = 0;
+    var abilities = new[] { bar.toolUsageButton, bar.ability1Button, bar.ability2Button, bar.ability3Button };
+    for (int i = 0; i < abilities.Length; i++) {
+      abilities[i].abilityIndex = i - 1;
+      Click(abilities[i].button, abilities[i], "OnPressButton");
+    }
+    var consumables = Add<UIWidget>("Consumables", bar.transform);
+    for (int i = 0; i < 3; i++) bar.consumableButtons.Add(Fill(Add<SkillBarConsumableButton>("Consumable", consumables.transform)));
+    foreach (var consumable in bar.consumableButtons.Append(bar.missionConsumableButton)) {
+      Click(consumable.button, consumable, "OnClickButton");
+      Click(consumable.ConsumableSelectorToggleButton, consumable, "OnToggleConsumableSelector");
+    }
+    foreach (var (button, method) in new[] { (bar.characterPanelButton, "OnPressCharacterPanelButton"), (bar.holdPositionButton, "OnPressHoldPositionButton"),
+        (bar.attackMyTargetButton, "OnPressAttackMyTargetButton"), (bar.stopButton, "OnPressStopButton"), (bar.pauseButton, "OnPressPauseButton"),
+        (bar.toggleFormationButton, "OnPressToggleFormationButton"), (bar.formationPanelButton, "OnPressFormationPanelButton"),
+        (bar.returnToShipButton, "OnPressReturnToShipButton"), (bar.openResearchInventoryButton, "OnPressResearchInventoryButton") })
+      Click(button.button, bar, method);
+    Button("Damage Meter Button", bar.gameObject, bar, "OnPressDamageMeterButton");
+    Click(bar.shipInventoryButton.button, ui.GetComponentInChildren<InGameInventoryHandler>(), "Show");
+
+    // The inventory's grids: a slot and an item button of blank widgets; the character panel's
+    // item popup is the inventory's.
+    var slot = Prefab<UIInventoryGridSlot>("Slot");
+    slot.gameObject.AddComponent<UIWidget>();
+    Fill(slot, true);
+    var item = Prefab<UIInventoryItem>("Item");
+    item.gameObject.AddComponent<UIWidget>();
+    Fill(item, true, "parentGrid");
+    foreach (var grid in ui.GetComponentsInChildren<UIInventoryItemContainerGrid>(true)) {
+      grid.itemSlotPrefab = slot.gameObject;
+      grid.itemButtonPrefab = item.gameObject;
+      Fill(grid);
+    }
+    bar.characterStats.itemInfoPrefab = ui.GetComponentInChildren<InGameInventoryHandler>().itemInfoPrefab;
 
     // The combat log, its rows made in advance, hidden until L shows it.
     var log = Add<CombatLogHandler>("Combat Log", ui.transform);
@@ -121,6 +186,13 @@ public static partial class Scenes {
     log.textElementPrefab = row.gameObject;
     Fill(log);
     Button("Close", log.combatLogParentGO, log, "CloseCombatLog");
+    // The picked-up money's counter: a label that fades in and out as it counts; the picked-up
+    // money's label is a body of its own that floats away.
+    var money = Add<CombatMoneyCounter>("Money Counter", ui.transform);
+    money.label = money.gameObject.AddComponent<UILabel>();
+    money.alphaTweener = Off(money.gameObject.AddComponent<TweenAlpha>());
+    money.tweenPlayer = money.gameObject.AddComponent<UIPlayTween>();
+    managers.GetComponent<PoolManager>().pooledObjectData.Single(d => d.objectType == PoolManager.PooledObjectTypes.moneyLabel).prefab.AddComponent<Rigidbody>().isKinematic = true;
     // The effects the code names by index: a bullet's sparks on what it hits.
     var sparks = Prefab<TimedDestroy>("Sparks");
     sparks.gameObject.AddComponent<ParticleSystem>();

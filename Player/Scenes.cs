@@ -342,8 +342,8 @@ public static partial class Scenes {
     ui.AddComponent<InputHandler>();
     var combat = Add<CombatUI>("Combat UI", ui.transform);
     var skills = combat.skillBar = Add<SkillBar>("Skill Bar", ui.transform);
-    // The character's stats panel shows only once a character is picked.
-    skills.characterStats = Hidden(Go("characterStats", skills.transform)).AddComponent<SkillBarCharacterStats>();
+    // The character's stats panel, which hides itself at its start.
+    skills.characterStats = Add<SkillBarCharacterStats>("characterStats", skills.transform);
     Fill(skills.characterStats);
     Fill(skills);
     Fill(Markers(combat));
@@ -386,7 +386,7 @@ public static partial class Scenes {
     minimap.markerPrefabs = Enumerable.Repeat(Tile("Marker", 0.1f, 0.1f), 11).ToArray();
     Fill(minimap);
     Fill(Add<MinimapPanelManager>("Minimap Panel", ui.transform));
-    Fill(Add<ItemTagHandler>("Item Tags", ui.transform));
+    Fill(Tags(Add<ItemTagHandler>("Item Tags", ui.transform)));
     var bars = managers.AddComponent<BarManager>();
     bars.uiRoot = ui;
     // An entity's health bar on its panel, and the panic bar with its balls.
@@ -412,9 +412,13 @@ public static partial class Scenes {
     var info = spiky.gameObject.AddComponent<ModelInfo>();
     info.modelName = "forest_spiky";
     info.modelGroups = new[] { "forest_native" };
+    // Its body dissolves once it is dead.
+    spiky.gameObject.AddComponent<DeathDissolve>().dissolveRenderers = new List<SpriteRenderer> { spiky.GetComponent<SpriteRenderer>() };
     managers.AddComponent<EntityModelManager>().modelPrefabs = new[] { spiky.gameObject };
-    // A weapon's loot on the floor: a blank sprite that sparkles.
+    // A weapon's loot on the floor: a blank sprite that sparkles, outlined when hovered.
     var loot = Tile("Loot", 0.1f, 0.1f).AddComponent<LootItem>();
+    loot.spriteRenderer = loot.GetComponent<SpriteRenderer>();
+    loot.outline = loot.gameObject.AddComponent<Outline>();
     Feet(loot.gameObject, 0.1f, 0.1f, false);
     Feet(loot.gameObject, 0.1f, 0.1f, true);
     loot.gameObject.AddComponent<Rigidbody>();

@@ -43,7 +43,7 @@ public class EventDelegate {
 		if (mTarget == null || Method() == null) return false;
 		object[] args = new object[parameters.Length];
 		for (int i = 0; i < args.Length; i++) args[i] = parameters[i] != null ? parameters[i].value : null;
-		mMethod.Invoke(mTarget, args);
+		mMethod.Invoke(mTarget, BindingFlags.DoNotWrapExceptions, null, args, null);
 		return true;
 	}
 

@@ -1,0 +1,94 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MissionTests {
+  // The view scrolled (keys A and D) until a world position is well on the screen, then at rest.
+  static void ScrollTo(Vector3 world) {
+    for (int i = 0; i < 40; i++) {
+      float x = Camera.main.WorldToScreenPoint(world).x;
+      if (x > 200 && x < Screen.width - 200) break;
+      string key = x < 200 ? "A" : "D";
+      foreach (string line in new[] { "press " + key, "frames 5", "release " + key, "frames 30" }) Program.Execute(line);
+    }
+  }
+
+  // The pointer over a world position in view, or over a widget through its UI camera.
+  static void PointAt(Vector3 world, Camera camera = null) {
+    Vector3 screen = (camera ?? Camera.main).WorldToScreenPoint(world);
+    Assert.InRange(screen.x, 0, Screen.width);
+    Program.Execute($"point {screen.x} {screen.y}");
+  }
+
+  // The tutorial's second room: the door's button opens it, the party walks in and fights its two
+  // Spiky, each ordered by a right click on it, until they die; loot on the floor is picked up
+  // by its tag; the return-to-ship button beams the party out. (The ship it beams to is another
+  // map's job; the test ends with the beam.)
+  [Fact]
+  public void TheCrewKillsTheSecondRoomsSpikyPicksUpTheLootAndBeamsOut() {
+    var errors = PointerTests.Tutorial();
+    var map = (GameMap)MonoSingleton<IMap>.instance;
+    Program.Execute("point DoorButton company training facility room 1");
+    Program.Execute("key Mouse1");
+    Program.Execute("frames 400");
+    PointAt(new Vector3(map.rooms[1].boundaries.x + 0.5f, 0.3f));
+    Program.Execute("key Mouse1");
+    Program.Execute("frames 240");
+
+    var spiky = Object.FindObjectsOfType<Enemy>();
+    Assert.Equal(2, spiky.Length);
+    for (int i = 0; i < 10 && spiky.Any(e => !e.dead); i++) {
+      Vector3 at = spiky.First(e => !e.dead).transform.position + new Vector3(0, 0.07f);
+      ScrollTo(at);
+      PointAt(at);
+      Program.Execute("key Mouse1");
+      Program.Execute("frames 300");
+    }
+    Assert.All(spiky, e => Assert.True(e.dead));
+
+    // The loot on the floor, items first, then money: once in view its tag shows, and a left
+    // click on the tag sends an item to the ship's storage, money to its credits.
+    var ship = GameManager.instance.ship;
+    var storage = Singleton<InventoryManager>.instance.shipStorageContainers;
+    var loot = Object.FindObjectsOfType<LootItem>().Where(l => l.IsReadyToBePickedUp()).OrderBy(l => l.credits).Take(2).ToList();
+    Assert.NotEmpty(loot);
+    foreach (LootItem item in loot) {
+      InventoryItem picked = item.item;
+      int credits = ship.credits;
+      ScrollTo(item.transform.position);
+      UISprite tag = Object.FindObjectsOfType<ItemTag>().Single(t => t.parentItem == item).sprite;
+      PointAt(tag.worldCenter, NGUITools.FindCameraForLayer(tag.gameObject.layer));
+      Program.Execute("key Mouse0");
+      Assert.True(item.destroyed);
+      if (item.credits) Assert.True(ship.credits > credits);
+      else Assert.Contains(storage, c => c.GetAllItems().Contains(picked));
+    }
+
+    Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
+    Program.Execute("frames 90");
+    Assert.True(LandingPartyHandler.instance.isTeleporting);
+    Assert.All(LandingPartyHandler.instance.party.members, c => Assert.False(c.gameObject.activeSelf));
+    Assert.Empty(errors);
+  }
+
+  // Escape opens the combat menu; its main menu button asks first (during the tutorial, that its
+  // progress is lost), then saves the game and goes to the main menu, whose load list has it.
+  [Fact]
+  public void EscapeOpensTheCombatMenuWhichSavesAndExitsToTheMainMenu() {
+    var errors = PointerTests.Tutorial();
+    Program.Execute("key Escape");
+    Assert.True(CombatMenuPanel.instance.visible);
+    Program.Execute("click Main Menu");
+    Assert.True(CautionBox.instance.visible);
+    Program.Execute("click Accept");
+    Program.Execute("frames 120");
+    try {
+      Assert.Equal((int)GameManager.Scene.mainMenu, Application.loadedLevel);
+      Program.Execute("click Load Game");
+      Assert.Equal("Star Crew", GameObject.Find("Save Slot(Clone)").GetComponent<UISaveGameSlot>().saveFile.header.saveName);
+      Assert.Empty(errors);
+    } finally {
+      SaveManager.instance.DeleteSave("Star Crew");
+    }
+  }
+}
