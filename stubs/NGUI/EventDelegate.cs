@@ -58,9 +58,7 @@ public class EventDelegate {
 		if (mTarget == null || Method() == null) return false;
 		object[] args = new object[parameters.Length];
 		for (int i = 0; i < args.Length; i++) args[i] = parameters[i] != null ? parameters[i].value : null;
-		// The method's own exception goes on, as from a direct call.
-		try { mMethod.Invoke(mTarget, args); }
-		catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+		mMethod.Invoke(mTarget, BindingFlags.DoNotWrapExceptions, null, args, null);
 		return true;
 	}
 
