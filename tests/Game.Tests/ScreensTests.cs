@@ -163,12 +163,13 @@ public class ScreensTests {
   }
 
   // In the replicator an item picked from the inventory is replicated for the matter it costs: a
-  // copy of it joins the inventory.
+  // copy of it joins the inventory (an item whose copy can't fail, so no roll decides).
   [Fact]
   public void TheReplicatorReplicatesAnItemForItsMatter() {
     var errors = MetaGame();
     Program.Execute("click replicatorButton");
-    var original = UnityEngine.Object.FindObjectsOfType<UIInventoryItem>().Select(i => i.item).First(i => i.IsReplicable && i.type == InventoryItem.Type.tool);
+    var original = UnityEngine.Object.FindObjectsOfType<UIInventoryItem>().Select(i => i.item)
+      .First(i => i.IsReplicable && i.type == InventoryItem.Type.tool && ReplicatorManager.instance.GetReplicaFailureRate(i) == 0);
     Program.Execute("click Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item == original));
     float matter = GameManager.instance.ship.matter, cost = ReplicatorManager.instance.GetReplicaMatterCost(original);
     Assert.Equal(cost.ToString("N1") + " KG", ReplicatorScreen.instance.costLabel.text);
