@@ -66,6 +66,12 @@ public class ShipsTests : System.IDisposable {
   [Fact]
   public void AwayFromAShipyardTheShipButtonShowsTheCrewAboard() {
     var errors = MetaGame();
+    // The galaxy is dealt from the clock, and a new game may begin beside a shipyard: the ship
+    // moves to a tile with no market station in reach.
+    var stations = MapManager.instance.galaxy.marketStations;
+    int tile = Enumerable.Range(0, 60 * 60).First(i => stations.All(m => Mathf.Abs(m.x - i % 60) > 2 || Mathf.Abs(m.y - i / 60) > 2));
+    GameManager.instance.ship.SetPosition(tile % 60 + 0.5f, tile / 60 + 0.5f);
+    GameManager.instance.ship.AutoSelectMarket();
     Program.Execute("click shipButton");
     Program.Execute("frames 120");
     Assert.False(GameManager.instance.shipBuilder);
