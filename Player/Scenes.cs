@@ -63,6 +63,7 @@ public static partial class Scenes {
     splash.rlLogo = Add<UI2DSprite>("RL Logo", splash.transform);
     splash.rlLogoTweener = Off(splash.rlLogo.gameObject.AddComponent<TweenAlpha>());
     splash.black = Add<UISprite>("Black", splash.transform);
+    MainPanelParts(menu);
 
     var box = Box<MainMenuMessageBox>("Message Box", ui.transform);
     Click(box.buttonYes, box, "OnPressYes");
@@ -107,18 +108,7 @@ public static partial class Scenes {
     Button("Back", join.gameObject, join, "OnClickBack");
     menu.multiplayerPanelGO = join.gameObject;
 
-    var options = Panel<MainMenuOptionsHandler>("Options Panel", main);
-    options.gameObject.AddComponent<UIPanel>();
-    options.messageBox = Box<OptionsMessageBox>("Options Message Box", options.transform);
-    options.messageBoxPanel = options.messageBox.panel;
-    Click(options.messageBox.buttonYes, options.messageBox, "OnPressYes");
-    Click(options.messageBox.buttonNo, options.messageBox, "OnPressNo");
-    Click(options.messageBox.buttonOK, options.messageBox, "OnPressOK");
-    options.multiplayerColorPicker = Fill(Add<UIColourPicker>("Team Color", options.transform));
-    options.keyBindObjectPrefab = Fill(Prefab<UIKeyBindLabel>("Key Bind"), true).gameObject;
-    Fill(options);
-    Click(options.applyButton, options, "OnClickApply");
-    Button("Back", options.gameObject, options, "OnClickBack");
+    var options = Options(main);
     menu.optionsPanelGO = options.gameObject;
 
     var credits = menu.creditsHandler = Panel<MainMenuCreditsHandler>("Credits Panel", main);
@@ -202,6 +192,7 @@ public static partial class Scenes {
     var meta = ui.AddComponent<MetaGameHandler>();
     meta.uiRoot = ui;
     var main = Add<MainScreenHandler>("Main Screen", ui.transform);
+    main.OptionsPanel = Options(main.gameObject).gameObject;
     meta.mainScreenPanel = Fill(main);
     main.matterLabel.gameObject.AddComponent<TweenScale>();
     var quest = Add<QuestScreen>("Quest Screen", ui.transform);

@@ -218,9 +218,8 @@ public class UINews : MonoBehaviour
 			" ",
 			this.notes.Count
 		}));
-		// The index goes up only for touch ID -2, the right mouse button in NGUI; Next needs -1,
-		// the left button.
-		if (this.notes_index + 1 < this.notes.Count && UICamera.currentTouchID == -2)
+		// The index goes up only for touch ID -1, the left mouse button in NGUI, as in Next.
+		if (this.notes_index + 1 < this.notes.Count && UICamera.currentTouchID == -1)
 		{
 			this.notes_index++;
 			this.RenderNotes();

@@ -9,10 +9,25 @@ public class EventDelegate {
 
 	[System.Serializable]
 	public class Parameter {
-		public object value;
+		public Object obj;
+		public string field;
+		[SerializeField] object mValue;
 
 		public Parameter() { }
-		public Parameter(object value) { this.value = value; }
+		public Parameter(object value) { mValue = value; }
+		// Bound to a member of an object (as the inspector binds a toggle's onChange to its value):
+		// read when the delegate runs.
+		public Parameter(Object obj, string field) { this.obj = obj; this.field = field; }
+
+		public object value {
+			get {
+				if (obj == null || string.IsNullOrEmpty(@field)) return mValue;
+				System.Type t = obj.GetType();
+				PropertyInfo p = t.GetProperty(@field);
+				return p != null ? p.GetValue(obj) : t.GetField(@field).GetValue(obj);
+			}
+			set { mValue = value; }
+		}
 	}
 
 	public Parameter[] parameters;

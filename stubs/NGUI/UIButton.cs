@@ -255,7 +255,16 @@ public class UIProgressBar : UIWidgetContainer {
 	}
 }
 
+// A selected slider steps with the arrow keys (numberOfSteps, or eighths).
 public class UISlider : UIProgressBar {
+	public int numberOfSteps;
+
+	void OnKey(KeyCode key) {
+		if (!enabled) return;
+		float step = numberOfSteps > 1 ? 1f / (numberOfSteps - 1) : 0.125f;
+		if (key == KeyCode.LeftArrow || key == KeyCode.DownArrow) value -= step;
+		else if (key == KeyCode.RightArrow || key == KeyCode.UpArrow) value += step;
+	}
 }
 
 public class UIScrollBar : UISlider {

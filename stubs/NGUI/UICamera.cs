@@ -1,5 +1,6 @@
 // Stand-in for NGUI (UI toolkit): UICamera, the event camera. No raycasts: the host tells what the
-// pointer is over (Hover) and clicks on objects (Click), which send NGUI's messages.
+// pointer is over (Hover) and clicks on objects (Click), which send NGUI's messages; the arrow keys
+// reach the selected object.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -41,7 +42,15 @@ public class UICamera : MonoBehaviour {
 	void OnEnable() { list.Add(this); }
 	void OnDisable() { list.Remove(this); }
 
+	static int mKeyFrame;
+
 	void Update() {
+		// The arrow keys go to the selected object as OnKey, once a frame.
+		if (mKeyFrame != Time.frameCount) {
+			mKeyFrame = Time.frameCount;
+			foreach (KeyCode key in new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow })
+				if (Input.GetKeyDown(key)) Notify(mSelected, "OnKey", key);
+		}
 		if (hoveredObject != null && !mTooltip && Time.unscaledTime - mHoverTime >= tooltipDelay) {
 			mTooltip = true;
 			Notify(hoveredObject, "OnTooltip", true);

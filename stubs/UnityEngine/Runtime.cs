@@ -100,7 +100,9 @@ namespace UnityEngine {
     public static int width { get; private set; } = 1920;
     public static int height { get; private set; } = 1080;
     public static bool fullScreen { get; set; } = true;
-    public static Resolution[] resolutions => new[] { new Resolution { width = 1920, height = 1080 } };
+    // The display's modes, lowest first, as a display offers them.
+    public static Resolution[] resolutions => new[] { (1024, 768), (1280, 720), (1366, 768), (1600, 900), (1920, 1080), (2560, 1440) }
+      .Select(r => new Resolution { width = r.Item1, height = r.Item2 }).ToArray();
     public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
   }
 
