@@ -1,5 +1,7 @@
 // The main menu's parts that the menu and the meta game share or that stand beside its panels: the
-// options panel with its tab pages, the news panel, the logo and the bug report button.
+// options panel with its tab pages, the news panel, the logo and the bug report button; and the
+// multiplayer parts: the lobby list's filters, and the meta game's player list, popup menu and
+// trade window.
 using System.Linq;
 using UnityEngine;
 
@@ -108,5 +110,75 @@ public static partial class Scenes {
     logo.logoAnimator = logo.logo.AddComponent<Animator>();
     Add<UILabel>("Report Bug Label", Button("Report Bug", menu.mainPanelGO, menu, "OnClickReportBug").transform);
     News(menu.mainPanelGO);
+  }
+
+  // The multiplayer panel's filters: the visibility (friends only or public games), the
+  // difficulty, the level range and the checkbox that hides passworded games, with its label.
+  static void LobbyFilters(JoinGamePanelHandler join) {
+    join.visibilityList.items.AddRange(new[] { "Friends only", "Public" });
+    join.visibilityList.onChange.Add(new EventDelegate(join, "OnSetGameVisibility"));
+    join.difficultyList.onChange.Add(new EventDelegate(join, "OnSetDifficulty"));
+    join.levelRangeList.onChange.Add(new EventDelegate(join, "OnSetLevelRange"));
+    join.noPasswordCheckbox.onChange.Add(new EventDelegate(join, "OnSetShowPassworded"));
+    Add<UILabel>("Label", join.noPasswordCheckbox.transform);
+  }
+
+  // Scene 1's multiplayer parts. The player list, kept across scenes and hidden until the player
+  // list key shows it: a row for each of four players (its avatar, name and team), whose click
+  // opens the popup menu to trade with or kick that player, and the invite button. The popup menu,
+  // kept across scenes on a layer and camera of its own, whose items are buttons. The trade window:
+  // six slots for each side's items, the amounts offered, ready and close. The main camera, which
+  // the popup menu places itself by, is tagged as such; the quest screen's ASS level drop-down
+  // has its collider.
+  static void Multiplayer(GameObject ui, GameObject itemPopup, GameObject item, QuestScreen quest, Camera main) {
+    var list = new GameObject("Player List").AddComponent<UIPlayerListPanel>();
+    list.widget = list.gameObject.AddComponent<UIWidget>();
+    list.avatars = Enumerable.Range(1, 4).Select(i => Add<UITexture>("Player " + i, list.transform)).ToArray();
+    list.nameLabels = list.avatars.Select(row => Add<UILabel>("Name", row.transform)).ToArray();
+    list.teamLabels = list.avatars.Select(row => Add<UILabel>("Team", row.transform)).ToArray();
+    list.popupActivators = list.avatars.Select(row => row.gameObject.AddComponent<ActivatePopupMenu>()).ToArray();
+    for (int i = 0; i < 4; i++) {
+      list.popupActivators[i].AddMenuItem("Trade", new EventDelegate(list, "OnClickPlayer" + (i + 1)), true);
+      list.popupActivators[i].AddMenuItem("Kick", new EventDelegate(list, "OnKickPlayer" + (i + 1)), true);
+    }
+    list.inviteButton = Button("Invite", list.gameObject, list, "OnPressInvite");
+    Fill(list, false, "PlayerListButton");
+
+    var menu = new GameObject("Popup Menu").AddComponent<PopupMenu>();
+    menu.PopupMenuRoot = Go("Menu", menu.transform);
+    menu.PopupMenuRoot.layer = LayerMask.NameToLayer("UI");
+    Add<Camera>("Camera", menu.transform).cullingMask = 1 << menu.PopupMenuRoot.layer;
+    menu.transform.Find("Camera").gameObject.AddComponent<UICamera>();
+    menu.grid = Add<UIGrid>("Grid", menu.PopupMenuRoot.transform);
+    var menuItem = Prefab<UIButton>("Menu Item");
+    menuItem.gameObject.AddComponent<UIWidget>();
+    Go("Label", menuItem.transform, true).AddComponent<UILabel>();
+    menu.MenuItemPrefab = menuItem.gameObject;
+    main.tag = "MainCamera";
+
+    var trade = Add<TradeWindow>("Trade Window", ui.transform);
+    var window = trade.mainGameObject = Go("Window", trade.transform);
+    trade.mainWidget = window.AddComponent<UIWidget>();
+    UIInventoryDragDropSurface Slot(string name) {
+      var slot = Add<UIInventoryDragDropSurface>(name, window.transform);
+      slot.isTradeSlot = true;
+      slot.gameObject.AddComponent<UISprite>();
+      return slot;
+    }
+    trade.player1Items = Enumerable.Range(1, 6).Select(i => Slot("Offer Slot " + i)).ToArray();
+    trade.player2Items = Enumerable.Range(1, 6).Select(i => Slot("Their Slot " + i)).ToArray();
+    trade.acceptTradeButton = Button("Accept Trade", window, trade, "OnClickAcceptButton");
+    trade.acceptTradeButtonLabel = Add<UILabel>("Label", trade.acceptTradeButton.transform);
+    Button("Close", window, trade, "OnClickCloseButton");
+    trade.inventoryItemPrefab = item;
+    trade.itemPopupPrefab = itemPopup;
+    Fill(trade);
+    foreach (Transform part in trade.transform.Cast<Transform>().Where(t => t != window.transform).ToList()) part.SetParent(window.transform, false);
+    foreach (var (input, method) in new[] { (trade.player1MoneyInput, "OnMoneyInputValueChange"), (trade.player1MatterInput, "OnMatterInputValueChange"), (trade.player1FuelInput, "OnFuelInputValueChange") }) {
+      input.gameObject.AddComponent<BoxCollider>();
+      input.onChange.Add(new EventDelegate(trade, method));
+    }
+
+    if (quest.assLevelDropdownList.GetComponent<BoxCollider>() == null) quest.assLevelDropdownList.gameObject.AddComponent<BoxCollider>();
   }
 }

@@ -102,6 +102,7 @@ public static partial class Scenes {
     join.lobbySlotPrefab = Fill(Prefab<UILobbySlot>("Lobby Slot"), true).gameObject;
     join.messageBox = box;
     Fill(join);
+    LobbyFilters(join);
     Click(join.joinGameButton, join, "OnClickJoinGame");
     Click(join.previousPageButton, join, "OnClickPreviousPage");
     Click(join.nextPageButton, join, "OnClickNextPage");
@@ -260,11 +261,12 @@ public static partial class Scenes {
     chat.chatLabelPrefab = chatLine.gameObject;
     Fill(chat);
     chat.chatInput.onSubmit.Add(new EventDelegate(chat, "OnChatMessageSubmit"));
+    Multiplayer(ui, popup, item.gameObject, quest, space.GetComponent<Camera>());
 
     // The galaxy map: its path line (with the child it hides), a target on it (planet, ship,
     // stronghold, or a market that bobs, with a sprite for each market level and quest status; a
     // wormhole is a sliced sprite), the overlays that the targets find by name, the minimap, and the
-    // player's ship with its distress signal.
+    // player's ship with its distress signal and an icon for each client's ship.
     var galaxy = Add<GalaxyMap>("Galaxy Map", ui.transform);
     var line = Prefab<LineRenderer>("Line");
     Go("End", line.transform, true);
@@ -297,6 +299,7 @@ public static partial class Scenes {
     var mark = Prefab<GalaxyMapPlayerShip>("Player Ship");
     mark.gameObject.AddComponent<UI2DSprite>();
     Go("Distress", mark.transform, true).AddComponent<ParticleSystem>();
+    mark.clientShips = Enumerable.Range(0, 3).Select(i => Go("Client Ship", mark.transform, true).AddComponent<UI2DSprite>()).ToList();
     ship.shipPrefab = Fill(mark, true).gameObject;
     // The map's camera renders the map grid; a camera that follows the 3D view camera's panning
     // tells what of the map is in view.

@@ -511,14 +511,17 @@ class LandingPartyInstantiator : MonoSingletonMultiScene<LandingPartyInstantiato
         // Wait that all crew members have left the active roster
         yield return null;
 
-        if(QuestScreen.instance != null)
+        // Left out when the game was left meanwhile: its crew went with the game manager, its
+        // screens with the scene.
+        if(QuestScreen.instance != null && CrewManager.instance != null)
         {
             QuestScreen.instance.RefreshLists(useCurrentOrder); // doesn't order when adding/removing
         }
 
         updateUI = false;
 
-        LandingPartyClassUI.instance.Refresh();
+        if(LandingPartyClassUI.instance != null)
+            LandingPartyClassUI.instance.Refresh();
     }
 
     /// <summary>

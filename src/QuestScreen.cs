@@ -213,6 +213,9 @@ public class QuestScreen : MetaGameScreen
 
 	void UpdateButtonTweeners()
 	{
+		// As in UpdateClickToStopMovingIndicator: the game manager goes first when the game is left.
+		if (GameManager.instance == null)
+			return;
 		var anyQuestGiversHaveMissions = GalaxyMap.instance.AnyQuestGiverHasAvailableMissions;
 	
 		if (requestMissionsTweener != null && anyQuestGiversHaveMissions != requestMissionsTweener.enabled)

@@ -144,6 +144,8 @@ namespace Steamworks {
 				case Msg.Hello:
 					m.user = msg.a;
 					m.name = msg.s;
+					// Answered with the user of this process, whose lobbies go with it.
+					new Msg { op = Msg.Hello, a = SteamStandIn.user }.Send(m.stream);
 					break;
 				case Msg.List:
 					// Public joinable lobbies only; each is sent before the list of their ids.

@@ -13,6 +13,8 @@ namespace Steamworks {
 		static TcpClient tcp;
 		static Stream stream;
 		static LobbyRelay relay;
+		// The user of the process that runs the lobby host.
+		static ulong relayUser;
 		static ulong lastCall;
 		// Read and changed on the game's thread only (in RunCallbacks and the API calls).
 		internal static readonly Dictionary<ulong, LobbyInfo> known = new Dictionary<ulong, LobbyInfo>();
@@ -117,6 +119,9 @@ namespace Steamworks {
 			LobbyInfo l = msg.lobby;
 			if (l != null) known[l.id] = l;
 			switch (msg.op) {
+				case Msg.Hello:
+					relayUser = msg.a;
+					break;
 				case Msg.Listed:
 					listed = new List<ulong>();
 					for (int i = 0; i < msg.bytes.Length; i += 8) listed.Add(BitConverter.ToUInt64(msg.bytes, i));
@@ -148,13 +153,26 @@ namespace Steamworks {
 			}
 		}
 
-		/// <summary>The lobby host is gone: every lobby this process was in is lost.</summary>
+		/// <summary>
+		/// The lobby host is gone with its process: as Steam tells the members that stay, its user
+		/// left each lobby it was in; any other lobby this process was in is lost.
+		/// </summary>
 		static void Lost(Stream s) {
 			if (s != stream) return;
 			tcp.Close();
 			tcp = null;
 			stream = null;
-			foreach (ulong lobby in joined) Callback<LobbyKicked_t>.Run(new LobbyKicked_t { m_bKickedDueToDisconnect = 1 });
+			foreach (ulong lobby in joined.ToArray()) {
+				LobbyInfo l;
+				known.TryGetValue(lobby, out l);
+				if (l != null && relayUser != SteamStandIn.user && l.Has(relayUser)) {
+					l.members.RemoveAll(x => x.id == relayUser);
+					if (l.owner == relayUser && l.members.Count > 0) l.owner = l.members[0].id;
+					Callback<LobbyChatUpdate_t>.Run(new LobbyChatUpdate_t { m_ulSteamIDUserChanged = relayUser, m_rgfChatMemberStateChange = (uint)EChatMemberStateChange.k_EChatMemberStateChangeDisconnected });
+				} else {
+					Callback<LobbyKicked_t>.Run(new LobbyKicked_t { m_bKickedDueToDisconnect = 1 });
+				}
+			}
 			joined.Clear();
 		}
 

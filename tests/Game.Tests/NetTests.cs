@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -157,7 +158,7 @@ public class NetTests {
   public static string Frame() {
     EngineHost.RunFrame();
     var box = MainMenuMessageBox.instance;
-    return box.gameObject.activeInHierarchy ? box.messageLabel.text : null;
+    return box != null && box.gameObject.activeInHierarchy ? box.messageLabel.text : null;
   }
 
   [Fact]
@@ -173,6 +174,89 @@ public class NetTests {
     Assert.True(RunUntil(() => (reason = (string)frame.Invoke(null, null))?.StartsWith("Connection failed") == true));
     Assert.Equal("Connection failed (Disconnected - password was incorrect)", reason);
     Assert.True(NetworkManager.instance.host.playerList.Single(p => !p.local).disconnected);
+  }
+
+  // Frames of both machines until done.
+  static bool BothUntil(Machine joiner, System.Func<bool> done, int frames = 600) {
+    var frame = joiner.Method("Tick");
+    for (int i = 0; i < frames && !done(); i++) { EngineHost.RunFrame(); frame.Invoke(null, null); Thread.Sleep(5); }
+    return done();
+  }
+
+  // The joining machine's side: whether its meta game runs as a client of the host, its credits,
+  // how many items of a name its ship's storage holds, whether an object is shown, and the errors
+  // it logged since Listen.
+  public static void Tick() { EngineHost.RunFrame(); }
+  public static bool Joined() { return NetworkManager.instance.isClient && MetaGameHandler.instance != null && MetaGameHandler.instance.metaGameReady; }
+  public static int Credits() { return GameManager.instance.ship.credits; }
+  public static int Stored(string name) { return InventoryManager.instance.GetItemsByName(name).Count; }
+  static List<string> errors = new List<string>();
+  public static void Listen() { errors.Clear(); Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); }); }
+  public static string[] Errors() { return errors.ToArray(); }
+  public static bool Shown(string name) { return GameObject.Find(name) != null; }
+
+  // The host and a joined client: the joiner, as in HostTurnsAwayAClientWithoutTheLobbyPassword,
+  // joins the host's lobby, loads its meta game as a client, and the host sees it join.
+  static Machine HostAndJoiner() {
+    Host();
+    var joiner = new Machine();
+    joiner.Method("Join").Invoke(null, new object[] { Steamworks.SteamStandIn.LobbyPort, NetworkManager.instance.host.lobby.steamID.m_SteamID });
+    joiner.Method("Execute").Invoke(null, new object[] { "click joinGameButton" });
+    Assert.True(BothUntil(joiner, () => (bool)joiner.Method("Joined").Invoke(null, null) && NetworkManager.instance.host.playerList.Count(p => p.joined) == 2, 1500));
+    // A second for what the host sends a client that has loaded (its map selection and lists).
+    BothUntil(joiner, () => false, 60);
+    return joiner;
+  }
+
+  // A trade through the player list and the trade window: the host picks the joiner's row and
+  // Trade, the joiner accepts the request; the host offers a rifle from its storage (dropped into
+  // its first offer slot, as a drag from the crew screen's inventory drops it) and 100 credits
+  // typed into its money input, both click ready, and after the countdown the rifle and the
+  // credits have moved to the joiner.
+  [Fact]
+  public void HostAndJoinerTradeAnItemAndCreditsThroughTheTradeWindow() {
+    var joiner = HostAndJoiner();
+    joiner.Method("Listen").Invoke(null, null);
+    Listen();
+    var rifle = InventoryManager.instance.CreateRandomFromModel("Sniper Rifle", 1, new QualityTable(ItemQuality.poor), true, true, true, true);
+    InventoryManager.instance.AddToInventory(rifle);
+    int credits = Credits(), rifles = Stored("Sniper Rifle");
+    int theirCredits = (int)joiner.Method("Credits").Invoke(null, null), theirRifles = (int)joiner.Method("Stored").Invoke(null, new object[] { "Sniper Rifle" });
+
+    foreach (string line in new[] { "key LeftShift", "click Player 2", "click Menu Item(Clone)" }) Program.Execute(line);
+    Assert.True(BothUntil(joiner, () => (bool)joiner.Method("Shown").Invoke(null, new object[] { "Accept" })));
+    joiner.Method("Execute").Invoke(null, new object[] { "click Accept" });
+    Assert.True(BothUntil(joiner, () => TradeWindow.instance.visible));
+    TradeWindow.instance.OnDropInventoryItem(rifle, TradeWindow.instance.player1Items[0]);
+    foreach (string line in new[] { "click player1MoneyInput", "type 100", "click Accept Trade" }) Program.Execute(line);
+    Assert.True(BothUntil(joiner, () => (bool)joiner.Method("Shown").Invoke(null, new object[] { "UI Root/Trade Window/Window/Their Slot 1/Item(Clone)" })));
+    joiner.Method("Execute").Invoke(null, new object[] { "click Accept Trade" });
+    Assert.True(BothUntil(joiner, () => !TradeWindow.instance.visible, 900));
+
+    Assert.Equal(credits - 100, Credits());
+    Assert.Equal(rifles - 1, Stored("Sniper Rifle"));
+    Assert.Equal(theirCredits + 100, (int)joiner.Method("Credits").Invoke(null, null));
+    Assert.Equal(theirRifles + 1, (int)joiner.Method("Stored").Invoke(null, new object[] { "Sniper Rifle" }));
+    Assert.Empty(Errors());
+    Assert.Empty((string[])joiner.Method("Errors").Invoke(null, null));
+  }
+
+  // The host's game quits, and with its process the lobby host goes: the joiner hears that the
+  // host left, as Steam tells the members that stay, and is back in the main menu, told so.
+  [Fact]
+  public void JoinerIsToldWhenTheHostLeaves() {
+    var joiner = HostAndJoiner();
+    joiner.Method("Listen").Invoke(null, null);
+    // The host quits and its process ends: its objects go, and Steam shuts down with them. The
+    // save it leaves goes too, so that the next new game may take its crew's name.
+    Program.Execute("quit");
+    EngineHost.Reset();
+    Singleton<SaveManager>.instance.DeleteSave("Star Crew");
+    var frame = joiner.Method("Frame");
+    string told = null;
+    Assert.True(RunUntil(() => (told = (string)frame.Invoke(null, null)) != null));
+    Assert.Equal("Host disconnected", told);
+    Assert.Empty((string[])joiner.Method("Errors").Invoke(null, null));
   }
 
   [Fact]
