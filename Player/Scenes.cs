@@ -64,6 +64,7 @@ public static partial class Scenes {
     splash.rlLogo = Add<UI2DSprite>("RL Logo", splash.transform);
     splash.rlLogoTweener = Off(splash.rlLogo.gameObject.AddComponent<TweenAlpha>());
     splash.black = Add<UISprite>("Black", splash.transform);
+    MainPanelParts(menu);
 
     var box = Box<MainMenuMessageBox>("Message Box", ui.transform);
     Click(box.buttonYes, box, "OnPressYes");
@@ -102,24 +103,14 @@ public static partial class Scenes {
     join.lobbySlotPrefab = Fill(Prefab<UILobbySlot>("Lobby Slot"), true).gameObject;
     join.messageBox = box;
     Fill(join);
+    LobbyFilters(join);
     Click(join.joinGameButton, join, "OnClickJoinGame");
     Click(join.previousPageButton, join, "OnClickPreviousPage");
     Click(join.nextPageButton, join, "OnClickNextPage");
     Button("Back", join.gameObject, join, "OnClickBack");
     menu.multiplayerPanelGO = join.gameObject;
 
-    var options = Panel<MainMenuOptionsHandler>("Options Panel", main);
-    options.gameObject.AddComponent<UIPanel>();
-    options.messageBox = Box<OptionsMessageBox>("Options Message Box", options.transform);
-    options.messageBoxPanel = options.messageBox.panel;
-    Click(options.messageBox.buttonYes, options.messageBox, "OnPressYes");
-    Click(options.messageBox.buttonNo, options.messageBox, "OnPressNo");
-    Click(options.messageBox.buttonOK, options.messageBox, "OnPressOK");
-    options.multiplayerColorPicker = Fill(Add<UIColourPicker>("Team Color", options.transform));
-    options.keyBindObjectPrefab = Fill(Prefab<UIKeyBindLabel>("Key Bind"), true).gameObject;
-    Fill(options);
-    Click(options.applyButton, options, "OnClickApply");
-    Button("Back", options.gameObject, options, "OnClickBack");
+    var options = Options(main);
     menu.optionsPanelGO = options.gameObject;
 
     var credits = menu.creditsHandler = Panel<MainMenuCreditsHandler>("Credits Panel", main);
@@ -216,6 +207,7 @@ public static partial class Scenes {
     var meta = ui.AddComponent<MetaGameHandler>();
     meta.uiRoot = ui;
     var main = Add<MainScreenHandler>("Main Screen", ui.transform);
+    main.OptionsPanel = Options(main.gameObject).gameObject;
     meta.mainScreenPanel = MainScreenTabs(Fill(main, false, "galaxyMapButton"));
     main.matterLabel.gameObject.AddComponent<TweenScale>();
     var quest = Add<QuestScreen>("Quest Screen", ui.transform);
@@ -284,11 +276,12 @@ public static partial class Scenes {
     chat.chatLabelPrefab = chatLine.gameObject;
     Fill(chat);
     chat.chatInput.onSubmit.Add(new EventDelegate(chat, "OnChatMessageSubmit"));
+    Multiplayer(ui, popup, item.gameObject, quest, space.GetComponent<Camera>());
 
     // The galaxy map: its path line (with the child it hides), a target on it (planet, ship,
     // stronghold, or a market that bobs, with a sprite for each market level and quest status; a
     // wormhole is a sliced sprite), the overlays that the targets find by name, the minimap, and the
-    // player's ship with its distress signal.
+    // player's ship with its distress signal and an icon for each client's ship.
     var galaxy = Add<GalaxyMap>("Galaxy Map", ui.transform);
     var line = Prefab<LineRenderer>("Line");
     Go("End", line.transform, true);
@@ -321,6 +314,7 @@ public static partial class Scenes {
     var mark = Prefab<GalaxyMapPlayerShip>("Player Ship");
     mark.gameObject.AddComponent<UI2DSprite>();
     Go("Distress", mark.transform, true).AddComponent<ParticleSystem>();
+    mark.clientShips = Enumerable.Range(0, 3).Select(i => Go("Client Ship", mark.transform, true).AddComponent<UI2DSprite>()).ToList();
     ship.shipPrefab = Fill(mark, true).gameObject;
     // The map's camera renders the map grid; a camera that follows the 3D view camera's panning
     // tells what of the map is in view.

@@ -3,7 +3,8 @@
 // pointer finds the collider under it (the highest widget depth, then the nearest), or the
 // fall-through receiver when it hits none, which gets OnHover; a button's press and release send
 // OnPress, OnSelect, OnDragStart/OnDrag/OnDragEnd, OnClick and OnDoubleClick as NGUI does. The host
-// can also click an object directly (Click), as if the pointer were over it.
+// can also click an object directly (Click), as if the pointer were over it. The arrow keys reach
+// the selected object (OnKey).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -56,6 +57,9 @@ public class UICamera : MonoBehaviour {
 	void Update() {
 		if (list[0] != this) return;
 		ProcessMouse();
+		// The arrow keys go to the selected object as OnKey.
+		foreach (KeyCode key in new[] { KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.RightArrow })
+			if (Input.GetKeyDown(key)) Notify(mSelected, "OnKey", key);
 		if (hoveredObject != null && !mTooltip && Time.unscaledTime - mHoverTime >= tooltipDelay) {
 			mTooltip = true;
 			Notify(hoveredObject, "OnTooltip", true);
