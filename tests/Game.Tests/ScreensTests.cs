@@ -163,17 +163,19 @@ public class ScreensTests {
   }
 
   // In the replicator an item picked from the inventory is replicated for the matter it costs: a
-  // copy of it joins the inventory (an item whose copy can't fail, so no roll decides).
+  // copy of it joins the inventory. The copy of an item below epic quality may fail by a roll:
+  // the next random numbers here (from seed 64509) are all above 0.92, so it succeeds.
   [Fact]
   public void TheReplicatorReplicatesAnItemForItsMatter() {
     var errors = MetaGame();
     Program.Execute("click replicatorButton");
     var original = UnityEngine.Object.FindObjectsOfType<UIInventoryItem>().Select(i => i.item)
-      .First(i => i.IsReplicable && i.type == InventoryItem.Type.tool && ReplicatorManager.instance.GetReplicaFailureRate(i) == 0);
+      .First(i => i.IsReplicable && i.type == InventoryItem.Type.tool && ReplicatorManager.instance.GetReplicaFailureRate(i) < 0.9f);
     Program.Execute("click Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item == original));
     float matter = GameManager.instance.ship.matter, cost = ReplicatorManager.instance.GetReplicaMatterCost(original);
     Assert.Equal(cost.ToString("N1") + " KG", ReplicatorScreen.instance.costLabel.text);
     int copies = InventoryManager.instance.GetItemsByName(original.name).Count;
+    UnityEngine.Random.seed = 64509;
     foreach (string line in new[] { "click replicateButton", "frames 300" })
       Program.Execute(line);
     Assert.Equal(copies + 1, InventoryManager.instance.GetItemsByName(original.name).Count);
