@@ -224,7 +224,7 @@ public static partial class Scenes {
     quest.gridItemPrefab = member.gameObject;
     meta.questScreenPanel = Fill(Quest(quest));
     quest.distreassButton.gameObject.AddComponent<TweenScale>();
-    Fill(Add<FuelConverter>("Fuel Converter", quest.transform));
+    FuelConverterButtons(Add<FuelConverter>("Fuel Converter", quest.transform));
     Fill(Add<LandingPartyClassUI>("Landing Party Classes", quest.transform));
     var cube = Add<CraftingCube>("Crafting Cube", ui.transform);
     cube.itemInfoPrefab = popup;
@@ -266,8 +266,8 @@ public static partial class Scenes {
       grid.itemButtonPrefab = item.gameObject;
       Fill(grid);
     }
-    Fill(Distress(Add<DistressHandler>("Distress Handler", ui.transform), quest)).uiCamera = Add<UICamera>("Camera", ui.transform);
-    Fill(Add<SalvageManager>("Salvage", ui.transform));
+    Fill(Distress(Add<DistressHandler>("Distress Handler", ui.transform), quest)).uiCamera = MetaGameUICamera(ui);
+    Salvage(Add<SalvageManager>("Salvage", ui.transform));
     // The caution box, under a root of its own that it keeps across scenes; each answer is a
     // button with its label.
     var caution = Add<CautionBox>("Caution Box", Go("Caution Box Root").transform);
@@ -296,13 +296,16 @@ public static partial class Scenes {
     // stronghold, or a market that bobs, with a sprite for each market level and quest status; a
     // wormhole is a sliced sprite), the overlays that the targets find by name, the minimap, and the
     // player's ship with its distress signal.
-    var galaxy = Add<GalaxyMap>("Galaxy Map", ui.transform);
+    var galaxy = GalaxyMapIn(ui, main);
     var line = Prefab<LineRenderer>("Line");
+    line.gameObject.AddComponent<MeltaRa.Effects.Trails.SmoothTrail>();
     Go("End", line.transform, true);
     galaxy.lineRendererPrefab = line.gameObject;
     GameObject Target<T>(string name) where T : UIWidget {
       var target = Prefab<GalaxyMapItemController>(name);
-      target.gameObject.AddComponent<T>();
+      // Its sprite above the map's, with the collider that the pointer clicks, a tile wide.
+      target.gameObject.AddComponent<T>().depth = 2;
+      target.gameObject.AddComponent<BoxCollider>().size = new Vector3(GalaxyMap.mapNodeSize, GalaxyMap.mapNodeSize, 0);
       Off(target.gameObject.AddComponent<TweenPosition>());
       target.lineRendererPrefab = galaxy.lineRendererPrefab;
       target.marketSprites = new[] { Blank(), Blank(), Blank() };
@@ -329,6 +332,7 @@ public static partial class Scenes {
     mark.gameObject.AddComponent<UI2DSprite>();
     Go("Distress", mark.transform, true).AddComponent<ParticleSystem>();
     ship.shipPrefab = Fill(mark, true).gameObject;
+    ClientShips(mark);
     // The map's camera renders the map grid; a camera that follows the 3D view camera's panning
     // tells what of the map is in view.
     var render = galaxy.galaxyMapCamera.gameObject.AddComponent<GalaxyMapRenderCameraController>();

@@ -247,7 +247,9 @@ public class UIPanel : UIRect {
 }
 
 public class UIDrawCall : MonoBehaviour {
-	public enum Clipping { None }
+	// SoftClip: the panel shows only its clip region, which stays put on the screen while a scroll
+	// view moves the panel's content (NGUI's values).
+	public enum Clipping { None = 0, SoftClip = 3 }
 
 	public Material dynamicMaterial;
 	public int renderQueue;

@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GalaxyTests {
+  // A new game's meta game, its three start questions answered; returns the errors logged. Each
+  // new game has a galaxy of its own, with the ship in the middle of the map's view.
+  static List<string> MetaGame() {
+    var errors = NewGameTests.NewGame(false, 60);
+    foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2" })
+      Program.Execute(line);
+    return errors;
+  }
+
+  // The pointer over a tile or a target of the galaxy map, where the UI camera shows it.
+  static void Point(Vector3 world) {
+    Vector3 screen = GalaxyMap.instance.uiCamera.WorldToScreenPoint(world);
+    Program.Execute($"point {screen.x} {screen.y}");
+  }
+
+  static void Point(Vector2 tile) => Point(GalaxyMap.instance.GridToWorldCoords(tile));
+
+  static string Panel() => GameObject.Find("GalaxyMapTargetInfo").transform.Find("Text").GetComponent<UILabel>().text;
+
+  // The pointer over the wormhole beside the ship shows its panel and a click picks it; a planet's
+  // panel tells its biome and a click picks it; a market station's panel tells its level, but a
+  // click leaves it to the ship's arrival.
+  [Fact]
+  public void APointedTargetShowsItsPanelAndAClickPicksIt() {
+    var errors = MetaGame();
+    var map = GalaxyMap.instance;
+    foreach (string line in new[] { "point Wormhole(Clone)", "key Mouse0" })
+      Program.Execute(line);
+    Assert.Contains("Wormhole Status: [dd0000]Unstable", Panel());
+    Assert.Same(map.wormholeTarget, map.inspected);
+
+    GalaxyMapItemController Nearest(List<GalaxyMapItemController> items) => items.Where(i => i.gameObject.activeInHierarchy)
+      .OrderBy(i => Vector3.Distance(i.transform.position, GameManager.instance.ship.shipGOInstance.transform.position)).First();
+    var planet = Nearest(map.planetObjects);
+    Point(planet.transform.position);
+    Program.Execute("key Mouse0");
+    Assert.StartsWith("[00d6ff]" + planet.target.targetName + "\n[dddddd]Biome Type: ", Panel());
+    Assert.Same(planet.target, map.inspected);
+    Assert.Same(planet.target, MapManager.instance.inspected);
+
+    var market = Nearest(map.marketStationObjects);
+    Point(market.transform.position);
+    Program.Execute("key Mouse0");
+    Assert.Contains("Market Station Level: ", Panel());
+    Assert.Same(planet.target, map.inspected);
+    Assert.Empty(errors);
+  }
+
+  // A double click on a free tile in reach flies the ship there along the seeker's path, burning the
+  // path's fuel; low on fuel (the game warns), the way back is out of reach: its tile shows the
+  // no-fuel mark and a double click leaves the ship where it is.
+  [Fact]
+  public void ADoubleClickFliesTheShipToATileInReachAndNotToOneOutOfReach() {
+    var errors = MetaGame();
+    var map = GalaxyMap.instance;
+    var ship = GameManager.instance.ship;
+    Vector2 start = map.GetShipGridPosition();
+    Vector2 tile = new[] { new Vector2(2, 0), new Vector2(-2, 0), new Vector2(0, 2), new Vector2(0, -2), new Vector2(2, 2), new Vector2(-2, -2) }
+      .Select(v => start + v).First(map.PointWalkable);
+    Point(tile);
+    Assert.True(map.tileHoverSpriteGO.activeInHierarchy);
+    float cost = map.GetFuelNeededForHoverPath();
+    foreach (string line in new[] { "doubleclick", "frames 30" })
+      Program.Execute(line);
+    Assert.False(ship.shipStationary);
+    Program.Execute("frames 240");
+    Assert.Equal(tile, map.GetShipGridPosition());
+    Assert.Equal(30 - cost, ship.fuel, 2);
+
+    ship.SetFuel(1);
+    Assert.Equal("LOW RESOURCES", CautionBox.instance.titleLabel.text);
+    Program.Execute("click OK");
+    Point(start);
+    Assert.True(map.tileHoverSpriteNoFuelGO.activeInHierarchy);
+    foreach (string line in new[] { "doubleclick", "frames 120" })
+      Program.Execute(line);
+    Assert.Equal(tile, map.GetShipGridPosition());
+    Assert.Equal(1, ship.fuel);
+    Assert.Empty(errors);
+  }
+}
