@@ -4,15 +4,20 @@ using UnityEngine;
 
 public static partial class Scenes {
   // The meta game's UI camera, as NGUI sets it up: orthographic over the UI root, which is scaled to
-  // 2 units for the screen's height; it takes the pointer's events on the meta game's UI layer.
-  static UICamera MetaGameUICamera(GameObject ui) {
+  // 2 units for the screen's height; it takes the pointer's events on the meta game's UI layer,
+  // where the tooltip that follows the pointer finds it, and it is the camera through which the
+  // meta game finds the pointer on its UI.
+  static UICamera MetaGameUICamera(GameObject ui, Tooltip tooltip) {
     ui.transform.localScale = Vector3.one * 2f / Screen.height;
     var camera = Add<Camera>("Camera", ui.transform);
     camera.orthographic = true;
     camera.orthographicSize = 1;
     camera.nearClipPlane = -10;
     camera.cullingMask = 1 << ui.layer;
-    return camera.gameObject.AddComponent<UICamera>();
+    tooltip.gameObject.layer = ui.layer;
+    var ui3D = ui.AddComponent<MetaGame3DUIHandler>();
+    ui3D.metaGameUICamera = camera;
+    return ui3D.uiCamera = camera.gameObject.AddComponent<UICamera>();
   }
 
   // The galaxy map inside its scroll view, whose panel clips the map area in the middle of the

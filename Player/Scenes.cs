@@ -266,7 +266,7 @@ public static partial class Scenes {
       grid.itemButtonPrefab = item.gameObject;
       Fill(grid);
     }
-    Fill(Distress(Add<DistressHandler>("Distress Handler", ui.transform), quest)).uiCamera = MetaGameUICamera(ui);
+    Fill(Distress(Add<DistressHandler>("Distress Handler", ui.transform), quest)).uiCamera = MetaGameUICamera(ui, main.tooltip);
     Salvage(Add<SalvageManager>("Salvage", ui.transform));
     // The caution box, under a root of its own that it keeps across scenes; each answer is a
     // button with its label.

@@ -21,11 +21,17 @@ public class GalaxyTests {
 
   static void Point(Vector2 tile) => Point(GalaxyMap.instance.GridToWorldCoords(tile));
 
+  // The first free tile of those at the given steps from the ship.
+  static Vector2 FreeTile(params (int x, int y)[] steps) {
+    Vector2 ship = GalaxyMap.instance.GetShipGridPosition();
+    return steps.Select(s => ship + new Vector2(s.x, s.y)).First(GalaxyMap.instance.PointWalkable);
+  }
+
   static string Panel() => GameObject.Find("GalaxyMapTargetInfo").transform.Find("Text").GetComponent<UILabel>().text;
 
   // The pointer over the wormhole beside the ship shows its panel and a click picks it; a planet's
-  // panel tells its biome and a click picks it; a market station's panel tells its level, but a
-  // click leaves it to the ship's arrival.
+  // panel tells its biome and a click picks it; a market station's panel (seen through the fog with
+  // the radar) tells its level, but a click leaves it to the ship's arrival.
   [Fact]
   public void APointedTargetShowsItsPanelAndAClickPicksIt() {
     var errors = MetaGame();
@@ -44,6 +50,8 @@ public class GalaxyTests {
     Assert.Same(planet.target, map.inspected);
     Assert.Same(planet.target, MapManager.instance.inspected);
 
+    // The radar shows the market stations through the fog.
+    TechTree.local.spacTimFollowRadar.SetAchieved(true);
     var market = Nearest(map.marketStationObjects);
     Point(market.transform.position);
     Program.Execute("key Mouse0");
@@ -60,9 +68,7 @@ public class GalaxyTests {
     var errors = MetaGame();
     var map = GalaxyMap.instance;
     var ship = GameManager.instance.ship;
-    Vector2 start = map.GetShipGridPosition();
-    Vector2 tile = new[] { new Vector2(2, 0), new Vector2(-2, 0), new Vector2(0, 2), new Vector2(0, -2), new Vector2(2, 2), new Vector2(-2, -2) }
-      .Select(v => start + v).First(map.PointWalkable);
+    Vector2 start = map.GetShipGridPosition(), tile = FreeTile((2, 0), (-2, 0), (0, 2), (0, -2), (2, 2), (-2, -2));
     Point(tile);
     Assert.True(map.tileHoverSpriteGO.activeInHierarchy);
     float cost = map.GetFuelNeededForHoverPath();
@@ -82,6 +88,46 @@ public class GalaxyTests {
       Program.Execute(line);
     Assert.Equal(tile, map.GetShipGridPosition());
     Assert.Equal(1, ship.fuel);
+    Assert.Empty(errors);
+  }
+
+  // Space on the way stops the ship at the next tile of its path, short of the one clicked.
+  [Fact]
+  public void SpaceStopsTheFlyingShipAtTheNextTile() {
+    var errors = MetaGame();
+    var map = GalaxyMap.instance;
+    var ship = GameManager.instance.ship;
+    Vector2 start = map.GetShipGridPosition(), tile = FreeTile((3, 0), (-3, 0), (0, 3), (0, -3), (3, 1), (-3, -1));
+    Point(tile);
+    float cost = map.GetFuelNeededForHoverPath();
+    foreach (string line in new[] { "doubleclick", "frames 20", "key Space", "frames 240" })
+      Program.Execute(line);
+    Assert.True(ship.shipStationary);
+    Assert.Equal(1, Vector2.Distance(start, map.GetShipGridPosition()), 0);
+    Assert.True(ship.fuel > 30 - cost);
+    Assert.Empty(errors);
+  }
+
+  // Once its technology is researched, the fuel converter's matter button makes the ship pay its
+  // flights in matter (6.2 for each unit of fuel); a second click switches it off.
+  [Fact]
+  public void TheFuelConvertersMatterButtonPaysFlightsInMatter() {
+    var errors = MetaGame();
+    var map = GalaxyMap.instance;
+    var ship = GameManager.instance.ship;
+    TechTree.local.highEneMolRe.SetAchieved(true);
+    Program.Execute("click matterConversionButton");
+    Assert.True(FuelConverter.instance.matterConversionEnabled);
+    Vector2 tile = FreeTile((1, 0), (-1, 0), (0, 1), (0, -1), (1, 1), (-1, -1), (1, -1), (-1, 1));
+    Point(tile);
+    float cost = map.GetFuelNeededForHoverPath();
+    foreach (string line in new[] { "doubleclick", "frames 200" })
+      Program.Execute(line);
+    Assert.Equal(tile, map.GetShipGridPosition());
+    Assert.Equal(30, ship.fuel);
+    Assert.Equal(50 - cost * FuelConverter.MatterToFuelRatio, ship.matter, 2);
+    Program.Execute("click matterConversionButton");
+    Assert.False(FuelConverter.instance.matterConversionEnabled);
     Assert.Empty(errors);
   }
 }
