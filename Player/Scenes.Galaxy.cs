@@ -67,8 +67,7 @@ public static partial class Scenes {
     salvage.exitButton = Button("exitButton", box, salvage, "OnKeepExploringButtonPressed").gameObject;
     salvage.exitLabel = Add<UILabel>("Label", salvage.exitButton.transform);
     salvage.itemsListLabel = Add<UILabel>("itemsListLabel", box.transform);
-    salvage.progressBar = Add<UIProgressBar>("progressBar", box.transform);
-    salvage.progressBar.gameObject.SetActive(false);
+    salvage.progressBar = Hidden(Go("progressBar", box.transform)).AddComponent<UIProgressBar>();
     salvage.progressBarLabel = Add<UILabel>("Label", salvage.progressBar.transform);
     salvage.alphaTweener = salvage.progressBarLabel.gameObject.AddComponent<TweenAlpha>();
     return salvage;
