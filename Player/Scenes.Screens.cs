@@ -20,14 +20,9 @@ public static partial class Scenes {
     return main;
   }
 
-  // The UI camera's camera, which renders the UI's layers (where the inventory items find it) and
-  // through which the 3D UI handler finds the pointer on the UI; the meta game's sounds (one asset
-  // for each) and the generic ones (an asset named after each), and the trails that fly from an
+  // The meta game's sounds (one asset for each) and the generic ones (an asset named after each), and the trails that fly from an
   // item to the label of what it gave (fuel, matter, research).
   static void MetaGameEffects(GameObject ui) {
-    var ui3D = Add<MetaGame3DUIHandler>("3D UI", ui.transform);
-    ui3D.uiCamera = ui.GetComponentInChildren<UICamera>();
-    ui3D.metaGameUICamera = ui3D.uiCamera.gameObject.AddComponent<Camera>();
     Add<MetagameSoundContainer>("Metagame Sounds", ui.transform).soundAssets = Enumerable.Range(0, (int)MetagameSound.numSounds).Select(i => new FMODAsset()).ToArray();
     Add<NotifyParticleSystem>("Notify Particles", ui.transform).trailPrefabs = Enum.GetNames(typeof(NotifyParticleSystem.Effects)).Select(n => EngineHost.NewPrefab(n + " Trail")).ToArray();
     var sounds = Add<SoundContainer>("Sounds", ui.transform);
