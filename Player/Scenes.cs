@@ -329,6 +329,9 @@ public static partial class Scenes {
     view.mapGrid = view.grid = render.mapGrid;
     view.renderCamera = render;
     view.renderCameraCam = galaxy.galaxyMapCamera;
+    // The widgets under the UI root are on its layer (the widgets of an NGUI root are made on it),
+    // where the UI camera sees them; those given a layer of their own keep it.
+    foreach (Transform t in ui.GetComponentsInChildren<Transform>(true)) if (t.gameObject.layer == 0) t.gameObject.layer = ui.layer;
   }
 
   // Scene 2, testscene: a mission, started by InitGame from the game manager's map prefab.

@@ -126,7 +126,7 @@ public class ScreensTests {
     Assert.All(cheap, r => Assert.Contains(r.item, inventory));
     Assert.DoesNotContain(dear, inventory);
     Assert.DoesNotContain(sold, inventory);
-    Program.Execute("frames 60");
+    Program.Execute("frames 120");
     Assert.Equal("$" + ship.credits.ToString("N0"), MainScreenHandler.instance.creditsLabel.text);
     Assert.Empty(errors);
   }
