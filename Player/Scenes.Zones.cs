@@ -23,6 +23,26 @@ public static partial class Scenes {
   static readonly (string model, string group)[] zoneEnemies = { ("desert_crawler", "desert_native"), ("snow_stalker", "snow_native"),
     ("trych_warrior", "trychfilian"), ("glorious_soldier", "glorious"), ("imperium_guard", "imperium"), ("pacifier_drone", "pacifier"), ("cyborg_trooper", "cyborg") };
 
+  // The bosses in the order of BossType, none of them unique: the room that each takes past the map's
+  // rooms (outside, or a bunker room of its theme), the event that spawns it there (events.xml), its
+  // name on the galaxy map and its model (enemylist.xml gives its stats).
+  static readonly (BossType type, RoomType room, InsideRoomType bunker, string eventName, string name, string model)[] bosses = {
+    (BossType.pacifierDrones, RoomType.room, InsideRoomType.pacifierBunker, "pacifier_boss_drone_hive", "Drone Hive", "pacifier_drone_hive"),
+    (BossType.pacifierColossus, RoomType.outside, InsideRoomType.any, "pacifier_boss_colossus", "Pacifier Colossus", "pacifier_colossus"),
+    (BossType.pacifierCaring, RoomType.room, InsideRoomType.pacifierBunker, "pacifier_boss_caring", "Caring Pacifier", "pacifier_caring"),
+    (BossType.trychQueensHive, RoomType.outside, InsideRoomType.any, "trych_boss_queens_hive", "Queen's Hive", "trych_queens_hive"),
+    (BossType.trychPhilosopher, RoomType.outside, InsideRoomType.any, "trych_boss_philosopher", "Trych Philosopher", "trych_philosopher"),
+    (BossType.trychNightmare, RoomType.outside, InsideRoomType.any, "trych_boss_nightmare", "Trych Nightmare", "trych_nightmare"),
+    (BossType.gloriousDemonCore, RoomType.room, InsideRoomType.gloriousBunker, "glorious_boss_demon_core", "Demon Core", "glorious_demon_core"),
+    (BossType.gloriousBulbous, RoomType.room, InsideRoomType.gloriousBunker, "glorious_boss_bulbous", "Bulbous", "glorious_bulbous"),
+    (BossType.gloriousHydra, RoomType.outside, InsideRoomType.any, "glorious_boss_hydroid", "Blistering Hydroid", "glorious_hydroid"),
+    (BossType.imperiumPresident, RoomType.outside, InsideRoomType.any, "imperium_boss_president", "Mr. President", "imperium_president"),
+  };
+
+  // Scene 1's BossData: each boss's room, event and name.
+  static BossDataContainer[] Bosses() => bosses.Select(b => new BossDataContainer { type = b.type, roomRequirement = b.room, backgroundRequirement = b.bunker,
+    eventName = b.eventName, bossName = b.name }).ToArray();
+
   // The backgrounds that MapPrefabManager.LoadOutsideMapPrefabs loads for each zone.
   static readonly string[] zoneBackgrounds = { "ForestBGElements", "DesertBGElements", "DesertBGElements 2", "DesertBGElements 3", "SnowBGElements",
     "SnowBGElements 1", "RuinedCityBGElements 2", "MutantForestBGElements 1", "TrychForestBGElements", "AbyssBGElements", "Asteroid_Fuel", "Asteroid_Matter" };
@@ -128,10 +148,31 @@ public static partial class Scenes {
   static void Objectives(MessageDisplay messages) => messages.objectivePrefab = Fill(Prefab<UIObjectiveText>("Objective"), true).gameObject;
 
   // The enemy models that the spawner picks by name or group (and a quest by its enemies' group): the
-  // tutorial's forest enemy (the mission makes its own) and the zones' and bunkers' fighters.
+  // tutorial's forest enemy (the mission makes its own), the zones' and bunkers' fighters, the bosses
+  // and the abyss's final boss, in no group.
   static GameObject[] Enemies(GameObject forest = null) =>
     new[] { forest ?? Model(EngineHost.NewPrefab("forest_spiky"), "forest_spiky", "forest_native") }
-      .Concat(zoneEnemies.Select(e => Model(Body<Enemy>(e.model).gameObject, e.model, e.group))).ToArray();
+      .Concat(zoneEnemies.Select(e => Model(Body<Enemy>(e.model).gameObject, e.model, e.group)))
+      .Concat(bosses.Select(b => Model(BossModel(b.type, b.model).gameObject, b.model)))
+      .Append(Model(Body<FinalBoss>("final_boss").gameObject, "final_boss")).ToArray();
+
+  // A boss of its type, of its own class where the code has one: the drone hive with its core (hit
+  // through it), the hydra with its four heads (each an anchor with its sprite), the president.
+  static Boss BossModel(BossType type, string model) {
+    Boss boss;
+    if (type == BossType.pacifierDrones) {
+      var hive = Body<BossDroneHive>(model);
+      hive.corePrefab = Model(Body<BossDroneHiveCore>(model + "_core").gameObject, model + "_core");
+      boss = hive;
+    } else if (type == BossType.gloriousHydra) {
+      var hydra = Body<BossHydra>(model);
+      hydra.headPrefab = Model(Body<BossHydraHead>(model + "_head").gameObject, model + "_head");
+      hydra.headTransforms = Enumerable.Range(0, 4).Select(i => Art(Go("Head", hydra.transform, true).AddComponent<SpriteRenderer>()).gameObject).ToArray();
+      boss = hydra;
+    } else boss = type == BossType.imperiumPresident ? Body<BossPresident>(model) : Body<Boss>(model);
+    boss.bossType = type;
+    return boss;
+  }
 
   static GameObject Model(GameObject model, string name, params string[] groups) {
     var info = model.AddComponent<ModelInfo>();

@@ -143,8 +143,8 @@ public static partial class Scenes {
     // The story: once the crew has reached level 5, a signal aboard (its ship event) points the
     // crew at the abyss, whose final boss, once beaten, stabilizes the wormhole.
     game.AddComponent<ProgressManager>().storyEvents = new[] { new ProgressManager.Event { eventType = StoryLineEvent.finalBossActive, minLevel = 5, shipEvent = "story_abyss_signal" } };
-    // One entry for each boss (BossType 0 to 9), none of them unique.
-    game.AddComponent<BossData>().data = Enumerable.Range(0, 10).Select(i => new BossDataContainer { type = (BossType)i }).ToArray();
+    // One entry for each boss (BossType 0 to 9), none of them unique (Scenes.Zones.cs).
+    game.AddComponent<BossData>().data = Bosses();
     // One first encounter for each enemy group, in their order, on no zone or room yet.
     game.AddComponent<FirstEncounterHandler>().encounters = Enumerable.Range(0, (int)EnemyEncounterGroup.numGroups)
       .Select(i => new FirstEncounter { encounteredGroup = (EnemyEncounterGroup)i, zoneType = new OutsideZoneType[0], roomType = new InsideRoomType[0] }).ToArray();

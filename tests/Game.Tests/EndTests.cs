@@ -5,14 +5,15 @@ using Xunit;
 
 public class EndTests {
   // The whole crew lands on the target, as the quest screen sends it, spends a second there once
-  // the mission is ready and comes back to the meta game.
-  static void Land(MapTarget target) {
+  // the mission is ready, does what is asked there and comes back to the meta game.
+  static void Land(MapTarget target, System.Action there = null) {
     QuestScreen.instance.SelectAllMembers();
     MapManager.instance.SetCurrentMap(target);
     GameManager.instance.LoadScene(GameManager.Scene.combatMode);
     for (int i = 0; i < 2000 && !(InitGame.instance != null && InitGame.instance.gameReady); i++)
       EngineHost.RunFrame();
     EngineHost.RunFrames(60);
+    there?.Invoke();
     GameManager.instance.LoadScene(GameManager.Scene.metaGame);
     EngineHost.RunFrames(60);
   }
@@ -36,10 +37,10 @@ public class EndTests {
   }
 
   // The story's end: a crew grown to level 5 gets the story's ship event on its next return to the
-  // meta game; its signal aboard switches the final boss on, and the abyss's quest then stabilizes
-  // the wormhole. The abyss's own map (issue 22) and the ship's (issue 23) are not there yet: the
-  // training facility stands in for both. Through the wormhole the credits roll, then New Game+
-  // begins in a new galaxy with the same crew.
+  // meta game; its signal aboard switches the final boss on. On the next landing in the abyss the
+  // final boss appears in the start room, and its death (the game's own damage call, for the fight
+  // that the mission's controls make) ends the abyss's quest, which stabilizes the wormhole. Through
+  // the wormhole the credits roll, then New Game+ begins in a new galaxy with the same crew.
   [Fact]
   public void TheStoryStabilizesTheWormholeWhoseCreditsLeadIntoNewGamePlus() {
     NewGameTests.NewGame(false, 60);
@@ -48,11 +49,19 @@ public class EndTests {
     var galaxy = MapManager.instance.galaxy;
     var abyss = galaxy.abyssMapTarget;
     Assert.Equal("final_destination", abyss.quest.data.name);
-    abyss.SetAsStartingZone();
     Land(abyss);
     Assert.Equal("story_abyss_signal", GameManager.instance.shipEvent.name);
     Assert.False(galaxy.wormhole.stable);
-    Land(abyss);
+    Land(abyss, () => {
+      var map = Assert.IsType<OutsideMap>(MonoSingleton<IMap>.instance);
+      var boss = Assert.IsType<FinalBoss>(Assert.Single(map.questEvent.entities));
+      Assert.Same(map.startRoom, boss.currentRoom);
+      Assert.False(map.questEvent.completed);
+      boss.OnDamage(LandingPartyHandler.instance.party.members[0], null, 1e6f, DamageType.physical);
+      EngineHost.RunFrames(60);
+      Assert.True(boss.dead);
+      Assert.True(map.questEvent.completed);
+    });
     Assert.True(ProgressManager.instance.IsEventCompleted(StoryLineEvent.finalBossActive));
     Assert.True(galaxy.wormhole.stable);
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -28,14 +29,7 @@ public class ZonesTests {
       }
       if (type != MapType.abyss && type != MapType.asteroid)
         planet.GenerateRandomQuest(QuestGiverType.theCompany);
-      MapManager.instance.SetCurrentMap(planet);
-      var last = InitGame.instance;
-      GameManager.instance.LoadScene(GameManager.Scene.combatMode);
-      while (InitGame.instance == last || InitGame.instance == null)
-        EngineHost.RunFrame();
-      errors.Clear();
-      for (int i = 0; i < 300 && !InitGame.instance.gameReady; i++)
-        EngineHost.RunFrame();
+      Launch(planet, errors);
 
       var map = Assert.IsType<OutsideMap>(MonoSingleton<IMap>.instance);
       Assert.Same(planet, map.mapTarget);
@@ -50,5 +44,40 @@ public class ZonesTests {
       Assert.All(party, c => Assert.Same(map.startRoom, c.currentRoom));
       Assert.Empty(errors);
     }
+  }
+
+  // A boss planet's mission, here the drone hive's: past the map's rooms its boss room, a bunker room
+  // of the pacifiers, holds the boss that the boss's event spawns (the hive, of its own class), and
+  // the crew lands in the start room, with no error logged.
+  [Fact]
+  public void AMissionOnABossPlanetHoldsItsBossInTheBossRoom() {
+    var errors = NewGameTests.NewGame(false, 30);
+    QuestScreen.instance.SelectAllMembers();
+    var planet = MapManager.instance.originalGalaxy.planets.Where(p => p.bossType == BossType.pacifierDrones).OrderBy(p => p.dangerLevel).First();
+    Launch(planet, errors);
+
+    var map = Assert.IsType<OutsideMap>(MonoSingleton<IMap>.instance);
+    var room = Assert.Single(map.rooms, r => r.hasBoss);
+    Assert.Equal(BossType.pacifierDrones, room.boss);
+    Assert.Equal(InsideRoomType.pacifierBunker, Assert.IsType<InsideRoom>(room).insideRoomType);
+    var boss = Assert.IsType<BossDroneHive>(Assert.Single(room.randomEvent.entities));
+    Assert.Equal(BossType.pacifierDrones, boss.bossType);
+    Assert.Same(room, boss.currentRoom);
+    Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(map.startRoom, c.currentRoom));
+    Assert.Empty(errors);
+  }
+
+  // The planet set as the current map and the mission scene loaded, as the quest screen's start
+  // does; the errors from the scene's load on are kept (the last mission's end is the mission
+  // scene's job).
+  static void Launch(MapTarget planet, List<string> errors) {
+    MapManager.instance.SetCurrentMap(planet);
+    var last = InitGame.instance;
+    GameManager.instance.LoadScene(GameManager.Scene.combatMode);
+    while (InitGame.instance == last || InitGame.instance == null)
+      EngineHost.RunFrame();
+    errors.Clear();
+    for (int i = 0; i < 300 && !InitGame.instance.gameReady; i++)
+      EngineHost.RunFrame();
   }
 }
