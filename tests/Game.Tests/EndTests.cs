@@ -18,24 +18,6 @@ public class EndTests {
     EngineHost.RunFrames(60);
   }
 
-  // The ship flies the map's route to the free tile beside the target nearest to it, ten times as
-  // fast.
-  static void FlyNextTo(MapTarget target) {
-    var map = GalaxyMap.instance;
-    Vector2 from = map.GetShipGridPosition();
-    Vector2 to = map.GetGridPointsAround(new Vector2(target.x, target.y)).OrderBy(p => Vector2.Distance(p, from)).First();
-    if (to == from)
-      return;
-    Pathfinding.Path path = null;
-    map.pathSeeker.StartPath(map.GridToPathCoords(from), map.GridToPathCoords(to), p => path = p);
-    EngineHost.RunFrames(2);
-    GameManager.instance.ship.SetPath(path);
-    Time.timeScale = 10;
-    for (int i = 0; i < 3000 && !GameManager.instance.ship.shipStationary; i++)
-      EngineHost.RunFrame();
-    Time.timeScale = 1;
-  }
-
   // The story's end: a crew grown to level 5 gets the story's ship event on its next return to the
   // meta game; its signal aboard switches the final boss on. On the next landing in the abyss the
   // final boss appears in the start room, and its death (the game's own damage call, for the fight
@@ -67,9 +49,11 @@ public class EndTests {
 
     var errors = new List<string>();
     Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); });
-    FlyNextTo(galaxy.wormhole);
-    // Picked on the map as the pointer would (issue 20).
-    GalaxyMap.instance.FocusMapOnTarget(galaxy.wormhole);
+    // The wormhole picked by the pointer, and the ship flown beside it by a double click (where it
+    // is not beside it already).
+    foreach (string line in new[] { "point Wormhole(Clone)", "key Mouse0", "doubleclick", "frames 300" })
+      Program.Execute(line);
+    Assert.Same(galaxy.wormhole, GalaxyMap.instance.inspected);
     Assert.Equal("USE WORMHOLE", QuestScreen.instance.selectLocationButtonText.text);
     Program.Execute("click selectLocButton");
     Program.Execute("frames 60");

@@ -11,26 +11,25 @@ public class QuestTests {
     return errors;
   }
 
-  // Missions requested beside a forest planet give it one; picked, its team tab refuses a start
-  // without a party, takes one crew member clicked and then all, an ASS level from its dropdown,
-  // and the start saves, pays the teleport and loads the mission at the planet.
+  // The forest planet nearest the ship, picked by the pointer and flown to by a double click (the
+  // ship stays where it is when the planet is in reach); missions requested beside it give it one;
+  // its team tab refuses a start without a party, takes one crew member clicked and then all, an
+  // ASS level from its dropdown, and the start saves, pays the teleport and lands the party in the
+  // planet's map.
   [Fact]
   public void MissionsRequestedAtAForestPlanetLaunchWithThePartyPickedByClicks() {
     var errors = MetaGame();
     try {
-      // Until the galaxy map takes the pointer (issue 20), the ship is put below a forest planet as
-      // the host's position sync puts it, and the planet is picked by the map's own selection.
-      var galaxy = MapManager.instance.originalGalaxy;
-      var forest = galaxy.planets.First(p => p.mapType == MapType.forestZone && p.y > 0 && !p.HasPotentialBoss() && !galaxy.targets.Any(t => t.x == p.x && t.y == p.y - 1));
-      var ship = GameManager.instance.ship;
-      ship.ForcePosition(forest.x + 0.5f, forest.y - 0.5f);
-      Program.Execute("click rqstMssnBttn");
-      Assert.Contains(forest, GalaxyMap.instance.GetQuestMapTargets(QuestGiverType.theCompany));
+      var galaxy = GalaxyMap.instance;
+      var forest = galaxy.planetObjects.Select(p => p.target).Where(p => p.mapType == MapType.forestZone && !p.HasPotentialBoss())
+        .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).First();
+      Vector3 screen = galaxy.uiCamera.WorldToScreenPoint(galaxy.targets[forest].transform.position);
+      foreach (string line in new[] { $"point {screen.x} {screen.y}", "key Mouse0", "doubleclick", "frames 300", "click rqstMssnBttn" })
+        Program.Execute(line);
+      Assert.Same(forest, galaxy.inspected);
+      Assert.True(QuestScreen.instance.selectLocButton.isEnabled);
+      Assert.Contains(forest, galaxy.GetQuestMapTargets(QuestGiverType.theCompany));
       Assert.Contains(forest.targetName, forest.quest.questName);
-      // The nearest planet's quest comes first; until the other outdoor zones have their maps
-      // (issue 22), a planet of another type next to it throws at MapTarget.cs:1105.
-      errors.Clear();
-      GalaxyMap.instance.targets[forest].SelectThis();
 
       foreach (string line in new[] { "click selectLocButton", "click actualStartButton" })
         Program.Execute(line);
@@ -46,15 +45,20 @@ public class QuestTests {
       Assert.Equal(crew, QuestScreen.instance.teamGrid.GetComponentsInChildren<UICharacterGridListItem>().Select(c => c.crewMember.name));
       Assert.Empty(QuestScreen.instance.crewGrid.GetComponentsInChildren<UICharacterGridListItem>());
       Assert.Equal(ASSLevel.yourMamaJokes, SettingsManager.instance.ASSLevel);
-      Assert.Empty(errors);
 
+      var ship = GameManager.instance.ship;
       float matter = ship.matter;
-      Program.Execute("click actualStartButton");
-      // The forest's mission map generates once the zones have their map parts (issue 22).
+      foreach (string line in new[] { "click actualStartButton", "frames 300" })
+        Program.Execute(line);
       Assert.Equal((int)GameManager.Scene.combatMode, Application.loadedLevel);
       Assert.Same(forest, MapManager.instance.map);
       Assert.True(ship.matter < matter);
       Assert.True(SaveManager.instance.SaveExists("Star Crew"));
+      var map = Assert.IsType<OutsideMap>(MonoSingleton<IMap>.instance);
+      var landed = LandingPartyHandler.instance.party.members;
+      Assert.Equal(crew, landed.Select(c => c.crewMember.name));
+      Assert.All(landed, c => Assert.Same(map.startRoom, c.currentRoom));
+      Assert.Empty(errors);
     }
     finally {
       // The crew's name is free again for the next new game.
