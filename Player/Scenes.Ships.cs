@@ -8,8 +8,10 @@ using UnityEngine;
 
 public static partial class Scenes {
   // Scene 1: the map prefabs of the ships and stations, beside the others in the game manager's list.
+  // The parts go to this scene's map prefab manager (the last made), not to one kept from an earlier
+  // visit, whose dimensions were measured from its own parts.
   static void Ships(GameManager game) {
-    var prefabs = UnityEngine.Object.FindObjectOfType<MapPrefabManager>();
+    var prefabs = UnityEngine.Object.FindObjectsOfType<MapPrefabManager>().Last();
     // The main ship's parts in MainShipPrefabs' order: walls, doors, each room type's background
     // (a room the size of the ship's rooms) and the elevator's pieces.
     prefabs.classicMainShipPrefabs = Enum.GetNames(typeof(MainShipPrefabs)).Select(name => Tile(name, 0.24f, 0.5f)).ToArray();

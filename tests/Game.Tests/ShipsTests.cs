@@ -22,17 +22,36 @@ public class ShipsTests : System.IDisposable {
     instantiator.GetMethod("SelectAll").Invoke(Object.FindObjectOfType(instantiator), null);
   }
 
-  // At a market with a shipyard the ship button opens the own ship in the builder: its rooms from
-  // the default layout, a button on each module room. A module from the inventory, picked from a
-  // room's menu, replaces the room; the return button goes back to the meta game, and the module
-  // stays in the ship and in the save.
+  // The nearest free tile beside a market station with a shipyard within 5 tiles of the ship, where
+  // the galaxy map's fog lets the pointer pick it, or none.
+  static Vector2? BesideAShipyard() {
+    var map = GalaxyMap.instance;
+    Vector2 ship = map.GetShipGridPosition();
+    return MapManager.instance.galaxy.marketStations.Where(m => m.ShipyardAvailable())
+      .SelectMany(m => map.GetGridPointsAround(new Vector2(m.x, m.y))).Where(map.PointWalkable)
+      .Where(t => Vector2.Distance(t, ship) <= 5).OrderBy(t => Vector2.Distance(t, ship)).Cast<Vector2?>().FirstOrDefault();
+  }
+
+  // Flown beside a shipyard, the crew buys a ship module at its market, and the ship button opens the
+  // own ship in the builder: its rooms from the default layout, a button on each module room. The
+  // module, picked from a room's menu, replaces the room; the return button goes back to the meta
+  // game, and the module stays in the ship and in the save.
   [Fact]
   public void TheShipButtonOpensTheBuilderWhoseModuleStaysInTheShipAndTheSave() {
+    // The galaxy is dealt from the clock: a new game is dealt again until a shipyard is in reach.
     var errors = MetaGame();
-    var yard = MapManager.instance.galaxy.marketStations.First(m => ((MarketStationTarget)m).shipyardAvailable);
-    GameManager.instance.ship.SetPosition(yard.x + 0.5f, yard.y + 0.5f);
-    GameManager.instance.ship.AutoSelectMarket();
-    InventoryManager.instance.GiveItem("Medical Bay Module");
+    Vector2? tile;
+    while ((tile = BesideAShipyard()) == null) errors = MetaGame();
+    Vector3 screen = GalaxyMap.instance.uiCamera.WorldToScreenPoint(GalaxyMap.instance.GridToWorldCoords(tile.Value));
+    foreach (string line in new[] { $"point {screen.x} {screen.y}", "frames 10", "doubleclick", "frames 480", "click marketButton", "click categoryMisc" })
+      Program.Execute(line);
+    Assert.Equal(tile.Value, GalaxyMap.instance.GetShipGridPosition());
+    var rows = Object.FindObjectsOfType<UIMarketItem>().Where(r => r.name == "Market Item(Clone)").ToList();
+    int row = rows.FindIndex(r => r.item.baseName == "Medical Bay Module");
+    foreach (string line in new[] { "click Market Item(Clone)#" + (row + 1), "click buyButton" })
+      Program.Execute(line);
+    Assert.Equal(1000 - rows[row].price, GameManager.instance.ship.credits);
+    Assert.Equal("Medical Bay Module", Assert.Single(InventoryManager.instance.GetMiscItems(MiscItemType.shipModule)).baseName);
 
     Program.Execute("click shipButton");
     Program.Execute("frames 120");
@@ -54,6 +73,10 @@ public class ShipsTests : System.IDisposable {
     Program.Execute("frames 30");
     Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
     Assert.Equal(MainShipRoomType.medicalBay, GameManager.instance.ship.playerShip.rooms[1].roomType);
+    // Visited again, the ship shows the module's room.
+    foreach (string line in new[] { "click shipButton", "frames 120" })
+      Program.Execute(line);
+    Assert.Equal(MainShipRoomType.medicalBay, ((MainShipRoom)MonoSingleton<IMap>.instance.rooms[1]).mainShipRoomType);
 
     PlayerTests.StartBehindSteam();
     foreach (string line in new[] { "click Load Game", "click Save Slot(Clone)", "click loadGameButton", "frames 60" })
@@ -88,6 +111,8 @@ public class ShipsTests : System.IDisposable {
   [Fact]
   public void ACyborgShipMissionGeneratesItsMapAndLandsTheParty() {
     var errors = MetaGame();
+    // No galaxy holds a cyborg ship or station (the galaxy map's CreateStrongholds is empty and its
+    // CreateEnemyShips is not called), so the mission's target is set as a host would hand it over.
     MapManager.instance.SetCurrentMap(MapTarget.CreateRandom("Cyborg Ship", MapType.cyborgShip_0, 2, 2));
     SelectWholeCrew();
     GameManager.instance.SetShipMode(GameManager.ShipMode.combat);
@@ -104,23 +129,25 @@ public class ShipsTests : System.IDisposable {
     Assert.Empty(errors);
   }
 
-  // A distress signal answered by boarders, launched with the whole crew: the party lands on the
-  // own ship in its start room (the bridge) and the boarders wait in the cantine.
+  // A distress signal, broadcast and answered by boarders, taken on with the whole crew: the party
+  // lands on the own ship in its start room (the bridge) and the boarders wait in the cantine.
   [Fact]
   public void BoardersOfADistressSignalMeetThePartyOnTheOwnShip() {
-    MetaGame();
-    DistressHandler.instance.ResolveDistress();
+    var errors = MetaGame();
+    foreach (string line in new[] { "click distreassButton", "frames 800" })
+      Program.Execute(line);
     Assert.Equal("distress_boarders", GameManager.instance.shipEvent.name);
-    SelectWholeCrew();
-    QuestScreen.instance.StartQuest();
-    Program.Execute("frames 240");
+    foreach (string line in new[] { "click teamSelectionButton", "click selectAllPartyMembersButton", "click actualStartButton", "frames 240" })
+      Program.Execute(line);
 
     var map = Assert.IsType<MainShipMap>(MonoSingleton<IMap>.instance);
     Assert.False(GameManager.instance.mapViewMode);
     var bridge = map.rooms.Single(r => ((MainShipRoom)r).mainShipRoomType == MainShipRoomType.commandBridge);
+    Assert.Equal(CrewManager.instance.crew.Count, LandingPartyHandler.instance.party.members.Count);
     Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(bridge, c.currentRoom));
     var cantine = map.rooms.Single(r => ((MainShipRoom)r).mainShipRoomType == MainShipRoomType.cantine);
     Assert.Equal("enemy_room", cantine.randomEvent.eventData.name);
     Assert.Equal(2, cantine.randomEvent.entities.Count);
+    Assert.Empty(errors);
   }
 }
