@@ -167,12 +167,7 @@ public static partial class Scenes {
     new GameObject("PaperdollManager").AddComponent<PaperdollManager>();
     // The tutorial goes on into the mission with the game manager; its icons go under "UI
     // Tutorial", found by name.
-    var tutorial = game.AddComponent<TutorialManager>();
-    (tutorial.uiTutorial = new GameObject("UI Tutorial")).AddComponent<UIPanel>();
-    var icon = Prefab<TutorialIconController>("Tutorial Icon");
-    icon.tutorialWindowPrefab = Fill(Prefab<TutorialWindowController>("Tutorial Window"), true).gameObject;
-    tutorial.tutorialIconPrefab = Fill(icon, true).gameObject;
-    Fill(tutorial);
+    Tutorial(game.AddComponent<TutorialManager>());
 
     // The prefabs: an item's popup, a crew member in a list (its paperdoll drawn by its own
     // renderer, not into a texture), an inventory grid's slot and an item button.
@@ -532,7 +527,7 @@ public static partial class Scenes {
     EngineHost.RegisterPrefab("Haxx", Prefab<Haxx>("Haxx").gameObject);
     var arrows = Prefab<PointyArrowSystem>("PointyArrowSystem");
     arrows.PointyArrows = new List<GameObject>();
-    EngineHost.RegisterPrefab("PointyArrowSystem", arrows.gameObject);
+    EngineHost.RegisterPrefab("PointyArrowSystem", Arrows(arrows).gameObject);
     RegisterZones();
   }
 

@@ -307,6 +307,9 @@ public class DeathDissolve : MonoBehaviour
 
     public static void CleanUp()
     {
+        // A map without dissolving models has built no materials since the last clean-up.
+        if (materials == null)
+            return;
         foreach (KeyValuePair<string, Dictionary<string, Material>> dict in materials)
         {
             foreach (KeyValuePair<string, Material> pair in dict.Value)

@@ -1199,7 +1199,8 @@ public class GameManager : MonoSingletonMultiScene<GameManager> {
   public void ApplyStartQuestionBonuses() {
     SetHasAnsweredStartQuestions();
     NGUITools.SetActive(MonoSingleton<MetaGameHandler>.instance.mainScreenPanel.gameObject, true);
-    Utils.ExecuteAfter(() => TutorialManager.instance.AddTutorialMessage(TutorialMessage.startOfNewGame1, false), 2f);
+    // The first hint comes 2 s later, unless the game has been left for the main menu meanwhile.
+    Utils.ExecuteAfter(() => { if (MonoSingletonMultiScene<GameManager>.instance != null) TutorialManager.instance.AddTutorialMessage(TutorialMessage.startOfNewGame1, false); }, 2f);
 
     var questions = MonoSingletonMultiScene<StartGameDialogData>.instance.questions;
 

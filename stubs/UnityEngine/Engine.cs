@@ -241,6 +241,9 @@ namespace UnityEngine {
       foreach (var g in objects.ToList()) if (!g.dead && g.transform.p == null) Activate(g);
       if (loadedOnce) foreach (var b in behaviours.ToList()) if (!b.dead && b.go.activeInHierarchy) Send(b, "OnLevelWasLoaded", index);
       loadedOnce = true;
+      // What was destroyed while the level loaded goes once it has loaded, before its first Start
+      // and Update, as the engine's delayed destroys run after loading.
+      foreach (var d in destroys.ToList()) if (d.t <= Time.time) { destroys.Remove(d); DestroyNow(d.o); }
     }
 
     internal static void Frame() {

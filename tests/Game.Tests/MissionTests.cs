@@ -4,7 +4,7 @@ using Xunit;
 
 public class MissionTests {
   // The view scrolled (keys A and D) until a world position is well on the screen, then at rest.
-  static void ScrollTo(Vector3 world) {
+  internal static void ScrollTo(Vector3 world) {
     for (int i = 0; i < 40; i++) {
       float x = Camera.main.WorldToScreenPoint(world).x;
       if (x > 200 && x < Screen.width - 200) break;
@@ -14,7 +14,7 @@ public class MissionTests {
   }
 
   // The pointer over a world position in view, or over a widget through its UI camera.
-  static void PointAt(Vector3 world, Camera camera = null) {
+  internal static void PointAt(Vector3 world, Camera camera = null) {
     Vector3 screen = (camera ?? Camera.main).WorldToScreenPoint(world);
     Assert.InRange(screen.x, 0, Screen.width);
     Program.Execute($"point {screen.x} {screen.y}");
@@ -22,8 +22,8 @@ public class MissionTests {
 
   // The tutorial's second room: the door's button opens it, the party walks in and fights its two
   // Spiky, each ordered by a right click on it, until they die; loot on the floor is picked up
-  // by its tag; the return-to-ship button beams the party out. (The ship it beams to is another
-  // map's job; the test ends with the beam.)
+  // by its tag; the return-to-ship button beams the party out (TutorialTests follows it to the own
+  // ship). The room's hint pauses the fight once the whole party is in: closed, Space resumes.
   [Fact]
   public void TheCrewKillsTheSecondRoomsSpikyPicksUpTheLootAndBeamsOut() {
     var errors = PointerTests.Tutorial();
@@ -31,9 +31,14 @@ public class MissionTests {
     Program.Execute("point DoorButton company training facility room 1");
     Program.Execute("key Mouse1");
     Program.Execute("frames 400");
-    PointAt(new Vector3(map.rooms[1].boundaries.x + 0.5f, 0.3f));
+    ScrollTo(new Vector3(map.rooms[1].boundaries.x + 2f, 0.3f));
+    PointAt(new Vector3(map.rooms[1].boundaries.x + 2f, 0.3f));
+    Program.Execute("key Keypad1");
     Program.Execute("key Mouse1");
-    Program.Execute("frames 240");
+    Program.Execute("frames 600");
+    Assert.True(GameManager.instance.paused);
+    Program.Execute("click tutorialCloseButton");
+    Program.Execute("key Space");
 
     var spiky = Object.FindObjectsOfType<Enemy>();
     Assert.Equal(2, spiky.Length);
