@@ -52,7 +52,7 @@ public class MapsTests {
     var map = TrainingFacility();
     Assert.True(map.finishedStartup);
     Assert.Equal(3, map.rooms.Count);
-    Assert.Equal(new[] { "tutorial_welcome", "enemy_room", "loot_room" }, map.rooms.Select(r => r.randomEvent.eventData.name));
+    Assert.Equal(new[] { "tutorial_welcome", "tutorial_enemy_room", "tutorial_loot_room" }, map.rooms.Select(r => r.randomEvent.eventData.name));
     for (int i = 0; i < 3; i++) {
       var room = map.rooms[i];
       Assert.True(room.instantiated);
