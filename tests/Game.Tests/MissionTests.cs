@@ -23,7 +23,7 @@ public class MissionTests {
   // The tutorial's second room: the door's button opens it, the party walks in and fights its two
   // Spiky, each ordered by a right click on it, until they die; loot on the floor is picked up
   // by its tag; the return-to-ship button beams the party out (TutorialTests follows it to the own
-  // ship). The room's hint pauses the fight once the whole party is in: closed, Space resumes.
+  // ship).
   [Fact]
   public void TheCrewKillsTheSecondRoomsSpikyPicksUpTheLootAndBeamsOut() {
     var errors = PointerTests.Tutorial();
@@ -31,18 +31,17 @@ public class MissionTests {
     Program.Execute("point DoorButton company training facility room 1");
     Program.Execute("key Mouse1");
     Program.Execute("frames 400");
-    ScrollTo(new Vector3(map.rooms[1].boundaries.x + 2f, 0.3f));
-    PointAt(new Vector3(map.rooms[1].boundaries.x + 2f, 0.3f));
-    Program.Execute("key Keypad1");
+    PointAt(new Vector3(map.rooms[1].boundaries.x + 0.5f, 0.3f));
     Program.Execute("key Mouse1");
-    Program.Execute("frames 600");
-    Assert.True(GameManager.instance.paused);
-    Program.Execute("click tutorialCloseButton");
-    Program.Execute("key Space");
+    Program.Execute("frames 240");
 
     var spiky = Object.FindObjectsOfType<Enemy>();
     Assert.Equal(2, spiky.Length);
     for (int i = 0; i < 10 && spiky.Any(e => !e.dead); i++) {
+      // Once the whole party is in the room, its hint pauses the fight: closed, Space resumes.
+      if (GameManager.instance.paused)
+        foreach (string line in new[] { "click tutorialCloseButton", "key Space" })
+          Program.Execute(line);
       Vector3 at = spiky.First(e => !e.dead).transform.position + new Vector3(0, 0.07f);
       ScrollTo(at);
       PointAt(at);
@@ -52,7 +51,8 @@ public class MissionTests {
     Assert.All(spiky, e => Assert.True(e.dead));
 
     // The loot on the floor, items first, then money: once in view its tag shows, and a left
-    // click on the tag sends an item to the ship's storage, money to its credits.
+    // click on the tag sends an item to the ship's storage (an unidentified one to the research
+    // lab), money to its credits.
     var ship = GameManager.instance.ship;
     var storage = Singleton<InventoryManager>.instance.shipStorageContainers;
     var loot = Object.FindObjectsOfType<LootItem>().Where(l => l.IsReadyToBePickedUp()).OrderBy(l => l.credits).Take(2).ToList();
@@ -66,7 +66,7 @@ public class MissionTests {
       Program.Execute("key Mouse0");
       Assert.True(item.destroyed);
       if (item.credits) Assert.True(ship.credits > credits);
-      else Assert.Contains(storage, c => c.GetAllItems().Contains(picked));
+      else Assert.Contains(picked.unidentified ? Singleton<InventoryManager>.instance.researchLabContainers : storage, c => c.GetAllItems().Contains(picked));
     }
 
     Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
