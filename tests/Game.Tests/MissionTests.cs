@@ -4,7 +4,7 @@ using Xunit;
 
 public class MissionTests {
   // The view scrolled (keys A and D) until a world position is well on the screen, then at rest.
-  static void ScrollTo(Vector3 world) {
+  internal static void ScrollTo(Vector3 world) {
     for (int i = 0; i < 40; i++) {
       float x = Camera.main.WorldToScreenPoint(world).x;
       if (x > 200 && x < Screen.width - 200) break;
@@ -14,7 +14,7 @@ public class MissionTests {
   }
 
   // The pointer over a world position in view, or over a widget through its UI camera.
-  static void PointAt(Vector3 world, Camera camera = null) {
+  internal static void PointAt(Vector3 world, Camera camera = null) {
     Vector3 screen = (camera ?? Camera.main).WorldToScreenPoint(world);
     Assert.InRange(screen.x, 0, Screen.width);
     Program.Execute($"point {screen.x} {screen.y}");
@@ -22,8 +22,8 @@ public class MissionTests {
 
   // The tutorial's second room: the door's button opens it, the party walks in and fights its two
   // Spiky, each ordered by a right click on it, until they die; loot on the floor is picked up
-  // by its tag; the return-to-ship button beams the party out. (The ship it beams to is another
-  // map's job; the test ends with the beam.)
+  // by its tag; the return-to-ship button beams the party out (TutorialTests follows it to the own
+  // ship).
   [Fact]
   public void TheCrewKillsTheSecondRoomsSpikyPicksUpTheLootAndBeamsOut() {
     var errors = PointerTests.Tutorial();
@@ -38,6 +38,10 @@ public class MissionTests {
     var spiky = Object.FindObjectsOfType<Enemy>();
     Assert.Equal(2, spiky.Length);
     for (int i = 0; i < 10 && spiky.Any(e => !e.dead); i++) {
+      // Once the whole party is in the room, its hint pauses the fight: closed, Space resumes.
+      if (GameManager.instance.paused)
+        foreach (string line in new[] { "click tutorialCloseButton", "key Space" })
+          Program.Execute(line);
       Vector3 at = spiky.First(e => !e.dead).transform.position + new Vector3(0, 0.07f);
       ScrollTo(at);
       PointAt(at);
@@ -47,7 +51,8 @@ public class MissionTests {
     Assert.All(spiky, e => Assert.True(e.dead));
 
     // The loot on the floor, items first, then money: once in view its tag shows, and a left
-    // click on the tag sends an item to the ship's storage, money to its credits.
+    // click on the tag sends an item to the ship's storage (an unidentified one to the research
+    // lab), money to its credits.
     var ship = GameManager.instance.ship;
     var storage = Singleton<InventoryManager>.instance.shipStorageContainers;
     var loot = Object.FindObjectsOfType<LootItem>().Where(l => l.IsReadyToBePickedUp()).OrderBy(l => l.credits).Take(2).ToList();
@@ -61,7 +66,7 @@ public class MissionTests {
       Program.Execute("key Mouse0");
       Assert.True(item.destroyed);
       if (item.credits) Assert.True(ship.credits > credits);
-      else Assert.Contains(storage, c => c.GetAllItems().Contains(picked));
+      else Assert.Contains(picked.unidentified ? Singleton<InventoryManager>.instance.researchLabContainers : storage, c => c.GetAllItems().Contains(picked));
     }
 
     Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
