@@ -126,10 +126,11 @@ public static partial class Scenes {
   // Scene 1's multiplayer parts. The player list, kept across scenes and hidden until the player
   // list key shows it: a row for each of four players (its avatar, name and team), whose click
   // opens the popup menu to trade with or kick that player, and the invite button. The popup menu,
-  // kept across scenes on a layer and camera of its own, whose items are buttons. The trade window:
-  // six slots for each side's items, the amounts offered, ready and close. The main camera, which
-  // the popup menu places itself by, is tagged as such; the quest screen's ASS level drop-down
-  // has its collider.
+  // kept across scenes on a layer and camera of its own, whose items are buttons. The trade window
+  // (its code centres it by its size): six slots for each side's items, in two rows above the crew
+  // screen's inventory, where the pointer drops an item, the amounts offered, ready and close. The
+  // main camera, which the popup menu places itself by, is tagged as such; the quest screen's ASS
+  // level drop-down has its collider.
   static void Multiplayer(GameObject ui, GameObject itemPopup, GameObject item, QuestScreen quest, Camera main) {
     var list = new GameObject("Player List").AddComponent<UIPlayerListPanel>();
     list.widget = list.gameObject.AddComponent<UIWidget>();
@@ -158,15 +159,16 @@ public static partial class Scenes {
 
     var trade = Add<TradeWindow>("Trade Window", ui.transform);
     var window = trade.mainGameObject = Go("Window", trade.transform);
-    trade.mainWidget = window.AddComponent<UIWidget>();
-    UIInventoryDragDropSurface Slot(string name) {
+    (trade.mainWidget = window.AddComponent<UIWidget>()).SetDimensions(400, 300);
+    UIInventoryDragDropSurface Slot(string name, int x, int y) {
       var slot = Add<UIInventoryDragDropSurface>(name, window.transform);
+      slot.transform.localPosition = new Vector3(x, y);
       slot.isTradeSlot = true;
-      slot.gameObject.AddComponent<UISprite>();
+      Pointed(slot.gameObject.AddComponent<UISprite>(), 50);
       return slot;
     }
-    trade.player1Items = Enumerable.Range(1, 6).Select(i => Slot("Offer Slot " + i)).ToArray();
-    trade.player2Items = Enumerable.Range(1, 6).Select(i => Slot("Their Slot " + i)).ToArray();
+    trade.player1Items = Enumerable.Range(0, 6).Select(i => Slot("Offer Slot " + (i + 1), 50 + 60 * i, 400)).ToArray();
+    trade.player2Items = Enumerable.Range(0, 6).Select(i => Slot("Their Slot " + (i + 1), 50 + 60 * i, 300)).ToArray();
     trade.acceptTradeButton = Button("Accept Trade", window, trade, "OnClickAcceptButton");
     trade.acceptTradeButtonLabel = Add<UILabel>("Label", trade.acceptTradeButton.transform);
     Button("Close", window, trade, "OnClickCloseButton");

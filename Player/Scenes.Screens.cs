@@ -20,14 +20,19 @@ public static partial class Scenes {
     return main;
   }
 
-  // The UI camera's camera, which renders the UI's layers (where the inventory items find it) and
-  // through which the 3D UI handler finds the pointer on the UI; the meta game's sounds (one asset
+  // The UI camera's camera, which shows the UI layer at one unit a pixel (the UI root is not
+  // scaled), the windows that sit nearer (the trade window) too, and through which the inventory
+  // items and the 3D UI handler find the pointer on the UI; the meta game's sounds (one asset
   // for each) and the generic ones (an asset named after each), and the trails that fly from an
   // item to the label of what it gave (fuel, matter, research).
   static void MetaGameEffects(GameObject ui) {
     var ui3D = Add<MetaGame3DUIHandler>("3D UI", ui.transform);
     ui3D.uiCamera = ui.GetComponentInChildren<UICamera>();
-    ui3D.metaGameUICamera = ui3D.uiCamera.gameObject.AddComponent<Camera>();
+    var camera = ui3D.metaGameUICamera = ui3D.uiCamera.gameObject.AddComponent<Camera>();
+    camera.orthographic = true;
+    camera.orthographicSize = Screen.height / 2f;
+    camera.nearClipPlane = -100;
+    camera.cullingMask = 1 << ui.layer;
     Add<MetagameSoundContainer>("Metagame Sounds", ui.transform).soundAssets = Enumerable.Range(0, (int)MetagameSound.numSounds).Select(i => new FMODAsset()).ToArray();
     Add<NotifyParticleSystem>("Notify Particles", ui.transform).trailPrefabs = Enum.GetNames(typeof(NotifyParticleSystem.Effects)).Select(n => EngineHost.NewPrefab(n + " Trail")).ToArray();
     var sounds = Add<SoundContainer>("Sounds", ui.transform);
@@ -46,13 +51,18 @@ public static partial class Scenes {
 
   // The crew screen: its crew grid sorts its members, the inventory grid is its item grid, whose
   // disintegration button is the screen's and whose sort popup sorts it by the value picked; the character panel with its tabs, paperdoll, gear slots
-  // and stat training, the ability tab, the rename box and the stack split window.
+  // and stat training, the ability tab, the rename box and the stack split window (its slider
+  // steps with the arrow keys once clicked).
   static CrewScreen Crew(CrewScreen crew) {
     crew.crewGrid = Add<UISortableGrid>("crewGrid", crew.transform);
     crew.crewGrid.sorting = UIGrid.Sorting.Custom;
     crew.inventoryPanel = Go("inventoryPanel", crew.transform);
     crew.inventoryPanel.AddComponent<UISprite>();
     crew.itemGrid = crew.inventoryGrid = Add<UIInventoryItemContainerGrid>("inventoryGrid", crew.inventoryPanel.transform);
+    // Its 30 slots in a line across the bottom of the screen, 60 pixels apart, after the grid's six
+    // parts, which the grid lays out first (off the screen).
+    crew.inventoryGrid.transform.localPosition = new Vector3(-870 - 6 * 60, -400);
+    crew.inventoryGrid.cellWidth = 60;
     var sorter = crew.inventoryGrid.sortPopupList = Add<UIPopupList>("sortPopupList", crew.inventoryPanel.transform);
     Add<UILabel>("Label", sorter.transform);
     var sortBy = new EventDelegate(crew.inventoryGrid, "OnSortDropdownValueChanged");
@@ -84,24 +94,27 @@ public static partial class Scenes {
   }
 
   // The character panel: a gear slot's background is its drop surface, alone under its own parent,
-  // where the item's button goes; the compared member's slots take no drops. Its tabs, stat pages,
+  // where the item's button goes; the slots in a row above the inventory, the selected member's
+  // left of the middle and the compared member's (which take no drops) right of it. Its tabs, stat pages,
   // training buttons, the paperdoll in its avatar and the ability tab.
   static UICharacterInfoPanel InfoPanel(UICharacterInfoPanel panel) {
-    UISprite Slot(string name, InventoryItem.Type type, bool active) {
-      var bg = Add<UISprite>(name, Go(name + " Slot", panel.transform).transform);
+    UISprite Slot(string name, InventoryItem.Type type, bool active, float x) {
+      var at = Go(name + " Slot", panel.transform);
+      at.transform.localPosition = new Vector3(x, -100);
+      var bg = Pointed(Add<UISprite>(name, at.transform), 50);
       var surface = bg.gameObject.AddComponent<UIInventoryDragDropSurface>();
       surface.slotType = type;
       surface.isActive = active;
       return bg;
     }
-    panel.armourSurface = (panel.armourBG = Slot("armourBG", InventoryItem.Type.armour, true)).GetComponent<UIInventoryDragDropSurface>();
-    panel.weaponSurface = (panel.weaponBG = Slot("weaponBG", InventoryItem.Type.weapon, true)).GetComponent<UIInventoryDragDropSurface>();
-    panel.toolSurface = (panel.toolBG = Slot("toolBG", InventoryItem.Type.tool, true)).GetComponent<UIInventoryDragDropSurface>();
-    panel.helmetSurface = (panel.helmetBG = Slot("helmetBG", InventoryItem.Type.helmet, true)).GetComponent<UIInventoryDragDropSurface>();
-    panel.armourBG2 = Slot("armourBG2", InventoryItem.Type.armour, false);
-    panel.weaponBG2 = Slot("weaponBG2", InventoryItem.Type.weapon, false);
-    panel.toolBG2 = Slot("toolBG2", InventoryItem.Type.tool, false);
-    panel.helmetBG2 = Slot("helmetBG2", InventoryItem.Type.helmet, false);
+    panel.armourSurface = (panel.armourBG = Slot("armourBG", InventoryItem.Type.armour, true, -300)).GetComponent<UIInventoryDragDropSurface>();
+    panel.weaponSurface = (panel.weaponBG = Slot("weaponBG", InventoryItem.Type.weapon, true, -240)).GetComponent<UIInventoryDragDropSurface>();
+    panel.toolSurface = (panel.toolBG = Slot("toolBG", InventoryItem.Type.tool, true, -180)).GetComponent<UIInventoryDragDropSurface>();
+    panel.helmetSurface = (panel.helmetBG = Slot("helmetBG", InventoryItem.Type.helmet, true, -120)).GetComponent<UIInventoryDragDropSurface>();
+    panel.armourBG2 = Slot("armourBG2", InventoryItem.Type.armour, false, 120);
+    panel.weaponBG2 = Slot("weaponBG2", InventoryItem.Type.weapon, false, 180);
+    panel.toolBG2 = Slot("toolBG2", InventoryItem.Type.tool, false, 240);
+    panel.helmetBG2 = Slot("helmetBG2", InventoryItem.Type.helmet, false, 300);
     panel.avatar = Go("avatar", panel.transform);
     panel.infoPanelPaperdoll = Go("Paperdoll", panel.avatar.transform).AddComponent<CrewMemberPaperdoll>();
     Art(panel.infoPanelPaperdoll.gameObject.AddComponent<MeshRenderer>());
@@ -243,6 +256,13 @@ public static partial class Scenes {
     Button("Activate", cube.gameObject, cube, "OnActivateCube");
     Button("Close", cube.gameObject, cube, "Hide");
     return cube;
+  }
+
+  // A widget of size x size pixels with its collider, as large, that takes the pointer.
+  static T Pointed<T>(T widget, int size) where T : UIWidget {
+    widget.SetDimensions(size, size);
+    widget.gameObject.AddComponent<BoxCollider>().size = new Vector3(size, size, 0);
+    return widget;
   }
 
   // A button's onClick calls method on target with the given parameter (the editor's argument).

@@ -175,18 +175,18 @@ public static partial class Scenes {
     Fill(tutorial);
 
     // The prefabs: an item's popup, a crew member in a list (its paperdoll drawn by its own
-    // renderer, not into a texture), an inventory grid's slot and an item button.
+    // renderer, not into a texture), an inventory grid's slot (its background its one child, as
+    // the code counts them) and an item button above it.
     var popup = ItemPopup(Fill(Prefab<UIItemInfoWindow>("Item Popup"), true));
     var member = Prefab<UICharacterGridListItem>("Crew Member");
     member.gridListItemPaperdoll = Go("Paperdoll", member.transform, true).AddComponent<CrewMemberPaperdoll>();
     Art(member.gridListItemPaperdoll.gameObject.AddComponent<MeshRenderer>());
     Fill(member, true);
     var slot = Prefab<UIInventoryGridSlot>("Slot");
-    slot.gameObject.AddComponent<UIWidget>();
-    Fill(slot, true);
+    Pointed(slot.gameObject.AddComponent<UIWidget>(), 50);
+    Fill(slot, true, "reparentTarget");
     var item = Prefab<UIInventoryItem>("Item");
-    item.gameObject.AddComponent<UISprite>();
-    item.gameObject.AddComponent<BoxCollider>();
+    Pointed(item.gameObject.AddComponent<UISprite>(), 50).depth = 2;
     Fill(item, true, "parentGrid", "previousParent");
     item.firstTimeViewingIndicator.AddComponent<TweenAlpha>();
 
@@ -326,6 +326,8 @@ public static partial class Scenes {
     view.mapGrid = view.grid = render.mapGrid;
     view.renderCamera = render;
     view.renderCameraCam = galaxy.galaxyMapCamera;
+    // The whole UI on the meta game's UI layer, which its camera shows.
+    NGUITools.SetLayer(ui, ui.layer);
   }
 
   // Scene 2, testscene: a mission, started by InitGame from the game manager's map prefab.

@@ -216,10 +216,12 @@ public class UIDragDropContainer : MonoBehaviour {
 }
 
 // Dragged items follow the drag and are dropped into the UIDragDropContainer under the pointer (its
-// reparent target, if it has one), or back into the parent they came from.
+// reparent target, if it has one), or back into the parent they came from. While dragged, an item's
+// collider is off, so that the pointer finds what lies under it.
 public class UIDragDropItem : MonoBehaviour {
 	protected Transform mTrans;
 	protected Transform mParent;
+	bool mDragging;
 
 	protected virtual void Awake() { mTrans = transform; }
 	protected virtual void Start() { }
@@ -227,11 +229,25 @@ public class UIDragDropItem : MonoBehaviour {
 	protected virtual void OnPress(bool isPressed) { }
 
 	protected virtual void OnDragStart() {
-		if (enabled) OnDragDropStart();
+		if (!enabled) return;
+		mDragging = true;
+		OnDragDropStart();
+	}
+
+	void OnDrag(Vector2 delta) {
+		if (mDragging && enabled) OnDragDropMove(delta);
+	}
+
+	// The drag ends over the object under the pointer.
+	void OnDragEnd() {
+		if (!mDragging || !enabled) return;
+		mDragging = false;
+		OnDragDropRelease(UICamera.hoveredObject);
 	}
 
 	protected virtual void OnDragDropStart() {
 		mParent = mTrans.parent;
+		if (GetComponent<Collider>() != null) GetComponent<Collider>().enabled = false;
 		UICamera.isDragging = true;
 	}
 
@@ -239,6 +255,7 @@ public class UIDragDropItem : MonoBehaviour {
 
 	protected virtual void OnDragDropRelease(GameObject surface) {
 		UICamera.isDragging = false;
+		if (GetComponent<Collider>() != null) GetComponent<Collider>().enabled = true;
 		UIDragDropContainer container = surface != null ? NGUITools.FindInParents<UIDragDropContainer>(surface.transform) : null;
 		Transform old = mTrans.parent;
 		mTrans.parent = container == null ? mParent : container.reparentTarget != null ? container.reparentTarget : container.transform;

@@ -208,11 +208,11 @@ public class NetTests {
     return joiner;
   }
 
-  // A trade through the player list and the trade window: the host picks the joiner's row and
-  // Trade, the joiner accepts the request; the host offers a rifle from its storage (dropped into
-  // its first offer slot, as a drag from the crew screen's inventory drops it) and 100 credits
-  // typed into its money input, both click ready, and after the countdown the rifle and the
-  // credits have moved to the joiner.
+  // A trade through the player list and the trade window: the host, its start questions answered
+  // and its crew screen open, picks the joiner's row and Trade, the joiner accepts the request; the
+  // host offers a rifle from its storage (dragged by the pointer from the crew screen's inventory
+  // into its first offer slot) and 100 credits typed into its money input, both click ready, and
+  // after the countdown the rifle and the credits have moved to the joiner.
   [Fact]
   public void HostAndJoinerTradeAnItemAndCreditsThroughTheTradeWindow() {
     var joiner = HostAndJoiner();
@@ -223,12 +223,14 @@ public class NetTests {
     int credits = Credits(), rifles = Stored("Sniper Rifle");
     int theirCredits = (int)joiner.Method("Credits").Invoke(null, null), theirRifles = (int)joiner.Method("Stored").Invoke(null, new object[] { "Sniper Rifle" });
 
-    foreach (string line in new[] { "key LeftShift", "click Player 2", "click Menu Item(Clone)" }) Program.Execute(line);
+    foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2", "click crewScreenButton", "key LeftShift", "click Player 2", "click Menu Item(Clone)" })
+      Program.Execute(line);
     Assert.True(BothUntil(joiner, () => (bool)joiner.Method("Shown").Invoke(null, new object[] { "Accept" })));
     joiner.Method("Execute").Invoke(null, new object[] { "click Accept" });
     Assert.True(BothUntil(joiner, () => TradeWindow.instance.visible));
-    TradeWindow.instance.OnDropInventoryItem(rifle, TradeWindow.instance.player1Items[0]);
-    foreach (string line in new[] { "click player1MoneyInput", "type 100", "click Accept Trade" }) Program.Execute(line);
+    foreach (string line in new[] { "point Item(Clone)#" + ScreensTests.Nth<UIInventoryItem>("Item(Clone)", i => i.item == rifle), "press Mouse0", "point Offer Slot 1", "release Mouse0",
+        "click player1MoneyInput", "type 100", "click Accept Trade" })
+      Program.Execute(line);
     Assert.True(BothUntil(joiner, () => (bool)joiner.Method("Shown").Invoke(null, new object[] { "UI Root/Trade Window/Window/Their Slot 1/Item(Clone)" })));
     joiner.Method("Execute").Invoke(null, new object[] { "click Accept Trade" });
     Assert.True(BothUntil(joiner, () => !TradeWindow.instance.visible, 900));

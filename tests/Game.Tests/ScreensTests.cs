@@ -18,12 +18,12 @@ public class ScreensTests {
 
   // The number n of "name#n" that picks the shown object matching what the player looks for, in
   // the order in which the Player counts them.
-  static int Nth<T>(string name, Func<T, bool> match) where T : Component =>
+  internal static int Nth<T>(string name, Func<T, bool> match) where T : Component =>
     1 + UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).ToList().FindIndex(t => t.GetComponent<T>() != null && match(t.GetComponent<T>()));
 
-  // The crew tab shows the crew screen with the first crew member; a click picks the second, a
-  // helmet from the inventory goes on with the equip key while the pointer is on it, and the
-  // rename box takes a new name (and refuses an empty one).
+  // The crew tab shows the crew screen with the first crew member; a click picks the second; the
+  // pointer resting on a helmet of the inventory shows its popup, and the helmet dragged onto the
+  // helmet slot goes on; the rename box takes a new name (and refuses an empty one).
   [Fact]
   public void TheCrewTabOpensTheCrewScreenWhereACrewMemberIsEquippedAndRenamed() {
     var errors = MetaGame();
@@ -35,7 +35,11 @@ public class ScreensTests {
     Assert.Same(member, CrewScreen.instance.GetSelectedCharacter());
 
     var helmet = InventoryManager.instance.GetAllItems(ItemQuality.ultimate, false).First(i => i.type == InventoryItem.Type.helmet && i.itemLevel <= member.stats.level);
-    foreach (string line in new[] { "click Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item == helmet), "key T" })
+    foreach (string line in new[] { "point Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item == helmet), "frames 70" })
+      Program.Execute(line);
+    Assert.True(CrewScreen.instance.IsItemPopupVisible);
+    Assert.Same(helmet, CrewScreen.instance.itemInfoWindow1.item);
+    foreach (string line in new[] { "press Mouse0", "point helmetBG", "release Mouse0" })
       Program.Execute(line);
     Assert.Same(helmet, member.helmet);
     Assert.Same(helmet, UICharacterInfoPanel.instance.helmetSurface.item.item);
@@ -48,6 +52,33 @@ public class ScreensTests {
     Assert.Equal("Bob", member.name);
     Assert.False(CrewScreen.instance.renameBoxWidget.gameObject.activeSelf);
     Assert.Equal("BOB", UICharacterInfoPanel.instance.nameLabel.text);
+    Assert.Empty(errors);
+  }
+
+  // On the crew screen, what the first crew member wears dragged by the pointer from its slot onto
+  // an empty inventory slot comes off into that slot; an alt-click on a stack opens the split
+  // window, whose slider, stepped down to the middle, splits the stack in two halves.
+  [Fact]
+  public void TheCrewScreenTakesGearOffByDragAndSplitsAStack() {
+    var errors = MetaGame();
+    Program.Execute("click crewScreenButton");
+    var panel = UICharacterInfoPanel.instance;
+    var worn = new[] { panel.toolSurface, panel.helmetSurface, panel.armourSurface }.First(s => s.hasItem);
+    var gear = worn.item.item;
+    var grid = CrewScreen.instance.inventoryGrid;
+    var empty = grid.GetSlot(grid.Container.GetFirstEmptySlotIndex());
+    foreach (string line in new[] { "point " + worn.name, "press Mouse0", "point Slot(Clone)#" + Nth<UIInventoryGridSlot>("Slot(Clone)", s => s == empty), "release Mouse0" })
+      Program.Execute(line);
+    Assert.False(gear.IsEquipped());
+    Assert.False(worn.hasItem);
+    Assert.Same(gear, empty.itemButton.item);
+    Assert.Same(gear, grid.Container[empty.inventoryItemContainerSlot]);
+
+    var stack = UnityEngine.Object.FindObjectsOfType<UIInventoryItem>().Select(i => i.item).First(i => i.stackable && i.stack == 4);
+    foreach (string line in new[] { "press LeftAlt", "point Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item == stack), "key Mouse0", "release LeftAlt",
+        "click Slider", "key LeftArrow", "key LeftArrow", "key LeftArrow", "key LeftArrow", "click UI Root/Crew Screen/Stack Split Window/OK" })
+      Program.Execute(line);
+    Assert.Equal(new[] { 2, 2 }, InventoryManager.instance.GetItemsByName(stack.name).Select(i => (int)i.stack));
     Assert.Empty(errors);
   }
 
