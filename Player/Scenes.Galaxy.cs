@@ -24,7 +24,8 @@ public static partial class Scenes {
   // screen (the height that the map's render camera shows); the map's sprite takes the pointer
   // over the map, on the UI layer, and its targets, which are added to it, do the same. The render
   // camera stays over the map area while the scroll view moves the map. The main screen's options
-  // panel and the map's UI blocker start hidden.
+  // panel and the map's UI blocker start hidden. The map's sprite lies under the screens that open
+  // over it (their widgets are deeper), so that the pointer finds theirs.
   static GalaxyMap GalaxyMapIn(GameObject ui, MainScreenHandler main) {
     var scroll = Add<UIGalaxyScrollView>("Galaxy Scroll View", ui.transform);
     scroll.movement = UIScrollView.Movement.Unrestricted;
@@ -35,6 +36,7 @@ public static partial class Scenes {
     galaxy.scrollView = scroll;
     galaxy.mapSprite = Add<UI2DSprite>("mapSprite", galaxy.transform);
     galaxy.mapSprite.gameObject.AddComponent<BoxCollider>();
+    galaxy.mapSprite.depth = -10;
     scroll.gameObject.layer = galaxy.gameObject.layer = galaxy.mapSprite.gameObject.layer = ui.layer;
     galaxy.uiCamera = ui.transform.Find("Camera").GetComponent<Camera>();
     galaxy.galaxyMapCamera = Add<Camera>("Galaxy Map Camera", ui.transform);
