@@ -105,8 +105,9 @@ public class TutorialTests : System.IDisposable {
     Program.Execute("click tutorialCloseButton");
     Assert.True(TutorialManager.instance.shipManagementTutorial.isGalaxyMapIntroduced);
 
-    // Picked on the map as the pointer would (issue 20); the ship starts beside it.
-    GalaxyMap.instance.FocusMapOnTarget(galaxy.wormhole);
+    // Picked on the map by the pointer; the ship starts beside it.
+    foreach (string line in new[] { "point Wormhole(Clone)", "key Mouse0" })
+      Program.Execute(line);
     Assert.Equal("USE WORMHOLE", QuestScreen.instance.selectLocationButtonText.text);
     Program.Execute("click selectLocButton");
     Program.Execute("frames 60");
