@@ -68,8 +68,7 @@ public class MenuTests {
     byte[] before = File.ReadAllBytes(config);
     bool autoRun = SettingsManager.instance.autoRun;
     try {
-      MainScreenHandler.instance.OnPressOptionsButton();
-      Play("frames 40", "click autoRunCheckbox", "click applyButton", "click UI Root/Options Panel/Back");
+      Play("click Button#2", "click Button#2", "click Button#2", "click Options", "frames 40", "click autoRunCheckbox", "click applyButton", "click UI Root/Options Panel/Back");
       Assert.Equal(!autoRun, SettingsManager.instance.autoRun);
       Assert.False(options.activeSelf);
       Assert.Empty(errors);
