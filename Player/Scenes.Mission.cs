@@ -1,7 +1,7 @@
 // Scene 2's controls and what they reach: the fighters' and loot's boxes and floors, the training
 // facility's door and its button, the event camera of the UI, the orders' click and target marks,
 // the combat menu with its exit and options windows, the popup window, the damage meter, the
-// combat log, the effects and the weapons' models.
+// combat log, the effects, the picked-up items' trails and the weapons' models.
 using System.Linq;
 using UnityEngine;
 
@@ -197,6 +197,8 @@ public static partial class Scenes {
     var sparks = Prefab<TimedDestroy>("Sparks");
     sparks.gameObject.AddComponent<ParticleSystem>();
     managers.AddComponent<EffectManager>().effectPrefabs = new[] { sparks.gameObject };
+    // The trails that fly from a picked-up item to the label of what it gave (research points).
+    Add<NotifyParticleSystem>("Notify Particles", ui.transform).trailPrefabs = System.Enum.GetNames(typeof(NotifyParticleSystem.Effects)).Select(n => EngineHost.NewPrefab(n + " Trail")).ToArray();
 
     // The weapons' models, by the models the items name: a blank sprite held at its grip, with
     // the point its shots come from.

@@ -151,7 +151,8 @@ namespace UnityEngine {
 
     // One physics step: each moving body (a rigidbody that is not kinematic) falls by gravity and
     // moves by its velocity; its solid colliders are pushed out of the other solid colliders they
-    // overlap (not the ignored pairs), along the shortest way, which stops the velocity that way.
+    // overlap (not the ignored pairs), along the shortest way, which stops the velocity that way;
+    // what it rests on slows its sliding (the default material's friction, 0.6).
     // The pairs in contact get OnCollisionEnter, OnCollisionStay and OnCollisionExit.
     internal static void Reset() { ignored.Clear(); touching.Clear(); }
     internal static void Step(float dt) {
@@ -178,6 +179,7 @@ namespace UnityEngine {
             if (least < 0) continue;
             t.position += push;
             for (int i = 0; i < 3; i++) if (push[i] != 0 && v[i] * push[i] < 0) v[i] = 0;
+            if (push.y > 0) { float f = 0.6f * -gravity.y * dt; v.x -= Mathf.Clamp(v.x, -f, f); v.z -= Mathf.Clamp(v.z, -f, f); }
             now.Add((own, other));
           }
         body.velocity = v;

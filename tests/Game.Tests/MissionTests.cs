@@ -20,10 +20,32 @@ public class MissionTests {
     Program.Execute($"point {screen.x} {screen.y}");
   }
 
+  // The item's tag once it has shown up and zipped into its place, as a player clicks it: shown,
+  // full size and where it was 10 frames before.
+  static ItemTag ShownTag(LootItem item) {
+    Vector3 last = Vector3.zero;
+    for (int i = 0; i < 40; i++) {
+      ItemTag tag = Object.FindObjectsOfType<ItemTag>().SingleOrDefault(t => t.parentItem == item);
+      if (tag != null && tag.transform.localScale == Vector3.one && tag.transform.position == last) return tag;
+      last = tag == null ? Vector3.zero : tag.transform.position;
+      Program.Execute("frames 10");
+    }
+    return null;
+  }
+
+  // How many of the item's kind the ship's storage and research lab hold: a stackable item tops up
+  // the stacks of its name there.
+  static int Held(InventoryItem item) {
+    var inventory = Singleton<InventoryManager>.instance;
+    return inventory.shipStorageContainers.Concat(inventory.researchLabContainers).SelectMany(c => c.GetAllItems())
+      .Where(i => i.baseName == item.baseName).Sum(i => i.stackable ? i.stack : 1);
+  }
+
   // The tutorial's second room: the door's button opens it, the party walks in and fights its two
-  // Spiky, each ordered by a right click on it, until they die; loot on the floor is picked up
-  // by its tag; the return-to-ship button beams the party out (TutorialTests follows it to the own
-  // ship).
+  // Spiky, each ordered by a right click on it, until they die (what they drop is left to chance);
+  // the whole party walks on into the loot room (a right click above its loot, a click on loot
+  // orders nothing); loot on the floor is picked up by its tag; the return-to-ship button beams
+  // the party out (TutorialTests follows it to the own ship).
   [Fact]
   public void TheCrewKillsTheSecondRoomsSpikyPicksUpTheLootAndBeamsOut() {
     var errors = PointerTests.Tutorial();
@@ -49,23 +71,38 @@ public class MissionTests {
       Program.Execute("frames 300");
     }
     Assert.All(spiky, e => Assert.True(e.dead));
+    // The door to the loot room opens; the party walks in, its hints are closed, and its loot lands
+    // and shows its tags.
+    Vector3 above = new Vector3(map.rooms[2].boundaries.x + 2f, 0.8f);
+    for (int i = 0; i < 8 && !map.rooms[2].visited; i++) {
+      ScrollTo(above);
+      PointAt(above);
+      foreach (string line in new[] { "key Keypad1", "key Mouse1", "frames 200" })
+        Program.Execute(line);
+    }
+    for (int i = 0; i < 5 && Object.FindObjectsOfType<TutorialWindowController>().Length > 0; i++)
+      foreach (string line in new[] { "frames 10", "click tutorialCloseButton" })
+        Program.Execute(line);
+    for (int i = 0; i < 20 && !Object.FindObjectsOfType<LootItem>().Any(l => l.IsReadyToBePickedUp()); i++)
+      Program.Execute("frames 30");
 
     // The loot on the floor, items first, then money: once in view its tag shows, and a left
     // click on the tag sends an item to the ship's storage (an unidentified one to the research
-    // lab), money to its credits.
+    // lab, a stackable one onto the stacks of its kind), money to its credits.
     var ship = GameManager.instance.ship;
     var storage = Singleton<InventoryManager>.instance.shipStorageContainers;
     var loot = Object.FindObjectsOfType<LootItem>().Where(l => l.IsReadyToBePickedUp()).OrderBy(l => l.credits).Take(2).ToList();
     Assert.NotEmpty(loot);
     foreach (LootItem item in loot) {
       InventoryItem picked = item.item;
-      int credits = ship.credits;
+      int credits = ship.credits, held = Held(picked);
       ScrollTo(item.transform.position);
-      UISprite tag = Object.FindObjectsOfType<ItemTag>().Single(t => t.parentItem == item).sprite;
+      UISprite tag = Assert.IsType<ItemTag>(ShownTag(item)).sprite;
       PointAt(tag.worldCenter, NGUITools.FindCameraForLayer(tag.gameObject.layer));
       Program.Execute("key Mouse0");
       Assert.True(item.destroyed);
       if (item.credits) Assert.True(ship.credits > credits);
+      else if (picked.stackable) Assert.True(Held(picked) > held);
       else Assert.Contains(picked.unidentified ? Singleton<InventoryManager>.instance.researchLabContainers : storage, c => c.GetAllItems().Contains(picked));
     }
 
