@@ -17,7 +17,8 @@ public static partial class Scenes {
     prefabs.classicMainShipPrefabs = Enum.GetNames(typeof(MainShipPrefabs)).Select(name => Tile(name, 0.24f, 0.5f)).ToArray();
     foreach (var part in prefabs.classicMainShipPrefabs.Where(p => p.name.EndsWith("BG") || new[] { "emptyRoom", "armory", "livingQuarters", "scienceLab", "shipCouncelor", "elevatorRoom" }.Contains(p.name)))
       part.AddComponent<PropSizeContainer>().propSize = new Vector2(MainShipMap.shipRoomSizeX, MainShipMap.shipRoomSizeY);
-    Fill(prefabs.GetPrefab(MainShipPrefabs.door).AddComponent<DoorOpenAutomatic>(), true);
+    SlidingDoor(prefabs.GetPrefab(MainShipPrefabs.door));
+    DoorPanel(prefabs.GetPrefab(MainShipPrefabs.doorPanel));
 
     var ship = Prefab<MainShipMap>("Main Ship");
     ship.roomElementPrefabs = prefabs.roomElementPrefabs;
@@ -43,7 +44,9 @@ public static partial class Scenes {
     }
     // The door between two rooms opens by itself.
     var door = prefabs.roomElementPrefabs[(int)SpaceStationRoomElementType.door];
-    if (door.GetComponent<DoorOpenAutomatic>() == null) Fill(door.AddComponent<DoorOpenAutomatic>(), true);
+    if (door.GetComponent<DoorOpenAutomatic>() == null) SlidingDoor(door);
+    var panel = prefabs.roomElementPrefabs[(int)SpaceStationRoomElementType.doorButton1];
+    if (panel.GetComponent<DoorControl>() == null) DoorPanel(panel);
     var map = Prefab<CyborgShipMap>(name);
     map.gameObject.AddComponent<MapNodeLoader>();
     map.gameObject.AddComponent<MapNodeColors>().colors = layoutColors;
@@ -58,6 +61,27 @@ public static partial class Scenes {
     var station = Room<SpaceStationRoom>("Station Room").gameObject;
     map.roomPrefabs = new[] { station, station, Room<SpaceStationCorridor>("Station Corridor").gameObject, Room<SpaceStationElevatorShaft>("Station Elevator").gameObject };
     return Fill(map, true).gameObject;
+  }
+
+  // A door that opens by itself: it slides up and down by a tween of its own, which its player
+  // plays on the door, and stands in the way until the tween has finished; the pointer hovers it by
+  // a trigger box.
+  static void SlidingDoor(GameObject door) {
+    door.AddComponent<BoxCollider>().isTrigger = true;
+    var automatic = door.AddComponent<DoorOpenAutomatic>();
+    automatic.posTweener = Off(door.AddComponent<TweenPosition>());
+    automatic.tweenPlayer = door.AddComponent<UIPlayTween>();
+    Fill(automatic, true);
+  }
+
+  // The panel beside a door, by which the party opens it in a mission: a room control that tells
+  // the panel's door control of its use; the pointer picks it by its box, and a sprite lights up on
+  // hover.
+  static void DoorPanel(GameObject panel) {
+    panel.AddComponent<BoxCollider>();
+    var control = Fill(panel.AddComponent<RoomControl>(), true, "notifyObject");
+    Art(control.interactObject.AddComponent<SpriteRenderer>());
+    Fill(panel.AddComponent<DoorControl>(), true).roomControl = control;
   }
 
   // A cyborg layout sheet (the loader's size): its only tile is the first horizontal one, holding

@@ -67,7 +67,6 @@ public class ShipsTests : System.IDisposable {
     Program.Execute("click Menu Item(Clone)");
     Assert.Equal(MainShipRoomType.medicalBay, ((MainShipRoom)map.rooms[1]).mainShipRoomType);
     Assert.Empty(InventoryManager.instance.GetMiscItems(MiscItemType.shipModule));
-    Assert.Empty(errors);
 
     Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
     Program.Execute("frames 30");
@@ -77,6 +76,7 @@ public class ShipsTests : System.IDisposable {
     foreach (string line in new[] { "click shipButton", "frames 120" })
       Program.Execute(line);
     Assert.Equal(MainShipRoomType.medicalBay, ((MainShipRoom)MonoSingleton<IMap>.instance.rooms[1]).mainShipRoomType);
+    Assert.Empty(errors);
 
     PlayerTests.StartBehindSteam();
     foreach (string line in new[] { "click Load Game", "click Save Slot(Clone)", "click loadGameButton", "frames 60" })
@@ -105,37 +105,104 @@ public class ShipsTests : System.IDisposable {
     Assert.Empty(errors);
   }
 
-  // A cyborg ship's mission: the map from its layout sheet (three rooms joined by two corridors),
-  // each room with an event of its type's tables, the party in the start room; with this seed the
-  // last room holds the cyborgs' group.
-  [Fact]
-  public void ACyborgShipMissionGeneratesItsMapAndLandsTheParty() {
-    var errors = MetaGame();
-    // No galaxy holds a cyborg ship or station (the galaxy map's CreateStrongholds is empty and its
-    // CreateEnemyShips is not called), so the mission's target is set as a host would hand it over.
-    MapManager.instance.SetCurrentMap(MapTarget.CreateRandom("Cyborg Ship", MapType.cyborgShip_0, 2, 2));
+  // A mission at a cyborg ship or station, set as a host would hand it over: no galaxy holds one (the
+  // galaxy map's CreateStrongholds is empty and its CreateEnemyShips is not called). The whole crew
+  // lands; returns the map.
+  static CyborgShipMap Board(MapType type) {
+    MapManager.instance.SetCurrentMap(MapTarget.CreateRandom("Cyborgs", type, 2, 2));
     SelectWholeCrew();
     GameManager.instance.SetShipMode(GameManager.ShipMode.combat);
     GameManager.instance.LoadScene(GameManager.Scene.combatMode);
     Program.Execute("frames 240");
+    return Assert.IsType<CyborgShipMap>(MonoSingleton<IMap>.instance);
+  }
 
-    var map = Assert.IsType<CyborgShipMap>(MonoSingleton<IMap>.instance);
+  // A right click on a spot in view (the view scrolled to it first), then frames run.
+  static void RightClick(Vector3 at, int frames) {
+    MissionTests.ScrollTo(at);
+    MissionTests.PointAt(at);
+    Program.Execute("key Mouse1");
+    Program.Execute("frames " + frames);
+  }
+
+  // The selected party walks room by room, rightwards, to the given room: a closed door is opened by
+  // its panel on this side (a right click on it), then a right click on the next room's floor walks
+  // the party in.
+  static void WalkTo(GameMap map, Room to) {
+    for (Room room = LandingPartyHandler.instance.party.GetControlledCharacter().currentRoom; room != to; room = map.rooms[map.rooms.IndexOf(room) + 1]) {
+      Room next = map.rooms[map.rooms.IndexOf(room) + 1];
+      var panel = Object.FindObjectsOfType<DoorControl>().Single(d => d.roomControl.room == room && d.door.GetOtherRoom(room) == next);
+      if (!panel.door.open) RightClick(panel.transform.position, 300);
+      Assert.True(panel.door.open);
+      RightClick(new Vector3(next.boundaries.center.x, next.boundaries.y + 0.3f), 300);
+    }
+  }
+
+  // The party fights the enemies, each ordered by a right click on it, until they are dead. A
+  // wounded one flees through the ship and the party follows it: the view scrolls after it, and
+  // once it is in view it is clicked again.
+  static void Fight(List<GameEntity> enemies) {
+    for (int i = 0; i < 20 && enemies.Any(e => !e.dead); i++) {
+      Transform enemy = enemies.First(e => !e.dead).transform;
+      MissionTests.ScrollTo(enemy.position);
+      float x = Camera.main.WorldToScreenPoint(enemy.position).x;
+      if (x > 0 && x < Screen.width) RightClick(enemy.position + new Vector3(0, 0.07f), 300);
+      else Program.Execute("frames 300");
+    }
+    Assert.All(enemies, e => Assert.True(e.dead));
+  }
+
+  // A cyborg ship's mission: the map from its layout sheet (three rooms joined by two corridors),
+  // each room with an event of its type's tables, the party in the start room, the middle one; with
+  // this seed the last room holds the cyborgs' group. The start room's door panel opens the door to
+  // the corridor, the party walks through it into the cyborgs' room and kills them, each ordered by
+  // a right click on it, and the return button beams it back to the meta game.
+  [Fact]
+  public void ACyborgShipMissionIsPlayedToItsReturn() {
+    var errors = MetaGame();
+    var map = Board(MapType.cyborgShip_0);
     Assert.True(InitGame.instance.gameReady);
     Assert.Equal(new[] { RoomType.room, RoomType.corridor, RoomType.room, RoomType.corridor, RoomType.room }, map.rooms.Select(r => r.type));
     Assert.All(map.rooms, r => Assert.True(r.IsNavGridWalkable()));
+    Assert.Same(map.rooms[2], map.startRoom);
     Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(map.startRoom, c.currentRoom));
     Assert.Equal("cyborg_room", map.rooms[4].randomEvent.eventData.name);
-    Assert.Equal(new[] { "cyborg_zealot", "cyborg_zealot" }, map.rooms[4].randomEvent.entities.Select(e => ((GameEntity)e).model.modelName));
+    var cyborgs = map.rooms[4].randomEvent.entities.Cast<GameEntity>().ToList();
+    Assert.Equal(new[] { "cyborg_zealot", "cyborg_zealot" }, cyborgs.Select(e => e.model.modelName));
+
+    Program.Execute("key Keypad1");
+    WalkTo(map, map.rooms[4]);
+    Fight(cyborgs);
+
+    Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
+    Program.Execute("frames 300");
+    Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
+    Assert.Empty(errors);
+  }
+
+  // A cyborg space station's mission: the map from its own layout sheet, four rooms joined by three
+  // corridors, the party in its start room.
+  [Fact]
+  public void ACyborgSpaceStationMissionGeneratesItsMapAndLandsTheParty() {
+    var errors = MetaGame();
+    var map = Board(MapType.cyborgSpaceStation);
+    Assert.True(InitGame.instance.gameReady);
+    Assert.Equal(7, map.rooms.Count);
+    Assert.All(map.rooms, r => Assert.Equal(map.rooms.IndexOf(r) % 2 == 0 ? RoomType.room : RoomType.corridor, r.type));
+    Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(map.startRoom, c.currentRoom));
     Assert.Empty(errors);
   }
 
   // A distress signal, broadcast and answered by boarders, taken on with the whole crew: the party
-  // lands on the own ship in its start room (the bridge) and the boarders wait in the cantine.
+  // lands on the own ship in its start room (the bridge) and the boarders wait in the cantine, two
+  // rooms on. The party walks there through the doors, which their panels open, and kills them;
+  // the ship cleared, the return button ends the event in the meta game.
   [Fact]
-  public void BoardersOfADistressSignalMeetThePartyOnTheOwnShip() {
+  public void BoardersOfADistressSignalAreFoughtOnTheOwnShipUntilTheReturnEndsTheEvent() {
     var errors = MetaGame();
-    foreach (string line in new[] { "click distreassButton", "frames 800" })
-      Program.Execute(line);
+    // The answer comes after a call of a random length, up to about 24 seconds.
+    Program.Execute("click distreassButton");
+    for (int i = 0; i < 4 && GameManager.instance.shipEvent == null; i++) Program.Execute("frames 400");
     Assert.Equal("distress_boarders", GameManager.instance.shipEvent.name);
     foreach (string line in new[] { "click teamSelectionButton", "click selectAllPartyMembersButton", "click actualStartButton", "frames 240" })
       Program.Execute(line);
@@ -147,7 +214,18 @@ public class ShipsTests : System.IDisposable {
     Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(bridge, c.currentRoom));
     var cantine = map.rooms.Single(r => ((MainShipRoom)r).mainShipRoomType == MainShipRoomType.cantine);
     Assert.Equal("enemy_room", cantine.randomEvent.eventData.name);
-    Assert.Equal(2, cantine.randomEvent.entities.Count);
+    var boarders = cantine.randomEvent.entities.Cast<GameEntity>().ToList();
+    Assert.Equal(2, boarders.Count);
+
+    Program.Execute("key Keypad1");
+    WalkTo(map, cantine);
+    Fight(boarders);
+    Assert.True(map.MapClaimed());
+
+    Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
+    Program.Execute("frames 300");
+    Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
+    Assert.False(GameManager.instance.shipEventSet);
     Assert.Empty(errors);
   }
 }
