@@ -145,6 +145,7 @@ public static partial class Scenes {
     // The outdoor planets' maps, with what this scene's map prefab manager (the last made; one kept from
     // an earlier visit comes first) holds for them.
     Zones(game.GetComponent<GameManager>(), UnityEngine.Object.FindObjectsOfType<MapPrefabManager>().Last());
+    RewardBots(UnityEngine.Object.FindObjectsOfType<MapPrefabManager>().Last());
     Ships(game.GetComponent<GameManager>());
     Fill(game.GetComponent<GameManager>());
     var party = new GameObject("LandingPartyInstantiator").AddComponent(Type.GetType("LandingPartyInstantiator, Assembly-CSharp"));
@@ -459,6 +460,7 @@ public static partial class Scenes {
       decal.gameObject.AddComponent<TweenScale>();
       decals.Prefabs.Add(new PoolerPrefabData { Prefab = decal.gameObject, Tag = tag, amount = 10 });
     }
+    Rewards(ui, managers);
     MissionUI(ui, camera, managers);
     ShipVisit(ui);
   }

@@ -235,7 +235,21 @@ namespace UnityEngine {
     public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { hash = state, time = time };
     public void SetBool(string name, bool value) { }
     public void SetInteger(string name, int value) { }
-    public void SetTrigger(string name) { }
+    // A trigger leads to the state of its name in the controller, if it has one, whose clip turns on
+    // the objects it names under the animator's object.
+    public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+    public void SetTrigger(string name) {
+      if (!enabled || runtimeAnimatorController == null || !runtimeAnimatorController.states.TryGetValue(name, out string[] shown)) return;
+      Play(name);
+      foreach (string path in shown) transform.Find(path)?.gameObject.SetActive(true);
+    }
+  }
+
+  // An animator controller as the editor makes it: its states by the triggers that lead to them, each
+  // with the paths of the objects that its clip turns on.
+  public class RuntimeAnimatorController : Object {
+    internal readonly Dictionary<string, string[]> states = new Dictionary<string, string[]>();
+    public RuntimeAnimatorController State(string trigger, params string[] shown) { states[trigger] = shown; return this; }
   }
 
   public enum WrapMode { Once = 1 }
