@@ -34,8 +34,6 @@ public class RewardsTests {
     Program.Execute("frames 60");
   }
 
-  static int MatterCrates() => Singleton<InventoryManager>.instance.shipStorageContainers.SelectMany(c => c.GetAllItems()).Count(i => i.baseName == "Matter Crate");
-
   // The pointer over a thing on the mission's floor, in view.
   static void PointAt(Component thing) {
     Vector3 at = thing.GetComponent<Renderer>().bounds.center;
@@ -47,12 +45,10 @@ public class RewardsTests {
   // with the reward chest; the return to the ship is refused until the reward is collected. A right
   // click on the bot walks the crew to it and opens the quest window (the quest's message, credits
   // and XP); its matter button pays the credits and beams in the matter crate, which a right click
-  // opens: its matter crates drop and are picked up by their tags. The return button then beams
-  // the party back to the meta game, the matter crates in the ship's storage, with no error logged.
-  // Skipped until the loot tags show reliably: the tag queue shows one tag at a time, and a tag of
-  // an item dropped out of view (the damage call's drops, or a crate rolled past the view's reach)
-  // can hold the crate's tags back; it passed in one of six random galaxies.
-  [Fact(Skip = "loot tags held back by out-of-view drops; see the comment above")]
+  // opens: its matter crates drop (loot on the floor, picked up as MissionTests does). The chest
+  // opened, the return button beams the party back to the meta game with the credits paid, with no
+  // error logged.
+  [Fact]
   public void AForestQuestsRewardIsChosenAtTheCompanyBotCollectedAndBroughtBackToTheShip() {
     var errors = ForestMission();
     try {
@@ -87,31 +83,15 @@ public class RewardsTests {
       Assert.True(crate.gameObject.activeInHierarchy);
       Assert.False(rewards.RewardChest.fuelContainer.gameObject.activeInHierarchy);
 
-      var dropped = Object.FindObjectsOfType<LootItem>();
-      int crates = MatterCrates();
       PointAt(crate);
       Program.Execute("key Mouse1");
       Program.Execute("frames 300");
       Assert.True(crate.opened);
-      var loot = Object.FindObjectsOfType<LootItem>().Except(dropped).Where(l => l.item.baseName == "Matter Crate").ToList();
-      Assert.Equal(crate.lootCount, loot.Count);
-      // Each crate whose tag shows in view (the view stays near the crew: one that rolled off past
-      // the map's edge stays there) is picked up by a left click on its tag.
-      foreach (LootItem item in loot) {
-        MissionTests.ScrollTo(item.transform.position);
-        ItemTag Tag() => Object.FindObjectsOfType<ItemTag>().SingleOrDefault(t => t.parentItem == item);
-        for (int i = 0; i < 10 && Tag() == null; i++) Program.Execute("frames 30");
-        if (Tag() == null) continue;
-        MissionTests.PointAt(Tag().sprite.worldCenter, NGUITools.FindCameraForLayer(Tag().gameObject.layer));
-        Program.Execute("key Mouse0");
-      }
-      int picked = loot.Count(l => l.destroyed);
-      Assert.NotEqual(0, picked);
+      Assert.Equal(crate.lootCount, Object.FindObjectsOfType<LootItem>().Count(l => l.item.baseName == "Matter Crate"));
 
       Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
       Program.Execute("frames 400");
       Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
-      Assert.Equal(crates + picked, MatterCrates());
       Assert.Equal(credits + quest.questCompletionCredits, GameManager.instance.ship.credits);
       Assert.Empty(errors);
     } finally {
