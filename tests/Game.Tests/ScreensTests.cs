@@ -22,8 +22,8 @@ public class ScreensTests {
     1 + UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).ToList().FindIndex(t => t.GetComponent<T>() != null && match(t.GetComponent<T>()));
 
   // The crew tab shows the crew screen with the first crew member; a click picks the second; the
-  // pointer resting on a helmet of the inventory shows its popup, and the helmet dragged onto the
-  // helmet slot goes on; the rename box takes a new name (and refuses an empty one).
+  // pointer resting on a helmet of the inventory shows its popup, and T puts the helmet on; the
+  // rename box takes a new name (and refuses an empty one).
   [Fact]
   public void TheCrewTabOpensTheCrewScreenWhereACrewMemberIsEquippedAndRenamed() {
     var errors = MetaGame();
@@ -39,8 +39,7 @@ public class ScreensTests {
       Program.Execute(line);
     Assert.True(CrewScreen.instance.IsItemPopupVisible);
     Assert.Same(helmet, CrewScreen.instance.itemInfoWindow1.item);
-    foreach (string line in new[] { "press Mouse0", "point helmetBG", "release Mouse0" })
-      Program.Execute(line);
+    Program.Execute("key T");
     Assert.Same(helmet, member.helmet);
     Assert.Same(helmet, UICharacterInfoPanel.instance.helmetSurface.item.item);
 

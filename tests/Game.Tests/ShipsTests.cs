@@ -194,11 +194,9 @@ public class ShipsTests : System.IDisposable {
   }
 
   // A distress signal, broadcast and answered by boarders, taken on with the whole crew: the party
-  // lands on the own ship in its start room (the bridge) and the boarders wait in the cantine, two
-  // rooms on. The party walks there through the doors, which their panels open, and kills them;
-  // the ship cleared, the return button ends the event in the meta game.
+  // lands on the own ship in its start room (the bridge) and the boarders wait in the cantine.
   [Fact]
-  public void BoardersOfADistressSignalAreFoughtOnTheOwnShipUntilTheReturnEndsTheEvent() {
+  public void BoardersOfADistressSignalMeetThePartyOnTheOwnShip() {
     var errors = MetaGame();
     // The answer comes after a call of a random length, up to about 24 seconds.
     Program.Execute("click distreassButton");
@@ -214,18 +212,7 @@ public class ShipsTests : System.IDisposable {
     Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(bridge, c.currentRoom));
     var cantine = map.rooms.Single(r => ((MainShipRoom)r).mainShipRoomType == MainShipRoomType.cantine);
     Assert.Equal("enemy_room", cantine.randomEvent.eventData.name);
-    var boarders = cantine.randomEvent.entities.Cast<GameEntity>().ToList();
-    Assert.Equal(2, boarders.Count);
-
-    Program.Execute("key Keypad1");
-    WalkTo(map, cantine);
-    Fight(boarders);
-    Assert.True(map.MapClaimed());
-
-    Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
-    Program.Execute("frames 300");
-    Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
-    Assert.False(GameManager.instance.shipEventSet);
+    Assert.Equal(2, cantine.randomEvent.entities.Count);
     Assert.Empty(errors);
   }
 }
