@@ -26,7 +26,7 @@ public class RewardsTests {
   // count as collected by the call that their tags make.
   static void CompleteObjective(GameMap map) {
     Character leader = LandingPartyHandler.instance.leader;
-    foreach (var enemy in map.rooms.SelectMany(r => r.entities).OfType<Enemy>().Where(e => !e.dead && e.model != null && e.model.modelGroups.Contains(map.mapTarget.quest.enemyGroup)).ToList())
+    foreach (var enemy in map.rooms.SelectMany(r => r.entities).OfType<Enemy>().Where(e => !e.dead && e.model?.modelGroups != null && e.model.modelGroups.Contains(map.mapTarget.quest.enemyGroup)).ToList())
       enemy.OnDamage(leader, null, 1e6f, DamageType.physical);
     Program.Execute("frames 120");
     foreach (var item in Object.FindObjectsOfType<LootItem>().Select(l => l.item).OfType<InventoryQuestMiscItem>().Where(i => i.IsQuestCollectible()))
