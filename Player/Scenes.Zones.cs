@@ -51,13 +51,10 @@ public static partial class Scenes {
   // their generation: a bunker's elements for each inside room type, the rooms, corridors, elevators
   // and slope that take them, and each zone's image effect parameters.
   static void Zones(GameManager game, MapPrefabManager prefabs) {
-    // A bunker's elements in the order of InsidePrefabs: blank tiles a wall across; its doors open
-    // by themselves, its door and elevator panels are controls.
+    // A bunker's elements in the order of InsidePrefabs: blank tiles a wall across; its doors slide
+    // by their own tween, its door and elevator panels are controls.
     var wall = Enumerable.Range(0, (int)InsidePrefabs.numPrefabs).Select(i => Tile(((InsidePrefabs)i).ToString(), 0.48f, 0.48f)).ToArray();
-    foreach (var door in new[] { InsidePrefabs.door, InsidePrefabs.lockedDoor }) {
-      wall[(int)door].AddComponent<BoxCollider>().isTrigger = true;
-      Fill(wall[(int)door].AddComponent<DoorOpenAutomatic>(), true);
-    }
+    foreach (var door in new[] { InsidePrefabs.door, InsidePrefabs.lockedDoor }) SlidingDoor(wall[(int)door]);
     Control<DoorControl>(wall[(int)InsidePrefabs.doorPanel]);
     Control<ElevatorControl>(wall[(int)InsidePrefabs.elevatorPanel]);
     var sheet = Bunker();
@@ -117,7 +114,7 @@ public static partial class Scenes {
   // sprite that lights up while it is hovered.
   static void Control<T>(GameObject panel) where T : MonoBehaviour {
     panel.AddComponent<BoxCollider>();
-    var control = Fill(panel.AddComponent<RoomControl>(), true);
+    var control = Fill(panel.AddComponent<RoomControl>(), true, "notifyObject");
     Art(control.interactObject.AddComponent<SpriteRenderer>());
     typeof(T).GetField("roomControl").SetValue(Fill(panel.AddComponent<T>(), true), control);
   }
