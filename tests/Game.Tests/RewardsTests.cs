@@ -6,7 +6,7 @@ using Xunit;
 public class RewardsTests {
   // A new game's crew on the nearest forest planet's mission, requested and launched from the quest
   // screen by clicks, as QuestTests does; returns the errors logged.
-  static List<string> ForestMission() {
+  internal static List<string> ForestMission() {
     var errors = NewGameTests.NewGame(false, 60);
     foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2" })
       Program.Execute(line);

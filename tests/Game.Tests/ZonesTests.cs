@@ -67,6 +67,58 @@ public class ZonesTests {
     Assert.Empty(errors);
   }
 
+  // A forest mission launched from the quest screen (as RewardsTests does), played by the pointer
+  // through the outside rooms to the first bunker (or cave) on the way and into the rooms behind
+  // it: a right click on the panel beside each closed door walks the leader there and opens it,
+  // the door slides open and lets the party through, and a right click on the floor behind walks
+  // the party in. The enemies on the way die by the game's damage call (the fight is MissionTests'
+  // job), with no error logged.
+  [Fact]
+  public void AForestMissionIsPlayedThroughABunkerDoorIntoTheRoomsBehindIt() {
+    var errors = RewardsTests.ForestMission();
+    try {
+      var map = Assert.IsType<OutsideMap>(MonoSingleton<IMap>.instance);
+      Program.Execute("key Keypad1");
+      bool right = map.startRoom.boundaries.x < map.rooms.Max(r => r.boundaries.x);
+      var way = map.rooms.Where(r => right ? r.boundaries.x >= map.startRoom.boundaries.x : r.boundaries.x <= map.startRoom.boundaries.x)
+        .OrderBy(r => Mathf.Abs(r.boundaries.x - map.startRoom.boundaries.x)).ToList();
+      int bunker = way.FindIndex(r => r is InsideRoom);
+      Assert.True(bunker > 0);
+      // The first two rooms of the bunker, e.g. a room and its corridor.
+      foreach (var room in way.Skip(1).Take(bunker + 1)) {
+        var leader = LandingPartyHandler.instance.leader;
+        foreach (var enemy in room.entities.OfType<Enemy>().ToList()) enemy.OnDamage(leader, null, 1e6f, DamageType.physical);
+        var door = leader.currentRoom.GetDoorLeadingTo(room);
+        if (room is InsideRoom && !door.open) {
+          var panel = door.doorButtons.Single(b => b.roomControl.room == leader.currentRoom);
+          PointAt(panel.GetComponent<Renderer>().bounds.center);
+          Program.Execute("key Mouse1");
+          Walk(() => door.open && !door.moving);
+          Assert.True(door.open && !door.moving);
+        }
+        float x = room.boundaries.x + room.boundaries.width / 2;
+        PointAt(new Vector3(x, room.FloorHeight(x, 0f, false) + 0.2f));
+        Program.Execute("key Mouse1");
+        Walk(() => leader.currentRoom == room);
+        Assert.Same(room, leader.currentRoom);
+      }
+      Assert.Empty(errors);
+    } finally {
+      SaveManager.instance.DeleteSave("Star Crew");
+    }
+  }
+
+  // The view scrolled to a spot of the map and the pointer over it.
+  static void PointAt(Vector3 at) {
+    MissionTests.ScrollTo(at);
+    MissionTests.PointAt(at);
+  }
+
+  // Frames run until the party is where it was sent (at most 30 seconds).
+  static void Walk(System.Func<bool> there) {
+    for (int i = 0; i < 60 && !there(); i++) Program.Execute("frames 30");
+  }
+
   // The planet set as the current map and the mission scene loaded, as the quest screen's start
   // does; the errors from the scene's load on are kept (the last mission's end is the mission
   // scene's job).
