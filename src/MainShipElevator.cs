@@ -340,7 +340,7 @@ public class MainShipElevator : ElevatorShaft {
 		Vector3 pos = new Vector3(door.position.x, door.position.y + otherRoom.floorBoundaries.height + otherRoom.GetDoorPanelFloorOffset(), 0f);
 		pos.x += door.IsRoomToLeft(this) ? -1.15f * d.width - wallThickness : 0.15f * d.width;
 
-		int id = AddSingleTile(otherRoom.GetDoorPanelPrefab(), pos.x, pos.y, false, -1, "DoorButton " + otherRoom.name, -0.01f);
+		int id = AddSingleTile(otherRoom.GetDoorPanelPrefab(), pos.x, pos.y, false, -1, "DoorButton " + name + " to " + otherRoom.name, -0.01f);
 
 		goToDestroyOnReloadLevel = layerList[id].itemList[0];
 

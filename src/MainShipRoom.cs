@@ -582,7 +582,8 @@ if(this.shipRoomType == MainShipRoomType.engineRoom	|| this.shipRoomType == Main
 			// The panel goes beside the door on this room's side: on the left it is offset by 1.15
 			// panel widths plus a wall, on the right by 0.15 widths.
 			position.x += door.IsRoomToLeft ( this ) ? -1.15f * dimension.width - wallThickness : 0.15f * dimension.width; 
-			int id = AddSingleTile ( otherRoom.GetDoorPanelPrefab (), position.x, position.y, false, -1, "DoorButton "+((UnityEngine.Object)otherRoom).name, -0.01f );
+			// Named after the room it stands in and the room beyond its door.
+			int id = AddSingleTile ( otherRoom.GetDoorPanelPrefab (), position.x, position.y, false, -1, "DoorButton "+name+" to "+((UnityEngine.Object)otherRoom).name, -0.01f );
             doorControl = layerList[ id ].itemList[ 0 ];
             DoorControl script = doorControl.GetComponent< DoorControl > (); 
             if( script != null ) {
