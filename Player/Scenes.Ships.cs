@@ -75,10 +75,12 @@ public static partial class Scenes {
   }
 
   // The panel beside a door, by which the party opens it in a mission: a room control that tells
-  // the panel's door control of its use; the pointer picks it by its box, and a sprite lights up on
-  // hover.
+  // the panel's door control of its use; the pointer picks it by its box, fitted to the panel's
+  // sprite as the editor fits it (not reaching over the floor beside the door), and a sprite lights
+  // up on hover.
   static void DoorPanel(GameObject panel) {
-    panel.AddComponent<BoxCollider>();
+    var box = panel.AddComponent<BoxCollider>();
+    box.size = new Vector3(panel.GetComponent<SpriteRenderer>().sprite.bounds.size.x, panel.GetComponent<SpriteRenderer>().sprite.bounds.size.y, box.size.z);
     var control = Fill(panel.AddComponent<RoomControl>(), true, "notifyObject");
     Art(control.interactObject.AddComponent<SpriteRenderer>());
     Fill(panel.AddComponent<DoorControl>(), true).roomControl = control;
