@@ -125,16 +125,19 @@ public class ShipsTests : System.IDisposable {
     Program.Execute("frames " + frames);
   }
 
-  // The selected party walks room by room, rightwards, to the given room: a closed door is opened by
-  // its panel on this side (a right click on it), then a right click on the next room's floor walks
-  // the party in.
+  // The selected party walks room by room to the given room: a closed door is opened by its panel on
+  // this side (a right click on it), then a right click on the next room's floor walks the party in.
   static void WalkTo(GameMap map, Room to) {
-    for (Room room = LandingPartyHandler.instance.party.GetControlledCharacter().currentRoom; room != to; room = map.rooms[map.rooms.IndexOf(room) + 1]) {
-      Room next = map.rooms[map.rooms.IndexOf(room) + 1];
+    var party = LandingPartyHandler.instance.party.members;
+    for (Room room = party[0].currentRoom; room != to; ) {
+      Room next = map.rooms[map.rooms.IndexOf(room) + (map.rooms.IndexOf(to) > map.rooms.IndexOf(room) ? 1 : -1)];
       var panel = Object.FindObjectsOfType<DoorControl>().Single(d => d.roomControl.room == room && d.door.GetOtherRoom(room) == next);
-      if (!panel.door.open) RightClick(panel.transform.position, 300);
+      if (!panel.door.open) RightClick(panel.transform.position, 0);
+      for (int i = 0; i < 10 && !panel.door.open; i++) Program.Execute("frames 100");
       Assert.True(panel.door.open);
-      RightClick(new Vector3(next.boundaries.center.x, next.boundaries.y + 0.3f), 300);
+      RightClick(new Vector3(next.boundaries.center.x, next.boundaries.y + 0.3f), 0);
+      for (int i = 0; i < 10 && party.Any(c => c.currentRoom != next || c.walking); i++) Program.Execute("frames 100");
+      room = next;
     }
   }
 
@@ -213,6 +216,34 @@ public class ShipsTests : System.IDisposable {
     var cantine = map.rooms.Single(r => ((MainShipRoom)r).mainShipRoomType == MainShipRoomType.cantine);
     Assert.Equal("enemy_room", cantine.randomEvent.eventData.name);
     Assert.Equal(2, cantine.randomEvent.entities.Count);
+    Assert.Empty(errors);
+  }
+
+  // The story's event aboard: a crew grown to level 5 (set, the one prerequisite) gets the story's
+  // ship event on its next return to the meta game, here from a visit to the ship. Taken on, it
+  // lands the party on the bridge; each room's signal is found once the whole party stands in the
+  // room, so the party walks through every room, each door opened by the panel in its own room,
+  // and the return button ends the event.
+  [Fact]
+  public void TheStoryEventAboardIsClearedThroughTheShipsDoorsAndReturned() {
+    var errors = MetaGame();
+    foreach (var member in CrewManager.instance.crew) member.stats.level = 5;
+    foreach (string line in new[] { "click shipButton", "frames 120", "click UI Root/Skill Bar/returnToShipButton/button", "frames 60" })
+      Program.Execute(line);
+    Assert.Equal("story_abyss_signal", GameManager.instance.shipEvent.name);
+    foreach (string line in new[] { "click teamSelectionButton", "click selectAllPartyMembersButton", "click actualStartButton", "frames 240", "key Keypad1" })
+      Program.Execute(line);
+    var map = Assert.IsType<MainShipMap>(MonoSingleton<IMap>.instance);
+    Assert.True(ProgressManager.instance.IsEventAcquired(StoryLineEvent.finalBossActive));
+    Assert.False(map.MapClaimed());
+
+    WalkTo(map, map.rooms[0]);
+    WalkTo(map, map.rooms[4]);
+    Assert.True(map.MapClaimed());
+    Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
+    Program.Execute("frames 300");
+    Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
+    Assert.False(GameManager.instance.shipEventSet);
     Assert.Empty(errors);
   }
 }
