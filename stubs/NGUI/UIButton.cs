@@ -204,6 +204,8 @@ public class UIInput : MonoBehaviour {
 	[SerializeField] string mValue = "";
 	// Focus selects the whole text, which the first typed text or Backspace replaces.
 	bool mAllSelected;
+	// Keys reach the input from the frame after the one that selected it.
+	int mSelectFrame = -1;
 
 	// A changed value runs onChange.
 	public string value {
@@ -217,25 +219,36 @@ public class UIInput : MonoBehaviour {
 
 	public bool isSelected {
 		get { return selection == this; }
-		set { if (value) UICamera.selectedObject = gameObject; else if (selection == this) UICamera.selectedObject = null; }
+		set {
+			// Focus given again selects the whole text again; an input that loses focus (also an
+			// inactive one, which OnSelect no longer reaches) is no longer the selection.
+			if (value) { if (selection == this) mAllSelected = true; else UICamera.selectedObject = gameObject; }
+			else if (selection == this) { selection = null; UICamera.selectedObject = null; }
+		}
 	}
 
 	public void RemoveFocus() { isSelected = false; }
 
 	void OnSelect(bool isSelected) {
-		if (isSelected) { selection = this; mAllSelected = true; } else if (selection == this) selection = null;
+		if (isSelected) { selection = this; mAllSelected = true; mSelectFrame = Time.frameCount; } else if (selection == this) selection = null;
 	}
 
 	void OnDisable() { RemoveFocus(); }
 
 	void Update() {
-		if (selection != this) return;
+		if (selection != this || mSelectFrame == Time.frameCount) return;
 		string typed = mValue;
 		if (mAllSelected && (Input.GetKeyDown(KeyCode.Backspace) || Input.inputString.Length > 0)) { mAllSelected = false; typed = ""; }
 		else if (Input.GetKeyDown(KeyCode.Backspace) && typed.Length > 0) typed = typed.Substring(0, typed.Length - 1);
 		foreach (char c in Input.inputString) if (c >= ' ') typed += c;
 		value = typed;
-		if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) EventDelegate.Execute(onSubmit);
+	}
+
+	// Return submits, read as NGUI reads it from the frame's key events (OnGUI), after every Update.
+	void OnGUI() {
+		Event e = Event.current;
+		if (selection != this || mSelectFrame == Time.frameCount || e.type != EventType.KeyDown) return;
+		if (e.keyCode == KeyCode.Return || e.keyCode == KeyCode.KeypadEnter) EventDelegate.Execute(onSubmit);
 	}
 }
 
