@@ -25,6 +25,8 @@ namespace Steamworks {
 		// P2P: under gate, also filled by the reading thread.
 		internal static readonly object gate = new object();
 		internal static readonly HashSet<ulong> sessions = new HashSet<ulong>();
+		// Users with a P2PSessionRequest_t posted and not yet run.
+		static readonly HashSet<ulong> asked = new HashSet<ulong>();
 		internal static readonly List<Msg> inbox = new List<Msg>();
 		internal static readonly List<Msg> held = new List<Msg>();
 
@@ -64,6 +66,7 @@ namespace Steamworks {
 			joined.Clear();
 			lock (gate) {
 				sessions.Clear();
+				asked.Clear();
 				inbox.Clear();
 				held.Clear();
 			}
@@ -92,16 +95,22 @@ namespace Steamworks {
 			SteamAPI.queue.Enqueue(() => Lost(s));
 		}
 
-		/// <summary>A packet from a user with no open session waits for AcceptP2PSessionWithUser.</summary>
+		/// <summary>
+		/// A packet from a user with no open session waits for AcceptP2PSessionWithUser; while the user
+		/// goes on sending, a request is posted again once the last one was ignored.
+		/// </summary>
 		static void Arrived(Msg packet) {
 			lock (gate) {
 				if (sessions.Contains(packet.a)) {
 					inbox.Add(packet);
 					return;
 				}
-				if (!held.Exists(p => p.a == packet.a)) {
+				if (asked.Add(packet.a)) {
 					CSteamID from = new CSteamID(packet.a);
-					SteamAPI.queue.Enqueue(() => Callback<P2PSessionRequest_t>.Run(new P2PSessionRequest_t { m_steamIDRemote = from }));
+					SteamAPI.queue.Enqueue(() => {
+						lock (gate) asked.Remove(from.m_SteamID);
+						Callback<P2PSessionRequest_t>.Run(new P2PSessionRequest_t { m_steamIDRemote = from });
+					});
 				}
 				held.Add(packet);
 			}
@@ -117,6 +126,9 @@ namespace Steamworks {
 
 		static void Handle(Msg msg) {
 			LobbyInfo l = msg.lobby;
+			// A lobby this process is not in does not list its user, also where the lobby host's
+			// answer was taken before it heard of the leave (a list asked for before LeaveLobby).
+			if (l != null && msg.op != Msg.Created && msg.op != Msg.Entered && !joined.Contains(l.id)) l.members.RemoveAll(x => x.id == SteamStandIn.user);
 			if (l != null) known[l.id] = l;
 			switch (msg.op) {
 				case Msg.Hello:

@@ -14,7 +14,8 @@ namespace UnityEngine {
   public sealed class WaitForEndOfFrame : YieldInstruction { }
   public sealed class WaitForFixedUpdate : YieldInstruction { }
   public class AsyncOperation : YieldInstruction {
-    internal int frame = Time.frameCount;
+    // The frame that asks for it: the running one, or the next for the host's calls between frames.
+    internal int frame = Time.frameCount + (Engine.inFrame ? 0 : 1);
     public bool isDone { get; internal set; }
     public float progress => isDone ? 1 : 0;
   }
@@ -32,7 +33,7 @@ namespace UnityEngine {
     internal static List<Coroutine> coroutines = new List<Coroutine>();
     internal static Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
     internal static Dictionary<string, Object> prefabs = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-    internal static bool loadedOnce, quitSent;
+    internal static bool loadedOnce, quitSent, inFrame;
     internal static int suspend;
     internal static int? pendingLevel;
     internal static AsyncOperation pendingOp;
@@ -43,7 +44,7 @@ namespace UnityEngine {
       foreach (var g in objects.ToList()) if (g.transform.p == null) DestroyNow(g);
       foreach (var g in prefabs.Values) g.dead = true;
       objects.Clear(); behaviours.Clear(); destroys.Clear(); coroutines.Clear(); scenes.Clear(); prefabs.Clear();
-      loadedOnce = quitSent = false; suspend = 0; pendingLevel = null; pendingOp = null;
+      loadedOnce = quitSent = inFrame = false; suspend = 0; pendingLevel = null; pendingOp = null;
       Time.Reset(); Input.Reset(); Application.Reset(); Physics.Reset();
     }
 
@@ -248,9 +249,11 @@ namespace UnityEngine {
 
     internal static void Frame() {
       if (Quit()) return;
+      inFrame = true;
       Input.NewFrame();
-      // A level loaded in the background comes in a frame later: the old one plays on meanwhile.
-      if (pendingLevel is int i && (pendingOp == null || pendingOp.frame < Time.frameCount)) {
+      // A level loaded in the background comes in once the frame that asked for it is over: the
+      // old one plays on meanwhile.
+      if (pendingLevel is int i && (pendingOp == null || pendingOp.frame <= Time.frameCount)) {
         pendingLevel = null;
         LoadNow(i);
         if (pendingOp != null) pendingOp.isDone = true;
@@ -279,6 +282,7 @@ namespace UnityEngine {
       behaviours.RemoveAll(b => b.dead);
       objects.RemoveAll(g => g.dead);
       Input.EndFrame();
+      inFrame = false;
       Quit();
     }
 
