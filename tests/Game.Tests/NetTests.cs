@@ -68,10 +68,10 @@ public class NetTests {
     Assert.Throws<EndOfStreamException>(() => new NetPacket(cut.GetBuffer(out size)).ReadBitField());
   }
 
-  // A line typed into the meta game's chat window, as a player does: a click on its input, the
-  // text, Return.
+  // A line typed into the meta game's chat window, as a player does: Return opens it, the text,
+  // Return sends it.
   static void Say(string text) {
-    foreach (string line in new[] { "click chatInput", "type " + text, "key Return" }) Program.Execute(line);
+    foreach (string line in new[] { "key Return", "type " + text, "key Return" }) Program.Execute(line);
   }
 
   [Fact]
@@ -161,19 +161,26 @@ public class NetTests {
     return box != null && box.gameObject.activeInHierarchy ? box.messageLabel.text : null;
   }
 
+  // The joiner lists the public lobbies and picks the host's; turned away, it lists them again, where
+  // the host's lobby counts only the host.
   [Fact]
   public void HostTurnsAwayAClientWithoutTheLobbyPassword() {
     Host();
     NetworkManager.instance.host.lobby.SetPassword("secret");
+    NetworkManager.instance.host.lobby.SetVisibility(NetworkVisibility.publicGame);
     var joiner = new Machine();
     joiner.Method("Join").Invoke(null, new object[] { Steamworks.SteamStandIn.LobbyPort, NetworkManager.instance.host.lobby.steamID.m_SteamID });
-    // The join button clicked, and the password box answered with none.
-    foreach (string line in new[] { "click joinGameButton", "click buttonOK" }) joiner.Method("Execute").Invoke(null, new object[] { line });
+    foreach (string line in new[] { "click visibilityList", "click Public" }) joiner.Method("Execute").Invoke(null, new object[] { line });
     var frame = joiner.Method("Frame");
+    Assert.True(RunUntil(() => { frame.Invoke(null, null); return (bool)joiner.Method("Shown").Invoke(null, new object[] { "Lobby Slot(Clone)" }); }));
+    // The join button clicked, and the password box answered with none.
+    foreach (string line in new[] { "click Lobby Slot(Clone)", "click joinGameButton", "click buttonOK" }) joiner.Method("Execute").Invoke(null, new object[] { line });
     string reason = null;
     Assert.True(RunUntil(() => (reason = (string)frame.Invoke(null, null))?.StartsWith("Connection failed") == true));
     Assert.Equal("Connection failed (Disconnected - password was incorrect)", reason);
     Assert.True(NetworkManager.instance.host.playerList.Single(p => !p.local).disconnected);
+    for (int i = 0; i < 20; i++) frame.Invoke(null, null);
+    Assert.Equal("1/4", joiner.Method("Text").Invoke(null, new object[] { "playerCountLabel" }));
   }
 
   // Frames of both machines until done.
@@ -194,6 +201,7 @@ public class NetTests {
   public static void Listen() { errors.Clear(); Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); }); }
   public static string[] Errors() { return errors.ToArray(); }
   public static bool Shown(string name) { return GameObject.Find(name) != null; }
+  public static string Text(string name) { return GameObject.Find(name).GetComponent<UILabel>().text; }
 
   // The host and a joined client: the joiner, as in HostTurnsAwayAClientWithoutTheLobbyPassword,
   // joins the host's lobby, loads its meta game as a client, and the host sees it join.
@@ -240,6 +248,22 @@ public class NetTests {
     Assert.Equal(theirCredits + 100, (int)joiner.Method("Credits").Invoke(null, null));
     Assert.Equal(theirRifles + 1, (int)joiner.Method("Stored").Invoke(null, new object[] { "Sniper Rifle" }));
     Assert.Empty(Errors());
+    Assert.Empty((string[])joiner.Method("Errors").Invoke(null, null));
+  }
+
+  // The host, its start questions answered, kicks the joiner from its player list while the
+  // joiner's crew screen is open: the joiner leaves the meta game for the main menu, told so.
+  [Fact]
+  public void KickedJoinerLeavesTheMetaGameForTheMainMenu() {
+    var joiner = HostAndJoiner();
+    joiner.Method("Execute").Invoke(null, new object[] { "click crewScreenButton" });
+    joiner.Method("Listen").Invoke(null, null);
+    foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2", "key LeftShift", "click Player 2", "click Menu Item(Clone)#2" })
+      Program.Execute(line);
+    var frame = joiner.Method("Frame");
+    string told = null;
+    Assert.True(RunUntil(() => (told = (string)frame.Invoke(null, null)) != null));
+    Assert.Equal("You were kicked from the game", told);
     Assert.Empty((string[])joiner.Method("Errors").Invoke(null, null));
   }
 

@@ -51,6 +51,11 @@ public class ScreensTests {
     Assert.Equal("Bob", member.name);
     Assert.False(CrewScreen.instance.renameBoxWidget.gameObject.activeSelf);
     Assert.Equal("BOB", UICharacterInfoPanel.instance.nameLabel.text);
+    // The rename box gone, the keys reach the crew screen again: W favourites the hovered item.
+    var weapon = UnityEngine.Object.FindObjectsOfType<UIInventoryItem>().Select(i => i.item).First(i => i.type == InventoryItem.Type.weapon && !i.unidentified && !i.favourite);
+    foreach (string line in new[] { "point Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item == weapon), "key W" })
+      Program.Execute(line);
+    Assert.True(weapon.favourite);
     Assert.Empty(errors);
   }
 
