@@ -1,5 +1,6 @@
 // Scene 1's galaxy map as the editor sets it up: the meta game's UI camera, the map in its scroll
-// view, the camera that renders the map area, the fuel converter's buttons and the salvage window.
+// view, the camera that renders the map area, the target info popup, the fuel converter's buttons
+// and the salvage window.
 using UnityEngine;
 
 public static partial class Scenes {
@@ -44,6 +45,17 @@ public static partial class Scenes {
     galaxy.uiBlocker = Hidden(Go("uiBlocker", galaxy.transform));
     Hidden(main.OptionsPanel);
     return galaxy;
+  }
+
+  // The target info popup that a hovered target shows, hidden until then; the targets are given it,
+  // as its background and text are found under it.
+  static void TargetInfo(GalaxyMap galaxy) {
+    var info = Add<GalaxyMapTargetInfo>("GalaxyMapTargetInfo", galaxy.transform);
+    info.popupBackground = Add<UISprite>("Background", info.transform);
+    Add<UILabel>("Text", info.transform);
+    galaxy.galaxyMapTargeInfo = Hidden(Fill(info).gameObject);
+    foreach (GameObject target in new[] { galaxy.planetPrefab, galaxy.wormholePrefabs[0] })
+      target.GetComponent<GalaxyMapItemController>().galaxyMapTargeInfo = galaxy.galaxyMapTargeInfo;
   }
 
   // The fuel converter's buttons (shown once their technology is researched), each with its

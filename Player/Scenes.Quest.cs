@@ -12,17 +12,22 @@ public static partial class Scenes {
     GameObject map = quest.mapPanel.gameObject, team = quest.teamPanel.gameObject;
     quest.tabMap = Tab("tabMap", quest, "ProcessMapTab");
     quest.tabTeam = Tab("tabTeam", quest, "ProcessTeamTab");
+    // The select-location button and the start button, whose sprite goes with its label, lie
+    // together under the map area's right end, off the map.
     quest.selectLocButton = Button("selectLocButton", map, quest, "ProcessTeamTab");
     quest.selectLocationButtonText = Add<UILabel>("Label", quest.selectLocButton.transform);
     quest.startButton = Button("startButton", map, quest, "StartQuest");
+    quest.selectLocButton.transform.localPosition = quest.startButton.transform.localPosition = new Vector3(560, -330);
     quest.startButton.gameObject.AddComponent<BoxCollider>();
     Add<UILabel>("Label", quest.startButton.transform);
     // The quest givers (filled in by the galaxy map): its request button, which pulses while a
-    // giver has missions, and its dropdown, a button with its label, in a box of its own.
+    // giver has missions, and its dropdown, a button with its label, in a box of its own under the
+    // map area's left end.
     quest.RequestMissionsButtonObject = Add<UIButton>("rqstMssnBttn", map.transform).gameObject;
     Add<UILabel>("Label", quest.RequestMissionsButtonObject.transform);
     quest.requestMissionsTweener = quest.RequestMissionsButtonObject.AddComponent<TweenScale>();
     quest.QuestGiversButtonObject = Go("Quest Givers", map.transform);
+    quest.QuestGiversButtonObject.transform.localPosition = new Vector3(-560, -330);
     quest.QuestGiversActualButtonObjectBecauseSomeoneDecidedToTrollWithTheOtherObject = Dropdown("QuestGiversDropdown", quest.QuestGiversButtonObject.transform).gameObject;
 
     // A crew member clicked in one list is dropped on the other: a list whose scroll view's grid

@@ -203,24 +203,29 @@ public static partial class Scenes {
     return research;
   }
 
-  // The science lab: the tech tree's one cluster, a generic tier one bundle whose major tech
-  // (science, technology and society) opens two minor ones (improved quantum coherence and
-  // quasi-empiricism), each a node named after its tech; the cost popup (hidden), the tech popup
-  // and the confirm and reset buttons.
+  // The science lab: the tech tree's one cluster of generic tier one bundles, each a major tech that
+  // opens its minor ones, each a node named after its tech: science, technology and society (improved
+  // quantum coherence, quasi-empiricism), and the fuel converter's high-energy molecule rearrangement
+  // (matter conversion injectors, fuel consumption optimization); the cost popup (hidden), the tech
+  // popup and the confirm and reset buttons.
   static ScienceLabScreen ScienceLab(ScienceLabScreen lab) {
     var tree = lab.uiTechTree = Add<UITechTree>("uiTechTree", lab.transform);
-    var bundle = Add<TechBundle>("Bundle", tree.transform);
-    UITechnology Node(string name, int id, bool major) {
-      var node = Add<UITechnology>(name, bundle.transform);
-      node.button = node.gameObject.AddComponent<UIButton>();
-      node.TechIndex = id;
-      node.bundle = bundle;
-      node.PrimaryTech = major;
-      return Fill(node);
+    void Bundle((string name, int id) major, params (string name, int id)[] minors) {
+      var bundle = Add<TechBundle>("Bundle", tree.transform);
+      UITechnology Node(string name, int id, bool primary) {
+        var node = Add<UITechnology>(name, bundle.transform);
+        node.button = node.gameObject.AddComponent<UIButton>();
+        node.TechIndex = id;
+        node.bundle = bundle;
+        node.PrimaryTech = primary;
+        return Fill(node);
+      }
+      bundle.PrimaryTech = Node(major.name, major.id, true);
+      bundle.SecondaryTechs = minors.Select(m => Node(m.name, m.id, false)).ToList();
+      tree.TechBundles.Add(Fill(bundle));
     }
-    bundle.PrimaryTech = Node("Science, Technology and Society", 63, true);
-    bundle.SecondaryTechs = new List<UITechnology> { Node("Improved Quantum Coherence", 21, false), Node("Quasi-empiricism", 2, false) };
-    tree.TechBundles.Add(Fill(bundle));
+    Bundle(("Science, Technology and Society", 63), ("Improved Quantum Coherence", 21), ("Quasi-empiricism", 2));
+    Bundle(("High-energy Molecule Rearrangement", 47), ("Matter Conversion Injectors", 126), ("Fuel Consumption Optimization", 150));
     lab.costPopupLabel = Add<UILabel>("costPopupLabel", Hidden(Go("Cost Popup", lab.transform)).transform);
     lab.costPopupLabel.transform.parent.gameObject.AddComponent<UIWidget>();
     lab.techPopupPrefab = Fill(Prefab<UITechnologyPopup>("Tech Popup"), true).gameObject;

@@ -301,10 +301,7 @@ public static partial class Scenes {
     Go("GalaxyMapHoverSelection", galaxy.transform);
     (galaxy.onSelectedSpriteBottom = Go("GalaxyMapSelectedBottom", galaxy.transform)).AddComponent<UI2DSprite>();
     galaxy.onSelectedSpriteTop = Go("GalaxyMapSelectedTop", galaxy.transform);
-    var info = Add<GalaxyMapTargetInfo>("GalaxyMapTargetInfo", galaxy.transform);
-    info.popupBackground = Add<UISprite>("Background", info.transform);
-    Add<UILabel>("Text", info.transform);
-    galaxy.galaxyMapTargeInfo = Fill(info).gameObject;
+    TargetInfo(galaxy);
     // The seeker that searches the ship's route over the game manager's A* grid.
     galaxy.pathSeeker = galaxy.gameObject.AddComponent<Pathfinding.Seeker>();
     Fill(QuestGivers(galaxy, quest));
