@@ -232,6 +232,49 @@ public class ScreensTests {
     Assert.Empty(errors);
   }
 
+  // The fuel converter's cluster in the science lab, researched by clicks with the research points of
+  // the first start question's bonus: its major tech, then (as they open) its two minor ones,
+  // confirmed. The galaxy map shows the matter and research point conversion buttons (the matter one
+  // switches its conversion on), and the crew screen its fuel conversion button.
+  [Fact]
+  public void TheScienceLabsConverterTechsShowTheFuelConversionButtons() {
+    NetTests.FreePort();
+    var errors = NewGameTests.NewGame(false, 60);
+    foreach (string line in new[] { "click Button#5", "click Button#2", "click Button#2", "frames 30", "click scienceLabButton",
+        "click High-energy Molecule Rearrangement", "frames 30", "click Matter Conversion Injectors", "frames 30", "click Fuel Consumption Optimization", "frames 30",
+        "click confirmButton", "click galaxyMapTab" })
+      Program.Execute(line);
+    Assert.Equal(1500 - Enumerable.Range(1, 3).Sum(TechTree.local.GetTechCost), ResearchManager.instance.researchPoints);
+    var converter = FuelConverter.instance;
+    Assert.True(converter.matterConversionButton.gameObject.activeInHierarchy);
+    Assert.True(converter.rpConversionButton.gameObject.activeInHierarchy);
+    Program.Execute("click matterConversionButton");
+    Assert.True(converter.matterConversionEnabled);
+    Program.Execute("click crewScreenButton");
+    Assert.True(CrewScreen.instance.fuelConversionButton.gameObject.activeInHierarchy);
+    Assert.Empty(errors);
+  }
+
+  // The transmutor's two halves in the ship's storage: the equip key on the crew screen, pointed at
+  // the top, joins them into the transmutor, whose equip key opens the crafting cube.
+  [Fact]
+  public void TheTransmutorsTwoHalvesJoinedByTheEquipKeyOpenTheCraftingCube() {
+    var errors = MetaGame();
+    var inventory = InventoryManager.instance;
+    foreach (string half in new[] { "Top", "Base" })
+      inventory.AddToInventory(inventory.CreateRandomFromModel("Quantum Dissonance Transmutor " + half, 1));
+    Program.Execute("click crewScreenButton");
+    Program.Execute("click Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item.baseName == "Quantum Dissonance Transmutor Top"));
+    Program.Execute("key T");
+    var transmutor = Assert.Single(inventory.GetItemsByName("Quantum Dissonance Transmutor"));
+    Assert.Empty(inventory.GetItemsByName("Quantum Dissonance Transmutor Top"));
+    Assert.Empty(inventory.GetItemsByName("Quantum Dissonance Transmutor Base"));
+    foreach (string line in new[] { "click Item(Clone)#" + Nth<UIInventoryItem>("Item(Clone)", i => i.item == transmutor), "key T" })
+      Program.Execute(line);
+    Assert.True(CraftingCube.instance.isVisible);
+    Assert.Empty(errors);
+  }
+
   // The transmutor, pointed at with the equip key on the crew screen, opens the crafting cube with
   // the new game's four research reports in it; activated, the cube turns them into a research
   // paper, which the equip key takes out to the ship's storage.
