@@ -22,6 +22,41 @@ public class CombatTests {
     return e;
   }
 
+  // The abyss of a new game, launched from the quest screen by clicks with the whole crew: its
+  // cyborg troopers, each attacked by a right click on it, die (health 0, dead), and with the fight
+  // over the return button beams the party back to the meta game.
+  [Fact]
+  public void TheAbyssCyborgsFoughtByOrdersDieAndThePartyReturns() {
+    var errors = NewGameTests.NewGame(false, 60);
+    try {
+      foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2" })
+        Program.Execute(line);
+      Vector3 abyss = GalaxyMap.instance.uiCamera.WorldToScreenPoint(GalaxyMap.instance.targets[MapManager.instance.galaxy.abyssMapTarget].transform.position);
+      foreach (string line in new[] { $"point {abyss.x} {abyss.y}", "key Mouse0", "doubleclick", "frames 300", "click selectLocButton",
+          "click selectAllPartyMembersButton", "click actualStartButton", "frames 300" })
+        Program.Execute(line);
+      Assert.Equal(MapType.abyss, MapManager.instance.map.mapType);
+      var cyborgs = Object.FindObjectsOfType<Enemy>().Where(e => e.GetComponent<ModelInfo>().modelName == "cyborg_trooper").ToList();
+      Assert.NotEmpty(cyborgs);
+      // A cyborg still out of view (the view goes no farther than the party's surroundings): the
+      // right click at the screen's edge on its side walks the party towards it.
+      for (int i = 0; i < 20 && cyborgs.Any(e => !e.dead); i++) {
+        Vector3 at = cyborgs.First(e => !e.dead).transform.position + new Vector3(0, 0.07f);
+        MissionTests.ScrollTo(at);
+        Vector3 screen = Camera.main.WorldToScreenPoint(at);
+        foreach (string line in new[] { $"point {Mathf.Clamp(screen.x, 100, Screen.width - 100)} {screen.y}", "key Keypad1", "key Mouse1", "frames 200" })
+          Program.Execute(line);
+      }
+      Assert.All(cyborgs, e => Assert.True(e.dead && e.actualStatics.health == 0));
+      Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
+      Program.Execute("frames 200");
+      Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
+      Assert.Empty(errors);
+    } finally {
+      SaveManager.instance.DeleteSave("Star Crew");
+    }
+  }
+
   [Fact]
   public void AStunIncapacitatesUntilItsTimeRunsOut() {
     Scene();
