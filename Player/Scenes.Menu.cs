@@ -31,8 +31,10 @@ public static partial class Scenes {
   // The options panel, hidden under main's parent, leading back to main: its message box, its tab
   // pages with their buttons (General first), its widgets wired, a reset button on each page and
   // one for all, and the key binds' rows.
-  static MainMenuOptionsHandler Options(GameObject main) {
-    var options = Panel<MainMenuOptionsHandler>("Options Panel", main);
+  static MainMenuOptionsHandler Options(GameObject main) => OptionsWindow(Panel<MainMenuOptionsHandler>("Options Panel", main));
+
+  // The options' window, the main menu's panel or the combat menu's window: its parts and widgets.
+  static MainMenuOptionsHandler OptionsWindow(MainMenuOptionsHandler options) {
     options.gameObject.AddComponent<UIPanel>();
     options.messageBox = Box<OptionsMessageBox>("Options Message Box", options.transform);
     options.messageBoxPanel = options.messageBox.panel;

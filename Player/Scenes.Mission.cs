@@ -107,13 +107,13 @@ public static partial class Scenes {
     outlines.outlineMaterial = new Material(Shader.Find("Sprites/Default"));
 
     // The combat menu: it slides out on Escape; its exit asks before it saves and goes to the
-    // main menu; its options open the options window.
+    // main menu; its options open the options window, the main menu's.
     var menu = Add<CombatMenuPanel>("Combat Menu", ui.transform);
     var exit = menu.exitWindowHandler = Add<ExitWindowHandler>("Exit Window", menu.transform);
     exit.confirmationWindowGO = Hidden(Go("Confirmation", exit.transform));
     Button("Exit Yes", exit.confirmationWindowGO, exit, "ExitGame");
     Button("Exit No", exit.confirmationWindowGO, exit, "DisableConfirmationWindow");
-    menu.OptionsMenuWindow = Hidden(MissionOptions(ui).gameObject);
+    menu.OptionsMenuWindow = Hidden(OptionsWindow(Add<MainMenuOptionsHandler>("Options Window", ui.transform)).gameObject);
     Fill(menu);
     Click(menu.exitGameButton, menu, "OnPressExitGame");
     Button("Main Menu", menu.gameObject, menu, "OnPressMainMenu");
@@ -149,6 +149,9 @@ public static partial class Scenes {
     for (int i = 0; i < abilities.Length; i++) {
       abilities[i].abilityIndex = i - 1;
       Click(abilities[i].button, abilities[i], "OnPressButton");
+      // Its flash as the cooldown ends: a hidden sprite that shows and fades out.
+      Hidden(abilities[i].CooldownFlash).AddComponent<UISprite>();
+      Off(abilities[i].CooldownFlash.AddComponent<TweenAlpha>()).to = 0;
     }
     var consumables = Add<UIWidget>("Consumables", bar.transform);
     for (int i = 0; i < 3; i++) bar.consumableButtons.Add(Fill(Add<SkillBarConsumableButton>("Consumable", consumables.transform)));
@@ -211,22 +214,5 @@ public static partial class Scenes {
     }).ToArray();
 
     NGUITools.SetLayer(ui, layer);
-  }
-
-  // The options window of the combat menu, as the main menu's options panel.
-  static MainMenuOptionsHandler MissionOptions(GameObject ui) {
-    var options = Add<MainMenuOptionsHandler>("Options Window", ui.transform);
-    options.gameObject.AddComponent<UIPanel>();
-    options.messageBox = Box<OptionsMessageBox>("Options Message Box", options.transform);
-    options.messageBoxPanel = options.messageBox.panel;
-    Click(options.messageBox.buttonYes, options.messageBox, "OnPressYes");
-    Click(options.messageBox.buttonNo, options.messageBox, "OnPressNo");
-    Click(options.messageBox.buttonOK, options.messageBox, "OnPressOK");
-    options.multiplayerColorPicker = Fill(Add<UIColourPicker>("Team Color", options.transform));
-    options.keyBindObjectPrefab = Fill(Prefab<UIKeyBindLabel>("Key Bind"), true).gameObject;
-    Fill(options);
-    Click(options.applyButton, options, "OnClickApply");
-    Button("Back", options.gameObject, options, "OnClickBack");
-    return options;
   }
 }

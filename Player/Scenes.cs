@@ -160,6 +160,9 @@ public static partial class Scenes {
     character.leftArm = Art(Go("Left Arm", character.transform, true).AddComponent<SpriteRenderer>()).gameObject;
     Go("Weapon Grip", character.leftArm.transform, true);
     Go("Particles", character.coldBreath.transform, true).AddComponent<ParticleSystem>();
+    // Its level-up's ding, an effect that follows it for a moment.
+    character.dingPrefab = Prefab<FollowParent>("Ding").gameObject;
+    character.dingPrefab.AddComponent<TimedDestroy>();
     party.GetType().GetField("characterPrefab").SetValue(party, character.gameObject);
     new GameObject("CursorManager").AddComponent<CursorManager>();
     // The name generator stays with the game manager across scenes: New Game+ names its new
@@ -407,9 +410,19 @@ public static partial class Scenes {
     var panic = Prefab<PanicBar>("Panic Bar");
     (panic.backgroundGO = Go("Background", panic.transform, true)).AddComponent<UIEventForwarder>();
     panic.ballPrefab = Prefab<UISprite>("Ball").gameObject;
-    panic.buttonPrefab = Prefab<PanicButton>("Panic Button").gameObject;
-    panic.buttonPrefab.AddComponent<UIEventForwarder>();
-    bars.panicBarPrefab = Fill(panic, true).gameObject;
+    // A panic button, a button (whose hover and tooltip it forwards) that uses a helper; its flash
+    // sprite fades out once and hides.
+    var button = Prefab<PanicButton>("Panic Button");
+    button.flashSprite = Go("Flash", button.transform, true).AddComponent<UISprite>();
+    (button.flashTweener = Off(button.flashSprite.gameObject.AddComponent<TweenAlpha>())).to = 0;
+    button.flashTweener.onFinished.Add(new EventDelegate(button, "OnFlashFinish"));
+    Click(button.button = button.gameObject.AddComponent<UIButton>(), button, "OnPressPanicButton");
+    button.gameObject.AddComponent<UIEventForwarder>();
+    Fill(button, true);
+    panic.buttonPrefab = button.gameObject;
+    // Its line to the entity, drawn through five points.
+    Fill(panic, true).line.SetVertexCount(5);
+    bars.panicBarPrefab = panic.gameObject;
     Fill(bars);
     var inventory = Add<InGameInventoryHandler>("Inventory", ui.transform);
     inventory.itemInfoPrefab = Fill(Prefab<UIItemInfoWindow>("Item Popup"), true).gameObject;
@@ -439,7 +452,12 @@ public static partial class Scenes {
     var intensity = Fill(managers.AddComponent<CombatIntensityAnalyzator>());
     intensity.labelGO.AddComponent<UILabel>();
     intensity.progressBarGO.AddComponent<UIProgressBar>();
-    Fill(managers.AddComponent<EffectContainer>());
+    // The effects, among them the shots of abilities that fly from their user to their target.
+    var effects = Fill(managers.AddComponent<EffectContainer>());
+    foreach (var shot in new[] { effects.assassinateBulletPrefab, effects.overloadShotPrefab, effects.traquilizerDartPrefab, effects.devourerEyeLaserPrefab,
+        effects.bubbleBulletPrefab, effects.scintillatorBulletPrefab, effects.disruptorBulletPrefab, effects.presidentGravityProjectilePrefab,
+        effects.presidentHealthDrainProjectilePrefab, effects.presidentBloodProjectilePrefab })
+      shot.AddComponent<SimpleBulletTweener>();
     Fill(managers.AddComponent<ProjectileContainer>());
     managers.AddComponent<DebugDisplay>();
     managers.AddComponent<ColliderHandler>();
