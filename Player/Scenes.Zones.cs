@@ -110,10 +110,13 @@ public static partial class Scenes {
     return Fill(room, true).gameObject;
   }
 
-  // A panel that a crew member uses: its control, with the collider that it is picked by and the
-  // sprite that lights up while it is hovered.
+  // A panel that a crew member uses: its control, with the collider that it is picked by (fitted to
+  // the panel's sprite, not reaching over the floor beside it) and the sprite that lights up while
+  // it is hovered.
   static void Control<T>(GameObject panel) where T : MonoBehaviour {
-    panel.AddComponent<BoxCollider>();
+    var box = panel.AddComponent<BoxCollider>();
+    Vector3 size = panel.GetComponent<SpriteRenderer>().sprite.bounds.size;
+    box.size = new Vector3(size.x, size.y, box.size.z);
     var control = Fill(panel.AddComponent<RoomControl>(), true, "notifyObject");
     Art(control.interactObject.AddComponent<SpriteRenderer>());
     typeof(T).GetField("roomControl").SetValue(Fill(panel.AddComponent<T>(), true), control);
