@@ -26,6 +26,19 @@ public static partial class Scenes {
     return collision;
   }
 
+  // The smoke bomb's cloud, a trap the model manager gives by its model: blank smoke that lasts 10 s
+  // and takes in whoever stands in it.
+  static GameObject SmokeBomb() {
+    var trap = Prefab<TrapSmokeBomb>("trap_smokebomb");
+    trap.triggerRange = TrapSmokeBomb.smokeRange;
+    trap.gameObject.AddComponent<ModelInfo>().modelName = "trap_smokebomb";
+    Art(trap.gameObject.AddComponent<SpriteRenderer>());
+    trap.effectPrefab = EngineHost.NewPrefab("Smoke");
+    trap.effectPrefab.AddComponent<ParticleSystem>();
+    trap.destroyAfter = 10f;
+    return trap.gameObject;
+  }
+
   // The training facility's door, which slides itself open and shut with a tween of its own, and
   // its button on the wall, a room control that opens and closes it; the pointer hovers each by a
   // trigger box over its sprite.
@@ -211,7 +224,7 @@ public static partial class Scenes {
       Art(model.gameObject.AddComponent<SpriteRenderer>());
       Go("Fire Point", model.transform, true);
       return model.gameObject;
-    }).ToArray();
+    }).Append(SmokeBomb()).ToArray();
 
     NGUITools.SetLayer(ui, layer);
   }

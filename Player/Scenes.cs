@@ -455,10 +455,21 @@ public static partial class Scenes {
         effects.bubbleBulletPrefab, effects.scintillatorBulletPrefab, effects.disruptorBulletPrefab, effects.presidentGravityProjectilePrefab,
         effects.presidentHealthDrainProjectilePrefab, effects.presidentBloodProjectilePrefab })
       shot.AddComponent<SimpleBulletTweener>();
-    Fill(managers.AddComponent<ProjectileContainer>());
+    // The projectiles the code spawns by their model, in ProjectileModel's order: a blank sprite that
+    // flies its own path (a kinematic body) and blows up where it lands, but for the grenade that
+    // only opens a door.
+    Fill(managers.AddComponent<ProjectileContainer>()).projectilePrefabs = Enum.GetNames(typeof(ProjectileModel)).Take((int)ProjectileModel.numProjectileModels).Select(name => {
+      var shot = Prefab<Projectile>(name);
+      shot.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+      Art(shot.gameObject.AddComponent<SpriteRenderer>());
+      shot.explodeOnImpact = name != nameof(ProjectileModel.grenadeNoExplosion);
+      return shot.gameObject;
+    }).ToArray();
     managers.AddComponent<DebugDisplay>();
     managers.AddComponent<ColliderHandler>();
-    managers.AddComponent<ExplosionHandler>();
+    // The explosions by their type: a blank flash, gone after a moment.
+    managers.AddComponent<ExplosionHandler>().explosionPrefabs = Enum.GetNames(typeof(ExplosionType)).Skip(1).Take((int)ExplosionType.numTypes)
+      .Select(name => Prefab<TimedDestroy>(name).gameObject).ToArray();
     // The pools of the aggro flash, the damage numbers and the picked-up money's label.
     var pools = managers.AddComponent<PoolManager>();
     var droplet = Fill(Prefab<DropletLabelController>("Droplet"), true).gameObject;
