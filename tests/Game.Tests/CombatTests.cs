@@ -106,11 +106,6 @@ public class CombatTests {
   [Fact]
   public void AGrenadeThrownAtAHostileEnemyBlowsUpOnItAndHurtsIt() {
     Scene();
-    var grenade = EngineHost.NewPrefab("grenade");
-    grenade.AddComponent<Rigidbody>().isKinematic = true; // it flies by its own path, not by physics
-    grenade.AddComponent<Projectile>().explosion = ExplosionType.none;
-    ProjectileContainer.instance.projectilePrefabs = new GameObject[(int)ProjectileModel.numProjectileModels];
-    ProjectileContainer.instance.projectilePrefabs[(int)ProjectileModel.grenade] = grenade;
     var thrower = Spawn(-2);
     var target = Spawn(2);
     target.SetOverrideFaction(Faction.cyborg);
@@ -122,6 +117,22 @@ public class CombatTests {
     Assert.False(thrown.gameObject.activeSelf);
     Assert.True(target.actualStatics.health < targetHealth);
     Assert.Equal(throwerHealth, thrower.actualStatics.health);
+  }
+
+  // The engineer's smoke bomb (the crew made engineers), used by its key on a spot of the floor:
+  // the bomb flies there and leaves its smoke cloud on the spot.
+  [Fact]
+  public void TheSmokeBombUsedByItsKeyLandsItsCloudOnTheSpot() {
+    Scene();
+    foreach (Character c in LandingPartyHandler.instance.crew)
+      c.abilityArray[0] = new SmokeBombAbility(c);
+    Vector3 spot = LandingPartyHandler.instance.crew[0].transform.position + new Vector3(1f, 0f);
+    Vector3 screen = Camera.main.WorldToScreenPoint(spot);
+    foreach (string line in new[] { "key F1", "key LeftAlt", $"point {screen.x} {screen.y}", "key Mouse0", "frames 300" })
+      Program.Execute(line);
+    var cloud = Object.FindObjectOfType<TrapSmokeBomb>();
+    Assert.NotNull(cloud);
+    Assert.Equal(spot.x, cloud.transform.position.x, 1);
   }
 
   // As the AI's use-on-target task drives an ability: start, then use on the target.
