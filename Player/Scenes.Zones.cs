@@ -154,7 +154,7 @@ public static partial class Scenes {
     new[] { forest ?? Model(EngineHost.NewPrefab("forest_spiky"), "forest_spiky", "forest_native") }
       .Concat(zoneEnemies.Select(e => Model(Body<Enemy>(e.model).gameObject, e.model, e.group)))
       .Concat(bosses.Select(b => Model(BossModel(b.type, b.model).gameObject, b.model)))
-      .Append(Model(Body<FinalBoss>("final_boss").gameObject, "final_boss")).ToArray();
+      .Append(Model(FinalBossModel().gameObject, "final_boss")).ToArray();
 
   // A boss of its type, of its own class where the code has one: the drone hive with its core (hit
   // through it), the hydra with its four heads (each an anchor with its sprite), the president.
@@ -172,6 +172,40 @@ public static partial class Scenes {
     } else boss = type == BossType.imperiumPresident ? Body<BossPresident>(model) : Body<Boss>(model);
     boss.bossType = type;
     return boss;
+  }
+
+  // The final boss: its glitch fist every other time, between random picks of its brainwaves and
+  // turbulences (enemylist.xml gives its abilities), and the stages of its fight that events.xml's
+  // final_destination sets as its health falls.
+  static FinalBoss FinalBossModel() {
+    var boss = Body<FinalBoss>("final_boss");
+    boss.randomAbilitySequence = new[] { BossAbility.destabilizeBrainwaves, BossAbility.ragingTurbulences }.Select(a => new BossRandomAbility { ability = a }).ToArray();
+    boss.stages = new[] { "entropy_stage2", "entropy_stage3", "entropy_stage4" }.Select(s => new BossStage { name = s }).ToArray();
+    return boss;
+  }
+
+  // Scene 2: the final boss's effects: the glitch fist's portal and the fist that flies from it to
+  // its target, the beams between crew members of one debuff, and the turbulence wave that runs
+  // along the floor (a dynamic object of the weapon models).
+  static void BossEffects(EffectContainer effects, WeaponModelManager models) {
+    effects.entropyPortalPrefab = EngineHost.NewPrefab("Entropy Portal");
+    effects.entropyPortalPrefab.AddComponent<Animator>();
+    effects.entropyFistPrefab = EngineHost.NewPrefab("Entropy Fist");
+    effects.entropyFistPrefab.AddComponent<Animator>();
+    effects.entropyFistPrefab.AddComponent<TweenPosition>();
+    effects.entropyFireBeamPrefab = Beam("Entropy Fire Beam");
+    effects.entropyIceBeamPrefab = Beam("Entropy Ice Beam");
+    var turbulence = Model(EngineHost.NewPrefab("raging_turbulence"), "raging_turbulence");
+    turbulence.AddComponent<RagingTurbulence>();
+    models.modelPrefabs = models.modelPrefabs.Append(turbulence).ToArray();
+  }
+
+  // A beam: a line of one material that scrolls.
+  static GameObject Beam(string name) {
+    var beam = Prefab<BeamAnimator>(name);
+    beam.lineRenderer = Art(beam.gameObject.AddComponent<LineRenderer>());
+    beam.scrollSpeeds = new float[1];
+    return beam.gameObject;
   }
 
   static GameObject Model(GameObject model, string name, params string[] groups) {

@@ -458,7 +458,8 @@ public static partial class Scenes {
     Fill(managers.AddComponent<ProjectileContainer>());
     managers.AddComponent<DebugDisplay>();
     managers.AddComponent<ColliderHandler>();
-    managers.AddComponent<ExplosionHandler>();
+    // The explosions, a blank one for each type that shows one.
+    managers.AddComponent<ExplosionHandler>().explosionPrefabs = Enumerable.Range(0, 44).Select(i => EngineHost.NewPrefab("Explosion")).ToArray();
     // The pools of the aggro flash, the damage numbers and the picked-up money's label.
     var pools = managers.AddComponent<PoolManager>();
     var droplet = Fill(Prefab<DropletLabelController>("Droplet"), true).gameObject;
@@ -477,6 +478,7 @@ public static partial class Scenes {
     }
     Rewards(ui, managers);
     MissionUI(ui, camera, managers);
+    BossEffects(effects, managers.GetComponent<WeaponModelManager>());
     ShipVisit(ui);
   }
 
