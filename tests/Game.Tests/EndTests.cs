@@ -39,6 +39,9 @@ public class EndTests {
       var boss = Assert.IsType<FinalBoss>(Assert.Single(map.questEvent.entities));
       Assert.Same(map.startRoom, boss.currentRoom);
       Assert.False(map.questEvent.completed);
+      // It strikes back: its fight starts by laying heat or cold on the crew.
+      EngineHost.RunFrames(300);
+      Assert.Contains(LandingPartyHandler.instance.crew, c => c.actualStatics.HasDebuffOfType(StatusEffectType.heatVibrations) || c.actualStatics.HasDebuffOfType(StatusEffectType.subzeroChill));
       boss.OnDamage(LandingPartyHandler.instance.party.members[0], null, 1e6f, DamageType.physical);
       EngineHost.RunFrames(60);
       Assert.True(boss.dead);
