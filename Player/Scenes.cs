@@ -467,8 +467,9 @@ public static partial class Scenes {
     }).ToArray();
     managers.AddComponent<DebugDisplay>();
     managers.AddComponent<ColliderHandler>();
-    // The explosions, a blank one for each type that shows one.
-    managers.AddComponent<ExplosionHandler>().explosionPrefabs = Enumerable.Range(0, 44).Select(i => EngineHost.NewPrefab("Explosion")).ToArray();
+    // The explosions by their type: a blank flash, gone after a moment.
+    managers.AddComponent<ExplosionHandler>().explosionPrefabs = Enum.GetNames(typeof(ExplosionType)).Skip(1).Take((int)ExplosionType.numTypes)
+      .Select(name => Prefab<TimedDestroy>(name).gameObject).ToArray();
     // The pools of the aggro flash, the damage numbers and the picked-up money's label.
     var pools = managers.AddComponent<PoolManager>();
     var droplet = Fill(Prefab<DropletLabelController>("Droplet"), true).gameObject;
