@@ -71,8 +71,8 @@ public class ZonesTests {
   // through the outside rooms to the first bunker (or cave) on the way and into the rooms behind
   // it: a right click on the panel beside each closed door walks the leader there and opens it,
   // the door slides open and lets the party through, and a right click on the floor behind walks
-  // the party in. The enemies on the way die by the game's damage call (the fight is MissionTests'
-  // job), with no error logged.
+  // the party in; a supply cache's question on the way is answered by its buttons. The enemies on
+  // the way die by the game's damage call (the fight is MissionTests' job), with no error logged.
   [Fact]
   public void AForestMissionIsPlayedThroughABunkerDoorIntoTheRoomsBehindIt() {
     var errors = RewardsTests.ForestMission();
@@ -89,7 +89,7 @@ public class ZonesTests {
         var leader = LandingPartyHandler.instance.leader;
         foreach (var enemy in room.entities.OfType<Enemy>().ToList()) enemy.OnDamage(leader, null, 1e6f, DamageType.physical);
         var door = leader.currentRoom.GetDoorLeadingTo(room);
-        if (room is InsideRoom && !door.open) {
+        if (!door.open) {
           var panel = door.doorButtons.Single(b => b.roomControl.room == leader.currentRoom);
           PointAt(panel.GetComponent<Renderer>().bounds.center);
           Program.Execute("key Mouse1");
@@ -99,8 +99,12 @@ public class ZonesTests {
         float x = room.boundaries.x + room.boundaries.width / 2;
         PointAt(new Vector3(x, room.FloorHeight(x, 0f, false) + 0.2f));
         Program.Execute("key Mouse1");
-        Walk(() => leader.currentRoom == room);
+        Walk(() => LandingPartyHandler.instance.party.members.All(m => m.currentRoom == room));
         Assert.Same(room, leader.currentRoom);
+        // A supply cache's question there holds the orders until it is answered: left alone.
+        Program.Execute("frames 30");
+        if (!LandingPartyControlUI.instance.controlsActive)
+          foreach (string line in new[] { "key I", "click Answer(Clone)#2", "frames 30", "key I", "frames 30", "key I", "frames 60" }) Program.Execute(line);
       }
       Assert.Empty(errors);
     } finally {
