@@ -11,11 +11,17 @@ public class RewardsTests {
     foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2" })
       Program.Execute(line);
     var galaxy = GalaxyMap.instance;
-    var forest = galaxy.planetObjects.Select(p => p.target).Where(p => p.mapType == MapType.forestZone && !p.HasPotentialBoss())
-      .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).First();
-    Vector3 screen = galaxy.uiCamera.WorldToScreenPoint(galaxy.targets[forest].transform.position);
-    foreach (string line in new[] { $"point {screen.x} {screen.y}", "key Mouse0", "doubleclick", "frames 300", "click rqstMssnBttn", "click selectLocButton",
-        "click selectAllPartyMembersButton", "click actualStartButton", "frames 300" })
+    // The nearest forest planet in view that the ship reaches (one in the fog is not flown to); its
+    // map is the same each run (the galaxy comes from the clock).
+    foreach (var forest in galaxy.planetObjects.Select(p => p.target).Where(p => p.mapType == MapType.forestZone && !p.HasPotentialBoss() && galaxy.targets[p].gameObject.activeInHierarchy)
+      .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).ToList()) {
+      forest.SetValues(forest.targetName, 1, forest.population, 1, false, MapTargetType.planet, (byte)MapType.forestZone, 0);
+      Vector3 screen = galaxy.uiCamera.WorldToScreenPoint(galaxy.targets[forest].transform.position);
+      foreach (string line in new[] { $"point {screen.x} {screen.y}", "key Mouse0", "doubleclick", "frames 300" })
+        Program.Execute(line);
+      if (galaxy.GetShipGridPosition() == new Vector2(forest.x, forest.y)) break;
+    }
+    foreach (string line in new[] { "click rqstMssnBttn", "click selectLocButton", "click selectAllPartyMembersButton", "click actualStartButton", "frames 300" })
       Program.Execute(line);
     return errors;
   }
