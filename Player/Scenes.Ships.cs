@@ -18,7 +18,7 @@ public static partial class Scenes {
     foreach (var part in prefabs.classicMainShipPrefabs.Where(p => p.name.EndsWith("BG") || new[] { "emptyRoom", "armory", "livingQuarters", "scienceLab", "shipCouncelor", "elevatorRoom" }.Contains(p.name)))
       part.AddComponent<PropSizeContainer>().propSize = new Vector2(MainShipMap.shipRoomSizeX, MainShipMap.shipRoomSizeY);
     SlidingDoor(prefabs.GetPrefab(MainShipPrefabs.door));
-    DoorPanel(prefabs.GetPrefab(MainShipPrefabs.doorPanel));
+    Control<DoorControl>(prefabs.GetPrefab(MainShipPrefabs.doorPanel));
 
     var ship = Prefab<MainShipMap>("Main Ship");
     ship.roomElementPrefabs = prefabs.roomElementPrefabs;
@@ -46,7 +46,7 @@ public static partial class Scenes {
     var door = prefabs.roomElementPrefabs[(int)SpaceStationRoomElementType.door];
     if (door.GetComponent<DoorOpenAutomatic>() == null) SlidingDoor(door);
     var panel = prefabs.roomElementPrefabs[(int)SpaceStationRoomElementType.doorButton1];
-    if (panel.GetComponent<DoorControl>() == null) DoorPanel(panel);
+    if (panel.GetComponent<DoorControl>() == null) Control<DoorControl>(panel);
     var map = Prefab<CyborgShipMap>(name);
     map.gameObject.AddComponent<MapNodeLoader>();
     map.gameObject.AddComponent<MapNodeColors>().colors = layoutColors;
@@ -72,18 +72,6 @@ public static partial class Scenes {
     automatic.posTweener = Off(door.AddComponent<TweenPosition>());
     automatic.tweenPlayer = door.AddComponent<UIPlayTween>();
     Fill(automatic, true);
-  }
-
-  // The panel beside a door, by which the party opens it in a mission: a room control that tells
-  // the panel's door control of its use; the pointer picks it by its box, fitted to the panel's
-  // sprite as the editor fits it (not reaching over the floor beside the door), and a sprite lights
-  // up on hover.
-  static void DoorPanel(GameObject panel) {
-    var box = panel.AddComponent<BoxCollider>();
-    box.size = new Vector3(panel.GetComponent<SpriteRenderer>().sprite.bounds.size.x, panel.GetComponent<SpriteRenderer>().sprite.bounds.size.y, box.size.z);
-    var control = Fill(panel.AddComponent<RoomControl>(), true, "notifyObject");
-    Art(control.interactObject.AddComponent<SpriteRenderer>());
-    Fill(panel.AddComponent<DoorControl>(), true).roomControl = control;
   }
 
   // A cyborg layout sheet (the loader's size): its only tile is the first horizontal one, holding

@@ -110,9 +110,10 @@ public static partial class Scenes {
     return Fill(room, true).gameObject;
   }
 
-  // A panel that a crew member uses: its control, with the collider that it is picked by (fitted to
-  // the panel's sprite, not reaching over the floor beside it) and the sprite that lights up while
-  // it is hovered.
+  // A panel that a crew member uses (a bunker's, a station's or the own ship's door panel, an
+  // elevator's): a room control that tells the panel's own control of its use, with the collider
+  // that it is picked by (fitted to the panel's sprite, not reaching over the floor beside it) and
+  // the sprite that lights up while it is hovered.
   static void Control<T>(GameObject panel) where T : MonoBehaviour {
     var box = panel.AddComponent<BoxCollider>();
     Vector3 size = panel.GetComponent<SpriteRenderer>().sprite.bounds.size;
