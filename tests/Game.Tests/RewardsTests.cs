@@ -11,7 +11,8 @@ public class RewardsTests {
     foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2" })
       Program.Execute(line);
     var galaxy = GalaxyMap.instance;
-    // The nearest forest planet in view that the ship reaches (one in the fog is not flown to); its
+    // The nearest forest planet in view that the ship reaches (one in the fog is not flown to), in
+    // reach as the quest screen judges it (the ship stops beside it); its
     // map is the same each run (the galaxy comes from the clock).
     foreach (var forest in galaxy.planetObjects.Select(p => p.target).Where(p => p.mapType == MapType.forestZone && !p.HasPotentialBoss() && galaxy.targets[p].gameObject.activeInHierarchy)
       .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).ToList()) {
@@ -19,7 +20,7 @@ public class RewardsTests {
       Vector3 screen = galaxy.uiCamera.WorldToScreenPoint(galaxy.targets[forest].transform.position);
       foreach (string line in new[] { $"point {screen.x} {screen.y}", "key Mouse0", "doubleclick", "frames 300" })
         Program.Execute(line);
-      if (galaxy.GetShipGridPosition() == new Vector2(forest.x, forest.y)) break;
+      if (galaxy.inspected == forest && galaxy.ValidateTransportLocation()) break;
     }
     foreach (string line in new[] { "click rqstMssnBttn", "click selectLocButton", "click selectAllPartyMembersButton", "click actualStartButton", "frames 300" })
       Program.Execute(line);
