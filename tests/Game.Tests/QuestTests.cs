@@ -80,8 +80,10 @@ public class QuestTests {
     Assert.False(distress.distress);
     Assert.False(distress.distressBox.activeSelf);
 
-    foreach (string line in new[] { "click distreassButton", "frames 800" })
-      Program.Execute(line);
+    // The call lasts a random 0.2 to 23.7 seconds (RandomizeDistressCallLength).
+    Program.Execute("click distreassButton");
+    for (int i = 0; i < 25 && distress.titleLabel.text == "Broadcasting Distress Signal"; i++)
+      Program.Execute("frames 60");
     Assert.Equal("Boarders", distress.titleLabel.text);
     Assert.Equal("distress_boarders", GameManager.instance.shipEvent.name);
     Assert.True(distress.teamSelectionButton.activeInHierarchy);
