@@ -172,7 +172,63 @@ public static partial class Scenes {
       boss = hydra;
     } else boss = type == BossType.imperiumPresident ? Body<BossPresident>(model) : Body<Boss>(model);
     boss.bossType = type;
+    PacifierBoss(boss);
     return boss;
+  }
+
+  // The pacifier bosses' parts that their abilities use (enemylist.xml gives the abilities and
+  // profiles). The colossus: its animator with the movement curve of its jump and stomp, the points
+  // its cannon (the first) and mortar (the other two) fire from, its abilities in turn and, once
+  // enraged (events.xml sets the stage at half health), at random behind its shield. The drone
+  // hive: the points of its core and of its bottom (where melee strikes it), four tesla coils, each
+  // with the weak spot that it opens when it falls, and the hatches that its pacifier drones fly
+  // out of.
+  static void PacifierBoss(Boss boss) {
+    if (boss.bossType == BossType.pacifierColossus) {
+      var animator = boss.gameObject.AddComponent<EntityAnimationController>();
+      animator.entityAnimator = boss.gameObject.AddComponent<Animator>();
+      animator.movementCurves = new[] { new EntityMovementCurve { name = "jump" } };
+      boss.entityAnimator = animator;
+      boss.fireSpawnPoints = Enumerable.Range(0, 3).Select(i => Point("Fire Point", boss.transform, 0.1f * i, 0.4f).gameObject).ToArray();
+      boss.abilitySequence = new[] { BossAbility.cannon, BossAbility.mortar, BossAbility.jump, BossAbility.stomp };
+      boss.randomAbilitySequence = boss.abilitySequence.Select(a => new BossRandomAbility { ability = a }).ToArray();
+      boss.stages = new[] { new BossStage { name = "enraged", aiProfile = "pacifier_boss1_enraged" } };
+    } else if (boss is BossDroneHive hive) {
+      hive.corePosition = Point("Core", hive.transform, 0f, 0.3f);
+      hive.bottomPointPosition = Point("Bottom", hive.transform, 0f, 0f);
+      hive.teslaCoilPositions = Enumerable.Range(0, 4).Select(i => Point("Tesla Coil", hive.transform, 0.3f * i - 0.45f, 0f)).ToArray();
+      hive.teslaCoilPrefab = Model(Body<BossDroneHiveTeslaCoil>("pacifier_drone_hive_coil").gameObject, "pacifier_drone_hive_coil");
+      hive.teslaCoilTargetPointPrefab = Model(Body<BossDroneHiveTargetPoint>("pacifier_drone_hive_weakspot").gameObject, "pacifier_drone_hive_weakspot");
+      hive.droneSpawnPositions = Enumerable.Range(0, 4).Select(i => Point("Hatch", hive.transform, 0.2f * i - 0.3f, 0.5f)).ToArray();
+      hive.dronePrefabs = new[] { Model(Body<Enemy>("pacifier_drone").gameObject, "pacifier_drone") };
+    }
+  }
+
+  // A point under a boss at its offset.
+  static Transform Point(string name, Transform parent, float x, float y) {
+    var point = Go(name, parent, true).transform;
+    point.localPosition = new Vector3(x, y, 0f);
+    return point;
+  }
+
+  // Scene 2: the pacifier bosses' effects: the colossus's landing marker (faded out by its animator),
+  // its shield's particles, and the weapons of its cannon and mortar (items of lootlist.xml) with the
+  // shells they fire, and the beam of a drone hive's tesla coil's zap.
+  static void PacifierBossEffects(EffectContainer effects, WeaponModelManager models) {
+    effects.colossusLandingMarkerPrefab.AddComponent<Animator>();
+    effects.bossShieldPrefab.AddComponent<ParticleSystem>();
+    effects.bossShieldPrefab.AddComponent<EntityEffect>();
+    effects.droneHiveTeslaCoilZapBeamPrefab = Beam("Tesla Coil Zap Beam");
+    models.modelPrefabs = models.modelPrefabs.Concat(new[] { "weapon_boss_cannon", "weapon_boss_mortar" }.Select(name => {
+      var model = Prefab<WeaponSettings>(name);
+      model.modelName = name;
+      var shell = Prefab<Projectile>(name + " Shell");
+      shell.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+      Art(shell.gameObject.AddComponent<SpriteRenderer>());
+      shell.explodeOnImpact = true;
+      model.bulletPrefab = shell.gameObject;
+      return model.gameObject;
+    })).ToArray();
   }
 
   // The final boss: its glitch fist every other time, between random picks of its brainwaves and
@@ -201,10 +257,11 @@ public static partial class Scenes {
     models.modelPrefabs = models.modelPrefabs.Append(turbulence).ToArray();
   }
 
-  // A beam: a line of one material that scrolls.
+  // A beam: a line of one material that scrolls, from its start to its end.
   static GameObject Beam(string name) {
     var beam = Prefab<BeamAnimator>(name);
     beam.lineRenderer = Art(beam.gameObject.AddComponent<LineRenderer>());
+    beam.lineRenderer.SetVertexCount(2);
     beam.scrollSpeeds = new float[1];
     return beam.gameObject;
   }
