@@ -67,6 +67,33 @@ public class ZonesTests {
     Assert.Empty(errors);
   }
 
+  // A boss fights with the abilities its data gives it, here the colossus: the crew lands in its
+  // room (the room a mission resumes in, as the map target keeps it), where the colossus picks and uses
+  // its abilities by its AI profile, and below half its health (the game's damage call) its enraged
+  // stage raises its shield, with no error logged.
+  [Fact]
+  public void TheColossusStrikesBackWithItsAbilities() {
+    var errors = NewGameTests.NewGame(false, 30);
+    QuestScreen.instance.SelectAllMembers();
+    var planet = MapManager.instance.originalGalaxy.planets.Where(p => p.bossType == BossType.pacifierColossus).OrderBy(p => p.dangerLevel).First();
+    // The boss room is the last the map makes; a room to resume in past the others is the last.
+    planet.SetCurrentRoom(int.MaxValue);
+    Launch(planet, errors);
+
+    var room = Assert.Single(MonoSingleton<IMap>.instance.rooms, r => r.hasBoss);
+    var boss = Assert.IsType<Boss>(Assert.Single(room.randomEvent.entities));
+    Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(room, c.currentRoom));
+    var abilities = new[] { BossAbility.cannon, BossAbility.mortar, BossAbility.jump, BossAbility.stomp, BossAbility.frontalShield }.Select(boss.GetAbility).ToList();
+    Assert.All(abilities, Assert.NotNull);
+    for (int i = 0; i < 20 && !abilities.Any(a => a.IsInCooldown()); i++) EngineHost.RunFrames(30);
+    Assert.Contains(abilities, a => a.IsInCooldown());
+    boss.OnDamage(LandingPartyHandler.instance.party.members[0], null, 0.6f * boss.actualStatics.TotalMaxHealth(), DamageType.physical);
+    EngineHost.RunFrames(60);
+    Assert.Equal("enraged", boss.stage.name);
+    Assert.True(boss.actualStatics.HasStatusEffectsFrom(StatusEffectType.bossShield, boss));
+    Assert.Empty(errors);
+  }
+
   // A forest mission launched from the quest screen (as RewardsTests does), played by the pointer
   // through the outside rooms to the first bunker (or cave) on the way and into the rooms behind
   // it: a right click on the panel beside each closed door walks the leader there and opens it,
