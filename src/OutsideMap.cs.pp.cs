@@ -1261,7 +1261,7 @@ public class OutsideMap : GameMap
 
 				Room room = CreateNewRoomManually(virtualRoom.boundaries.max.x, roomWidth, roomHeight, RoomType.outside);
 				
-				door = new Door(new Vector3(virtualRoom.boundaries.x, 0, 0), virtualRoom, room, true);
+				door = new Door(new Vector3(virtualRoom.boundaries.max.x, 0, 0), virtualRoom, room, true);
 				virtualRoom.doors.Add(door);
 				room.doors.Add(door);
 				
