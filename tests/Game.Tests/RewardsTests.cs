@@ -20,6 +20,8 @@ public class RewardsTests {
       Vector3 screen = galaxy.uiCamera.WorldToScreenPoint(galaxy.targets[forest].transform.position);
       foreach (string line in new[] { $"point {screen.x} {screen.y}", "key Mouse0", "doubleclick", "frames 300" })
         Program.Execute(line);
+      // The flight's end, however far.
+      for (int i = 0; i < 20 && !GameManager.instance.ship.shipStationary; i++) Program.Execute("frames 60");
       if (galaxy.inspected == forest && galaxy.ValidateTransportLocation()) break;
     }
     foreach (string line in new[] { "click rqstMssnBttn", "click selectLocButton", "click selectAllPartyMembersButton", "click actualStartButton", "frames 300" })

@@ -73,7 +73,7 @@ public class ZonesTests {
   // the door slides open and lets the party through, and a right click on the floor behind walks
   // the party in; a supply cache's question on the way is answered by its buttons. The enemies on
   // the way die by the game's damage call (the fight is MissionTests' job), with no error logged.
-  [Fact(Skip = "not yet reliable: the galaxy comes from the clock, and in some runs the party did not take the walk's order or did not land (issue 34)")]
+  [Fact]
   public void AForestMissionIsPlayedThroughABunkerDoorIntoTheRoomsBehindIt() {
     var errors = RewardsTests.ForestMission();
     try {
@@ -88,6 +88,7 @@ public class ZonesTests {
       foreach (var room in way.Skip(1).Take(bunker + 1)) {
         var leader = LandingPartyHandler.instance.leader;
         foreach (var enemy in leader.currentRoom.entities.Concat(room.entities).OfType<Enemy>().ToList()) enemy.OnDamage(leader, null, 1e6f, DamageType.physical);
+        Program.Execute("frames 60");
         var door = leader.currentRoom.GetDoorLeadingTo(room);
         if (!door.open) {
           var panel = door.doorButtons.Single(b => b.roomControl.room == leader.currentRoom);
@@ -96,20 +97,23 @@ public class ZonesTests {
           Walk(() => door.open && !door.moving);
           Assert.True(door.open && !door.moving);
         }
-        float x = room.boundaries.x + room.boundaries.width / 2;
-        // Once the party has landed; an order that it did not take (the party still standing) is
-        // given again, as a player clicks again.
+        // The spot of the room farthest from the loot on the floor (the drops of the enemies
+        // killed): a right click over loot or its tag gives no walk order.
+        var loot = Object.FindObjectsOfType<LootItem>().Select(l => l.transform.position.x).ToList();
+        float x = new[] { 0.5f, 0.3f, 0.7f, 0.2f, 0.8f }.Select(f => room.boundaries.x + f * room.boundaries.width)
+          .OrderByDescending(c => loot.Select(l => Mathf.Min(Mathf.Abs(l - c), 1f)).DefaultIfEmpty(1f).Min()).First();
+        // Once the party has landed.
         Walk(() => !LandingPartyHandler.instance.isTeleporting);
-        for (int i = 0; i < 2 && leader.currentRoom != room; i++) {
-          PointAt(new Vector3(x, room.FloorHeight(x, 0f, false) + 0.2f));
-          Program.Execute("key Mouse1");
-          Walk(() => LandingPartyHandler.instance.party.members.All(m => m.currentRoom == room));
-        }
+        PointAt(new Vector3(x, room.FloorHeight(x, 0f, false) + 0.2f));
+        Program.Execute("key Mouse1");
+        Walk(() => LandingPartyHandler.instance.party.members.All(m => m.currentRoom == room));
         Assert.Same(room, leader.currentRoom);
-        // A supply cache's question there holds the orders until it is answered: left alone.
-        Program.Execute("frames 30");
-        if (!LandingPartyControlUI.instance.controlsActive)
+        // A supply cache's question opens once the whole party stands well inside its room and
+        // holds the orders until it is answered: left alone.
+        if (room.randomEvent.eventData.name == "choice_cache") {
+          Walk(() => !LandingPartyControlUI.instance.controlsActive);
           foreach (string line in new[] { "key I", "click Answer(Clone)#2", "frames 30", "key I", "frames 30", "key I", "frames 60" }) Program.Execute(line);
+        }
       }
       Assert.Empty(errors);
     } finally {
