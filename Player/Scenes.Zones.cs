@@ -155,6 +155,7 @@ public static partial class Scenes {
     new[] { forest ?? Model(EngineHost.NewPrefab("forest_spiky"), "forest_spiky", "forest_native") }
       .Concat(zoneEnemies.Select(e => Model(Body<Enemy>(e.model).gameObject, e.model, e.group)))
       .Concat(bosses.Select(b => Model(BossModel(b.type, b.model).gameObject, b.model)))
+      .Concat(GloriousImperiumModels())
       .Append(Model(FinalBossModel().gameObject, "final_boss")).ToArray();
 
   // A boss of its type, of its own class where the code has one: the drone hive with its core (hit
@@ -172,7 +173,71 @@ public static partial class Scenes {
       boss = hydra;
     } else boss = type == BossType.imperiumPresident ? Body<BossPresident>(model) : Body<Boss>(model);
     boss.bossType = type;
+    GloriousImperiumKit(boss);
     return boss;
+  }
+
+  // The Glorious and Imperium bosses' kits (enemylist.xml gives their abilities, events.xml their AI
+  // profiles and stages): the hydra smashes its heads and lays eggs in turn (and spits at whoever
+  // keeps away, slaps them with tentacles, regrows its heads); the bulbous, which only faces one way,
+  // picks at random among sucking in and chewing, tumors from its back, tumor flies and its claws,
+  // from a mouth and two spawn points; the president on foot (BossPresident) rips its shirt at its
+  // last stage. Each plays its abilities' animations on an animator of no clips.
+  static void GloriousImperiumKit(Boss boss) {
+    if (boss.bossType == BossType.gloriousHydra) {
+      boss.abilitySequence = new[] { BossAbility.smashHeads, BossAbility.spawnEggs };
+    } else if (boss.bossType == BossType.gloriousBulbous) {
+      boss.onlyMoveForward = true;
+      boss.fireSpawnPoints = new[] { "Mouth", "Tumor Spawn", "Fly Spawn" }.Select(n => Go(n, boss.transform, true)).ToArray();
+      boss.randomAbilitySequence = new[] { BossAbility.suction, BossAbility.spawnTumors, BossAbility.spawnTumorFlies, BossAbility.meleeClawAttack }
+        .Select(a => new BossRandomAbility { ability = a }).ToArray();
+    } else if (boss.bossType == BossType.imperiumPresident) {
+      ((BossPresident)boss).scaleTwener = Off(boss.gameObject.AddComponent<TweenScale>());
+      boss.stages = new[] { new BossStage { name = "rip_shirt", aiProfile = "mr_shirtless_president" } };
+    } else return;
+    Animated(boss);
+  }
+
+  // The models that these bosses' fights spawn: the president in his flying chair (its two barrels;
+  // it crash-lands at its stage and hands the fight to the president on foot), his guard sammy who
+  // sleeps while the chair flies and then heals him, the hydra's eggs, the bulbous's tumors and
+  // tumor flies.
+  static GameObject[] GloriousImperiumModels() {
+    var chair = Animated(Body<Boss>("imperium_president_chair"));
+    chair.bossType = BossType.imperiumPresident;
+    chair.fireSpawnPoints = new[] { "Left Barrel", "Right Barrel" }.Select(n => Go(n, chair.transform, true)).ToArray();
+    chair.stages = new[] { new BossStage { name = "crash_land", aiProfile = "mr_president_crash_land" } };
+    return new[] { Model(chair.gameObject, "imperium_president_chair") }
+      .Concat(new[] { "imperium_guard_sammy", "glorious_muna", "glorious_tumor1", "glorious_tumor_fly" }.Select(m => Model(Body<Enemy>(m).gameObject, m))).ToArray();
+  }
+
+  static T Animated<T>(T entity) where T : GameEntity {
+    var animator = entity.gameObject.AddComponent<EntityAnimationController>();
+    animator.entityAnimator = entity.gameObject.AddComponent<Animator>();
+    animator.movementCurves = new EntityMovementCurve[0];
+    entity.entityAnimator = animator;
+    return entity;
+  }
+
+  // Scene 2: these bosses' effects: the president's chair cannon (a weapon model whose shot flies as
+  // a projectile that blows up where it lands), his lifting beams and sammy's heal beam, and the
+  // hydra's tentacle (a trap of the weapon models that holds whom it grabs at its end and flings).
+  static void GloriousImperiumEffects(EffectContainer effects, WeaponModelManager models) {
+    var cannon = Prefab<WeaponSettings>("weapon_chair_cannon");
+    cannon.modelName = "weapon_chair_cannon";
+    Art(cannon.gameObject.AddComponent<SpriteRenderer>());
+    Go("Fire Point", cannon.transform, true);
+    var shot = Prefab<Projectile>("Chair Cannon Shot");
+    shot.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+    Art(shot.gameObject.AddComponent<SpriteRenderer>());
+    shot.explodeOnImpact = true;
+    cannon.bulletPrefab = shot.gameObject;
+    effects.hackingBeamPrefab = Beam("Hacking Beam");
+    effects.enemyHealBeamPrefab = Beam("Enemy Heal Beam");
+    var tentacle = Prefab<TrapTentacle>("trap_tentacle");
+    tentacle.animator = tentacle.gameObject.AddComponent<Animator>();
+    tentacle.tentacleEnd = Go("Tentacle End", tentacle.transform, true);
+    models.modelPrefabs = models.modelPrefabs.Append(cannon.gameObject).Append(Model(tentacle.gameObject, "trap_tentacle")).ToArray();
   }
 
   // The final boss: its glitch fist every other time, between random picks of its brainwaves and

@@ -489,6 +489,7 @@ public static partial class Scenes {
     Rewards(ui, managers);
     MissionUI(ui, camera, managers);
     BossEffects(effects, managers.GetComponent<WeaponModelManager>());
+    GloriousImperiumEffects(effects, managers.GetComponent<WeaponModelManager>());
     ShipVisit(ui);
   }
 

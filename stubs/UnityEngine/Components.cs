@@ -42,8 +42,9 @@ namespace UnityEngine {
     internal override Vector3 size => sprite == null ? Vector3.zero : sprite.bounds.size;
   }
 
+  // A new line has two points, as the engine's does, until its vertex count is set.
   public class LineRenderer : Renderer {
-    internal Vector3[] points = new Vector3[0];
+    internal Vector3[] points = new Vector3[2];
     public bool useWorldSpace { get; set; } = true;
     public void SetVertexCount(int count) => Array.Resize(ref points, count);
     public void SetPosition(int index, Vector3 position) => points[index] = position;
