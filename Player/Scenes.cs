@@ -490,6 +490,7 @@ public static partial class Scenes {
     MissionUI(ui, camera, managers);
     BossEffects(effects, managers.GetComponent<WeaponModelManager>());
     PacifierBossEffects(effects, managers.GetComponent<WeaponModelManager>());
+    GloriousImperiumEffects(effects, managers.GetComponent<WeaponModelManager>());
     ShipVisit(ui);
   }
 
