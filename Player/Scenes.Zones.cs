@@ -187,10 +187,7 @@ public static partial class Scenes {
   // out of.
   static void PacifierBoss(Boss boss) {
     if (boss.bossType == BossType.pacifierColossus) {
-      var animator = boss.gameObject.AddComponent<EntityAnimationController>();
-      animator.entityAnimator = boss.gameObject.AddComponent<Animator>();
-      animator.movementCurves = new[] { new EntityMovementCurve { name = "jump" } };
-      boss.entityAnimator = animator;
+      Animated(boss).entityAnimator.movementCurves = new[] { new EntityMovementCurve { name = "jump" } };
       boss.fireSpawnPoints = Enumerable.Range(0, 3).Select(i => Point("Fire Point", boss.transform, 0.1f * i, 0.4f).gameObject).ToArray();
       boss.abilitySequence = new[] { BossAbility.cannon, BossAbility.mortar, BossAbility.jump, BossAbility.stomp };
       boss.randomAbilitySequence = boss.abilitySequence.Select(a => new BossRandomAbility { ability = a }).ToArray();
