@@ -275,6 +275,15 @@ public static partial class Scenes {
     chat.chatLabelPrefab = chatLine.gameObject;
     Fill(chat);
     chat.chatInput.onSubmit.Add(new EventDelegate(chat, "OnChatMessageSubmit"));
+    // The system messages beside it, kept across scenes too: a banner label that pops in by its scale
+    // and fades out, its fade's end hiding it.
+    var notice = new GameObject("System Message Display").AddComponent<SystemMessageDisplay>();
+    notice.messageLabel = Add<UILabel>("Message", notice.transform);
+    (notice.scaleTweener = Off(notice.messageLabel.gameObject.AddComponent<TweenScale>())).from = new Vector3(1.5f, 1.5f, 1f);
+    notice.scaleTweener.duration = 0.3f;
+    (notice.alphaTweener = Off(notice.messageLabel.gameObject.AddComponent<TweenAlpha>())).to = 0f;
+    notice.alphaTweener.duration = 4f;
+    notice.alphaTweener.onFinished.Add(new EventDelegate(notice, "OnFadeOut"));
     Multiplayer(ui, popup, item.gameObject, quest, space.GetComponent<Camera>());
 
     // The galaxy map: its path line (with the child it hides), a target on it (planet, ship,
