@@ -240,7 +240,10 @@ namespace UnityEngine {
       suspend++;
       try { s.build?.Invoke(); } finally { suspend--; }
       foreach (var g in objects.ToList()) if (!g.dead && g.transform.p == null) Activate(g);
-      if (loadedOnce) foreach (var b in behaviours.ToList()) if (!b.dead && b.go.activeInHierarchy) Send(b, "OnLevelWasLoaded", index);
+      // OnLevelWasLoaded goes to the last made first: the loaded scene's objects, woken as it loaded,
+      // then those kept from the last scene, so a kept object's reset on every load (the caution box
+      // hides) comes before what the one made before it opens for the new scene (the game manager's box).
+      if (loadedOnce) foreach (var b in Enumerable.Reverse(behaviours.ToList())) if (!b.dead && b.go.activeInHierarchy) Send(b, "OnLevelWasLoaded", index);
       loadedOnce = true;
       // What was destroyed while the level loaded goes once it has loaded, before its first Start
       // and Update, as the engine's delayed destroys run after loading.

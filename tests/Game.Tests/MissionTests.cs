@@ -133,4 +133,33 @@ public class MissionTests {
       SaveManager.instance.DeleteSave("Star Crew");
     }
   }
+
+  // The whole crew dead in a mission (each member killed by the game's damage call), the return
+  // brings the meta game's "ENTIRE CREW IS DEAD" box; its OK opens the cloning lab, whose free
+  // emergency cloning brings a member back without the matter it costs.
+  [Fact]
+  public void AfterAnAllDeadReturnTheBoxsOKClonesAMemberForFree() {
+    var errors = RewardsTests.ForestMission();
+    try {
+      var enemy = Object.FindObjectsOfType<Enemy>().First();
+      foreach (Character member in LandingPartyHandler.instance.party.members.ToList())
+        member.OnDamage(enemy, null, 1e6f, DamageType.physical);
+      for (int i = 0; i < 20 && !LandingPartyHandler.instance.landingPartyDead; i++) Program.Execute("frames 30");
+      Assert.True(CrewManager.instance.IsCrewDead);
+      float matter = GameManager.instance.ship.matter;
+
+      Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
+      for (int i = 0; i < 20 && !(Application.loadedLevel == (int)GameManager.Scene.metaGame && MetaGameHandler.instance.metaGameReady); i++) Program.Execute("frames 30");
+      Assert.True(CautionBox.instance.visible);
+      Assert.Equal("ENTIRE CREW IS DEAD", CautionBox.instance.titleLabel.text);
+      Program.Execute("click OK");
+      Assert.True(CloningLabScreen.instance.gameObject.activeInHierarchy);
+      for (int i = 0; i < 40 && CrewManager.instance.IsCrewDead; i++) Program.Execute("frames 30");
+      Assert.Single(CrewManager.instance.crew, c => !c.dead);
+      Assert.Equal(matter, GameManager.instance.ship.matter);
+      Assert.Empty(errors);
+    } finally {
+      SaveManager.instance.DeleteSave("Star Crew");
+    }
+  }
 }
