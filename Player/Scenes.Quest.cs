@@ -40,6 +40,8 @@ public static partial class Scenes {
     quest.actualStartButtonLabel = Add<UILabel>("Label", quest.actualStartButton.transform);
     quest.assLevelDropdownList = Dropdown("assLevelDropdownList", quest.transform);
     Changed(quest.assLevelDropdownList, quest, "OnAssLevelDropdownValueChange");
+    // Its label shows the level picked.
+    quest.assLevelDropdownList.onChange.Add(new EventDelegate(quest.assLevelDropdownList.GetComponentInChildren<UILabel>(), "SetCurrentSelection"));
     return quest;
   }
 

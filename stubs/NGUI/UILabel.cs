@@ -96,6 +96,11 @@ public class UILabel : UIWidget {
 		else if (overflowMethod == Overflow.ResizeHeight) SetDimensions(mWidth, Mathf.CeilToInt(size.y));
 	}
 
+	// In a popup list's onChange: the label shows the list's new value.
+	public void SetCurrentSelection() {
+		if (UIPopupList.current != null) text = UIPopupList.current.value;
+	}
+
 	// The index in text of the character printed at the world position.
 	public int GetCharacterIndexAtPosition(Vector3 worldPos, bool precise) {
 		Vector3 p = transform.InverseTransformPoint(worldPos) - localCorners[1];
