@@ -246,12 +246,13 @@ public static partial class Scenes {
   }
 
   // The crafting cube: its item grid's 9 slots in a line above the middle of the screen, 60 pixels
-  // apart, after the grid's eight parts, which the grid lays out first (left of them); its activate
-  // and close buttons.
+  // apart, after the grid's eight parts, which the grid lays out first (left of them), drawn (and
+  // pointed at) above the galaxy map's targets behind the crew screen; its activate and close buttons.
   static CraftingCube Cube(CraftingCube cube) {
     Fill(cube);
     cube.itemGrid.transform.localPosition = new Vector3(-(8 + 4) * 60, 200);
     cube.itemGrid.cellWidth = 60;
+    (cube.itemGrid.InventoryPanelWidget = Add<UIWidget>("InventoryPanelWidget", cube.itemGrid.transform)).depth = 10;
     Button("Activate", cube.gameObject, cube, "OnActivateCube");
     Button("Close", cube.gameObject, cube, "Hide");
     return cube;
