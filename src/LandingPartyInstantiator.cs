@@ -352,11 +352,14 @@ class LandingPartyInstantiator : MonoSingletonMultiScene<LandingPartyInstantiato
     }
 
     /// <summary>
-    /// At present this always allows the member, so the class-limit messages never appear.
+    /// Allows the member while its owner's party holds fewer than MaxMembersOfSameClassPerLandingParty
+    /// of its class. A member without a class (no tool, e.g. a fresh clone) is not limited.
     /// </summary>
     public bool CanLandingPartyFitClass(CrewMember member)
     {
-        return true;
+        List<CrewMember> team = GetLandingPartyList(member.owner);
+
+        return member.stats.characterClass == CharacterClass.none || team.FindAll(c => c.stats.characterClass == member.stats.characterClass).Count < LandingPartyHandler.MaxMembersOfSameClassPerLandingParty;
     }
 
     /// <summary>
