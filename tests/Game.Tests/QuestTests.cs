@@ -103,4 +103,24 @@ public class QuestTests {
     Assert.Equal(MapType.mainShip, MapManager.instance.map.mapType);
     Assert.Empty(errors);
   }
+
+  // The team tab takes three members of one class (a medic's tool makes a medic) clicked in turn
+  // and refuses the fourth with the class limit's banner, while a member of another class joins.
+  [Fact]
+  public void TheTeamTabRefusesAFourthMemberOfOneClass() {
+    var errors = MetaGame();
+    try {
+      var medics = Enumerable.Range(0, 4).Select(i => CrewManager.instance.CreateRandom(1, true, CrewManager.CrewMemberTypes.TutorialMedic)).ToList();
+      var vanguard = CrewManager.instance.CreateRandom(1, true, CrewManager.CrewMemberTypes.TutorialVanguard);
+      Program.Execute("click tabTeam");
+      foreach (CrewMember member in medics.Append(vanguard))
+        Program.Execute("click Crew Member(Clone)#" + ScreensTests.Nth<UICharacterGridListItem>("Crew Member(Clone)", c => c.crewMember == member));
+      Assert.Equal(medics.Take(3).Append(vanguard), QuestScreen.instance.teamGrid.GetComponentsInChildren<UICharacterGridListItem>().Select(c => c.crewMember));
+      Assert.Equal("Class limit for landing party is full!", MonoSingletonMultiScene<SystemMessageDisplay>.instance.messageLabel.text);
+      Assert.Empty(errors);
+    }
+    finally {
+      SaveManager.instance.DeleteSave("Star Crew");
+    }
+  }
 }
