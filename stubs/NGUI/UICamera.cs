@@ -117,8 +117,8 @@ public class UICamera : MonoBehaviour {
 	}
 
 	// The object whose collider is under the screen position, through the event cameras in turn:
-	// of the colliders on the camera's layers that its ray meets, the one with the highest widget
-	// depth, then the nearest. Null when none is hit.
+	// of the colliders on the camera's layers that its ray meets (but a disabled widget's), the one
+	// with the highest widget depth, then the nearest. Null when none is hit.
 	static GameObject Raycast(Vector2 pos) {
 		foreach (UICamera cam in list) {
 			Camera c = cam.cachedCamera;
@@ -129,6 +129,8 @@ public class UICamera : MonoBehaviour {
 			RaycastHit best = default;
 			int bestDepth = int.MinValue;
 			foreach (RaycastHit hit in Physics.RaycastAll(ray.origin, ray.direction, float.PositiveInfinity, c.cullingMask)) {
+				UIWidget w = hit.collider.GetComponent<UIWidget>();
+				if (w != null && !w.enabled) continue;
 				int depth = RaycastDepth(hit.collider.gameObject);
 				if (depth > bestDepth) { best = hit; bestDepth = depth; }
 			}

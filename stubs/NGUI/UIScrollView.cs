@@ -145,10 +145,14 @@ public class UIScrollView : MonoBehaviour {
 	}
 }
 
+// Its object's press and drag move its scroll view (when none is set, the one it lies in).
 public class UIDragScrollView : MonoBehaviour {
 	public UIScrollView scrollView;
 
+	void Start() { if (scrollView == null) scrollView = NGUITools.FindInParents<UIScrollView>(transform); }
+
 	void OnPress(bool pressed) { if (scrollView != null) scrollView.Press(pressed); }
+	void OnDrag(Vector2 delta) { if (scrollView != null) scrollView.Drag(); }
 }
 
 public class UIGrid : UIWidgetContainer {
