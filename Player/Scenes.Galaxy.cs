@@ -1,6 +1,7 @@
 // Scene 1's galaxy map as the editor sets it up: the meta game's UI camera, the map in its scroll
-// view, the camera that renders the map area, the target info popup, the fuel converter's buttons
-// and the salvage window.
+// view, the camera that renders the map area, the markers of places out of view, the target info
+// popup, the fuel converter's buttons and the salvage window.
+using System;
 using UnityEngine;
 
 public static partial class Scenes {
@@ -23,10 +24,11 @@ public static partial class Scenes {
 
   // The galaxy map inside its scroll view, whose panel clips the map area in the middle of the
   // screen (the height that the map's render camera shows); the map's sprite takes the pointer
-  // over the map, on the UI layer, and its targets, which are added to it, do the same. The render
-  // camera stays over the map area while the scroll view moves the map. The main screen's options
-  // panel and the map's UI blocker start hidden. The map's sprite lies under the screens that open
-  // over it (their widgets are deeper), so that the pointer finds theirs.
+  // over the map, on the UI layer, where a drag moves the scroll view, and its targets, which are
+  // added to it, do the same. The render camera stays over the map area while the scroll view
+  // moves the map. The main screen's options panel and the map's UI blocker start hidden. The
+  // map's sprite lies under the screens that open over it (their widgets are deeper), so that the
+  // pointer finds theirs.
   static GalaxyMap GalaxyMapIn(GameObject ui, MainScreenHandler main) {
     var scroll = Add<UIGalaxyScrollView>("Galaxy Scroll View", ui.transform);
     scroll.movement = UIScrollView.Movement.Unrestricted;
@@ -38,6 +40,7 @@ public static partial class Scenes {
     galaxy.mapSprite = Add<UI2DSprite>("mapSprite", galaxy.transform);
     galaxy.mapSprite.gameObject.AddComponent<BoxCollider>();
     galaxy.mapSprite.depth = -10;
+    (galaxy.scrollDragger = galaxy.mapSprite.gameObject.AddComponent<UIDragScrollView>()).scrollView = scroll;
     scroll.gameObject.layer = galaxy.gameObject.layer = galaxy.mapSprite.gameObject.layer = ui.layer;
     galaxy.uiCamera = ui.transform.Find("Camera").GetComponent<Camera>();
     galaxy.galaxyMapCamera = Add<Camera>("Galaxy Map Camera", ui.transform);
@@ -45,6 +48,17 @@ public static partial class Scenes {
     galaxy.uiBlocker = Hidden(Go("uiBlocker", galaxy.transform));
     Hidden(main.OptionsPanel);
     return galaxy;
+  }
+
+  // The markers on the map area's edge, one for each place they track, on the quest screen's map
+  // tab: each shows its icon (a widget above the map's, with its collider) while its place is out of
+  // view; a click on a quest planet's or the abyss's focuses the map on it.
+  static void LocationIndicators(QuestScreen quest) {
+    foreach (GalaxyMapLocationIndicator.Locations place in Enum.GetValues(typeof(GalaxyMapLocationIndicator.Locations))) {
+      var marker = Add<GalaxyMapLocationIndicator>(place + " Indicator", quest.mapPanel.transform);
+      marker.trackLocation = place;
+      (marker.icon = Pointed(marker.gameObject.AddComponent<UI2DSprite>(), 40)).depth = 5;
+    }
   }
 
   // The target info popup that a hovered target shows, hidden until then; the targets are given it,

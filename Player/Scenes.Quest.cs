@@ -1,6 +1,7 @@
 // Scene 1's quest screen and distress panel as the editor sets them up: the map tab (request
-// missions, the quest-giver dropdown, choose team, start), the crew list and the landing party, the
-// team tab (select all, the ASS level dropdown, start), and the distress panel's buttons.
+// missions, the quest-giver dropdown, choose team, start, the map centred on the ship or the boss),
+// the crew list and the landing party, the team tab (select all, the ASS level dropdown, start),
+// and the distress panel's buttons.
 using UnityEngine;
 
 public static partial class Scenes {
@@ -20,6 +21,9 @@ public static partial class Scenes {
     quest.selectLocButton.transform.localPosition = quest.startButton.transform.localPosition = new Vector3(560, -330);
     quest.startButton.gameObject.AddComponent<BoxCollider>();
     Add<UILabel>("Label", quest.startButton.transform);
+    // The buttons that centre the galaxy map on the ship and on the boss planet, beside them.
+    Button("focusShipButton", map, quest, "FocusGalaxyMapOnPlayerShip").transform.localPosition = new Vector3(400, -330);
+    Button("focusBossButton", map, quest, "FocusGalaxyMapOnBossPlanet").transform.localPosition = new Vector3(460, -330);
     // The quest givers (filled in by the galaxy map): its request button, which pulses while a
     // giver has missions, and its dropdown, a button with its label, in a box of its own under the
     // map area's left end.

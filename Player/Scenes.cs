@@ -288,9 +288,11 @@ public static partial class Scenes {
     galaxy.lineRendererPrefab = line.gameObject;
     GameObject Target<T>(string name) where T : UIWidget {
       var target = Prefab<GalaxyMapItemController>(name);
-      // Its sprite above the map's, with the collider that the pointer clicks, a tile wide.
+      // Its sprite above the map's, with the collider that the pointer clicks, a tile wide, and
+      // that drags the map as the map's sprite does.
       target.gameObject.AddComponent<T>().depth = 2;
       target.gameObject.AddComponent<BoxCollider>().size = new Vector3(GalaxyMap.mapNodeSize, GalaxyMap.mapNodeSize, 0);
+      target.gameObject.AddComponent<UIDragScrollView>();
       Off(target.gameObject.AddComponent<TweenPosition>());
       target.lineRendererPrefab = galaxy.lineRendererPrefab;
       target.marketSprites = new[] { Blank(), Blank(), Blank() };
@@ -305,6 +307,7 @@ public static partial class Scenes {
     (galaxy.onSelectedSpriteBottom = Go("GalaxyMapSelectedBottom", galaxy.transform)).AddComponent<UI2DSprite>();
     galaxy.onSelectedSpriteTop = Go("GalaxyMapSelectedTop", galaxy.transform);
     TargetInfo(galaxy);
+    LocationIndicators(quest);
     // The seeker that searches the ship's route over the game manager's A* grid.
     galaxy.pathSeeker = galaxy.gameObject.AddComponent<Pathfinding.Seeker>();
     Fill(QuestGivers(galaxy, quest));
