@@ -60,6 +60,23 @@ public class GalaxyTests {
     Assert.Empty(errors);
   }
 
+  // A drag on the map (pressed, the pointer moved, let go) moves it with the pointer: the planet
+  // nearest the ship out of the first view comes into it, where the pointer finds it.
+  [Fact]
+  public void ADragOnTheMapBringsAPlanetOutOfViewUnderThePointer() {
+    var errors = MetaGame();
+    var map = GalaxyMap.instance;
+    Vector3 ship = GameManager.instance.ship.shipGOInstance.transform.position, centre = map.uiCamera.WorldToScreenPoint(ship);
+    var planet = map.planetObjects.Where(p => !p.gameObject.activeSelf).OrderBy(p => Vector3.Distance(p.transform.position, ship)).First();
+    Vector3 start = map.uiCamera.WorldToScreenPoint(planet.transform.position);
+    foreach (string line in new[] { $"point {centre.x} {centre.y}", "press Mouse0", $"point {2 * centre.x - start.x} {2 * centre.y - start.y}", "release Mouse0" })
+      Program.Execute(line);
+    Assert.True(planet.gameObject.activeSelf);
+    Point(planet.transform.position);
+    Assert.Same(planet.gameObject, UICamera.hoveredObject);
+    Assert.Empty(errors);
+  }
+
   // A double click on a free tile in reach flies the ship there along the seeker's path, burning the
   // path's fuel; low on fuel (the game warns), the way back is out of reach: its tile shows the
   // no-fuel mark and a double click leaves the ship where it is.
