@@ -60,7 +60,8 @@ namespace UnityEngine {
 
   public class MeshFilter : Component { public Mesh mesh { get; set; } }
 
-  // A collider's world bounds: its local box (center and size) through its transform.
+  // A collider's world bounds: its local box (center and size) through its transform; a disabled
+  // collider, or one on an inactive object, has empty bounds at the origin, as in the engine.
   public class Collider : Component {
     public bool enabled { get; set; } = true;
     public bool isTrigger { get; set; }
@@ -69,6 +70,7 @@ namespace UnityEngine {
     internal virtual Vector3 localSize => Vector3.zero;
     public Bounds bounds {
       get {
+        if (!enabled || !go.activeInHierarchy) return new Bounds(Vector3.zero, Vector3.zero);
         Vector3 c = localCenter, e = localSize * 0.5f;
         var b = new Bounds(transform.TransformPoint(c - e), Vector3.zero);
         for (int i = 1; i < 8; i++) b.Encapsulate(transform.TransformPoint(c + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));

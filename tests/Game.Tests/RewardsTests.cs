@@ -107,4 +107,30 @@ public class RewardsTests {
       SaveManager.instance.DeleteSave("Star Crew");
     }
   }
+
+  // The loot reward: the bot's lootButton beams in the company crate, which a right click opens
+  // (the hidden matter crate standing in its place is not hovered); the return then beams the
+  // party back to the meta game, with no error logged.
+  [Fact]
+  public void TheCompanyCrateOfTheBotsLootButtonOpensByARightClick() {
+    var errors = ForestMission();
+    try {
+      CompleteObjective((GameMap)MonoSingleton<IMap>.instance);
+      Program.Execute("frames 180");
+      PointAt(Object.FindObjectOfType<CompanyBot>());
+      foreach (string line in new[] { "key Mouse1", "frames 200", "click lootButton" }) Program.Execute(line);
+      var crate = QuestRewardHandler.instance.RewardChest.companyContainer;
+      Assert.True(crate.gameObject.activeInHierarchy);
+      PointAt(crate);
+      Program.Execute("key Mouse1");
+      Program.Execute("frames 300");
+      Assert.True(crate.opened);
+      Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
+      Program.Execute("frames 400");
+      Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
+      Assert.Empty(errors);
+    } finally {
+      SaveManager.instance.DeleteSave("Star Crew");
+    }
+  }
 }
