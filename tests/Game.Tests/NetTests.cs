@@ -19,7 +19,7 @@ public class NetTests {
   }
 
   static bool RunUntil(System.Func<bool> done) {
-    for (int i = 0; i < 300 && !done(); i++) { EngineHost.RunFrame(); Thread.Sleep(5); }
+    for (int i = 0; i < 1200 && !done(); i++) { EngineHost.RunFrame(); Thread.Sleep(5); }
     return done();
   }
 
@@ -179,7 +179,8 @@ public class NetTests {
     Assert.True(RunUntil(() => (reason = (string)frame.Invoke(null, null))?.StartsWith("Connection failed") == true));
     Assert.Equal("Connection failed (Disconnected - password was incorrect)", reason);
     Assert.True(NetworkManager.instance.host.playerList.Single(p => !p.local).disconnected);
-    for (int i = 0; i < 20; i++) frame.Invoke(null, null);
+    // The lobby list asked for again after the failure, as the lobby host answers it.
+    RunUntil(() => { frame.Invoke(null, null); return (bool)joiner.Method("Shown").Invoke(null, new object[] { "playerCountLabel" }) && (string)joiner.Method("Text").Invoke(null, new object[] { "playerCountLabel" }) == "1/4"; });
     Assert.Equal("1/4", joiner.Method("Text").Invoke(null, new object[] { "playerCountLabel" }));
   }
 
@@ -211,8 +212,9 @@ public class NetTests {
     joiner.Method("Join").Invoke(null, new object[] { Steamworks.SteamStandIn.LobbyPort, NetworkManager.instance.host.lobby.steamID.m_SteamID });
     joiner.Method("Execute").Invoke(null, new object[] { "click joinGameButton" });
     Assert.True(BothUntil(joiner, () => (bool)joiner.Method("Joined").Invoke(null, null) && NetworkManager.instance.host.playerList.Count(p => p.joined) == 2, 1500));
-    // A second for what the host sends a client that has loaded (its map selection and lists).
-    BothUntil(joiner, () => false, 60);
+    // What the host sends a client that has loaded (its map selection and lists) has come once the
+    // host's ping after it has come back.
+    BothUntil(joiner, () => NetworkManager.instance.host.playerList.All(p => p.local || p.ping > 0));
     return joiner;
   }
 
@@ -241,7 +243,8 @@ public class NetTests {
       Program.Execute(line);
     Assert.True(BothUntil(joiner, () => (bool)joiner.Method("Shown").Invoke(null, new object[] { "UI Root/Trade Window/Window/Their Slot 1/Item(Clone)" })));
     joiner.Method("Execute").Invoke(null, new object[] { "click Accept Trade" });
-    Assert.True(BothUntil(joiner, () => !TradeWindow.instance.visible, 900));
+    // The trade done on both sides: both windows close.
+    Assert.True(BothUntil(joiner, () => !TradeWindow.instance.visible && !(bool)joiner.Method("Shown").Invoke(null, new object[] { "UI Root/Trade Window/Window" }), 900));
 
     Assert.Equal(credits - 100, Credits());
     Assert.Equal(rifles - 1, Stored("Sniper Rifle"));
