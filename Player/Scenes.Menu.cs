@@ -166,7 +166,8 @@ public static partial class Scenes {
       var slot = Add<UIInventoryDragDropSurface>(name, window.transform);
       slot.transform.localPosition = new Vector3(x, y);
       slot.isTradeSlot = true;
-      Pointed(slot.gameObject.AddComponent<UISprite>(), 50);
+      // Drawn (and pointed at) above the galaxy map's targets behind the window.
+      Pointed(slot.gameObject.AddComponent<UISprite>(), 50).depth = 10;
       return slot;
     }
     trade.player1Items = Enumerable.Range(0, 6).Select(i => Slot("Offer Slot " + (i + 1), 50 + 60 * i, 400)).ToArray();
