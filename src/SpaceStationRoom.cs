@@ -904,7 +904,8 @@ public class SpaceStationRoom : Room
 			                                                     	((type == RoomType.outside) ? otherRoom.GetDoorPanelFloorOffset() : GetDoorPanelFloorOffset()), 0);
 			doorButtonPos.x += door.IsRoomToLeft(this) ? -wallThickness - 1.15f * dims.width : 0.15f * dims.width;
 
-			int layer = AddSingleTile(otherRoom.GetDoorPanelPrefab(), doorButtonPos.x, doorButtonPos.y, false, -1, "DoorButton " + otherRoom.name, -0.01f);
+			// Named after the room it stands in and the room beyond its door.
+			int layer = AddSingleTile(otherRoom.GetDoorPanelPrefab(), doorButtonPos.x, doorButtonPos.y, false, -1, "DoorButton " + name + " to " + otherRoom.name, -0.01f);
 			obj = layerList[layer].itemList[0];
 			DoorControl doorControl = obj.GetComponent<DoorControl>();
 
