@@ -66,9 +66,8 @@ public class UICamera : MonoBehaviour {
 		}
 	}
 
-	// The pointer's events of this frame: the hover when the pointer moved, a button changed or the
-	// hovered object was hidden (kept on the pressed object while a button is held), then each button's
-	// press, drag and release.
+	// The pointer's events of this frame: the hover when the pointer moved or a button changed
+	// (kept on the pressed object while a button is held), then each button's press, drag and release.
 	static void ProcessMouse() {
 		Vector2 pos = Input.mousePosition;
 		bool moved = pos != mLastPos, held = false, changed = false;
@@ -77,7 +76,7 @@ public class UICamera : MonoBehaviour {
 			held |= Input.GetMouseButton(b) && !Input.GetMouseButtonDown(b);
 			changed |= Input.GetMouseButtonDown(b) || Input.GetMouseButtonUp(b);
 		}
-		if ((moved || changed || (hoveredObject != null && !hoveredObject.activeInHierarchy)) && !held) SetHover(Raycast(pos) ?? fallThrough);
+		if ((moved || changed) && !held) SetHover(Raycast(pos) ?? fallThrough);
 		for (int b = 0; b < 3; b++) {
 			MouseOrTouch touch = currentTouch = mMouse[b];
 			currentTouchID = -1 - b;
