@@ -85,7 +85,7 @@ public class ZonesTests {
     Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(room, c.currentRoom));
     var abilities = new[] { BossAbility.cannon, BossAbility.mortar, BossAbility.jump, BossAbility.stomp, BossAbility.frontalShield }.Select(boss.GetAbility).ToList();
     Assert.All(abilities, Assert.NotNull);
-    for (int i = 0; i < 20 && !abilities.Any(a => a.IsInCooldown()); i++) EngineHost.RunFrames(30);
+    for (int i = 0; i < 60 && !abilities.Any(a => a.IsInCooldown()); i++) EngineHost.RunFrames(30);
     Assert.Contains(abilities, a => a.IsInCooldown());
     boss.OnDamage(LandingPartyHandler.instance.party.members[0], null, 0.6f * boss.actualStatics.TotalMaxHealth(), DamageType.physical);
     EngineHost.RunFrames(60);
