@@ -68,9 +68,9 @@ public class ZonesTests {
   }
 
   // A boss fights with the abilities its data gives it, here the colossus: the crew lands in its
-  // room (the room a mission resumes in, as the map target keeps it), where the colossus picks and uses
-  // its abilities by its AI profile, and below half its health (the game's damage call) its enraged
-  // stage raises its shield, with no error logged.
+  // room (the room a mission resumes in, as the map target keeps it) and walks up to it by a right
+  // click, where the colossus picks and uses its abilities by its AI profile, and below half its
+  // health (the game's damage call) its enraged stage raises its shield, with no error logged.
   [Fact]
   public void TheColossusStrikesBackWithItsAbilities() {
     var errors = NewGameTests.NewGame(false, 30);
@@ -85,8 +85,15 @@ public class ZonesTests {
     Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(room, c.currentRoom));
     var abilities = new[] { BossAbility.cannon, BossAbility.mortar, BossAbility.jump, BossAbility.stomp, BossAbility.frontalShield }.Select(boss.GetAbility).ToList();
     Assert.All(abilities, Assert.NotNull);
-    for (int i = 0; i < 60 && !abilities.Any(a => a.IsInCooldown()); i++) EngineHost.RunFrames(30);
-    Assert.Contains(abilities, a => a.IsInCooldown());
+    // The colossus turns on the crew once one is in its range: a right click on the floor beside it.
+    float side = LandingPartyHandler.instance.party.members[0].transform.position.x < boss.transform.position.x ? -1 : 1;
+    Vector3 at = new Vector3(boss.transform.position.x + side, room.boundaries.y + 0.3f);
+    MissionTests.ScrollTo(at);
+    MissionTests.PointAt(at);
+    Program.Execute("key Keypad1");
+    Program.Execute("key Mouse1");
+    for (int i = 0; i < 60 && !abilities.Any(a => a.beingUsed || a.IsInCooldown()); i++) EngineHost.RunFrames(30);
+    Assert.Contains(abilities, a => a.beingUsed || a.IsInCooldown());
     boss.OnDamage(LandingPartyHandler.instance.party.members[0], null, 0.6f * boss.actualStatics.TotalMaxHealth(), DamageType.physical);
     EngineHost.RunFrames(60);
     Assert.Equal("enraged", boss.stage.name);
