@@ -45,8 +45,14 @@ public static partial class Scenes {
     // The door between two rooms opens by itself.
     var door = prefabs.roomElementPrefabs[(int)SpaceStationRoomElementType.door];
     if (door.GetComponent<DoorOpenAutomatic>() == null) SlidingDoor(door);
+    // A door's panel hangs right of its pivot: the rooms put that pivot 0.15 of its width clear of
+    // the door's wall on either side (a centred panel would stand half in the wall, where a closed
+    // door stops the walk to it short of its reach).
     var panel = prefabs.roomElementPrefabs[(int)SpaceStationRoomElementType.doorButton1];
-    if (panel.GetComponent<DoorControl>() == null) Control<DoorControl>(panel);
+    if (panel.GetComponent<DoorControl>() == null) {
+      panel.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 24, 50), new Vector2(0, 0.5f));
+      Control<DoorControl>(panel);
+    }
     var map = Prefab<CyborgShipMap>(name);
     map.gameObject.AddComponent<MapNodeLoader>();
     map.gameObject.AddComponent<MapNodeColors>().colors = layoutColors;

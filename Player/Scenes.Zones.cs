@@ -118,6 +118,7 @@ public static partial class Scenes {
     var box = panel.AddComponent<BoxCollider>();
     Vector3 size = panel.GetComponent<SpriteRenderer>().sprite.bounds.size;
     box.size = new Vector3(size.x, size.y, box.size.z);
+    box.center = panel.GetComponent<SpriteRenderer>().sprite.bounds.center;
     var control = Fill(panel.AddComponent<RoomControl>(), true, "notifyObject");
     Art(control.interactObject.AddComponent<SpriteRenderer>());
     typeof(T).GetField("roomControl").SetValue(Fill(panel.AddComponent<T>(), true), control);
