@@ -31,7 +31,8 @@ namespace UnityEngine {
     }
     public bool isVisible => enabled && go.activeInHierarchy;
     internal virtual Vector3 size => Vector3.one;
-    public Bounds bounds => new Bounds(transform.position, Vector3.Scale(transform.lossyScale, size));
+    internal virtual Vector3 center => Vector3.zero;
+    public Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(transform.lossyScale, size));
   }
 
   public class MeshRenderer : Renderer { }
@@ -40,6 +41,7 @@ namespace UnityEngine {
     public Sprite sprite { get; set; }
     public Color color { get; set; } = Color.white;
     internal override Vector3 size => sprite == null ? Vector3.zero : sprite.bounds.size;
+    internal override Vector3 center => sprite == null ? Vector3.zero : sprite.bounds.center;
   }
 
   // A new line has two points, as the engine's does, until its vertex count is set.

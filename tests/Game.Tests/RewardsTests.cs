@@ -46,6 +46,7 @@ public class RewardsTests {
   // The pointer over a thing on the mission's floor, in view.
   static void PointAt(Component thing) {
     Vector3 at = thing.GetComponent<Renderer>().bounds.center;
+    at.y = thing.transform.position.y; // at its foot, as a standing prop's sprite stands on its position
     MissionTests.ScrollTo(at);
     MissionTests.PointAt(at);
   }
