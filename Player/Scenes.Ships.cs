@@ -50,7 +50,8 @@ public static partial class Scenes {
     // door stops the walk to it short of its reach).
     var panel = prefabs.roomElementPrefabs[(int)SpaceStationRoomElementType.doorButton1];
     if (panel.GetComponent<DoorControl>() == null) {
-      panel.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 24, 50), new Vector2(0, 0.5f));
+      var art = panel.GetComponent<SpriteRenderer>();
+      art.sprite = Sprite.Create(art.sprite.texture, art.sprite.rect, new Vector2(0, 0.5f));
       Control<DoorControl>(panel);
     }
     var map = Prefab<CyborgShipMap>(name);

@@ -116,9 +116,9 @@ public static partial class Scenes {
   // the sprite that lights up while it is hovered.
   static void Control<T>(GameObject panel) where T : MonoBehaviour {
     var box = panel.AddComponent<BoxCollider>();
-    Vector3 size = panel.GetComponent<SpriteRenderer>().sprite.bounds.size;
-    box.size = new Vector3(size.x, size.y, box.size.z);
-    box.center = panel.GetComponent<SpriteRenderer>().sprite.bounds.center;
+    Bounds art = panel.GetComponent<SpriteRenderer>().sprite.bounds;
+    box.size = new Vector3(art.size.x, art.size.y, box.size.z);
+    box.center = art.center;
     var control = Fill(panel.AddComponent<RoomControl>(), true, "notifyObject");
     Art(control.interactObject.AddComponent<SpriteRenderer>());
     typeof(T).GetField("roomControl").SetValue(Fill(panel.AddComponent<T>(), true), control);
