@@ -149,8 +149,10 @@ public class NetTests {
     NetworkManager.instance.inviteLobby = lobby;
     foreach (string line in new[] { "click Multiplayer", "click Crew Slot(Clone)" }) Program.Execute(line);
     // The lookup is answered through Steam's callbacks; the lobby picked, the join button is enabled.
-    RunUntil(() => JoinGamePanelHandler.instance.joinGameButton.isEnabled);
+    RunUntil(CanJoin);
   }
+
+  public static bool CanJoin() { return JoinGamePanelHandler.instance.joinGameButton.isEnabled; }
 
   public static void Execute(string line) { Program.Execute(line); }
 
@@ -172,7 +174,8 @@ public class NetTests {
     joiner.Method("Join").Invoke(null, new object[] { Steamworks.SteamStandIn.LobbyPort, NetworkManager.instance.host.lobby.steamID.m_SteamID });
     foreach (string line in new[] { "click visibilityList", "click Public" }) joiner.Method("Execute").Invoke(null, new object[] { line });
     var frame = joiner.Method("Frame");
-    Assert.True(RunUntil(() => { frame.Invoke(null, null); return (bool)joiner.Method("Shown").Invoke(null, new object[] { "Lobby Slot(Clone)" }); }));
+    // The public list has come once it has replaced the invited lobby's slot, which was picked.
+    Assert.True(RunUntil(() => { frame.Invoke(null, null); return (bool)joiner.Method("Shown").Invoke(null, new object[] { "Lobby Slot(Clone)" }) && !(bool)joiner.Method("CanJoin").Invoke(null, null); }));
     // The join button clicked, and the password box answered with none.
     foreach (string line in new[] { "click Lobby Slot(Clone)", "click joinGameButton", "click buttonOK" }) joiner.Method("Execute").Invoke(null, new object[] { line });
     string reason = null;
