@@ -43,10 +43,9 @@ public class RewardsTests {
     Program.Execute("frames 60");
   }
 
-  // The pointer over a thing on the mission's floor, in view.
+  // The pointer over a thing on the mission's floor, in view: at its foot, where a standing prop's sprite stands.
   static void PointAt(Component thing) {
-    Vector3 at = thing.GetComponent<Renderer>().bounds.center;
-    at.y = thing.transform.position.y; // at its foot, as a standing prop's sprite stands on its position
+    Vector3 at = thing.transform.position;
     MissionTests.ScrollTo(at);
     MissionTests.PointAt(at);
   }
