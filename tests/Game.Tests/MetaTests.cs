@@ -96,20 +96,28 @@ public class MetaTests {
   }
 
   // The ship of a new game flies over the Player's galaxy map, along the route that the map's
-  // seeker finds to a free tile three across and one up or down: a hop well short of the six
-  // tiles after which a random encounter may stop the ship on its way.
+  // seeker finds to a free tile three across and one up or down: the first whose route is short
+  // of the six tiles after which a random encounter may stop the ship on its way (planets around
+  // another may make its route a detour of nine tiles or more). Where planets fill those tiles or
+  // wall the start in, a new game is started, as a player would.
   [Fact]
   public void TheShipFliesTheAStarPathToTheTileItWasSentTo() {
-    NewGameTests.NewGame(false, 60);
-    var ship = GameManager.instance.ship;
-    var map = GalaxyMap.instance;
-    Vector2 from = map.GetShipGridPosition();
-    Vector2 to = new[] { new Vector2(3, 1), new Vector2(-3, 1), new Vector2(3, -1), new Vector2(-3, -1) }.Select(d => from + d).First(map.PointWalkable);
-    float fuel = ship.fuel;
-
+    Ship ship = null;
+    GalaxyMap map = null;
+    Vector2 from = Vector2.zero, to = from;
     Pathfinding.Path path = null;
-    map.pathSeeker.StartPath(map.GridToPathCoords(from), map.GridToPathCoords(to), p => path = p);
-    EngineHost.RunFrames(2);
+    for (int game = 0; game < 5 && to == from; game++) {
+      NewGameTests.NewGame(false, 60);
+      ship = GameManager.instance.ship;
+      map = GalaxyMap.instance;
+      from = map.GetShipGridPosition();
+      to = new[] { new Vector2(3, 1), new Vector2(-3, 1), new Vector2(3, -1), new Vector2(-3, -1) }.Select(d => from + d).Where(map.PointWalkable).FirstOrDefault(t => {
+        map.pathSeeker.StartPath(map.GridToPathCoords(from), map.GridToPathCoords(t), p => path = p);
+        EngineHost.RunFrames(2);
+        return !path.error && path.GetTotalLength() < 6 * GalaxyMap.mapNodeSize / 100;
+      }, from);
+    }
+    float fuel = ship.fuel;
     Assert.Equal(to, map.GetLastPathNodeGridPosition(path));
     ship.SetPath(path);
     // Ten times as fast, with one physics step a second.
