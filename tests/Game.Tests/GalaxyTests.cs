@@ -21,10 +21,19 @@ public class GalaxyTests {
 
   static void Point(Vector2 tile) => Point(GalaxyMap.instance.GridToWorldCoords(tile));
 
-  // The first free tile of those at the given steps from the ship.
-  static Vector2 FreeTile(params (int x, int y)[] steps) {
+  // The first free tile at the given numbers of steps from the ship (a ring of tiles for each) to
+  // which the pointer shows a path no longer than the way along the rows and columns: a free tile
+  // may be walled in, or reached only the long way round, where an encounter may stop the ship.
+  static Vector2 FreeTile(params int[] rings) {
     Vector2 ship = GalaxyMap.instance.GetShipGridPosition();
-    return steps.Select(s => ship + new Vector2(s.x, s.y)).First(GalaxyMap.instance.PointWalkable);
+    var steps = from n in rings from x in Enumerable.Range(-n, 2 * n + 1) from y in Enumerable.Range(-n, 2 * n + 1)
+      where Mathf.Max(Mathf.Abs(x), Mathf.Abs(y)) == n select new Vector2(x, y);
+    return steps.First(s => {
+      if (!GalaxyMap.instance.PointWalkable(ship + s)) return false;
+      Point(ship + s);
+      float cost = GalaxyMap.instance.GetFuelNeededForHoverPath();
+      return cost > 0 && cost <= GameManager.instance.ship.fuelConsumptionFactor * (Mathf.Abs(s.x) + Mathf.Abs(s.y)) + 0.01f;
+    }) + ship;
   }
 
   static string Panel() => GameObject.Find("GalaxyMapTargetInfo").transform.Find("Text").GetComponent<UILabel>().text;
@@ -85,14 +94,15 @@ public class GalaxyTests {
     var errors = MetaGame();
     var map = GalaxyMap.instance;
     var ship = GameManager.instance.ship;
-    Vector2 start = map.GetShipGridPosition(), tile = FreeTile((2, 0), (-2, 0), (0, 2), (0, -2), (2, 2), (-2, -2));
+    Vector2 start = map.GetShipGridPosition(), tile = FreeTile(2);
     Point(tile);
     Assert.True(map.tileHoverSpriteGO.activeInHierarchy);
     float cost = map.GetFuelNeededForHoverPath();
     foreach (string line in new[] { "doubleclick", "frames 30" })
       Program.Execute(line);
     Assert.False(ship.shipStationary);
-    Program.Execute("frames 240");
+    for (int i = 0; i < 50 && !ship.shipStationary; i++)
+      Program.Execute("frames 30");
     Assert.Equal(tile, map.GetShipGridPosition());
     Assert.Equal(30 - cost, ship.fuel, 2);
 
@@ -114,7 +124,7 @@ public class GalaxyTests {
     var errors = MetaGame();
     var map = GalaxyMap.instance;
     var ship = GameManager.instance.ship;
-    Vector2 start = map.GetShipGridPosition(), tile = FreeTile((3, 0), (-3, 0), (0, 3), (0, -3), (3, 1), (-3, -1));
+    Vector2 start = map.GetShipGridPosition(), tile = FreeTile(3);
     Point(tile);
     float cost = map.GetFuelNeededForHoverPath();
     foreach (string line in new[] { "doubleclick", "frames 20", "key Space", "frames 240" })
@@ -135,7 +145,7 @@ public class GalaxyTests {
     TechTree.local.highEneMolRe.SetAchieved(true);
     Program.Execute("click matterConversionButton");
     Assert.True(FuelConverter.instance.matterConversionEnabled);
-    Vector2 tile = FreeTile((1, 0), (-1, 0), (0, 1), (0, -1), (1, 1), (-1, -1), (1, -1), (-1, 1));
+    Vector2 tile = FreeTile(1, 2);
     Point(tile);
     float cost = map.GetFuelNeededForHoverPath();
     foreach (string line in new[] { "doubleclick", "frames 200" })
