@@ -24,16 +24,17 @@ public class GalaxyTests {
   // The first free tile at the given numbers of steps from the ship (a ring of tiles for each) to
   // which the pointer shows a path no longer than the way along the rows and columns: a free tile
   // may be walled in, or reached only the long way round, where an encounter may stop the ship.
-  static Vector2 FreeTile(params int[] rings) {
+  // None where planets wall the start in: the test's new game is dealt again, as a player would.
+  static Vector2? FreeTile(params int[] rings) {
     Vector2 ship = GalaxyMap.instance.GetShipGridPosition();
     var steps = from n in rings from x in Enumerable.Range(-n, 2 * n + 1) from y in Enumerable.Range(-n, 2 * n + 1)
       where Mathf.Max(Mathf.Abs(x), Mathf.Abs(y)) == n select new Vector2(x, y);
-    return steps.First(s => {
+    return steps.Where(s => {
       if (!GalaxyMap.instance.PointWalkable(ship + s)) return false;
       Point(ship + s);
       float cost = GalaxyMap.instance.GetFuelNeededForHoverPath();
       return cost > 0 && cost <= GameManager.instance.ship.fuelConsumptionFactor * (Mathf.Abs(s.x) + Mathf.Abs(s.y)) + 0.01f;
-    }) + ship;
+    }).Select(s => (Vector2?)(s + ship)).FirstOrDefault();
   }
 
   static string Panel() => GameObject.Find("GalaxyMapTargetInfo").transform.Find("Text").GetComponent<UILabel>().text;
@@ -92,9 +93,11 @@ public class GalaxyTests {
   [Fact]
   public void ADoubleClickFliesTheShipToATileInReachAndNotToOneOutOfReach() {
     var errors = MetaGame();
+    Vector2? free;
+    while ((free = FreeTile(2)) == null) errors = MetaGame();
     var map = GalaxyMap.instance;
     var ship = GameManager.instance.ship;
-    Vector2 start = map.GetShipGridPosition(), tile = FreeTile(2);
+    Vector2 start = map.GetShipGridPosition(), tile = free.Value;
     Point(tile);
     Assert.True(map.tileHoverSpriteGO.activeInHierarchy);
     float cost = map.GetFuelNeededForHoverPath();
@@ -122,9 +125,11 @@ public class GalaxyTests {
   [Fact]
   public void SpaceStopsTheFlyingShipAtTheNextTile() {
     var errors = MetaGame();
+    Vector2? free;
+    while ((free = FreeTile(3)) == null) errors = MetaGame();
     var map = GalaxyMap.instance;
     var ship = GameManager.instance.ship;
-    Vector2 start = map.GetShipGridPosition(), tile = FreeTile(3);
+    Vector2 start = map.GetShipGridPosition(), tile = free.Value;
     Point(tile);
     float cost = map.GetFuelNeededForHoverPath();
     foreach (string line in new[] { "doubleclick", "frames 20", "key Space", "frames 240" })
@@ -140,12 +145,14 @@ public class GalaxyTests {
   [Fact]
   public void TheFuelConvertersMatterButtonPaysFlightsInMatter() {
     var errors = MetaGame();
+    Vector2? free;
+    while ((free = FreeTile(1, 2)) == null) errors = MetaGame();
     var map = GalaxyMap.instance;
     var ship = GameManager.instance.ship;
     TechTree.local.highEneMolRe.SetAchieved(true);
     Program.Execute("click matterConversionButton");
     Assert.True(FuelConverter.instance.matterConversionEnabled);
-    Vector2 tile = FreeTile(1, 2);
+    Vector2 tile = free.Value;
     Point(tile);
     float cost = map.GetFuelNeededForHoverPath();
     foreach (string line in new[] { "doubleclick", "frames 200" })
