@@ -39,11 +39,14 @@ public class CombatTests {
       var cyborgs = Object.FindObjectsOfType<Enemy>().Where(e => e.GetComponent<ModelInfo>().modelName == "cyborg_trooper").ToList();
       Assert.NotEmpty(cyborgs);
       // A cyborg still out of view (the view goes no farther than the party's surroundings): the
-      // right click at the screen's edge on its side walks the party towards it.
-      for (int i = 0; i < 20 && cyborgs.Any(e => !e.dead); i++) {
-        Vector3 at = cyborgs.First(e => !e.dead).transform.position + new Vector3(0, 0.07f);
-        MissionTests.ScrollTo(at);
-        Vector3 screen = Camera.main.WorldToScreenPoint(at);
+      // right click at the screen's edge on its side walks the party towards it. An abyss of four
+      // has its second pair in a room farther off (at times beyond the landing room, the map's width
+      // from the first), and a cyborg wanders on while the view scrolls: it is aimed at where it
+      // stands then.
+      for (int i = 0; i < 40 && cyborgs.Any(e => !e.dead); i++) {
+        Enemy next = cyborgs.First(e => !e.dead);
+        MissionTests.ScrollTo(next.transform.position);
+        Vector3 at = next.transform.position + new Vector3(0, 0.07f), screen = Camera.main.WorldToScreenPoint(at);
         foreach (string line in new[] { $"point {Mathf.Clamp(screen.x, 100, Screen.width - 100)} {screen.y}", "key Keypad1", "key Mouse1", "frames 200" })
           Program.Execute(line);
       }
