@@ -53,9 +53,12 @@ public class EndTests {
     var errors = new List<string>();
     Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); });
     // The wormhole picked by the pointer, and the ship flown beside it by a double click (where it
-    // is not beside it already).
-    foreach (string line in new[] { "point Wormhole(Clone)", "key Mouse0", "doubleclick", "frames 300" })
+    // is not beside it already); the flight, round any planets in the way, is waited out.
+    foreach (string line in new[] { "point Wormhole(Clone)", "key Mouse0", "doubleclick" })
       Program.Execute(line);
+    for (int i = 0; i < 1800 && !GalaxyMap.instance.ValidateTransportLocation(); i++)
+      EngineHost.RunFrame();
+    Assert.True(GalaxyMap.instance.ValidateTransportLocation());
     Assert.Same(galaxy.wormhole, GalaxyMap.instance.inspected);
     Assert.Equal("USE WORMHOLE", QuestScreen.instance.selectLocationButtonText.text);
     Program.Execute("click selectLocButton");
