@@ -3751,7 +3751,9 @@ public class GalaxyMap : MonoBehaviour
 
 	float TargetDistanceToShip(MapTarget target)
 	{
-		return Vector2.Distance(new Vector2(target.x, target.y), new Vector2(MonoSingletonMultiScene<GameManager>.instance.ship.mapX, MonoSingletonMultiScene<GameManager>.instance.ship.mapY));
+		// 0.5 is subtracted so the ship's tile-centre coordinates compare with the target's tile
+		// index, as in ValidateTransportLocation.
+		return Vector2.Distance(new Vector2(target.x, target.y), new Vector2(MonoSingletonMultiScene<GameManager>.instance.ship.mapX - 0.5f, MonoSingletonMultiScene<GameManager>.instance.ship.mapY - 0.5f));
 	}
 
 	public string GetQuestGiverName(QuestGiverType giver)

@@ -13,25 +13,22 @@ public class QuestTests {
 
   // The forest planet nearest the ship that it reaches, picked by the pointer and flown to by a
   // double click (the ship stays where it is when the planet is in reach); missions requested
-  // beside it give it one; its team tab refuses a start without a party, takes one crew member
-  // clicked and then all, an ASS level from its dropdown, and the start saves, pays the teleport
-  // and lands the party in the planet's map.
+  // beside it give it one (given to other planets near, a forest among them is flown to); its team
+  // tab refuses a start without a party, takes one crew member clicked and then all, an ASS level
+  // from its dropdown, and the start saves, pays the teleport and lands the party in the planet's map.
   [Fact]
   public void MissionsRequestedAtAForestPlanetLaunchWithThePartyPickedByClicks() {
     var errors = MetaGame();
     try {
       var galaxy = GalaxyMap.instance;
       // The nearest forest planet in view (one in the fog is not flown to) that the ship reaches.
-      MapTarget forest = null;
-      foreach (var target in galaxy.planetObjects.Select(p => p.target).Where(p => p.mapType == MapType.forestZone && !p.HasPotentialBoss() && galaxy.targets[p].gameObject.activeInHierarchy)
-        .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).ToList()) {
-        forest = target;
-        Vector3 screen = galaxy.uiCamera.WorldToScreenPoint(galaxy.targets[forest].transform.position);
-        foreach (string line in new[] { $"point {screen.x} {screen.y}", "key Mouse0", "doubleclick", "frames 300" })
-          Program.Execute(line);
-        if (galaxy.inspected == forest && galaxy.ValidateTransportLocation()) break;
-      }
+      var forest = galaxy.planetObjects.Select(p => p.target).Where(p => p.mapType == MapType.forestZone && !p.HasPotentialBoss() && galaxy.targets[p].gameObject.activeInHierarchy)
+        .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).ToList().FirstOrDefault(RewardsTests.FlyTo);
       Program.Execute("click rqstMssnBttn");
+      // The missions go to the three planets nearest the ship, which need not hold the one beside
+      // it: a forest among them is flown to then.
+      if (forest?.quest == null)
+        forest = galaxy.GetQuestMapTargets(QuestGiverType.theCompany).Where(p => p.mapType == MapType.forestZone).ToList().FirstOrDefault(RewardsTests.FlyTo);
       Assert.Same(forest, galaxy.inspected);
       Assert.True(QuestScreen.instance.selectLocButton.isEnabled);
       Assert.Contains(forest, galaxy.GetQuestMapTargets(QuestGiverType.theCompany));

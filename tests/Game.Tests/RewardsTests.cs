@@ -4,29 +4,38 @@ using UnityEngine;
 using Xunit;
 
 public class RewardsTests {
-  // A new game's crew on the nearest forest planet's mission, requested and launched from the quest
-  // screen by clicks, as QuestTests does; returns the errors logged.
+  // A new game's crew on a forest planet's mission, requested and launched from the quest screen by
+  // clicks, as QuestTests does; returns the errors logged.
   internal static List<string> ForestMission() {
     var errors = NewGameTests.NewGame(false, 60);
     foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2" })
       Program.Execute(line);
     var galaxy = GalaxyMap.instance;
-    // The nearest forest planet in view that the ship reaches (one in the fog is not flown to), in
-    // reach as the quest screen judges it (the ship stops beside it); its
-    // map is the same each run (the galaxy comes from the clock).
-    foreach (var forest in galaxy.planetObjects.Select(p => p.target).Where(p => p.mapType == MapType.forestZone && !p.HasPotentialBoss() && galaxy.targets[p].gameObject.activeInHierarchy)
-      .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).ToList()) {
-      forest.SetValues(forest.targetName, 1, forest.population, 1, false, MapTargetType.planet, (byte)MapType.forestZone, 0);
-      Vector3 screen = galaxy.uiCamera.WorldToScreenPoint(galaxy.targets[forest].transform.position);
-      foreach (string line in new[] { $"point {screen.x} {screen.y}", "key Mouse0", "doubleclick", "frames 300" })
-        Program.Execute(line);
-      // The flight's end, however far.
-      for (int i = 0; i < 20 && !GameManager.instance.ship.shipStationary; i++) Program.Execute("frames 60");
-      if (galaxy.inspected == forest && galaxy.ValidateTransportLocation()) break;
-    }
-    foreach (string line in new[] { "click rqstMssnBttn", "click selectLocButton", "click selectAllPartyMembersButton", "click actualStartButton", "frames 300" })
+    // The nearest forest planet in view that the ship reaches (one in the fog is not flown to).
+    var forest = galaxy.planetObjects.Select(p => p.target).Where(p => p.mapType == MapType.forestZone && !p.HasPotentialBoss() && galaxy.targets[p].gameObject.activeInHierarchy)
+      .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).ToList().FirstOrDefault(FlyTo);
+    Program.Execute("click rqstMssnBttn");
+    // The missions go to the three planets nearest the ship, which need not hold the one beside
+    // it: a forest among them is flown to then.
+    if (forest?.quest == null)
+      forest = galaxy.GetQuestMapTargets(QuestGiverType.theCompany).Where(p => p.mapType == MapType.forestZone).ToList().FirstOrDefault(FlyTo);
+    Assert.NotNull(forest?.quest);
+    // Its map is the same each run (the galaxy comes from the clock).
+    forest.SetValues(forest.targetName, 1, forest.population, 1, false, MapTargetType.planet, (byte)MapType.forestZone, 0);
+    foreach (string line in new[] { "click selectLocButton", "click selectAllPartyMembersButton", "click actualStartButton", "frames 300" })
       Program.Execute(line);
     return errors;
+  }
+
+  // The planet flown to by the pointer and a double click, the flight waited for however far; true
+  // when the ship stops with the planet in reach as the quest screen judges it.
+  internal static bool FlyTo(MapTarget planet) {
+    var galaxy = GalaxyMap.instance;
+    Vector3 screen = galaxy.uiCamera.WorldToScreenPoint(galaxy.targets[planet].transform.position);
+    foreach (string line in new[] { $"point {screen.x} {screen.y}", "key Mouse0", "doubleclick", "frames 300" })
+      Program.Execute(line);
+    for (int i = 0; i < 20 && !GameManager.instance.ship.shipStationary; i++) Program.Execute("frames 60");
+    return galaxy.inspected == planet && galaxy.ValidateTransportLocation();
   }
 
   // The quest's objective done where it lies (a galaxy, its quest and map are new each game): the
