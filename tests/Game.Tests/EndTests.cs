@@ -18,6 +18,19 @@ public class EndTests {
     EngineHost.RunFrames(60);
   }
 
+  // A new game whose wormhole the pointer shows in reach in under five tiles: one among planets may be
+  // reached only round them, and past six tiles flown an encounter may stop the ship on its way
+  // (Ship.ProcessNodeChange); such a galaxy is dealt again.
+  static void NewGame() {
+    float cost;
+    do {
+      NewGameTests.NewGame(false, 60);
+      foreach (string line in new[] { "point Wormhole(Clone)", "frames 5" })
+        Program.Execute(line);
+      cost = GalaxyMap.instance.GetFuelNeededForHoverPath();
+    } while (cost == 0 ? Vector2.Distance(GalaxyMap.instance.GetShipGridPosition(), new Vector2(MapManager.instance.galaxy.wormhole.x, MapManager.instance.galaxy.wormhole.y)) > 1.5f : cost >= 5 * GameManager.instance.ship.fuelConsumptionFactor);
+  }
+
   // The story's end: a crew grown to level 5 gets the story's ship event on its next return to the
   // meta game; its signal aboard switches the final boss on. On the next landing in the abyss the
   // final boss appears in the start room, and its death (the game's own damage call, for the fight
@@ -25,7 +38,7 @@ public class EndTests {
   // the wormhole the credits roll, then New Game+ begins in a new galaxy with the same crew.
   [Fact]
   public void TheStoryStabilizesTheWormholeWhoseCreditsLeadIntoNewGamePlus() {
-    NewGameTests.NewGame(false, 60);
+    NewGame();
     var crew = CrewManager.instance.crew.ConvertAll(c => c.name);
     foreach (var member in CrewManager.instance.crew) member.stats.level = 5;
     var galaxy = MapManager.instance.galaxy;
