@@ -21,14 +21,7 @@ public class QuestTests {
     var errors = MetaGame();
     try {
       var galaxy = GalaxyMap.instance;
-      // The nearest forest planet in view (one in the fog is not flown to) that the ship reaches.
-      var forest = galaxy.planetObjects.Select(p => p.target).Where(p => p.mapType == MapType.forestZone && !p.HasPotentialBoss() && galaxy.targets[p].gameObject.activeInHierarchy)
-        .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).ToList().FirstOrDefault(RewardsTests.FlyTo);
-      Program.Execute("click rqstMssnBttn");
-      // The missions go to the three planets nearest the ship, which need not hold the one beside
-      // it: a forest among them is flown to then.
-      if (forest?.quest == null)
-        forest = galaxy.GetQuestMapTargets(QuestGiverType.theCompany).Where(p => p.mapType == MapType.forestZone).ToList().FirstOrDefault(RewardsTests.FlyTo);
+      var forest = RewardsTests.ForestWithMissions();
       Assert.Same(forest, galaxy.inspected);
       Assert.True(QuestScreen.instance.selectLocButton.isEnabled);
       Assert.Contains(forest, galaxy.GetQuestMapTargets(QuestGiverType.theCompany));

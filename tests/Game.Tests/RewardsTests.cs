@@ -10,21 +10,26 @@ public class RewardsTests {
     var errors = NewGameTests.NewGame(false, 60);
     foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2" })
       Program.Execute(line);
-    var galaxy = GalaxyMap.instance;
-    // The nearest forest planet in view that the ship reaches (one in the fog is not flown to).
-    var forest = galaxy.planetObjects.Select(p => p.target).Where(p => p.mapType == MapType.forestZone && !p.HasPotentialBoss() && galaxy.targets[p].gameObject.activeInHierarchy)
-      .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).ToList().FirstOrDefault(FlyTo);
-    Program.Execute("click rqstMssnBttn");
-    // The missions go to the three planets nearest the ship, which need not hold the one beside
-    // it: a forest among them is flown to then.
-    if (forest?.quest == null)
-      forest = galaxy.GetQuestMapTargets(QuestGiverType.theCompany).Where(p => p.mapType == MapType.forestZone).ToList().FirstOrDefault(FlyTo);
+    var forest = ForestWithMissions();
     Assert.NotNull(forest?.quest);
     // Its map is the same each run (the galaxy comes from the clock).
     forest.SetValues(forest.targetName, 1, forest.population, 1, false, MapTargetType.planet, (byte)MapType.forestZone, 0);
     foreach (string line in new[] { "click selectLocButton", "click selectAllPartyMembersButton", "click actualStartButton", "frames 300" })
       Program.Execute(line);
     return errors;
+  }
+
+  // The nearest forest planet in view that the ship reaches (one in the fog is not flown to), where
+  // missions are requested; they go to the three planets nearest the ship, which need not hold the
+  // one beside it: a forest among them is flown to then.
+  internal static MapTarget ForestWithMissions() {
+    var galaxy = GalaxyMap.instance;
+    var forest = galaxy.planetObjects.Select(p => p.target).Where(p => p.mapType == MapType.forestZone && !p.HasPotentialBoss() && galaxy.targets[p].gameObject.activeInHierarchy)
+      .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).ToList().FirstOrDefault(FlyTo);
+    Program.Execute("click rqstMssnBttn");
+    if (forest?.quest == null)
+      forest = galaxy.GetQuestMapTargets(QuestGiverType.theCompany).Where(p => p.mapType == MapType.forestZone).ToList().FirstOrDefault(FlyTo);
+    return forest;
   }
 
   // The planet flown to by the pointer and a double click, the flight waited for however far; true
