@@ -12,8 +12,10 @@ public class RewardsTests {
       Program.Execute(line);
     var forest = ForestWithMissions();
     Assert.NotNull(forest?.quest);
-    // Its map is the same each run (the galaxy comes from the clock).
+    // Its map is the same each run (the galaxy comes from the clock); the quest is dealt again for
+    // that map, as its enemy group follows the map's bunker (one of another bunker has no carriers).
     forest.SetValues(forest.targetName, 1, forest.population, 1, false, MapTargetType.planet, (byte)MapType.forestZone, 0);
+    forest.SetQuest(forest.quest.data, forest.quest.questGiver);
     foreach (string line in new[] { "click selectLocButton", "click selectAllPartyMembersButton", "click actualStartButton", "frames 300" })
       Program.Execute(line);
     return errors;
