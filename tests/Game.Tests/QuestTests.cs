@@ -4,7 +4,7 @@ using Xunit;
 
 public class QuestTests {
   // A new game's meta game, its three start questions answered; returns the errors logged.
-  static System.Collections.Generic.List<string> MetaGame() {
+  internal static System.Collections.Generic.List<string> MetaGame() {
     var errors = NewGameTests.NewGame(false, 60);
     foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2" })
       Program.Execute(line);
@@ -21,7 +21,8 @@ public class QuestTests {
     var errors = MetaGame();
     try {
       var galaxy = GalaxyMap.instance;
-      var forest = RewardsTests.ForestWithMissions();
+      MapTarget forest;
+      while ((forest = RewardsTests.ForestWithMissions()) == null) errors = MetaGame();
       Assert.Same(forest, galaxy.inspected);
       Assert.True(QuestScreen.instance.selectLocButton.isEnabled);
       Assert.Contains(forest, galaxy.GetQuestMapTargets(QuestGiverType.theCompany));

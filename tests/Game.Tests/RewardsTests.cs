@@ -7,11 +7,10 @@ public class RewardsTests {
   // A new game's crew on a forest planet's mission, requested and launched from the quest screen by
   // clicks, as QuestTests does; returns the errors logged.
   internal static List<string> ForestMission() {
-    var errors = NewGameTests.NewGame(false, 60);
-    foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2" })
-      Program.Execute(line);
-    var forest = ForestWithMissions();
-    Assert.NotNull(forest?.quest);
+    var errors = QuestTests.MetaGame();
+    MapTarget forest;
+    // A galaxy with no forest in reach that gets a mission is dealt again.
+    while ((forest = ForestWithMissions()) == null) errors = QuestTests.MetaGame();
     // Its map is the same each run (the galaxy comes from the clock); the quest is dealt again for
     // that map, as its enemy group follows the map's bunker (one of another bunker has no carriers).
     forest.SetValues(forest.targetName, 1, forest.population, 1, false, MapTargetType.planet, (byte)MapType.forestZone, 0);
