@@ -19,7 +19,7 @@ public class GalaxyTests {
     Program.Execute($"point {screen.x} {screen.y}");
   }
 
-  static void Point(Vector2 tile) => Point(GalaxyMap.instance.GridToWorldCoords(tile));
+  internal static void Point(Vector2 tile) => Point(GalaxyMap.instance.GridToWorldCoords(tile));
 
   // The first free tile at the given numbers of steps from the ship (a ring of tiles for each) to
   // which the pointer shows a path no longer than the way along the rows and columns: a free tile

@@ -23,13 +23,18 @@ public class ShipsTests : System.IDisposable {
   }
 
   // The nearest free tile beside a market station with a shipyard within 5 tiles of the ship, where
-  // the galaxy map's fog lets the pointer pick it, or none.
+  // the galaxy map's fog lets the pointer pick it, whose route the pointer shows no longer than the
+  // six tiles after which a random encounter may stop the ship (planets may make it a detour), or none.
   static Vector2? BesideAShipyard() {
     var map = GalaxyMap.instance;
     Vector2 ship = map.GetShipGridPosition();
     return MapManager.instance.galaxy.marketStations.Where(m => m.ShipyardAvailable())
       .SelectMany(m => map.GetGridPointsAround(new Vector2(m.x, m.y))).Where(map.PointWalkable)
-      .Where(t => Vector2.Distance(t, ship) <= 5).OrderBy(t => Vector2.Distance(t, ship)).Cast<Vector2?>().FirstOrDefault();
+      .Where(t => Vector2.Distance(t, ship) <= 5).OrderBy(t => Vector2.Distance(t, ship)).Where(t => {
+        GalaxyTests.Point(t);
+        float cost = map.GetFuelNeededForHoverPath();
+        return cost > 0 && cost <= 6 * GameManager.instance.ship.fuelConsumptionFactor;
+      }).Cast<Vector2?>().FirstOrDefault();
   }
 
   // Flown beside a shipyard, the crew buys a ship module at its market, and the ship button opens the
@@ -43,7 +48,11 @@ public class ShipsTests : System.IDisposable {
     Vector2? tile;
     while ((tile = BesideAShipyard()) == null) errors = MetaGame();
     Vector3 screen = GalaxyMap.instance.uiCamera.WorldToScreenPoint(GalaxyMap.instance.GridToWorldCoords(tile.Value));
-    foreach (string line in new[] { $"point {screen.x} {screen.y}", "frames 10", "doubleclick", "frames 480", "click marketButton", "click categoryMisc" })
+    foreach (string line in new[] { $"point {screen.x} {screen.y}", "frames 10", "doubleclick", "frames 30" })
+      Program.Execute(line);
+    for (int i = 0; i < 20 && !GameManager.instance.ship.shipStationary; i++)
+      Program.Execute("frames 30");
+    foreach (string line in new[] { "frames 30", "click marketButton", "click categoryMisc" })
       Program.Execute(line);
     Assert.Equal(tile.Value, GalaxyMap.instance.GetShipGridPosition());
     var rows = Object.FindObjectsOfType<UIMarketItem>().Where(r => r.name == "Market Item(Clone)").ToList();
