@@ -179,9 +179,15 @@ public class NetTests {
     // The join button clicked, and the password box answered with none.
     foreach (string line in new[] { "click Lobby Slot(Clone)", "click joinGameButton", "click buttonOK" }) joiner.Method("Execute").Invoke(null, new object[] { line });
     string reason = null;
-    Assert.True(RunUntil(() => (reason = (string)frame.Invoke(null, null))?.StartsWith("Connection failed") == true));
+    // The host drops the player it turned away from its list a frame after marking it disconnected,
+    // which may come before the joiner hears why: the player is taken while the joiner waits.
+    NetPlayer turnedAway = null;
+    Assert.True(RunUntil(() => {
+      turnedAway = NetworkManager.instance.host.playerList.SingleOrDefault(p => !p.local) ?? turnedAway;
+      return (reason = (string)frame.Invoke(null, null))?.StartsWith("Connection failed") == true;
+    }));
     Assert.Equal("Connection failed (Disconnected - password was incorrect)", reason);
-    Assert.True(NetworkManager.instance.host.playerList.Single(p => !p.local).disconnected);
+    Assert.True(turnedAway.disconnected);
     // The lobby list asked for again after the failure, as the lobby host answers it.
     RunUntil(() => { frame.Invoke(null, null); return (bool)joiner.Method("Shown").Invoke(null, new object[] { "playerCountLabel" }) && (string)joiner.Method("Text").Invoke(null, new object[] { "playerCountLabel" }) == "1/4"; });
     Assert.Equal("1/4", joiner.Method("Text").Invoke(null, new object[] { "playerCountLabel" }));
