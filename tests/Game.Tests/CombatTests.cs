@@ -51,6 +51,10 @@ public class CombatTests {
           Program.Execute(line);
       }
       Assert.All(cyborgs, e => Assert.True(e.dead && e.actualStatics.health == 0));
+      // The return button is enabled a frame after the party's combat ends (SkillBar.Update), which
+      // may come in a round's last frame or after it: it is waited for (bounded), as a player waits.
+      for (int i = 0; i < 600 && !SkillBar.instance.returnToShipButton.isEnabled; i++)
+        EngineHost.RunFrame();
       Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
       Program.Execute("frames 200");
       Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
