@@ -47,8 +47,8 @@ public class ShipsTests : System.IDisposable {
     var errors = MetaGame();
     Vector2? tile;
     while ((tile = BesideAShipyard()) == null) errors = MetaGame();
-    Vector3 screen = GalaxyMap.instance.uiCamera.WorldToScreenPoint(GalaxyMap.instance.GridToWorldCoords(tile.Value));
-    foreach (string line in new[] { $"point {screen.x} {screen.y}", "frames 10", "doubleclick", "frames 30" })
+    GalaxyTests.Point(tile.Value);
+    foreach (string line in new[] { "frames 10", "doubleclick", "frames 30" })
       Program.Execute(line);
     for (int i = 0; i < 20 && !GameManager.instance.ship.shipStationary; i++)
       Program.Execute("frames 30");
