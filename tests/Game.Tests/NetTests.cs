@@ -42,6 +42,8 @@ public class NetTests {
     p.Write(-2.5f);
     p.Write(techs);
     p.Write((ISyncObject)null);
+    // Positions are packed in the range of the map last loaded (a ship's is small); this packet's map spans -100 to 100.
+    NetCompression.Position = new NetCompression.FloatToUshortCompressor(-100f, 100f);
     p.Write(NetCompression.Position.Compress(12.34f));
     p.Write(NetUtils.CompressFloatToByte(0.5f, 0f, 1f));
     uint size;
