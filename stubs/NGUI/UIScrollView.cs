@@ -130,10 +130,12 @@ public class UIScrollView : MonoBehaviour {
 		}
 	}
 
-	// The touch's movement in screen units, masked to the movable axes, moves the content.
+	// The touch's movement in screen units, masked to the movable axes, moves the content; a touch
+	// that moved it clicks on its release only if it moved less than the click threshold.
 	public virtual void Drag() {
 		if (!enabled || !NGUITools.GetActive(gameObject) || !mShouldMove || UICamera.currentTouch == null) return;
 		if (mDragID == -10) mDragID = UICamera.currentTouchID;
+		UICamera.currentTouch.clickNotification = UICamera.ClickNotification.BasedOnDelta;
 		if (smoothDragStart && !mDragStarted) {
 			mDragStarted = true;
 			mDragStartOffset = UICamera.currentTouch.totalDelta;

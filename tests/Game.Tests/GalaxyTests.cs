@@ -71,17 +71,22 @@ public class GalaxyTests {
   }
 
   // A drag on the map (pressed, the pointer moved, let go) moves it with the pointer: the planet
-  // nearest the ship out of the first view comes into it, where the pointer finds it.
+  // nearest the ship out of the first view comes into it, where the pointer finds it. Started on the
+  // planet in view nearest that one, the drag picks nothing (the pick, which MapManager keeps from
+  // an earlier game in the process, stays as it was).
   [Fact]
   public void ADragOnTheMapBringsAPlanetOutOfViewUnderThePointer() {
     var errors = MetaGame();
     var map = GalaxyMap.instance;
     Vector3 ship = GameManager.instance.ship.shipGOInstance.transform.position, centre = map.uiCamera.WorldToScreenPoint(ship);
     var planet = map.planetObjects.Where(p => !p.gameObject.activeSelf).OrderBy(p => Vector3.Distance(p.transform.position, ship)).First();
-    Vector3 start = map.uiCamera.WorldToScreenPoint(planet.transform.position);
-    foreach (string line in new[] { $"point {centre.x} {centre.y}", "press Mouse0", $"point {2 * centre.x - start.x} {2 * centre.y - start.y}", "release Mouse0" })
+    var near = map.planetObjects.Where(p => p.gameObject.activeSelf).OrderBy(p => Vector3.Distance(p.transform.position, planet.transform.position)).First();
+    Vector3 start = map.uiCamera.WorldToScreenPoint(planet.transform.position), from = map.uiCamera.WorldToScreenPoint(near.transform.position);
+    var picked = MapManager.instance.inspected;
+    foreach (string line in new[] { $"point {from.x} {from.y}", "press Mouse0", $"point {from.x + centre.x - start.x} {from.y + centre.y - start.y}", "release Mouse0" })
       Program.Execute(line);
     Assert.True(planet.gameObject.activeSelf);
+    Assert.Same(picked, MapManager.instance.inspected);
     Point(planet.transform.position);
     Assert.Same(planet.gameObject, UICamera.hoveredObject);
     Assert.Empty(errors);
