@@ -2,6 +2,7 @@
 // view, the camera that renders the map area, the markers of places out of view, the target info
 // popup, the fuel converter's buttons and the salvage window.
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes {
@@ -51,10 +52,13 @@ public static partial class Scenes {
   }
 
   // The markers on the map area's edge, one for each place they track, on the quest screen's map
-  // tab: each shows its icon (a widget above the map's, with its collider) while its place is out of
-  // view; a click on a quest planet's or the abyss's focuses the map on it.
+  // tab, and one of a quest planet's kind for each of the three missions a giver hands out at once
+  // (GalaxyMap.GetValidQuestTargetList), each claiming its own: each shows its icon (a widget above
+  // the map's, with its collider) while its place is out of view; a click on a quest planet's or the
+  // abyss's focuses the map on it.
   static void LocationIndicators(QuestScreen quest) {
-    foreach (GalaxyMapLocationIndicator.Locations place in Enum.GetValues(typeof(GalaxyMapLocationIndicator.Locations))) {
+    var places = (GalaxyMapLocationIndicator.Locations[])Enum.GetValues(typeof(GalaxyMapLocationIndicator.Locations));
+    foreach (var place in places.SelectMany(p => Enumerable.Repeat(p, p.ToString().EndsWith("QuestPlanet") ? 3 : 1))) {
       var marker = Add<GalaxyMapLocationIndicator>(place + " Indicator", quest.mapPanel.transform);
       marker.trackLocation = place;
       (marker.icon = Pointed(marker.gameObject.AddComponent<UI2DSprite>(), 40)).depth = 5;

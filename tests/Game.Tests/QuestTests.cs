@@ -63,6 +63,29 @@ public class QuestTests {
     }
   }
 
+  // Missions requested from the Company go to the three planets nearest the ship; the map dragged
+  // off them (toward the galaxy's wider half), each has its own marker on the map area's edge, and a
+  // click on each centres the map (its middle at 960 540) on its planet.
+  [Fact]
+  public void EachMissionPlanetOutOfViewHasItsOwnMarkerThatCentresTheMapOnIt() {
+    var errors = MetaGame();
+    var galaxy = GalaxyMap.instance;
+    Program.Execute("click rqstMssnBttn");
+    var planets = galaxy.GetQuestMapTargets(QuestGiverType.theCompany).Select(t => galaxy.targets[t]).ToList();
+    Assert.Equal(3, planets.Count);
+    var (from, to) = galaxy.GetShipGridPosition().y < 30 ? (760, 80) : (330, 1000);
+    var centred = new System.Collections.Generic.List<GalaxyMapItemController>();
+    for (int n = 1; n <= planets.Count; n++) {
+      foreach (string line in new[] { "click focusShipButton", $"point 960 {from}", "press Mouse0", $"point 960 {to}", "release Mouse0", "frames 60" })
+        Program.Execute(line);
+      Assert.Equal(planets.Count, Object.FindObjectsOfType<GalaxyMapLocationIndicator>().Count(m => m.trackLocation == GalaxyMapLocationIndicator.Locations.CompanyQuestPlanet && m.icon.enabled));
+      Program.Execute($"click CompanyQuestPlanet Indicator#{n}");
+      centred.Add(planets.Single(p => Vector2.Distance(galaxy.uiCamera.WorldToScreenPoint(p.transform.position), new Vector2(960, 540)) < 1));
+    }
+    Assert.Equal(planets.Count, centred.Distinct().Count());
+    Assert.Empty(errors);
+  }
+
   // The distress signal switched on broadcasts, switched off stops; on again, after a while an
   // answer comes (the boarders, which can't be ignored) and accepting it opens the team tab for the
   // own ship.
