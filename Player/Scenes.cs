@@ -141,7 +141,7 @@ public static partial class Scenes {
       .Select(i => new FirstEncounter { encounteredGroup = (EnemyEncounterGroup)i, zoneType = new OutsideZoneType[0], roomType = new InsideRoomType[0] }).ToArray();
     // The tutorial's target is a starting zone: the training facility.
     game.GetComponent<GameManager>().mapPrefabs = new GameObject[(int)MapType.numTypes];
-    game.GetComponent<GameManager>().mapPrefabs[(int)MapType.startingZone] = TrainingFacility();
+    game.GetComponent<GameManager>().mapPrefabs[(int)MapType.startingZone] = TrainingFacility(game);
     // The outdoor planets' maps, with what this scene's map prefab manager (the last made; one kept from
     // an earlier visit comes first) holds for them.
     Zones(game.GetComponent<GameManager>(), UnityEngine.Object.FindObjectsOfType<MapPrefabManager>().Last());
@@ -543,9 +543,10 @@ public static partial class Scenes {
   }
 
   // The training facility's map (its room and tiles) and the map prefab manager that measures
-  // the tiles.
-  static GameObject TrainingFacility() {
-    var prefabs = new GameObject("MapPrefabManager").AddComponent<MapPrefabManager>();
+  // the tiles, on the game manager: kept and dropped (at the main menu) with the game manager,
+  // whose maps hold the parts it measured.
+  static GameObject TrainingFacility(GameObject game) {
+    var prefabs = game.AddComponent<MapPrefabManager>();
     prefabs.roomElementPrefabs = Enumerable.Range(0, 53).Select(i => Tile("Element", 0.24f, 0.5f)).ToArray();
     prefabs.CompanyTrainingFacilityPrefabs = Enumerable.Range(0, 9).Select(i => Tile("CTF", 0.2f, 0.2f)).ToArray();
     for (int i = 3; i < 6; i++) prefabs.CompanyTrainingFacilityPrefabs[i].AddComponent<PropSizeContainer>().propSize = new Vector2(4.6f, 2.26f);

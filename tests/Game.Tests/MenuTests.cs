@@ -97,4 +97,22 @@ public class MenuTests {
     Assert.Contains("Enemy shields regenerate more slowly.", Label("patchnotes/scroll/notes"));
     Assert.Empty(errors);
   }
+
+  // Back at the main menu from a new game's meta game, its save loaded in the same process: a cyborg
+  // ship's landing builds its map and lands the whole party in its start room.
+  [Fact]
+  public void AfterTheMainMenuALoadedGameBuildsACyborgShipsMap() {
+    Steamworks.SteamStandIn.LobbyPort = FreePort();
+    errors = ShipsTests.MetaGame();
+    try {
+      Play("click Main Menu", "click Accept", "frames 200", "click Load Game");
+      var slots = Object.FindObjectsOfType<UISaveGameSlot>().Where(s => s.name == "Save Slot(Clone)").ToList();
+      Play("click Save Slot(Clone)#" + (slots.FindIndex(s => s.saveFile.header.saveName == "Star Crew") + 1), "click loadGameButton", "frames 60");
+      var map = ShipsTests.Board(MapType.cyborgShip_0);
+      Assert.Empty(errors);
+      Assert.Equal(CrewManager.instance.crew.Count, LandingPartyHandler.instance.party.members.Count(c => c.currentRoom == map.startRoom));
+    } finally {
+      SaveManager.instance.DeleteSave("Star Crew");
+    }
+  }
 }

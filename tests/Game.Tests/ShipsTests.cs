@@ -10,7 +10,7 @@ public class ShipsTests : System.IDisposable {
 
   // The meta game of a new game (NewGameTests) with its three start questions answered; returns
   // the errors logged on the way.
-  static List<string> MetaGame() {
+  internal static List<string> MetaGame() {
     var errors = NewGameTests.NewGame(false, 60);
     foreach (string line in new[] { "click Button#2", "click Button#2", "click Button#2", "frames 20" })
       Program.Execute(line);
@@ -117,7 +117,7 @@ public class ShipsTests : System.IDisposable {
   // A mission at a cyborg ship or station, set as a host would hand it over: no galaxy holds one (the
   // galaxy map's CreateStrongholds is empty and its CreateEnemyShips is not called). The whole crew
   // lands; returns the map.
-  static CyborgShipMap Board(MapType type) {
+  internal static CyborgShipMap Board(MapType type) {
     MapManager.instance.SetCurrentMap(MapTarget.CreateRandom("Cyborgs", type, 2, 2));
     SelectWholeCrew();
     GameManager.instance.SetShipMode(GameManager.ShipMode.combat);
