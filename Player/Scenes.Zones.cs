@@ -55,6 +55,14 @@ public static partial class Scenes {
     // by their own tween, its door and elevator panels are controls.
     var wall = Enumerable.Range(0, (int)InsidePrefabs.numPrefabs).Select(i => Tile(((InsidePrefabs)i).ToString(), 0.48f, 0.48f)).ToArray();
     foreach (var door in new[] { InsidePrefabs.door, InsidePrefabs.lockedDoor }) SlidingDoor(wall[(int)door]);
+    // A panel, half a tile each way, hangs right of and above its pivot: the rooms put that pivot
+    // a little clear of the door's wall, on the floor's top or just above it (a whole tile centred
+    // there reached over the floor to a small room's middle, where the reward bot beams in, and
+    // won its hover); its middle stays under a corridor's top, 0.6 at the lowest.
+    foreach (var panel in new[] { InsidePrefabs.doorPanel, InsidePrefabs.elevatorPanel }) {
+      var art = wall[(int)panel].GetComponent<SpriteRenderer>();
+      art.sprite = Sprite.Create(art.sprite.texture, new Rect(0, 0, 24, 24), Vector2.zero);
+    }
     Control<DoorControl>(wall[(int)InsidePrefabs.doorPanel]);
     Control<ElevatorControl>(wall[(int)InsidePrefabs.elevatorPanel]);
     var sheet = Bunker();

@@ -155,6 +155,26 @@ public class ZonesTests {
     }
   }
 
+  // The reward bot beams into the middle of the crew's room, 0.3 up its floor (QuestRewardHandler),
+  // clear of every door and elevator panel there (a panel's box over it wins its hover, and a
+  // right click on the bot would use the panel instead): each room of a forest's and a snow
+  // planet's map, bunkers and caves.
+  [Fact]
+  public void TheRewardBotBeamsInClearOfTheDoorPanels() {
+    var errors = NewGameTests.NewGame(false, 30);
+    QuestScreen.instance.SelectAllMembers();
+    foreach (MapType type in new[] { MapType.forestZone, MapType.snowZone }) {
+      Launch(MapManager.instance.originalGalaxy.planets.First(p => p.mapType == type && !p.HasPotentialBoss()), errors);
+      var panels = Object.FindObjectsOfType<DoorControl>().Select(c => c.gameObject).Concat(Object.FindObjectsOfType<ElevatorControl>().Select(c => c.gameObject))
+        .Select(p => p.GetComponent<BoxCollider>().bounds).ToList();
+      Assert.NotEmpty(panels);
+      foreach (var room in MonoSingleton<IMap>.instance.rooms) {
+        Vector3 at = room.GetFloorPosition(new Vector2(0.5f, 0.3f));
+        Assert.DoesNotContain(panels, b => b.Contains(new Vector3(at.x, at.y, b.center.z)));
+      }
+    }
+  }
+
   // The view scrolled to a spot of the map and the pointer over it.
   static void PointAt(Vector3 at) {
     MissionTests.ScrollTo(at);
