@@ -58,7 +58,7 @@ public static partial class Scenes {
   // abyss's focuses the map on it.
   static void LocationIndicators(QuestScreen quest) {
     var places = (GalaxyMapLocationIndicator.Locations[])Enum.GetValues(typeof(GalaxyMapLocationIndicator.Locations));
-    foreach (var place in places.SelectMany(p => Enumerable.Repeat(p, p.ToString().EndsWith("QuestPlanet") ? 3 : 1))) {
+    foreach (var place in places.SelectMany(p => Enumerable.Repeat(p, p == GalaxyMapLocationIndicator.Locations.CompanyQuestPlanet || p == GalaxyMapLocationIndicator.Locations.PrimordialQuestPlanet ? 3 : 1))) {
       var marker = Add<GalaxyMapLocationIndicator>(place + " Indicator", quest.mapPanel.transform);
       marker.trackLocation = place;
       (marker.icon = Pointed(marker.gameObject.AddComponent<UI2DSprite>(), 40)).depth = 5;
