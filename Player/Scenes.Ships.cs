@@ -55,7 +55,10 @@ public static partial class Scenes {
       Control<DoorControl>(panel);
     }
     var map = Prefab<CyborgShipMap>(name);
-    map.gameObject.AddComponent<MapNodeLoader>();
+    // The loader's corridor size is 4 pixels: with the placeholder art's pixel (0.37 units) a
+    // corridor of 2 trims itself to 0.46-0.65 high under its 0.5 thick ceiling wall, so that a
+    // member standing in it would never be inside it.
+    map.gameObject.AddComponent<MapNodeLoader>().corridorSize = 4;
     map.gameObject.AddComponent<MapNodeColors>().colors = layoutColors;
     map.mapNodeTextures = new[] { layout };
     map.atlas = new Texture2D(1, 1);
@@ -81,14 +84,15 @@ public static partial class Scenes {
     Fill(automatic, true);
   }
 
-  // A cyborg layout sheet (the loader's size): its only tile is the first horizontal one, holding
-  // a row of rooms (6x6 pixels) joined by corridors (4x2) on their floor, clear of the loader's
-  // connection probes, so that the tile connects to nothing.
+  // A cyborg layout sheet (the loader's size): its only tile is the first horizontal one (40x20 at
+  // 3,175), holding a row of rooms (6x6 pixels, tile y 5 to 11) joined by corridors (4x4, the
+  // loader's corridor size) on their floor, clear of the loader's connection probes (with corridor
+  // size 4: tile x 0 and 40 at y 8, x 8 and 28 at y 0 and 20), so that the tile connects to nothing.
   static Texture2D CyborgLayout(int rooms) {
     var sheet = new Texture2D(368, 356);
     for (int i = 0; i < rooms; i++) {
       for (int x = 5 + 10 * i; x < 11 + 10 * i; x++) for (int y = 180; y < 186; y++) sheet.SetPixel(x, y, Color.white);
-      if (i < rooms - 1) for (int x = 11 + 10 * i; x < 15 + 10 * i; x++) for (int y = 180; y < 182; y++) sheet.SetPixel(x, y, Color.blue);
+      if (i < rooms - 1) for (int x = 11 + 10 * i; x < 15 + 10 * i; x++) for (int y = 180; y < 184; y++) sheet.SetPixel(x, y, Color.blue);
     }
     return sheet;
   }

@@ -134,28 +134,47 @@ public class ShipsTests : System.IDisposable {
     Program.Execute("frames " + frames);
   }
 
-  // The selected party walks room by room to the given room: a closed door is opened by its panel on
-  // this side (a right click on it), then a right click on the next room's floor walks the party in.
+  // The door from the room to the next opened by its panel in the room, if it is closed: one right
+  // click on the panel opens it, and the party waits until it has stopped moving. The pointer is
+  // on the panel's middle, or, where an enemy in the door takes the pointer there, on the point of
+  // the panel nearest its middle that the pointer hovers as the panel.
+  static void Open(Room room, Room next) {
+    var panel = Object.FindObjectsOfType<DoorControl>().Single(d => d.roomControl.room == room && d.door.GetOtherRoom(room) == next);
+    Bounds box = panel.GetComponent<Collider>().bounds;
+    if (!panel.door.open)
+      RightClick(Enumerable.Range(0, 11).Select(i => box.center + new Vector3((i % 2 == 0 ? 1 : -1) * ((i + 1) / 2) * box.extents.x / 6, 0))
+        .First(p => room.GetIHoverablesAroundPosition(p, 0.25f).FirstOrDefault() == (IHoverable)panel.roomControl), 0);
+    for (int i = 0; i < 10 && (!panel.door.open || panel.door.moving); i++) Program.Execute("frames 100");
+    Assert.True(panel.door.open);
+  }
+
+  // The selected party walks room by room to the given room: the door to the next room opened,
+  // a right click on the next room's floor, in the middle between its walls and clear of the
+  // panels, walks the party in.
   static void WalkTo(GameMap map, Room to) {
     var party = LandingPartyHandler.instance.party.members;
     for (Room room = party[0].currentRoom; room != to; ) {
       Room next = map.rooms[map.rooms.IndexOf(room) + (map.rooms.IndexOf(to) > map.rooms.IndexOf(room) ? 1 : -1)];
-      var panel = Object.FindObjectsOfType<DoorControl>().Single(d => d.roomControl.room == room && d.door.GetOtherRoom(room) == next);
-      if (!panel.door.open) RightClick(panel.transform.position, 0);
-      for (int i = 0; i < 10 && !panel.door.open; i++) Program.Execute("frames 100");
-      Assert.True(panel.door.open);
-      RightClick(new Vector3(next.boundaries.center.x, next.boundaries.y + 0.3f), 0);
+      Open(room, next);
+      var panels = Object.FindObjectsOfType<DoorControl>();
+      var floor = new Vector3(next.boundaries.x + (next.boundaries.width - next.thicknessOfWalls) / 2, next.boundaries.y + 0.3f);
+      Assert.DoesNotContain(panels, d => { Bounds b = d.GetComponent<Collider>().bounds; return b.min.x < floor.x && floor.x < b.max.x && b.min.y < floor.y && floor.y < b.max.y; });
+      RightClick(floor, 0);
       for (int i = 0; i < 10 && party.Any(c => c.currentRoom != next || c.walking); i++) Program.Execute("frames 100");
       room = next;
     }
   }
 
   // The party fights the enemies, each ordered by a right click on it, until they are dead. A
-  // wounded one flees through the ship and the party follows it: the view scrolls after it, and
-  // once it is in view it is clicked again.
+  // wounded one flees through the ship and the party follows it: the view scrolls after it, a door
+  // closed behind it between the party's room and its own is opened, and once it is in view it is
+  // clicked again.
   static void Fight(List<GameEntity> enemies) {
     for (int i = 0; i < 20 && enemies.Any(e => !e.dead); i++) {
-      Transform enemy = enemies.First(e => !e.dead).transform;
+      GameEntity target = enemies.First(e => !e.dead);
+      Room room = LandingPartyHandler.instance.party.members.First(c => !c.dead).currentRoom;
+      if (room.doors.Any(d => d.GetOtherRoom(room) == target.currentRoom)) Open(room, target.currentRoom);
+      Transform enemy = target.transform;
       MissionTests.ScrollTo(enemy.position);
       float x = Camera.main.WorldToScreenPoint(enemy.position).x;
       if (x > 0 && x < Screen.width) RightClick(enemy.position + new Vector3(0, 0.07f), 300);
@@ -166,9 +185,10 @@ public class ShipsTests : System.IDisposable {
 
   // A cyborg ship's mission: the map from its layout sheet (three rooms joined by two corridors),
   // each room with an event of its type's tables, the party in the start room, the middle one; with
-  // this seed the last room holds the cyborgs' group. The start room's door panel opens the door to
-  // the corridor, the party walks through it into the cyborgs' room and kills them, each ordered by
-  // a right click on it, and the return button beams it back to the meta game.
+  // this seed the first corridor holds two Spikies and the last room the cyborgs' group. The party
+  // walks through every room and corridor, each door opened by one right click on its panel, and
+  // kills the enemies, each ordered by a right click on it: every room's event is completed, the
+  // map is cleared, and the return button beams the party back to the meta game.
   [Fact]
   public void ACyborgShipMissionIsPlayedToItsReturn() {
     var errors = MetaGame();
@@ -178,6 +198,8 @@ public class ShipsTests : System.IDisposable {
     Assert.All(map.rooms, r => Assert.True(r.IsNavGridWalkable()));
     Assert.Same(map.rooms[2], map.startRoom);
     Assert.All(LandingPartyHandler.instance.party.members, c => Assert.Same(map.startRoom, c.currentRoom));
+    Assert.Equal("enemy_room", map.rooms[1].randomEvent.eventData.name);
+    var spikies = map.rooms[1].randomEvent.entities.Cast<GameEntity>().ToList();
     Assert.Equal("cyborg_room", map.rooms[4].randomEvent.eventData.name);
     var cyborgs = map.rooms[4].randomEvent.entities.Cast<GameEntity>().ToList();
     Assert.Equal(new[] { "cyborg_zealot", "cyborg_zealot" }, cyborgs.Select(e => e.model.modelName));
@@ -185,6 +207,11 @@ public class ShipsTests : System.IDisposable {
     Program.Execute("key Keypad1");
     WalkTo(map, map.rooms[4]);
     Fight(cyborgs);
+    WalkTo(map, map.rooms[1]);
+    Fight(spikies);
+    WalkTo(map, map.rooms[0]);
+    Assert.Equal(1f, map.GetCompletionPercentage());
+    Assert.True(map.MapClaimed());
 
     Program.Execute("click UI Root/Skill Bar/returnToShipButton/button");
     Program.Execute("frames 300");
