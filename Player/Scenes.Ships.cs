@@ -85,14 +85,19 @@ public static partial class Scenes {
   }
 
   // A cyborg layout sheet (the loader's size): its only tile is the first horizontal one (40x20 at
-  // 3,175), holding a row of rooms (6x6 pixels, tile y 5 to 11) joined by corridors (4x4, the
-  // loader's corridor size) on their floor, clear of the loader's connection probes (with corridor
-  // size 4: tile x 0 and 40 at y 8, x 8 and 28 at y 0 and 20), so that the tile connects to nothing.
+  // 3,175), holding a row of rooms (6x6 pixels, tile y 9 to 14) joined by corridors (4 pixels tall,
+  // the loader's corridor size) on their floor, as long as the tile's width allows (a station's
+  // three 5, a ship's two 11), so that a corridor's floor is clear between its door panels. The row
+  // keeps clear of the loader's connection probes (with corridor size 4: tile x 0 and 40 at y 8, x 8
+  // and 28 at y 0 and 20, each finding a room up to and including its far edges), so that neither
+  // the tile nor its mirror connects to anything.
   static Texture2D CyborgLayout(int rooms) {
     var sheet = new Texture2D(368, 356);
+    int corridor = (40 - 6 * rooms) / (rooms - 1);
     for (int i = 0; i < rooms; i++) {
-      for (int x = 5 + 10 * i; x < 11 + 10 * i; x++) for (int y = 180; y < 186; y++) sheet.SetPixel(x, y, Color.white);
-      if (i < rooms - 1) for (int x = 11 + 10 * i; x < 15 + 10 * i; x++) for (int y = 180; y < 184; y++) sheet.SetPixel(x, y, Color.blue);
+      int left = 3 + (6 + corridor) * i;
+      for (int x = left; x < left + 6; x++) for (int y = 184; y < 190; y++) sheet.SetPixel(x, y, Color.white);
+      if (i < rooms - 1) for (int x = left + 6; x < left + 6 + corridor; x++) for (int y = 184; y < 188; y++) sheet.SetPixel(x, y, Color.blue);
     }
     return sheet;
   }
