@@ -236,10 +236,11 @@ public static partial class Scenes {
   }
 
   // The replicator: its inventory grid two levels below the screen; the replicate and copies
-  // buttons.
+  // buttons; the words of a failed run on its error label.
   static ReplicatorScreen Replicator(ReplicatorScreen replicator) {
     replicator.inventoryGrid = Add<UIInventoryItemContainerGrid>("inventoryGrid", Go("Items", replicator.transform).transform);
     Fill(replicator);
+    replicator.errorLabel.text = "Replication failed!";
     foreach (var (button, method) in new[] { (replicator.replicateButton, "OnPressReplicateButton"), (replicator.incCopiesButton, "IncCopies"), (replicator.decCopiesButton, "DecCopies") })
       Click(button, replicator, method);
     return replicator;

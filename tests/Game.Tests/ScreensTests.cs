@@ -199,7 +199,8 @@ public class ScreensTests {
 
   // In the replicator an item picked from the inventory is replicated for the matter it costs: a
   // copy of it joins the inventory. The copy of an item below epic quality may fail by a roll:
-  // the next random numbers here (from seed 64509) are all above 0.92, so it succeeds.
+  // the next random numbers here (from seed 64509) are all above 0.92, so it succeeds. From seed
+  // 1216 the next is below 0.001: the run fails and its error label says so.
   [Fact]
   public void TheReplicatorReplicatesAnItemForItsMatter() {
     var errors = MetaGame();
@@ -215,6 +216,10 @@ public class ScreensTests {
       Program.Execute(line);
     Assert.Equal(copies + 1, InventoryManager.instance.GetItemsByName(original.name).Count);
     Assert.Equal(matter - cost, GameManager.instance.ship.matter, 3);
+    UnityEngine.Random.seed = 1216;
+    foreach (string line in new[] { "click replicateButton", "frames 300" })
+      Program.Execute(line);
+    Assert.True(ReplicatorScreen.instance.errorLabel.enabled && ReplicatorScreen.instance.errorLabel.text == "Replication failed!");
     Assert.Empty(errors);
   }
 
