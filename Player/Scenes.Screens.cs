@@ -46,6 +46,11 @@ public static partial class Scenes {
   static CrewScreen Crew(CrewScreen crew) {
     crew.crewGrid = Add<UISortableGrid>("crewGrid", crew.transform);
     crew.crewGrid.sorting = UIGrid.Sorting.Custom;
+    // Its cards in a column down the left of the screen, 90 pixels apart: the game orders the crew
+    // by their cards' heights.
+    crew.crewGrid.arrangement = UIGrid.Arrangement.Vertical;
+    crew.crewGrid.cellHeight = 90;
+    crew.crewGrid.transform.localPosition = new Vector3(-880, 440);
     crew.inventoryPanel = Go("inventoryPanel", crew.transform);
     crew.inventoryPanel.AddComponent<UISprite>();
     crew.itemGrid = crew.inventoryGrid = Add<UIInventoryItemContainerGrid>("inventoryGrid", crew.inventoryPanel.transform);

@@ -159,7 +159,9 @@ public class UIDragScrollView : MonoBehaviour {
 
 public class UIGrid : UIWidgetContainer {
 	public enum Sorting { None, Custom }
+	public enum Arrangement { Horizontal, Vertical }
 
+	public Arrangement arrangement;
 	public Sorting sorting;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
@@ -187,11 +189,14 @@ public class UIGrid : UIWidgetContainer {
 		Reposition();
 	}
 
-	// Cells run left to right in one line.
+	// Cells run left to right (or top to bottom) in one line.
 	public void Reposition() {
 		mReposition = false;
 		int x = 0;
-		foreach (Transform t in GetChildList()) t.localPosition = new Vector3(cellWidth * x++, 0f, t.localPosition.z);
+		foreach (Transform t in GetChildList()) {
+			t.localPosition = arrangement == Arrangement.Horizontal ? new Vector3(cellWidth * x, 0f, t.localPosition.z) : new Vector3(0f, -cellHeight * x, t.localPosition.z);
+			x++;
+		}
 	}
 }
 

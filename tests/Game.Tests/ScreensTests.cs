@@ -86,6 +86,32 @@ public class ScreensTests {
     Assert.Empty(errors);
   }
 
+  // On the crew screen the second member's card, dragged by the pointer and let go above the middle
+  // of the first one's, moves them to the top of the crew's order and of the grid; the save made on
+  // the way to the main menu keeps the order.
+  [Fact]
+  public void ACrewCardDraggedAboveAnotherMovesItsMemberUpTheCrewsOrder() {
+    var errors = MetaGame();
+    var (first, second) = (CrewManager.instance.crew[0], CrewManager.instance.crew[1]);
+    foreach (string line in new[] { "click crewScreenButton", "point Crew Member(Clone)#" + Nth<UICharacterGridListItem>("Crew Member(Clone)", c => c.crewMember == first) })
+      Program.Execute(line);
+    var above = Input.mousePosition + new Vector3(0, 20);
+    foreach (string line in new[] { "point Crew Member(Clone)#" + Nth<UICharacterGridListItem>("Crew Member(Clone)", c => c.crewMember == second), "press Mouse0", $"point {above.x} {above.y}", "release Mouse0" })
+      Program.Execute(line);
+    Assert.Equal(new[] { second, first }, CrewManager.instance.crew);
+    Assert.Same(second, CrewScreen.instance.crewGrid.GetChildList()[0].GetComponent<UICharacterGridListItem>().crewMember);
+    try {
+      foreach (string line in new[] { "click Main Menu", "click Accept", "frames 200", "click Load Game" })
+        Program.Execute(line);
+      foreach (string line in new[] { "click Save Slot(Clone)#" + Nth<UISaveGameSlot>("Save Slot(Clone)", s => s.saveFile.header.saveName == "Star Crew"), "click loadGameButton", "frames 60" })
+        Program.Execute(line);
+      Assert.Equal(new[] { second.name, first.name }, CrewManager.instance.crew.ConvertAll(c => c.name));
+      Assert.Empty(errors);
+    } finally {
+      SaveManager.instance.DeleteSave("Star Crew");
+    }
+  }
+
   // In the cloning lab a crew member picked and cloned takes the matter that the lab asks, and
   // after the cloning time a copy of them joins the crew.
   [Fact]
