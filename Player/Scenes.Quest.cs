@@ -34,10 +34,11 @@ public static partial class Scenes {
     quest.QuestGiversButtonObject.transform.localPosition = new Vector3(-560, -330);
     quest.QuestGiversActualButtonObjectBecauseSomeoneDecidedToTrollWithTheOtherObject = Dropdown("QuestGiversDropdown", quest.QuestGiversButtonObject.transform).gameObject;
 
-    // A crew member clicked in one list is dropped on the other: a list whose scroll view's grid
-    // takes it. The lists stay laid out while the map tab is shown, which orders the crew.
-    quest.crewGrid = List("Crew List", quest.gameObject, out quest.crewScrollView);
-    quest.teamGrid = List("Landing Party List", quest.gameObject, out quest.landingPartyScrollView);
+    // A crew member clicked or dragged in one list is dropped on the other: a list whose scroll
+    // view's grid takes it. The crew list and the landing party lie side by side under the map
+    // area. The lists stay laid out while the map tab is shown, which orders the crew.
+    quest.crewGrid = List("Crew List", quest.gameObject, -460, out quest.crewScrollView);
+    quest.teamGrid = List("Landing Party List", quest.gameObject, 460, out quest.landingPartyScrollView);
     Add<UILabel>("Label", Button("selectAllPartyMembersButton", team, quest, "SelectAllMembers").transform);
     quest.actualStartButton = Button("actualStartButton", team, quest, "StartQuest");
     quest.actualStartButton.gameObject.AddComponent<BoxCollider>();
@@ -99,11 +100,22 @@ public static partial class Scenes {
     list.onChange.Add(changed);
   }
 
-  static UISortableGrid List(string name, GameObject panel, out UIScrollView view) {
+  // A list 880 by 120 pixels at x, under the map area: its widget, above the map's and below the
+  // cards', and collider take the pointer over it (a card dropped there); its scroll view's panel
+  // clips it; its grid's cards lie 60 pixels apart.
+  static UISortableGrid List(string name, GameObject panel, float x, out UIScrollView view) {
     var list = Add<UIDragDropContainer>(name, panel.transform);
+    list.transform.localPosition = new Vector3(x, -440);
+    var area = list.gameObject.AddComponent<UIWidget>();
+    area.SetDimensions(880, 120);
+    area.depth = -1;
+    list.gameObject.AddComponent<BoxCollider>().size = new Vector3(880, 120, 0);
     view = Add<UIScrollView>("Scroll View", list.transform);
-    view.gameObject.AddComponent<UIPanel>();
+    var clip = view.gameObject.AddComponent<UIPanel>();
+    clip.clipping = UIDrawCall.Clipping.SoftClip;
+    clip.baseClipRegion = new Vector4(0, 0, 880, 120);
     var grid = Add<UISortableGrid>("Grid", view.transform);
+    grid.cellWidth = 60;
     list.reparentTarget = grid.transform;
     return grid;
   }

@@ -178,6 +178,7 @@ public static partial class Scenes {
     // the code counts them) and an item button above it.
     var popup = ItemPopup(Fill(Prefab<UIItemInfoWindow>("Item Popup"), true));
     var member = Prefab<UICharacterGridListItem>("Crew Member");
+    Pointed(member.gameObject.AddComponent<UIWidget>(), 50);
     member.gridListItemPaperdoll = Go("Paperdoll", member.transform, true).AddComponent<CrewMemberPaperdoll>();
     Art(member.gridListItemPaperdoll.gameObject.AddComponent<MeshRenderer>());
     Fill(member, true);

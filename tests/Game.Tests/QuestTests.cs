@@ -137,4 +137,37 @@ public class QuestTests {
       SaveManager.instance.DeleteSave("Star Crew");
     }
   }
+
+  // The team tab, opened beside the nearest planet with all picked: a fourth medic's card dragged by
+  // the pointer from the crew list onto the landing party list is refused by the class limit; a
+  // medic's card dragged back leaves the party, and then the fourth joins it by the same drag.
+  [Fact]
+  public void CrewCardsDraggedByThePointerJoinAndLeaveTheLandingParty() {
+    var errors = MetaGame();
+    try {
+      var medics = Enumerable.Range(0, 4).Select(i => CrewManager.instance.CreateRandom(1, true, CrewManager.CrewMemberTypes.TutorialMedic)).ToList();
+      var galaxy = GalaxyMap.instance;
+      Assert.True(RewardsTests.FlyTo(galaxy.planetObjects.Select(p => p.target).Where(p => galaxy.targets[p].gameObject.activeInHierarchy)
+        .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).First()));
+      foreach (string line in new[] { "click tabTeam", "click selectAllPartyMembersButton" })
+        Program.Execute(line);
+      Assert.True(QuestScreen.instance.teamPanel.gameObject.activeInHierarchy);
+      UICharacterGridListItem Card(UISortableGrid grid) => grid.GetComponentsInChildren<UICharacterGridListItem>().First(c => medics.Contains(c.crewMember));
+      void Drag(UICharacterGridListItem card, string list) {
+        foreach (string line in new[] { "point Crew Member(Clone)#" + ScreensTests.Nth<UICharacterGridListItem>("Crew Member(Clone)", c => c == card), "press Mouse0", "point " + list, "release Mouse0" })
+          Program.Execute(line);
+      }
+      UICharacterGridListItem fourth = Card(QuestScreen.instance.crewGrid), back = Card(QuestScreen.instance.teamGrid);
+      Drag(fourth, "Landing Party List");
+      Assert.Same(QuestScreen.instance.crewGrid.transform, fourth.transform.parent);
+      Drag(back, "Crew List");
+      Assert.Same(QuestScreen.instance.crewGrid.transform, back.transform.parent);
+      Drag(fourth, "Landing Party List");
+      Assert.Same(QuestScreen.instance.teamGrid.transform, fourth.transform.parent);
+      Assert.Empty(errors);
+    }
+    finally {
+      SaveManager.instance.DeleteSave("Star Crew");
+    }
+  }
 }
