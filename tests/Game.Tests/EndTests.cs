@@ -15,7 +15,13 @@ public class EndTests {
     EngineHost.RunFrames(60);
     there?.Invoke();
     GameManager.instance.LoadScene(GameManager.Scene.metaGame);
-    EngineHost.RunFrames(60);
+    Until(() => Application.loadedLevel == (int)GameManager.Scene.metaGame && GalaxyMap.instance.galaxyMapReady);
+  }
+
+  // Frames run until the state checked next is reached (at most ten seconds of game time).
+  static void Until(System.Func<bool> done) {
+    for (int i = 0; i < 600 && !done(); i++)
+      EngineHost.RunFrame();
   }
 
   // A new game whose wormhole the pointer shows in reach in under five tiles: one among planets may be
@@ -53,10 +59,11 @@ public class EndTests {
       Assert.Same(map.startRoom, boss.currentRoom);
       Assert.False(map.questEvent.completed);
       // It strikes back: its fight starts by laying heat or cold on the crew.
-      EngineHost.RunFrames(300);
-      Assert.Contains(LandingPartyHandler.instance.crew, c => c.actualStatics.HasDebuffOfType(StatusEffectType.heatVibrations) || c.actualStatics.HasDebuffOfType(StatusEffectType.subzeroChill));
+      System.Func<bool> struck = () => LandingPartyHandler.instance.crew.Any(c => c.actualStatics.HasDebuffOfType(StatusEffectType.heatVibrations) || c.actualStatics.HasDebuffOfType(StatusEffectType.subzeroChill));
+      Until(struck);
+      Assert.True(struck());
       boss.OnDamage(LandingPartyHandler.instance.party.members[0], null, 1e6f, DamageType.physical);
-      EngineHost.RunFrames(60);
+      Until(() => map.questEvent.completed);
       Assert.True(boss.dead);
       Assert.True(map.questEvent.completed);
     });
@@ -75,11 +82,11 @@ public class EndTests {
     Assert.Same(galaxy.wormhole, GalaxyMap.instance.inspected);
     Assert.Equal("USE WORMHOLE", QuestScreen.instance.selectLocationButtonText.text);
     Program.Execute("click selectLocButton");
-    Program.Execute("frames 60");
+    Until(() => Application.loadedLevel == (int)GameManager.Scene.endCredits);
     Assert.Equal((int)GameManager.Scene.endCredits, Application.loadedLevel);
     var lines = GameObject.Find("Credits Scroll View").GetComponentsInChildren<UILabel>().Select(l => l.text);
     Assert.Equal(new[] { "Credits", "The development team", "Thanks", "Everyone who played" }, lines);
-    Program.Execute("frames 300");
+    Until(() => Application.loadedLevel == (int)GameManager.Scene.metaGame && !GameManager.instance.loadingNGPlus);
     Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
     Assert.Equal(2, GameManager.instance.playthrough);
     Assert.Equal(5, GameManager.instance.playthroughStartLevel);
