@@ -3011,6 +3011,7 @@ public class GalaxyMap : MonoBehaviour
 			GalaxyMapItemController whcontroller = whobj.GetComponent<GalaxyMapItemController>();
 			whcontroller.target = whtarget;
 			wormholeController = whcontroller;
+			wormholeTarget = (WormholeTarget)whtarget;
 			mapTargets.Add(whtarget, whcontroller);
 			yield return null;
 		}
