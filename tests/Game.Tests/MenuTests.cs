@@ -18,6 +18,13 @@ public class MenuTests {
 
   static void Play(params string[] lines) { foreach (string line in lines) Program.Execute(line); }
 
+  // The meta game saved and left by the main menu, and its "Star Crew" save loaded again.
+  internal static void LoadAgain() {
+    Play("click Main Menu", "click Accept", "frames 200", "click Load Game");
+    var slots = Object.FindObjectsOfType<UISaveGameSlot>().Where(s => s.name == "Save Slot(Clone)").ToList();
+    Play("click Save Slot(Clone)#" + (slots.FindIndex(s => s.saveFile.header.saveName == "Star Crew") + 1), "click loadGameButton", "frames 60");
+  }
+
   // A free port of this machine.
   static int FreePort() {
     var port = new TcpListener(IPAddress.Loopback, 0);
@@ -105,9 +112,7 @@ public class MenuTests {
     Steamworks.SteamStandIn.LobbyPort = FreePort();
     errors = ShipsTests.MetaGame();
     try {
-      Play("click Main Menu", "click Accept", "frames 200", "click Load Game");
-      var slots = Object.FindObjectsOfType<UISaveGameSlot>().Where(s => s.name == "Save Slot(Clone)").ToList();
-      Play("click Save Slot(Clone)#" + (slots.FindIndex(s => s.saveFile.header.saveName == "Star Crew") + 1), "click loadGameButton", "frames 60");
+      LoadAgain();
       var map = ShipsTests.Board(MapType.cyborgShip_0);
       Assert.Empty(errors);
       Assert.Equal(CrewManager.instance.crew.Count, LandingPartyHandler.instance.party.members.Count(c => c.currentRoom == map.startRoom));

@@ -101,10 +101,7 @@ public class ScreensTests {
     Assert.Equal(new[] { second, first }, CrewManager.instance.crew);
     Assert.Same(second, CrewScreen.instance.crewGrid.GetChildList()[0].GetComponent<UICharacterGridListItem>().crewMember);
     try {
-      foreach (string line in new[] { "click Main Menu", "click Accept", "frames 200", "click Load Game" })
-        Program.Execute(line);
-      foreach (string line in new[] { "click Save Slot(Clone)#" + Nth<UISaveGameSlot>("Save Slot(Clone)", s => s.saveFile.header.saveName == "Star Crew"), "click loadGameButton", "frames 60" })
-        Program.Execute(line);
+      MenuTests.LoadAgain();
       Assert.Equal(new[] { second.name, first.name }, CrewManager.instance.crew.ConvertAll(c => c.name));
       Assert.Empty(errors);
     } finally {
