@@ -633,9 +633,12 @@ public class EnemyAbility_JumpStomp : EnemyAbilityHandler
 		Room currentRoom = caster.currentRoom;
 		Vector3 position = target.transform.position;
 		position.y = currentRoom.FloorHeight(position.x, position.y, caster.onPlatform) + 0.15f * currentRoom.boundaries.height;
-		GameEntityAITask_PlaybackMovement gameEntityAITask_PlaybackMovement = new GameEntityAITask_PlaybackMovement(caster.ai, caster.entityAnimator.GetMovementCurve("stomp"), jumpTime, position);
-		gameEntityAITask_PlaybackMovement.OnComplete += OnJumpComplete;
-		caster.ai.AddTask(gameEntityAITask_PlaybackMovement, 100, false);
+		if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
+		{
+			GameEntityAITask_PlaybackMovement gameEntityAITask_PlaybackMovement = new GameEntityAITask_PlaybackMovement(caster.ai, caster.entityAnimator.GetMovementCurve("stomp"), jumpTime, position);
+			gameEntityAITask_PlaybackMovement.OnComplete += OnJumpComplete;
+			caster.ai.AddTask(gameEntityAITask_PlaybackMovement, 100, false);
+		}
 		// The cast stops and the cooldown starts right after the jump is queued; the damage comes
 		// later from OnJumpComplete.
 		StopUsing(caster, false);
