@@ -37,7 +37,7 @@ public class Action_MarkNearestActualDoorsUnbreakable : EventAction
         {
             actualDoor.SetBreakable(false);
             Room otherSide = actualDoor.GetOtherRoom(fromRoom);
-            otherSide.GetDoorLeadingTo(fromRoom).SetBreakable(false);
+            fromRoom.GetDoorLeadingTo(otherSide).SetBreakable(false);
         }
     }
 
