@@ -51,9 +51,8 @@ public class Action_MoveObject : EventCinematicAction
                     posOffset = randomEvent.eventRoom.GetPosition( targetPosition );
                     break;
                 case MoveTypes.Relative:
-                    // The object's own z is added to its current z, so z doubles in Relative mode
-                    // unless it is 0.
-                    posOffset = obj.transform.position + new Vector3( targetPosition.x, targetPosition.y, obj.transform.position.z );
+                    // The object's current z is kept; only x and y are offset in Relative mode.
+                    posOffset = obj.transform.position + new Vector3( targetPosition.x, targetPosition.y, 0f );
                     break;
                 case MoveTypes.FloorNormalized:
                     posOffset = randomEvent.eventRoom.GetFloorPosition( targetPosition );
