@@ -97,11 +97,11 @@ public class Action_AddStatusEffect : EventAction
                 }
             }
 
-            // Exactly two parameters are counted as supplied automatically, so every string
-            // parameter must be used. For example, a constructor (parent, caster, duration) with
-            // one string parameter gives 3 == 1 + 2. A constructor that takes eventLevel as well
-            // needs one string parameter fewer.
-            if( parameterList.Count == parameterInfos.Length && parameterList.Count == parameters.Count + 2 )
+            // The parameters named parent, caster and eventLevel are supplied automatically, so every
+            // string parameter must be used. For example, a constructor (parent, caster, duration) with
+            // one string parameter gives 3 == 1 + 2.
+            int autoCount = parameterInfos.Count( pi => pi.Name == "parent" || pi.Name == "caster" || pi.Name == "eventLevel" );
+            if( parameterList.Count == parameterInfos.Length && parameterList.Count == parameters.Count + autoCount )
             {
                 bool typeMismatch = false;
                 for( int i = 0; i < parameterList.Count; ++i )
