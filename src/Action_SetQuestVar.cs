@@ -31,6 +31,8 @@ public class Action_SetQuestVar : EventCinematicAction
 
     public override void Trigger()
     {
+        if (!happened) { return; }
+
         if (!executeOnGenerate && variable != null && randomEvent.quest != null)
         {
             randomEvent.quest.SetVariable(variable, value, maxValue, save);
