@@ -113,6 +113,11 @@ public class Action_SpawnBountyTarget : EventAction
         }
       }
       while (model == null && safetyNet-- > 0);
+      if (model == null)
+      {
+        Debug.LogError("[Action_SpawnBountyTarget] Something went really wrong and the bounty target could not be spawned!");
+        return;
+      }
       bountyTarget = Enemy.Spawn(model, null, targetRoom, new Vector2(UnityEngine.Random.Range(0.1f, 0.9f), UnityEngine.Random.Range(0.1f, 0.9f)), Vector2.zero, Singleton<SettingsManager>.instance.GetContentLevel()) as GameEntity;
       bountyTarget.name = quest.bountyTargetName;
       bountyTarget.stats.SetName(quest.bountyTargetName);
