@@ -30,6 +30,10 @@ public class Action_SpawnEnemiesAroundParty : Action_EnemySpawnParent
             Vector2 normalizedPosition = randomEvent.eventRoom.GetNormalizedPosition(character.transform.position);
             // Mirroring the normalized x places the copy opposite its member, 0.3 becoming 0.7.
             entity = Enemy.Spawn(model, profile, randomEvent.eventRoom, false, false, null, 1f - normalizedPosition.x, normalizedPosition.y);
+            if (entity == null)
+            {
+                continue;
+            }
             GameEntity gameEntity = entity as GameEntity;
             entity.ai.AddTask(new EnemyAITask_CloneLooks(entity.ai, character), 10, true);
             // Strips the copy's own ability AI tasks so only the look-copy task added above
