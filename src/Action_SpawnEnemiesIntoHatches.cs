@@ -85,7 +85,7 @@ public class Action_SpawnEnemiesIntoHatches : EventAction
 		List<RoomHatch> hatches = eventRoom.hatches.GetHatches(hatchType, (RoomHatch x) => !x.IsOccupied() && !x.destroyed);
 		// The count is clamped to the free hatches, so the error branch below cannot be reached
 		// after this line.
-		if (enemyCountToBeSpawned == 0 || enemyCountToBeSpawned > hatches.Count)
+		if ((maxEnemies == 0 && enemyCountToBeSpawned == 0) || enemyCountToBeSpawned > hatches.Count)
 		{
 			enemyCountToBeSpawned = hatches.Count;
 		}
