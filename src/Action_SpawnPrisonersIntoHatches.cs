@@ -50,7 +50,7 @@ public class Action_SpawnPrisonersIntoHatches : EventAction
 		List<RoomHatch> hatches = eventRoom.hatches.GetHatches(hatchType, (RoomHatch x) => !x.IsOccupied() && !x.destroyed);
 		// Between 1 and the number of free hatches inclusive; with no free hatches the count is 0
 		// and nothing spawns.
-		int num = UnityEngine.Random.Range(1, hatches.Count + 1);
+		int num = (hatches.Count == 0) ? 0 : UnityEngine.Random.Range(1, hatches.Count + 1);
 		GameObject gameObject = null;
 		// "crewmember" selects the shared NPC character prefab instead of a named model.
 		if (enemyType == "crewmember")
