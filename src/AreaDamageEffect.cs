@@ -433,18 +433,17 @@ public class AreaDamageEffect : MonoBehaviour {
 		foreach(Entity e in damagedEntities) {
 			dmgReduction = ((GameEntity)e).actualStatics.TotalDmgReductionToDmgSource(DamageSource.areaWeapon);
 			if(weapon.actualStats.actualFireDmg > 0) {
-				// Reduction is subtracted from the tick fraction rather than scaled, so a
-				// reduction of percentOfOne or more leaves zero or negative damage.
-				e.OnDamage(weapon.parentEntity, weapon, (percentOfOne - dmgReduction) * (weapon.actualStats.actualFireDmg*(Mathf.Log(damagedEntities.Count, 3)+1)) / damagedEntities.Count, DamageType.fire, false, true);
+				// Reduction scales the tick fraction down proportionally.
+				e.OnDamage(weapon.parentEntity, weapon, percentOfOne * (1f - dmgReduction) * (weapon.actualStats.actualFireDmg*(Mathf.Log(damagedEntities.Count, 3)+1)) / damagedEntities.Count, DamageType.fire, false, true);
 			}
 			if(weapon.actualStats.actualCorrDmg > 0) {
-				e.OnDamage(weapon.parentEntity, weapon, (percentOfOne - dmgReduction) * (weapon.actualStats.actualCorrDmg*(Mathf.Log(damagedEntities.Count, 3)+1)) / damagedEntities.Count, DamageType.corrosion, false, true);
+				e.OnDamage(weapon.parentEntity, weapon, percentOfOne * (1f - dmgReduction) * (weapon.actualStats.actualCorrDmg*(Mathf.Log(damagedEntities.Count, 3)+1)) / damagedEntities.Count, DamageType.corrosion, false, true);
 			}
 			if(weapon.actualStats.actualRadDmg > 0) {
-				e.OnDamage(weapon.parentEntity, weapon, (percentOfOne - dmgReduction) * (weapon.actualStats.actualRadDmg*(Mathf.Log(damagedEntities.Count, 3)+1)) / damagedEntities.Count, DamageType.radiation, false, true);
+				e.OnDamage(weapon.parentEntity, weapon, percentOfOne * (1f - dmgReduction) * (weapon.actualStats.actualRadDmg*(Mathf.Log(damagedEntities.Count, 3)+1)) / damagedEntities.Count, DamageType.radiation, false, true);
 			}
 			if(flatDmg > 0) {
-				e.OnDamage(weapon.parentEntity, weapon, (percentOfOne - dmgReduction) * (flatDmg*(Mathf.Log(damagedEntities.Count, 3)+1)) / damagedEntities.Count, DamageType.physical, false, true);
+				e.OnDamage(weapon.parentEntity, weapon, percentOfOne * (1f - dmgReduction) * (flatDmg*(Mathf.Log(damagedEntities.Count, 3)+1)) / damagedEntities.Count, DamageType.physical, false, true);
 			}
 
 			// APPLY EFFECTS
@@ -495,11 +494,12 @@ public class AreaDamageEffect : MonoBehaviour {
 			return;
 		}
 		if(lolSetup) {
-			// A non-positive duration fires once and stops, and the fire sound is not faded in
-			// that case.
+			// A non-positive duration fires once and stops, and the fire sound is faded right
+			// away in that case.
 			if(tickingDuration <= 0) {
 				ProcessDamage();
 				stopProcessing = true;
+				parentWeapon.parentEntity.StartCoroutine(FadeFireLoopSound());
 				lolSetup = false;
 			}
 			else {
