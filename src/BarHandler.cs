@@ -296,7 +296,7 @@ public class BarHandler : MonoBehaviour, IComparable
 		reloadProgress = 0f;
 		useProgress = 0f;
 		GetComponent<UIPanel>().alpha = 1f;
-		depth = 0;
+		SetNewDepth(0);
 		// Bar sits 0.18 above the entity's own height, e.g. height 1.5 gives offset.y 1.68.
 		offset.y = newParent.entityHeight + 0.18f;
 		if (parentEntity.IsBountyTarget)
@@ -669,6 +669,10 @@ public class BarHandler : MonoBehaviour, IComparable
 
 	private void Update()
 	{
+		if (parentEntity != null && parentEntity.actualStatics == null)
+		{
+			return;
+		}
 		// Incapacitated entities keep their bar at zero health so the countdown can show.
 		if (parentEntity != null && (parentEntity.actualStatics.health > 0f || parentEntity.incapacitated))
 		{
