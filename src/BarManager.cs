@@ -65,9 +65,8 @@ public class BarManager : MonoBehaviour {
 		return retVal;
 	}
 	private BarHandler GetUnassociatedInactiveHandler(){
-		// With no active handlers a new one is created and put at index 0 instead of reusing an
-		// inactive one.
-		if (barHandlerActivePool.Count==0){
+		// With no inactive handlers a new one is created and put at index 0.
+		if (barHandlerInactivePool.Count==0){
 			barHandlerInactivePool.Add(InstantiateNewHandler());
 			return barHandlerInactivePool[0];
 		}
