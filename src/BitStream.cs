@@ -62,7 +62,9 @@ public class BitStream : Stream {
 
     public override int Read(byte[] buffer, int offset, int count) {
         for (int i = offset, end = offset + count; i < end; i++) {
-            buffer[i] = (byte)ReadByte();
+            var value = ReadByte();
+            if (value < 0) { return i - offset; }
+            buffer[i] = (byte)value;
         }
 
         return count;
@@ -73,6 +75,7 @@ public class BitStream : Stream {
     /// </summary>
     public override int ReadByte() {
         var result = (byte)0;
+        if (offset >= length) { return -1; }
 
         for (var i = 0; i < 8; i++) {
             if (ReadBit()) {
@@ -85,7 +88,7 @@ public class BitStream : Stream {
 
     public bool ReadBit() {
         if (!CanRead) { throw new NotSupportedException(); }
-        if (offset >= size) { throw new IOException(); }
+        if (offset >= length) { throw new IOException(); }
 
         var result = ((buffer[offset] & (1 << offsetBit)) != 0);
         if (++offsetBit > 7) { offsetBit = 0; offset++; }

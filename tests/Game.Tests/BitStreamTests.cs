@@ -15,5 +15,10 @@ public class BitStreamTests {
     Assert.Equal(0xA5, reader.ReadByte());
     Assert.False(reader.ReadBit());
     Assert.True(reader.ReadBit());
+
+    // Read from bytes, the stream ends where the bytes end.
+    var bytes = new BitStream(new byte[] { 0xA5 });
+    Assert.Equal(1, bytes.Read(new byte[4], 0, 4));
+    Assert.Equal(-1, bytes.ReadByte());
   }
 }
