@@ -324,7 +324,7 @@ public class BossAITask_Suck : GameEntityAITask_UseToolOnTarget<BossAbility_Suct
             var t = GetTarget();
             if (t != null)
             {
-                BossAITask_MoveBackwards.ShouldMoveBackwards(boss, t.transform.position, 0.75f * tool.toolRange);
+                BossAITask_MoveBackwards.ShouldMoveBackwards(boss, t.transform.position, tool.toolRange);
             }
         }
     }
