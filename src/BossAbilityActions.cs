@@ -43,6 +43,7 @@ public class BossAbility_Suction : BossAbilityHandler {
 
     public override void StartUsing( GameEntity user ) {
         base.StartUsing(user);
+        isChewing = false;
         // Trigger the sucking animation
         if (user.entityAnimator != null) {
             user.entityAnimator.ForceIdleState( true );
