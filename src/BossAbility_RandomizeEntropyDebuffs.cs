@@ -58,8 +58,8 @@ public class BossAbility_RandomizeEntropyDebuffs : BossAbilityHandler
         }
         if (numberOfCrew % 2 == 1)
         {
-            // The extra effect matches neither case below, so whoever draws it gets no new effect.
-            effects.Add((Utils.FlipCoin(0.5f)) ? StatusEffectType.appSabotageDifficulty : StatusEffectType.appSabotageFatigue);
+            // The extra effect is a random pick between heat and cold.
+            effects.Add((Utils.FlipCoin(0.5f)) ? StatusEffectType.heatVibrations : StatusEffectType.subzeroChill);
         }
 
         foreach (Character crew in MonoSingleton<LandingPartyHandler>.instance.crew) 
