@@ -120,8 +120,8 @@ public class BossHydra : Boss
 			return;
 		}
 		// Removes 0.15 of relative health, clamped to 0–1; e.g. 0.6 relative drops to 0.45
-		// relative, times current health.
-		this.SetHealthSynced(Mathf.Clamp01(this.actualStats.relativeHealth - 0.15f) * this.actualStats.health, killer);
+		// relative, times maximum health.
+		this.SetHealthSynced(Mathf.Clamp01(this.actualStats.relativeHealth - 0.15f) * this.actualStats.TotalMaxHealth(), killer);
 		base.StartCoroutine(this.RegenerateHeadSometimeInTheFuture(head));
 		// The boss dies only if every head is dead at the same moment.
 		for (HydraHead i = HydraHead.left; i < (HydraHead)4; i++)
