@@ -81,11 +81,12 @@ using Extensions;
                   val.x = room.GetClosestSafePositionInsideRoom(val, 2.5f).x;
 
               var drone = SpawnSwarmDrone(user, room, val);
-              drone.Teleport(true, true, false, true, false);
+              if (drone != null)
+                  drone.Teleport(true, true, false, true, false);
 
               // Only the host sends the teleport to clients; clients never reach this coroutine
               // because Use returns early for them.
-              if (MonoSingletonMultiScene<NetworkManager>.instance.isHost) {
+              if (drone != null && MonoSingletonMultiScene<NetworkManager>.instance.isHost) {
                   HostSend.EntitySync.Teleport(drone, true, true, false);
               }
 
@@ -217,7 +218,7 @@ using Extensions;
               float floorMinY;
               float floorMaxY;
               room.FloorBoundaries(x, y, false, out floorMinY, out floorMaxY);
-              Vector3 target = new Vector3(x + (float)i * num, (((i & 1) != 0) ? 0.75f : 0.25f) * (floorMaxY - floorMinY));
+              Vector3 target = new Vector3(x + (float)i * num, floorMinY + (((i & 1) != 0) ? 0.75f : 0.25f) * (floorMaxY - floorMinY));
               target.z = room.CalculateZFromFloorOffset(target.x, room.CalculateFloorOffset(target.x, target.y, false, true), false);
               targets.Add(target);
           }
