@@ -416,7 +416,8 @@ public class CTFMap : GameMap
 	{
 		// Outside combat mode nothing is initialized, no loot or nav grids are built and the map
 		// is not marked generated.
-		if(MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.combatMode)
+		if(MonoSingletonMultiScene<GameManager>.instance == null || 
+			MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.combatMode)
 		{
 			return;
 		}
