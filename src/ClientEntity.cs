@@ -409,14 +409,14 @@ public class ClientEntity : NetEntity
         }
         
         float newOffset = NetUtils.DecompressFloorOffset(offsetByte, room);
-        if (!GetState(SyncFlags.onPlatform))
+        if (!GetState(SyncFlags.onPlatform) && room != null)
         {
             if (!room.IsElevator() || !((ElevatorShaft)room).fullSizePlatform)
             {
                 posY = room.FloorHeight(posX, room.boundaries.y + newOffset, false) + newOffset + MonoSingletonMultiScene<NetworkManager>.instance.entityMagicConstant;
             }
         }
-        if (!GetState(SyncFlags.overrideDepth))
+        if (!GetState(SyncFlags.overrideDepth) && room != null)
         {
             posZ = room.CalculateZFromFloorOffset(posX, newOffset, GetState(SyncFlags.onPlatform));
         }
