@@ -643,7 +643,7 @@ public static class EntitySync
 
     static void SetToolMode(NetPacket p) {
         GameEntity user = p.ReadEntity();
-        byte index = p.ReadByte();
+        sbyte index = p.ReadSByte();
         byte mode = p.ReadByte();
 
         if(user != null) {

@@ -116,7 +116,7 @@ namespace HostRecv
 		static void SetToolMode(NetPlayer player, NetPacket p)
 		{
 			Character owner = p.ReadEntity() as Character;
-			byte toolIndex = p.ReadByte();
+			sbyte toolIndex = p.ReadSByte();
 			byte mode = p.ReadByte();
 			if (owner && owner.IsOwnedByPlayer(player))
 			{

@@ -532,8 +532,7 @@ namespace HostSend
                 NetPacket.Reliability.reliable);
 
             packet.Write(entity);
-            // This index is sent as byte, unlike the sbyte used by the other tool packets, so a
-            // negative index would arrive as 256 plus the value.
+            // Written as one byte; the receiver reads it back as sbyte, like the other tool packets.
             packet.Write((byte)toolIndex);
             packet.Write(toolMode);
 
