@@ -117,6 +117,8 @@ public class CloningLabManager : Singleton<CloningLabManager> {
 			float cloneQuality=1f;
 			if (failRate < 0.5f * diffCoef) {
 				clone = null;
+				processStarted = Time.time;
+				processEnds = processStarted + GetCloningProcessTime();
 				// A failed clone stays in the list as null so results line up by index with the
 				// originals.
 				clonedCrewMembers.Add(clone);
@@ -168,9 +170,8 @@ public class CloningLabManager : Singleton<CloningLabManager> {
 							weightedList.CalculateWeightSums();
 							while (pointsToRemove-- > 0) {
 								bool removed = false;
-								// Redraws until a stat above 1 is found, so this never ends if all
-								// five are at 1 while points remain.
-								while (!removed) {
+								// Redraws until a stat above 1 is found; stops once all five are at 1.
+								while (!removed && (strength > 1 || agility > 1 || speed > 1 || intelligence > 1 || stamina > 1)) {
 									switch (weightedList.GetRandom()) {
 										case EntityStats.PrimaryStats.strength:
 											if (strength > 1) { strength--; removed = true; }
@@ -227,8 +228,7 @@ public class CloningLabManager : Singleton<CloningLabManager> {
 				clone.InitActualStats();
 				
 				processStarted = Time.time;
-				// Reset per successful clone, so the timer runs from the last success; if all
-				// clones fail it is never set and no finish event fires.
+				// Reset per clone, so the timer runs from the last one rolled.
 				processEnds = processStarted + GetCloningProcessTime();
 				// finish process
 				clonedCrewMembers.Add(clone);
@@ -302,7 +302,7 @@ public class CloningLabManager : Singleton<CloningLabManager> {
 						weightedList.CalculateWeightSums();
 						while (pointsToRemove-- > 0) {
 							bool removed = false;
-							while (!removed) {
+							while (!removed && (strength > 1 || agility > 1 || speed > 1 || intelligence > 1 || stamina > 1)) {
 								switch (weightedList.GetRandom()) {
 									case EntityStats.PrimaryStats.strength:
 										if (strength > 1) { strength--; removed = true; }

@@ -110,21 +110,26 @@ public class ScreensTests {
   }
 
   // In the cloning lab a crew member picked and cloned takes the matter that the lab asks, and
-  // after the cloning time a copy of them joins the crew.
+  // after the cloning time a copy of them joins the crew. Codex points beyond what the member's
+  // five primary stats can lose (and no free points) bring the clone's five stats down to 1, and
+  // the click returns (within a minute).
   [Fact]
   public void TheCloningLabClonesACrewMemberForItsMatter() {
     var errors = MetaGame();
     var member = CrewManager.instance.crew[0];
+    member.stats.SetTPFromCodexes(250);
     Program.Execute("click cloningLabButton");
     Program.Execute("click Crew Member(Clone)#" + Nth<UICharacterGridListItem>("Crew Member(Clone)", c => c.crewMember == member));
     float matter = GameManager.instance.ship.matter, cost = CloningLabManager.instance.GetCloneMatterCost(member);
     Assert.Equal(cost.ToString("N1") + " KG", CloningLabScreen.instance.cloneCostValue.text);
-    foreach (string line in new[] { "click cloneButton", "frames 300" })
-      Program.Execute(line);
+    Assert.True(System.Threading.Tasks.Task.Run(() => Program.Execute("click cloneButton")).Wait(TimeSpan.FromMinutes(1)));
+    Program.Execute("frames 300");
     Assert.Equal(matter - cost, GameManager.instance.ship.matter);
     Assert.Equal(3, CrewManager.instance.crew.Count);
     Assert.Equal(1, CrewManager.instance.crew[2].cloneGeneration);
     Assert.Equal(member.baseName, CrewManager.instance.crew[2].baseName);
+    var stats = CrewManager.instance.crew[2].stats;
+    Assert.Equal(new[] { 1f, 1f, 1f, 1f, 1f }, new[] { stats.strength, stats.agility, stats.speed, stats.intelligence, stats.stamina });
     Assert.Empty(errors);
   }
 
