@@ -461,8 +461,7 @@ public class CloningLabScreen : MetaGameScreen
 
 			if( clone != null )
 			{
-				// A template that lost its grid item still produces its clone copies below, but is
-				// not removed or added here.
+				// A template that lost its grid item is not removed or added here.
 				UICharacterGridListItem item = template != null && characterItems.ContainsKey(template) ? characterItems[template] : null;
 				if( item != null )
 				{
@@ -482,13 +481,6 @@ public class CloningLabScreen : MetaGameScreen
 					
 					// Hide decoration
 					decoration.enabled = false;
-				}
-				
-				// More than 1 copy?
-				for (int i = 1; i < copies; ++i)
-				{
-					CrewMember newClone = CloningLabManager.instance.Copy(template, clone);
-					CrewManager.instance.AddMemberToCrew(newClone);
 				}
 				
 				// Organize and reset scrolls
