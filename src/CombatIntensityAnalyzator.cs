@@ -133,8 +133,8 @@ public class CombatIntensityAnalyzator : MonoBehaviour
         aggroDangerBonus = 0f;
 
         // Divides by the living squad size, so a fight with fewer survivors counts more per
-        // member; a count of zero gives infinity or NaN before the clamp.
-        intensityToBeAddedThisInterval /= LandingPartyHandler.instance.aliveMembersCount;
+        // member; a count of zero is treated as one.
+        intensityToBeAddedThisInterval /= Mathf.Max(1, LandingPartyHandler.instance.aliveMembersCount);
    
         // Caps the gain at the room left below the maximum, so intensity 90 can gain at most 10.
         intensityToBeAddedThisInterval = Mathf.Clamp(intensityToBeAddedThisInterval, 0f, maxIntensity - intensity);
