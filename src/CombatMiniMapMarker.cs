@@ -215,7 +215,7 @@ public class CombatMiniMapMarker {
 			new Vector3(parent.transform.position.x*CombatMiniMap.instance.mapScale, parent.transform.position.y*CombatMiniMap.instance.mapScale, -9.1f);
 
 		//check for removal
-		if(removeCondition()) {
+		if(removeCondition != null && removeCondition()) {
 			// The removal check runs after the position update, so the last frame still shows the
 			// marker in its final place.
 			CombatMiniMap.instance.RemoveMarker(this);
