@@ -577,6 +577,7 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 		parentEvent = randomEvent;
 		continueConversation = false;
 		this.requiresConfirmation = requiresConfirmation;
+		conversationLocksControls = locksControls;
 		LandingPartyControlUI.instance.ToggleActive(!locksControls);
 		MonoSingleton<CombatUI>.instance.SetScreenshotMode(MonoSingleton<CombatUI>.instance.actualScreenshotMode);
 		EndHandler = endHandler;
