@@ -218,12 +218,10 @@ public class CrewManager : Singleton<CrewManager>
         // requested level; it does not restrict armor type.
         Predicate<Loot> LootValidityTable = delegate(Loot x) { return x.canBeEquipped && !(x.minILvl > level); };
 
-        float remainingWeight = member.actualStats.RemainingWeight();
         Predicate<Loot> weaponPredicate = delegate(Loot x) { return x.canBeEquipped && !(x.minILvl > level); };
-        // Captures the weight left right after the first InitActualStats, before any gear is
-        // assigned, so later armor and helmet rolls compare against that earlier figure rather
-        // than the current remaining weight.
-        Predicate<InventoryItem> weaponSecondaryPredicate = delegate(InventoryItem x) { return x.actualWeight < remainingWeight;};
+        // Reads the weight left when an item is rolled, so armor and helmet rolls account for the
+        // gear assigned before them.
+        Predicate<InventoryItem> weaponSecondaryPredicate = delegate(InventoryItem x) { return x.actualWeight < member.actualStats.RemainingWeight();};
 
         switch (memberType)
         {
@@ -252,7 +250,7 @@ public class CrewManager : Singleton<CrewManager>
                     // Reads member.stats.level when the predicate runs, i.e. after
                     // GenerateRandomStats, not the level argument captured by the other
                     // predicates.
-                    Predicate<Loot> armorPredicate = delegate(Loot x) { return x.canBeEquipped && x.minILvl <= member.stats.level && x.type == LootType.armour && ((ArmorItem)x).armorType == ArmorType.light;};
+                    Predicate<Loot> armorPredicate = delegate(Loot x) { return x.canBeEquipped && x.minILvl <= member.stats.level && x.type == LootType.armour && ((ArmorItem)x).armorType == ArmorType.light && x.weight < member.actualStats.RemainingWeight(); };
 
                     member.armor = InventoryManager.instance.CreateRandom(InventoryItem.Type.armour, armorLevel, armorPredicate, weaponSecondaryPredicate, QualityTable.startItem, false, true, true, true) as InventoryArmorItem ?? InventoryArmorItem.empty;
                 }
