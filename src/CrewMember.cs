@@ -306,11 +306,13 @@ public class CrewMember {
 
 	public void AddEmptyItems() { // no 'events' for the items
 		// Each assignment goes through a setter and SetItem, so placeholders get equipped like
-		// real items. The tool line goes through the tool getter, which never returns null.
+		// real items. The tool line goes through the tool getter, which never returns null, and
+		// is skipped while a secondary weapon occupies the tool slot.
 		weapon = weapon ?? InventoryWeaponItem.empty;
 		armor = armor ?? InventoryArmorItem.empty;
 		helmet = helmet ?? InventoryHelmetItem.empty;
-		tool = tool ?? InventoryToolItem.empty;
+		if(secondaryWeapon == InventoryWeaponItem.empty)
+			tool = tool ?? InventoryToolItem.empty;
 	}
 
 	public PaperdollItemIndex hairModel { get { return paperdollHairModel; } }
