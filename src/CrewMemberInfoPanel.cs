@@ -108,7 +108,7 @@ public class CrewMemberInfoPanel : MonoBehaviour
 			this.member.actualStats.TotalMaxMorale(),
 			")"
 		});
-		this.moraleBar.value = this.member.actualStats.morale;
+		this.moraleBar.value = this.member.actualStats.morale / (float)this.member.actualStats.TotalMaxMorale();
 	}
 
 	public void SetInfo(Character character)
