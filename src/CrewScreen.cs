@@ -1428,6 +1428,7 @@ public class CrewScreen : MetaGameScreen
 	
 	void HireDudeForRealThisTime(CrewMember member, bool hiredByLocalPlayer)
 	{
+		UICharacterGridListItem hiredItem = hireableCharacterItems.ContainsKey(member) ? hireableCharacterItems[member] : null;
 		RemoveHireableCharacterFromGrid(member);
 
 		// Only the hiring player pays and gets the member; other peers just remove the card.
@@ -1450,7 +1451,8 @@ public class CrewScreen : MetaGameScreen
 
 		hireButton.isEnabled = false;
 		
-		UICharacterGridListItem crewItem = hireableCharacterItems.ContainsKey(member) ? hireableCharacterItems[member] : null;
+		// Only the card that this screen displays or compares as the hire target is refreshed.
+		UICharacterGridListItem crewItem = hiredItem == hireableCrewMember ? hiredItem : null;
 		
 		if (crewItem == null)
 			return;
