@@ -47,7 +47,7 @@ public class CrushingBlowAbility : CharacterAbilityHandler
         int count = 0;
         associatedSniper = null;
 
-        if (user.techs.marine_I.achieved)
+        if (user.techs.marine_I.achieved && target.actualStatics != null)
         {
             foreach(var item in target.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim])
             {
