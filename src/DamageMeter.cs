@@ -604,8 +604,7 @@ public class DamageMeter : MonoBehaviour
 		}
 
 		/// <summary>
-		/// Entering combat restarts the timer and the damage-done combat sum only. Healing and
-		/// damage-taken combat sums keep building up across combats.
+		/// Entering combat restarts the timer and all three combat sums.
 		/// </summary>
 		public void OnCombatStateChange(bool enteringCombat)
 		{
@@ -614,6 +613,8 @@ public class DamageMeter : MonoBehaviour
 			{
 				this.timeInCombat = 0f;
 				this.damageDoneSinceStartOfCombat = 0f;
+				this.healingDoneSinceStartOfCombat = 0f;
+				this.damageTakenSinceStartOfCombat = 0f;
 			}
 		}
 
