@@ -163,7 +163,7 @@ public class SE_RadioactiveArmorPlates : SE_HealthOverTime
     }
 
     /// <summary>
-    /// Duration is written but Deserialize reads only tick and rebuilds the fixed duration; the two
+    /// Duration is written; Deserialize reads it past and rebuilds the fixed duration; the two
     /// must stay in step with the packet layout.
     /// </summary>
     public override void Serialize(NetPacket p)
@@ -176,6 +176,7 @@ public class SE_RadioactiveArmorPlates : SE_HealthOverTime
     public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
     {
         float tick = p.ReadFloat();
+        p.ReadFloat();
         return new SE_RadioactiveArmorPlates(parent, caster, tick);
     }
 }
