@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class DebugDisplay : MonoSingleton<DebugDisplay>
 {
     public UnityEngine.Font infoFont;
-    private List<DebugLabel> labels;
+    private List<DebugLabel> labels = new List<DebugLabel>();
 
     private string errorMessage;
     private Color errorColor;
@@ -21,8 +21,8 @@ public class DebugDisplay : MonoSingleton<DebugDisplay>
     // Use this for initialization
     void Start()
     {
-        // Created in Start, so AddMessage called before this object's Start would hit a null list.
-        labels = new List<DebugLabel>();
+        // Created with the object, so AddMessage called before this object's Start still works.
+        if (labels == null) labels = new List<DebugLabel>();
     }
 
     // Update is called once per frame
@@ -201,9 +201,8 @@ public class DebugDisplay : MonoSingleton<DebugDisplay>
 
             if (Camera.main != null)
             {
-                // Once the entity dies, the label falls back to the stored position, which is zero
-                // for entity labels.
-                lastValidEntityPosition = (entity != null && !entity.dead ? entity.transform.position : position);
+                // Once the entity dies, the label stays at the entity's last valid position.
+                lastValidEntityPosition = (entity == null ? position : (!entity.dead ? entity.transform.position : lastValidEntityPosition));
                 Vector3 screenPos = Camera.main.WorldToScreenPoint(lastValidEntityPosition);
                 posOnScreen.x = screenPos.x;
                 posOnScreen.y = screenPos.y - 30 - (percentLifeTimeElapsed * (Screen.height / 5f)) + cameraPosition.y;
