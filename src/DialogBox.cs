@@ -127,7 +127,7 @@ public class DialogBox : MonoBehaviour
 
 	private void Update()
 	{
-		if (Singleton<InputManager>.instance.GetButtonDown(InputAction.confirmDialog))
+		if (this.visible && this.hideAfterFrames <= 0 && Singleton<InputManager>.instance.GetButtonDown(InputAction.confirmDialog))
 		{
 			this.OnWindowButtonPressed();
 		}
