@@ -112,9 +112,9 @@ public class DialogueManager : MonoBehaviour
         }
         else if (attribute.Name == "chance")
         {
-          // float.Parse uses the current culture and throws on bad input, which is not caught here
+          // float.Parse uses the invariant culture and throws on bad input, which is not caught here
           // and aborts the rest of the load.
-          chance = float.Parse(attribute.InnerText);
+          chance = float.Parse(attribute.InnerText, System.Globalization.CultureInfo.InvariantCulture);
         }
         else if (attribute.Name == "deathMessage")
         {
