@@ -125,6 +125,9 @@ public class Drone : GameEntity
 
 		d.name = modelName + " (" + owner.stats.entityName + ")";
 		d.owner = owner;
+
+		if(owner.IsType(GameEntityType.crewMember))
+			d.gameEntityType &= ~GameEntityType.enemy;
 		
 		d.floorOffset = owner.currentRoom.CalculateRandomFloorOffset(position);
 		

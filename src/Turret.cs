@@ -309,6 +309,10 @@ public class Turret : GameEntity
 		// Main stuff
 		newTurret.name = modelName + " (" + owner.stats.entityName + ")";
 		newTurret.owner = owner;
+
+		if(owner.IsType(GameEntityType.crewMember))
+			newTurret.gameEntityType &= ~GameEntityType.enemy;
+
 		newTurret.floorOffset = owner.floorOffset;
 		newTurret.disabled = false;
 
