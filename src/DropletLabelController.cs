@@ -20,6 +20,7 @@ public class DropletLabelController : MonoBehaviour
 
     private Vector3 scaleTweenerFromOriginal;
     private Vector3 scaleTweenerToOriginal;
+    private bool scaleTweenerOriginalsCaptured = false;
 
     public float displayDamage;
     public GameEntity ownerEntity;
@@ -31,10 +32,14 @@ public class DropletLabelController : MonoBehaviour
 
     public virtual void SetupDroplet(GameEntity ownerEntity, Vector3 velocity, float intensity = 1, bool isCrit = false)
     {
-        // The tween ends are read again on each setup. The intensity scaling below is undone by
-        // ResetAnimation restoring these values, so reuse does not compound the scaling.
-        scaleTweenerFromOriginal = scaleTweener.from;
-        scaleTweenerToOriginal = scaleTweener.to;
+        // The tween ends are read once, on the first setup, so the intensity scaling below
+        // does not compound across reuse.
+        if (!scaleTweenerOriginalsCaptured)
+        {
+            scaleTweenerFromOriginal = scaleTweener.from;
+            scaleTweenerToOriginal = scaleTweener.to;
+            scaleTweenerOriginalsCaptured = true;
+        }
         timeSinceStartup = 0;
         damageAdded = false;
 
@@ -103,8 +108,12 @@ public class DropletLabelController : MonoBehaviour
 
     public virtual void SetupDroplet(Vector3 worldPosition, Vector3 velocity, float intensity = 1)
     {
-        scaleTweenerFromOriginal = scaleTweener.from;
-        scaleTweenerToOriginal = scaleTweener.to;
+        if (!scaleTweenerOriginalsCaptured)
+        {
+            scaleTweenerFromOriginal = scaleTweener.from;
+            scaleTweenerToOriginal = scaleTweener.to;
+            scaleTweenerOriginalsCaptured = true;
+        }
         timeSinceStartup = 0;
 
         ownerEntity = null;
