@@ -90,13 +90,19 @@ public class DualStrikeAbility : CharacterAbilityHandler
 		user.TurnTowards(user.IsToTheLeft(target));
 		Weapon weapon = user.weapon;
 		Weapon secondaryWeapon = user.secondaryWeapon;
-		weapon.ResetWeaponTimers();
-		secondaryWeapon.ResetWeaponTimers();
+		weapon?.ResetWeaponTimers();
+		secondaryWeapon?.ResetWeaponTimers();
 		EntityEffect.Create(user, MonoSingleton<EffectContainer>.instance.dualStrikePrefab);
-		user.ProcessMeleeAttack(user.weapon);
-		AudioHandler.instance.PlayWeaponFireSound(weapon, user);
-		user.ProcessMeleeAttack(user.secondaryWeapon);
-		AudioHandler.instance.PlayWeaponFireSound(secondaryWeapon, user);
+		if (weapon != null)
+		{
+			user.ProcessMeleeAttack(user.weapon);
+			AudioHandler.instance.PlayWeaponFireSound(weapon, user);
+		}
+		if (secondaryWeapon != null)
+		{
+			user.ProcessMeleeAttack(user.secondaryWeapon);
+			AudioHandler.instance.PlayWeaponFireSound(secondaryWeapon, user);
+		}
 		AudioHandler.instance.PlaySoundFromGO(user.gameObject, CombatSound.dualStrike);
 		LandingPartyCamera.instance.ShakeCamera(0.09f, 0.5f);
 		if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
@@ -132,9 +138,8 @@ public class DualStrikeAbility : CharacterAbilityHandler
 					{
 						target.toolBeingUsed.Interrupt(target);
 					}
-					// Reads target.weapon without a null check, so the target is expected to carry
-					// a weapon once marine_VII is achieved.
-					if (target.weapon.reloading)
+					// A target without a weapon has no reload to interrupt.
+					if (target.weapon != null && target.weapon.reloading)
 					{
 						target.weapon.InterruptReload();
 					}
