@@ -96,7 +96,7 @@ public class EndCreditsScroller : MonoSingleton<EndCreditsScroller>
 	private void OnCreditsScrolled()
 	{
 		this.creditsScrolling = false;
-		if (!MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer)
+		if (!this.multiplayerCredits)
 		{
 			MonoSingletonMultiScene<GameManager>.instance.StartNewGamePlus();
 		}
