@@ -68,11 +68,11 @@ public class EnemyAbility_MimicAssassinate : EnemyAbilityHandler
 
                                           // Guaranteed OneShot when backstab, so skip damage calculation when that's the case
                                           if (!backstab) {
-                                              // parent.cloaked is checked when the bullet lands,
-                                              // not when it was fired. Example: max damage 10 and
-                                              // fire rate 2 give 100 damage when cloaked and 50
+                                              // The cloak state recorded when the bullet was fired
+                                              // is used, not the state when it lands. Example: max damage 10 and
+                                              // fire rate 2 give 140 damage when cloaked and 100
                                               // when not.
-                                              float damageMultiplier   = parent.cloaked == true ? 7 : 5;
+                                              float damageMultiplier   = targetCloaked == true ? 7 : 5;
                                               float damage             = damageMultiplier * parent.actualStatics.TotalMaxDmg(parent.weapon.actualStats) * parent.actualStatics.TotalFireRate(parent.weapon.actualStats);
                                               t.OnDamage(c, parent.weapon, damage, DamageType.physical);
 
