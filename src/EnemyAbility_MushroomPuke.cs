@@ -73,7 +73,7 @@ public class EnemyAbility_MushroomPuke : EnemyAbilityHandler
 			{
 				GameEntity gameEntity = (GameEntity)e;
 				// Airborne targets are ignored. The caster's hit radius adds to the reach.
-				if (!gameEntity.dead && !gameEntity.incapacitated && !gameEntity.inAir && parentEntity.IsInFront(gameEntity) && Vector2.Distance(position, gameEntity.transform.position) < range + parentEntity.stats.hitRadius)
+				if (!gameEntity.dead && !gameEntity.incapacitated && !gameEntity.inAir && !parentEntity.IsFriendly(gameEntity) && parentEntity.IsInFront(gameEntity) && Vector2.Distance(position, gameEntity.transform.position) < range + parentEntity.stats.hitRadius)
 				{
 					// Damage per tick is 5 times the level, so level 2 gives 10 per tick and 40
 					// per second.
