@@ -148,6 +148,13 @@ public class EnemyAbility_TumorSpawner : EnemyAbilityHandler
         if (result != null && !this.spawnedEnemies.Contains(result))
         {
             this.spawnedEnemies.Add(result);
+            result.OnEntityDeath += this.OnSubEntityDeath;
+
+            EnemyMerger resultMerger = result as EnemyMerger;
+            if (resultMerger != null)
+            {
+                resultMerger.OnMerge += this.OnEnemyMerge;
+            }
         }
     }
 }
