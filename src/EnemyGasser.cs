@@ -41,8 +41,8 @@ public class EnemyGasser : Enemy
         // Damage targets in gas cloud
         foreach (GameEntity entity in currentRoom.entities)
         {
-            // NPCs and entities in the air are never gassed. This check does not exclude the
-            // gasser itself or its allies.
+            // NPCs (the gasser itself and its allies among them) and entities in the air are never
+            // gassed.
             if (entity.isNPC || entity.inAir) continue;
 
             //Is entity inside the gas cloud?
