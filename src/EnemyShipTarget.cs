@@ -192,13 +192,23 @@ public class EnemyShipTarget : MapTarget
 
     private void OnFinishedPathGeneration(Path p)
     {
-        // On error both flags stay as set, leaving pathBeingGenerated true.
+        // On error the target is dropped so a new target and path are chosen.
         if (!p.error)
         {
             curPath = p;
             curPathWaypoint = 0;
             this.pathGenerated = true;
             this.pathBeingGenerated = false;            
+        }
+        else
+        {
+            if (pathTarget != null)
+            {
+                pathTarget.OnClaimedChange -= new DelegateClaimedChange(OnClaimedStateChange);
+            }
+            this.pathGenerated = false;
+            this.targetDecided = false;
+            this.pathBeingGenerated = false;
         }
     }
 
