@@ -218,6 +218,10 @@ public class EntityAITask_Move : EntityAITask
                             float level = r.IsElevator() ? ((ElevatorShaft)r).GetFloorHeightForFloorWhichIsRelativelyClose(myTransform.position.y, true) : r.boundaries.y;
                             Room roomDir = r.GetRoomAtDirection(target.x<myTransform.position.x,true,true,level);
                             GeneratePath(roomDir);
+                            if(currentNode < 0){
+                                StopMovement();
+                                return false;
+                            }
                         }
                     }else{
                         reachedVerticalLimit = false;
