@@ -60,7 +60,7 @@ public class EntityAITask_Panic : EntityAITask_Move
     // on the running side.
     float desiredMovement = 1.5f;
     if (runningLeft) {
-      desiredMovement = Mathf.Min(desiredMovement, Mathf.Abs(startPosition.x - Mathf.Abs(startPosition.x - currentRoom.boundaries.x + currentRoom.thicknessOfWalls)));
+      desiredMovement = Mathf.Min(desiredMovement, Mathf.Abs(startPosition.x - currentRoom.boundaries.x - currentRoom.thicknessOfWalls));
     } else {
       desiredMovement = Mathf.Min(desiredMovement, Mathf.Abs(currentRoom.boundaries.x + currentRoom.boundaries.width - 2.0f * currentRoom.thicknessOfWalls - startPosition.x));
     }
