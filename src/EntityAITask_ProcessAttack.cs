@@ -270,7 +270,7 @@ public class EntityAITask_ProcessAttack : EntityAITask_Move
     }
 
     if (entity.weapon == null || entity.weapon.actualStats.baseStats.isMelee) {
-      if (distance < entity.actualStatics.TotalRange(entity.weapon.actualStats) || targetEntity.inAir) {
+      if (entity.weapon == null || distance < entity.actualStatics.TotalRange(entity.weapon.actualStats) || targetEntity.inAir) {
         float floorMin, floorMax;
         currentRoom.FloorBoundaries(ownPosition.x, ownPosition.y, entity.onPlatform, out floorMin, out floorMax);
         float floorHeight = floorMax - floorMin;
