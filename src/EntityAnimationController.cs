@@ -42,12 +42,14 @@ public class EntityMovementCurve {
 				maxTime = key.time;
 		}
 		
-		for (int i = 0; i < curve.keys.Length; i++) {
-			// AnimationCurve.keys returns a copy, so writing into an element does not change the
-			// curve itself.
-			curve.keys [i].value = Utils.RemapValue (curve.keys [i].value, minValue, maxValue, 0f, 1f);
-			curve.keys [i].time = Utils.RemapValue (curve.keys [i].time, minTime, maxTime, 0f, 1f);
+		Keyframe[] keys = curve.keys;
+		for (int i = 0; i < keys.Length; i++) {
+			// AnimationCurve.keys returns a copy, so the edited copy is assigned back to the
+			// curve afterwards.
+			keys [i].value = Utils.RemapValue (keys [i].value, minValue, maxValue, 0f, 1f);
+			keys [i].time = Utils.RemapValue (keys [i].time, minTime, maxTime, 0f, 1f);
 		}
+		curve.keys = keys;
 	}
 }
 
