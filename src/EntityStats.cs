@@ -182,7 +182,7 @@ public class EntityStats{
 		else if(killerLevel == entityLevel + 2){
 			experienceGain *= 0.7f;
 		}
-		else if(killerLevel >= entityLevel + 3){
+		else if(killerLevel == entityLevel + 3){
 			experienceGain *= 0.3f;
 		}
 		else if(killerLevel >= entityLevel + 4){
@@ -308,7 +308,7 @@ public class EntityStats{
 		else if(killerLevel == tempKillerLevel + 2){
 			experienceGain *= 0.7f;
 		}
-		else if(killerLevel >= tempKillerLevel + 3){
+		else if(killerLevel == tempKillerLevel + 3){
 			experienceGain *= 0.3f;
 		}
 		else if(killerLevel >= tempKillerLevel + 4){
