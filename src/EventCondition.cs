@@ -1067,6 +1067,8 @@ public class EventCondition_PrisonersRescued : EventCondition
 		if(isActivated && eventRoom == randomEvent.eventRoom)
 		{
 			prisonersWereRescued = true;
+			OnTrigger -= OnPrisonersRescued;
+			registered = false;
 
 			// The objective text is updated after a short delay so the completion counts read
 			// afterwards are more likely to include this room.
@@ -1151,6 +1153,8 @@ public class EventCondition_RoomSurveyed : EventCondition
 		if(isActivated && eventRoom == randomEvent.eventRoom)
 		{
 			roomWasSurveyed = true;
+			OnTrigger -= OnEnvironmentScannerUsed;
+			registered = false;
 		}
 	}
 

@@ -19,7 +19,7 @@ public class EventCondition_ElevatorStopped : EventCondition
     }
 
     /// <summary>
-    /// Unsubscribes on finalization, but the static event keeps subscribed clones reachable.
+    /// Unsubscribes once the elevator has stopped; until then the static event keeps subscribed clones reachable.
     /// </summary>
     ~EventCondition_ElevatorStopped()
     {
@@ -40,6 +40,8 @@ public class EventCondition_ElevatorStopped : EventCondition
             return;
             
         elevatorWasStopped = true;
+        OnTrigger -= OnElevatorStopped;
+        registered = false;
     }
 
     public override EventCondition Clone(RandomEvent myEvent)
