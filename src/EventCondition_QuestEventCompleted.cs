@@ -22,10 +22,10 @@ public class EventCondition_QuestEventCompleted : EventCondition
         if (questEvent.eventData.name == eventName)
             return questEvent.completed;
 
-        // With no quest rooms recorded the condition counts as met; a name found nowhere gives
+        // With no quest rooms recorded the condition is not met; a name found nowhere gives
         // false.
         if (questEvent.questEventRooms == null)
-            return true;
+            return false;
 
         foreach (KeyValuePair<Room, EventData> pair in questEvent.questEventRooms)
         {
