@@ -68,6 +68,7 @@ public class EventGenerator : IEventGenerator
                         || !questEventRoomsOK || (mainEvent.quest != null && mainEvent.quest.mapQuest) || (mainEvent.unique && !uniqueEventCompleted && map.mapTarget.GetRoomState(room.roomID)))
                     {
                         mainEvent = null;
+                        questEventRooms = null;
 
                         // Try to create event again.
                         if (mainEvent == null)
@@ -155,6 +156,7 @@ public class EventGenerator : IEventGenerator
                 if (uniqueEventHasBeenGeneratedOnCurrentRun || (uniqueEventCompleted && !uniqueEventCompletedOnPlanet) || !uniquePrerequisitesMet || !questEventRoomsOK)
                 {
                     data = null;
+                    questEventRooms = null;
                 }
 
                 Utils.EndRandom();
