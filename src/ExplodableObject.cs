@@ -15,8 +15,8 @@ public class ExplodableObject : DestroyableObject
 	public override void OnDeath(GameEntity attacker)
 	{
 		base.OnDeath(attacker);
-		// Damage grows by 120 per objectLevel. Example: level 2 gives 50 + 240 = 290.
-		float damage = 50f + 120 * objectLevel;
+		// Damage grows by damageMultiplier per objectLevel. Example: with defaults, level 2 gives 50 + 40 = 90.
+		float damage = baseDamage + damageMultiplier * objectLevel;
 		MonoSingleton<ExplosionHandler>.instance.CreateExplosion(attacker, base.transform.position, ExplosionDamageSpot.feet, type, damage, radius, DamageType.physical, 2f, screenShake);
 	}
 }
