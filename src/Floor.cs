@@ -115,6 +115,17 @@ public class Floor : MonoBehaviour
 			Array.Reverse(minFloorY);
 			Array.Reverse(maxFloorY);
 		}
+		for (int j = 0; j < minFloorY.Length; j++)
+		{
+			minFloorY[j] *= scale.y;
+			maxFloorY[j] *= scale.y;
+		}
+		if (scale.y < 0f)
+		{
+			float[] array = minFloorY;
+			minFloorY = maxFloorY;
+			maxFloorY = array;
+		}
 		for (int i = 0; i < floorNodeList.Count; i++)
 		{
 			floorNodeList[i] = ScaleByVector(floorNodeList[i], scale);
@@ -247,11 +258,11 @@ public class Floor : MonoBehaviour
 						if (vector3.x - resolution < p.x && vector4.x + resolution > p.x && !Utils.areClockwise(vector4 - vector3, p - vector3))
 						{
 							floorNodeList.Add(p);
-							if (minFloorY[num3] > p.y)
+							if (num3 < minFloorY.Length && minFloorY[num3] > p.y)
 							{
 								minFloorY[num3] = p.y;
 							}
-							if (maxFloorY[num3] < p.y)
+							if (num3 < maxFloorY.Length && maxFloorY[num3] < p.y)
 							{
 								maxFloorY[num3] = p.y;
 							}
