@@ -304,9 +304,9 @@ public class FloorNavGrid : INavGrid
 
         int[] minMax = WorldToGrid(coll.collidableArea);
         
-        // The X range stops before maxX but the Y range includes maxY. A rect whose edges fall in
-        // the same column therefore blocks no cells.
-        for(int x=minMax[0];x<minMax[2];x++)
+        // Both the X range and the Y range include their max index. A rect whose edges fall in
+        // the same column still blocks that column.
+        for(int x=minMax[0];x<=minMax[2];x++)
         {
             for (int y = minMax[1]; y <= minMax[3]; y++)
             {
