@@ -307,8 +307,8 @@ public class FormationPanel : MonoBehaviour
             return;
         }
 
-        // A host takes the else branch here and changes its local formation without sending
-        // anything.
+        // A host takes the else branch here, changes its local formation and, once started, also
+        // sends the change.
         if (MonoSingletonMultiScene<NetworkManager>.instance.isClient)
         {
             ClientSend.EntitySync.RequestFormation(Formation.line1, tightness);
@@ -316,6 +316,8 @@ public class FormationPanel : MonoBehaviour
         else
         {
             formation.tightness = tightness;
+            if (hasStarted && MonoSingletonMultiScene<NetworkManager>.instance.isHost)
+                HostSend.EntitySync.SetFormation(MonoSingletonMultiScene<NetworkManager>.instance.host.localPlayer, 1, tightness);
             // Skips the rebuild while Start is still loading the slider values.
             if (hasStarted)
                 formation.Update();
@@ -342,6 +344,8 @@ public class FormationPanel : MonoBehaviour
         else
         {
             formation.tightness = tightness;
+            if (hasStarted && MonoSingletonMultiScene<NetworkManager>.instance.isHost)
+                HostSend.EntitySync.SetFormation(MonoSingletonMultiScene<NetworkManager>.instance.host.localPlayer, 2, tightness);
             if (hasStarted)
                 formation.Update();
         }
@@ -367,6 +371,8 @@ public class FormationPanel : MonoBehaviour
         else
         {
             formation.tightness = tightness;
+            if (hasStarted && MonoSingletonMultiScene<NetworkManager>.instance.isHost)
+                HostSend.EntitySync.SetFormation(MonoSingletonMultiScene<NetworkManager>.instance.host.localPlayer, 3, tightness);
             if (hasStarted)
                 formation.Update();
         }
@@ -392,6 +398,8 @@ public class FormationPanel : MonoBehaviour
         else
         {
             formation.tightness = tightness;
+            if (hasStarted && MonoSingletonMultiScene<NetworkManager>.instance.isHost)
+                HostSend.EntitySync.SetFormation(MonoSingletonMultiScene<NetworkManager>.instance.host.localPlayer, 4, tightness);
             if (hasStarted)
                 formation.Update();
         }
@@ -417,6 +425,8 @@ public class FormationPanel : MonoBehaviour
         else
         {
             formation.tightness = tightness;
+            if (hasStarted && MonoSingletonMultiScene<NetworkManager>.instance.isHost)
+                HostSend.EntitySync.SetFormation(MonoSingletonMultiScene<NetworkManager>.instance.host.localPlayer, 5, tightness);
             if (hasStarted)
                 formation.Update();
         }
