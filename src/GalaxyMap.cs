@@ -238,6 +238,7 @@ public class GalaxyMap : MonoBehaviour
 		planetObjects.Clear();
 		enemyShipObjects.Clear();
 		strongholdObjects.Clear();
+		marketStationObjects.Clear();
 		mapTargets.Clear();
 		wormholeController = null;
 	}
@@ -3598,8 +3599,7 @@ public class GalaxyMap : MonoBehaviour
 
 		recentlyRequestedQuestTargets[index].Clear();
 
-		// This assumes at least six candidate planets exist. The sort below reads result[0] to
-		// result[5] and then takes three.
+		// Up to six candidate planets are gathered, and at most the three nearest are returned.
 		List<MapTarget> results = GetValidQuestTargetList();
 
 		string names = string.Empty;
@@ -3721,14 +3721,18 @@ public class GalaxyMap : MonoBehaviour
 			size++;
 		}
 		List<MapTarget> resultitem = new List<MapTarget>();
-		// This is an insertion sort by distance from the ship. The three nearest of the six become
-		// the new missions.
-		resultitem.Add(result[0]);
-		if(TargetDistanceToShip(result[1]) < TargetDistanceToShip(resultitem[0]))
-			resultitem.Insert(0, result[1]);
-		else
-			resultitem.Add(result[1]);
-		for(int i = 2; i < 6; i++)
+		// This is an insertion sort by distance from the ship. The three nearest of up to six
+		// become the new missions.
+		if (result.Count > 0)
+			resultitem.Add(result[0]);
+		if (result.Count > 1)
+		{
+			if(TargetDistanceToShip(result[1]) < TargetDistanceToShip(resultitem[0]))
+				resultitem.Insert(0, result[1]);
+			else
+				resultitem.Add(result[1]);
+		}
+		for(int i = 2; i < result.Count; i++)
 		{
 			for(int j = resultitem.Count, d = 0; d < j; d++)
 			{
@@ -3747,7 +3751,7 @@ public class GalaxyMap : MonoBehaviour
 				}
 			}
 		}
-		return resultitem.GetRange(0, 3);
+		return resultitem.GetRange(0, Mathf.Min(3, resultitem.Count));
 	}
 
 	float TargetDistanceToShip(MapTarget target)
@@ -3780,6 +3784,8 @@ public class GalaxyMap : MonoBehaviour
 			{
 				ClearForOfWarAroundTarget(target, strongEnergyTargetFogRadius);
 			}
+			fogOfWarTexture.SetPixels32(fogOfWarPixels);
+			fogOfWarTexture.Apply(false);
 		}
 	}
 
