@@ -322,9 +322,15 @@ public class GalaxyMapItemController : MonoBehaviour {
 			((EnemyShipTarget)mapTarget).OnMove -= OnMove;
 
 			GalaxyMap.instance.OnDragGalaxyMap -= DeactivateLineRenderer;
-			// Start subscribes this only when QuestScreen.instance exists, but here it is removed
-			// without that check.
-			QuestScreen.instance.OnInvestigate -= DeactivateLineRenderer;
+			// Start subscribes this only when QuestScreen.instance exists, so it is removed under
+			// the same check.
+			if(QuestScreen.instance != null) {
+				QuestScreen.instance.OnInvestigate -= DeactivateLineRenderer;
+			}
+
+			if(lineInstance != null) {
+				Destroy(lineInstance);
+			}
 
 			((EnemyShipTarget)mapTarget).OnPreparingToAttack -= DeactivateLineRenderer;
 
@@ -586,7 +592,9 @@ public class GalaxyMapItemController : MonoBehaviour {
 
 	public bool WasDoubleClicked() {
 		// Two clicks count as a double click when they are less than half a second apart.
-		return (Time.time - previousClickTime < 0.5f);
+		bool doubleClicked = (Time.time - previousClickTime < 0.5f);
+		previousClickTime = Time.time;
+		return doubleClicked;
 	}
 
 	void ProcessClick () {
@@ -688,8 +696,9 @@ public class GalaxyMapItemController : MonoBehaviour {
 					if(((EnemyShipTarget)mapTarget).stronghold == null){
 						Debug.Log ("strongholdi oli nulli"); 
 					}
-						// The entry tween runs from the stronghold to the ship's cell. The null
-						// check above only logs, so a ship without a stronghold throws here.
+					else
+						// The entry tween runs from the stronghold to the ship's cell. A ship
+						// without a stronghold keeps the tween's existing start position.
 						startPosTween.from = GalaxyMap.instance.GridToLocalCoords(new Vector2(((EnemyShipTarget)mapTarget).stronghold.x, ((EnemyShipTarget)mapTarget).stronghold.y));
 					startPosTween.to = GalaxyMap.instance.GridToLocalCoords(new Vector2(target.x, target.y));
 					}
