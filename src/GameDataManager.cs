@@ -34,8 +34,8 @@ public class GameDataManager : MonoSingletonMultiScene<GameDataManager>
     TextAsset fileList = Resources.Load<TextAsset>("Data/files");
     if (fileList != null)
     {
-      // Split on the platform newline; a files.txt written with other line endings will not split.
-      string[] newLineSplit = fileList.text.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries);
+      // Split on any common line ending, so files.txt works whichever platform wrote it.
+      string[] newLineSplit = fileList.text.Split(new string[] { "\r\n", "\n", "\r" }, System.StringSplitOptions.RemoveEmptyEntries);
       foreach (string str in newLineSplit)
       {
         // Lowercased so folder matching in GetFilesInFolder is case-insensitive; callers get
