@@ -187,14 +187,15 @@ public partial class GameEntity : Entity, IHackable
 	public void UpdateFloorPositionSometimeInTheFuture(Room spawnRoom)
 	{
 		// The entity is held static and kinematic until the floor is placed. Its own static flag
-		// is restored afterwards.
+		// and kinematic state are restored afterwards.
 		bool shouldBeStatic = isStatic;
+		bool wasKinematic = base.rigidbody.isKinematic;
 		isStatic = true;
 		base.rigidbody.isKinematic = true;
-		StartCoroutine(UpdateFloorPositionSometimeInTheFuture(spawnRoom, shouldBeStatic));
+		StartCoroutine(UpdateFloorPositionSometimeInTheFuture(spawnRoom, shouldBeStatic, wasKinematic));
 	}
 
-	private IEnumerator UpdateFloorPositionSometimeInTheFuture(Room spawnRoom, bool shouldBeStatic)
+	private IEnumerator UpdateFloorPositionSometimeInTheFuture(Room spawnRoom, bool shouldBeStatic, bool wasKinematic)
 	{
 		// Slope rooms may build their floor later, so this waits frames until it exists. Other
 		// room types go ahead at once.
@@ -210,6 +211,7 @@ public partial class GameEntity : Entity, IHackable
 		pos.z = spawnRoom.CalculateZFromFloorOffset(pos.x, floorOffset, false);
 		base.transform.position = pos;
 		isStatic = shouldBeStatic;
+		base.rigidbody.isKinematic = wasKinematic;
 		if (collisionEntity != null)
 		{
 			collisionEntity.ForceUpdate();
