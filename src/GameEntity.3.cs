@@ -306,7 +306,7 @@ public partial class GameEntity : Entity, IHackable
 		{
 			if (((SE_HighEnergyShield)statusEffect2).canStillAbsorb > 0f)
 			{
-				num = ((!flag) ? ((SE_HighEnergyShield)statusEffect2).AbsorbDamage(damage) : num);
+				num = ((!flag) ? ((SE_HighEnergyShield)statusEffect2).AbsorbDamage(num) : num);
 				break;
 			}
 		}
