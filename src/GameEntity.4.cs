@@ -259,7 +259,7 @@ public partial class GameEntity : Entity, IHackable
 			}
 		}
 
-		if (isWalking || weapon.reloading)
+		if (isWalking || (weapon != null && weapon.reloading))
 		{
 			if (actualStats.HasDebuffOfType(StatusEffectType.suppressiveFireChild) && processAbsorbAndResist)
 			{
@@ -612,7 +612,7 @@ public partial class GameEntity : Entity, IHackable
 
 		// The base call receives the value before any bonuses or modifiers, and healFromPills and
 		// healFromLeech are not passed to it.
-		base.OnHeal(healer, healAmount, healFromConsumable);
+		base.OnHeal(healer, healAmount, healFromConsumable: healFromConsumable);
 
 		if (healer != null && !healer.isNPC && (healer as GameEntity).actualStatics.baseStats.characterClass == CharacterClass.medic)
 		{
