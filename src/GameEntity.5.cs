@@ -223,7 +223,7 @@ public partial class GameEntity : Entity, IHackable
                 }
 
             }
-            else if (!useRigidbodyForDeath && rigidbody != null && !isStatic && !isIncapacitated)
+            else if (!useRigidbodyForDeath && rigidbody != null && killer != null && !isStatic && !isIncapacitated)
             {
                 bool isToTheLeft = ((Component)killer).transform.position.x > transform.position.x ? true : false;
 
@@ -394,7 +394,7 @@ public partial class GameEntity : Entity, IHackable
         // turns kinematic.
         yield return new WaitForSeconds(.25f);
 
-        while (isInAir || (rigidbody.velocity.magnitude > ErrorMargin || rigidbody.angularVelocity.magnitude > ErrorMargin))
+        while (rigidbody != null && (isInAir || (rigidbody.velocity.magnitude > ErrorMargin || rigidbody.angularVelocity.magnitude > ErrorMargin)))
         {
             if (isDissolving || rigidbody.isKinematic)
                 break;
