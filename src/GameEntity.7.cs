@@ -151,7 +151,7 @@ public partial class GameEntity : Entity, IHackable
 				bullet.bulletGO.transform.position = bullet.from;
 			}
 
-			if(wep.GetSettings ().usesBeam){
+			if(wep.GetSettings () != null && wep.GetSettings ().usesBeam){
 				StartCoroutine(BeamMove (bullet));
 			}
 		}
@@ -356,7 +356,7 @@ public partial class GameEntity : Entity, IHackable
 			}
 		}
 
-		if (wep.GetSettings().usesBeam) 
+		if (wep.GetSettings() != null && wep.GetSettings().usesBeam) 
 		{
 			if (wep.fireSpawnPoint == null)
 			{
@@ -611,7 +611,7 @@ public partial class GameEntity : Entity, IHackable
 		float thetaRadiansFinal = (thetaRadiansA + Mathf.Sqrt(thetaRadiansA * thetaRadiansA - thetaRadiansB * thetaRadiansB)) / thetaRadiansB;
 		float thetaRadians = Mathf.Atan(thetaRadiansFinal);
 		thetaRadians =Utils.WrapAngle(thetaRadians);
-		Vector3 dir = new Vector3((isLeft ? velocity : -velocity * Mathf.Cos(thetaRadians)), velocity * Mathf.Sin(thetaRadians));
+		Vector3 dir = new Vector3((isLeft ? velocity : -velocity) * Mathf.Cos(thetaRadians), velocity * Mathf.Sin(thetaRadians));
 
 		Vector3 initialPos = transform.position;
 		initialPos.y += 0.25f;
@@ -643,7 +643,7 @@ public partial class GameEntity : Entity, IHackable
 		case WeaponItem.Type.projectile:
 		{
 			TweenPosition tween = bullet.bulletGO.GetComponent<TweenPosition>();
-			if (target.transform.position.x > transform.position.x) {
+			if ((target != null ? target.transform.position.x : tween.to.x) > transform.position.x) {
 				// A missed projectile overshoots the target by 0.5–1.2 units in the firing
 				// direction, with ±0.2 vertical scatter, and its tween is replayed from the start.
 				tween.to = new Vector3(tween.to.x + UnityEngine.Random.Range(0.5f, 1.2f), tween.to.y + UnityEngine.Random.Range(-0.2f, 0.2f), tween.to.z);
