@@ -150,11 +150,11 @@ public partial class GameEntity : Entity, IHackable
 	{
         min = 0f;
         // This is only the fallback max, used when neither branch below assigns one.
-        max = bulletParticlesMinInterval;
+        max = 0f;
         if (actualStatics == null)
         {
             min = 0f;
-            min = 0f;
+            max = 0f;
         }
 		if (dualWielding)
 		{
