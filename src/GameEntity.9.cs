@@ -738,7 +738,7 @@ public partial class GameEntity : Entity, IHackable {
 			cmModifyRenderers = GetComponents<SpriteRenderer>();
 		}
 		if (cmModifyRenderers2 == null) {
-            cmModifyRenderers2 = GetComponentsInChildren<SpriteRenderer>();
+            cmModifyRenderers2 = GetComponentsInChildren<SpriteRenderer>().Where(r => r.gameObject != gameObject).ToArray();
         }
 		if(cmModifyMeshRenderers == null) {
 			cmModifyMeshRenderers = GetComponentsInChildren<MeshRenderer>();
