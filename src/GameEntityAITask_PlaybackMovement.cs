@@ -53,9 +53,9 @@ public class GameEntityAITask_PlaybackMovement : EntityAITask
             return true;
         }
         // Normalised progress; with duration 2 and 1 second elapsed this is 0.5. A zero duration
-        // gives infinity and ends at once.
+        // gives infinity or NaN and ends at once.
         float num = (Time.time - started) / duration;
-        if (num >= 1f || curve == null)
+        if (num >= 1f || float.IsNaN(num) || curve == null)
         {
             if (entity.target != null)
             {
