@@ -269,8 +269,8 @@ public class GameEntityAITask_StayInFormation : EntityAITask_Move
 				}
 			}
 			this.previousNavPathGenerationRoom = room;
-			// Updating is reported only while moving normally, not while still catching up.
-			this.entity.formation.updating = (!this.entity.formation.broken && !this.shouldMoveCloser);
+			// Updating is reported while moving closer, so followers behind are triggered to move too.
+			this.entity.formation.updating = (!this.entity.formation.broken && this.shouldMoveCloser);
 			return base.Process();
 		}
 		if (this.active)
