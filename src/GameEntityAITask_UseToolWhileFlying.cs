@@ -255,6 +255,7 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		{
 			this.tool.StopUsing(this.toolUser, false);
 		}
+		this.warmingUp = false;
 		this.toolUser.ResetToolTarget();
 	}
 
