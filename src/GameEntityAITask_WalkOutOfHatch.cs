@@ -66,8 +66,8 @@ public class GameEntityAITask_WalkOutOfHatch : EntityAITask_Move
 				entity.rigidbody.isKinematic = false;
 				entity.overrideDepth = false;
 			};
-			// The jump task replaces this one, so the occupant is not removed from the hatch on
-			// this path.
+			// The jump task replaces this one, so the occupant is removed from the hatch here.
+			hatch.RemoveOccupant(entity);
 			flaggedForDeletion = true;
 			return;
 		}
