@@ -28,7 +28,8 @@ public class DroneAITask_HoverOutOfToilet : DroneAITask_HoverTo
 		// This assumes the drone is registered in a toilet in this room; otherwise toilet is null
 		// here.
 		Vector3 position = toilet.enemySpawnPoint.transform.position;
-		position.x += ((bpv.transform.position.x > MonoSingleton<LandingPartyHandler>.instance.leader.transform.position.x) ? UnityEngine.Random.Range(0.25f, 0.5f) : UnityEngine.Random.Range(-0.5f, -0.25f));
+		Character leader = MonoSingleton<LandingPartyHandler>.instance.leader;
+		position.x += ((leader != null && bpv.transform.position.x > leader.transform.position.x) ? UnityEngine.Random.Range(0.25f, 0.5f) : UnityEngine.Random.Range(-0.5f, -0.25f));
 		bpv.floorOffset = UnityEngine.Random.Range(0.1f, currentRoom.floorBoundaries.height - 0.1f);
 		bpv.overrideDepth = false;
 		maxDistance = 0.5f;

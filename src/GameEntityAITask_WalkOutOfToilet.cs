@@ -28,7 +28,8 @@ public class GameEntityAITask_WalkOutOfToilet : EntityAITask_Move
         Vector3 pos = toilet.enemySpawnPoint.transform.position;
         // Steps 0.25 to 0.5 units off the spawn point, away from the leader: right if already
         // right of the leader, otherwise left.
-        pos.x += ((!(((Component)entity).transform.position.x > ((Component)MonoSingleton<LandingPartyHandler>.instance.leader).transform.position.x)) ? Random.Range(-0.5f, -0.25f) : Random.Range(0.25f, 0.5f));
+        Character leader = MonoSingleton<LandingPartyHandler>.instance.leader;
+        pos.x += ((leader == null || !(((Component)entity).transform.position.x > ((Component)leader).transform.position.x)) ? Random.Range(-0.5f, -0.25f) : Random.Range(0.25f, 0.5f));
         SetTargetPosition(pos, false);
         // Random depth kept 0.1 inside the floor band on both edges.
         entity.targetFloorOffset = Random.Range(0.1f, currentRoom.floorBoundaries.height - 0.1f);
