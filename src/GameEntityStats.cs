@@ -2448,10 +2448,10 @@ public class GameEntityStats {
                                  (weapon.actualFireDmg) + fireDmgStatusEffect.value) * (finalMultiAss);
         }
         else {
-            // The player fire damage factor is built from the corrosion damage-multiplier fields,
-            // not fire ones. It then adds the general damage bonus and subtracts the medic tool
+            // The player fire damage factor is built from the fire damage-multiplier fields.
+            // It then adds the general damage bonus and subtracts the medic tool
             // penalty, with a floor of 0.001 so damage never becomes zero or negative.
-            float finalBuff = 1 + crewMember.armor.actualCorrDmgMult + crewMember.helmet.actualCorrDmgMult + crewMember.tool.actualCorrDmgMult + weapon.actualCorrDmgMult;
+            float finalBuff = 1 + crewMember.armor.actualFireDmgMult + crewMember.helmet.actualFireDmgMult + crewMember.tool.actualFireDmgMult + weapon.actualFireDmgMult;
             finalBuff += TotalDamageBonus(weapon);
             finalBuff -= GetMedicToolDamageReductionMult();
             if (finalBuff < 0.001f) {
