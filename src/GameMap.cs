@@ -726,6 +726,7 @@ public class GameMap : IMap
 									{
 										door3.ReplaceRooms(room, room3);
 									}
+									continue;
 								}
 								else
 								{
