@@ -12,6 +12,7 @@ public class HackerAITask_FlyToPlatform : EntityAITask_Hover
     private List<GameEntity> otherEntities;
     private bool reachedPosition;
     private bool waitForRestOfFormation;
+    private bool formationArrived;
 
     private float floorOffset;
 
@@ -126,6 +127,7 @@ public class HackerAITask_FlyToPlatform : EntityAITask_Hover
                 {
                     ((ElevatorShaft)character.currentRoom).elevatorPlatform.AddEntityToPlatform(character);
                 }
+                formationArrived = true;
                 Complete();
             }
             return true;
@@ -168,7 +170,7 @@ public class HackerAITask_FlyToPlatform : EntityAITask_Hover
         // The wait state is cleared here as well, so completion never leaves the character frozen
         // in it.
         character.SetState(Entity.State.waitForFormation, false);
-        isNotReadyToComplete = true;
+        isNotReadyToComplete = !formationArrived;
         return null;
     }
 
