@@ -24,6 +24,10 @@ public class HealthBarController : MonoBehaviour
     /// </summary>
     void Update ()
     {
+        if (parent == null)
+        {
+            return;
+        }
 
         // Turns screen pixels into coordinates centred on the screen, which assumes the UI root's
         // local units are pixels. For example, on 1920x1080 the screen centre maps to (0,0) plus
