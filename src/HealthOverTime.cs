@@ -228,6 +228,7 @@ public class SE_Medkit : SE_HealthOverTime
     {
         base.Activate();
         parentEntity.tintEntity.ApplyTintOverTime(Color.green, 0.75f);
+        bkb = float.MaxValue;
     }
 
     /// <summary>
