@@ -40,16 +40,16 @@ public class HosePartMomentum : MonoBehaviour
 		{
 			// The kick is horizontal only and applies half a unit of velocity opposite to the
 			// parent's direction. It fires only when x acceleration exceeds 10.
-			currentVelocity.Normalize();
+			Vector2 kickDir = currentVelocity.normalized;
 			
-			currentVelocity.y = 0;
+			kickDir.y = 0;
 			
-			if(float.IsNaN(currentVelocity.x) || currentVelocity.x < -20f || currentVelocity.x > 20f)
+			if(float.IsNaN(kickDir.x) || kickDir.x < -20f || kickDir.x > 20f)
 			{
 				return;
 			}
 			
-			rigidbody2D.velocity = -0.5f * currentVelocity;
+			rigidbody2D.velocity = -0.5f * kickDir;
 		}
 		
 		previousDelta = currentVelocity;
