@@ -429,6 +429,7 @@ namespace HostRecv
 			Character character = entity as Character;
 			if (character && !character.IsOwnedByPlayer(player)) return;
 			LandingParty party = MonoSingleton<LandingPartyHandler>.instance.GetParty(player);
+			if (party == null) return;
 			FormationGroup formation = party.formation;
 			if (formation == null) return;
 			if (entity != null)
