@@ -420,12 +420,12 @@ public class InsideElevator : ElevatorShaft
         
         instantiated = true;
 
-        // fromRoom is dereferenced here without a null check. Rooms reachable through the doors
+        // A null fromRoom matches no door room. Rooms reachable through the doors
         // are instantiated recursively with this shaft as their fromRoom, and the instantiated
         // flag stops them from coming back into this shaft.
         foreach (Door door in doorList)
         {
-            if (door.getRooms[0].roomID != fromRoom.roomID)
+            if (fromRoom == null || door.getRooms[0].roomID != fromRoom.roomID)
             {
                 if (!door.getRooms[0].instantiated)
                 {
@@ -434,7 +434,7 @@ public class InsideElevator : ElevatorShaft
 
             }
 
-            if (door.getRooms[1].roomID != fromRoom.roomID)
+            if (fromRoom == null || door.getRooms[1].roomID != fromRoom.roomID)
             {
                 if (!door.getRooms[1].instantiated)
                 {
@@ -486,9 +486,8 @@ public class InsideElevator : ElevatorShaft
             getRooms = door.getRooms;
 
             // The && binds tighter than ||. A door is built if neither room exists yet, or always
-            // when arriving from outside. The fromRoom.type check runs before the null check
-            // below.
-            if ( !getRooms[0].instantiated && !getRooms[1].instantiated || fromRoom.type == RoomType.outside)
+            // when arriving from outside.
+            if ( !getRooms[0].instantiated && !getRooms[1].instantiated || (fromRoom != null && fromRoom.type == RoomType.outside))
             {
                 {
                     if (fromRoom != null)
