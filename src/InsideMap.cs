@@ -432,7 +432,7 @@ public class InsideMap : GameMap
     public override void PostGenerateMap()
     {
         // Everything below runs only in combat mode.
-        if (MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.combatMode)
+        if (MonoSingletonMultiScene<GameManager>.instance == null || MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.combatMode)
         {
             return;
         }
