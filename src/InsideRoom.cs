@@ -135,8 +135,9 @@ public class InsideRoom : SpaceStationRoom {
 		// Only the cave themes take the outside map's material. Every other theme keeps the
 		// prefab's own material.
 		Material mat = (insideRoomType == InsideRoomType.desertCave || insideRoomType == InsideRoomType.snowCave || insideRoomType == InsideRoomType.gloriousCave || insideRoomType == InsideRoomType.forestCave? ((OutsideMap)parentMap).effectParameters.mapMaterial : null);
-		GameObject roomBGPrefab = AddRoomBGBulkElement(overrideBackgroundPrefab ?? prefab, 
-		                                              new Vector3(dimensions.x+dimensions.width/2f, dimensions.y, prefab.transform.position.z+2.5f), ref temp, "room 1 BG", false, mat);
+		GameObject zSource = prefab ?? overrideBackgroundPrefab;
+		GameObject roomBGPrefab = zSource == null ? null : AddRoomBGBulkElement(overrideBackgroundPrefab ?? prefab, 
+		                                              new Vector3(dimensions.x+dimensions.width/2f, dimensions.y, zSource.transform.position.z+2.5f), ref temp, "room 1 BG", false, mat);
 		if(roomBGPrefab != null){
 			roomSettings = roomBGPrefab.GetComponent<RoomSettings>();
 			Floor floorComp = roomBGPrefab.GetComponent<Floor>();
