@@ -17,7 +17,7 @@ public class InstantiateParticleEffect : MonoBehaviour {
 	public float[] effectIntervals;
 	public float effectInterval;
 
-	private float previousEffect;
+	private float previousEffect=float.NegativeInfinity;
 
 	[Tooltip("If null, will instantiate on transform position/rotation.")]
 	public Transform effectLocation;
@@ -56,7 +56,7 @@ public class InstantiateParticleEffect : MonoBehaviour {
 			return;
 		}
 		float time=Time.time;
-		// previousEffect starts at 0, so the first spawn is blocked until Time.time reaches the
+		// previousEffect starts at negative infinity, so the first spawn is never blocked by the
 		// interval.
 		if (time-previousEffect<interval){ return; }
 
