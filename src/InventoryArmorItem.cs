@@ -422,6 +422,11 @@ public class InventoryArmorItem : InventoryItem
     public void SetItemLevel(int newILvl)
     {
         itemLevel = newILvl;
+        ArmorItem template = MonoSingletonMultiScene<LootHandler>.instance.GetItemTemplate(armorStats.lootName) as ArmorItem;
+        if (template != null)
+        {
+            armorStats = template;
+        }
         ScaleBaseStats();
         CalculateActualStats();
     }

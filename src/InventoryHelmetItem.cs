@@ -294,6 +294,11 @@ public class InventoryHelmetItem : InventoryItem
     public void SetItemLevel(int newILvl)
     {
         itemLevel = newILvl;
+        HelmetItem template = MonoSingletonMultiScene<LootHandler>.instance.GetItemTemplate(helmetStats.lootName) as HelmetItem;
+        if (template != null)
+        {
+            helmetStats = template;
+        }
         ScaleBaseStats();
         CalculateActualStats();
     }
