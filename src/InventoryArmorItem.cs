@@ -434,8 +434,8 @@ public class InventoryArmorItem : InventoryItem
 
     /// <summary>
     /// Each modifier is cloned against the new item, and its actions are added to that item's list.
-    /// Quality is copied before CalculateActualStats so the recalculation uses it. The upgrade
-    /// flags are not part of the copy.
+    /// Quality and the upgrade flags are copied before CalculateActualStats so the recalculation
+    /// uses them.
     /// </summary>
     public override InventoryItem Clone()
     {
@@ -453,6 +453,8 @@ public class InventoryArmorItem : InventoryItem
         newIA.SetName(name, baseName);
 
         newIA.itemQuality = itemQuality;
+        newIA.resilienceOptimizedLattices = resilienceOptimizedLattices;
+        newIA.reflectiteAlloys = reflectiteAlloys;
 
         newIA.CalculateActualStats();
         newIA.iconName = iconName;

@@ -321,6 +321,7 @@ public class InventoryHelmetItem : InventoryItem
         newIH.SetName(name, baseName);
 
         newIH.itemQuality = itemQuality;
+        newIH.resilienceOptimizedLattices = resilienceOptimizedLattices;
 
         newIH.CalculateActualStats();
         newIH.iconName = iconName;
