@@ -130,14 +130,14 @@ public class InventoryManager : Singleton<InventoryManager>
 					}
 				}
 			}
-			// A non-stackable item that gets past the fullness check above still falls through to
-			// the final false.
+			// A non-stackable item that gets past the fullness check above fits, as the final
+			// return reports.
 			if (num == 0)
 			{
 				return true;
 			}
 		}
-		return false;
+		return !item.stackable;
 	}
 
 	public bool IsResearchStorageFull
@@ -611,6 +611,9 @@ public class InventoryManager : Singleton<InventoryManager>
 			case MiscItemType.abyssGem:
 				inventoryItem = new InventoryAbyssGemMiscItem(randomTemplate.lootName, (AbyssGemMiscItem)randomTemplate, level);
 				break;
+			default:
+				inventoryItem = new InventoryMiscItem(randomTemplate.lootName, (MiscItem)randomTemplate, level);
+				break;
 			}
 			break;
 		}
@@ -742,6 +745,9 @@ public class InventoryManager : Singleton<InventoryManager>
 			case MiscItemType.abyssGem:
 				inventoryItem = new InventoryAbyssGemMiscItem(itemTemplate.lootName, (AbyssGemMiscItem)itemTemplate, level);
 				break;
+			default:
+				inventoryItem = new InventoryMiscItem(itemTemplate.lootName, (MiscItem)itemTemplate, level);
+				break;
 			}
 			break;
 		}
@@ -785,7 +791,10 @@ public class InventoryManager : Singleton<InventoryManager>
 	public void GiveItem(string modelName)
 	{
 		InventoryItem item = Singleton<InventoryManager>.instance.CreateRandomFromModel(modelName, Singleton<CrewManager>.instance.GetCrewLevel(), null, true, true, true, true);
-		Singleton<InventoryManager>.instance.AddToInventory(item);
+		if (item != null)
+		{
+			Singleton<InventoryManager>.instance.AddToInventory(item);
+		}
 	}
 
 	/// <summary>
@@ -1411,9 +1420,24 @@ public class InventoryManager : Singleton<InventoryManager>
             {
                 // Re-adding goes through the normal add paths. Ship items get merged into existing
                 // stacks and marked identified. Research items can trigger AddNewResearch again
-                // when they are artifacts with no research attached. If a container lacks room,
-                // that path only logs an error and the item ends up in no container.
-                this.AddToInventory(item);
+                // when they are artifacts with no research attached. If no available container has
+                // room, the item goes into the first container with a free slot.
+                if (!this.AddToInventory(item))
+                {
+                    InventoryItemContainer container = this.GetFirstNonEmptyShipStorageContainer();
+                    if (container != null)
+                    {
+                        container.AddInventoryItem(item);
+                    }
+                }
+            }
+            else if (this.IsResearchStorageFull)
+            {
+                InventoryItemContainer container = this.researchLabContainers.Find((InventoryItemContainer x) => !x.Full);
+                if (container != null)
+                {
+                    container.AddInventoryItem(item);
+                }
             }
             else
             {

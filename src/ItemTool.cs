@@ -70,8 +70,8 @@ public class ItemTool : MonoBehaviour {
 		Loot lootTemplate = LootHandler.instance.GetItemTemplate(modelName);
 		InventoryItem item = null;
 		
-		// A type or misc subtype with no case here leaves item null, and setting its quality below
-		// would then throw.
+		// A type with no case here leaves item null, and setting its quality below would then
+		// throw.
 		switch(lootTemplate.type) {
 		case LootType.weapon:
 			item = new InventoryWeaponItem(lootTemplate.lootName, (WeaponItem)lootTemplate, level);
@@ -116,6 +116,9 @@ public class ItemTool : MonoBehaviour {
 				break;
 			case MiscItemType.abyssGem:
 				item = new InventoryAbyssGemMiscItem(lootTemplate.lootName, (AbyssGemMiscItem)lootTemplate, level);
+				break;
+			default:
+				item = new InventoryMiscItem(lootTemplate.lootName, (MiscItem)lootTemplate, level);
 				break;
 			}
 			break;
