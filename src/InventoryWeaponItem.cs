@@ -443,9 +443,13 @@ public class InventoryWeaponItem : InventoryItem
 
 	public void SetItemLevel (int newILvl)
 	{
-		// The order matters: base stats are scaled to the new level, then modifiers, then actual
-		// stats are rebuilt from both.
+		// The order matters: base stats are reset and scaled to the new level, then modifiers, then
+		// actual stats are rebuilt from both.
 		itemLevel = newILvl;
+		var template = MonoSingletonMultiScene<LootHandler>.instance.GetItemTemplate (weaponStats.lootName) as WeaponItem;
+		if (template != null) {
+			weaponStats = template;
+		}
 		ScaleBaseStats ();
 		ScaleModifiers ();
 		CalculateActualStats ();
@@ -477,6 +481,9 @@ public class InventoryWeaponItem : InventoryItem
 		}
 		newWpn.SetName (name, baseName);
 		newWpn.itemQuality = itemQuality;
+		newWpn.superAcidFluids = superAcidFluids;
+		newWpn.nanoMaterials = nanoMaterials;
+		newWpn.magneticMonopoly = magneticMonopoly;
 		newWpn.CalculateActualStats ();
 		newWpn.iconName = iconName;
 		return newWpn;
