@@ -381,6 +381,7 @@ public class ItemTagHandler : MonoBehaviour
 			
 			//Remove the instance
 			Destroy(lootToTagDict[loot].goInstance);
+			lootToTagDict.Remove(loot);
 		} else
 		{
 			// Only reached when the key is absent, so this removes nothing.
