@@ -344,6 +344,7 @@ public class ItemTool : MonoBehaviour {
 
 			// minArmor and maxArmor are not reset between passes, and they are null if no armour
 			// was made.
+			if(minArmor != null && maxArmor != null) {
 			string minArmorTxt = minArmor.name + " - " + minArmor.baseName + " [";
 			
 			foreach (var mod in minArmor.modifiers)
@@ -364,6 +365,7 @@ public class ItemTool : MonoBehaviour {
 
 			// With no armour made, count is 0 and the average prints as NaN.
 			Debug.Log((ItemQuality)q + " avg: " + (totalValue / count) + " min: " + minValue + " max: " + maxValue + " " + minArmorTxt + " maxArmor: " + maxArmorTxt);
+			}
 		}
 
 		Qualities.Sort((x, y) => x.Key.CompareTo(y.Key));
