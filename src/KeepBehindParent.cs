@@ -24,8 +24,8 @@ public class KeepBehindParent : MonoBehaviour
     /// </summary>
     void LateUpdate()
     {
-        cameraPosInParentLocal = (Vector3)(parentTransform.worldToLocalMatrix * renderCamera.transform.position);
-        if (cameraPosInParentLocal.z < parentTransform.position.z)
+        cameraPosInParentLocal = parentTransform.worldToLocalMatrix.MultiplyPoint3x4(renderCamera.transform.position);
+        if (cameraPosInParentLocal.z < 0f)
         {
             transform.localPosition = originalLocalPos + new Vector3(0, 0, -behindOffset);
         }
