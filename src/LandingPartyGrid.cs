@@ -84,9 +84,8 @@ public class LandingPartyGrid : MonoSingleton<LandingPartyGrid>
 		// create a grid backgrounds prefab in each one
 		for (int j = 0; j < 4; ++j)
 		{
-			// Eight slots per party is the hard cap: every formation indexes
-			// instantiatedSlots[id][i], so a layout needing more than eight slots throws out of
-			// range.
+			// Eight slots per party is the hard cap: a formation layout with more positions only
+			// uses the first eight.
 			for (int i = 0; i < 8; ++i)
 			{
 				GameObject sprite = NGUITools.AddChild(containers[j].containingWidget.gameObject, gridBackgroundPrefab);
@@ -118,6 +117,7 @@ public class LandingPartyGrid : MonoSingleton<LandingPartyGrid>
 			if (removeCharacterButtons && slot.button != null && slot.button.myCharacter != null)
 			{
 				buttonMap.Remove(slot.button.myCharacter);
+				buttons.Remove(slot.button);
 				NGUITools.Destroy(slot.button.gameObject);
 				slot.button = null;
 			}
@@ -360,12 +360,13 @@ public class LandingPartyGrid : MonoSingleton<LandingPartyGrid>
 			}
 			break;
 		case Formation.line3:
-			// Three rows, columns rounded up: 7 members give 3 columns and 9 slots.
+			// Three rows, columns rounded up: 7 members give 3 columns and 9 places, of which the
+			// eight slots fill the first eight.
 			slotWidth = (numMembers + 2) / 3;
 			slotCounter = 0;
 			rightBuffer = nameLabelBuffer + (slotWidth * (width + xBuffer)) - width/2 - container.width/2;
 			bottomBuffer = container.height/2 - yBuffer - height/2;
-			characterCount = 3*slotWidth;
+			characterCount = Mathf.Min(3*slotWidth, instantiatedSlots[(int)formation.id].Count);
 			for (int i = 0; i < characterCount; ++i)
 			{
 				lastPositionIsEmpty = ((slotCounter+1) % 3 == 0);
@@ -381,8 +382,8 @@ public class LandingPartyGrid : MonoSingleton<LandingPartyGrid>
 			break;
 		case Formation.dart:
 			yBuffer = 8; // tighter
-			// 5 members give slotWidth 3 and characterCount 5; an even member count always leaves
-			// one empty slot.
+			// 5 members give slotWidth 3 and characterCount 5; an even member count leaves one
+			// empty slot, but 8 members fill all eight slots.
 			slotWidth = numMembers/2 + 1;
 			slotCounter = 1;
 
@@ -402,7 +403,7 @@ public class LandingPartyGrid : MonoSingleton<LandingPartyGrid>
 			
 			bottomBuffer =  container.height/2 - collapseHeight/2 - yBuffer + (int)(percent * height);
 			
-			characterCount = 2 * slotWidth - 1; // this formation ALWAYS has an extra empty space;
+			characterCount = Mathf.Min(2 * slotWidth - 1, instantiatedSlots[(int)formation.id].Count); // an extra empty space, within the eight slots
 			
 			for (int i = 0; i < characterCount; ++i)
 			{
@@ -452,6 +453,7 @@ public class LandingPartyGrid : MonoSingleton<LandingPartyGrid>
 			bottomBuffer = container.height/2 - collapseHeight/2;
 			for (int i = 1; i <= slotWidth; ++i)
 				characterCount += i;
+			characterCount = Mathf.Min(characterCount, instantiatedSlots[(int)formation.id].Count);
 			
 			for (int i = 0; i < characterCount; ++i)
 			{
