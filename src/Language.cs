@@ -207,8 +207,8 @@ public class Language
     
     public static string GetTranslationByKey(string key)
     {
-        // Throws when the current language has not been loaded.
-        if(!DictionaryCollection[CurrentLanguage].ContainsKey(key))
+        // Returns the fallback text when the current language has not been loaded.
+        if(!DictionaryCollection.ContainsKey(CurrentLanguage) || !DictionaryCollection[CurrentLanguage].ContainsKey(key))
             return "No translation found!";
 
         return DictionaryCollection[CurrentLanguage][key];
