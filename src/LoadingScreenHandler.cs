@@ -197,13 +197,17 @@ public class LoadingScreenHandler : MonoBehaviour
 
 	/// <summary>
 	/// Ignores a second request while a load is running, unless the load goes straight to combat,
-	/// which always proceeds.
+	/// which starts once the running load has finished.
 	/// </summary>
 	public void StartLoading(string level, bool loadingStraightToCombat = false)
 	{
 		if(loadingStraightToCombat)
 		{
-			StartCoroutine(WaitTillMetagameLoaded());
+			if (levelLoadInProgress)
+			{
+				StartCoroutine(LoadAfterMetagameLoaded(level));
+				return;
+			}
 		}
 		else if (levelLoadInProgress)
 		{
@@ -286,6 +290,12 @@ public class LoadingScreenHandler : MonoBehaviour
 			yield return null;
 		}
 		while(levelLoadInProgress);
+	}
+
+	IEnumerator LoadAfterMetagameLoaded(string level)
+	{
+		yield return StartCoroutine(WaitTillMetagameLoaded());
+		StartLoading(level, true);
 	}
 
 	IEnumerator Load ()
