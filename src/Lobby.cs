@@ -155,7 +155,7 @@ public class Lobby
 	public void SendRawMessage(byte[] data)
 	{
 		// Send to lobby members
-		SteamMatchmaking.SendLobbyChatMsg(lobbySteamID, data, data.Length + 1);
+		SteamMatchmaking.SendLobbyChatMsg(lobbySteamID, data, data.Length);
 	}
 
 	public bool Ping()
@@ -170,7 +170,7 @@ public class Lobby
 		var rawData = Utils.StructureToByteArray(command);
 
 		// Send command to the steam lobby, shouldn't send to anyone in lobby since command.targetID is 0
-		return SteamMatchmaking.SendLobbyChatMsg(steamID, rawData, rawData.Length + 1);
+		return SteamMatchmaking.SendLobbyChatMsg(steamID, rawData, rawData.Length);
 	}
 
 	public void SetVisibility(NetworkVisibility visibility)
