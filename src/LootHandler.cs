@@ -4,6 +4,7 @@ using UnityEngine;
 using System;
 using System.Reflection;
 using System.Linq;
+using System.Globalization;
 using Extensions;
 
 public class LootHandler : DataHandler<LootHandler> {
@@ -219,19 +220,19 @@ public class LootHandler : DataHandler<LootHandler> {
                         } else if(item.Name == "model") {
                             model = item.InnerText;
                         } else if(item.Name == "minDmg") {
-                            minDmg = float.Parse(item.InnerText);
+                            minDmg = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "maxDmg") {
-                            maxDmg = float.Parse(item.InnerText);
+                            maxDmg = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "fireDmg") {
-                            fireDmg = float.Parse(item.InnerText);
+                            fireDmg = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "corrDmg") {
-                            corrDmg = float.Parse(item.InnerText);
+                            corrDmg = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "radDmg") {
-                            radDmg = float.Parse(item.InnerText);
+                            radDmg = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "fireRate") {
-                            fireRate = float.Parse(item.InnerText);
+                            fireRate = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "weaponRange") {
-                            weaponRange = float.Parse(item.InnerText);
+                            weaponRange = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "weaponType") {
                             weaponType = ParseWeaponType(item.InnerText);
                         } else if(item.Name == "meleeWeaponType") {
@@ -239,19 +240,19 @@ public class LootHandler : DataHandler<LootHandler> {
                         } else if(item.Name == "clipSize") {
                             clipSize = int.Parse(item.InnerText);
                         } else if(item.Name == "warmupTime") {
-                            warmupTime = float.Parse(item.InnerText);
+                            warmupTime = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "reloadTime") {
-                            reloadTime = float.Parse(item.InnerText);
+                            reloadTime = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "maxClips") {
                             maxClips = int.Parse(item.InnerText);
                         } else if(item.Name == "weight") {
-                            weight = float.Parse(item.InnerText);
+                            weight = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "canBeEquipped") {
                             equippable = (int.Parse(item.InnerText) != 0);
                         } else if(item.Name == "minLevel") {
                             minLevel = (int.Parse(item.InnerText));
                         } else if(item.Name == "basePrice") {
-                            basePrice = float.Parse(item.InnerText);
+                            basePrice = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "twoHanded") {
                             twoHanded = (int.Parse(item.InnerText) != 0);
                         } else if(item.Name == "quality") {
@@ -272,25 +273,25 @@ public class LootHandler : DataHandler<LootHandler> {
                                     areaType = attrib.InnerText;
                                 }
                                 else if(attrib.Name == "tickTime") {
-                                    tickTime = float.Parse(attrib.InnerText);
+                                    tickTime = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
                                 }
                                 else if(attrib.Name == "tickDuration") {
-                                    tickDuration = float.Parse(attrib.InnerText);
+                                    tickDuration = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
                                 }
                                 else if(attrib.Name == "firstTickDelay") {
-                                    firstTickDelay = float.Parse(attrib.InnerText);
+                                    firstTickDelay = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
                                 }
                                 else if(attrib.Name == "radius") {
-                                    range = float.Parse(attrib.InnerText);
+                                    range = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
                                 }
                                 else if(attrib.Name == "angle") {
-                                    angle = float.Parse( attrib.InnerText);
+                                    angle = float.Parse( attrib.InnerText, CultureInfo.InvariantCulture);
                                 }
                                 else if(attrib.Name == "width") {
-                                    w = float.Parse(attrib.InnerText);
+                                    w = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
                                 }
                                 else if(attrib.Name == "height") {
-                                    h = float.Parse(attrib.InnerText);
+                                    h = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
                                 }
 
                             }
@@ -367,21 +368,21 @@ public class LootHandler : DataHandler<LootHandler> {
                         } else if(item.Name == "armortype") {
                             armorType = ParseArmorType(item.InnerText);
                         } else if(item.Name == "armor") {
-                            armor = float.Parse(item.InnerText);
+                            armor = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "secondaryStat") {
                             secondaryStat = ParseSecondaryStat(item.InnerText);
                         } else if(item.Name == "fireResistance") {
-                            fireResist = float.Parse(item.InnerText);
+                            fireResist = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "radiationResistance") {
-                            radResist = float.Parse(item.InnerText);
+                            radResist = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "corrosionResistance") {
-                            corrosiveResist = float.Parse(item.InnerText);
+                            corrosiveResist = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "weight") {
-                            weight = float.Parse(item.InnerText);
+                            weight = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "minLevel") {
                             minLevel = (int.Parse(item.InnerText));
                         } else if(item.Name == "basePrice") {
-                            basePrice = float.Parse(item.InnerText);
+                            basePrice = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "quality") {
                             qualityTable = ParseQualityTable(item);
                         }
@@ -432,19 +433,19 @@ public class LootHandler : DataHandler<LootHandler> {
                                 sheetInd = int.Parse(item.Attributes[1].InnerText);
                             }
                         } else if(item.Name == "armor") {
-                            armor = float.Parse(item.InnerText);
+                            armor = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "fireResistance") {
-                            fireResist = float.Parse(item.InnerText);
+                            fireResist = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "radiationResistance") {
-                            radResist = float.Parse(item.InnerText);
+                            radResist = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "corrosionResistance") {
-                            corrosiveResist = float.Parse(item.InnerText);
+                            corrosiveResist = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "weight") {
-                            weight = float.Parse(item.InnerText);
+                            weight = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "minLevel") {
                             minLevel = (int.Parse(item.InnerText));
                         } else if(item.Name == "basePrice") {
-                            basePrice = float.Parse(item.InnerText);
+                            basePrice = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                         } else if(item.Name == "quality") {
                             qualityTable = ParseQualityTable(item);
                         }
@@ -503,7 +504,7 @@ public class LootHandler : DataHandler<LootHandler> {
                         } else if (item.Name == "aiProfile") {
                             aiProfile = item.InnerText;
 						} else if (item.Name == "weight") {
-							weight = float.Parse(item.InnerText);
+							weight = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
 						} else if (item.Name == "description") {
                             // Only tools turn literal "\n" sequences in the description into
                             // newlines; misc descriptions keep the raw text.
@@ -511,7 +512,7 @@ public class LootHandler : DataHandler<LootHandler> {
 						} else if (item.Name == "minLevel") {
 							minLevel = (int.Parse(item.InnerText));
 						} else if (item.Name == "basePrice") {
-							basePrice = float.Parse(item.InnerText);
+							basePrice = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
 						} else if(item.Name == "quality") {
                             qualityTable = ParseQualityTable(item);
                         }
@@ -564,11 +565,11 @@ public class LootHandler : DataHandler<LootHandler> {
                             mType = item.InnerText;
                             miscType = ParseMiscItemType(mType);
 						} else if (item.Name == "weight") {
-							weight = float.Parse(item.InnerText);
+							weight = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
 						} else if (item.Name == "minLevel") {
 							minLevel = (int.Parse(item.InnerText));
 						} else if (item.Name == "basePrice") {
-							basePrice = float.Parse(item.InnerText);
+							basePrice = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
 						} else if (item.Name == "description") {
                             description = item.InnerText;
                         } else if(item.Name == "quality") {
@@ -580,19 +581,19 @@ public class LootHandler : DataHandler<LootHandler> {
                         // ignored.
                         if(miscType == MiscItemType.alienItem) {
                             if(item.Name == "researchPoints") {
-                                researchPoints = float.Parse(item.InnerText);
+                                researchPoints = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                             }
                         }
                         else if(miscType == MiscItemType.fuelPacket) {
                             if(item.Name == "fuelAmount") {
                                 // Fuel and matter amounts share the researchPoints variable and go
                                 // to the same constructor argument.
-                                researchPoints = float.Parse(item.InnerText);
+                                researchPoints = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                             }
                         }
                         else if(miscType == MiscItemType.matterPacket) {
                             if(item.Name == "matterAmount") {
-                                researchPoints = float.Parse(item.InnerText);
+                                researchPoints = float.Parse(item.InnerText, CultureInfo.InvariantCulture);
                             }
                         }
                         else if(miscType == MiscItemType.questItem) {
@@ -823,7 +824,7 @@ public class LootHandler : DataHandler<LootHandler> {
                     operString = attrib.InnerText;
                 }
                 else if(attrib.Name == "Value") {
-                    value = float.Parse(attrib.InnerText);
+                    value = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
                 }
                 else if(attrib.Name == "Immunity") {
                     immunityString = attrib.InnerText;
@@ -1147,23 +1148,23 @@ public class LootHandler : DataHandler<LootHandler> {
 
         foreach(XmlAttribute attrib in table.Attributes) {
             if(attrib.Name == "poor") {
-                poor = float.Parse(attrib.InnerText);
+                poor = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
             } else if(attrib.Name == "common") {
-                common = float.Parse(attrib.InnerText);
+                common = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
             } else if(attrib.Name == "uncommon") {
-                uncommon = float.Parse(attrib.InnerText);
+                uncommon = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
             } else if(attrib.Name == "exceptional") {
-                exceptional = float.Parse(attrib.InnerText);
+                exceptional = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
             } else if(attrib.Name == "rare") {
-                rare = float.Parse(attrib.InnerText);
+                rare = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
             } else if(attrib.Name == "epic") {
-                epic = float.Parse(attrib.InnerText);
+                epic = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
             } else if(attrib.Name == "artifact") {
-                artifact = float.Parse(attrib.InnerText);
+                artifact = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
             } else if(attrib.Name == "legendary") {
-                legendary = float.Parse(attrib.InnerText);
+                legendary = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
             } else if(attrib.Name == "ultimate") {
-                ultimate = float.Parse(attrib.InnerText);
+                ultimate = float.Parse(attrib.InnerText, CultureInfo.InvariantCulture);
             }
         }
 
