@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 using Extensions;
 
@@ -64,7 +65,7 @@ public class LootTable {
                     }
                     else if (attr.Name == "chance")
                     {
-                        tableChance = float.Parse(attr.InnerText);
+                        tableChance = float.Parse(attr.InnerText, CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -90,7 +91,7 @@ public class LootTable {
                         {
                             if (attr.Name == "weight")
                             {
-                                iweight = float.Parse(attr.InnerText);
+                                iweight = float.Parse(attr.InnerText, CultureInfo.InvariantCulture);
                             }
                         }
 
@@ -115,7 +116,7 @@ public class LootTable {
                         Loot item = MonoSingletonMultiScene<LootHandler>.instance.GetItemTemplate(node.InnerText);
                         if (item != null) {
                             // The item weight is read from the first attribute, whatever its name.
-                            parentTable.table.Add(item, float.Parse(node.Attributes[0].InnerText));
+                            parentTable.table.Add(item, float.Parse(node.Attributes[0].InnerText, CultureInfo.InvariantCulture));
                         }
                     }
                 }
@@ -180,23 +181,23 @@ public class LootTable {
 
         foreach (XmlAttribute attr in table.Attributes) {
             if (attr.Name == "poor") {
-                qpoor = float.Parse(attr.InnerText);
+                qpoor = float.Parse(attr.InnerText, CultureInfo.InvariantCulture);
             } else if (attr.Name == "common") {
-                qcom = float.Parse(attr.InnerText);
+                qcom = float.Parse(attr.InnerText, CultureInfo.InvariantCulture);
             } else if (attr.Name == "uncommon") {
-                qunc = float.Parse(attr.InnerText);
+                qunc = float.Parse(attr.InnerText, CultureInfo.InvariantCulture);
             } else if (attr.Name == "exceptional") {
-                qex = float.Parse(attr.InnerText);
+                qex = float.Parse(attr.InnerText, CultureInfo.InvariantCulture);
             } else if (attr.Name == "rare") {
-                qrare = float.Parse(attr.InnerText);
+                qrare = float.Parse(attr.InnerText, CultureInfo.InvariantCulture);
             } else if (attr.Name == "epic") {
-                qepic = float.Parse(attr.InnerText);
+                qepic = float.Parse(attr.InnerText, CultureInfo.InvariantCulture);
             } else if (attr.Name == "artifact") {
-                qart = float.Parse(attr.InnerText);
+                qart = float.Parse(attr.InnerText, CultureInfo.InvariantCulture);
             } else if (attr.Name == "legendary") {
-                qleg = float.Parse(attr.InnerText);
+                qleg = float.Parse(attr.InnerText, CultureInfo.InvariantCulture);
             } else if (attr.Name == "ultimate") {
-                quult = float.Parse(attr.InnerText);
+                quult = float.Parse(attr.InnerText, CultureInfo.InvariantCulture);
             }
         }
         qualityTable = new QualityTable(qpoor, qcom, qunc, qex, qrare, qepic, qart, qleg, quult);
