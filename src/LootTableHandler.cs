@@ -146,9 +146,8 @@ public class LootTableHandler : DataHandler<LootTableHandler>
             }
         }
 
-        // Only player 0's list decides whether anything dropped. If only another player received
-        // items, the result is null.
-        return (loot[0].Count > 0 ? loot : null);
+        // The result is null only when no player received any item.
+        return (HasAnyLoot(loot) ? loot : null);
     }
 
     /// <summary>
@@ -208,8 +207,18 @@ public class LootTableHandler : DataHandler<LootTableHandler>
             }
         }
 
-        // As in the other overload, the result is null unless player 0 received at least one item.
-        return (loot[0].Count > 0 ? loot : null);
+        // As in the other overload, the result is null only when no player received any item.
+        return (HasAnyLoot(loot) ? loot : null);
+    }
+
+    private static bool HasAnyLoot(List<DroppedLootContainer>[] loot)
+    {
+        for (int i = 0; i < loot.Length; i++)
+        {
+            if (loot[i].Count > 0)
+                return true;
+        }
+        return false;
     }
 
     public LootTable GetLootTable(string name)
