@@ -242,9 +242,9 @@ public class MainShipElevator : ElevatorShaft {
 			InstantiateAdjacentRoomRelatedItems(d, otherRoom);
 
 			// Instantiate neighbours immediately on floor change / respawn
-			if (d.getRooms[0].roomID != fromRoom.roomID && !d.getRooms[0].instantiated)
+			if ((fromRoom == null || d.getRooms[0].roomID != fromRoom.roomID) && !d.getRooms[0].instantiated)
 				yield return StartCoroutine(d.getRooms[0].Instantiate(this));
-			if (d.getRooms[1].roomID != fromRoom.roomID && !d.getRooms[1].instantiated)
+			if ((fromRoom == null || d.getRooms[1].roomID != fromRoom.roomID) && !d.getRooms[1].instantiated)
 				yield return StartCoroutine(d.getRooms[1].Instantiate(this));
 		}
 
@@ -271,7 +271,7 @@ public class MainShipElevator : ElevatorShaft {
 			Room[] doorRooms = door.getRooms;
 			// Door tiles are placed only when neither room has them yet, or when arriving from
 			// outside, so a shared door is not built twice.
-			if ((!doorRooms[0].instantiated && !doorRooms[1].instantiated) || fromRoom.type == RoomType.outside) {
+			if ((!doorRooms[0].instantiated && !doorRooms[1].instantiated) || (fromRoom != null && fromRoom.type == RoomType.outside)) {
 				if (fromRoom != null) {
 					float offset = GetDoorOffset();
 					float doorY = GetDoorPositionY();
