@@ -101,10 +101,14 @@ public class MainShipMap : GameMap
         MapNodeLoader.instance.SetPixelSizeInWorldUnits((this.prefabDimensions[49].height + this.prefabDimensions[4].width) / 2f);
         if ((Object)LoadingScreen.instance != (Object)null)
             LoadingScreen.instance.AddItem();
+        tempSeed = Random.seed;
         yield return null;
+        Random.seed = tempSeed;
         if ((Object)LoadingScreen.instance != (Object)null)
             LoadingScreen.instance.AddItem();
+        tempSeed = Random.seed;
         yield return null;
+        Random.seed = tempSeed;
         this.GenerateRooms();
         if ((Object)GameManager.instance == (Object)null || GameManager.instance.scene != GameManager.Scene.metaGame)
         {
@@ -762,6 +766,7 @@ public class MainShipMap : GameMap
         GenerateRoomsRecursively(0f, 0f, rootRoom);
 
         doorCreated = new List<ShipRoomData>();
+        recurs = 0;
 
         // Door creation starts from rooms[0] and not from the root room used for placement, so
         // both dictionaries must already hold every room.
@@ -812,10 +817,9 @@ public class MainShipMap : GameMap
                 //only check back after all the doors for this room has been created
                 if(r != curRoom.tileMapRoom && !doorCreated.Contains(GameManager.instance.currentShip.tilemapRoomToShipRoomData[r]))
                 {
-                    // The counter is a field that is never reset here. Across the life of this
-                    // instance there are at most ten recursive descents, and any further
-                    // neighbours are not visited.
-                    if(recurs++ < 10)
+                    // The counter is reset for each generation and allows at most one recursive
+                    // descent per room of the ship.
+                    if(recurs++ < GameManager.instance.currentShip.rooms.Length)
                         CreateDoorsRecursively(curRoom, GameManager.instance.currentShip.tilemapRoomToShipRoomData[r]);
                 }
             }
