@@ -117,9 +117,9 @@ public class MainShipRoom : SpaceStationRoom {
 		        
         foreach ( Door d in doorList ) {
             Room[] rooms = d.getRooms;
-            // fromRoom is dereferenced here before the null test on the next line, so the null
-            // check only guards the inner block once this condition has been evaluated.
-            if ( !rooms[ 0 ].instantiated && !rooms[ 1 ].instantiated || fromRoom.type == RoomType.outside ) {
+            // fromRoom is null-tested here before its type is read, and the null check on the
+            // next line still guards the inner block.
+            if ( !rooms[ 0 ].instantiated && !rooms[ 1 ].instantiated || fromRoom != null && fromRoom.type == RoomType.outside ) {
 				// Frame and door are built only when neither room behind the door exists yet, or
 				// when arriving from outside, so a shared door is placed once by whichever room
 				// instantiates first.

@@ -632,10 +632,9 @@ public class SpaceStationRoom : Room
 				doorLeft = true;		//if the door is in the right side of this room, the the left side is opened
 			}
 
-			// The || binds after both && terms, so fromRoom.type is read whenever either room is
-			// already instantiated; fromRoom must be non-null by then even though it is tested on
-			// the next line.
-			if (!rooms[0].instantiated && !rooms[1].instantiated || fromRoom.type == RoomType.outside)
+			// fromRoom is null-tested here before its type is read, and the null check on the
+			// next line still guards the inner block.
+			if (!rooms[0].instantiated && !rooms[1].instantiated || fromRoom != null && fromRoom.type == RoomType.outside)
 			{
 				if (fromRoom != null)
 				{
