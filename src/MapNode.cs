@@ -125,7 +125,7 @@ public partial class MapNode {
 								fromRoom = rooms[UnityEngine.Random.Range(0, rooms.Count)];
 								wasPossible = CreateRoom(fromRoom, ref connectRoom, ref createdRoom);
 								i++;
-							}while(rooms.Count < 5);
+							}while(rooms.Count < 5 && i < 6000);
 							fromRoom.isConnected = true;
 							connectedBordersIDs[0] = fromRoom.ID;
 						}else{
@@ -737,7 +737,7 @@ public partial class MapNode {
 							// Example: a right end of 0.3 with the hit at 0.1 gives width 0.2
 							// centred on 0.2.
 							newX = (line1Point.x + (givenRoom.x + givenRoom.width/2))/2;
-							givenRoom.width = line1Point.x - (givenRoom.x + givenRoom.width/2);
+							givenRoom.width = (givenRoom.x + givenRoom.width/2) - line1Point.x;
 							givenRoom.x = newX;
 							connectionRoom = r;
 							returnValue = true; 
@@ -794,7 +794,7 @@ public partial class MapNode {
 						}
 						if(intersections == 2){
 							newX = (line1Point.x + (givenRoom.x - givenRoom.width/2))/2;
-							givenRoom.width = (givenRoom.x - givenRoom.width/2) - line1Point.x;
+							givenRoom.width = line1Point.x - (givenRoom.x - givenRoom.width/2);
 							givenRoom.x = newX;
 							connectionRoom = r;
 							returnValue = true; 
