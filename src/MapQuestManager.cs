@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using UnityEngine;
 using Extensions;
@@ -107,16 +108,16 @@ public class MapQuestManager : DataHandler<MapQuestManager>
     /// </summary>
     protected override void ParseXml(XmlDocument xmlDoc, string fileName)
     {
-        if (!xmlDoc.HasChildNodes)
+        if (xmlDoc.DocumentElement == null)
         {
             return;
         }
 
-        if (xmlDoc.FirstChild.Name == "QuestItems")
+        if (xmlDoc.DocumentElement.Name == "QuestItems")
         {
             LoadEnemyQuestItemsFromFile(xmlDoc, fileName);
         }
-        else if (xmlDoc.FirstChild.Name == "MapQuestTexts")
+        else if (xmlDoc.DocumentElement.Name == "MapQuestTexts")
         {
             LoadQuestNamesAndDescriptionsFromXML(xmlDoc, fileName);
         }
@@ -141,7 +142,7 @@ public class MapQuestManager : DataHandler<MapQuestManager>
         if (documentElement != null)
         {
             // Loading Quest Items
-            foreach (XmlElement questItemNode in documentElement.ChildNodes)
+            foreach (XmlElement questItemNode in documentElement.ChildNodes.OfType<XmlElement>())
             {
                 // Called for every child, so new string keys are added even for elements that are
                 // neither QuestItem nor EnvironmentSample names handled below.
@@ -331,18 +332,18 @@ public class MapQuestManager : DataHandler<MapQuestManager>
 
         if (documentElement != null)
         {
-            foreach (XmlElement enemyGroupNode in documentElement.ChildNodes)
+            foreach (XmlElement enemyGroupNode in documentElement.ChildNodes.OfType<XmlElement>())
             {
                 string enemyGroup = enemyGroupNode.Name;
                 
                 // read in all the values from this node
-                foreach (XmlElement questTypeNode in enemyGroupNode.ChildNodes)
+                foreach (XmlElement questTypeNode in enemyGroupNode.ChildNodes.OfType<XmlElement>())
                 {
                     // Enum.Parse throws on an element name that is not a MapQuestType, aborting
                     // the rest of the file.
                     MapQuestType questType = (MapQuestType)System.Enum.Parse(typeof(MapQuestType), questTypeNode.Name);
 
-                    foreach (XmlElement distribution in questTypeNode.ChildNodes)
+                    foreach (XmlElement distribution in questTypeNode.ChildNodes.OfType<XmlElement>())
                     {
                         string stringKey = UpdateLanguageReference(distribution);
 
