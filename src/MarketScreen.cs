@@ -121,7 +121,7 @@ marketTab.isSelected = true;
         }
 
         // This falls back to the inspected market when none is set yet. The code below reads
-        // market.newItemsAvailable even when the timer branch was skipped because market was null.
+        // market.newItemsAvailable only when market is set.
         market = market ?? MapManager.instance.inspectedMarket.GetMarket();
 
         if(market != null) {
@@ -138,7 +138,7 @@ marketTab.isSelected = true;
         // When the market restocks, every market row is rebuilt and black-market reveals and extra
         // info are applied again. Then the current category is redrawn with force, so the new rows
         // are shown.
-        if(market.newItemsAvailable) {
+        if(market != null && market.newItemsAvailable) {
             DestroyMarketItems();
             InstantiateMarketItems();
             if(TechTree.local != null) {
@@ -554,10 +554,10 @@ marketTab.isSelected = true;
                 break;
         }
 
-        // The buy price is fixed when the row is created, using the blackMarket tab state at that
-        // moment rather than which list the row belongs to.
+        // The buy price is fixed when the row is created, based on which list the row belongs
+        // to.
         if(forSale) {
-            if(blackMarket) {
+            if(blackMarketItem) {
                 marketItem.price = (int) item.ActualBlackMarketPrice();
             } else {
                 marketItem.price = (int) item.ActualPrice();
@@ -1199,8 +1199,7 @@ marketTab.isSelected = true;
     }
 
     /// <summary>
-    /// dontShowAgain comes from the caution box. A direct sell passes true, which turns the replica
-    /// warning off.
+    /// dontShowAgain comes from the caution box. It is stored only when a replicated item is sold.
     /// </summary>
     public void OnActuallySellItem(bool dontShowAgain) {
         UIMarketItem item = currentlySelectedItem;
@@ -1211,12 +1210,11 @@ marketTab.isSelected = true;
 
         int price = item.price;
 
-        // The counter goes up before the price is scaled, so the first replica sold already pays
-        // 0.75 of its row price. Row prices already include the earlier multiplier, so the
-        // reduction compounds.
+        // The price is taken with the current multiplier before the counter goes up, so a replica
+        // pays the price shown on its row.
         if(item.item.replicated) {
+            price = (int) (0.5f * item.item.ActualPrice() * replicantMultiplier);
             market.NumReplicatedItemsSold++;
-            price = (int) (price * replicantMultiplier);
         }
 		
 		AudioHandler.instance.PlayUISound(MetagameSound.sellItem2);
@@ -1229,7 +1227,9 @@ marketTab.isSelected = true;
         grid.Reposition();
         ToggleBuySellButtons();
 
-        SettingsManager.instance.sellReplicasWarningDisabled = dontShowAgain;
+        if(item.item.replicated) {
+            SettingsManager.instance.sellReplicasWarningDisabled = dontShowAgain;
+        }
 
         // Remaining replica rows are repriced with the updated multiplier.
         UIMarketItem[] items = currentlyVisibleItems.ToArray();
@@ -1260,7 +1260,7 @@ marketTab.isSelected = true;
 
     private void OnActuallySellAllItems(bool dontShowAgain) {
         // A snapshot is used because each sale removes the item from currentlyVisibleItems. Every
-        // sale passes true, so the replica warning gets turned off.
+        // sale passes the stored replica warning setting, so it stays as it was.
         UIMarketItem[] items = currentlyVisibleItems.ToArray();
 
         foreach(var item in items) {
@@ -1269,7 +1269,7 @@ marketTab.isSelected = true;
             }
 
             currentlySelectedItem = item;
-            OnActuallySellItem(true);
+            OnActuallySellItem(SettingsManager.instance.sellReplicasWarningDisabled);
         }
 
         SettingsManager.instance.sellAllWarningDisabled = dontShowAgain;
