@@ -735,7 +735,7 @@ public class MessageDisplay : MonoBehaviour {
 					// skipped characters.
 					currentChar += 7;
 					lineChar--;
-					timeAlive += 7f * charactersPerSec;
+					timeAlive += 7f / charactersPerSec;
 				}
 				else if (StartsEndBlock(label.text, currentChar)) {
 					string colorString = ExtractEndBlock(label.text, currentChar);
@@ -743,7 +743,7 @@ public class MessageDisplay : MonoBehaviour {
 					// Skips the 3-character end tag the same way.
 					currentChar += 2;
 					lineChar--;
-					timeAlive += 2f * charactersPerSec;
+					timeAlive += 2f / charactersPerSec;
 				}
 				else
 					labelText += label.text[currentChar];
