@@ -63,7 +63,7 @@ public class MetaGameHandler : MonoSingleton<MetaGameHandler> {
 		currentScreen = screens[(int)MetaGameScreen.Screen.main];
 		// Music starts unless this is a new game whose fifth start question was answered with
 		// something other than 0 or 1.
-		if (!MonoSingletonMultiScene<StartGameDialogData>.instance.newGame || MonoSingletonMultiScene<StartGameDialogData>.instance.questions[4].answer == 0 || MonoSingletonMultiScene<StartGameDialogData>.instance.questions[4].answer == 1) {
+		if (MonoSingletonMultiScene<StartGameDialogData>.instance == null || !MonoSingletonMultiScene<StartGameDialogData>.instance.newGame || MonoSingletonMultiScene<StartGameDialogData>.instance.questions[4].answer == 0 || MonoSingletonMultiScene<StartGameDialogData>.instance.questions[4].answer == 1) {
 			AudioHandler.instance.PlayMusic(MusicPiece.galaxyScreen, 0);
 		}
 
