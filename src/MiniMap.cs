@@ -208,6 +208,7 @@ public class MiniMap : MonoSingletonMultiScene<MiniMap>
         if (MapManager.instance != null)
         {
             GameObject instance;
+            ComputeCenter();
 
             foreach (MiniMapRoom room in MapManager.instance.map.roomsToInstantiateOnMiniMap)
             {
