@@ -30,12 +30,13 @@ public class ModelManager : MonoBehaviour
 			ModelInfo info = obj.GetComponent<ModelInfo>();
 			if(info != null && info.modelName.Length > 0)
 			{
-                // A duplicate name is logged, but the Add below still throws for it.
+                // A duplicate name is logged and the first registration of that name is kept.
                 if (modelIndices.ContainsKey(info.modelName))
                 {
                     Debug.Log("Nythän on niin, että " + info.modelName + " " + info.gameObject.name);
                 }
-				modelIndices.Add(info.modelName, index);
+				else
+					modelIndices.Add(info.modelName, index);
 
 				if(info.modelGroups != null)
 				{
