@@ -55,13 +55,13 @@ public class MoraleEffectHandler : MonoBehaviour
 		if (roomList [0] == null)
 			return;
 
-		// A room reached through more than one door is added once per door, and its entities are
-		// then processed that many times.
+		// A room reached through more than one door is added only once, so its entities are
+		// processed once.
 		foreach (Door door in roomList[0].doors) {
-			if (door.getRooms [0].roomID != roomList [0].roomID) {
+			if (door.getRooms [0].roomID != roomList [0].roomID && !roomList.Contains (door.getRooms [0])) {
 				roomList.Add (door.getRooms [0]);
 			}
-			if (door.getRooms [1].roomID != roomList [0].roomID) {
+			if (door.getRooms [1].roomID != roomList [0].roomID && !roomList.Contains (door.getRooms [1])) {
 				roomList.Add (door.getRooms [1]);
 			}
 		}
