@@ -193,10 +193,12 @@ public class NameGenerator : MonoBehaviour
         // Select a number of parts. For example "Willy B. Goode" would
         // consist of 3 name parts: "Willy", "B." and "Goode"
         string partLenStr = SelectLink(chain, "parts");
+        int partCount;
+        if (!int.TryParse(partLenStr, out partCount)) { partCount = 1; }
         var parts = new List<string>();
 
         // Iterate over name parts
-        for (int a = 0; a < partLenStr.Length; a++)
+        for (int a = 0; a < partCount; a++)
         {
             // Select length of namepart
             int partLenInt = 0;
