@@ -290,7 +290,7 @@ public class NetworkManager : MonoSingletonMultiScene<NetworkManager>
     {
         // Any current session is torn down before a new join; the callbacks are replaced, so the
         // earlier join's callbacks are never invoked.
-        if(isInMultiplayer)
+        if(isInMultiplayer || isHost)
         {
             DisconnectAll();
         }
