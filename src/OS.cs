@@ -25,6 +25,7 @@ public class OS {
 	
 	private const int GWL_STYLE = -16;
 	private const int WS_CAPTION = 0xC00000;
+	private const int WS_OVERLAPPEDWINDOW = 0x00CF0000;
 
 	public static void SetWindowParams( Rect windowRect, bool borderEnabled ) {
 	
@@ -32,9 +33,9 @@ public class OS {
 
 		if (hwnd != IntPtr.Zero) {
 			if (borderEnabled) {
-				// The style is set to exactly WS_CAPTION, replacing every other style bit instead
-				// of adding to the existing style.
-				SetWindowLong(hwnd, GWL_STYLE, WS_CAPTION);
+				// The standard overlapped window style (caption, system menu, sizing frame and
+				// minimize/maximize boxes) is added to the existing style.
+				SetWindowLong(hwnd, GWL_STYLE, GetWindowLong(hwnd, GWL_STYLE) | WS_CAPTION | WS_OVERLAPPEDWINDOW);
 				SetWindowPos(hwnd, 0, (int)windowRect.x, (int)windowRect.y, (int)windowRect.width, (int)windowRect.height, SWP_SHOWWINDOW);
 			}
 			else {
