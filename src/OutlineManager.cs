@@ -56,13 +56,15 @@ public class OutlineManager : MonoSingleton<OutlineManager> {
 
 	void OnPreCull()
 	{	
-		// Rebuilds the texture when the screen size changes. The old texture is not destroyed
+		// Rebuilds the texture when the screen size changes. The old texture is destroyed
 		// here.
 		if ((renderTexture.width != mainCamera.pixelWidth) ||
 		    (renderTexture.height != mainCamera.pixelHeight))
 		{
+			RenderTexture oldTexture = renderTexture;
 			renderTexture = new RenderTexture((int)mainCamera.pixelWidth, (int)mainCamera.pixelHeight, 16, RenderTextureFormat.Default);
 			outlineCamera.targetTexture = renderTexture;
+			Destroy (oldTexture);
 		}
 		UpdateOutlineCameraProperties();
 		if (outlineTarget != null)
