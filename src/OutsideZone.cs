@@ -104,10 +104,12 @@ public class OutsideZone : SpaceStationRoom {
     }
 
     public override IEnumerator Instantiate(Room fromRoom = null) {
-        // Unlike OutsideRoom, these lookups are not null-checked, so both objects must exist and
-        // be active.
-        GameObject.Find("Green Clouds").SetActive(false);
-        GameObject.Find("Orange Bits").SetActive(false);
+        // These lookups are null-checked, since Find misses objects an earlier zone already
+        // deactivated.
+        GameObject greenClouds = GameObject.Find("Green Clouds");
+        if (greenClouds != null) greenClouds.SetActive(false);
+        GameObject orangeBits = GameObject.Find("Orange Bits");
+        if (orangeBits != null) orangeBits.SetActive(false);
 
         InstantiateBackground();
         FillRowWithEdgeCut(roomPrefabs[(int)SpaceStationRoomElementType.outside1_floor], dimensions.y, new Rect(dimensions.x - wallThickness, dimensions.y, wallThickness + dimensions.width, dimensions.height), false, -1, 0f);
