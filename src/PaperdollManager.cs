@@ -67,8 +67,8 @@ public class PaperdollManager : MonoBehaviour
 		numSprites[4,0] = 	Resources.LoadAll<Sprite>("Paperdolls/Crew/Hair").Length;
 		numSprites[5,0] = 	Resources.LoadAll<Sprite>("Paperdolls/Crew/Helmets").Length;
 		numSprites[5,1] = 	Resources.LoadAll<Sprite>("Paperdolls/Crew/Helmets2").Length;
-		// This counts Texture2D assets rather than Sprite assets, unlike the other entries.
-		numSprites[5,2] = 	Resources.LoadAll<Texture2D>("Paperdolls/Crew/SpaceHats").Length;
+		// This counts Sprite assets, like the other entries.
+		numSprites[5,2] = 	Resources.LoadAll<Sprite>("Paperdolls/Crew/SpaceHats").Length;
 		numSprites[6,0] = 	Resources.LoadAll<Sprite>("Paperdolls/Crew/Shields").Length;
 		
 		
