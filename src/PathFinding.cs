@@ -273,9 +273,12 @@ public class PathFinding : Singleton<PathFinding>
 					openIndex = open.IndexOf(openMap[n]);
 				}
 
-				// An open node is always replaced by the new one, even when the new g is worse;
+				// An open node is replaced by the new one only when the new g is better;
 				// the new entry takes the current node as its parent.
 				if (openIndex >= 0) {
+					if (open[openIndex].g <= newNode.g) {
+						continue;
+					}
 					//remove the old entry
 					open.RemoveAt(openIndex);
 					openMap.Remove(n);
