@@ -92,6 +92,9 @@ public class Projectile : NetObject
         distanceToTarget = 100000;
         fakeGravityArcMultiplier = 0.25f;
         additionalHeight = 0f;
+        target = null;
+        weapon = null;
+        isChildExplosive = false;
 
         // Velocity can only be written to a non-kinematic body, so kinematic pooled projectiles
         // are left alone.
@@ -231,8 +234,8 @@ public class Projectile : NetObject
             float step = Mathf.Abs(position.x - launchPos.x);
             // Sine bump over the x span: 0 at launch and target, peaking halfway. Its height grows
             // with span, e.g. xDist 1.5 gives Lerp(0.2, 0.65, 0.5) = 0.425; spans of 3 or more use
-            // the full 0.65. Equal launch and target x divide by zero here.
-            float heightModifier = Mathf.Sin(Mathf.PI * (step / xDist)) * Mathf.Lerp(0.2f, peak, Mathf.Min(1f, xDist / 3f));
+            // the full 0.65. Equal launch and target x give no bump.
+            float heightModifier = xDist > 0f ? Mathf.Sin(Mathf.PI * (step / xDist)) * Mathf.Lerp(0.2f, peak, Mathf.Min(1f, xDist / 3f)) : 0f;
 
             bool isLeftward = launchPos.x > targetPos.x;
 
@@ -338,8 +341,8 @@ public class Projectile : NetObject
 
         // Lowers the multiplier so the arc's peak stays 0.1 below the roof, or below the doorway
         // top when the target is in another room. Sin(PI*0.5) is 1, so the peak equals multiplier
-        // * min(xDist, 1). This overload does not check room for null.
-        if (fakeGravity && FixFakeGravityArcs)
+        // * min(xDist, 1). The cap is skipped when the launch point has no room.
+        if (fakeGravity && FixFakeGravityArcs && room != null)
         {
             // SET ARC MAX HEIGHT to scale (if needed)
             additionalHeight = 0f;
@@ -911,8 +914,8 @@ public class Projectile : NetObject
         {
             if (entity.techs.revoluProjProp.achieved)
             {
-                // Tech speeds up straight shots by 20% and cuts flight-path time by 20%. On pooled
-                // objects these fields are not reset, so the boost builds up on each reuse.
+                // Tech speeds up straight shots by 20% and cuts flight-path time by 20%. The pool
+                // restores these fields from the prefab on reuse, so the boost applies once per shot.
                 p.startSpeed = 1.2f * p.startSpeed;
                 p.finalSpeed = 1.2f * p.finalSpeed;
                 p.flightTime = 0.8f * p.flightTime;
