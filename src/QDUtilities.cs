@@ -93,12 +93,12 @@ public class QDUtilities
                 foreach (var item in list)
                 {
                     var itemType = item.GetType();
-                    // Simple items become elements named by the item's type, with ToString text.
+                    // Simple items become elements named by the item's type, with full-precision text.
                     // Any other item is written recursively as its own element.
                     if (IsSimpleStringSerializable(itemType))
                     {
                         XmlElement subListElement = doc.CreateElement(itemType.Name);
-                        subListElement.InnerText = item.ToString();
+                        subListElement.InnerText = ToExactString(item);
                         listNode.AppendChild(subListElement);
                     }
                     else
@@ -129,14 +129,14 @@ public class QDUtilities
                     
                     if ((OmitDefaultValues && !HasDefaultValue(prop.FieldType, value)) || !OmitDefaultValues)
                     {
-                        var val = value.ToString();
+                        var val = ToExactString(value);
                         dataNode.SetAttribute(name, val);
                     }
                     else
                     { 
                         if (hasSaveDefaultValueAttribute)
                         {
-                            var val = value.ToString();
+                            var val = ToExactString(value);
                             dataNode.SetAttribute(name, val);
                         }
                     }
@@ -201,6 +201,17 @@ public class QDUtilities
     }
 
 
+    private static string ToExactString(object value)
+    {
+        if (value is Vector3)
+            return ((Vector3)value).ToString("R");
+        if (value is Vector2)
+            return ((Vector2)value).ToString("R");
+        if (value is Color)
+            return ((Color)value).ToString("R");
+        return value.ToString();
+    }
+
     /// <summary>
     /// This is the set of types written as attribute text and parsed back in FromXmlElement. A type
     /// added here also needs a parse branch in both list loops and in the attribute loop.
@@ -239,6 +250,7 @@ public class QDUtilities
         Type t = obj.GetType();
         FieldInfo[] props = t.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
+        List<FieldInfo> filledFields = new List<FieldInfo>();
         foreach (XmlElement child in element.ChildNodes)
         {
             if (child.Name.Equals("List"))
@@ -340,6 +352,8 @@ public class QDUtilities
                             // The concrete item type is resolved from the element's name with
                             // Type.GetType, so that name must resolve to a loadable type.
                             Type _type = Type.GetType(item.Name);
+                            if (_type == null)
+                                _type = Array.Find(listType.Assembly.GetTypes(), x => x.Name == item.Name && listType.IsAssignableFrom(x)) ?? listType;
                             object obj2 = Activator.CreateInstance(_type);
                             FromXmlElement(obj2, item);
                             arr.Add(obj2);
@@ -356,9 +370,9 @@ public class QDUtilities
                 foreach (FieldInfo prop in props)
                 {
                     // Child elements are matched to fields by comparing the element name with the
-                    // field type's ToString text, and the first match wins.
-                    string name = prop.FieldType.ToString();
-                    if (name.Equals(attributeName))
+                    // field type's short name, and the first field not yet filled wins.
+                    string name = prop.FieldType.Name;
+                    if (name.Equals(attributeName) && !filledFields.Contains(prop))
                     {
                         property = prop;
                         break;
@@ -367,6 +381,7 @@ public class QDUtilities
 
                 if (property != null)
                 {
+                    filledFields.Add(property);
                     // A nested object is always created new with a parameterless constructor,
                     // rather than filling the existing field value.
                     object obj2 = Activator.CreateInstance(property.FieldType);
@@ -513,6 +528,16 @@ public class QDUtilities
                 // Make sure it is a list of simple primitive data type, such as List<int>
                 else if (typeof(IList).IsAssignableFrom(prop.FieldType))
                 {
+                    if (value == null)
+                    {
+                        prop.SetValue(newInstance, null);
+                        continue;
+                    }
+                    if (prop.FieldType.IsArray)
+                    {
+                        prop.SetValue(newInstance, ((Array)value).Clone());
+                        continue;
+                    }
                     // Generic list fields whose element type is a class are not copied.
                     var listType = prop.FieldType.GetGenericArguments()[0];
                     if (listType.IsPrimitive || listType.IsValueType || listType.IsEnum)
@@ -525,6 +550,11 @@ public class QDUtilities
                         }
                         prop.SetValue(newInstance, newList);
                     }
+                }
+                else
+                {
+                    // Strings and object references are copied as they are.
+                    prop.SetValue(newInstance, value);
                 }
             }
         }
@@ -606,7 +636,7 @@ public class QDUtilities
         float total = Mathf.Abs(max - min);
         if (min > max)
             return min - (total * prc);
-        return total * prc;
+        return min + total * prc;
     }
 
     /// <summary>

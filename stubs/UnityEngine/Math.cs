@@ -32,6 +32,7 @@ namespace UnityEngine {
     public override bool Equals(object o) => o is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
     public override int GetHashCode() => HashCode.Combine(x, y);
     public override string ToString() => $"({x:F1}, {y:F1})";
+    public string ToString(string f) => $"({x.ToString(f)}, {y.ToString(f)})";
   }
 
   public struct Vector3 {
@@ -70,6 +71,7 @@ namespace UnityEngine {
     public override bool Equals(object o) => o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
     public override int GetHashCode() => HashCode.Combine(x, y, z);
     public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
+    public string ToString(string f) => $"({x.ToString(f)}, {y.ToString(f)}, {z.ToString(f)})";
   }
 
   public struct Vector4 {
@@ -227,6 +229,7 @@ namespace UnityEngine {
     public override bool Equals(object o) => o is Color c && this == c;
     public override int GetHashCode() => HashCode.Combine(r, g, b, a);
     public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
+    public string ToString(string f) => $"RGBA({r.ToString(f)}, {g.ToString(f)}, {b.ToString(f)}, {a.ToString(f)})";
   }
 
   public struct Color32 {
