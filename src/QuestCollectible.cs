@@ -464,7 +464,7 @@ public class QuestItemHandler
 						entityToSpawn = EntityModelManager.instance.GetModel(enemyType);
                     }
 
-					var stats = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetEntityStats(entityToSpawn.GetComponent<ModelInfo>().modelName);
+					var stats = entityToSpawn == null ? null : MonoSingletonMultiScene<EnemyStatHandler>.instance.GetEntityStats(entityToSpawn.GetComponent<ModelInfo>().modelName);
 					if (stats != null && stats.abilities.Contains(typeof(EnemyAbility_Stealth)))
 					{
 						entityToSpawn = null;
