@@ -319,6 +319,7 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 	/// </summary>
 	public void SpawnRewardChestDuringMapGeneration(MapTarget.RewardChest chest)
 	{
+		isRewardSpawned = true;
 		if (chest.used)
 		{
 			hasLocalPlayerChosenRewards = true;
@@ -666,9 +667,8 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 			foreach (NetPlayer item in MonoSingletonMultiScene<NetworkManager>.instance.host.playerList)
 			{
 				LandingParty party = MonoSingleton<LandingPartyHandler>.instance.GetParty(item);
-				// GetParty is dereferenced here without a null check, unlike in the collection
-				// checks.
-				if (!party.IsEveryoneDead())
+				// A player with no party is skipped, as in the collection checks.
+				if (party == null || !party.IsEveryoneDead())
 				{
 					continue;
 				}
