@@ -24,7 +24,10 @@ public class RenderQueueDummy : MonoBehaviour
 
 		if (customMaterial != null)
 		{
-            customMaterial.renderQueue = renderQueueDummyWidget.drawCall.renderQueue;
+            if (renderQueueDummyWidget.drawCall != null)
+            {
+                customMaterial.renderQueue = renderQueueDummyWidget.drawCall.renderQueue;
+            }
             // A positive override beats the widget's draw-call queue; zero or less keeps the
             // widget value.
             if (overrideRenderQueue > 0)
