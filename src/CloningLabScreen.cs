@@ -1010,6 +1010,7 @@ public class CloningLabScreen : MetaGameScreen
 
 	public void IncCopies()
 	{
+		if ( cloningProcessRunning ) return;
 		// copies stays within 1 to maxCopies, and the button states follow the clamped value.
 		if ( copies < maxCopies )
 		{

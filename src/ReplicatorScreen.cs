@@ -808,6 +808,7 @@ public class ReplicatorScreen : MetaGameScreen
 	/// Copies stays within 1..maxCopies; buttons and cost are refreshed after each change.
 	/// </summary>
 	public void IncCopies(){
+		if(replicationProcessRunning) return;
 		if(copies < maxCopies) copies++;
 		
 		incCopiesButton.isEnabled = copies < maxCopies;

@@ -228,7 +228,8 @@ public class ScreensTests {
   // In the replicator an item picked from the inventory is replicated for the matter it costs: a
   // copy of it joins the inventory. The copy of an item below epic quality may fail by a roll:
   // the next random numbers here (from seed 64509) are all above 0.92, so it succeeds. From seed
-  // 1216 the next is below 0.001: the run fails and its error label says so.
+  // 1216 the next is below 0.001: the run fails and its error label says so. With the tech for
+  // copies, a click on the copies + button during a run leaves it making and charging one copy.
   [Fact]
   public void TheReplicatorReplicatesAnItemForItsMatter() {
     var errors = MetaGame();
@@ -248,6 +249,13 @@ public class ScreensTests {
     foreach (string line in new[] { "click replicateButton", "frames 300" })
       Program.Execute(line);
     Assert.True(ReplicatorScreen.instance.errorLabel.enabled && ReplicatorScreen.instance.errorLabel.text == "Replication failed!");
+    TechTree.local.multCrysGrowCham.SetAchieved(true);
+    (matter, copies) = (GameManager.instance.ship.matter, InventoryManager.instance.GetItemsByName(original.name).Count);
+    UnityEngine.Random.seed = 64509;
+    foreach (string line in new[] { "click replicateButton", "click incCopiesButton", "frames 300" })
+      Program.Execute(line);
+    Assert.Equal(copies + 1, InventoryManager.instance.GetItemsByName(original.name).Count);
+    Assert.Equal(matter - cost, GameManager.instance.ship.matter, 3);
     Assert.Empty(errors);
   }
 
