@@ -444,7 +444,7 @@ public class ResearchManager: Singleton<ResearchManager> {
     }
 
     // Must not run during Process, because it modifies the list being iterated.
-    ongoingResearches.RemoveAll(x => { return (x.status == 0) || x.completed; });
+    ongoingResearches.RemoveAll(x => { return (x.status == 0 && !x.item.artifact) || x.completed; });
   }
 
 
