@@ -2938,8 +2938,8 @@ public abstract class Room : MonoBehaviour
 			playerEntityList.Add(entity);
 			playerEntityCount++;
 			// The hint is shown when the first character owned by the local player enters.
-			// randomEvent must be set here, and non-NPC entities must be Characters.
-			if (randomEvent.hasHintText && ((Character)entity).IsOwnedByLocalPlayer() && playerEntityList.FindAll((Entity x) => ((Character)x).IsOwnedByLocalPlayer()).Count == 1)
+			// Rooms without a randomEvent skip it, and non-NPC entities must be Characters.
+			if (randomEvent != null && randomEvent.hasHintText && ((Character)entity).IsOwnedByLocalPlayer() && playerEntityList.FindAll((Entity x) => ((Character)x).IsOwnedByLocalPlayer()).Count == 1)
 			{
 				DisplayEventHintText();
 			}
