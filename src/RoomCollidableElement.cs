@@ -82,9 +82,9 @@ public class RoomCollidableElement : RoomEventElement
 			float height = col.size.y*Mathf.Abs(tr.localScale.y);
 
 			// Left edge: position plus scaled collider center minus half width, e.g. x 2, center
-			// 0.5, scale -2, size 1 gives width 2 and x 2.
-			float x = tr.position.x + col.center.x*Mathf.Abs(tr.localScale.x) - width/2.0f;
-			float y = tr.position.y + col.center.y*Mathf.Abs(tr.localScale.y) - height/2.0f;
+			// 0.5, scale -2, size 1 gives width 2 and x 0.
+			float x = tr.position.x + col.center.x*tr.localScale.x - width/2.0f;
+			float y = tr.position.y + col.center.y*tr.localScale.y - height/2.0f;
 
 			colliderRect = new Rect(x, y, width, height);
 			isActuallyCollidable = true;
