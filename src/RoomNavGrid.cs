@@ -189,9 +189,9 @@ public class RoomNavGrid : INavGrid
 			return;
 		}
 		var r = WorldToGrid(coll.collidableArea);
-		// x runs to r[2] exclusive but y to r[3] inclusive, so the right column of the rect is not
+		// x runs to r[2] inclusive and y to r[3] inclusive, so the whole rect is
 		// marked.
-		for (int x = r[0]; x < r[2]; x++)
+		for (int x = r[0]; x <= r[2]; x++)
 		{
 			for (int y = r[1]; y <= r[3]; y++)
 			{
