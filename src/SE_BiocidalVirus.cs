@@ -89,6 +89,7 @@ public class SE_BiocidalVirus : StatusEffect
 								if (!((GameEntity)ent).IsType(GameEntityType.mechanical) && !afflictedEntities.Contains((GameEntity)ent) && !MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 								{
 									((GameEntity)ent).actualStatics.AddNewStatusEffect(new SE_BiocidalVirus((GameEntity)ent, caster, (byte)(generation + 1), afflictedEntities));
+									afflictedEntities.Add((GameEntity)ent);
 								}
 							}
 						}
@@ -98,7 +99,7 @@ public class SE_BiocidalVirus : StatusEffect
 		}
 		if (timeSinceLastTick >= 1f)
 		{
-			if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
+			if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient && isAllowedToDamage)
 			{
 				parentEntity.OnDamage(caster, null, tickAmount, DamageType.physical, false, true, null);
 			}
@@ -114,7 +115,7 @@ public class SE_BiocidalVirus : StatusEffect
 
 	public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
 	{
-		return new SE_BiocidalVirus(caster, parentEntity, generation, afflictedEntities);
+		return new SE_BiocidalVirus(randomEntity, caster, generation, afflictedEntities);
 	}
 
 	//deserialize
