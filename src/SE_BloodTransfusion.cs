@@ -53,7 +53,7 @@ public class SE_BloodTransfusion : SE_HealthOverTime
 
 	public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
 	{
-		return new SE_BloodTransfusion(caster, parentEntity, tickAmount, duration);
+		return new SE_BloodTransfusion(randomEntity, caster, tickAmount, duration);
 	}
 
 	public override void Serialize(NetPacket p)

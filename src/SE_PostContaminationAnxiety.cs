@@ -49,7 +49,7 @@ public class SE_PostContaminationAnxiety : SE_HealthOverTime
 
 	public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
 	{
-		return new SE_PostContaminationAnxiety(caster, this.parentEntity, this.tickAmount, this.duration);
+		return new SE_PostContaminationAnxiety(randomEntity, caster, this.tickAmount, this.duration);
 	}
 
 	public override void Serialize(NetPacket p)
