@@ -53,7 +53,7 @@ public class SE_BoneSpikes : SE_HealthOverTime
 
 	public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
 	{
-		return new SE_BoneSpikes(caster, parentEntity, tickAmount);
+		return new SE_BoneSpikes(randomEntity, caster, tickAmount);
 	}
 
 	public override void Serialize(NetPacket p)
