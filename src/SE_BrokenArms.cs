@@ -73,8 +73,8 @@ public class SE_BrokenArms : StatusEffect
 
 	public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
 	{
-		// Parent and caster are swapped here, as in the counter constructor.
-		return new SE_BrokenArms(caster, parentEntity);
+		// The clone is parented to the random entity the effect spreads to.
+		return new SE_BrokenArms(randomEntity, caster);
 	}
 
 	public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
