@@ -24,7 +24,7 @@ public class SE_Depression : StatusEffect
         // 1.
         foreach (Entity entity in parentEntity.currentRoom.entities)
         {
-            if (entity.IsFriendly(parentEntity))
+            if (entity != parentEntity && entity.IsFriendly(parentEntity))
             {
                 parentEntity.threat.AddEntity(entity);
                 parentEntity.threat.IncreaseThreat(entity, (entity.target != null) ? entity.threat.GetThreat(entity.target) : 1f);
