@@ -54,8 +54,8 @@ public class SE_DroneTargetOverrideEffectChild : AuraEffectChild
 
 	public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
 	{
-		// Rebuilds the parent aura type, not this child, from the received range.
+		// Rebuilds this child from the received range.
 		float num = p.ReadFloat();
-		return new SE_DroneTargetOverrideEffect(parent, caster, num);
+		return new SE_DroneTargetOverrideEffectChild(parent, caster, num);
 	}
 }
