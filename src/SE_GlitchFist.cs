@@ -79,15 +79,19 @@ public class SE_GlitchFist : StatusEffect
 		fistPos.y = parentEntity.currentRoom.FloorHeight(fistPos.x, fistPos.y, parentEntity.onPlatform) + 1.5f;
 		portalObject = (GameObject)Object.Instantiate(MonoSingleton<EffectContainer>.instance.entropyPortalPrefab, fistPos, Quaternion.identity);
 		yield return new WaitForSeconds(1f);
+		if (portalObject == null)
+		{
+			yield break;
+		}
 		fistObject = (GameObject)Object.Instantiate(MonoSingleton<EffectContainer>.instance.entropyFistPrefab, fistPos, Quaternion.identity);
 		portalObject.GetComponent<Animator>().SetTrigger("death");
 		fistTweener = fistObject.GetComponent<TweenPosition>();
 		fistTweener.from = fistPos;
 		fistTweener.to = parentEntity.transform.position;
 		fistTweener.AddOnFinished(OnTargetFisted);
-		// Wait for the tween callback, then hold one more second so the impact animation can play
-		// before removal.
-		while (!targetFisted)
+		// Wait for the tween callback, or for Destroy to remove the fist, then hold one more second
+		// so the impact animation can play before removal.
+		while (!targetFisted && fistObject != null)
 		{
 			yield return null;
 		}
