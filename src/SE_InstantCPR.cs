@@ -14,8 +14,7 @@ public class SE_InstantCPR : StatusEffect
 		stackAmount = 1;
 
 		statusEffectIconName = "SEIcon_InstantCPR";
-		// The description mentions a 25% chance, but the code below heals every elapsed second;
-		// the text does not limit it.
+		// The description mentions a 25% chance, which the code below rolls every elapsed second.
 		statusEffectDescription = Language.GetTranslationByOriginal("Has a 25% chance every second to help a downed character back up with 2% health.");
 		statusEffectGroup = new StatusEffectGroupContainer(false, false, false, false, true, false, false, true, true, false, false, false, false, false, false, false);
 		statusEffectName = Language.GetTranslationByOriginal("Instant CPR");
@@ -41,7 +40,7 @@ public class SE_InstantCPR : StatusEffect
 		if (Time.time - lastTick > 1.0f)
 		{
 			// Heals only while incapacitated, and only on the non-client side.
-			if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient && parentEntity.incapacitated)
+			if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient && parentEntity.incapacitated && Random.value < 0.25f)
 			{
 				// Each heal restores 2% of max health, for example 20 out of 1000.
 				parentEntity.OnHeal(parentEntity, parentEntity.actualStatics.TotalMaxHealth(false) * 0.02f, false, false, false);
