@@ -37,7 +37,7 @@ public class SE_Muted : StatusEffect
 
 	public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
 	{
-		return new SE_Muted(caster, this.parentEntity, this.duration);
+		return new SE_Muted(randomEntity, caster, this.duration);
 	}
 
 	public override void Serialize(NetPacket p)
