@@ -35,9 +35,8 @@ public class SE_SlowField : StatMultiplyEffect
             duration = 5f * parent.actualStatics.GetDiminishedFactor(StatusEffectType.slowField);
             if (duration == 0f)
             {
-                // This assigns the parameter, not the field set above, so this.inhibitor stays
-                // true.
-                inhibitor = false;
+                // This clears both the parameter and the field set above, leaving a plain slow.
+                this.inhibitor = inhibitor = false;
             }
         }
         if (inhibitor)
@@ -112,9 +111,9 @@ public class SE_SlowField : StatMultiplyEffect
     {
         base.Serialize(p);
         p.Write(multiplier);
-        // Writes the trap id, so a trapless effect cannot be serialized. Field order must match
+        // Writes the trap id, or the invalid id without a trap. Field order must match
         // Deserialize.
-        p.Write(slowField.id);
+        p.Write(slowField != null ? slowField.id : NetObject.InvalidID);
         p.Write(inhibitor);
     }
 
