@@ -56,7 +56,15 @@ public class SE_StealthEffect : StatusEffect {
         if (activationEnds != 0f)
         {
             //don't apply effect if true activation time expired due to being interrupted
-            if (!wantsToStayCloaked) activationEnds = 0f;
+            if (!wantsToStayCloaked)
+            {
+                activationEnds = 0f;
+                if (parentEntity.cloaked)
+                {
+                    parentEntity.ApplyStealthEffect(false, true, false);
+                    ActivateCooldown();
+                }
+            }
             else
             {
                 // A stealth detection field blocks cloaking even after activation finishes.
