@@ -81,9 +81,9 @@ public class SE_SuppressiveFire : AuraEffect<SE_SuppressiveFireChild>
 					{
 						statusEffect = new SE_SuppressiveFireEnemyChild(gameEntity, this.parentEntity, this.range);
 					}
-					// A child is built on every frame but added only off-client, and
-					// AuraEffectCondition stops it being added twice.
-					if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
+					// A child is built on every frame but added only off-client, and only when
+					// the entity does not already carry an effect of the child's type.
+					if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient && !gameEntity.actualStatics.HasDebuffOfType(statusEffect.type))
 					{
 						gameEntity.actualStatics.AddNewStatusEffect(statusEffect, false);
 					}
