@@ -70,7 +70,7 @@ public class SE_ToxicGlue : StatMultiplyEffect
 		base.Serialize(p);
 		p.Write(tickDamage);
 		// The trap id is written as a byte and resolved on the client through the trap registry.
-		p.Write(glue.id);
+		p.Write(glue != null ? glue.id : NetObject.InvalidID);
 	}
 
 	//deserialize
