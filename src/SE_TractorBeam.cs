@@ -132,9 +132,9 @@ public class SE_TractorBeam : StatusEffect {
             if (casterEntity.dead || casterEntity.incapacitated) {
                 toBeRemoved = true;
             }
-            // The link breaks when the rooms differ and no open door within depth 6 leads from the
-            // target's room to the caster's.
-            if (parentEntity.currentRoom != casterEntity.currentRoom &&
+            // The link breaks when the target is in a room, the rooms differ and no open door within
+            // depth 6 leads from the target's room to the caster's.
+            if (parentEntity.currentRoom != null && parentEntity.currentRoom != casterEntity.currentRoom &&
                 parentEntity.currentRoom.DoorsOpenToRoom(casterEntity.currentRoom, 6) != casterEntity.currentRoom) {
                 toBeRemoved = true;
             }
