@@ -81,7 +81,7 @@ public class SE_VirulentDeformation : StatusEffect
 
     public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
     {
-        return new SE_VirulentDeformation(caster, parentEntity);
+        return new SE_VirulentDeformation(randomEntity, caster);
     }
 
     public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
