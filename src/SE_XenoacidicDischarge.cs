@@ -19,12 +19,18 @@ public class SE_XenoacidicDischarge : SE_HealthOverTime
 	}
 
     /// <summary>
-    /// Unlike the base class, this override never marks the effect for removal after its duration.
+    /// Like the base class, this override marks the effect for removal after its duration.
     /// </summary>
     public override void Process()
 	{
 		if (toBeRemoved)
 		{
+			return;
+		}
+		timeSinceStartup += Time.deltaTime;
+		if (timeSinceStartup >= duration)
+		{
+			toBeRemoved = true;
 			return;
 		}
 		bkb += Time.deltaTime;
