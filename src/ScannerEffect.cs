@@ -32,6 +32,7 @@ public class ScannerEffect : MonoBehaviour
     public AnimationCurve scanMotionCurve;
     private bool destroyed;
     private bool fadeStarted;
+    private bool hintArrowsShown;
 
     private float prevYpos;
     private float yPos;
@@ -191,6 +192,10 @@ public class ScannerEffect : MonoBehaviour
 
     private void DisplayHintArrows()
     {
+        if (hintArrowsShown)
+            return;
+        hintArrowsShown = true;
+
         List<ScannerHotspot> unscannedHotspots = GetUnScannedHotspots();
 
         // Pairs arrows and unscanned hotspots by index; unused arrows are hidden and surplus
@@ -313,6 +318,7 @@ public class ScannerEffect : MonoBehaviour
 
         startTime = Time.time;
         destroyed = false;
+        hintArrowsShown = false;
         FadeIn(0.2f);
 
         currentSweep = 1;
