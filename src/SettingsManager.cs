@@ -782,12 +782,14 @@ public class SettingsManager : Singleton<SettingsManager>
 
         try
         {
-            XmlTextReader textReader = new XmlTextReader(fileName);
-            // A null resolver keeps the reader from fetching external entities or DTDs while
-            // loading.
-            textReader.XmlResolver = null;
-            xmlConfig.Load(textReader);
-            textReader.Close();
+            using (XmlTextReader textReader = new XmlTextReader(fileName))
+            {
+                // A null resolver keeps the reader from fetching external entities or DTDs while
+                // loading.
+                textReader.XmlResolver = null;
+                xmlConfig.Load(textReader);
+                textReader.Close();
+            }
         }
         catch (System.SystemException e)
         {
@@ -796,6 +798,8 @@ public class SettingsManager : Singleton<SettingsManager>
             return false;
         }
 
+        try
+        {
         XmlNode rootNode = xmlConfig.DocumentElement;
         if (rootNode != null && rootNode.ChildNodes != null)
         {
@@ -1001,6 +1005,13 @@ public class SettingsManager : Singleton<SettingsManager>
                     }
                 }
             }
+        }
+        }
+        catch (System.SystemException e)
+        {
+            Debug.Log("Failed to read '" + fileName + "', exception: " + e);
+            InitializeDefaultSettings();
+            return false;
         }
 
         // True even if the root element was missing or empty; the defaults then stand.
