@@ -542,7 +542,7 @@ public class Ship : MonoBehaviour
             if (currentFuel - fuelConsumption < targetFuelAmount)
             {
                 if (currentFuel > targetFuelAmount)
-                    fuelConsumption = targetFuelAmount - currentFuel;
+                    fuelConsumption = currentFuel - targetFuelAmount;
                 else
                     fuelConsumption = 0f;
             }
