@@ -8,6 +8,7 @@ using System.Collections.Generic;
 public class DebugDisplay : MonoSingleton<DebugDisplay>
 {
     public UnityEngine.Font infoFont;
+    // Created with the object, so AddMessage works before the first frame too.
     private List<DebugLabel> labels = new List<DebugLabel>();
 
     private string errorMessage;
@@ -17,13 +18,6 @@ public class DebugDisplay : MonoSingleton<DebugDisplay>
     private string infoMessage;
     private Color infoColor;
     private float infoFadeTime;
-
-    // Use this for initialization
-    void Start()
-    {
-        // Created with the object, so AddMessage called before this object's Start still works.
-        if (labels == null) labels = new List<DebugLabel>();
-    }
 
     // Update is called once per frame
     void Update()

@@ -30,16 +30,21 @@ public class DropletLabelController : MonoBehaviour
     public bool displayCrit;
     public float additionDuration = 1.0f;
 
-    public virtual void SetupDroplet(GameEntity ownerEntity, Vector3 velocity, float intensity = 1, bool isCrit = false)
+    // The tween ends are read once, on the first setup, so the intensity scaling in SetupDroplet
+    // does not compound across reuse.
+    private void CaptureScaleTweenerOriginals()
     {
-        // The tween ends are read once, on the first setup, so the intensity scaling below
-        // does not compound across reuse.
         if (!scaleTweenerOriginalsCaptured)
         {
             scaleTweenerFromOriginal = scaleTweener.from;
             scaleTweenerToOriginal = scaleTweener.to;
             scaleTweenerOriginalsCaptured = true;
         }
+    }
+
+    public virtual void SetupDroplet(GameEntity ownerEntity, Vector3 velocity, float intensity = 1, bool isCrit = false)
+    {
+        CaptureScaleTweenerOriginals();
         timeSinceStartup = 0;
         damageAdded = false;
 
@@ -108,12 +113,7 @@ public class DropletLabelController : MonoBehaviour
 
     public virtual void SetupDroplet(Vector3 worldPosition, Vector3 velocity, float intensity = 1)
     {
-        if (!scaleTweenerOriginalsCaptured)
-        {
-            scaleTweenerFromOriginal = scaleTweener.from;
-            scaleTweenerToOriginal = scaleTweener.to;
-            scaleTweenerOriginalsCaptured = true;
-        }
+        CaptureScaleTweenerOriginals();
         timeSinceStartup = 0;
 
         ownerEntity = null;
