@@ -395,7 +395,7 @@ namespace UnityEngine {
       return z ^ (z >> 14);
     }
     public static float value => Next() / (float)uint.MaxValue;
-    public static float Range(float min, float max) => min + (max - min) * (Next() / (float)uint.MaxValue);
+    public static float Range(float min, float max) => min + (max - min) * value;
     public static int Range(int min, int max) => max > min ? min + (int)(Next() % (uint)(max - min)) : max < min ? min - (int)(Next() % (uint)(min - max)) : min;
   }
 
