@@ -180,14 +180,15 @@ public static partial class Scenes {
     Button("Damage Meter Button", bar.gameObject, bar, "OnPressDamageMeterButton");
     Click(bar.shipInventoryButton.button, ui.GetComponentInChildren<InGameInventoryHandler>(), "Show");
 
-    // The inventory's grids: a slot and an item button of blank widgets; the character panel's
-    // item popup is the inventory's.
+    // The inventory's grids: a slot and an item button of blank widgets (its new-item marker fades
+    // in); the character panel's item popup is the inventory's.
     var slot = Prefab<UIInventoryGridSlot>("Slot");
     slot.gameObject.AddComponent<UIWidget>();
     Fill(slot, true);
     var item = Prefab<UIInventoryItem>("Item");
     item.gameObject.AddComponent<UIWidget>();
     Fill(item, true, "parentGrid");
+    item.firstTimeViewingIndicator.AddComponent<TweenAlpha>();
     foreach (var grid in ui.GetComponentsInChildren<UIInventoryItemContainerGrid>(true)) {
       grid.itemSlotPrefab = slot.gameObject;
       grid.itemButtonPrefab = item.gameObject;
