@@ -435,7 +435,7 @@ public static partial class Scenes {
     bars.panicBarPrefab = panic.gameObject;
     Fill(bars);
     var inventory = Add<InGameInventoryHandler>("Inventory", ui.transform);
-    inventory.itemInfoPrefab = Fill(Prefab<UIItemInfoWindow>("Item Popup"), true).gameObject;
+    inventory.itemInfoPrefab = ItemPopup(Fill(Prefab<UIItemInfoWindow>("Item Popup"), true));
     Fill(inventory);
     // The enemy the tutorial spawns, picked by its model's name.
     var spiky = Body<Enemy>("forest_spiky");
