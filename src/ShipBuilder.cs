@@ -283,8 +283,9 @@ public class ShipBuilder : MonoSingleton<ShipBuilder>
 	}
 
 	private void DeactivateRoomButtonsTemporarily(MainShipRoom room) {
-		// Throws if the room never had hardpoint buttons, i.e. its defenceHardpoints was null.
-		List<ShipBuilderButton> buttons = hardpointButtons[room];
+		// A room whose defenceHardpoints was null has no hardpoint buttons, so an empty list is used.
+		List<ShipBuilderButton> buttons;
+		if(!hardpointButtons.TryGetValue(room, out buttons)) { buttons = new List<ShipBuilderButton>(); }
 		buttons.ForEach(delegate(ShipBuilderButton b) {
 			NGUITools.SetActive(b.gameObject, false);
 		});
@@ -324,6 +325,9 @@ public class ShipBuilder : MonoSingleton<ShipBuilder>
 
 	public void OnClickShipInventoryButton() {
 		ShipInventoryPanel.SetActive(true);
+		for(int i = ShipInventoryGrid.transform.childCount - 1; i >= 0; --i) {
+			NGUITools.Destroy(ShipInventoryGrid.transform.GetChild(i).gameObject);
+		}
 		// Adds a new UI item for every misc item each time the panel opens.
 		foreach(InventoryItem item in InventoryManager.instance.items) {
 			if(item.type == InventoryItem.Type.misc) {
