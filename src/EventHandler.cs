@@ -611,7 +611,7 @@ public class EventHandler : DataHandler<EventHandler> {
 			{
 				if(currentAttribute.Name == "weight")
 				{
-					weight = float.Parse(currentAttribute.InnerText);
+					weight = float.Parse(currentAttribute.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
 			EventActionList optionList = ParseEventActionList(content);

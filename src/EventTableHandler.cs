@@ -83,7 +83,7 @@ public class EventTableHandler : DataHandler<EventTableHandler>
             string eventName = eventNode.InnerText;
             // The weight is read from the event element's first attribute, whatever its name. A
             // missing attribute throws.
-            float weight = float.Parse(eventNode.Attributes[0].InnerText);
+            float weight = float.Parse(eventNode.Attributes[0].InnerText, System.Globalization.CultureInfo.InvariantCulture);
 
             EventData data = MonoSingletonMultiScene<EventHandler>.instance.FindEvent(eventName);
             // Unknown event names are dropped without a message.

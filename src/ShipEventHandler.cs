@@ -191,7 +191,7 @@ public class ShipEventHandler : DataHandler<ShipEventHandler>
             {
                 // Weight, flags, level and seed use float.Parse and int.Parse, so malformed
                 // numbers throw and abort parsing of the file.
-                weight = float.Parse(node.InnerText);
+                weight = float.Parse(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (node.Name == "canBeIgnored")
             {
