@@ -379,9 +379,9 @@ public class ShipyardScreen : MetaGameScreen
     {
         if (isVisible)
         {
-            // A null target or a station with a shipyard leaves this screen and returns to the
+            // A null target or a station without a shipyard leaves this screen and returns to the
             // galaxy map.
-            if (newTarget == null || newTarget.ShipyardAvailable())
+            if (newTarget == null || !newTarget.ShipyardAvailable())
             {
                 MainScreenHandler.instance.DisplayQuestScreen(MainScreenHandler.instance.galaxyMapButton);
             }
