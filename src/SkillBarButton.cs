@@ -89,7 +89,7 @@ public class SkillBarButton : MonoBehaviour
         {
             isButtonEnabled = value;
             button.isEnabled = value;
-            button.normalSprite = normalSprite + (value && isToggled ? "2" : string.Empty);
+            button.normalSprite = value && isToggled && toggleSpriteName != null ? toggleSpriteName : normalSprite + (value && isToggled ? "2" : string.Empty);
             if (border != null){ border.enabled = value && isBorderToggled;}
             if (pulsateTweener != null)
             {
