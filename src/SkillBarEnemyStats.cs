@@ -108,7 +108,9 @@ public class SkillBarEnemyStats : MonoBehaviour {
 			return;
 		}
 		
-		aiTaskValueLabel.text = (!enemyTarget.ai.activeTask) ? "Idle" : enemyTarget.ai.previouslyExecutedTask.GetDescription();
+		if (showAiTask) {
+			aiTaskValueLabel.text = (!enemyTarget.ai.activeTask) ? "Idle" : enemyTarget.ai.previouslyExecutedTask.GetDescription();
+		}
 		
 		if (showBaseStats) {
 			strValueLabel.text = enemyTarget.actualStatics.ActualStrength().ToString("N0");
@@ -119,8 +121,10 @@ public class SkillBarEnemyStats : MonoBehaviour {
 			intValueLabel.text = enemyTarget.actualStatics.ActualIntelligence().ToString("N0");
 		}
 
-		dpsValueLabel.text = enemyTarget.damagePerSecond.ToString("N1");
-		hitChanceValueLabel.text = (100f * enemyTarget.actualStatics.ChanceToHit(enemyTarget.stats.level, enemyTarget.weapon.actualStats)).ToString("N1") + "%";
+		if (showOtherStats) {
+			dpsValueLabel.text = enemyTarget.damagePerSecond.ToString("N1");
+			hitChanceValueLabel.text = (100f * enemyTarget.actualStatics.ChanceToHit(enemyTarget.stats.level, enemyTarget.weapon.actualStats)).ToString("N1") + "%";
+		}
 	}
 
 	public void SetOverrideTarget(GameEntity target) {
