@@ -203,7 +203,7 @@ public class StartZoneMap : GameMap {
 
 
 		// Tutorial hooks for the start zone.
-		if( MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode )
+		if( MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode )
 		{
 			// Hooks the tutorial to the first door of the start room; this assumes that room has
 			// at least one door with an automatic component.
