@@ -237,7 +237,7 @@ public class SE_Weakness : StatModifyEffect
 
     public SE_Weakness(GameEntity parent, GameEntity caster, 
         float effectDuration, float amount)
-        : base(parent, caster, effectDuration, new float[] { amount },
+        : base(parent, caster, effectDuration, new float[] { -amount },
         new StatusModifyEffect[] { parent.actualStatics.strengthStatusEffect})
     {
         effectType = StatusEffectType.weakness;
@@ -275,12 +275,12 @@ public class SE_Weakness : StatModifyEffect
     /// </summary>
     protected override StatusEffect CounterConstructor()
     {
-        return new SE_Weakness(caster, parentEntity, duration, modifyAmount[0]);
+        return new SE_Weakness(caster, parentEntity, duration, effectAmount);
     }
 
     public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
     {
-        return new SE_Weakness(randomEntity, caster, duration, modifyAmount[0]);
+        return new SE_Weakness(randomEntity, caster, duration, effectAmount);
     }
 
     public override void Serialize(NetPacket p)

@@ -489,7 +489,7 @@ public class SE_Lethargy : StatModifyEffect
     float modAmount;
 
     public SE_Lethargy(GameEntity parent, GameEntity caster, float effectDuration, float amount)
-    : base(parent, caster, effectDuration, new float[] { amount },
+    : base(parent, caster, effectDuration, new float[] { -amount },
            new StatusModifyEffect[] { parent.actualStatics.speedStatusEffect })
     {
         effectType = StatusEffectType.lethargy;
@@ -511,7 +511,7 @@ public class SE_Lethargy : StatModifyEffect
     /// </summary>
     protected override StatusEffect CounterConstructor()
     {
-        return new SE_Lethargy(caster, parentEntity, duration, modifyAmount[0]);
+        return new SE_Lethargy(caster, parentEntity, duration, modAmount);
     }
 
     /// <summary>
@@ -519,7 +519,7 @@ public class SE_Lethargy : StatModifyEffect
     /// </summary>
     public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
     {
-        return new SE_Lethargy(randomEntity, caster, duration, modifyAmount[0]);
+        return new SE_Lethargy(randomEntity, caster, duration, modAmount);
     }
 
     /// <summary>
@@ -549,7 +549,7 @@ public class SE_Humiliated : StatModifyEffect
     float modAmount;
 
     public SE_Humiliated(GameEntity parent, GameEntity caster, float effectDuration, float amount)
-    : base(parent, caster, effectDuration, new float[] { amount },
+    : base(parent, caster, effectDuration, new float[] { -amount },
            new StatusModifyEffect[] { parent.actualStatics.willpowerStatusEffect })
     {
         effectType = StatusEffectType.humiliated;
@@ -566,7 +566,7 @@ public class SE_Humiliated : StatModifyEffect
 
     protected override StatusEffect CounterConstructor()
     {
-        return new SE_Humiliated(caster, parentEntity, duration, modifyAmount[0]);
+        return new SE_Humiliated(caster, parentEntity, duration, modAmount);
     }
 
     public override void Serialize(NetPacket p)
@@ -593,7 +593,7 @@ public class SE_BrainFreeze : StatModifyEffect
     float modAmount;
 
     public SE_BrainFreeze(GameEntity parent, GameEntity caster, float effectDuration, float amount)
-    : base(parent, caster, effectDuration, new float[] { amount },
+    : base(parent, caster, effectDuration, new float[] { -amount },
            new StatusModifyEffect[] { parent.actualStatics.intelligenceStatusEffect })
     {
         effectType = StatusEffectType.brainFreeze;
@@ -610,7 +610,7 @@ public class SE_BrainFreeze : StatModifyEffect
 
     protected override StatusEffect CounterConstructor()
     {
-        return new SE_BrainFreeze(caster, parentEntity, duration, modifyAmount[0]);
+        return new SE_BrainFreeze(caster, parentEntity, duration, modAmount);
     }
 
     public override void Serialize(NetPacket p)
@@ -636,7 +636,7 @@ public class SE_MuscleTears : StatModifyEffect
     float modAmount;
 
     public SE_MuscleTears(GameEntity parent, GameEntity caster, float effectDuration, float amount)
-    : base(parent, caster, effectDuration, new float[] { amount },
+    : base(parent, caster, effectDuration, new float[] { -amount },
            new StatusModifyEffect[] { parent.actualStatics.agilityStatusEffect })
     {
         effectType = StatusEffectType.muscleTears;
@@ -653,12 +653,12 @@ public class SE_MuscleTears : StatModifyEffect
 
     protected override StatusEffect CounterConstructor()
     {
-        return new SE_MuscleTears(caster, parentEntity, duration, modifyAmount[0]);
+        return new SE_MuscleTears(caster, parentEntity, duration, modAmount);
     }
 
     public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
     {
-        return new SE_MuscleTears(randomEntity, caster, duration, modifyAmount[0]);
+        return new SE_MuscleTears(randomEntity, caster, duration, modAmount);
     }
 
     public override void Serialize(NetPacket p)
@@ -684,7 +684,7 @@ public class SE_Exhausted : StatModifyEffect
     float modAmount;
 
     public SE_Exhausted(GameEntity parent, GameEntity caster, float effectDuration, float amount)
-    : base(parent, caster, effectDuration, new float[] { amount },
+    : base(parent, caster, effectDuration, new float[] { -amount },
            new StatusModifyEffect[] { parent.actualStatics.staminaStatusEffect })
     {
         effectType = StatusEffectType.exhausted;
@@ -701,12 +701,12 @@ public class SE_Exhausted : StatModifyEffect
 
     protected override StatusEffect CounterConstructor()
     {
-        return new SE_Exhausted(caster, parentEntity, duration, modifyAmount[0]);
+        return new SE_Exhausted(caster, parentEntity, duration, modAmount);
     }
 
     public override StatusEffect SpreadingClone(GameEntity randomEntity, GameEntity caster)
     {
-        return new SE_Exhausted(randomEntity, caster, duration, modifyAmount[0]);
+        return new SE_Exhausted(randomEntity, caster, duration, modAmount);
     }
 
     public override void Serialize(NetPacket p)

@@ -78,7 +78,8 @@ public class CombatTests {
   }
 
   // As their texts say: each application of polyoxidized jackets takes 5% off the armour of an
-  // enemy (a heavy-armoured one of level 20 here), and nerve gas cuts movement speed by 40%.
+  // enemy (a heavy-armoured one of level 20 here), nerve gas cuts movement speed by 40%, and
+  // weakness and brain freeze take their amount off strength and intelligence.
   [Fact]
   public void DebuffsWeakenTheStatsTheirTextsName() {
     Scene();
@@ -86,11 +87,16 @@ public class CombatTests {
     var caster = Spawn(1);
     EnemyModifierHandler.instance.GetModifier("Heavy Armor").Apply(e);
     float armor = e.actualStatics.TotalArmor(), speed = e.actualStatics.ActualMovementSpeed();
+    float strength = e.actualStatics.strengthStatusEffect, intelligence = e.actualStatics.intelligenceStatusEffect;
     Assert.True(armor > 0);
     e.actualStatics.AddNewStatusEffect(new SE_PolyoxidizingJackets(e, caster));
     e.actualStatics.AddNewStatusEffect(new SE_PolyoxidizingJackets(e, caster));
     e.actualStatics.AddNewStatusEffect(new SE_NerveGas(e, caster, 1f, 10f));
+    e.actualStatics.AddNewStatusEffect(new SE_Weakness(e, caster, 10f, 3f));
+    e.actualStatics.AddNewStatusEffect(new SE_BrainFreeze(e, caster, 10f, 4f));
     EngineHost.RunFrames(2);
+    Assert.Equal(strength - 3f, e.actualStatics.strengthStatusEffect, 3);
+    Assert.Equal(intelligence - 4f, e.actualStatics.intelligenceStatusEffect, 3);
     Assert.Equal(0.9f * armor, e.actualStatics.TotalArmor(), 3);
     Assert.Equal(0.6f * speed, e.actualStatics.ActualMovementSpeed(), 3);
   }
