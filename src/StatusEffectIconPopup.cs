@@ -12,6 +12,16 @@ public class StatusEffectIconPopup : MonoBehaviour {
 	
 	private NewUIStatusEffectIcon currentlyVisibleIcon;
 
+	private Transform initialBottomTarget;
+	private Transform initialNameTopTarget;
+	private Transform initialNameBottomTarget;
+
+	void Awake() {
+		initialBottomTarget = self.bottomAnchor.target;
+		initialNameTopTarget = nameLabel.topAnchor.target;
+		initialNameBottomTarget = nameLabel.bottomAnchor.target;
+	}
+
 	public NewUIStatusEffectIcon currentIcon {
 		get {
 			return currentlyVisibleIcon;
@@ -54,6 +64,9 @@ public class StatusEffectIconPopup : MonoBehaviour {
 		// description.
 		if (icon.isNPCEffect) {
 			self.topAnchor.target = icon.transform;
+			self.bottomAnchor.target = initialBottomTarget;
+			nameLabel.topAnchor.target = initialNameTopTarget;
+			nameLabel.bottomAnchor.target = initialNameBottomTarget;
 		} else {
 			self.topAnchor.target = descriptionLabel.transform;
 			self.bottomAnchor.target = icon.transform;
