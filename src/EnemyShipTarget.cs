@@ -237,7 +237,7 @@ public class EnemyShipTarget : MapTarget
 
     public override void UpdateTarget()
     {
-        if(!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
+        if(MonoSingletonMultiScene<NetworkManager>.instance.isClient)
         {
             return;
         }

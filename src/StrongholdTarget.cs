@@ -21,7 +21,7 @@ public class StrongholdTarget : MapTarget
 
     public override void UpdateTarget()
     {        
-        if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
+        if (MonoSingletonMultiScene<NetworkManager>.instance.isClient)
         {
             return;
         }
