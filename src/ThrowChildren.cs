@@ -27,7 +27,7 @@ public class ThrowChildren : MonoBehaviour {
 		children.RemoveAll(x => x.dead);
 		
 		// The cap allows one more than maxChildren, since the check is strictly greater-than.
-		if (children.Count > maxChildren)
+		if (children.Count > maxChildren && canMoveAgain == 0f)
 			return;
 		
 		float time = Time.time;
