@@ -173,7 +173,7 @@ public class TradeWindow : MonoSingleton<TradeWindow>
 
     /// <summary>
     /// Destroys the item widgets on both sides and resets all offers to 0. It also clears both
-    /// ready flags and re-enables the input fields. countdownEnds is not reset here; only the label
+    /// ready flags and re-enables the input fields. countdownEnds is reset here and the label
     /// is hidden.
     /// </summary>
     private void Cleanup()
@@ -235,6 +235,7 @@ public class TradeWindow : MonoSingleton<TradeWindow>
         isRemoteReadyForTrade = false;
 
         // Disable countdown
+        countdownEnds = 0;
         tradeTimerLabel.enabled = false;
     }
 

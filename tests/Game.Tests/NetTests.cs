@@ -261,6 +261,22 @@ public class NetTests {
     Assert.Equal(rifles - 1, Stored("Sniper Rifle"));
     Assert.Equal(theirCredits + 100, (int)joiner.Method("Credits").Invoke(null, null));
     Assert.Equal(theirRifles + 1, (int)joiner.Method("Stored").Invoke(null, new object[] { "Sniper Rifle" }));
+
+    // A second trade, opened the same way from the player list still open: the host offers all
+    // its credits and then spends one, which lowers its offer but readies nobody; both click ready,
+    // and the countdown shows again.
+    foreach (string line in new[] { "click Player 2", "click Menu Item(Clone)" })
+      Program.Execute(line);
+    Assert.True(BothUntil(joiner, () => (bool)joiner.Method("Shown").Invoke(null, new object[] { "Accept" })));
+    joiner.Method("Execute").Invoke(null, new object[] { "click Accept" });
+    Assert.True(BothUntil(joiner, () => TradeWindow.instance.visible));
+    foreach (string line in new[] { "click player1MoneyInput", "type " + Credits() })
+      Program.Execute(line);
+    GameManager.instance.ship.RemoveCredits(1);
+    Assert.False(TradeWindow.instance.readyForTrade);
+    Program.Execute("click Accept Trade");
+    joiner.Method("Execute").Invoke(null, new object[] { "click Accept Trade" });
+    Assert.True(BothUntil(joiner, () => TradeWindow.instance.tradeTimerLabel.enabled));
     Assert.Empty(Errors());
     Assert.Empty((string[])joiner.Method("Errors").Invoke(null, null));
   }
