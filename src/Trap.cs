@@ -318,6 +318,18 @@ public class Trap : NetObject
             time += Time.deltaTime;
             yield return null;
         } while (time < fadeTime);
+
+        if (particleEffectObject != null)
+        {
+            Destroy(particleEffectObject);
+            particleEffectObject = null;
+        }
+
+        if (elevatorPlatform != null)
+        {
+            elevatorPlatform.RemoveStaticObjectFromPlatform(gameObject);
+        }
+
         Destroy(gameObject);
     }
 
