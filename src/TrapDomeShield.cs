@@ -60,7 +60,15 @@ public class TrapDomeShield : Trap
     {
         particleEffectObject.transform.localScale = new Vector3(2.5f * triggerRange, 2.5f * triggerRange, 1);
         particleEffectObject.particleSystem.startSize *= 1.5f * triggerRange;
-        ParticleSystem quadsParticles = particleEffectObject.GetComponentInChildren<ParticleSystem>();
+        ParticleSystem quadsParticles = null;
+        foreach (ParticleSystem childParticles in particleEffectObject.GetComponentsInChildren<ParticleSystem>())
+        {
+            if (childParticles != particleEffectObject.particleSystem)
+            {
+                quadsParticles = childParticles;
+                break;
+            }
+        }
         quadsParticles.emissionRate *= triggerRange;
         quadsParticles.maxParticles = (int)(quadsParticles.maxParticles * triggerRange);
         quadsParticles.startSize *= 1.5f * triggerRange;
