@@ -97,7 +97,7 @@ public class Turret : GameEntity
 			(!e.dead && !e.incapacitated) && e.targetable
 			&& (!isRotative || !isOnWallorSomeOtherSpecialplace || room == e.currentRoom)
 			&& CanOurEntitySee(e) && (threat.HasAggroedUs(e) && threat.IsStillAggroing(e) || (!IsFriendly(e) && IsWithinAggroRange(e)))
-			&& Vector2.Distance(e.transform.position, transform.position) < actualStatics.TotalRange(weapon.actualStats) && IsLineOfSightClear(e, true));
+			&& weapon != null && Vector2.Distance(e.transform.position, transform.position) < actualStatics.TotalRange(weapon.actualStats) && IsLineOfSightClear(e, true));
 
 		// A turret with an owner starts in the owner's AI state.
 		if (ownerEntity != null)

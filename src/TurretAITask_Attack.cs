@@ -67,10 +67,10 @@ public class TurretAITask_Attack : EntityAITask
         }
 
         // Range is worked out once, on the first frame with a target, which fires nothing; without
-        // statics it stays 0.
+        // statics or a weapon it stays 0.
         if (!turretRangeSet)
         {
-            if (turret.actualStatics != null)
+            if (turret.actualStatics != null && turret.weapon != null)
             {
                 turretRange = turret.actualStatics.TotalRange(turret.weapon.actualStats);
             }
@@ -135,6 +135,9 @@ public class TurretAITask_Attack : EntityAITask
     public override void DoHaltCleanup()
     {
         base.DoHaltCleanup();
-        turret.weapon.StopFiring();
+        if (turret != null && turret.weapon != null)
+        {
+            turret.weapon.StopFiring();
+        }
     }
 }
