@@ -284,14 +284,10 @@ public class UICharacterInfoPanel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// When no GameManager instance exists, this returns without unsubscribing from the technology
-	/// event.
+	/// The technology event is unsubscribed whether or not a GameManager instance exists.
 	/// </summary>
 	void OnDestroy()
 	{
-		if (GameManager.instance == null)
-			return;
-
 		TechTree.OnAchieveNewTechnology -= OnAchieveNewTechnology;
 	}
 
@@ -1201,6 +1197,7 @@ public class UICharacterInfoPanel : MonoBehaviour
 		agilityLevelValue.text = 		tempAgility.ToString("N0");
 		speedLevelValue.text = 			tempSpeed.ToString("N0");
 		staminaLevelValue.text = 		tempStamina.ToString("N0");
+		willpowerLevelValue.text = 		tempWillpower.ToString("N0");
 		intelligenceLevelValue.text = 	tempIntelligence.ToString("N0");
 		
 		// A decrease button is enabled only above the committed value, so pending training can be
