@@ -65,16 +65,15 @@ public class UIInventoryDragDropSurface : UIDragDropContainer
         InventoryItem storedItem = droppedItem.item;
         float weightReduction = 0.0f;
 
-        // The armour reduction needs the vanguard class, but the weapon reduction below has no
-        // class check, while the matching check in CanDropItemType also requires the engineer
-        // class.
+        // The armour reduction needs the vanguard class and the weapon reduction below needs the
+        // engineer class, matching the checks in CanDropItemType.
         if (storedItem.type == InventoryItem.Type.armour && TechTree.local.roboskele.achieved &&
             member.stats.characterClass == CharacterClass.vanguard)
             weightReduction = 0.5f * storedItem.actualWeight;
 
         // Weapon halves are assigned after armour; an item has one type, so at most one reduction
         // applies.
-        if (storedItem.type == InventoryItem.Type.weapon &&
+        if (member.stats.characterClass == CharacterClass.engineer && storedItem.type == InventoryItem.Type.weapon &&
             (((InventoryWeaponItem)storedItem).baseStats.weaponType == WeaponItem.Type.special ||
              ((InventoryWeaponItem)storedItem).baseStats.weaponType == WeaponItem.Type.projectile) &&
             TechTree.local.mechanoArm.achieved)
@@ -133,9 +132,9 @@ public class UIInventoryDragDropSurface : UIDragDropContainer
 			if((droppingToMainWeapon && memberHasSecondaryEquipped) ||
 			   (droppingToSecondaryWeapon && memberHasWeaponEquipped) )
 			{
-				// The other equipped weapon is checked; when both slots are filled the secondary
-				// is the one compared.
-				InventoryWeaponItem existing = memberHasSecondaryEquipped ? member.secondaryWeapon : member.weapon;
+				// The other equipped weapon is checked; the weapon in the target slot is not the
+				// one compared.
+				InventoryWeaponItem existing = droppingToMainWeapon ? member.secondaryWeapon : member.weapon;
 				InventoryWeaponItem newWeapon = (InventoryWeaponItem)item;
 
 				if(existing.baseStats.isMelee != newWeapon.baseStats.isMelee)
