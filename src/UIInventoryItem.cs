@@ -69,9 +69,11 @@ public class UIInventoryItem : UIItem
 			}
 			else
 			{
-				// This always restores the world position, even when the stored value is local in
-				// combat mode.
-				icon.transform.position = originalPosition;
+				// The recorded value is restored in the same space it was stored in.
+				if (selfUISLot)
+					icon.transform.localPosition = originalPosition;
+				else
+					icon.transform.position = originalPosition;
 			}
 			
 			//sets our inventory item's sprite
@@ -727,7 +729,7 @@ public class UIInventoryItem : UIItem
 				}
 				else
 				{
-					if (Singleton<InventoryManager>.instance.IsResearchStorageFull)
+					if (Singleton<InventoryManager>.instance.IsShipStorageFull)
 					{
 						Debug.LogError("All inventory is full, you're fucked!");
 					}
@@ -1411,6 +1413,7 @@ public class UIInventoryItem : UIItem
 					{
 						// When the target storage container is not displayed, the item stays only
 						// in the data and the widget is removed.
+						CraftingCube.instance.itemGrid.RemoveFromDisplayedUIItems (this);
 						Destroy (gameObject);
 					}
 				}
