@@ -556,9 +556,9 @@ public class UIItemInfoWindow : MonoBehaviour
 			modifiers.UpdateAnchors(true);
 		}
 
-		// This is called before the CrewScreen.instance null check that follows, so it assumes a
-		// crew screen exists.
-		InventoryDragDropFailure idddf = CrewScreen.instance.CanEquipWithCheese(item);
+		// This is called before the CrewScreen.instance check that follows, so a missing crew
+		// screen counts as no failure (none).
+		InventoryDragDropFailure idddf = CrewScreen.instance != null ? CrewScreen.instance.CanEquipWithCheese(item) : InventoryDragDropFailure.none;
 
 		if (CrewScreen.instance != null && CrewScreen.instance.gameObject.activeInHierarchy && idddf != InventoryDragDropFailure.none)
 		{

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -146,6 +148,24 @@ public class CombatTests {
     var cloud = Object.FindObjectOfType<TrapSmokeBomb>();
     Assert.NotNull(cloud);
     Assert.Equal(spot.x, cloud.transform.position.x, 1);
+  }
+
+  // The tutorial mission comes straight from the main menu: a new game has no crew screen yet (the
+  // one an earlier test's meta game left in its static is let go). The pointer resting on the
+  // selected member's weapon in the skill bar's stats panel shows the weapon's popup, marked as
+  // worn, and logs no error.
+  [Fact]
+  public void TheWeaponInTheSkillBarShowsItsPopupWithoutACrewScreen() {
+    Scene();
+    var errors = new List<string>();
+    Application.RegisterLogCallback((text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); });
+    typeof(CrewScreen).GetField("myInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    foreach (string line in new[] { "key F1", "click UI Root/Skill Bar/characterPanelButton/button", "click weaponItem", "frames 70" })
+      Program.Execute(line);
+    var popup = Object.FindObjectsOfType<UIItemInfoWindow>().Single(w => w.gameObject.activeInHierarchy);
+    Assert.Empty(errors);
+    Assert.Same(LandingPartyHandler.instance.crew[0].crewMember.weapon, popup.item);
+    Assert.True(popup.EquippedIndicator.gameObject.activeSelf);
   }
 
   // As the AI's use-on-target task drives an ability: start, then use on the target.
