@@ -457,7 +457,7 @@ public class UILandingPartyGridButton : UIDragDropItem
 			return;
 		}
 		base.OnDragDropRelease(surfObj);
-		if (base.gameObject != null)
+		if (surfObj != null)
 		{
 			UILandingPartyGridButton component = surfObj.GetComponent<UILandingPartyGridButton>();
 			UILandingPartyGridSlot component2 = surfObj.GetComponent<UILandingPartyGridSlot>();
