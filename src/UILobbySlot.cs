@@ -39,7 +39,7 @@ public class UILobbySlot : MonoBehaviour
 	{
 		get
 		{
-			return this.lobbyHandle != null;
+			return this.lobbyHandle == null;
 		}
 	}
 
