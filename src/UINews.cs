@@ -69,8 +69,11 @@ public class UINews : MonoBehaviour
 		{
 			"page1\">"
 		}, StringSplitOptions.RemoveEmptyEntries);
-		// Assumes the page holds the "page1" marker; without it firstpass has one entry and this
-		// line throws.
+		// Without the "page1" marker no news items are shown, but the patch notes still load.
+		if (firstpass.Length < 2)
+		{
+			firstpass = new string[] { string.Empty, string.Empty };
+		}
 		string[] secondpass = firstpass[1].Split(new string[]
 		{
 			"apphub_CardContentNewsTitle\">"
@@ -193,7 +196,7 @@ public class UINews : MonoBehaviour
 		base.transform.FindChild("2").gameObject.transform.localScale = Vector3.zero;
 		base.transform.FindChild("patch").GetComponent<UILabel>().alpha = 0.01f;
 		// Opening the hidden panel always starts at the newest notes.
-		if (this.patchnotesobject.alpha == 0f)
+		if (this.patchnotesobject.alpha == 0f && this.notes.Count > 0)
 		{
 			this.notes_index = 0;
 			this.RenderNotes();

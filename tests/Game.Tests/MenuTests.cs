@@ -85,12 +85,16 @@ public class MenuTests {
   }
 
   // The news panel reads the news site of the stand-in server on this machine: three news items
-  // with their dates, and the patch notes, whose previous page a click shows.
+  // with their dates, and the patch notes, whose previous page a click shows. Clicked before the
+  // notes have come, the patch label opens the panel empty.
   [Fact]
   public void NewsPanelShowsTheItemsAndPatchNotesOfTheNewsSite() {
     NewsServer.Address = "http://127.0.0.1:" + FreePort() + "/";
     Start();
     var news = Object.FindObjectOfType<UINews>();
+    Assert.Empty(news.notes);
+    Play("click patch");
+    Assert.Equal(0.78f, news.patchnotesobject.alpha);
     for (int i = 0; i < 900 && news.notes.Count == 0; i++) { EngineHost.RunFrame(); Thread.Sleep(10); }
 
     string Label(string path) => news.transform.Find(path).GetComponent<UILabel>().text;
