@@ -825,7 +825,7 @@ public static class Utils
 
         intersection = ao + u * ad;
 
-        if (u > 1f && v > 1)
+        if (u >= 0f && v >= 0)
         {
             return true;
         }
@@ -1080,7 +1080,7 @@ public static class Utils
         
         corner += new Vector2(nodeSize / 2, nodeSize / 2);
         
-        var v3Center = new Vector3(corner.x, graph.center.z, corner.y);
+        var v3Center = new Vector3(corner.x, graph.center.y, corner.y);
         var v3Size = new Vector3(graph.nodeSize, graph.nodeSize, graph.nodeSize) * 0.9f;
         
         return new Bounds(v3Center, v3Size);
@@ -1390,9 +1390,9 @@ public static class Utils
         int len = Marshal.SizeOf(data);
         byte[] arr = new byte[len];
         IntPtr ptr = Marshal.AllocHGlobal(len);
-        // The third argument tells the marshaller to release any old contents at the pointer
-        // first; fresh memory from AllocHGlobal holds nothing set up by the marshaller.
-        Marshal.StructureToPtr(data, ptr, true);
+        // The third argument is false, so the marshaller releases nothing at the pointer first;
+        // fresh memory from AllocHGlobal holds nothing set up by the marshaller.
+        Marshal.StructureToPtr(data, ptr, false);
         Marshal.Copy(ptr, arr, 0, len);
         // The unmanaged buffer is only freed on the normal path, so an exception from the copy
         // calls would leave it allocated.
