@@ -37,7 +37,7 @@ public class VanguardAITask_CastShield : GameEntityAITask_UseToolOnTarget<CastSh
             }
 
             // If all else fails, prefer other allies to self
-            if (best == entity)
+            if (best == entity && best.aggroedEntities == character.aggroedEntities)
             {
                 best = character;
             }
