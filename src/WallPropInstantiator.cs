@@ -47,6 +47,8 @@ public class WallPropInstantiator : MonoBehaviour {
 			if (randomProp == null)
 			{
 				Debug.Log(this.gameObject.name + " has null prop!");
+				safeguard++;
+				continue;
 			}
 			propSizeManager = randomProp.GetComponent<PropSizeContainer>();
 			
