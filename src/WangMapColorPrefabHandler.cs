@@ -12,6 +12,7 @@ public class WangMapColorPrefabHandler : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Polls the map's colorsVisible switch each frame.
-		gameObject.SetActive( mapComp.colorsVisible );
+		foreach ( Renderer r in GetComponentsInChildren<Renderer>( true ) )
+			r.enabled = mapComp.colorsVisible;
 	}
 }
