@@ -25,6 +25,10 @@ public class WeaponChangerTool : MonoBehaviour
 	// we need current character's weapon name AND character itself for weapon switching
 	public void UpdateCurrentWeaponName()
 	{
+		if(currentCharacter == null)
+		{
+			return;
+		}
 		weaponNameLabel.text = currentCharacter.weapon.actualStats.baseName;
 	}
 	
