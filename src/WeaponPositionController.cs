@@ -39,9 +39,9 @@ public class WeaponPositionController : MonoBehaviour {
 		}
 
 		// Camera position in the parent's local space decides which side the weapon sits on.
-		cameraPosInParentLocal = parentTransform.worldToLocalMatrix * renderCamera.transform.position;
+		cameraPosInParentLocal = parentTransform.worldToLocalMatrix.MultiplyPoint3x4(renderCamera.transform.position);
 
-		if (cameraPosInParentLocal.z > parentTransform.position.z)
+		if (cameraPosInParentLocal.z > 0f)
 		{
 			transform.localPosition = originalLocalPos + new Vector3(0, 0, offset);
 		}
