@@ -244,8 +244,12 @@ public class WeightedList<T> : IEnumerable
 
     public WeightedListEnum<T> GetEnumerator()
     {
-        // Enumerates the last computed array, which may be null or stale if items were added
-        // since.
+        // Enumerates the computed array, rebuilding it first if items were added since.
+        if (collectionModified)
+        {
+            CalculateWeightSums();
+            collectionModified = false;
+        }
         return new WeightedListEnum<T>(array);
     }
 }
