@@ -80,7 +80,7 @@ public class Action_StopAttachedSound : EventCinematicAction
 
     GameObject targetObject = randomEvent.eventRoom.FindEventObjectByID(objectID);
     // Does nothing when the attach action never ran or this object and sound were never attached.
-    if (Action_AttachSoundToObject.attachedSoundInstances != null && Action_AttachSoundToObject.attachedSoundInstances.ContainsKey(targetObject))
+    if (targetObject != null && Action_AttachSoundToObject.attachedSoundInstances != null && Action_AttachSoundToObject.attachedSoundInstances.ContainsKey(targetObject))
     {
       if (Action_AttachSoundToObject.attachedSoundInstances[targetObject].ContainsKey(sound))
       {
