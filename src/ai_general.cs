@@ -323,7 +323,8 @@ public class SE_ShellShock : StatusEffect //random debuffs every so often
         if (timeSinceLastDebuff >= nextDebuffSpawn)
         {
             // Only values 0 to 13 of this range pick a debuff, so roughly 14 rolls in 1010 produce
-            // one. Every other roll leaves the previous debuff reference in place.
+            // one. Every other roll leaves the debuff reference empty.
+            debuff = null;
             int n = Random.Range(0, 1010);
 
             switch (n)
@@ -392,9 +393,8 @@ public class SE_ShellShock : StatusEffect //random debuffs every so often
             }
 
             // Only the host adds the debuff, because clients receive status effects over the
-            // network. When the roll misses, debuff still holds the previous instance, or null if
-            // nothing was ever rolled, and that value is what gets re-added here.
-            if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
+            // network. When the roll misses, debuff is null and nothing is added here.
+            if (debuff != null && !MonoSingletonMultiScene<NetworkManager>.instance.isClient)
                 parentEntity.actualStatics.AddNewStatusEffect(debuff, false);
 
             nextDebuffSpawn = Random.Range(30.0f, 200.0f);
