@@ -62,7 +62,6 @@ public class WeightedList<T> : IEnumerable
         if (collectionModified)
         {
             CalculateWeightSums();
-            collectionModified = false;
         }
 
         // A condition set by SetRandomCondition takes priority until ResetRandomCondition clears
@@ -109,6 +108,7 @@ public class WeightedList<T> : IEnumerable
 
 		array = new WeightedArrayItem<T>[list.Count];
 		weightSum = 0;
+        collectionModified = false;
         
         int index = 0;
 		foreach (WeightedListItem<T> entity in list)
@@ -248,7 +248,6 @@ public class WeightedList<T> : IEnumerable
         if (collectionModified)
         {
             CalculateWeightSums();
-            collectionModified = false;
         }
         return new WeightedListEnum<T>(array);
     }
