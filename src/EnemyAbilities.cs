@@ -33,24 +33,24 @@ public class DummyEntity : GameEntity
 		// animator; every other hit still goes to the meter and to base damage handling.
 		if (attacker != null && wep != null && type == DamageType.physical && this.entityAnimator != null)
 		{
-			bool flag = false;
+			bool gainedXP = false;
 			// Hard cast, not a soft check: any attacker reaching this point must be a GameEntity
 			// or this throws.
-			GameEntity component = (GameEntity)attacker;
+			GameEntity attackerEntity = (GameEntity)attacker;
 			if (this.rewardsXP && !attacker.isNPC)
 			{
 				// Chance of the XP roll falls with fire rate, from 1.0 at one shot per second or
 				// slower down to a floor of 0.25. Example: TotalFireRate 4 gives 0.25 + 0.75 *
 				// 0.25 = 0.4375; a rate of 0.5 clamps 2 to 1 and gives 1.0. A fire rate of zero
 				// makes the division infinite, which Clamp01 turns into the full chance.
-				float num = 0.25f + 0.75f * Mathf.Clamp01(1f / component.actualStatics.TotalFireRate(wep.actualStats));
-				flag = Utils.FlipCoin(num);
-				if (flag)
+				float xpChance = 0.25f + 0.75f * Mathf.Clamp01(1f / attackerEntity.actualStatics.TotalFireRate(wep.actualStats));
+				gainedXP = Utils.FlipCoin(xpChance);
+				if (gainedXP)
 				{
-					component.OnGainXP(1f);
+					attackerEntity.OnGainXP(1f);
 				}
 			}
-			this.OnDummyHit(component, flag);
+			this.OnDummyHit(attackerEntity, gainedXP);
 		}
 		base.OnDamage(attacker, wep, damage, type, reflectedDamage, processAbsorbAndResist, bullet);
 	}
@@ -114,8 +114,7 @@ public abstract class EnemyAbilityHandler : ToolUsageHandler
 		}
 		try
 		{
-			EnemyAbilityHandler enemyAbilityHandler = Activator.CreateInstance(abilityType, new object[]{ enemy}) as EnemyAbilityHandler;
-			return enemyAbilityHandler;
+			return Activator.CreateInstance(abilityType, new object[]{ enemy}) as EnemyAbilityHandler;
 		}
 		catch (Exception ex)
 		{
@@ -167,15 +166,15 @@ public class EnemyAbility_Heal : EnemyAbilityHandler
 		// Stops the cast right away, so the healing effects below run after the tool is no longer
 		// in use.
 		StopUsing(caster, true);
-		float num = 1f;
-		num *= (target.actualStatics.HasDebuffOfType(StatusEffectType.deadlyVapors) ? 0.6f : 1f);
+		float healMultiplier = 1f;
+		healMultiplier *= (target.actualStatics.HasDebuffOfType(StatusEffectType.deadlyVapors) ? 0.6f : 1f);
 		// Heal total is capped at the smaller of the level and crew based maximum and 13.5% of the
 		// target's max health. Example: 1000 max health and a cap of 200 gives 135, cut to 81
 		// under deadly vapors.
-		float num2 = Mathf.Min(Entity.MaxHealingAmount(caster.stats.level, MonoSingleton<LandingPartyHandler>.instance.crewMemberTotalCount), 0.135f * target.actualStatics.TotalMaxHealth(false));
+		float healAmount = Mathf.Min(Entity.MaxHealingAmount(caster.stats.level, MonoSingleton<LandingPartyHandler>.instance.crewMemberTotalCount), 0.135f * target.actualStatics.TotalMaxHealth(false));
 		// The heal arrives through the nanobots effect over 15 seconds; CanBeUsedOn refuses
 		// targets that already have it, so it never stacks.
-		target.actualStatics.AddNewStatusEffect(new SE_Nanobots(target, caster, num * num2, 15f), false);
+		target.actualStatics.AddNewStatusEffect(new SE_Nanobots(target, caster, healMultiplier * healAmount, 15f), false);
 		target.actualStatics.RemoveDebuffsWithBioscan(caster);
 		EntityEffect.Create(target, MonoSingleton<EffectContainer>.instance.enemyHealCastPrefab);
 		target.tintEntity.ApplyTintOverTime(Color.green, 0.75f, false, 1.2f, false, true);
@@ -256,13 +255,13 @@ public class EnemyAbility_TissueRepair : EnemyAbilityHandler
 		}
 		base.Use(caster, target);
 		StopUsing(caster, true);
-		float num = 1f;
-		num *= (target.actualStatics.HasDebuffOfType(StatusEffectType.deadlyVapors) ? 0.6f : 1f);
+		float healMultiplier = 1f;
+		healMultiplier *= (target.actualStatics.HasDebuffOfType(StatusEffectType.deadlyVapors) ? 0.6f : 1f);
 		// Same cap rule as the nanobot heal but at 23.1% of max health, and healed in one go.
 		// Example: 1000 max health gives 231 unless the level cap is lower.
-		float num2 = Mathf.Min(Entity.MaxHealingAmount(caster.stats.level, MonoSingleton<LandingPartyHandler>.instance.crewMemberTotalCount), 0.231f * target.actualStatics.TotalMaxHealth(false));
-		float num3 = num * num2;
-		target.OnHeal(caster, num3, false, false, false);
+		float healAmount = Mathf.Min(Entity.MaxHealingAmount(caster.stats.level, MonoSingleton<LandingPartyHandler>.instance.crewMemberTotalCount), 0.231f * target.actualStatics.TotalMaxHealth(false));
+		float totalHeal = healMultiplier * healAmount;
+		target.OnHeal(caster, totalHeal, false, false, false);
 		EntityEffect.Create(target, MonoSingleton<EffectContainer>.instance.enemyHealCastPrefab);
 		target.tintEntity.ApplyTintOverTime(Color.green, 0.75f, false, 1.2f, false, true);
 		BeamAnimator.CreateBeam(MonoSingleton<EffectContainer>.instance.cyborgHealBeam, caster, target);
@@ -345,8 +344,8 @@ public class EnemyAbility_ScintillatorFragments : EnemyAbilityHandler
 		// The status effect is applied as the projectile is spawned, before it hits; CanBeUsedOn
 		// then blocks a second cast on the same target while the effect lasts.
 		target.actualStatics.AddNewStatusEffect(new SE_ScintillatorFragments(target, caster), false);
-		SimpleBulletTweener component = UnityEngine.Object.Instantiate<GameObject>(MonoSingleton<EffectContainer>.instance.scintillatorBulletPrefab, bulletEffectSpawnPoint.position, Quaternion.identity).GetComponent<SimpleBulletTweener>();
-		component.SetupBullet(caster, bulletEffectSpawnPoint, target, new Vector3(0f, target.entityHeight / 2f, 0f), 8f, delegate(GameEntity c, GameEntity t)
+		SimpleBulletTweener bullet = UnityEngine.Object.Instantiate<GameObject>(MonoSingleton<EffectContainer>.instance.scintillatorBulletPrefab, bulletEffectSpawnPoint.position, Quaternion.identity).GetComponent<SimpleBulletTweener>();
+		bullet.SetupBullet(caster, bulletEffectSpawnPoint, target, new Vector3(0f, target.entityHeight / 2f, 0f), 8f, delegate(GameEntity c, GameEntity t)
 		{
 			// Only the non-client side makes the explosion, so damage is dealt once in a networked
 			// game while every peer shows the projectile.
@@ -410,8 +409,8 @@ public class EnemyAbility_DisruptorShards : EnemyAbilityHandler
 		}
 		base.Use(caster, target);
 		target.actualStatics.AddNewStatusEffect(new SE_DisruptorShards(target, caster), false);
-		SimpleBulletTweener component = UnityEngine.Object.Instantiate<GameObject>(MonoSingleton<EffectContainer>.instance.disruptorBulletPrefab, bulletEffectSpawnPoint.position, Quaternion.identity).GetComponent<SimpleBulletTweener>();
-		component.SetupBullet(caster, bulletEffectSpawnPoint, target, new Vector3(0f, target.entityHeight / 2f, 0f), 8f, delegate(GameEntity c, GameEntity t)
+		SimpleBulletTweener bullet = UnityEngine.Object.Instantiate<GameObject>(MonoSingleton<EffectContainer>.instance.disruptorBulletPrefab, bulletEffectSpawnPoint.position, Quaternion.identity).GetComponent<SimpleBulletTweener>();
+		bullet.SetupBullet(caster, bulletEffectSpawnPoint, target, new Vector3(0f, target.entityHeight / 2f, 0f), 8f, delegate(GameEntity c, GameEntity t)
 		{
 			if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 			{
@@ -527,9 +526,9 @@ public class EnemyAbility_Stomp : EnemyAbilityHandler
 		if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 		{
 			// The movement heads for the target's position at the moment of the cast.
-			GameEntityAITask_PlaybackMovement gameEntityAITask_PlaybackMovement = new GameEntityAITask_PlaybackMovement(caster.ai, caster.entityAnimator.GetMovementCurve("stomp"), jumpTime, target.transform.position);
-			gameEntityAITask_PlaybackMovement.OnComplete += OnStompComplete;
-			caster.ai.AddTask(gameEntityAITask_PlaybackMovement, 100, false);
+			GameEntityAITask_PlaybackMovement stompMovement = new GameEntityAITask_PlaybackMovement(caster.ai, caster.entityAnimator.GetMovementCurve("stomp"), jumpTime, target.transform.position);
+			stompMovement.OnComplete += OnStompComplete;
+			caster.ai.AddTask(stompMovement, 100, false);
 		}
 	}
 
@@ -581,9 +580,9 @@ public class EnemyAbility_Jump : EnemyAbilityHandler
 		// The landing point is lifted by 15% of the room height above the floor under the target,
 		// e.g. a room 10 units high gives 1.5 above the floor.
 		position.y = currentRoom.FloorHeight(position.x, position.y, caster.onPlatform) + 0.15f * currentRoom.boundaries.height;
-		GameEntityAITask_PlaybackMovement gameEntityAITask_PlaybackMovement = new GameEntityAITask_PlaybackMovement(caster.ai, caster.entityAnimator.GetMovementCurve("jump"), jumpTime, position);
-		gameEntityAITask_PlaybackMovement.OnComplete += OnJumpComplete;
-		caster.ai.AddTask(gameEntityAITask_PlaybackMovement, 100, false);
+		GameEntityAITask_PlaybackMovement jumpMovement = new GameEntityAITask_PlaybackMovement(caster.ai, caster.entityAnimator.GetMovementCurve("jump"), jumpTime, position);
+		jumpMovement.OnComplete += OnJumpComplete;
+		caster.ai.AddTask(jumpMovement, 100, false);
 	}
 
 	private void OnJumpComplete(EntityAITask jumpTask, EntityAITask nextTask)
@@ -635,9 +634,9 @@ public class EnemyAbility_JumpStomp : EnemyAbilityHandler
 		position.y = currentRoom.FloorHeight(position.x, position.y, caster.onPlatform) + 0.15f * currentRoom.boundaries.height;
 		if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 		{
-			GameEntityAITask_PlaybackMovement gameEntityAITask_PlaybackMovement = new GameEntityAITask_PlaybackMovement(caster.ai, caster.entityAnimator.GetMovementCurve("stomp"), jumpTime, position);
-			gameEntityAITask_PlaybackMovement.OnComplete += OnJumpComplete;
-			caster.ai.AddTask(gameEntityAITask_PlaybackMovement, 100, false);
+			GameEntityAITask_PlaybackMovement jumpMovement = new GameEntityAITask_PlaybackMovement(caster.ai, caster.entityAnimator.GetMovementCurve("stomp"), jumpTime, position);
+			jumpMovement.OnComplete += OnJumpComplete;
+			caster.ai.AddTask(jumpMovement, 100, false);
 		}
 		// The cast stops and the cooldown starts right after the jump is queued; the damage comes
 		// later from OnJumpComplete.
