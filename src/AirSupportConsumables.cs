@@ -59,28 +59,28 @@ using Extensions;
   	}
   
   	private System.Collections.IEnumerator TeleportDroneSwarm(GameEntity user, Room room, Vector3 position){
-  		int num = 0;
+  		int spawnedCount = 0;
           // Spawns ten drones, one every 0.2 s, so the whole swarm takes about two seconds to
           // arrive after use.
-          while (num < 10) {
-              Vector3 val = position;
+          while (spawnedCount < 10) {
+              Vector3 dronePosition = position;
               float floorMinY;
               float floorMaxY;
 
               // Floor bounds are read at the unjittered target position; only floorMinY is used,
               // to lift each drone 0.4 to 0.6 above the floor.
-              room.FloorBoundaries(val.x, val.y, false, out floorMinY, out floorMaxY);
+              room.FloorBoundaries(dronePosition.x, dronePosition.y, false, out floorMinY, out floorMaxY);
 
-              val.x += UnityEngine.Random.Range(-0.5f, 0.5f);
+              dronePosition.x += UnityEngine.Random.Range(-0.5f, 0.5f);
               var pos = floorMinY + UnityEngine.Random.Range(0.4f, 0.6f);
-              val.y = pos;
+              dronePosition.y = pos;
 
               // Jitter of up to 0.5 on x can push a drone past the room edge, so x is pulled back
               // to the closest safe point.
-              if (!room.IsSafelyInsideRoom(val))
-                  val.x = room.GetClosestSafePositionInsideRoom(val, 2.5f).x;
+              if (!room.IsSafelyInsideRoom(dronePosition))
+                  dronePosition.x = room.GetClosestSafePositionInsideRoom(dronePosition, 2.5f).x;
 
-              var drone = SpawnSwarmDrone(user, room, val);
+              var drone = SpawnSwarmDrone(user, room, dronePosition);
               if (drone != null)
                   drone.Teleport(true, true, false, true, false);
 
@@ -92,7 +92,7 @@ using Extensions;
 
               yield return new WaitForSeconds(0.2f);
 
-              num += 1;
+              spawnedCount += 1;
           }
           
           yield break;
@@ -214,11 +214,11 @@ using Extensions;
   		float y = position.y;
   		AudioHandler.instance.PlaySoundFromGO(user.gameObject, CombatSound.airstrikeRocketWooshing);
   		for(int i = 0; i < MaxMissiles; i++){
-  			float num = 0.1f;
+  			float targetSpacing = 0.1f;
               float floorMinY;
               float floorMaxY;
               room.FloorBoundaries(x, y, false, out floorMinY, out floorMaxY);
-              Vector3 target = new Vector3(x + (float)i * num, floorMinY + (((i & 1) != 0) ? 0.75f : 0.25f) * (floorMaxY - floorMinY));
+              Vector3 target = new Vector3(x + (float)i * targetSpacing, floorMinY + (((i & 1) != 0) ? 0.75f : 0.25f) * (floorMaxY - floorMinY));
               target.z = room.CalculateZFromFloorOffset(target.x, room.CalculateFloorOffset(target.x, target.y, false, true), false);
               targets.Add(target);
           }
