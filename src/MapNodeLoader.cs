@@ -134,8 +134,8 @@ public class MapNodeLoader : MonoBehaviour
 
             foreach (TileMapDoor door in room.doors)
             {
-                if (door.thisIsATempVar) continue;
-                door.thisIsATempVar = true;
+                if (door.debugCubeCreated) continue;
+                door.debugCubeCreated = true;
 
                 GameObject go2 = GameObject.CreatePrimitive(PrimitiveType.Cube);
                 go2.transform.position = new Vector3(door.x, door.y + 0.375f, -1);

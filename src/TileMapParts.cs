@@ -103,14 +103,14 @@ public class TileMapNode
 		isVertical = _vertical;
 		// A node is two tiles along its long axis: a vertical node is one tile wide and two high,
 		// a horizontal one the reverse.
-		float num = (float)MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits;
+		float tileLength = (float)MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits;
 		if (_vertical)
 		{
-			_size = new Vector2(num, 2f * num);
+			_size = new Vector2(tileLength, 2f * tileLength);
 		}
 		else
 		{
-			_size = new Vector2(2f * num, num);
+			_size = new Vector2(2f * tileLength, tileLength);
 		}
 	}
 
@@ -118,10 +118,10 @@ public class TileMapNode
 	{
 		// Flips rooms horizontally inside the node width. With a width of 16, a room at x 2 and w
 		// 3 moves to 16 - 2 - 3 = 11.
-		int num = (!isVertical) ? (2 * MapNodeLoader.instance.tileSize) : MapNodeLoader.instance.tileSize;
+		int nodeWidth = (!isVertical) ? (2 * MapNodeLoader.instance.tileSize) : MapNodeLoader.instance.tileSize;
 		foreach (TileMapRoom room in roomList)
 		{
-			room.x = num - room.x - room.w;
+			room.x = nodeWidth - room.x - room.w;
 		}
 	}
 }
@@ -288,7 +288,7 @@ public class TileMapDoor : IComparable
 
 	public TileMapRoom[] rooms;
 
-	public bool thisIsATempVar;
+	public bool debugCubeCreated;
 
 	public int x
 	{
@@ -333,12 +333,12 @@ public class TileMapDoor : IComparable
 	/// </summary>
 	public int CompareTo(object obj)
 	{
-		TileMapDoor tileMapDoor = obj as TileMapDoor;
-		if (tileMapDoor.y < y)
+		TileMapDoor otherDoor = obj as TileMapDoor;
+		if (otherDoor.y < y)
 		{
 			return 1;
 		}
-		if (tileMapDoor.y > y)
+		if (otherDoor.y > y)
 		{
 			return -1;
 		}
