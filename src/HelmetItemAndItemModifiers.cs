@@ -339,12 +339,12 @@ public class ItemModifier
 	{
 		foreach (ItemSubModifier subMod in sourceList)
 		{
-			ItemSubModifier subMod2 = subMod.Clone(subMod.type, clone);
-			foreach (ItemModifierAction act in subMod2.actionList)
+			ItemSubModifier clonedSubMod = subMod.Clone(subMod.type, clone);
+			foreach (ItemModifierAction act in clonedSubMod.actionList)
 			{
 				cloneModifier.actions.Add(act);
 			}
-			destinationList.Add(subMod2);
+			destinationList.Add(clonedSubMod);
 		}
 	}
 	
@@ -382,14 +382,13 @@ public class ItemModifier
 		if (i.type != InventoryItem.Type.tool)
 			return true;
 		InventoryToolItem toolItem = (InventoryToolItem)i;
-		CharacterClass[] array = classes;
-		int num = 0;
-		while (num < array.Length)
+		int index = 0;
+		while (index < classes.Length)
 		{
-			CharacterClass characterClass = array[num];
+			CharacterClass characterClass = classes[index];
 			if (toolItem.baseStats.characterClassToggle == characterClass)
 				return true;
-			num++;
+			index++;
 		}
 		return false;
 	}
