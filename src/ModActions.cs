@@ -144,17 +144,17 @@ public class ModAction_ExplosionOfType<T> : ItemModifierAction where T : ModActi
     /// </summary>
     public override ItemModifierAction Clone(ModifierType type, InventoryItem parentItem)
     {
-        T temp = new T();
-        temp.actionType = type;
-        temp.procChance = procChance;
-        temp.explosionType = explosionType;
-        temp.damageType = damageType;
-        temp.damageSpot = damageSpot;
-        temp.explosionRadius = explosionRadius;
-        temp.knockback = knockback;
-        temp.cameraShake = cameraShake;
-        temp.parentItem = parentItem;
-        return temp;
+        T clone = new T();
+        clone.actionType = type;
+        clone.procChance = procChance;
+        clone.explosionType = explosionType;
+        clone.damageType = damageType;
+        clone.damageSpot = damageSpot;
+        clone.explosionRadius = explosionRadius;
+        clone.knockback = knockback;
+        clone.cameraShake = cameraShake;
+        clone.parentItem = parentItem;
+        return clone;
     }
 }
 public class ModAction_ElecticBurst : ModAction_ExplosionOfType<ModAction_ElecticBurst>
@@ -246,11 +246,11 @@ public abstract class ModAction_AddDebuffSimple<T> : ItemModifierAction where T 
     /// </summary>
     public override ItemModifierAction Clone(ModifierType type, InventoryItem parentItem)
     {
-        T temp = new T();
-        temp.actionType = type;
-        temp.se_type = this.se_type;
-        temp.parentItem = parentItem;
-        return temp;
+        T clone = new T();
+        clone.actionType = type;
+        clone.se_type = this.se_type;
+        clone.parentItem = parentItem;
+        return clone;
     }
 }
 /// <summary>
@@ -298,11 +298,11 @@ public abstract class ModAction_AddBuffSimpleSelf<T> : ItemModifierAction where 
 
     public override ItemModifierAction Clone(ModifierType type, InventoryItem parentItem)
     {
-        T temp = new T();
-        temp.actionType = type;
-        temp.se_type = this.se_type;
-        temp.parentItem = parentItem;
-        return temp;
+        T clone = new T();
+        clone.actionType = type;
+        clone.se_type = this.se_type;
+        clone.parentItem = parentItem;
+        return clone;
     }
 }
 
@@ -1214,16 +1214,16 @@ public class ModAction_SpawnMine : ItemModifierAction
             // that case.
             if (targetRoom != null)
             {
-                float num;
-                float num2;
-                targetRoom.FloorBoundaries(position.x, position.y, false, out num, out num2);
+                float floorMinY;
+                float floorMaxY;
+                targetRoom.FloorBoundaries(position.x, position.y, false, out floorMinY, out floorMaxY);
                 // Keeps the mine inside the room's floor band, 0.025 above the lower bound and 0.1
                 // below the upper one, so a body that died outside the floor still gets a mine on
                 // it.
-                position.y = Mathf.Clamp(position.y, num + 0.025f, num2 - 0.1f);
+                position.y = Mathf.Clamp(position.y, floorMinY + 0.025f, floorMaxY - 0.1f);
                 // The depth is recomputed from the clamped height above the floor, so it agrees
                 // with the corrected position.
-                position.z = targetRoom.CalculateZFromFloorOffset(position.x, position.y - num);
+                position.z = targetRoom.CalculateZFromFloorOffset(position.x, position.y - floorMinY);
 
                 Trap.Create("trap_mine", item.itemLevel, item.quality, position, entity);
                 // Recording the time restarts the cooldown only when a mine was actually created.
