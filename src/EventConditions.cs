@@ -290,14 +290,14 @@ public class EventCondition_QuestVarEquals : EventCondition
 		{
 			EventQuest.QuestVar q = randomEvent.quest.GetVariableData(variable);
 
-			int val = this.value;
+			int targetValue = this.value;
 			// A target of zero means the quest variable's maximum, for example maxValue 5 makes
 			// this true only when the variable reaches 5. A missing variable counts as 0.
-			if(val == 0 && q != null)
-				val = q.maxValue;
+			if(targetValue == 0 && q != null)
+				targetValue = q.maxValue;
 
 			int actualValue = (q != null) ? q.value : 0;
-			return (actualValue == val);
+			return (actualValue == targetValue);
 		}
 		else
 		{
@@ -1079,7 +1079,7 @@ public class EventCondition_PrisonersRescued : EventCondition
 	private void UpdateQuestObjectiveText()
 	{
 		MapTargetQuest quest = ((GameMap)MonoSingleton<IMap>.instance).mapTarget.quest;
-		string text = quest.questDescription + "\n\n";
+		string descriptionText = quest.questDescription + "\n\n";
 
 		// Get the parent quest
 		RandomEvent parent = randomEvent.quest.parent;
@@ -1101,10 +1101,10 @@ public class EventCondition_PrisonersRescued : EventCondition
 
 		// With no quest rooms both counts are 0, so the objective is shown as complete with (0/0).
 		bool complete = (prisonerLocationsCleared == totalPrisonerLocationsCount);
-		string text2 = string.Format("*{0} Prisoner locations cleared ({1}/{2}){3}", complete? "[s]": string.Empty,
+		string objectiveText = string.Format("*{0} Prisoner locations cleared ({1}/{2}){3}", complete? "[s]": string.Empty,
 			prisonerLocationsCleared, totalPrisonerLocationsCount, complete? "[/s]": string.Empty);
 
-		MessageDisplay.instance.ShowQuestObjective(quest, text2);
+		MessageDisplay.instance.ShowQuestObjective(quest, objectiveText);
 	}
 
 	public override EventCondition Clone(RandomEvent myEvent)
