@@ -345,15 +345,15 @@ public partial class ModifierHandler : MonoBehaviour
                     {
                         // These stats are compared by size, so a negative value is allowed as long
                         // as it is at least 0.01 away from zero.
-                        float val = Mathf.Abs(onEquip.GetScaledModifier(item.itemLevel));
-                        if (val < 0.01f) 
+                        float scaledValue = Mathf.Abs(onEquip.GetScaledModifier(item.itemLevel));
+                        if (scaledValue < 0.01f) 
                             return false;
                     }
                     break;
                 case ModifiableStats.fireRate:
                     {
-                        float val = Mathf.Abs(onEquip.GetScaledModifier(item.itemLevel));
-                        if (val < 0.0001f)
+                        float scaledValue = Mathf.Abs(onEquip.GetScaledModifier(item.itemLevel));
+                        if (scaledValue < 0.0001f)
                             return false;
                     }
                     break;
@@ -415,12 +415,12 @@ public partial class ModifierHandler : MonoBehaviour
             {
                 if (ItemHasStatModifyEffect(ModifiableStats.minDmg, item))
                     return false;
-                float val = onEquip.GetScaledModifier(item.itemLevel);
+                float minDmgBonus = onEquip.GetScaledModifier(item.itemLevel);
                 // The rule is strict, so a result where min damage equals max damage is also
                 // rejected.
-                if (((InventoryWeaponItem)item).baseStats.minDmg + val >= ((InventoryWeaponItem)item).baseStats.maxDmg)
+                if (((InventoryWeaponItem)item).baseStats.minDmg + minDmgBonus >= ((InventoryWeaponItem)item).baseStats.maxDmg)
                 {
-                    Debug.Log("Min DMG > Max DMG (" + ((InventoryWeaponItem)item).baseStats.minDmg + " + " + val + " > " +  ((InventoryWeaponItem)item).baseStats.maxDmg + ")");
+                    Debug.Log("Min DMG > Max DMG (" + ((InventoryWeaponItem)item).baseStats.minDmg + " + " + minDmgBonus + " > " +  ((InventoryWeaponItem)item).baseStats.maxDmg + ")");
                     return false;
                 }
             }
