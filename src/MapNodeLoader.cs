@@ -526,7 +526,7 @@ public class MapNodeLoader : MonoBehaviour
 
         // Each found room records which slot it fills; a room hit by two probes keeps the higher
         // slot index.
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < TileMapConnectionType.numConnections; i++)
         {
             var room = node.connections[i];
             if (room != null)
@@ -574,7 +574,7 @@ public class MapNodeLoader : MonoBehaviour
     /// </summary>
     bool ConnectionMatches(TileMapRoom[] connections, TileMapNodeCondition[] c)
     {
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < TileMapConnectionType.numConnections; i++)
         {
             if (c[i] == TileMapNodeCondition.dontCare) continue;
             if (c[i] == TileMapNodeCondition.connection && connections[i] == null) return false;

@@ -17,7 +17,7 @@ public partial class ModifierHandler : MonoBehaviour {
 		}
 		// One pool per item category. Indexing by (int)item.type requires every InventoryItem.Type
 		// value to lie in 0..4; a larger value throws IndexOutOfRangeException.
-		int itemTypeCount = 5;
+		int itemTypeCount = (int)InventoryItem.Type.numTypes;
 		prefixTemplateList = new WeightedList<ItemModifier>[itemTypeCount];
 		suffixTemplateList = new WeightedList<ItemModifier>[itemTypeCount];
 		qualityTemplateList = new WeightedList<ItemModifier>[itemTypeCount];

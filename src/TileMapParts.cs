@@ -91,8 +91,8 @@ public class TileMapNode
 		nodeTextureID = textureID;
 		roomList = new List<TileMapRoom>();
 		// One slot per connection type; numConnections is 6.
-		connections = new TileMapRoom[6];
-		for (int i = 0; i < 6; i++)
+		connections = new TileMapRoom[TileMapConnectionType.numConnections];
+		for (int i = 0; i < TileMapConnectionType.numConnections; i++)
 		{
 			connections[i] = null;
 		}
@@ -146,7 +146,7 @@ public class TileMapRoom
 
 	private List<TileMapDoor> doorList;
 
-	private int connectionType = 7;
+	private int connectionType = TileMapConnectionType.invalidConnection;
 
 	private bool isStairRoom;
 
