@@ -140,18 +140,18 @@ public class UILandingPartyGridButton : UIDragDropItem
 	public void SetCharacter(Character c)
 	{
 		this.character = c;
-		string text = this.character.crewMember.name;
+		string shortName = this.character.crewMember.name;
 		// Names are cut to four characters, and a trailing space is dropped, so "Ann Lee" shows as
 		// "ANN" and "Bartholomew" as "BART".
-		if (text.Length > 4)
+		if (shortName.Length > 4)
 		{
-			text = text.Substring(0, 4);
-			if (text[3] == ' ')
+			shortName = shortName.Substring(0, 4);
+			if (shortName[3] == ' ')
 			{
-				text = text.Remove(3);
+				shortName = shortName.Remove(3);
 			}
 		}
-		this.nameLabel.text = text.ToUpper();
+		this.nameLabel.text = shortName.ToUpper();
 		this.nameLabel.color = Color.gray;
 		this.leaderBorder.enabled = false;
 		this.selectedBorder.enabled = false;
@@ -206,13 +206,13 @@ public class UILandingPartyGridButton : UIDragDropItem
 		{
 			return;
 		}
-		bool flag = this.character == MonoSingleton<LandingPartyHandler>.instance.leader;
+		bool isLeader = this.character == MonoSingleton<LandingPartyHandler>.instance.leader;
 		bool dead = this.character.dead;
-		bool flag2 = this.character.aggroedEntities != 0;
-		bool flag3 = this.character.actualStatics.HasHealingBuffs();
-		bool flag4 = this.character.actualStatics.HasShieldBuffs();
-		bool flag5 = this.character.actualStatics.HasNegativeDebuffs();
-		float num = this.character.actualStatics.health;
+		bool aggroed = this.character.aggroedEntities != 0;
+		bool healingBuffs = this.character.actualStatics.HasHealingBuffs();
+		bool absorbBuffs = this.character.actualStatics.HasShieldBuffs();
+		bool negativeDebuffs = this.character.actualStatics.HasNegativeDebuffs();
+		float health = this.character.actualStatics.health;
 		this.leaderBorder.enabled = false;
 		this.selectedBorder.enabled = MonoSingleton<LandingPartyHandler>.instance.party.IsSelected(this.character);
 		if (MonoSingleton<CombatUI>.instance.selectedCharacter == this.character)
@@ -225,25 +225,25 @@ public class UILandingPartyGridButton : UIDragDropItem
 		}
 		// Each border is switched only when its state changes; the cached flags start false,
 		// matching the disabled borders set in SetCharacter.
-		if (flag2 != this.hasAggroedEnemies)
+		if (aggroed != this.hasAggroedEnemies)
 		{
-			this.aggroBorder.enabled = flag2;
-			this.hasAggroedEnemies = flag2;
+			this.aggroBorder.enabled = aggroed;
+			this.hasAggroedEnemies = aggroed;
 		}
-		if (flag3 != this.hasHealingBuffs)
+		if (healingBuffs != this.hasHealingBuffs)
 		{
-			this.debuffBorder1.enabled = flag3;
-			this.hasHealingBuffs = flag3;
+			this.debuffBorder1.enabled = healingBuffs;
+			this.hasHealingBuffs = healingBuffs;
 		}
-		if (flag4 != this.hasAbsorbBuffs)
+		if (absorbBuffs != this.hasAbsorbBuffs)
 		{
-			this.debuffBorder3.enabled = flag4;
-			this.hasAbsorbBuffs = flag4;
+			this.debuffBorder3.enabled = absorbBuffs;
+			this.hasAbsorbBuffs = absorbBuffs;
 		}
-		if (flag5 != this.hasNegativeDebuffs)
+		if (negativeDebuffs != this.hasNegativeDebuffs)
 		{
-			this.debuffBorder2.enabled = flag5;
-			this.hasNegativeDebuffs = flag5;
+			this.debuffBorder2.enabled = negativeDebuffs;
+			this.hasNegativeDebuffs = negativeDebuffs;
 		}
 		if (dead != this.isDead)
 		{
@@ -252,25 +252,25 @@ public class UILandingPartyGridButton : UIDragDropItem
 		}
 		// The bar shows missing health: at 30 of 120 health the ratio is 0.25 and the fill is
 		// 0.75. At full health it is hidden.
-		float num2 = num / this.character.actualStatics.TotalMaxHealth(false);
-		if (num != this.oldHealth)
+		float healthRatio = health / this.character.actualStatics.TotalMaxHealth(false);
+		if (health != this.oldHealth)
 		{
-			bool flag6 = num2 < 1f;
-			if (flag6 != this.healthBar.enabled)
+			bool belowFull = healthRatio < 1f;
+			if (belowFull != this.healthBar.enabled)
 			{
-				this.healthBar.enabled = flag6;
+				this.healthBar.enabled = belowFull;
 			}
-			if (flag6)
+			if (belowFull)
 			{
-				this.healthBar.fillAmount = 1f - num2;
+				this.healthBar.fillAmount = 1f - healthRatio;
 				// oldHealth is stored only while below full, so a return to full health is still
 				// seen as a change and hides the bar.
-				this.oldHealth = num;
+				this.oldHealth = health;
 			}
 		}
 		// Blinks while alive and below the low HP setting; otherwise the tween is rewound before
 		// stopping so the bar is not left mid colour.
-		if (!dead && num2 < Singleton<SettingsManager>.instance.LowHPWarningLimit)
+		if (!dead && healthRatio < Singleton<SettingsManager>.instance.LowHPWarningLimit)
 		{
 			this.healthBarBlinkTweener.enabled = true;
 		}
@@ -459,17 +459,17 @@ public class UILandingPartyGridButton : UIDragDropItem
 		base.OnDragDropRelease(surfObj);
 		if (surfObj != null)
 		{
-			UILandingPartyGridButton component = surfObj.GetComponent<UILandingPartyGridButton>();
-			UILandingPartyGridSlot component2 = surfObj.GetComponent<UILandingPartyGridSlot>();
+			UILandingPartyGridButton targetButton = surfObj.GetComponent<UILandingPartyGridButton>();
+			UILandingPartyGridSlot targetSlot = surfObj.GetComponent<UILandingPartyGridSlot>();
 			// Dropped on a locally owned button: the two swap slots if that slot still has a
 			// button, otherwise this one goes back to its own slot.
-			if (component != null && component.character.IsOwnedByLocalPlayer())
+			if (targetButton != null && targetButton.character.IsOwnedByLocalPlayer())
 			{
-				UILandingPartyGridSlot uilandingPartyGridSlot = component.slot;
-				if (uilandingPartyGridSlot.button != null)
+				UILandingPartyGridSlot buttonSlot = targetButton.slot;
+				if (buttonSlot.button != null)
 				{
-					component.SetSlot(this.mySlot);
-					this.SetSlot(uilandingPartyGridSlot);
+					targetButton.SetSlot(this.mySlot);
+					this.SetSlot(buttonSlot);
 				}
 				else
 				{
@@ -480,10 +480,10 @@ public class UILandingPartyGridButton : UIDragDropItem
 			}
 			// An empty slot only accepts the drop when it belongs to the local player; the old
 			// slot is cleared first.
-			if (component2 != null && component2.localPlayer)
+			if (targetSlot != null && targetSlot.localPlayer)
 			{
 				this.mySlot.button = null;
-				this.SetSlot(component2);
+				this.SetSlot(targetSlot);
 				MonoSingleton<LandingPartyGrid>.instance.UpdateCrewSelection();
 				return;
 			}
