@@ -72,7 +72,7 @@ public class SyncManager
 	/// Passing an explicit ID lets the receiver place an object in the slot the host chose. Gaps in
 	/// the list are padded with nulls.
 	/// </summary>
-	public void AddSyncObject(ISyncObject obj, ushort networkID = ushort.MaxValue)
+	public void AddSyncObject(ISyncObject syncObject, ushort networkID = ushort.MaxValue)
 	{
 		if (networkID == ushort.MaxValue)
 		{
@@ -82,17 +82,17 @@ public class SyncManager
 		{
 			objects.Add(null);
 		}
-		objects[networkID] = obj;
-		obj.SetNetworkID(networkID);
-		obj.InitializeSyncStuff();
+		objects[networkID] = syncObject;
+		syncObject.SetNetworkID(networkID);
+		syncObject.InitializeSyncStuff();
 	}
 
-	public void RemoveSyncObject(ISyncObject obj)
+	public void RemoveSyncObject(ISyncObject syncObject)
 	{
-		if (obj.id < objects.Count)
+		if (syncObject.id < objects.Count)
 		{
-			objects[obj.id] = null;
-			obj.SetNetworkID(ushort.MaxValue);
+			objects[syncObject.id] = null;
+			syncObject.SetNetworkID(ushort.MaxValue);
 		}
 	}
 
@@ -119,12 +119,12 @@ public class SyncManager
 		{
 			return;
 		}
-		float num = NetTime.fixedTime;
+		float now = NetTime.fixedTime;
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
 		{
 			// Host snapshots are throttled to fullSyncRate per second. For example, a rate of 20
 			// sends at most one snapshot every 0.05 s.
-			if (!(num >= previousSnapshotTime + 1f / MonoSingletonMultiScene<NetworkManager>.instance.fullSyncRate))
+			if (!(now >= previousSnapshotTime + 1f / MonoSingletonMultiScene<NetworkManager>.instance.fullSyncRate))
 			{
 				return;
 			}
@@ -132,18 +132,18 @@ public class SyncManager
 			{
 				while (enumerator.MoveNext())
 				{
-					ISyncObject current = enumerator.Current;
-					if (current != null && current.RequiresSyncing())
+					ISyncObject syncObject = enumerator.Current;
+					if (syncObject != null && syncObject.RequiresSyncing())
 					{
 						// The snapshot is created once per object and then delta-encoded
 						// separately for each remote player against that player's last
 						// acknowledged snapshot.
-						current.CreateSnapshot(snapshotIndex, 0f);
+						syncObject.CreateSnapshot(snapshotIndex, 0f);
 						foreach (NetPlayer player in MonoSingletonMultiScene<NetworkManager>.instance.host.playerList)
 						{
 							if (!player.local)
 							{
-								WriteObjectToSnapshot(player, current);
+								WriteObjectToSnapshot(player, syncObject);
 							}
 						}
 					}
@@ -158,7 +158,7 @@ public class SyncManager
 			}
 			// The index advances only after every player's packet has been flushed, so all
 			// fragments of one tick share the same index.
-			previousSnapshotTime = num;
+			previousSnapshotTime = now;
 			snapshotIndex++;
 		}
 		else
@@ -171,42 +171,42 @@ public class SyncManager
 			{
 				while (enumerator.MoveNext())
 				{
-					ISyncObject current2 = enumerator.Current;
-					if (current2 != null && current2.RequiresSyncing())
+					ISyncObject syncObject = enumerator.Current;
+					if (syncObject != null && syncObject.RequiresSyncing())
 					{
-						current2.ProcessInterpolation();
+						syncObject.ProcessInterpolation();
 					}
 				}
 			}
 		}
 	}
 
-	private void WriteObjectToSnapshot(NetPlayer player, ISyncObject obj)
+	private void WriteObjectToSnapshot(NetPlayer player, ISyncObject syncObject)
 	{
 		NetPacket netPacket = CreateOrGetSnapshotPacket(player);
 		// Keeps each datagram under 1200 bytes, with 12 bytes held back for the terminator.
 		// Overflow splits a tick across packets, and losing one fragment loses those objects for
 		// that tick.
-		if ((long)netPacket.GetSize() + obj.snapshotMaxSize + 12 >= 1200)
+		if ((long)netPacket.GetSize() + syncObject.snapshotMaxSize + 12 >= 1200)
 		{
 			FlushSnapshotPacket(player);
 			netPacket = CreateOrGetSnapshotPacket(player);
 			Debug.LogWarning((object)("Snapshot " + snapshotIndex + " for player " + player.name + " is fragmented, this might lead to data loss!"));
 		}
-		netPacket.Write(obj);
-		obj.WriteSnapshot(netPacket, previousSnapshots[player.id]);
+		netPacket.Write(syncObject);
+		syncObject.WriteSnapshot(netPacket, previousSnapshots[player.id]);
 	}
 
 	public void ReadSnapshot(NetPacket p)
 	{
-		bool flag = false;
+		bool discardedData = false;
 		// The float is the sender's time. It is read only to advance the stream.
-		uint num = p.ReadUInt();
+		uint receivedIndex = p.ReadUInt();
 		p.ReadFloat();
 		// Older snapshots are dropped, so out-of-order arrivals never roll state back.
-		if (num >= snapshotIndex)
+		if (receivedIndex >= snapshotIndex)
 		{
-			snapshotIndex = num;
+			snapshotIndex = receivedIndex;
 			while (true)
 			{
 				ushort objectNetworkID;
@@ -222,7 +222,7 @@ public class SyncManager
 					break;
 				}
 				Debug.LogError((object)("Entity ID " + objectNetworkID + " does not exist in snapshot " + snapshotIndex + ", discarding the data..."));
-				flag = true;
+				discardedData = true;
 				if (p.ReadBool())
 				{
 					// The unknown entity's data is still decoded into a throwaway snapshot so that
@@ -232,7 +232,7 @@ public class SyncManager
 			}
 			// No acknowledgement is sent if anything was discarded. The host then keeps encoding
 			// against an older baseline.
-			if (!flag)
+			if (!discardedData)
 			{
 				ClientSend.EntitySync.WorldSnapshotAck(snapshotIndex);
 			}
