@@ -32,12 +32,12 @@ public class Threat
 
 		public float GetMeleeThreatMultiplier(ref Vector2 position)
 		{
-			Vector2 val = (Vector2)entity.transform.position - position;
-			float magnitude = val.magnitude;
+			Vector2 offset = (Vector2)entity.transform.position - position;
+			float magnitude = offset.magnitude;
 			// Full weight within 0.8 units, falling linearly to 0.2 at 2.5 units and beyond; e.g.
 			// distance 1.65 gives (0.85/1.7)=0.5, so multiplier 0.6.
-			float num = (magnitude - 0.8f) / 1.7f;
-			return Mathf.Lerp(1f, 0.2f, Mathf.Clamp01(num));
+			float falloff = (magnitude - 0.8f) / 1.7f;
+			return Mathf.Lerp(1f, 0.2f, Mathf.Clamp01(falloff));
 		}
 	}
 
@@ -94,10 +94,9 @@ public class Threat
 	{
 		// Copied first because RemoveEntity on each listener calls back RemoveListener on this
 		// table, which would alter threatListeners mid-iteration.
-		Threat[] array = new Threat[threatListeners.Count];
-		threatListeners.CopyTo(array);
-		Threat[] array2 = array;
-		foreach (Threat threat in array2)
+		Threat[] listeners = new Threat[threatListeners.Count];
+		threatListeners.CopyTo(listeners);
+		foreach (Threat threat in listeners)
 		{
 			threat.RemoveEntity(parentEntity);
 		}
@@ -295,10 +294,9 @@ public class Threat
 		{
 			if (removeFromListeners)
 			{
-				Threat[] array = new Threat[threatListeners.Count];
-				threatListeners.CopyTo(array);
-				Threat[] array2 = array;
-				foreach (Threat threat in array2)
+				Threat[] listeners = new Threat[threatListeners.Count];
+				threatListeners.CopyTo(listeners);
+				foreach (Threat threat in listeners)
 				{
 					threat.RemoveEntity(parentEntity);
 				}
@@ -320,10 +318,9 @@ public class Threat
 
 	public void MultiplyGeneratedThreat(float multiplier)
 	{
-		Threat[] array = new Threat[threatListeners.Count];
-		threatListeners.CopyTo(array);
-		Threat[] array2 = array;
-		foreach (Threat threat in array2)
+		Threat[] listeners = new Threat[threatListeners.Count];
+		threatListeners.CopyTo(listeners);
+		foreach (Threat threat in listeners)
 		{
 			// Scales the threat this unit holds in every table that lists it; a zero multiplier
 			// resets it to 0.
@@ -401,16 +398,16 @@ public class Threat
 			{
 				threatEntities.Remove(entity);
 			}
-			int num = 0;
+			int insertIndex = 0;
 			foreach (ThreatEntity threatEntity in threatEntities)
 			{
 				if (entity.threatLevel > threatEntity.threatLevel)
 				{
-					threatEntities.Insert(num, entity);
+					threatEntities.Insert(insertIndex, entity);
 					UpdateThreatEntity();
 					return;
 				}
-				num++;
+				insertIndex++;
 			}
 			threatEntities.Add(entity);
 			UpdateThreatEntity();
@@ -425,23 +422,23 @@ public class Threat
 			// Melee scaling ranks by threat times distance weight; on a tie the closer entity
 			// comes first.
 			threatEntities.Sort((ThreatEntity e1, ThreatEntity e2) => {
-				float meleeThreatMultiplier = e1.GetMeleeThreatMultiplier(ref position);
-				float meleeThreatMultiplier2 = e2.GetMeleeThreatMultiplier(ref position);
-				float num2 = meleeThreatMultiplier * e1.threatLevel;
-				float num3 = meleeThreatMultiplier2 * e2.threatLevel;
-				if (num2 < num3)
+				float distanceWeight1 = e1.GetMeleeThreatMultiplier(ref position);
+				float distanceWeight2 = e2.GetMeleeThreatMultiplier(ref position);
+				float weightedThreat1 = distanceWeight1 * e1.threatLevel;
+				float weightedThreat2 = distanceWeight2 * e2.threatLevel;
+				if (weightedThreat1 < weightedThreat2)
 				{
 					return 1;
 				}
-				if (num2 > num3)
+				if (weightedThreat1 > weightedThreat2)
 				{
 					return -1;
 				}
-				if (meleeThreatMultiplier < meleeThreatMultiplier2)
+				if (distanceWeight1 < distanceWeight2)
 				{
 					return 1;
 				}
-				if (meleeThreatMultiplier > meleeThreatMultiplier2)
+				if (distanceWeight1 > distanceWeight2)
 				{
 					return -1;
 				}
