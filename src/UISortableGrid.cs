@@ -9,16 +9,16 @@ public class UISortableGrid : UIGrid
 	/// </summary>
 	public int GetIndexAtVertical(Vector3 pos)
 	{
-		int num = 0;
-		for (int i = base.transform.childCount; num < i; num++)
+		int index = 0;
+		for (int i = base.transform.childCount; index < i; index++)
 		{
-			Transform child = base.transform.GetChild(num);
+			Transform child = base.transform.GetChild(index);
 			if (child.position.y < pos.y)
 			{
 				break;
 			}
 		}
-		return num;
+		return index;
 	}
 
 	protected override void Start()
@@ -34,49 +34,47 @@ public class UISortableGrid : UIGrid
 	/// </summary>
 	public int CompareFunc(Transform i1, Transform i2)
 	{
-		UICharacterGridListItem component = i1.GetComponent<UICharacterGridListItem>();
-		UICharacterGridListItem component2 = i2.GetComponent<UICharacterGridListItem>();
+		UICharacterGridListItem item1 = i1.GetComponent<UICharacterGridListItem>();
+		UICharacterGridListItem item2 = i2.GetComponent<UICharacterGridListItem>();
 		// Items without a UICharacterGridListItem compare as equal.
-		if (component == null || component2 == null)
+		if (item1 == null || item2 == null)
 		{
 			return 0;
 		}
-		CrewMember crewMember = component.crewMember;
-		CrewMember crewMember2 = component2.crewMember;
-		int num;
+		CrewMember crewMember = item1.crewMember;
+		CrewMember crewMember2 = item2.crewMember;
+		int ownerId1;
 		if (crewMember.owner == null || crewMember.owner.local)
 		{
-			num = -1;
+			ownerId1 = -1;
 		}
 		else
 		{
-			num = crewMember.owner.id;
+			ownerId1 = crewMember.owner.id;
 		}
-		int num2 = num;
-		int num3;
+		int ownerId2;
 		if (crewMember2.owner == null || crewMember2.owner.local)
 		{
-			num3 = -1;
+			ownerId2 = -1;
 		}
 		else
 		{
-			num3 = crewMember2.owner.id;
+			ownerId2 = crewMember2.owner.id;
 		}
-		int num4 = num3;
-		if (num2 < num4)
+		if (ownerId1 < ownerId2)
 		{
 			return -1;
 		}
-		if (num2 > num4)
+		if (ownerId1 > ownerId2)
 		{
 			return 1;
 		}
 		if (this.sortByPosition && MonoSingleton<MetaGameHandler>.instance.metaGameReady)
 		{
-			int num5 = -1 * i1.position.y.CompareTo(i2.position.y);
-			if (num5 != 0)
+			int positionOrder = -1 * i1.position.y.CompareTo(i2.position.y);
+			if (positionOrder != 0)
 			{
-				return num5;
+				return positionOrder;
 			}
 		}
 		return crewMember.order.CompareTo(crewMember2.order);
