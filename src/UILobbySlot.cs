@@ -54,38 +54,38 @@ public class UILobbySlot : MonoBehaviour
 		this.button.enabledToggleableSprite = "Active Save Slot hover";
 		this.button.disabledToggleableSprite = "Active Save Slot";
 		this.UpdateToggleHighlight();
-		string text = this.lobbyHandle.hostName + " (" + this.lobbyHandle.crewName + ")";
+		string nameText = this.lobbyHandle.hostName + " (" + this.lobbyHandle.crewName + ")";
 		// SetText reports whether the text fit in 255 units. The tinted text is then cut to the
 		// fitted length plus the 8 characters of the "[888888]" colour tag.
-		bool flag = !this.nameLabel.SetText(text, 255);
-		text = this.lobbyHandle.hostName + " [888888](" + this.lobbyHandle.crewName + ")";
-		text = text.Substring(0, this.nameLabel.text.Length + 8);
-		if (flag)
+		bool truncated = !this.nameLabel.SetText(nameText, 255);
+		nameText = this.lobbyHandle.hostName + " [888888](" + this.lobbyHandle.crewName + ")";
+		nameText = nameText.Substring(0, this.nameLabel.text.Length + 8);
+		if (truncated)
 		{
-			text += "...";
+			nameText += "...";
 		}
-		this.nameLabel.text = text;
+		this.nameLabel.text = nameText;
 		if (this.lobbyHandle.joinable)
 		{
 			this.playerCountLabel.text = this.lobbyHandle.players + "/" + this.lobbyHandle.maxPlayers;
-			string text2 = Language.GetTranslationByOriginal("Power level") + ": " + this.lobbyHandle.crewLevel + " (" + GameManager.GetDifficultyName(this.lobbyHandle.difficulty) + ")";
+			string levelText = Language.GetTranslationByOriginal("Power level") + ": " + this.lobbyHandle.crewLevel + " (" + GameManager.GetDifficultyName(this.lobbyHandle.difficulty) + ")";
 			// Playthrough 2 reads "NG+", 3 reads "NG++", and 4 or higher reads "NG+3" and so on.
 			if (this.lobbyHandle.playthrough > 1)
 			{
 				if (this.lobbyHandle.playthrough == 2)
 				{
-					text2 += " NG+";
+					levelText += " NG+";
 				}
 				else if (this.lobbyHandle.playthrough == 3)
 				{
-					text2 += " NG++";
+					levelText += " NG++";
 				}
 				else
 				{
-					text2 = text2 + " NG+" + (this.lobbyHandle.playthrough - 1);
+					levelText = levelText + " NG+" + (this.lobbyHandle.playthrough - 1);
 				}
 			}
-			this.crewAndTechLevelLabel.text = text2;
+			this.crewAndTechLevelLabel.text = levelText;
 		}
 		else
 		{
@@ -103,18 +103,18 @@ public class UILobbySlot : MonoBehaviour
 		this.friendListLabel.enabled = this.lobby.friendLobby;
 		if (this.lobby.friendLobby)
 		{
-			string text3 = string.Format("{0}: ", Language.GetTranslationByOriginal("Friends"));
-			bool flag2 = false;
-			foreach (string text4 in this.lobby.friends)
+			string friendsText = string.Format("{0}: ", Language.GetTranslationByOriginal("Friends"));
+			bool needsSeparator = false;
+			foreach (string friendName in this.lobby.friends)
 			{
-				if (flag2)
+				if (needsSeparator)
 				{
-					text3 += ", ";
+					friendsText += ", ";
 				}
-				flag2 = true;
-				text3 += text4;
+				needsSeparator = true;
+				friendsText += friendName;
 			}
-			if (!this.friendListLabel.SetText(text3, 280))
+			if (!this.friendListLabel.SetText(friendsText, 280))
 			{
 				// The fitted text loses its last three characters, never going below zero, to make
 				// room for the ellipsis.
