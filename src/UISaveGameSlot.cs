@@ -23,32 +23,32 @@ public class UISaveGameSlot : MonoBehaviour
 		// Shown as DD/MM/YYYY - hh:mm with two-digit day, month, hour and minute.
 		this.dateLabel.text = dateTime.Day.ToString("D2") + "/" + dateTime.Month.ToString("D2") + "/" + dateTime.Year + " - " + dateTime.Hour.ToString("D2") + ":" + dateTime.Minute.ToString("D2");
 		// A crewLevel of 0 is shown as "N/A".
-		string text = Language.GetTranslationByOriginal("Power level") + ": " + ((file.header.crewLevel != 0) ? file.header.crewLevel.ToString() : Language.GetTranslationByOriginal("N/A")) + " (" + GameManager.GetDifficultyName(file.header.difficulty) + ")";
+		string levelText = Language.GetTranslationByOriginal("Power level") + ": " + ((file.header.crewLevel != 0) ? file.header.crewLevel.ToString() : Language.GetTranslationByOriginal("N/A")) + " (" + GameManager.GetDifficultyName(file.header.difficulty) + ")";
 		// Playthrough 2 shows NG+, 3 shows NG++, and 4 and up show NG+ plus a count, e.g. 5 shows
 		// "NG+4".
 		if (saveFile.header.playthrough > 1)
 		{
 			if (saveFile.header.playthrough == 2)
 			{
-				text += " NG+";
+				levelText += " NG+";
 			}
 			else if (saveFile.header.playthrough == 3)
 			{
-				text += " NG++";
+				levelText += " NG++";
 			}
 			else
 			{
-				text = text + " NG+" + (saveFile.header.playthrough - 1);
+				levelText = levelText + " NG+" + (saveFile.header.playthrough - 1);
 			}
 		}
-		this.levelLabel.text = text;
+		this.levelLabel.text = levelText;
 		this.nameLabel.enabled = true;
 		this.dateLabel.enabled = true;
 		this.playTimeLabel.enabled = true;
 		this.levelLabel.enabled = true;
-		long num = file.header.playTime;
+		long playSeconds = file.header.playTime;
 		// playTime is in seconds, and hours are not wrapped at 24: 3725 shows "1:02:05".
-		this.playTimeLabel.text = string.Format("{0:0}:{1:00}:{2:00}", num / 3600L, num / 60L % 60L, num % 60L);
+		this.playTimeLabel.text = string.Format("{0:0}:{1:00}:{2:00}", playSeconds / 3600L, playSeconds / 60L % 60L, playSeconds % 60L);
 		this.button.normalSprite = "Active Save Slot";
 		this.button.hoverSprite = "Active Save Slot hover";
 		this.button.enabledToggleableSprite = "Active Save Slot hover";
@@ -57,18 +57,18 @@ public class UISaveGameSlot : MonoBehaviour
 		{
 			NGUITools.SetActive(base.gameObject, true);
 		}
-		// Saves with a version above 91 are drawn red without a gradient, and their level text is
+		// Saves with a version above SaveManager.Version are drawn red without a gradient, and their level text is
 		// replaced.
-		bool flag = file.header.version > 91;
-		this.nameLabel.color = ((!flag) ? Color.white : Color.red);
-		this.dateLabel.color = ((!flag) ? Color.white : Color.red);
-		this.playTimeLabel.color = ((!flag) ? Color.white : Color.red);
-		this.levelLabel.color = ((!flag) ? Color.white : Color.red);
-		this.nameLabel.applyGradient = !flag;
-		this.dateLabel.applyGradient = !flag;
-		this.playTimeLabel.applyGradient = !flag;
-		this.levelLabel.applyGradient = !flag;
-		if (flag)
+		bool unsupportedVersion = file.header.version > SaveManager.Version;
+		this.nameLabel.color = ((!unsupportedVersion) ? Color.white : Color.red);
+		this.dateLabel.color = ((!unsupportedVersion) ? Color.white : Color.red);
+		this.playTimeLabel.color = ((!unsupportedVersion) ? Color.white : Color.red);
+		this.levelLabel.color = ((!unsupportedVersion) ? Color.white : Color.red);
+		this.nameLabel.applyGradient = !unsupportedVersion;
+		this.dateLabel.applyGradient = !unsupportedVersion;
+		this.playTimeLabel.applyGradient = !unsupportedVersion;
+		this.levelLabel.applyGradient = !unsupportedVersion;
+		if (unsupportedVersion)
 		{
 			this.levelLabel.text = "Save version not supported";
 		}
