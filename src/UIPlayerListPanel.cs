@@ -129,18 +129,18 @@ public class UIPlayerListPanel : MonoSingletonMultiScene<UIPlayerListPanel>
 	{
 		this.players[index] = player;
 		NGUITools.SetActive(this.avatars[index].gameObject, true);
-		// flag marks the host's row. That is the local player when hosting, or the client's known
+		// isHost marks the host's row. That is the local player when hosting, or the client's known
 		// host player.
-		bool flag = false;
+		bool isHost = false;
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isHost && player.local)
 		{
-			flag = true;
+			isHost = true;
 		}
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isClient && player == MonoSingletonMultiScene<NetworkManager>.instance.client.hostPlayer)
 		{
-			flag = true;
+			isHost = true;
 		}
-		this.nameLabels[index].text = player.name + ((!flag) ? string.Empty : (" (" + Language.GetTranslationByOriginal("Host") + ")"));
+		this.nameLabels[index].text = player.name + ((!isHost) ? string.Empty : (" (" + Language.GetTranslationByOriginal("Host") + ")"));
 		this.teamLabels[index].text = player.teamName;
 		this.nameLabels[index].color = player.teamColor;
 		this.teamLabels[index].color = player.teamColor;
@@ -185,23 +185,23 @@ public class UIPlayerListPanel : MonoSingletonMultiScene<UIPlayerListPanel>
 		{
 			return;
 		}
-		bool flag = true;
+		bool enable = true;
 		if (force)
 		{
-			flag = active;
+			enable = active;
 		}
 		else
 		{
 			NetPeer peer = MonoSingletonMultiScene<NetworkManager>.instance.peer;
 			if (peer == null || peer.playerCount == 4 || MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.metaGame)
 			{
-				flag = false;
+				enable = false;
 			}
 		}
-		if (flag != this.inviteButtonActive || force)
+		if (enable != this.inviteButtonActive || force)
 		{
-			this.inviteButton.isEnabled = flag;
-			this.inviteButtonActive = flag;
+			this.inviteButton.isEnabled = enable;
+			this.inviteButtonActive = enable;
 		}
 	}
 
