@@ -84,10 +84,9 @@ public class SpaceStationElevatorShaft : ElevatorShaft
 		this.platformDisplay = this.layerList[layer].itemList[0].GetComponent<PlatformDisplay>();
 		this.platform.InitPlatform(layer);
 		ElevatorButton[] buttons = this.layerList[layer].itemList[0].GetComponentsInChildren<ElevatorButton>();
-		ElevatorButton[] array = buttons;
-		for (int j = 0; j < array.Length; j++)
+		for (int j = 0; j < buttons.Length; j++)
 		{
-			ElevatorButton button = array[j];
+			ElevatorButton button = buttons[j];
 			button.SetElevatorShaft(this);
 			RoomControl control = button.GetComponent<RoomControl>();
 			if (control != null)
@@ -99,12 +98,12 @@ public class SpaceStationElevatorShaft : ElevatorShaft
 		this.FillRoomSideStartingCenter(this.roomPrefabs[49], WallSide.bottom, new Rect(this.dimensions.x, this.dimensions.y - this.wallThickness, this.dimensions.width - this.wallThickness, this.dimensions.height), -1, false, "hissi");
 		bool doorLeft = false;
 		bool doorRight = false;
-		foreach (Door item in this.doorList)
+		foreach (Door door in this.doorList)
 		{
-			Room[] rooms = item.getRooms;
+			Room[] rooms = door.getRooms;
 			// IsRoomToLeft(this) being true means the door is on the shaft's right side, so the
 			// flags look swapped but match the lists below.
-			if (item.IsRoomToLeft(this))
+			if (door.IsRoomToLeft(this))
 			{
 				doorRight = true;
 			}
@@ -114,29 +113,29 @@ public class SpaceStationElevatorShaft : ElevatorShaft
 			}
 			if (!rooms[0].instantiated && !rooms[1].instantiated && fromRoom != null)
 			{
-				this.AddSingleTileWithCustomRoom(this.roomPrefabs[27], item.position.x - this.wallThickness / 2f - this.parentMap.prefabDimensions[27].width / 2f, item.position.y + 0.121366f, new Rect(this.dimensions.x - this.parentMap.prefabDimensions[27].width, this.dimensions.y - this.wallThickness, this.dimensions.width + this.parentMap.prefabDimensions[27].width * 3f, this.dimensions.height + this.wallThickness), false, false, false, false, false, -1, "elevatorstasta");
-				int doorLayer = this.AddSingleTileWithCustomRoom(this.roomPrefabs[3], item.position.x - this.wallThickness / 2f - this.parentMap.prefabDimensions[3].width / 2f, item.position.y + 0.121366f, new Rect(this.dimensions.x - this.wallThickness, this.dimensions.y, this.dimensions.width + 2f * this.wallThickness, this.dimensions.height), true, false, false, false, false, -1, "Door ( " + item.getRooms[0].roomID + ", " + item.getRooms[1].roomID + ")");
+				this.AddSingleTileWithCustomRoom(this.roomPrefabs[27], door.position.x - this.wallThickness / 2f - this.parentMap.prefabDimensions[27].width / 2f, door.position.y + 0.121366f, new Rect(this.dimensions.x - this.parentMap.prefabDimensions[27].width, this.dimensions.y - this.wallThickness, this.dimensions.width + this.parentMap.prefabDimensions[27].width * 3f, this.dimensions.height + this.wallThickness), false, false, false, false, false, -1, "elevatorstasta");
+				int doorLayer = this.AddSingleTileWithCustomRoom(this.roomPrefabs[3], door.position.x - this.wallThickness / 2f - this.parentMap.prefabDimensions[3].width / 2f, door.position.y + 0.121366f, new Rect(this.dimensions.x - this.wallThickness, this.dimensions.y, this.dimensions.width + 2f * this.wallThickness, this.dimensions.height), true, false, false, false, false, -1, "Door ( " + door.getRooms[0].roomID + ", " + door.getRooms[1].roomID + ")");
 				DoorOpenAutomatic doorScript = this.layerList[doorLayer].itemList[0].gameObject.GetComponent<DoorOpenAutomatic>();
 				if (doorScript != null)
 				{
-					doorScript.SetDoor(item);
+					doorScript.SetDoor(door);
 				}
 				Vector2 doorBounds = new Vector2(this.parentMap.prefabDimensions[3].width, this.parentMap.prefabDimensions[3].height);
-				item.SetDoorData(doorScript, doorBounds);
-				item.GetOtherRoom(this).GetDoorLeadingTo(this).SetDoorData(doorScript, doorBounds);
+				door.SetDoorData(doorScript, doorBounds);
+				door.GetOtherRoom(this).GetDoorLeadingTo(this).SetDoorData(doorScript, doorBounds);
 			}
 		}
 		List<Door> leftSideDoors = new List<Door>();
 		List<Door> rightSideDoors = new List<Door>();
-		foreach (Door item2 in this.doorList)
+		foreach (Door door in this.doorList)
 		{
-			if (item2.IsRoomToLeft(this))
+			if (door.IsRoomToLeft(this))
 			{
-				rightSideDoors.Add(item2);
+				rightSideDoors.Add(door);
 			}
 			else
 			{
-				leftSideDoors.Add(item2);
+				leftSideDoors.Add(door);
 			}
 		}
 		// Sorting orders the doors by position (per Door's comparison), which the wall segments
@@ -277,15 +276,15 @@ public class SpaceStationElevatorShaft : ElevatorShaft
 		this.instantiated = true;
 		// Neighbours are instantiated one at a time, each finishing before the next; fromRoom is
 		// skipped so that recursion does not go back into the caller.
-		foreach (Door item3 in this.doorList)
+		foreach (Door door in this.doorList)
 		{
-			if ((fromRoom == null || item3.getRooms[0].roomID != fromRoom.roomID) && !item3.getRooms[0].instantiated)
+			if ((fromRoom == null || door.getRooms[0].roomID != fromRoom.roomID) && !door.getRooms[0].instantiated)
 			{
-				yield return StartCoroutine(item3.getRooms[0].Instantiate(this));
+				yield return StartCoroutine(door.getRooms[0].Instantiate(this));
 			}
-			if ((fromRoom == null || item3.getRooms[1].roomID != fromRoom.roomID) && !item3.getRooms[1].instantiated)
+			if ((fromRoom == null || door.getRooms[1].roomID != fromRoom.roomID) && !door.getRooms[1].instantiated)
 			{
-				yield return StartCoroutine(item3.getRooms[1].Instantiate(this));
+				yield return StartCoroutine(door.getRooms[1].Instantiate(this));
 			}
 		}
 		yield break;
