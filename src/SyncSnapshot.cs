@@ -50,9 +50,9 @@ public abstract class SyncSnapshot
 	/// </summary>
 	protected void DeltaCompress(NetPacket p, float value, float oldValue, bool? writeCondition = null, Compressor<float, byte> compressor = null)
 	{
-		bool flag = (!writeCondition.HasValue || writeCondition.Value) && HasValueChanged(value, oldValue);
-		p.Write(flag);
-		if (flag)
+		bool changed = (!writeCondition.HasValue || writeCondition.Value) && HasValueChanged(value, oldValue);
+		p.Write(changed);
+		if (changed)
 		{
 			if (compressor != null)
 			{
@@ -71,9 +71,9 @@ public abstract class SyncSnapshot
 	/// </summary>
 	protected void DeltaCompressPosition(NetPacket p, float value, float oldValue, bool? writeCondition = null, Compressor<float, ushort> compressor = null)
 	{
-		bool flag = (!writeCondition.HasValue || writeCondition.Value) && HasValueChanged(value, oldValue);
-		p.Write(flag);
-		if (flag)
+		bool changed = (!writeCondition.HasValue || writeCondition.Value) && HasValueChanged(value, oldValue);
+		p.Write(changed);
+		if (changed)
 		{
 			if (compressor != null)
 			{
@@ -88,9 +88,9 @@ public abstract class SyncSnapshot
 
 	protected void DeltaCompressUshort(NetPacket p, ushort value, ushort oldValue, bool? writeCondition = null)
 	{
-		bool flag = (!writeCondition.HasValue || writeCondition.Value) && HasValueChanged(value, oldValue);
-		p.Write(flag);
-		if (flag)
+		bool changed = (!writeCondition.HasValue || writeCondition.Value) && HasValueChanged(value, oldValue);
+		p.Write(changed);
+		if (changed)
 		{
 			p.Write(value);
 		}
