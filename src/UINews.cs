@@ -85,13 +85,13 @@ public class UINews : MonoBehaviour
 			// "2". Entry 0 is the text before the first marker.
 			if (i < 3 && i + 1 < secondpass.Length)
 			{
-				string[] array = secondpass[i + 1].Split(new string[]
+				string[] titleParts = secondpass[i + 1].Split(new string[]
 				{
 					"</div>"
 				}, StringSplitOptions.RemoveEmptyEntries);
 				base.transform.FindChild(i.ToString()).GetComponent<TweenScale>().PlayForward();
 				base.transform.FindChild(i.ToString()).GetComponent<UILabel>().alpha = 1f;
-				base.transform.FindChild(i.ToString()).GetComponent<UILabel>().text = array[0];
+				base.transform.FindChild(i.ToString()).GetComponent<UILabel>().text = titleParts[0];
 			}
 			i++;
 		}
@@ -104,16 +104,16 @@ public class UINews : MonoBehaviour
 		{
 			if (j < 3 && j + 1 < secondpass.Length)
 			{
-				string[] array2 = secondpass[j + 1].Split(new string[]
+				string[] dateBlockParts = secondpass[j + 1].Split(new string[]
 				{
 					"</div>"
 				}, StringSplitOptions.RemoveEmptyEntries);
 				// Only the part of the date before the first comma is kept.
-				string[] array3 = array2[0].Split(new string[]
+				string[] dateParts = dateBlockParts[0].Split(new string[]
 				{
 					","
 				}, StringSplitOptions.RemoveEmptyEntries);
-				base.transform.FindChild(j.ToString()).transform.FindChild("DATE").GetComponent<UILabel>().text = array3[0];
+				base.transform.FindChild(j.ToString()).transform.FindChild("DATE").GetComponent<UILabel>().text = dateParts[0];
 			}
 			j++;
 		}
@@ -126,11 +126,11 @@ public class UINews : MonoBehaviour
 		{
 			if (k < 3 && k + 1 < secondpass.Length)
 			{
-				string[] array4 = secondpass[k + 1].Split(new string[]
+				string[] urlParts = secondpass[k + 1].Split(new string[]
 				{
 					"\" data-modal"
 				}, StringSplitOptions.RemoveEmptyEntries);
-				base.transform.FindChild(k.ToString()).GetComponent<CreditsLink>().URL = array4[0];
+				base.transform.FindChild(k.ToString()).GetComponent<CreditsLink>().URL = urlParts[0];
 			}
 			k++;
 		}
