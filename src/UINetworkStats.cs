@@ -22,12 +22,12 @@ public class UINetworkStats : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = Singleton<SettingsManager>.instance.networkStats && (MonoSingleton<CombatUI>.instance == null || !MonoSingleton<CombatUI>.instance.screenshotMode);
+		bool visible = Singleton<SettingsManager>.instance.networkStats && (MonoSingleton<CombatUI>.instance == null || !MonoSingleton<CombatUI>.instance.screenshotMode);
 		// Labels are toggled only when visibility or multiplayer state changes, not every frame.
-		if (flag != this.isVisible || this.isInMultiplayer != MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer)
+		if (visible != this.isVisible || this.isInMultiplayer != MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer)
 		{
 			this.isInMultiplayer = MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer;
-			this.isVisible = flag;
+			this.isVisible = visible;
 			this.ToggleLabels();
 		}
 		if (!this.isVisible)
@@ -37,19 +37,19 @@ public class UINetworkStats : MonoBehaviour
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isHost && this.isInMultiplayer)
 		{
 			NetHost host = MonoSingletonMultiScene<NetworkManager>.instance.host;
-			string text = "Clients:";
-			bool flag2 = true;
+			string clientsText = "Clients:";
+			bool firstClient = true;
 			foreach (NetPlayer netPlayer in host.playerList)
 			{
 				if (!netPlayer.local)
 				{
 					// Ping is in seconds and shown in ms, so 0.0423 reads "42.3ms". Each client
 					// name is tinted by connection quality.
-					text = text + ((!flag2) ? ", " : " ") + string.Format("{2}{0} ({1}ms)[-]", netPlayer.name, (netPlayer.ping * 1000f).ToString("N1"), this.GetConnectionQualityIndicatorColour(netPlayer.connectionQuality));
-					flag2 = false;
+					clientsText = clientsText + ((!firstClient) ? ", " : " ") + string.Format("{2}{0} ({1}ms)[-]", netPlayer.name, (netPlayer.ping * 1000f).ToString("N1"), this.GetConnectionQualityIndicatorColour(netPlayer.connectionQuality));
+					firstClient = false;
 				}
 			}
-			this.packetLossLabel.text = text;
+			this.packetLossLabel.text = clientsText;
 		}
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 		{
