@@ -241,13 +241,13 @@ public class UITechTree : MonoSingleton<UITechTree>
 		// The first two bundles of a class are free; the bundle at position n needs n-2 selected
 		// of that class. Example: the 5th bundle with 1 selected still needs 2. A bundle missing
 		// from its list gets IndexOf -1, so pos 0, and needs nothing.
-		int num = GetNumSelected(bundle.BundleClass);
+		int selectedCount = GetNumSelected(bundle.BundleClass);
 		int pos = GetBundleList(bundle.BundleClass).IndexOf(bundle)+1;
 		if(pos==1 || pos==2) {
 			return 0;
 		} else {
-			if(num < (pos-2)) {
-				return (pos-2)-num;
+			if(selectedCount < (pos-2)) {
+				return (pos-2)-selectedCount;
 			} else {
 				return 0;
 			}
