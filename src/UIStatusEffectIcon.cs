@@ -98,9 +98,9 @@ public class UIStatusEffectIcon : MonoBehaviour
 		if (this.isNPCEffect)
 		{
 			// NPC icons move the time label to y = -17.
-			Vector2 vector = this.timeLabel.transform.localPosition;
-			vector.y = -17f;
-			this.timeLabel.transform.localPosition = vector;
+			Vector2 labelPosition = this.timeLabel.transform.localPosition;
+			labelPosition.y = -17f;
+			this.timeLabel.transform.localPosition = labelPosition;
 			if (this.sprite == null)
 			{
 				Debug.Log(effect.effectName + ":n sprite on nulli; icon = " + effect.iconName);
