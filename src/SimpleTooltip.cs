@@ -50,9 +50,9 @@ public class SimpleTooltip : MonoBehaviour
 		{
 			// Overflow plus a 5 pixel margin, e.g. widget at 900 with right offset 200 on a 1920
 			// screen gives 900+200-960+5 = 145.
-			int num = (int)(widget.transform.localPosition.x + (float)this.self.rightAnchor.absolute - (float)Screen.width / 2f + 5f);
-			this.self.leftAnchor.absolute -= num;
-			this.self.rightAnchor.absolute -= num;
+			int overflow = (int)(widget.transform.localPosition.x + (float)this.self.rightAnchor.absolute - (float)Screen.width / 2f + 5f);
+			this.self.leftAnchor.absolute -= overflow;
+			this.self.rightAnchor.absolute -= overflow;
 		}
 		if (showBelow)
 		{
