@@ -874,7 +874,7 @@ public class SpaceStationRoom : Room
 			return;
 		}
 
-		GameObject obj = null;
+		GameObject panelObject = null;
 
 		//check the type of the adjacent room
 		if (otherRoom.IsElevator())
@@ -886,8 +886,8 @@ public class SpaceStationRoom : Room
 			elevTilePos.x += door.IsRoomToLeft(this) ? -wallThickness - 0.8f * dims.width : 0.8f * dims.width;
 
 			int layer = AddSingleTile(elevatorPanelPrefab, elevTilePos.x, elevTilePos.y, false, -1, "ElevatorButton " + otherRoom.name);
-			obj = layerList[layer].itemList[0];
-			ElevatorControl elevatorControl = obj.GetComponent<ElevatorControl>();
+			panelObject = layerList[layer].itemList[0];
+			ElevatorControl elevatorControl = panelObject.GetComponent<ElevatorControl>();
 
 			if (elevatorControl != null)
 			{
@@ -905,8 +905,8 @@ public class SpaceStationRoom : Room
 
 			// Named after the room it stands in and the room beyond its door.
 			int layer = AddSingleTile(otherRoom.GetDoorPanelPrefab(), doorButtonPos.x, doorButtonPos.y, false, -1, "DoorButton " + name + " to " + otherRoom.name, -0.01f);
-			obj = layerList[layer].itemList[0];
-			DoorControl doorControl = obj.GetComponent<DoorControl>();
+			panelObject = layerList[layer].itemList[0];
+			DoorControl doorControl = panelObject.GetComponent<DoorControl>();
 
 			if (doorControl != null)
 			{
@@ -914,8 +914,8 @@ public class SpaceStationRoom : Room
 			}
 		}
 
-		// obj is set in both branches, so the control lookup always has a placed object.
-		RoomControl rc = obj.GetComponent<RoomControl>();
+		// panelObject is set in both branches, so the control lookup always has a placed object.
+		RoomControl rc = panelObject.GetComponent<RoomControl>();
 		if (rc != null)
 		{
 			controlList.Add(rc);
