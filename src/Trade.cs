@@ -29,7 +29,7 @@ public class Trade
 			matter = 0;
 			fuel = 0;
 			// Item slots are fixed at 6. Every slot check below uses the same bound.
-			items = new InventoryItem[6];
+			items = new InventoryItem[TradeManager.MaxItems];
 		}
 	}
 
@@ -102,7 +102,7 @@ public class Trade
 	public void AddItem(NetPlayer player, InventoryItem item, byte slot)
 	{
 		// Out-of-range slots are ignored silently.
-		if (slot < 6)
+		if (slot < TradeManager.MaxItems)
 		{
 			GetTradeParty(player).items[slot] = item;
 		}
@@ -110,7 +110,7 @@ public class Trade
 
 	public void MoveItem(NetPlayer player, byte oldSlot, byte newSlot)
 	{
-		if (oldSlot < 6 && newSlot < 6)
+		if (oldSlot < TradeManager.MaxItems && newSlot < TradeManager.MaxItems)
 		{
 			TradePlayer tradeParty = GetTradeParty(player);
 			// Whatever was in newSlot is overwritten, not swapped.
@@ -121,7 +121,7 @@ public class Trade
 
 	public void RemoveItem(NetPlayer player, byte slot)
 	{
-		if (slot < 6)
+		if (slot < TradeManager.MaxItems)
 		{
 			GetTradeParty(player).items[slot] = null;
 		}
@@ -131,7 +131,7 @@ public class Trade
 	{
 		List<InventoryItem> list = new List<InventoryItem>();
 		TradePlayer tradeParty = GetTradeParty(player);
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < TradeManager.MaxItems; i++)
 		{
 			if (tradeParty.items[i] != null)
 			{
@@ -198,24 +198,24 @@ public class Trade
 	{
 		get
 		{
-			int num = 0;
-			int num2 = 0;
-			for (int i = 0; i < 6; i++)
+			int receivedCount = 0;
+			int offeredCount = 0;
+			for (int i = 0; i < TradeManager.MaxItems; i++)
 			{
 				InventoryItem inventoryItem = party2.items[i];
 				if (inventoryItem != null)
 				{
-					num++;
+					receivedCount++;
 				}
 				inventoryItem = party1.items[i];
 				if (inventoryItem != null)
 				{
-					num2++;
+					offeredCount++;
 				}
 			}
 			// Compares party1's net item gain with free ship storage. For example, if party2
 			// offers 4 items and party1 offers 1, 3 empty slots are required.
-			if (num - num2 > Singleton<InventoryManager>.instance.EmptyShipStorageSpace)
+			if (receivedCount - offeredCount > Singleton<InventoryManager>.instance.EmptyShipStorageSpace)
 			{
 				MonoSingletonMultiScene<SystemMessageDisplay>.instance.ShowMessage(null, SystemMessageDisplay.Message.NotEnoughInventorySpaceForTrade);
 				return false;
