@@ -460,31 +460,31 @@ public class Threat
 		}
 		if (overrideTargetEntity == null && condition != null && (parentEntity.isNPC || automaticCharacterTargetAcquiring))
 		{
-			GameEntity gameEntity = null;
+			GameEntity fallbackTarget = null;
 			isOverride = false;
 			int i = 0;
 			int count = threatEntities.Count;
 			for (; i < count; i++)
 			{
 				ThreatEntity threatEntity = threatEntities[i];
-				GameEntity gameEntity2 = (GameEntity)threatEntity.entity;
-				if (gameEntity2 != null && condition(gameEntity2) && gameEntity2.canbeAttacked)
+				GameEntity candidate = (GameEntity)threatEntity.entity;
+				if (candidate != null && condition(candidate) && candidate.canbeAttacked)
 				{
 					// First choice is a threatening target, not melee when ranged targets are
 					// preferred, and not airborne over 0.5 s for a melee unit; otherwise the
 					// highest ranked attackable match is the fallback.
-					if (gameEntity2.threatening && (!((GameEntity)parentEntity).preferRangedTargets || !gameEntity2.mainWeaponIsMelee) && (!parentEntity.mainWeaponIsMelee || !gameEntity2.inAir || !(gameEntity2.timeInAir > 0.5f)))
+					if (candidate.threatening && (!((GameEntity)parentEntity).preferRangedTargets || !candidate.mainWeaponIsMelee) && (!parentEntity.mainWeaponIsMelee || !candidate.inAir || !(candidate.timeInAir > 0.5f)))
 					{
-						overrideTargetEntity = gameEntity2;
+						overrideTargetEntity = candidate;
 						break;
 					}
-					if (gameEntity == null)
+					if (fallbackTarget == null)
 					{
-						gameEntity = gameEntity2;
+						fallbackTarget = candidate;
 					}
 				}
 			}
-			overrideTargetEntity = overrideTargetEntity ?? gameEntity;
+			overrideTargetEntity = overrideTargetEntity ?? fallbackTarget;
 		}
 		bool targetChanged = parentEntity.target != overrideTargetEntity;
 		// Skips all side effects unless the target or its override flag changed.
@@ -495,10 +495,10 @@ public class Threat
 		float time = Time.time;
 		if (overrideTargetEntity != null && targetChanged)
 		{
-			ThreatEntity threatEntity2 = GetThreatEntity(overrideTargetEntity);
-			if (threatEntity2 != null)
+			ThreatEntity targetThreat = GetThreatEntity(overrideTargetEntity);
+			if (targetThreat != null)
 			{
-				threatEntity2.lastAggroEvent = time;
+				targetThreat.lastAggroEvent = time;
 			}
 		}
 		mostThreateningEntity = overrideTargetEntity;
