@@ -460,11 +460,11 @@ public class TradeWindow : MonoSingleton<TradeWindow>
             // Removed from a slot and not dropped onto another drop surface
             UIInventoryDragDropSurface oldSlot = item.previousParent.GetComponent<UIInventoryDragDropSurface>();
 
-            UIInventoryItem item2 = surfaceObj == null ? null : surfaceObj.GetComponent<UIInventoryItem>();
+            UIInventoryItem targetItem = surfaceObj == null ? null : surfaceObj.GetComponent<UIInventoryItem>();
 
             // Dropping onto another trade item puts the dragged item back into its old slot, and
             // nothing is sent.
-            if (item2 != null && item2.isTradeItem && oldSlot != null)
+            if (targetItem != null && targetItem.isTradeItem && oldSlot != null)
             {
                 oldSlot.SetDroppedItem(item, true);
                 item.transform.parent = oldSlot.transform;
