@@ -150,9 +150,9 @@ public class UICharacterGridListItem : UIDragDropItem
         else if (MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer && !playerSprite.enabled && landingPartyLabel) {
             if (crewMember.owner != null || crewMember.partOfCrew) {
                 // Crew with no owner, but part of the crew, belong to the local player.
-                NetPlayer player2 = crewMember.owner ?? MonoSingletonMultiScene<NetworkManager>.instance.peer.localPlayer;
-                if (player2 != null) {
-                    playerSprite.color = player2.teamColor;
+                NetPlayer owner = crewMember.owner ?? MonoSingletonMultiScene<NetworkManager>.instance.peer.localPlayer;
+                if (owner != null) {
+                    playerSprite.color = owner.teamColor;
                     playerSprite.enabled = true;
                 }
             }
