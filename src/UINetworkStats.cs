@@ -59,9 +59,9 @@ public class UINetworkStats : MonoBehaviour
 		}
 		if (this.isInMultiplayer)
 		{
-			NetStats stats2 = MonoSingletonMultiScene<NetworkManager>.instance.peer.stats;
-			this.sendLabel.text = string.Format("Out: {0} kB/s ({1} pps)", stats2.uploadRate.ToString("N1"), stats2.sentPPS.ToString("N0"));
-			this.recvLabel.text = string.Format("In: {0} kB/s ({1} pps)", stats2.downloadRate.ToString("N1"), stats2.receivedPPS.ToString("N0"));
+			NetStats peerStats = MonoSingletonMultiScene<NetworkManager>.instance.peer.stats;
+			this.sendLabel.text = string.Format("Out: {0} kB/s ({1} pps)", peerStats.uploadRate.ToString("N1"), peerStats.sentPPS.ToString("N0"));
+			this.recvLabel.text = string.Format("In: {0} kB/s ({1} pps)", peerStats.downloadRate.ToString("N1"), peerStats.receivedPPS.ToString("N0"));
 		}
 		this.fpsLabel.text = string.Format("FPS: {0}", MonoSingletonMultiScene<NetworkManager>.instance.fps.ToString("N0"));
 	}
