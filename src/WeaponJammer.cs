@@ -34,9 +34,9 @@ public class WeaponJammer : ToolUsageHandler
 	{
 		// The duration is 2 s plus a term scaled by level and quality. At quality 0 it is exactly
 		// 2 s.
-		effectDuration = 2 + 15 * (parentTool.itemLevel * .052f * -.01f * Mathf.Log(1f / (parentTool.itemLevel * .052f * 100), (float)12) + .0053f) * (int)parentTool.quality;
+		effectDuration = 2 + 15 * (parentTool.itemLevel * .052f * -.01f * Mathf.Log(1f / (parentTool.itemLevel * .052f * 100), 12f) + .0053f) * (int)parentTool.quality;
 		// This replaces the constructor's 25 s cooldown with a value reduced by level and quality.
-		cooldownTime = 25f * (1f - (.0005f * parentTool.itemLevel + (parentTool.itemLevel * .04f * -.01f * Mathf.Log(1f / (parentTool.itemLevel * .04f * 100), (float)12) + .0053f) * (int)parentTool.quality));
+		cooldownTime = 25f * (1f - (.0005f * parentTool.itemLevel + (parentTool.itemLevel * .04f * -.01f * Mathf.Log(1f / (parentTool.itemLevel * .04f * 100), 12f) + .0053f) * (int)parentTool.quality));
 	}
 
 	public override string GetStatString()
