@@ -103,35 +103,35 @@ public class SpaceStationCorridor : SpaceStationRoom {
 		this.FillRowWithEdgeCut(this.roomPrefabs[0], this.dimensions.y, new Rect(this.dimensions.x - this.wallThickness, this.dimensions.y, this.wallThickness + this.dimensions.width, this.dimensions.height), false, -1, 0f);
 		this.FillRoomSideStartingCenter(this.roomPrefabs[49], WallSide.ceiling, new Rect(this.dimensions.x, this.dimensions.y, this.dimensions.width - this.wallThickness, this.dimensions.height), -1, false, "no name");
 		this.FillRoomSideStartingCenter(this.roomPrefabs[49], WallSide.bottom, new Rect(this.dimensions.x, this.dimensions.y - this.wallThickness, this.dimensions.width - this.wallThickness, this.dimensions.height), -1, false, "no name");
-		foreach (Door item in this.doorList)
+		foreach (Door door in this.doorList)
 		{
-			Room[] rooms = item.getRooms;
+			Room[] rooms = door.getRooms;
 			// A door's frame and door object are only placed when neither side has been
 			// instantiated yet, so a shared door is built once, by whichever room gets there
 			// first. With a null fromRoom no doors are built here.
 			if (!rooms[0].instantiated && !rooms[1].instantiated && fromRoom != null)
 			{
-				this.AddSingleTileWithCustomRoom(this.roomPrefabs[27], item.position.x - this.wallThickness / 2f - this.parentMap.prefabDimensions[27].width / 2f, item.position.y + 0.121366f, new Rect(this.dimensions.x - this.parentMap.prefabDimensions[27].width, this.dimensions.y - this.wallThickness, this.dimensions.width + this.parentMap.prefabDimensions[27].width * 3f, this.dimensions.height + this.wallThickness), false, false, false, false, false, -1, "corrodirista");
-				int doorLayer = this.AddSingleTileWithCustomRoom(this.roomPrefabs[3], item.position.x - this.wallThickness / 2f - this.parentMap.prefabDimensions[3].width / 2f, item.position.y + 0.121366f, new Rect(this.dimensions.x - this.wallThickness, this.dimensions.y, this.dimensions.width + 2f * this.wallThickness, this.dimensions.height), true, false, false, false, false, -1, "Door ( " + item.getRooms[0].roomID + ", " + item.getRooms[1].roomID + ")");
+				this.AddSingleTileWithCustomRoom(this.roomPrefabs[27], door.position.x - this.wallThickness / 2f - this.parentMap.prefabDimensions[27].width / 2f, door.position.y + 0.121366f, new Rect(this.dimensions.x - this.parentMap.prefabDimensions[27].width, this.dimensions.y - this.wallThickness, this.dimensions.width + this.parentMap.prefabDimensions[27].width * 3f, this.dimensions.height + this.wallThickness), false, false, false, false, false, -1, "corrodirista");
+				int doorLayer = this.AddSingleTileWithCustomRoom(this.roomPrefabs[3], door.position.x - this.wallThickness / 2f - this.parentMap.prefabDimensions[3].width / 2f, door.position.y + 0.121366f, new Rect(this.dimensions.x - this.wallThickness, this.dimensions.y, this.dimensions.width + 2f * this.wallThickness, this.dimensions.height), true, false, false, false, false, -1, "Door ( " + door.getRooms[0].roomID + ", " + door.getRooms[1].roomID + ")");
 				DoorOpenAutomatic doorScript = this.layerList[doorLayer].itemList[0].gameObject.GetComponent<DoorOpenAutomatic>();
 				if (doorScript != null)
 				{
-					doorScript.SetDoor(item);
+					doorScript.SetDoor(door);
 				}
 				Vector2 doorBounds = new Vector2(this.parentMap.prefabDimensions[3].width, this.parentMap.prefabDimensions[3].height);
-				item.SetDoorData(doorScript, doorBounds);
+				door.SetDoorData(doorScript, doorBounds);
 				// Both rooms' Door records get the same script and bounds, so either side can
 				// drive the one door object.
-				item.GetOtherRoom(this).GetDoorLeadingTo(this).SetDoorData(doorScript, doorBounds);
+				door.GetOtherRoom(this).GetDoorLeadingTo(this).SetDoorData(doorScript, doorBounds);
 				bool flipTheSpecialWall = false;
-				Room temp = item.getRooms[0];
-				Room temp2 = item.getRooms[1];
+				Room firstRoom = door.getRooms[0];
+				Room secondRoom = door.getRooms[1];
 				// The flip depends on which room lies to the left and which is taller: the wall
 				// piece is flipped when the left room is not taller, or when the right room is
 				// taller.
-				if (temp.boundaries.x < temp2.boundaries.x)
+				if (firstRoom.boundaries.x < secondRoom.boundaries.x)
 				{
-					if (temp.boundaries.height > temp2.boundaries.height)
+					if (firstRoom.boundaries.height > secondRoom.boundaries.height)
 					{
 						flipTheSpecialWall = false;
 					}
@@ -140,7 +140,7 @@ public class SpaceStationCorridor : SpaceStationRoom {
 						flipTheSpecialWall = true;
 					}
 				}
-				else if (temp.boundaries.height > temp2.boundaries.height)
+				else if (firstRoom.boundaries.height > secondRoom.boundaries.height)
 				{
 					flipTheSpecialWall = true;
 				}
@@ -149,7 +149,7 @@ public class SpaceStationCorridor : SpaceStationRoom {
 					flipTheSpecialWall = false;
 				}
 				float actualAvailableHeight = 0f;
-				Room otherRoom = (temp.roomID == this.roomID) ? temp2 : temp;
+				Room otherRoom = (firstRoom.roomID == this.roomID) ? secondRoom : firstRoom;
 				if (otherRoom.IsElevator())
 				{
 					// For an elevator, the height counts the part of the shaft above this
@@ -159,9 +159,9 @@ public class SpaceStationCorridor : SpaceStationRoom {
 				}
 				else
 				{
-					actualAvailableHeight = Mathf.Max(temp.boundaries.height, temp2.boundaries.height);
+					actualAvailableHeight = Mathf.Max(firstRoom.boundaries.height, secondRoom.boundaries.height);
 				}
-				this.AddSingleTileWithCustomRoom(this.roomPrefabs[2], item.position.x - this.parentMap.prefabDimensions[2].width, item.position.y - this.wallThickness, new Rect(this.dimensions.x - this.parentMap.prefabDimensions[2].width, this.dimensions.y - this.wallThickness, this.dimensions.width + this.parentMap.prefabDimensions[2].width * 3f, actualAvailableHeight), true, flipTheSpecialWall, false, false, false, -1, "corrista " + actualAvailableHeight.ToString() + " " + temp.roomID.ToString() + " " + temp2.roomID.ToString());
+				this.AddSingleTileWithCustomRoom(this.roomPrefabs[2], door.position.x - this.parentMap.prefabDimensions[2].width, door.position.y - this.wallThickness, new Rect(this.dimensions.x - this.parentMap.prefabDimensions[2].width, this.dimensions.y - this.wallThickness, this.dimensions.width + this.parentMap.prefabDimensions[2].width * 3f, actualAvailableHeight), true, flipTheSpecialWall, false, false, false, -1, "corrista " + actualAvailableHeight.ToString() + " " + firstRoom.roomID.ToString() + " " + secondRoom.roomID.ToString());
 			}
 		}
 		// Checks for a room just left of the top-left corner, or just above it; either one selects
