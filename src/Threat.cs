@@ -261,10 +261,10 @@ public class Threat
 		if (entitiesWithinAggroRange.Count != 0)
 		{
 			// The amount is divided evenly; e.g. 3 over 6 nearby entities gives each 0.5.
-			float amount2 = amount / (float)entitiesWithinAggroRange.Count;
-			foreach (Entity item in entitiesWithinAggroRange)
+			float amountPerEntity = amount / (float)entitiesWithinAggroRange.Count;
+			foreach (Entity entity in entitiesWithinAggroRange)
 			{
-				item.threat.IncreaseThreatWithoutAggroing(parentEntity, amount2);
+				entity.threat.IncreaseThreatWithoutAggroing(parentEntity, amountPerEntity);
 			}
 		}
 	}
@@ -566,28 +566,28 @@ public class Threat
 
 	public List<Entity> GetAllEntitiesOrderedByThreat()
 	{
-		List<Entity> list = new List<Entity>();
+		List<Entity> entities = new List<Entity>();
 		foreach (ThreatEntity threatEntity in threatEntities)
 		{
 			if (!threatEntity.entity.dead)
 			{
-				list.Add(threatEntity.entity);
+				entities.Add(threatEntity.entity);
 			}
 		}
-		return list;
+		return entities;
 	}
 
 	public List<Entity> GetEntities(Predicate<Entity> match)
 	{
-		List<Entity> list = new List<Entity>();
+		List<Entity> matches = new List<Entity>();
 		foreach (ThreatEntity threatEntity in threatEntities)
 		{
 			if (match(threatEntity.entity))
 			{
-				list.Add(threatEntity.entity);
+				matches.Add(threatEntity.entity);
 			}
 		}
-		return list;
+		return matches;
 	}
 
 	public Entity GetMostThreateningEntity(out float threat)
@@ -632,17 +632,17 @@ public class Threat
 
 	public void RemoveAllEntitiesMatching(Predicate<Entity> match)
 	{
-		List<Entity> list = new List<Entity>();
+		List<Entity> matches = new List<Entity>();
 		foreach (ThreatEntity threatEntity in threatEntities)
 		{
 			if (match(threatEntity.entity))
 			{
-				list.Add(threatEntity.entity);
+				matches.Add(threatEntity.entity);
 			}
 		}
-		foreach (Entity item in list)
+		foreach (Entity entity in matches)
 		{
-			RemoveEntity(item);
+			RemoveEntity(entity);
 		}
 	}
 
