@@ -78,13 +78,13 @@ public class Technology {
     }
     public List<Science> Branches {
         get {
-            List<Science> list = new List<Science>();
-            if (chemistry > 0) list.Add(Science.chemistry); 
-            if (sociology > 0) list.Add(Science.sociology); 
-            if (biology > 0)   list.Add(Science.biology); 
-            if (physics > 0)   list.Add(Science.physics); 
-            if (information > 0) list.Add(Science.information);
-            return list;
+            List<Science> branches = new List<Science>();
+            if (chemistry > 0) branches.Add(Science.chemistry); 
+            if (sociology > 0) branches.Add(Science.sociology); 
+            if (biology > 0)   branches.Add(Science.biology); 
+            if (physics > 0)   branches.Add(Science.physics); 
+            if (information > 0) branches.Add(Science.information);
+            return branches;
         }
     }
 

@@ -129,16 +129,16 @@ public class Trade
 
 	public List<InventoryItem> GetItems(NetPlayer player)
 	{
-		List<InventoryItem> list = new List<InventoryItem>();
+		List<InventoryItem> items = new List<InventoryItem>();
 		TradePlayer tradeParty = GetTradeParty(player);
 		for (int i = 0; i < TradeManager.MaxItems; i++)
 		{
 			if (tradeParty.items[i] != null)
 			{
-				list.Add(tradeParty.items[i]);
+				items.Add(tradeParty.items[i]);
 			}
 		}
-		return list;
+		return items;
 	}
 
 	public int GetCredits(NetPlayer player)
