@@ -769,12 +769,12 @@ public class UIInventoryItemContainerGrid : UIGrid
 			particleFX.transform.localScale = effectPrefab.transform.localScale;
 
 			int newLayer = LayerMask.NameToLayer("UICombat");
-			Transform transform = particleFX.transform;
+			Transform fxTransform = particleFX.transform;
 			particleFX.layer = newLayer;
 
-			for (int j = 0; j < transform.childCount; j++)
+			for (int j = 0; j < fxTransform.childCount; j++)
 			{
-				transform.GetChild(j).gameObject.layer = newLayer;
+				fxTransform.GetChild(j).gameObject.layer = newLayer;
 			}
 
 			if (particleFX.GetComponent<RenderQueueSetter>() == null)
@@ -788,12 +788,12 @@ public class UIInventoryItemContainerGrid : UIGrid
 		{
 			GameObject particleFX = (GameObject)Instantiate(effectPrefab, uiItem.transform.position, effectPrefab.transform.rotation);
 			int newLayer = LayerMask.NameToLayer("MetagameParticles");
-			Transform transform = particleFX.transform;
+			Transform fxTransform = particleFX.transform;
 			particleFX.layer = newLayer;
 
-			for (int j = 0; j < transform.childCount; j++)
+			for (int j = 0; j < fxTransform.childCount; j++)
 			{
-				transform.GetChild(j).gameObject.layer = newLayer;
+				fxTransform.GetChild(j).gameObject.layer = newLayer;
 			}
 
 			GameObject.Destroy(particleFX, 4);
