@@ -31,7 +31,7 @@ public class SuppressiveFireAbility : CharacterAbilityHandler
 		if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 		{
 			// Takes the parent's target; it must be non-null, which CanBeUsed checks just before.
-			GameEntity targetEntity = (GameEntity)(object)parent.target;
+			GameEntity targetEntity = (GameEntity)parent.target;
 			if (targetEntity.actualStatics.NumStatusEffectsInStack(user, statusEffectStackType) < stackRequirement && associatedSniper != null)
 			{
 				if ((bool)targetEntity && targetEntity.actualStatics != null)
@@ -60,7 +60,7 @@ public class SuppressiveFireAbility : CharacterAbilityHandler
 		// Finds the caster with the most group 122 stacks for the sniper fallback consumed in Use.
 		if (user.techs.marine_I.achieved && user.target != null)
 		{
-			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sortedStatusEffect in ((GameEntity)(object)user.target).actualStatics.casterSortedStatusEffects[122])
+			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sortedStatusEffect in ((GameEntity)user.target).actualStatics.casterSortedStatusEffects[122])
 			{
 				if (sortedStatusEffect.Value.Count > sniperStackCount)
 				{
@@ -69,7 +69,7 @@ public class SuppressiveFireAbility : CharacterAbilityHandler
 				}
 			}
 		}
-		if (user.target != null && (((GameEntity)(object)user.target).actualStatics.NumStatusEffectsInStack(user, statusEffectStackType) >= statusEffectStackRequirement || sniperStackCount >= statusEffectStackRequirement))
+		if (user.target != null && (((GameEntity)user.target).actualStatics.NumStatusEffectsInStack(user, statusEffectStackType) >= statusEffectStackRequirement || sniperStackCount >= statusEffectStackRequirement))
 		{
 			return !IsInCooldown();
 		}
