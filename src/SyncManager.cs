@@ -115,7 +115,7 @@ public class SyncManager
 
 	public void Process()
 	{
-		if ((Object)MonoSingletonMultiScene<GameManager>.instance != (Object)null && MonoSingletonMultiScene<GameManager>.instance.shipBuilder)
+		if (MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.shipBuilder)
 		{
 			return;
 		}
@@ -191,7 +191,7 @@ public class SyncManager
 		{
 			FlushSnapshotPacket(player);
 			netPacket = CreateOrGetSnapshotPacket(player);
-			Debug.LogWarning((object)("Snapshot " + snapshotIndex + " for player " + player.name + " is fragmented, this might lead to data loss!"));
+			Debug.LogWarning("Snapshot " + snapshotIndex + " for player " + player.name + " is fragmented, this might lead to data loss!");
 		}
 		netPacket.Write(syncObject);
 		syncObject.WriteSnapshot(netPacket, previousSnapshots[player.id]);
@@ -221,7 +221,7 @@ public class SyncManager
 				{
 					break;
 				}
-				Debug.LogError((object)("Entity ID " + objectNetworkID + " does not exist in snapshot " + snapshotIndex + ", discarding the data..."));
+				Debug.LogError("Entity ID " + objectNetworkID + " does not exist in snapshot " + snapshotIndex + ", discarding the data...");
 				discardedData = true;
 				if (p.ReadBool())
 				{
