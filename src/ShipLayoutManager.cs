@@ -96,7 +96,7 @@ public class ShipLayoutManager : DataHandler<ShipLayoutManager>
 					continue;
 				}
 
-				XmlElement element2 = (XmlElement)node;
+				XmlElement layoutElement = (XmlElement)node;
 				string key = null;
 
 
@@ -107,7 +107,7 @@ public class ShipLayoutManager : DataHandler<ShipLayoutManager>
 				int cost = 0;
 				int reqLevel = 0;
 
-				foreach (XmlAttribute attr in element2.Attributes) {
+				foreach (XmlAttribute attr in layoutElement.Attributes) {
 					if (attr.Name == "modelName") {
 						modelName = attr.Value;
 					}
@@ -128,7 +128,7 @@ public class ShipLayoutManager : DataHandler<ShipLayoutManager>
 				}
 
 				if(hasSentence) {
-					key = UpdateLanguageReference(element2);
+					key = UpdateLanguageReference(layoutElement);
 				}
 
 				if(!string.IsNullOrEmpty(modelName) && !string.IsNullOrEmpty(descriptionKey)) {
