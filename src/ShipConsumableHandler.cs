@@ -230,9 +230,9 @@ public class ShipConsumable_ItemUpgrader : ShipConsumableHandler
         AudioHandler.instance.PlayUISound(MetagameSound.upper3);
         Singleton<InventoryManager>.instance.RemoveFromInventory(itemToBeUsed);
 
-        UIInventoryItem selectedUIItem2 = CrewScreen.instance.itemGrid.GetUIInventoryItem(usedItem);
-        if (selectedUIItem2 != null)
-            NGUITools.Destroy(selectedUIItem2.gameObject);
+        UIInventoryItem usedUIItem = CrewScreen.instance.itemGrid.GetUIInventoryItem(usedItem);
+        if (usedUIItem != null)
+            NGUITools.Destroy(usedUIItem.gameObject);
 
         item.itemLevel = level;
 
