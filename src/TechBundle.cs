@@ -44,8 +44,8 @@ public class TechBundle : MonoBehaviour, IComparable {
 			if (PrimaryTech.State == UITechnology.UIStates.Selected)
 				numSelected++;
 
-			foreach (var item in SecondaryTechs) {
-				if (item.State == UITechnology.UIStates.Selected)
+			foreach (var minor in SecondaryTechs) {
+				if (minor.State == UITechnology.UIStates.Selected)
 					numSelected++;
 			}
 
@@ -58,8 +58,8 @@ public class TechBundle : MonoBehaviour, IComparable {
 		get {
 			int numSelected = 0;
 
-			foreach (var item in SecondaryTechs) {
-				if (item.State == UITechnology.UIStates.Selected)
+			foreach (var minor in SecondaryTechs) {
+				if (minor.State == UITechnology.UIStates.Selected)
 					numSelected++;
 			}
 			

@@ -733,8 +733,8 @@ public class TechTree
         get
         {
             int count = 0;
-            foreach(Technology item in techList) {
-                if(item.achieved && item.id != 85) {
+            foreach(Technology tech in techList) {
+                if(tech.achieved && tech.id != 85) {
                     count += 1;
                 }
             }
