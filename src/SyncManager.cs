@@ -149,11 +149,11 @@ public class SyncManager
 					}
 				}
 			}
-			foreach (NetPlayer player2 in MonoSingletonMultiScene<NetworkManager>.instance.host.playerList)
+			foreach (NetPlayer player in MonoSingletonMultiScene<NetworkManager>.instance.host.playerList)
 			{
-				if (!player2.local)
+				if (!player.local)
 				{
-					FlushSnapshotPacket(player2);
+					FlushSnapshotPacket(player);
 				}
 			}
 			// The index advances only after every player's packet has been flushed, so all
