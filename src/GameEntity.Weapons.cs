@@ -15,12 +15,12 @@ public partial class GameEntity : Entity, IHackable
 			weaponItem = InventoryWeaponItem.empty;
 		}
 		Weapon weapon = AddWeaponLogic(weaponItem);
-		GameObject gameObject = null;
+		GameObject weaponModel = null;
 		if (weaponItem != null && weaponItem.model != null)
 		{
-			gameObject = WeaponModelManager.instance.GetModel(weaponItem.model);
+			weaponModel = WeaponModelManager.instance.GetModel(weaponItem.model);
 		}
-		if (gameObject == null)
+		if (weaponModel == null)
 		{
 			return weapon;
 		}
@@ -30,12 +30,12 @@ public partial class GameEntity : Entity, IHackable
 			return weapon;
 		}
 		// Models are spawned rotated -90 degrees on Z, then parented to a grip when equipped.
-		GameObject gameObject2 = (GameObject)Instantiate(gameObject, Vector3.zero, Quaternion.Euler(0, 0, -90));
-		weapon.instance = gameObject2;
-		weapon.weaponRenderers = gameObject2.GetComponentsInChildren<SpriteRenderer>(true);
-		weapon.fireSpawnPoint = gameObject2.FindChildInChildren("Fire Point");
-		weapon.tweenHandler = gameObject2.GetComponent<WeaponFireTweenHandler>();
-		weapon.UpdateSettings(gameObject2);
+		GameObject weaponInstance = Instantiate(weaponModel, Vector3.zero, Quaternion.Euler(0, 0, -90));
+		weapon.instance = weaponInstance;
+		weapon.weaponRenderers = weaponInstance.GetComponentsInChildren<SpriteRenderer>(true);
+		weapon.fireSpawnPoint = weaponInstance.FindChildInChildren("Fire Point");
+		weapon.tweenHandler = weaponInstance.GetComponent<WeaponFireTweenHandler>();
+		weapon.UpdateSettings(weaponInstance);
 		if (weapon.weaponRenderers != null)
 		{
 			// New weapon models start hidden. They are shown only when set as the current primary
@@ -50,7 +50,7 @@ public partial class GameEntity : Entity, IHackable
 		{
 			weapon.SetEntity(this);
 		}
-		TweenRotation[] componentsInChildren = gameObject2.GetComponentsInChildren<TweenRotation>();
+		TweenRotation[] componentsInChildren = weaponInstance.GetComponentsInChildren<TweenRotation>();
 		foreach (TweenRotation tweenRotation in componentsInChildren)
 		{
 			// Rotation tweens on the weapon model are kept from syncing their factor.
@@ -101,9 +101,9 @@ public partial class GameEntity : Entity, IHackable
 		base.SetCurrentWeapon(wep);
 		if (weapon != null && weapon.weaponRenderers != null)
 		{
-			foreach (Renderer renderer2 in weapon.weaponRenderers)
+			foreach (Renderer renderer in weapon.weaponRenderers)
 			{
-				renderer2.enabled = true;
+				renderer.enabled = true;
 			}
 		}
 		// Rotation is reset to identity while the weapon is reparented, so the weapon's local
@@ -115,12 +115,12 @@ public partial class GameEntity : Entity, IHackable
 			// Only a lone two-handed primary counts as two-handed. Any equipped secondary clears
 			// the flag.
 			isWieldingTwoHander = (secondaryWeapon == null && weapon.actualStats.baseStats.isTwoHanded);
-			bool flag = toolActualStats != null && toolActualStats.usageContainer != null && (toolActualStats.usageContainer.type == ToolUsage.personal_shield || toolActualStats.usageContainer.type == ToolUsage.assault_frame);
+			bool usesShieldTool = toolActualStats != null && toolActualStats.usageContainer != null && (toolActualStats.usageContainer.type == ToolUsage.personal_shield || toolActualStats.usageContainer.type == ToolUsage.assault_frame);
 			// With a personal shield or assault frame tool, a one-handed primary goes to the
 			// second grip point. A two-hander, or any weapon without such a tool, uses the main
 			// grip.
-			GameObject gameObject = flag ? (isWieldingTwoHander ? weaponGripPoint : weaponGripPoint2) : weaponGripPoint;
-			weapon.instance.transform.parent = gameObject.transform;
+			GameObject gripPoint = usesShieldTool ? (isWieldingTwoHander ? weaponGripPoint : weaponGripPoint2) : weaponGripPoint;
+			weapon.instance.transform.parent = gripPoint.transform;
 			weapon.instance.transform.localPosition = Vector3.zero;
 			EntityComponentController[] componentsInChildren = weapon.instance.GetComponentsInChildren<EntityComponentController>();
 			foreach (EntityComponentController entityComponentController in componentsInChildren)
@@ -131,7 +131,7 @@ public partial class GameEntity : Entity, IHackable
 			{
 				// The right arm is hidden only for a one-handed weapon held while a personal
 				// shield or assault frame tool is active.
-				rightArm.SetActive(!(flag && !isWieldingTwoHander));
+				rightArm.SetActive(!(usesShieldTool && !isWieldingTwoHander));
 			}
 		}
 		base.transform.rotation = rotation;
@@ -142,8 +142,7 @@ public partial class GameEntity : Entity, IHackable
 			{
 				return false;
 			}
-			bool flag2 = threat.HasAggroedUs(ent) && threat.IsStillAggroing(ent);
-			if (flag2)
+			if (threat.HasAggroedUs(ent) && threat.IsStillAggroing(ent))
 			{
 				return IsLineOfSightClear(ent, true);
 			}
@@ -182,9 +181,9 @@ public partial class GameEntity : Entity, IHackable
 		base.SetCurrentSecondaryWeapon(wep);
 		if (wep != null && wep.weaponRenderers != null)
 		{
-			foreach (Renderer renderer2 in wep.weaponRenderers)
+			foreach (Renderer renderer in wep.weaponRenderers)
 			{
-				renderer2.enabled = true;
+				renderer.enabled = true;
 			}
 		}
 		Quaternion rotation = base.transform.rotation;
@@ -258,10 +257,10 @@ public partial class GameEntity : Entity, IHackable
 	{
 		// The previous state is captured so handlers are notified only when an override target was
 		// actually cleared.
-		bool flag = hasToolOverrideTarget;
+		bool hadOverrideTarget = hasToolOverrideTarget;
 		toolOverrideTarget = null;
 		hasToolOverrideTarget = false;
-		if (flag)
+		if (hadOverrideTarget)
 		{
 			toolUsageList.ForEach(delegate(ToolUsageHandler t)
 			{
@@ -286,72 +285,72 @@ public partial class GameEntity : Entity, IHackable
 
 	protected float ProcessAbsorbShields(Entity attacker, Weapon wep, float damage, DamageType type)
 	{
-		float num = damage;
-		GameEntity gameEntity = (GameEntity)attacker;
+		float remainingDamage = damage;
+		GameEntity attackerEntity = (GameEntity)attacker;
 		// When this flag is set, the wound field, high energy, cast and aura shields leave the
 		// damage untouched. The goo, sleep cover, bot armor and boss checks still apply.
-		bool flag = attacker != null && !attacker.isNPC && gameEntity.techTree.energWeapFreqModul.achieved && wep != null && wep.actualStats != null && wep.actualStats.baseStats != null && wep.actualStats.baseStats.weaponType == WeaponItem.Type.energy;
+		bool bypassesShields = attacker != null && !attacker.isNPC && attackerEntity.techTree.energWeapFreqModul.achieved && wep != null && wep.actualStats != null && wep.actualStats.baseStats != null && wep.actualStats.baseStats.weaponType == WeaponItem.Type.energy;
 		// Only the first wound protection field with capacity left absorbs the hit; the loop stops
 		// after it.
-		foreach (StatusEffect statusEffect in actualStats.typeSortedStatusEffects[15])
+		foreach (StatusEffect statusEffect in actualStats.typeSortedStatusEffects[(int)StatusEffectType.woundProtectionField])
 		{
 			if (((SE_WoundProtectionField)statusEffect).canStillAbsorb > 0f)
 			{
-				num = ((!flag) ? ((SE_WoundProtectionField)statusEffect).AbsorbDamage(damage) : num);
+				remainingDamage = ((!bypassesShields) ? ((SE_WoundProtectionField)statusEffect).AbsorbDamage(damage) : remainingDamage);
 				break;
 			}
 		}
 		// Likewise, only the first high energy shield with capacity left absorbs the hit.
-		foreach (StatusEffect statusEffect2 in actualStats.typeSortedStatusEffects[30])
+		foreach (StatusEffect statusEffect in actualStats.typeSortedStatusEffects[(int)StatusEffectType.highEnergyShield])
 		{
-			if (((SE_HighEnergyShield)statusEffect2).canStillAbsorb > 0f)
+			if (((SE_HighEnergyShield)statusEffect).canStillAbsorb > 0f)
 			{
-				num = ((!flag) ? ((SE_HighEnergyShield)statusEffect2).AbsorbDamage(num) : num);
+				remainingDamage = ((!bypassesShields) ? ((SE_HighEnergyShield)statusEffect).AbsorbDamage(remainingDamage) : remainingDamage);
 				break;
 			}
 		}
 		if (actualStats.HasDebuffOfType(StatusEffectType.castShield))
 		{
-			SE_CastShieldEffect sE_CastShieldEffect = (SE_CastShieldEffect)actualStats.typeSortedStatusEffects[(int)StatusEffectType.castShield][0];
-			num = ((!flag) ? sE_CastShieldEffect.AbsorbDamage(num) : num);
+			SE_CastShieldEffect castShield = (SE_CastShieldEffect)actualStats.typeSortedStatusEffects[(int)StatusEffectType.castShield][0];
+			remainingDamage = ((!bypassesShields) ? castShield.AbsorbDamage(remainingDamage) : remainingDamage);
 		}
 		if (actualStats.HasDebuffOfType(StatusEffectType.gooStatue))
 		{
-			SE_GooStatue sE_GooStatue = (SE_GooStatue)actualStats.typeSortedStatusEffects[(int)StatusEffectType.gooStatue][0];
-			sE_GooStatue.AbsorbDamage(num);
-			num = 0f;
+			SE_GooStatue gooStatue = (SE_GooStatue)actualStats.typeSortedStatusEffects[(int)StatusEffectType.gooStatue][0];
+			gooStatue.AbsorbDamage(remainingDamage);
+			remainingDamage = 0f;
 		}
 		if (actualStats.HasDebuffOfType(StatusEffectType.solidifyingGoo))
 		{
-			SE_SolidifyingGoo sE_SolidifyingGoo = (SE_SolidifyingGoo)actualStats.typeSortedStatusEffects[(int)StatusEffectType.solidifyingGoo][0];
+			SE_SolidifyingGoo solidifyingGoo = (SE_SolidifyingGoo)actualStats.typeSortedStatusEffects[(int)StatusEffectType.solidifyingGoo][0];
 			// Solidifying goo zeroes damage only while it is shootable.
-			if (sE_SolidifyingGoo.shootable)
+			if (solidifyingGoo.shootable)
 			{
-				sE_SolidifyingGoo.AbsorbDamage(num);
-				num = 0f;
+				solidifyingGoo.AbsorbDamage(remainingDamage);
+				remainingDamage = 0f;
 			}
 		}
 		if (actualStats.HasDebuffOfType(StatusEffectType.auraShield))
 		{
-			SE_AuraShieldEffect sE_AuraShieldEffect = (SE_AuraShieldEffect)actualStats.typeSortedStatusEffects[(int)StatusEffectType.auraShield][0];
-			num = ((!flag) ? sE_AuraShieldEffect.AbsorbDamage(attacker, num) : num);
+			SE_AuraShieldEffect auraShield = (SE_AuraShieldEffect)actualStats.typeSortedStatusEffects[(int)StatusEffectType.auraShield][0];
+			remainingDamage = ((!bypassesShields) ? auraShield.AbsorbDamage(attacker, remainingDamage) : remainingDamage);
 		}
 		if (actualStats.HasDebuffOfType(StatusEffectType.sleepCover))
 		{
-			num = 0f;
+			remainingDamage = 0f;
 		}
 		if (actualStats.HasDebuffOfType(StatusEffectType.botArmor))
 		{
-			num = 0f;
+			remainingDamage = 0f;
 		}
 		if (attacker != null && isNPC && IsType(GameEntityType.boss) && actualStats.HasDebuffOfType(StatusEffectType.bossShield) && IsFacingLeft() == IsToTheLeft(attacker))
 		{
 			// Boss shield only applies when the boss faces the attacker's side. The kept fraction
 			// is 1 - (0.79 + 0.2019 * actualASSLevel / 8): level 0 keeps 0.21 of the damage, level
 			// 8 keeps 0.0081.
-			num *= 1f - (0.79f + 0.2019f * ((float)Singleton<SettingsManager>.instance.actualASSLevel / 8f));
+			remainingDamage *= 1f - (0.79f + 0.2019f * ((float)Singleton<SettingsManager>.instance.actualASSLevel / 8f));
 		}
-		return num;
+		return remainingDamage;
 	}
 
 	public override float ProcessDamage(Entity attacker, Weapon wep, float damage, int enemyLvl, DamageType type)
@@ -363,17 +362,17 @@ public partial class GameEntity : Entity, IHackable
 		}
 		// Shields absorb first, and armor then scales what is left. For example, 100 damage with
 		// 20 absorbed and 25% armor mitigation gives 80 * 0.75 = 60.
-		float num = ProcessAbsorbShields(attacker, wep, damage, type) * (1f - actualStats.ArmorDamageMitigation(enemyLvl));
+		float processedDamage = ProcessAbsorbShields(attacker, wep, damage, type) * (1f - actualStats.ArmorDamageMitigation(enemyLvl));
 		if (type == DamageType.fire)
 		{
-			num *= 1f - actualStats.FireResistanceDamageMitigation(enemyLvl);
+			processedDamage *= 1f - actualStats.FireResistanceDamageMitigation(enemyLvl);
 			if (techTree.general_XIII.achieved && IsType(GameEntityType.drone) && ownerEntity != null && !ownerEntity.isNPC)
 			{
-				num *= 0.5f;
+				processedDamage *= 0.5f;
 			}
 			if (actualStats.HasDebuffOfType(StatusEffectType.kindled))
 			{
-				num *= 1.1f;
+				processedDamage *= 1.1f;
 			}
 		}
 		if (type == DamageType.corrosion)
@@ -385,40 +384,40 @@ public partial class GameEntity : Entity, IHackable
 			}
 			if (techTree.imprEnamelCoatingforDrones.achieved && IsType(GameEntityType.drone) && ownerEntity != null && !ownerEntity.isNPC)
 			{
-				num *= 0.5f;
+				processedDamage *= 0.5f;
 			}
 			if (actualStats.HasDebuffOfType(StatusEffectType.catalyzingPowder))
 			{
-				num *= 1.1f;
+				processedDamage *= 1.1f;
 			}
 			// For corrosion, resistance is applied after the tech tree and powder multipliers. For
 			// fire and radiation it is applied before them; the result is the same because all
 			// these steps are multiplications.
-			num *= 1f - actualStats.CorrosionResistanceDamageMitigation(enemyLvl);
+			processedDamage *= 1f - actualStats.CorrosionResistanceDamageMitigation(enemyLvl);
 		}
 		if (type == DamageType.radiation)
 		{
-			num *= 1f - actualStats.RadiationResistanceDamageMitigation(enemyLvl);
+			processedDamage *= 1f - actualStats.RadiationResistanceDamageMitigation(enemyLvl);
 			if (actualStats.HasDebuffOfType(StatusEffectType.absorbantPowder))
 			{
-				num *= 1.1f;
+				processedDamage *= 1.1f;
 			}
 		}
 		if (!isNPC && techTree.bremmssAmplif.achieved && wep != null && !wep.actualStats.baseStats.isMelee)
 		{
 			// Only one Bremsstrahlung effect is kept. Later hits add 5% of the final damage to
 			// that existing effect instead of stacking new ones.
-			if (actualStats.typeSortedStatusEffects[8].Count == 0)
+			if (actualStats.typeSortedStatusEffects[(int)StatusEffectType.bremsstrahlung].Count == 0)
 			{
-				SE_Bremsstrahlung sE_Bremsstrahlung = new SE_Bremsstrahlung(this, this);
-				sE_Bremsstrahlung.StoreDmg(num * 0.05f);
-				actualStats.AddNewStatusEffect(sE_Bremsstrahlung, false);
+				SE_Bremsstrahlung bremsstrahlung = new SE_Bremsstrahlung(this, this);
+				bremsstrahlung.StoreDmg(processedDamage * 0.05f);
+				actualStats.AddNewStatusEffect(bremsstrahlung, false);
 			}
 			else
 			{
-				((SE_Bremsstrahlung)actualStats.typeSortedStatusEffects[8][0]).StoreDmg(num * 0.05f);
+				((SE_Bremsstrahlung)actualStats.typeSortedStatusEffects[(int)StatusEffectType.bremsstrahlung][0]).StoreDmg(processedDamage * 0.05f);
 			}
 		}
-		return num;
+		return processedDamage;
 	}
 }
