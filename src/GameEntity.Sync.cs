@@ -28,19 +28,19 @@ public partial class GameEntity : Entity, IHackable
 		{
 			toolActualStats.usageContainer.SetParent(null);
 		}
-		DeathDissolve component = GetComponent<DeathDissolve>();
-		if (component != null)
+		DeathDissolve deathDissolve = GetComponent<DeathDissolve>();
+		if (deathDissolve != null)
 		{
-			component.ForceStopInitialization();
+			deathDissolve.ForceStopInitialization();
 		}
 	}
 
 	protected virtual void OnDisable()
 	{
-		DeathDissolve component = GetComponent<DeathDissolve>();
-		if (component != null)
+		DeathDissolve deathDissolve = GetComponent<DeathDissolve>();
+		if (deathDissolve != null)
 		{
-			component.ForceStopInitialization();
+			deathDissolve.ForceStopInitialization();
 		}
 	}
 
@@ -48,10 +48,10 @@ public partial class GameEntity : Entity, IHackable
 	{
 		if (hasStarted)
 		{
-			DeathDissolve component = GetComponent<DeathDissolve>();
-			if (component != null)
+			DeathDissolve deathDissolve = GetComponent<DeathDissolve>();
+			if (deathDissolve != null)
 			{
-				component.ForceStartInitialization();
+				deathDissolve.ForceStartInitialization();
 			}
 		}
 	}
@@ -65,7 +65,7 @@ public partial class GameEntity : Entity, IHackable
 			value = 0f;
 		}
 		// Keeps the old value so the health-change modifiers can compare it with the new one.
-		float health = actualStats.health;
+		float previousHealth = actualStats.health;
 		actualStats.health = value;
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
 		{
@@ -73,7 +73,7 @@ public partial class GameEntity : Entity, IHackable
 			// peer that calls this.
 			HostSend.EntitySync.HealthChange(this);
 		}
-		ApplyOnHealthChangeModifiers(health);
+		ApplyOnHealthChangeModifiers(previousHealth);
 		// This compares for exact zero, so any value that reaches zero (including a clamped
 		// negative) calls OnDeath. Calling it again at zero calls OnDeath again.
 		if (value == 0f)
@@ -155,9 +155,9 @@ public partial class GameEntity : Entity, IHackable
 			timeAimedSinceLastTick += Time.deltaTime;
 			// On a target switch, the aim stacks this caster built on the previous target move to
 			// the new target. The old ones are flagged for removal, not removed at once.
-			if (aimedTarget != target && ((Character)this).previousTarget != null && ((Character)this).previousTarget.actualStatics.casterSortedStatusEffects[122].ContainsKey(this))
+			if (aimedTarget != target && ((Character)this).previousTarget != null && ((Character)this).previousTarget.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim].ContainsKey(this))
 			{
-				int aimCount = ((Character)this).previousTarget.actualStatics.casterSortedStatusEffects[122][this].Count;
+				int aimCount = ((Character)this).previousTarget.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim][this].Count;
 				if (aimCount > 0)
 				{
 					for (int i = 0; i < aimCount; i++)
@@ -166,7 +166,7 @@ public partial class GameEntity : Entity, IHackable
 						{
 							((GameEntity)target).actualStatics.AddNewStatusEffect(new SE_SnipersAim((GameEntity)target, this), false);
 						}
-						((Character)this).previousTarget.actualStatics.casterSortedStatusEffects[122][this][i].toBeRemoved = true;
+						((Character)this).previousTarget.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim][this][i].toBeRemoved = true;
 					}
 				}
 			}
@@ -405,12 +405,12 @@ public partial class GameEntity : Entity, IHackable
 			DisableHackingEffect();
 		}
 		Vector3 position = hackablePosition;
-		hackingEffectObject = (GameObject)UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.hackingPrefab);
+		hackingEffectObject = UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.hackingPrefab);
 		hackingEffectObject.transform.position = position;
 		hackingEffectObject.transform.parent = base.transform;
-		hackingBeamObject = (GameObject)UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.hackingBeamPrefab, entity.transform.position, Quaternion.identity);
-		BeamAnimator component = hackingBeamObject.GetComponent<BeamAnimator>();
-		component.SetupBeam(entity, this);
+		hackingBeamObject = UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.hackingBeamPrefab, entity.transform.position, Quaternion.identity);
+		BeamAnimator beamAnimator = hackingBeamObject.GetComponent<BeamAnimator>();
+		beamAnimator.SetupBeam(entity, this);
 		AudioHandler.instance.AttachSoundToGameObject(CombatSound.ability_hacking, base.gameObject, -1f);
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
 		{
@@ -482,7 +482,7 @@ public partial class GameEntity : Entity, IHackable
 	{
 		// Ring buffer of 32 snapshots. Every index below wraps at 32 and goes back to 31 below
 		// zero.
-		snapshots = new GameEntitySnapshot[32];
+		snapshots = new GameEntitySnapshot[MaxSnapshots];
 		currentSnapshot = 0;
 		syncTransform = base.transform;
 	}
@@ -515,7 +515,7 @@ public partial class GameEntity : Entity, IHackable
 	public override void CreateSnapshot(uint snapshot, float time = 0f)
 	{
 		// Moves forward before writing, so currentSnapshot always points to the newest entry.
-		if (++currentSnapshot >= 32)
+		if (++currentSnapshot >= MaxSnapshots)
 		{
 			currentSnapshot = 0;
 		}
@@ -544,32 +544,32 @@ public partial class GameEntity : Entity, IHackable
 
 	public override void ReadSnapshot(NetPacket p)
 	{
-		GameEntitySnapshot gameEntitySnapshot = snapshots[currentSnapshot];
-		GameEntitySnapshot gameEntitySnapshot2 = FindPreviousSnapshot();
+		GameEntitySnapshot snapshot = snapshots[currentSnapshot];
+		GameEntitySnapshot previous = FindPreviousSnapshot();
 		if (p.ReadBool())
 		{
-			gameEntitySnapshot.DeltaUncompress(p, gameEntitySnapshot2);
+			snapshot.DeltaUncompress(p, previous);
 		}
-		else if (gameEntitySnapshot2 != GameEntitySnapshot.Empty)
+		else if (previous != GameEntitySnapshot.Empty)
 		{
-			gameEntitySnapshot.Clone(gameEntitySnapshot2);
+			snapshot.Clone(previous);
 		}
 	}
 
 	private GameEntitySnapshot FindPreviousSnapshot(uint previousIndex)
 	{
-		int num = currentSnapshot;
+		int index = currentSnapshot;
 		// Walks backwards through at most all 32 slots, starting just before the newest one. Empty
 		// is returned when the index has been overwritten or was never stored.
-		for (int i = 0; i < 32; i++)
+		for (int i = 0; i < MaxSnapshots; i++)
 		{
-			if (--num < 0)
+			if (--index < 0)
 			{
-				num = 31;
+				index = 31;
 			}
-			if (snapshots[num] != null && snapshots[num].index == previousIndex)
+			if (snapshots[index] != null && snapshots[index].index == previousIndex)
 			{
-				return snapshots[num];
+				return snapshots[index];
 			}
 		}
 		return GameEntitySnapshot.Empty;
@@ -577,16 +577,16 @@ public partial class GameEntity : Entity, IHackable
 
 	private GameEntitySnapshot FindPreviousSnapshot()
 	{
-		int num = currentSnapshot;
-		for (int i = 0; i < 32; i++)
+		int index = currentSnapshot;
+		for (int i = 0; i < MaxSnapshots; i++)
 		{
-			if (--num < 0)
+			if (--index < 0)
 			{
-				num = 31;
+				index = 31;
 			}
-			if (snapshots[num] != null)
+			if (snapshots[index] != null)
 			{
-				return snapshots[num];
+				return snapshots[index];
 			}
 		}
 		return GameEntitySnapshot.Empty;
@@ -598,27 +598,26 @@ public partial class GameEntity : Entity, IHackable
 		{
 			return;
 		}
-		float num = NetTime.localFixedTime;
 		// Renders 75 ms in the past, so two snapshots usually bracket the render time.
-		float time = num - 0.075f;
+		float time = NetTime.localFixedTime - InterpolationWindow;
 		if (!GetInterpolationData(time, out var current, out var previous))
 		{
 			return;
 		}
-		float time2 = current.time - previous.time;
-		float num2 = 0f;
+		float snapshotSpan = current.time - previous.time;
+		float lerpFactor = 0f;
 		// Two snapshots with the same time give t = 0, which avoids dividing by zero.
-		if (time2 > 0f)
+		if (snapshotSpan > 0f)
 		{
-			num2 = (time - previous.time) / time2;
+			lerpFactor = (time - previous.time) / snapshotSpan;
 		}
-		ApplyEntityStates(current, previous, num2);
+		ApplyEntityStates(current, previous, lerpFactor);
 		if (isRotativeTurret)
 		{
 			Turret turret = this as Turret;
 			if (turret != null)
 			{
-				float targetRotation = Mathf.LerpAngle(previous.rotationZ, current.rotationZ, num2);
+				float targetRotation = Mathf.LerpAngle(previous.rotationZ, current.rotationZ, lerpFactor);
 				turret.SetTargetRotation(targetRotation);
 			}
 		}
@@ -628,67 +627,67 @@ public partial class GameEntity : Entity, IHackable
 		{
 			return;
 		}
-		float num3 = Interpolate(previous.position.x, current.position.x, num2);
-		float num4 = Interpolate(previous.position.y, current.position.y, num2);
-		float num5 = -1.01f;
-		float num6 = Interpolate(previous.floorOffset, current.floorOffset, num2);
+		float x = Interpolate(previous.position.x, current.position.x, lerpFactor);
+		float y = Interpolate(previous.position.y, current.position.y, lerpFactor);
+		float z = -1.01f;
+		float syncedFloorOffset = Interpolate(previous.floorOffset, current.floorOffset, lerpFactor);
 		if (room != null)
 		{
 			// On an elevator platform, the local y is kept so the platform's own movement is not
 			// fought.
-			num4 = ((!room.IsElevator() || !current.isOnPlatform) ? num4 : syncTransform.position.y);
-			num5 = ((!current.hasOverrideDepth) ? room.CalculateZFromFloorOffset(num3, num6, current.isOnPlatform) : current.position.z);
+			y = ((!room.IsElevator() || !current.isOnPlatform) ? y : syncTransform.position.y);
+			z = ((!current.hasOverrideDepth) ? room.CalculateZFromFloorOffset(x, syncedFloorOffset, current.isOnPlatform) : current.position.z);
 		}
-		Vector3 vector = new Vector3(num3, num4, num5);
+		Vector3 syncedPosition = new Vector3(x, y, z);
 		// Snaps only when the 2D error reaches ErrorMargin, so tiny corrections do not jitter.
-		if (Vector2.Distance(syncTransform.position, vector) >= ErrorMargin && !current.hasOverrideDepth)
+		if (Vector2.Distance(syncTransform.position, syncedPosition) >= ErrorMargin && !current.hasOverrideDepth)
 		{
-			syncTransform.position = vector;
+			syncTransform.position = syncedPosition;
 		}
 		else if (current.hasOverrideDepth)
 		{
-			SetPosition(vector, overrideZDepth: true);
+			SetPosition(syncedPosition, overrideZDepth: true);
 		}
-		floorOffset = num6;
+		floorOffset = syncedFloorOffset;
 		if (current.isInAir && base.rigidbody != null && !base.rigidbody.isKinematic)
 		{
 			// Velocity and rotation are taken over only while airborne on a non-kinematic body.
-			Vector2 vector2 = (base.rigidbody.velocity = Interpolate(previous.velocity, current.velocity, num2));
+			base.rigidbody.velocity = Interpolate(previous.velocity, current.velocity, lerpFactor);
 			if (!isDead)
 			{
 				Vector3 euler = syncTransform.rotation.eulerAngles;
-				euler.z = Mathf.LerpAngle(previous.rotationZ, current.rotationZ, num2);
+				euler.z = Mathf.LerpAngle(previous.rotationZ, current.rotationZ, lerpFactor);
 				syncTransform.rotation = Quaternion.Euler(euler);
 			}
 		}
 	}
 
-	private float Interpolate(float val1, float val2, float t)
+	private float Interpolate(float from, float to, float t)
 	{
-		return Mathf.Lerp(val1, val2, t);
+		return Mathf.Lerp(from, to, t);
 	}
 
-	private Vector2 Interpolate(Vector2 val1, Vector2 val2, float t)
+	private Vector2 Interpolate(Vector2 from, Vector2 to, float t)
 	{
-		return new Vector2(Interpolate(val1.x, val2.x, t), Interpolate(val1.y, val2.y, t));
+		return new Vector2(Interpolate(from.x, to.x, t), Interpolate(from.y, to.y, t));
 	}
 
 	private bool GetInterpolationData(float time, out GameEntitySnapshot current, out GameEntitySnapshot previous)
 	{
 		current = snapshots[currentSnapshot];
 		previous = null;
-		int num = currentSnapshot;
-		for (int i = 0; i < 32; i++)
+		int index = currentSnapshot;
+		for (int i = 0; i < MaxSnapshots; i++)
 		{
-			if (--num < 0)
+			if (--index < 0)
 			{
-				num = 31;
+				index = 31;
 			}
 			// Picks the newest snapshot no later than the render time as the lower bound. If even
 			// the oldest is too new, no interpolation happens.
-			if (snapshots[num] != null && snapshots[num].time <= time)
+			if (snapshots[index] != null && snapshots[index].time <= time)
 			{
-				previous = snapshots[num];
+				previous = snapshots[index];
 				return current != null && previous != null;
 			}
 		}
