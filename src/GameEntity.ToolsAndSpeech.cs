@@ -271,11 +271,11 @@ public partial class GameEntity : Entity, IHackable
         // tools marked useAlways.
         if (state == EntityAI.State.aggro)
         {
-            foreach (ToolUsageHandler item in toolUsageList)
+            foreach (ToolUsageHandler toolUsage in toolUsageList)
             {
-                if (item.aiTasks != null)
+                if (toolUsage.aiTasks != null)
                 {
-                    foreach (int task in item.aiTasks)
+                    foreach (int task in toolUsage.aiTasks)
                     {
                         EntityAITask aiTask = Utils.CreateAITask(task, aiHandler);
                         aiHandler.AddTask(aiTask, 2, false);
@@ -285,14 +285,14 @@ public partial class GameEntity : Entity, IHackable
         }
         else if (state == EntityAI.State.idle)
         {
-            foreach (ToolUsageHandler item2 in toolUsageList)
+            foreach (ToolUsageHandler toolUsage in toolUsageList)
             {
-                if (item2.useAlways && item2.aiTasks != null)
+                if (toolUsage.useAlways && toolUsage.aiTasks != null)
                 {
-                    foreach (int task2 in item2.aiTasks)
+                    foreach (int task in toolUsage.aiTasks)
                     {
-                        EntityAITask aiTask2 = Utils.CreateAITask(task2, aiHandler);
-                        aiHandler.AddTask(aiTask2, 2, false);
+                        EntityAITask aiTask = Utils.CreateAITask(task, aiHandler);
+                        aiHandler.AddTask(aiTask, 2, false);
                     }
                 }
             }
@@ -322,7 +322,7 @@ public partial class GameEntity : Entity, IHackable
             {
                 if (actualStats != null)
                 {
-                    if (actualStats.typeSortedStatusEffects[41].Count > 0)
+                    if (actualStats.typeSortedStatusEffects[(int)StatusEffectType.medkit].Count > 0)
                     {
                         // Entering combat strips any medkit effects.
                         actualStats.RemoveStatusEffectsOfType(StatusEffectType.medkit);
@@ -348,24 +348,24 @@ public partial class GameEntity : Entity, IHackable
         {
             isInAir = false;
             spawnedInAir = false;
-            UIPlayTween component = GetComponent<UIPlayTween>();
-            if (component == null)
+            UIPlayTween playTween = GetComponent<UIPlayTween>();
+            if (playTween == null)
             {
                 return;
             }
-            component.enabled = true;
+            playTween.enabled = true;
         }
         else
         {
             isInAir = true;
             startedFlying = Time.time;
-            UIPlayTween component2 = GetComponent<UIPlayTween>();
-            if (component2 == null)
+            UIPlayTween playTween = GetComponent<UIPlayTween>();
+            if (playTween == null)
             {
                 return;
             }
-            component2.resetIfDisabled = true;
-            component2.enabled = false;
+            playTween.resetIfDisabled = true;
+            playTween.enabled = false;
         }
     }
 
@@ -558,8 +558,8 @@ public partial class GameEntity : Entity, IHackable
         bool hasResurrectAbility = currentlyInspectedIndividual.IsFriendly(gameEntity) ? gameEntity.HasResurrectingAbilities() : false;
         // This flag is true when the entity has no egg-laying tool. Any living entity with one,
         // friendly or not, blocks dissolving.
-        bool canLayEggs = gameEntity.GetToolUsage<EnemyAbility_LayEggs>() == null;
-        return !hasResurrectAbility && canLayEggs;
+        bool cannotLayEggs = gameEntity.GetToolUsage<EnemyAbility_LayEggs>() == null;
+        return !hasResurrectAbility && cannotLayEggs;
     }
 
     public virtual void Revive(GameEntity medic, float healthBonus = 0f)
@@ -579,14 +579,14 @@ public partial class GameEntity : Entity, IHackable
         isDead = false;
         isIncapacitated = false;
         potentialKiller = null;
-        SphereCollider component = GetComponent<SphereCollider>();
-        if (component != null)
+        SphereCollider deathCollider = GetComponent<SphereCollider>();
+        if (deathCollider != null)
         {
             if (collisionEntity != null)
             {
-                collisionEntity.RemoveCollider(component);
+                collisionEntity.RemoveCollider(deathCollider);
             }
-            Destroy(component);
+            Destroy(deathCollider);
         }
         foreach (Collider collider in collisionEntity.colliders)
         {
@@ -784,20 +784,20 @@ public partial class GameEntity : Entity, IHackable
         {
             if (message[i] == '%' && message.IndexOf("%key=") == i)
             {
-                int num = message.IndexOf('%', i + 1);
-                if (num > i)
+                int tokenEnd = message.IndexOf('%', i + 1);
+                if (tokenEnd > i)
                 {
                     try
                     {
                         // The token runs from this '%' to the next '%', inclusive. Stripping both
                         // ends of "%key=Jump%" gives "key=Jump".
-                        string text = message.Substring(i, num - i + 1);
-                        string text2 = text.Substring(1, text.Length - 2);
-                        string[] array = text2.Split(new char[] { '=' });
-                        InputAction action = (InputAction)System.Enum.Parse(typeof(InputAction), array[1]);
+                        string token = message.Substring(i, tokenEnd - i + 1);
+                        string tokenBody = token.Substring(1, token.Length - 2);
+                        string[] parts = tokenBody.Split(new char[] { '=' });
+                        InputAction action = (InputAction)System.Enum.Parse(typeof(InputAction), parts[1]);
                         string buttonName = Singleton<InputManager>.instance.GetButtonName(action);
                         buttonName = NGUIText.EncodeColor2(buttonName, Color.yellow);
-                        message = message.Replace(text, buttonName);
+                        message = message.Replace(token, buttonName);
                     }
                     catch
                     {
@@ -821,20 +821,20 @@ public partial class GameEntity : Entity, IHackable
         {
             if (message[i] == '%' && message.IndexOf("%line=") == i)
             {
-                int num = message.IndexOf('%', i + 1);
-                if (num > i)
+                int tokenEnd = message.IndexOf('%', i + 1);
+                if (tokenEnd > i)
                 {
                     try
                     {
-                        string text = message.Substring(i, num - i + 1);
-                        string text2 = text.Substring(1, text.Length - 2);
-                        string[] array = text2.Split(new char[] { '=' });
+                        string token = message.Substring(i, tokenEnd - i + 1);
+                        string tokenBody = token.Substring(1, token.Length - 2);
+                        string[] parts = tokenBody.Split(new char[] { '=' });
                         Color color;
                         DialogueLine dialogueLine;
                         // The dialogue line is looked up in this entity's dialogueClass, and the
                         // whole token is replaced with the result.
-                        string text3 = DialogueManager.instance.GetLine(dialogueClass, array[1], out color, out dialogueLine);
-                        message = message.Replace(text, text3);
+                        string lineText = DialogueManager.instance.GetLine(dialogueClass, parts[1], out color, out dialogueLine);
+                        message = message.Replace(token, lineText);
                     }
                     catch
                     {
@@ -915,34 +915,34 @@ public partial class GameEntity : Entity, IHackable
         }
         Color color;
         DialogueLine dialogueLine;
-        string line2 = DialogueManager.instance.GetLine(dialogueClass, line, out color, out dialogueLine);
+        string lineText = DialogueManager.instance.GetLine(dialogueClass, line, out color, out dialogueLine);
         // The color returned by the dialogue lookup is overridden by side: blue-cyan for players,
         // orange for NPCs.
         color = (!isNPC ? new Color(0.043137256f, 0.7372549f, 0.9609375f, 1f) : new Color(1f, 0.3764706f, 0f, 1f));
 
-        if (line2 != null)
+        if (lineText != null)
         {
             if (IsType(GameEntityType.crewMember))
             {
                 AudioHandler.instance.PlaySoundFromGO(gameObject, CombatSound.maleChatterGeneric);
             }
-            string text = line2;
-            if (line2.Contains("%"))
+            string bubbleText = lineText;
+            if (lineText.Contains("%"))
             {
-                text = text.Replace("%name%", entityStats.entityName);
+                bubbleText = bubbleText.Replace("%name%", entityStats.entityName);
             }
             bool immersiveView = false;
             if (modelInfo != null && modelInfo.modelName == "nub_technorabbit")
             {
                 immersiveView = true;
             }
-            mostRecentChatBubble = MessageDisplay.instance.AddBubble(toUpper ? text.ToUpper() : text, this, Camera.main.WorldToScreenPoint(transform.position - new Vector3(0f, 0f, 6f)), 0.05f, 0.4f, color, dialogueLine.deathMessage, 1.5f, confirmationRequired, immersiveView);
+            mostRecentChatBubble = MessageDisplay.instance.AddBubble(toUpper ? bubbleText.ToUpper() : bubbleText, this, Camera.main.WorldToScreenPoint(transform.position - new Vector3(0f, 0f, 6f)), 0.05f, 0.4f, color, dialogueLine.deathMessage, 1.5f, confirmationRequired, immersiveView);
             previousLine = time;
             if (hideCallback != null)
                 mostRecentChatBubble.OnBubbleDestroy += hideCallback;
             if (NetworkManager.instance.isHost)
             {
-                HostSend.EntitySync.SayLine(this, text, confirmationRequired);
+                HostSend.EntitySync.SayLine(this, bubbleText, confirmationRequired);
             }
         }
     }
@@ -1005,26 +1005,26 @@ public partial class GameEntity : Entity, IHackable
         }
         Color color;
         DialogueLine dialogueLine;
-        string line2 = DialogueManager.instance.GetLine(dialogueClass, line, out color, out dialogueLine);
+        string lineText = DialogueManager.instance.GetLine(dialogueClass, line, out color, out dialogueLine);
         color = (!isNPC ? new Color(0.043137256f, 0.7372549f, 0.9609375f, 1f) : new Color(1f, 0.3764706f, 0f, 1f));
-        if (line2 != null)
+        if (lineText != null)
         {
             if (IsType(GameEntityType.crewMember))
             {
                 AudioHandler.instance.PlaySoundFromGO(gameObject, CombatSound.maleChatterGeneric);
             }
-            string text = line2;
-            if (line2.Contains("%"))
+            string bubbleText = lineText;
+            if (lineText.Contains("%"))
             {
-                text = text.Replace("%name%", entityStats.entityName);
+                bubbleText = bubbleText.Replace("%name%", entityStats.entityName);
                 // %arg% is substituted only when the line contains a '%'.
-                text = text.Replace("%arg%", arg);
+                bubbleText = bubbleText.Replace("%arg%", arg);
             }
-            mostRecentChatBubble = MessageDisplay.instance.AddBubble(text, this, Camera.main.WorldToScreenPoint(transform.position - new Vector3(0f, 0f, 6f)), 0.05f, 0.4f, color, dialogueLine.deathMessage, PositionValidationInterval, false, false);
+            mostRecentChatBubble = MessageDisplay.instance.AddBubble(bubbleText, this, Camera.main.WorldToScreenPoint(transform.position - new Vector3(0f, 0f, 6f)), 0.05f, 0.4f, color, dialogueLine.deathMessage, PositionValidationInterval, false, false);
             previousLine = time;
             if (NetworkManager.instance.isHost)
             {
-                HostSend.EntitySync.SayLine(this, text, false);
+                HostSend.EntitySync.SayLine(this, bubbleText, false);
             }
         }
     }
