@@ -75,9 +75,9 @@ public partial class GameEntity : Entity, IHackable
 
 		// The 1% max-health heal reads the caster from bucket 63 of typeSortedStatusEffects, so
 		// that bucket must hold the painSuppression effect whenever HasDebuffOfType reports it.
-		if (wep != null && attacker != null && !isDead && !isNPC && actualStatics.HasDebuffOfType(StatusEffectType.painSuppression) && actualStatics.typeSortedStatusEffects[63][0].caster.techs.medic_VII.achieved)
+		if (wep != null && attacker != null && !isDead && !isNPC && actualStatics.HasDebuffOfType(StatusEffectType.painSuppression) && actualStatics.typeSortedStatusEffects[(int)StatusEffectType.painSuppression][0].caster.techs.medic_VII.achieved)
 		{
-			OnHeal(actualStatics.typeSortedStatusEffects[63][0].caster, actualStatics.TotalMaxHealth() * 0.01f);
+			OnHeal(actualStatics.typeSortedStatusEffects[(int)StatusEffectType.painSuppression][0].caster, actualStatics.TotalMaxHealth() * 0.01f);
 		}
 
 		// Dead or incapacitated targets stop here, after impact effects, sound, tint and cloak
@@ -408,7 +408,7 @@ public partial class GameEntity : Entity, IHackable
 		{
 			// Bucket 14 of typeSortedStatusEffects is read as the happyPills effect whose presence
 			// was checked before the damage was applied.
-			var happyPills = (SE_HappyPills)actualStats.typeSortedStatusEffects[14][0];
+			var happyPills = (SE_HappyPills)actualStats.typeSortedStatusEffects[(int)StatusEffectType.happyPills][0];
 			happyPills.HealParent();
 		}
 
@@ -440,7 +440,7 @@ public partial class GameEntity : Entity, IHackable
 		if (threatMod < 0f) threatMod = 0f;
 		if (originalAttacker.actualStatics.HasDebuffOfType(StatusEffectType.holographicDecoy))
 		{
-			threatMod *= ((SE_HolographicDecoy)originalAttacker.actualStatics.typeSortedStatusEffects[135][0]).threatMultiplier;
+			threatMod *= ((SE_HolographicDecoy)originalAttacker.actualStatics.typeSortedStatusEffects[(int)StatusEffectType.holographicDecoy][0]).threatMultiplier;
 		}
 
 		// threat adjust
@@ -456,7 +456,7 @@ public partial class GameEntity : Entity, IHackable
 		}
 		else if (originalAttacker.actualStatics.HasDebuffOfType(StatusEffectType.threatRedirect))
 		{
-			var redirect = (SE_ThreatRedirect)originalAttacker.actualStatics.typeSortedStatusEffects[35][0];
+			var redirect = (SE_ThreatRedirect)originalAttacker.actualStatics.typeSortedStatusEffects[(int)StatusEffectType.threatRedirect][0];
 			var lockedOn = redirect.target;
 
 			// Redirect splits threat: the share (1 - threatTransfered) goes to the attacker after
@@ -477,7 +477,7 @@ public partial class GameEntity : Entity, IHackable
 		}
 		else if (originalAttacker.actualStatics.HasDebuffOfType(StatusEffectType.threatRedirectChild))
 		{
-			var redirect = (SE_ThreatRedirectChild)originalAttacker.actualStatics.typeSortedStatusEffects[36][0];
+			var redirect = (SE_ThreatRedirectChild)originalAttacker.actualStatics.typeSortedStatusEffects[(int)StatusEffectType.threatRedirectChild][0];
 			var lockedOn = redirect.target;
 
 			var threatAddition = damage * (1f - redirect.threatTransfered) * threatMod;
@@ -578,19 +578,19 @@ public partial class GameEntity : Entity, IHackable
 		foreach (GameEntity entity in entities)
 		{
 			// add corrosive and the DOTS
-			for (int i = 0, j = actualStats.typeSortedStatusEffects[7].Count; i < j; i++)
+			for (int i = 0, j = actualStats.typeSortedStatusEffects[(int)StatusEffectType.extended_dissociation].Count; i < j; i++)
 			{
-				var de = actualStats.typeSortedStatusEffects[7][i] as SE_ExtendedDissociation;
+				var de = actualStats.typeSortedStatusEffects[(int)StatusEffectType.extended_dissociation][i] as SE_ExtendedDissociation;
 				entity.actualStats.AddNewStatusEffect(new SE_ExtendedDissociation(entity, attacker, de.tickRate, de.GetDuration()), false);
 			}
-			for (int i = 0, j = actualStats.typeSortedStatusEffects[3].Count; i < j; i++)
+			for (int i = 0, j = actualStats.typeSortedStatusEffects[(int)StatusEffectType.polyoxidizing_jackets].Count; i < j; i++)
 			{
-				var de = actualStats.typeSortedStatusEffects[3][i] as SE_PolyoxidizingJackets;
+				var de = actualStats.typeSortedStatusEffects[(int)StatusEffectType.polyoxidizing_jackets][i] as SE_PolyoxidizingJackets;
 				entity.actualStats.AddNewStatusEffect(new SE_PolyoxidizingJackets(entity, attacker), false);
 			}
-			for (int i = 0, j = actualStats.typeSortedStatusEffects[6].Count; i < j; i++)
+			for (int i = 0, j = actualStats.typeSortedStatusEffects[(int)StatusEffectType.toxic_residue].Count; i < j; i++)
 			{
-				var de = actualStats.typeSortedStatusEffects[6][i] as SE_ToxicResidue;
+				var de = actualStats.typeSortedStatusEffects[(int)StatusEffectType.toxic_residue][i] as SE_ToxicResidue;
 				entity.actualStats.AddNewStatusEffect(new SE_ToxicResidue(entity, attacker, de.tickRate, de.GetDuration()), false);
 			}
 		}
@@ -675,7 +675,7 @@ public partial class GameEntity : Entity, IHackable
 		}
 		if (actualStatics.HasDebuffOfType(StatusEffectType.healInhibitionChild))
         {
-			var inhibition = (SE_HealInhibitionChild)actualStatics.typeSortedStatusEffects[158][0];
+			var inhibition = (SE_HealInhibitionChild)actualStatics.typeSortedStatusEffects[(int)StatusEffectType.healInhibitionChild][0];
 			// Bucket 158 is read as the heal inhibition effect; an amount of 1 or more reduces the
 			// heal to zero or below.
 			healModifier *= 1f - inhibition.amount;
