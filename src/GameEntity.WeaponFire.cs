@@ -16,8 +16,7 @@ public partial class GameEntity : Entity, IHackable {
         // The host announces the shot right away unless this weapon's firing is synced as part of
         // its state. That avoids sending the same shot twice.
         if (NetworkManager.instance.isHost) {
-            bool syncNeeded = !ShouldWeaponSyncBeHandledAsState(wep);
-            if (syncNeeded) {
+            if (!ShouldWeaponSyncBeHandledAsState(wep)) {
                 HostSend.EntitySync.FireWeaponImmediately(this, wep);
             }
         }
@@ -73,8 +72,8 @@ public partial class GameEntity : Entity, IHackable {
         if (rotateTowardsTarget) {
             // The unit turns to -180 around Y when its own x is greater than the target's, which
             // makes it face left toward the target.
-            bool targIsOnRight = transform.position.x > targetTransform.position.x;
-            this.transform.rotation = Quaternion.Euler(0f, targIsOnRight ? -180 : 0, 0);
+            bool targetOnTheLeft = transform.position.x > targetTransform.position.x;
+            this.transform.rotation = Quaternion.Euler(0f, targetOnTheLeft ? -180 : 0, 0);
         }
 
         Bullet bullet = null;
@@ -211,7 +210,7 @@ public partial class GameEntity : Entity, IHackable {
 
                     // Each status effect in that slot adds a fixed crit bonus per stack, on top of
                     // the weapon's own crit chance.
-                    float critChance = actualStats.TotalCritChance(wep.actualStats) + SE_ExposeWeakness.critChanceBonus * targ.actualStats.typeSortedStatusEffects[49].Count;
+                    float critChance = actualStats.TotalCritChance(wep.actualStats) + SE_ExposeWeakness.critChanceBonus * targ.actualStats.typeSortedStatusEffects[(int)StatusEffectType.exposeWeakness].Count;
                     if (UnityEngine.Random.Range(0f, 1f) < critChance) {
                         AudioHandler.instance.PlaySoundFromGO(targ.gameObject, CombatSound.pickupMoney);
                         float dmg = UnityEngine.Random.Range(actualStatics.MeleeMinDmg(wep.actualStats), actualStatics.MeleeMaxDmg(wep.actualStats));
@@ -304,10 +303,10 @@ public partial class GameEntity : Entity, IHackable {
                     // This stored effect is released once on a hit and is flagged for removal
                     // right away. Only the first entry in its slot is used, and the checked flag
                     // stops it from firing twice before cleanup.
-                    if (targ.actualStats.typeSortedStatusEffects[8].Count != 0 && !((SE_Bremsstrahlung)targ.actualStats.typeSortedStatusEffects[8][0]).toBeRemoved) {
-                        float rad = ((SE_Bremsstrahlung)targ.actualStats.typeSortedStatusEffects[8][0]).ReleaseDmg();
+                    if (targ.actualStats.typeSortedStatusEffects[(int)StatusEffectType.bremsstrahlung].Count != 0 && !((SE_Bremsstrahlung)targ.actualStats.typeSortedStatusEffects[(int)StatusEffectType.bremsstrahlung][0]).toBeRemoved) {
+                        float rad = ((SE_Bremsstrahlung)targ.actualStats.typeSortedStatusEffects[(int)StatusEffectType.bremsstrahlung][0]).ReleaseDmg();
                         OnDamage(targ, wep, rad, DamageType.radiation);
-                        targ.actualStats.typeSortedStatusEffects[8][0].toBeRemoved = true;
+                        targ.actualStats.typeSortedStatusEffects[(int)StatusEffectType.bremsstrahlung][0].toBeRemoved = true;
                         // The follow-up proc action runs only on the authority.
                         if (!NetworkManager.instance.isClient) {
                             EntityAction_BremmstrahlungProc brem = targ.GetToolUsage<EntityAction_BremmstrahlungProc>();
@@ -410,7 +409,7 @@ public partial class GameEntity : Entity, IHackable {
 
                     // The ranged crit bonus is a fixed 0.05 per stack, while melee reads
                     // SE_ExposeWeakness.critChanceBonus.
-                    float critChance = actualStats.TotalCritChance(wep.actualStats) + .05f * targ.actualStats.typeSortedStatusEffects[49].Count;
+                    float critChance = actualStats.TotalCritChance(wep.actualStats) + .05f * targ.actualStats.typeSortedStatusEffects[(int)StatusEffectType.exposeWeakness].Count;
                     if (UnityEngine.Random.Range(0f, 1f) < critChance) {
                         float dmg = UnityEngine.Random.Range(actualStatics.TotalMinDmg(wep.actualStats), actualStatics.TotalMaxDmg(wep.actualStats));										
                         if (wep.actualStats.baseStats.weaponType == WeaponItem.Type.energy && targ.actualStatics.HasDebuffOfType(StatusEffectType.scintillatorFragments)) {
@@ -555,7 +554,7 @@ public partial class GameEntity : Entity, IHackable {
         // Other weapons deal no ricochet damage in this method, but the host still syncs the
         // ricochet.
         if (wep.GetSettings().usesBeam) {
-            GameObject bullet = (GameObject)Instantiate(wep.GetSettings().bulletPrefab, origPos, Quaternion.identity);
+            GameObject bullet = Instantiate(wep.GetSettings().bulletPrefab, origPos, Quaternion.identity);
             SimpleBulletTweener tweener = bullet.AddComponent<SimpleBulletTweener>();
             tweener.SetupBullet(originalTarget, new Vector3(0f, originalTarget.entityHeight/2f, 0), ricochetTarget, new Vector3(0f, ricochetTarget.entityHeight/2f, 0), 5f, delegate (GameEntity caster, GameEntity targ) { 
                 // When the bounce arrives, damage is applied only on the authority and only if the
@@ -596,8 +595,7 @@ public partial class GameEntity : Entity, IHackable {
                 wep.actualStats.baseStats.weaponType != WeaponItem.Type.special
         ) {
 
-            bool hit = UnityEngine.Random.Range(0f, 1f) < actualStats.ChanceToHit(targetedDestroyable.level, wep.actualStats);	
-            if (hit) {
+            if (UnityEngine.Random.Range(0f, 1f) < actualStats.ChanceToHit(targetedDestroyable.level, wep.actualStats)) {
                 float critChance = actualStats.TotalCritChance(wep.actualStats);
                 if (UnityEngine.Random.Range(0f, 1f) < critChance) {
                     float dmg = UnityEngine.Random.Range(actualStatics.TotalMinDmg(wep.actualStats), actualStatics.TotalMaxDmg(wep.actualStats));
