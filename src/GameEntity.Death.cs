@@ -43,15 +43,15 @@ public partial class GameEntity : Entity, IHackable
 
             // The caster keys are copied into lists first, so each loop walks a fixed snapshot of
             // casters even if transferring effects changes the dictionaries it reads from.
-            List <GameEntity> list = new List<GameEntity>(actualStatics.casterSortedStatusEffects[(int)StatusEffectType.strikeCombination].Keys);
-            List<GameEntity> list2 = new List<GameEntity>(actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim].Keys);
+            List <GameEntity> strikeCombinationCasters = new List<GameEntity>(actualStatics.casterSortedStatusEffects[(int)StatusEffectType.strikeCombination].Keys);
+            List<GameEntity> snipersAimCasters = new List<GameEntity>(actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim].Keys);
 
-            foreach (GameEntity ge in list)
+            foreach (GameEntity ge in strikeCombinationCasters)
             {
                 ge.TransferEffectsToNextTarget(actualStatics.casterSortedStatusEffects[(int)StatusEffectType.strikeCombination][ge]);
             }
 
-            foreach (GameEntity ge in list2)
+            foreach (GameEntity ge in snipersAimCasters)
             {
                 ge.TransferEffectsToNextTarget(actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim][ge]);
             }
@@ -225,7 +225,7 @@ public partial class GameEntity : Entity, IHackable
             }
             else if (!useRigidbodyForDeath && rigidbody != null && killer != null && !isStatic && !isIncapacitated)
             {
-                bool isToTheLeft = ((Component)killer).transform.position.x > transform.position.x ? true : false;
+                bool isToTheLeft = killer.transform.position.x > transform.position.x ? true : false;
 
                 // The body tilts 30 degrees away from the killer and spins the same way about z.
                 // The z rotation is unfrozen so that spin can happen.
@@ -233,7 +233,7 @@ public partial class GameEntity : Entity, IHackable
 
                 if (!rigidbody.isKinematic)
                 {
-                    Vector3 vel = (transform.position - ((Component)killer).transform.position).normalized * 0.3f + new Vector3(0f, .3f, 0f);
+                    Vector3 vel = (transform.position - killer.transform.position).normalized * 0.3f + new Vector3(0f, .3f, 0f);
 
                     rigidbody.velocity = vel;
                     rigidbody.angularDrag = 0f;
@@ -361,20 +361,19 @@ public partial class GameEntity : Entity, IHackable
             Vector3 vel = Vector3.zero;
 
             if(killer != null)
-                vel = (transform.position - ((Component)killer).transform.position).normalized * UnityEngine.Random.Range(0.8f, 2f) + new Vector3(0f, 0f, 0f);
+                vel = (transform.position - killer.transform.position).normalized * UnityEngine.Random.Range(0.8f, 2f) + new Vector3(0f, 0f, 0f);
 
             if (!rigidbody.isKinematic)
             {
                 if (killer != null && !isInAir)
                 {
-                    bool toTheLeft = IsToTheLeft(killer);
-                    if (!toTheLeft)
+                    if (!IsToTheLeft(killer))
                     {
-                        ((Component)rigidbody).transform.eulerAngles = new Vector3(0f, 0f, 90f);
+                        rigidbody.transform.eulerAngles = new Vector3(0f, 0f, 90f);
                     }
                     else
                     {
-                        ((Component)rigidbody).transform.eulerAngles = new Vector3(0f, 0f, -90f);
+                        rigidbody.transform.eulerAngles = new Vector3(0f, 0f, -90f);
                     }
                 }
 
@@ -800,7 +799,7 @@ public partial class GameEntity : Entity, IHackable
 
         if (wep.GetSettings().warmupEffectPrefab != null)
         {
-            GameObject warmUp = (GameObject)Instantiate(wep.GetSettings().warmupEffectPrefab, Vector3.zero, Quaternion.identity);
+            GameObject warmUp = Instantiate(wep.GetSettings().warmupEffectPrefab, Vector3.zero, Quaternion.identity);
             warmUp.transform.parent = wep.fireSpawnPoint.transform;
             warmUp.transform.localPosition = Vector3.zero;
             warmUp.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
