@@ -22,8 +22,7 @@ public partial class GameEntity : Entity, IHackable {
 
 	public float AggroRange {
 		get {
-            float range = Mathf.Max(2, actualStatics.TotalRange(weapon.actualStats));
-            return range;
+            return Mathf.Max(2, actualStatics.TotalRange(weapon.actualStats));
 		}
 	}
 
@@ -499,7 +498,7 @@ public partial class GameEntity : Entity, IHackable {
 			Debug.LogError("GameEntity.FormLinkWith: No hose prefab has been defined for link type " + type + "!");
 			return;
 		}
-		GameObject instance = GameObject.Instantiate(prefab, transform.position, Quaternion.identity) as GameObject;
+		GameObject instance = GameObject.Instantiate(prefab, transform.position, Quaternion.identity);
 		linkHose = instance.GetComponent<Hose>();
 		// The hose starts at a nested child transform, so the prefab hierarchy must be at least
 		// three levels deep.
@@ -813,7 +812,7 @@ public partial class GameEntity : Entity, IHackable {
 			// point.
 			floorY = y - room.FloorHeight(x, y);
 		}
-		GameObject instance = (GameObject) GameObject.Instantiate(prefab, new Vector3(x,y,prefab.transform.position.z), Quaternion.identity);
+		GameObject instance = GameObject.Instantiate(prefab, new Vector3(x,y,prefab.transform.position.z), Quaternion.identity);
 		// A prefab without a GameEntity yields null and leaves no instance behind.
 		if(instance == null) {
 			return null;

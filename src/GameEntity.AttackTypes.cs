@@ -123,7 +123,7 @@ public partial class GameEntity : Entity, IHackable
 					// The pooled tween is disabled because BeamMove drives the position itself.
 					tween.enabled = false;
 				} else {
-					bullet.SetNewGameObject (Instantiate (prefab, wep.fireSpawnPoint.transform.position, Quaternion.identity) as GameObject);
+					bullet.SetNewGameObject (Instantiate (prefab, wep.fireSpawnPoint.transform.position, Quaternion.identity));
 					tween = bullet.bulletGO.GetComponent<TweenPosition> ();
 					tween.from = wep.fireSpawnPoint.transform.position;
 				}
@@ -312,7 +312,7 @@ public partial class GameEntity : Entity, IHackable
 			wep.tweenHandler.FireTweener(this, wep.instance, wep);
 		}
 		
-		Projectile proj = (Projectile)Projectile.SpawnWeaponProjectile(this, wep, wep.fireSpawnPoint.transform.position);
+		Projectile proj = Projectile.SpawnWeaponProjectile(this, wep, wep.fireSpawnPoint.transform.position);
 		if(proj != null){
                 
 			if (target != null) {
@@ -393,7 +393,7 @@ public partial class GameEntity : Entity, IHackable
 
 				bullet.SetNewGameObject (pooledSRShot);
 			} else {
-				bullet.SetNewGameObject (Instantiate (prefab, wep.fireSpawnPoint.transform.position, wep.instance.transform.rotation) as GameObject);
+				bullet.SetNewGameObject (Instantiate (prefab, wep.fireSpawnPoint.transform.position, wep.instance.transform.rotation));
 			}
 
 			TweenPosition tween = bullet.bulletGO.GetComponent<TweenPosition> ();
@@ -535,7 +535,7 @@ public partial class GameEntity : Entity, IHackable
                 // 180° gives 0°.
                 bullet.bulletGO.transform.localRotation = Quaternion.Euler(0, 180 - wep.parentEntity.transform.eulerAngles.y, 0);
 			} else {
-				secondaryAttack = Instantiate (prefab, wep.fireSpawnPoint.transform.position, Quaternion.identity) as GameObject;
+				secondaryAttack = Instantiate (prefab, wep.fireSpawnPoint.transform.position, Quaternion.identity);
 				bullet.SetNewGameObject (secondaryAttack);
                 bullet.bulletGO.transform.localRotation = Quaternion.Euler(0, 180 - wep.parentEntity.transform.eulerAngles.y, 0);
 			}
@@ -616,7 +616,7 @@ public partial class GameEntity : Entity, IHackable
 		Vector3 initialPos = transform.position;
 		initialPos.y += 0.25f;
 
-		GameObject go = Instantiate(ProjectileContainer.instance.projectilePrefabs[0], initialPos, Quaternion.identity) as GameObject;
+		GameObject go = Instantiate(ProjectileContainer.instance.projectilePrefabs[0], initialPos, Quaternion.identity);
 
 		Throwable throwable = go.GetComponent<Throwable>();
 		if (throwable != null)
@@ -742,7 +742,7 @@ public partial class GameEntity : Entity, IHackable
 			AudioHandler.instance.PlaySoundFromGO(gameObject, CombatSound.effluviumizer);
 
 
-			GameObject go = Instantiate(dingPrefab, transform.position + new Vector3(0, 0.05f, -0.5f), Quaternion.identity) as GameObject;
+			GameObject go = Instantiate(dingPrefab, transform.position + new Vector3(0, 0.05f, -0.5f), Quaternion.identity);
 			FollowParent follow = go.GetComponent<FollowParent>();
 			follow.parent = transform;
 		}

@@ -472,11 +472,11 @@ public partial class GameEntity : Entity, IHackable
 		GameObject blood;
         if (!isInsideGooStatue)
         {
-			blood = (GameObject)Instantiate(bloodPrefab, transform.position + (transform.rotation * new Vector3(0f, bloodOffset, 0f)), Quaternion.identity);
+			blood = Instantiate(bloodPrefab, transform.position + (transform.rotation * new Vector3(0f, bloodOffset, 0f)), Quaternion.identity);
 		}
 		else
         {
-			blood = (GameObject)Instantiate(MonoSingleton<EffectContainer>.instance.gooBlood, transform.position + (transform.rotation * new Vector3(0f, bloodOffset, 0f)), Quaternion.identity);
+			blood = Instantiate(MonoSingleton<EffectContainer>.instance.gooBlood, transform.position + (transform.rotation * new Vector3(0f, bloodOffset, 0f)), Quaternion.identity);
 		}
 
 		// The blood prefab must have at least three children: floor blood, left wall blood and

@@ -1062,7 +1062,7 @@ public partial class GameEntity : Entity, IHackable
         // parented to this object, so DestroyInstantiatedObjects must destroy it separately.
         if (this.blobShadowPrefab != null && this.entityMount == null)
         {
-            this.blobShadowInstance = UnityEngine.Object.Instantiate(this.blobShadowPrefab, base.transform.position, UI.Quaternion.identity) as UI.GameObject;
+            this.blobShadowInstance = UnityEngine.Object.Instantiate(this.blobShadowPrefab, base.transform.position, UI.Quaternion.identity);
         }
 
         this.childEntityList = new List<Entity>();
