@@ -268,8 +268,8 @@ public partial class GameEntity : Entity, IHackable
 		if (bullet.bulletGO != null) {
 			TrailRenderer trail = (bullet.bulletGO.GetComponent<TrailRenderer> ());
 			if (trail != null) {
-				Color col =  trail.material.GetColor("_TintColor");
-				Color col2 = trail.material.GetColor("_GlowColor");
+				Color tintColor =  trail.material.GetColor("_TintColor");
+				Color glowColor = trail.material.GetColor("_GlowColor");
 				do {
 					if (light != null) {
 						// The fade starts 0.05 s before arrival and spans 0.30 s. The loop stops
@@ -278,8 +278,8 @@ public partial class GameEntity : Entity, IHackable
 						light.intensity = Mathf.Lerp (origLightIntensity, 0, ((Time.time - startTime) - (timeAirBorne - 0.05f)) / 0.30f);
 					}
 
-					trail.material.SetColor ("_TintColor", Color.Lerp (col, new Color (0, 0, 0, 0), ((Time.time - startTime) - (timeAirBorne - 0.05f)) / 0.30f));
-					trail.material.SetColor ("_GlowColor", Color.Lerp (col2, new Color (0, 0, 0, 0), ((Time.time - startTime) - (timeAirBorne - 0.05f)) / 0.30f));
+					trail.material.SetColor ("_TintColor", Color.Lerp (tintColor, new Color (0, 0, 0, 0), ((Time.time - startTime) - (timeAirBorne - 0.05f)) / 0.30f));
+					trail.material.SetColor ("_GlowColor", Color.Lerp (glowColor, new Color (0, 0, 0, 0), ((Time.time - startTime) - (timeAirBorne - 0.05f)) / 0.30f));
 
 					yield return null;
 				} while (Time.time - startTime < 0.4f);
@@ -571,8 +571,8 @@ public partial class GameEntity : Entity, IHackable
 			yield break;
 		}
 
-		Color col = tr.material.GetColor("_TintColor");
-		Color col2 = tr.material.GetColor("_GlowColor");
+		Color tintColor = tr.material.GetColor("_TintColor");
+		Color glowColor = tr.material.GetColor("_GlowColor");
 
 		float fadeTime = 0.125f;
 		do
@@ -581,15 +581,15 @@ public partial class GameEntity : Entity, IHackable
 
 			// Lerp clamps negative t to 0, so colours stay unchanged until the last 0.125 s of the
 			// given time.
-			tr.material.SetColor ("_TintColor", Color.Lerp(col, new Color(0, 0, 0, 0), (timeElapsed - (time - fadeTime)) / fadeTime));
-			tr.material.SetColor ("_GlowColor", Color.Lerp(col2, new Color(0, 0, 0, 0), (timeElapsed - (time - fadeTime)) / fadeTime));
+			tr.material.SetColor ("_TintColor", Color.Lerp(tintColor, new Color(0, 0, 0, 0), (timeElapsed - (time - fadeTime)) / fadeTime));
+			tr.material.SetColor ("_GlowColor", Color.Lerp(glowColor, new Color(0, 0, 0, 0), (timeElapsed - (time - fadeTime)) / fadeTime));
 			yield return null;
 		} while (timeElapsed < time);
 
 		// The original colours are restored after disabling, so the shared trail material looks
 		// right on the next swing.
-		tr.material.SetColor ("_TintColor", col);
-		tr.material.SetColor ("_GlowColor", col2);
+		tr.material.SetColor ("_TintColor", tintColor);
+		tr.material.SetColor ("_GlowColor", glowColor);
 		tr.enabled = false;
 		yield break;
 	}
