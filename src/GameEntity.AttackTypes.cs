@@ -235,7 +235,7 @@ public partial class GameEntity : Entity, IHackable
 
 		// Impact effects are throttled to one per 0.1 s per entity and are skipped entirely for
 		// shots marked as misses.
-		if ((Time.time - lastImpactEffectTime > 0.1f) && bullet.weapon.GetSettings ().impactPrefab != null && !bullet.isGoingToMiss)
+		if ((Time.time - lastImpactEffectTime > impactEffectMinInterval) && bullet.weapon.GetSettings ().impactPrefab != null && !bullet.isGoingToMiss)
 		{
 			lastImpactEffectTime = Time.time;
 

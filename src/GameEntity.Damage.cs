@@ -523,7 +523,7 @@ public partial class GameEntity : Entity, IHackable
 		}
 
 		// sparks shower
-		if (Time.time - lastBulletSparkTime > 0.1f && wep != null && wep.actualStats.baseStats.weaponType == WeaponItem.Type.bullet)
+		if (Time.time - lastBulletSparkTime > bulletSparkMinInterval && wep != null && wep.actualStats.baseStats.weaponType == WeaponItem.Type.bullet)
 		{
 			lastBulletSparkTime = Time.time;
 			Instantiate(EffectManager.instance.effectPrefabs[0], hitEffectTarget.transform.position + hitEffectTarget.transform.rotation * new Vector3(0f, UnityEngine.Random.Range(0f, hitEffectTarget.entityHeight), 0f), Quaternion.identity);

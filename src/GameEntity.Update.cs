@@ -465,7 +465,7 @@ public partial class GameEntity : Entity, IHackable
 	public void InstantiateBlood(int maxParticles, Vector3 velocity, bool directionLeft)
 	{
 		// Blood spawns at most once every 0.1 seconds, whatever the number of callers.
-		if (Time.time - lastBloodInstantiationTime < 0.1f)
+		if (Time.time - lastBloodInstantiationTime < bloodInstantiationMinInterval)
 			return; // Don't instantiate multiple blood particles per frame
 		
 		lastBloodInstantiationTime = Time.time;
