@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Extensions;
-using UI = UnityEngine;
+using UnityEngine;
 
 public partial class GameEntity : Entity, IHackable
 {
@@ -17,31 +17,31 @@ public partial class GameEntity : Entity, IHackable
     private const int MaxSnapshots = 32;
     private const float InterpolationWindow = 0.075f;
     private const float ErrorMargin = 0.01f;
-    public UI.GameObject rightArm;
-    public UI.GameObject leftArm;
-    public UI.GameObject weaponGripPoint;
-    protected UI.GameObject weaponGripPoint2;
+    public GameObject rightArm;
+    public GameObject leftArm;
+    public GameObject weaponGripPoint;
+    protected GameObject weaponGripPoint2;
     public UIPlayTween tweenPlayer;
     public TweenPosition positionTweener1;
     public TweenRotation tweenRotation;
     public float bloodOffset = 0.2f;
-    public UI.GameObject bloodPrefab;
-    public UI.PhysicMaterial phyMat;
+    public GameObject bloodPrefab;
+    public PhysicMaterial phyMat;
     public float timeDead;
     public float bleedTimeAfterDeath = 10f;
-    public UI.GameObject blobShadowPrefab;
-    protected UI.GameObject blobShadowInstance;
-    public UI.Vector3 avatarImageOffset = UI.Vector3.zero;
-    public UI.Transform statusEffectPoint;
-    public UI.GameObject statusEffectPrefab;
-    public UI.GameObject uiRoot;
-    public UI.Transform particleEffectPosition;
-    public UI.GameObject dingPrefab;
+    public GameObject blobShadowPrefab;
+    protected GameObject blobShadowInstance;
+    public Vector3 avatarImageOffset = Vector3.zero;
+    public Transform statusEffectPoint;
+    public GameObject statusEffectPrefab;
+    public GameObject uiRoot;
+    public Transform particleEffectPosition;
+    public GameObject dingPrefab;
     public EntityAnimationController entityAnimator;
     private bool isMovingToToolTarget;
     private bool isUsingTool;
     private ToolUsageHandler usedTool;
-    private UI.Quaternion idleRotation;
+    private Quaternion idleRotation;
     private float idleAnimationTimer;
     private bool stopWalking;
     private float stopWalkingTimer;
@@ -55,17 +55,17 @@ public partial class GameEntity : Entity, IHackable
     protected Entity overrideTargetEntity;
     private List<Entity> childEntityList;
     protected GameEntityStats actualStats;
-    protected UI.Renderer entityRenderer;
+    protected Renderer entityRenderer;
     private bool isCloaked;
     private bool cloakBreakingEventOccured;
-    private UI.GameObject toolStartEffectObj;
-    private UI.GameObject toolFinishEffectObj;
+    private GameObject toolStartEffectObj;
+    private GameObject toolFinishEffectObj;
     protected List<ToolUsageHandler> toolUsageList;
     private GameEntity toolOverrideTarget;
-    private UI.Vector3 toolOverridePosition;
+    private Vector3 toolOverridePosition;
     private bool hasToolOverrideTarget;
     public DialogueClass dialogueClass;
-    public UI.GameObject outlineObject;
+    public GameObject outlineObject;
     private int numberOfDeaths;
     protected bool hasDissolved;
     private bool characterRevivalFailed;
@@ -97,8 +97,8 @@ public partial class GameEntity : Entity, IHackable
     private bool isAttached;
     private GameEntity attachedPatentEntity;
     protected bool isAttachedToPosition;
-    private UI.Vector3 attachPosition;
-    private UI.Quaternion attachRotation;
+    private Vector3 attachPosition;
+    private Quaternion attachRotation;
     private float originalFloorOffset;
     private Func<bool> isParentFacingLeft;
     private GameEntity.LinkType entityLinkType;
@@ -123,17 +123,17 @@ public partial class GameEntity : Entity, IHackable
     public bool canBeResurrected = true;
     public bool playFactionalDeathSound = true;
     protected bool hasOutline = true;
-    protected UI.Color entityBaseTint = UI.Color.white;
+    protected Color entityBaseTint = Color.white;
     private bool isTargetableBeforeEventTrigger = true;
     public bool rotateTowardsTarget = true;
     private bool isUsingToolAutomatically = true;
     public float speechPitch = -1.8f;
-    public UI.GameObject BlobShadowInstance
+    public GameObject BlobShadowInstance
     {
         get { return blobShadowInstance; }
     }
     public GameEntity.OnFireWeaponCB OnFireWeapon;
-    public UI.Color baseTint
+    public Color baseTint
     {
         get
         {
@@ -193,7 +193,7 @@ public partial class GameEntity : Entity, IHackable
         {
             // This is zero while walking; otherwise it is the seconds since the entity became
             // stationary.
-            return isWalking ? 0f : UI.Time.time - stationarityStarted;
+            return isWalking ? 0f : Time.time - stationarityStarted;
         }
     }
     public bool wielding2Hander
@@ -210,7 +210,7 @@ public partial class GameEntity : Entity, IHackable
             return childEntityList.AsReadOnly();
         }
     }
-    public UI.Renderer rend
+    public Renderer rend
     {
         get
         {
@@ -242,14 +242,14 @@ public partial class GameEntity : Entity, IHackable
             return actualStats;
         }
     }
-    public UI.GameObject toolStartEffect
+    public GameObject toolStartEffect
     {
         get
         {
             return toolStartEffectObj;
         }
     }
-    public UI.GameObject toolFinishEffect
+    public GameObject toolFinishEffect
     {
         get
         {
@@ -292,7 +292,7 @@ public partial class GameEntity : Entity, IHackable
             return toolOverrideTarget;
         }
     }
-    public UI.Vector3 toolPosition
+    public Vector3 toolPosition
     {
         get
         {
@@ -338,11 +338,11 @@ public partial class GameEntity : Entity, IHackable
             return timeOfDeath;
         }
     }
-    public override UI.Sprite sprite
+    public override Sprite sprite
     {
         get
         {
-            UI.SpriteRenderer spriteRenderer = GetComponent<UI.SpriteRenderer>();
+            SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
             return (spriteRenderer != null) ? spriteRenderer.sprite : null;
         }
     }
@@ -644,7 +644,7 @@ public partial class GameEntity : Entity, IHackable
 
     private float oxidativeStressRedirectionTriggerTime;
 
-    public UI.Vector2 targetPosition { get; set; }
+    public Vector2 targetPosition { get; set; }
 
     public bool shouldBeWalkingLeft
     {
@@ -672,7 +672,7 @@ public partial class GameEntity : Entity, IHackable
     }
 
     protected DestroyableObject targetedDestroyable;
-    private UI.Transform targetTransform;
+    private Transform targetTransform;
     public bool blocksPath;
     private RoomBulkhead bulkhead;
     public DestroyableObject targetedObject
@@ -763,7 +763,7 @@ public partial class GameEntity : Entity, IHackable
             return timeToStayIncapacitated;
         }
     }
-    private UI.GameObject eventInteractableIndicator;
+    private GameObject eventInteractableIndicator;
     private bool eventInteractable;
     public bool IsEventInteractable
     {
@@ -787,11 +787,11 @@ public partial class GameEntity : Entity, IHackable
             {
                 // Event-interactable entities always show a green outline, whatever their faction.
                 // Clearing the flag restores faction colouring.
-                this.gameEntityOutline.color = UI.Color.green;
+                this.gameEntityOutline.color = Color.green;
             }
             else
             {
-                this.gameEntityOutline.color = this.IsFriendlyTowardsPlayer() ? UI.Color.green : UI.Color.red;
+                this.gameEntityOutline.color = this.IsFriendlyTowardsPlayer() ? Color.green : Color.red;
             }
         }
     }
@@ -800,10 +800,10 @@ public partial class GameEntity : Entity, IHackable
     {
         get
         {
-            float timeDiff = UI.Time.time - incapacitationTime;
+            float timeDiff = Time.time - incapacitationTime;
             // The result counts down from the full window to 0 and never goes negative. For
             // example, with a 7-second window, 3 seconds after incapacitation this gives 4.
-            return UI.Mathf.Clamp(timeToStayIncapacitated - timeDiff, 0, timeToStayIncapacitated);
+            return Mathf.Clamp(timeToStayIncapacitated - timeDiff, 0, timeToStayIncapacitated);
         }
     }
     protected Entity potentialKiller;
@@ -816,9 +816,9 @@ public partial class GameEntity : Entity, IHackable
     {
         this.consumableCooldownEnds[(int)type] = time;
     }
-    public UI.ParticleSystem sprintParticles;
-    public UI.GameObject teleportInPrefab;
-    public UI.GameObject teleportOutPrefab;
+    public ParticleSystem sprintParticles;
+    public GameObject teleportInPrefab;
+    public GameObject teleportOutPrefab;
     private float sprintEmission;
     protected bool isSprinting;
     protected float currentSprintTime;
@@ -872,7 +872,7 @@ public partial class GameEntity : Entity, IHackable
     {
         get
         {
-            return UI.Time.time - previousAttack;
+            return Time.time - previousAttack;
         }
     }
     public override bool threatening
@@ -885,8 +885,8 @@ public partial class GameEntity : Entity, IHackable
 
     protected List<NamedObject> namedObjects;
     protected DontGoThroughThings unityPhysicsFixingComponent;
-    public UI.ParticleSystem[] particleSystems;
-    public UI.GameObject[] effectsToBeDisabledOnDeath;
+    public ParticleSystem[] particleSystems;
+    public GameObject[] effectsToBeDisabledOnDeath;
     private GameEntity medicHealingThisEntity;
     public GameEntity healingMedic
     {
@@ -915,8 +915,8 @@ public partial class GameEntity : Entity, IHackable
         get;
         set;
     }
-    public UI.Transform meleeOverrideTargetPosition;
-    public UI.Transform beamPosition;
+    public Transform meleeOverrideTargetPosition;
+    public Transform beamPosition;
     public bool preferRangedTargets
     {
         get;
@@ -958,8 +958,8 @@ public partial class GameEntity : Entity, IHackable
             return false;
         }
     }
-    public UI.GameObject stealthEffectPrefab;
-    public UI.GameObject spawnEffectPrefab;
+    public GameObject stealthEffectPrefab;
+    public GameObject spawnEffectPrefab;
     public bool triggerSpawnAnimation;
     private bool isDissolving;
     protected Outline gameEntityOutline;
@@ -1011,7 +1011,7 @@ public partial class GameEntity : Entity, IHackable
             return isElite;
         }
     }
-    private UI.RigidbodyConstraints deathConstraints;
+    private RigidbodyConstraints deathConstraints;
     private float timeSinceLastValidation;
     private float thisInterval;
     protected int numStatusEffects;
@@ -1025,14 +1025,14 @@ public partial class GameEntity : Entity, IHackable
     private static int bulletID;
     protected static GameEntity currentlyInspectedIndividual;
     private MessageDisplay.MessageBubble mostRecentChatBubble;
-    protected UI.SpriteRenderer[] cmModifyRenderers;
-    protected UI.SpriteRenderer[] cmModifyRenderers2;
-    protected UI.MeshRenderer[] cmModifyMeshRenderers;
-    private UI.GameObject hackingEffectObject;
-    private UI.GameObject hackingBeamObject;
+    protected SpriteRenderer[] cmModifyRenderers;
+    protected SpriteRenderer[] cmModifyRenderers2;
+    protected MeshRenderer[] cmModifyMeshRenderers;
+    private GameObject hackingEffectObject;
+    private GameObject hackingBeamObject;
     private GameEntitySnapshot[] snapshots;
     private int currentSnapshot;
-    private UI.Transform syncTransform;
+    private Transform syncTransform;
     private float smallKnockBackMagnitudeLimit = 1.3f;
     protected override void Awake()
     {
@@ -1046,7 +1046,7 @@ public partial class GameEntity : Entity, IHackable
         {
             // The second grip point only exists for entities that have a left arm with a child
             // named "Weapon Grip"; otherwise it stays null.
-            UI.Transform weaponGrip = this.leftArm.transform.FindChild("Weapon Grip");
+            Transform weaponGrip = this.leftArm.transform.FindChild("Weapon Grip");
             if (weaponGrip != null)
             {
                 this.weaponGripPoint2 = weaponGrip.gameObject;
@@ -1062,7 +1062,7 @@ public partial class GameEntity : Entity, IHackable
         // parented to this object, so DestroyInstantiatedObjects must destroy it separately.
         if (this.blobShadowPrefab != null && this.entityMount == null)
         {
-            this.blobShadowInstance = UnityEngine.Object.Instantiate(this.blobShadowPrefab, base.transform.position, UI.Quaternion.identity);
+            this.blobShadowInstance = UnityEngine.Object.Instantiate(this.blobShadowPrefab, base.transform.position, Quaternion.identity);
         }
 
         this.childEntityList = new List<Entity>();
@@ -1080,7 +1080,7 @@ public partial class GameEntity : Entity, IHackable
         this.consumableCooldownEnds = new float[15];
 
         this.statusEffectIcons = new Dictionary<int, UIStatusEffectIcon>();
-        this.statusEffectLabels = new Dictionary<UI.GameObject, UILabel>();
+        this.statusEffectLabels = new Dictionary<GameObject, UILabel>();
         this.statusEffectIconsToBeRendered = new List<UIStatusEffectIcon>();
 
         if (this.sprintParticles != null)
@@ -1112,7 +1112,7 @@ public partial class GameEntity : Entity, IHackable
         // The outline is reused if one already exists on the object. Its colour is green when
         // friendly to the player and red otherwise; IsEventInteractable recolours it later.
         this.gameEntityOutline = gameObject.GetOrCreateComponent<Outline>();
-        this.gameEntityOutline.color = IsFriendlyTowardsPlayer() ? UI.Color.green : UI.Color.red;
+        this.gameEntityOutline.color = IsFriendlyTowardsPlayer() ? Color.green : Color.red;
         this.gameEntityOutline.parentEntity = this;
 
         this.techTree = TechTree.local;
@@ -1122,7 +1122,7 @@ public partial class GameEntity : Entity, IHackable
             // Pitch falls as height rises, in two linear pieces joined at height 0.15. At height 0
             // it is -1.8 + 21.8 = 20; at 0.15 it is -1.8; at 1.65 it is -20. Heights above 1.65
             // would go below -20, so the clamp holds the result in [-20, 20].
-            speechPitch = UI.Mathf.Clamp((this.entityHeight < 0.15f ? (-1.8f + 21.8f * (1f - this.entityHeight / 0.15f)) : (-20f + 18.2f * (1 - this.entityHeight / 1.65f))), -20f, 20f);
+            speechPitch = Mathf.Clamp((this.entityHeight < 0.15f ? (-1.8f + 21.8f * (1f - this.entityHeight / 0.15f)) : (-20f + 18.2f * (1 - this.entityHeight / 1.65f))), -20f, 20f);
         }
     }
 
@@ -1261,7 +1261,7 @@ public partial class GameEntity : Entity, IHackable
         }
 
         // startedFlying is stamped with the current time whether or not destroySelf is set.
-        this.startedFlying = UI.Time.time;
+        this.startedFlying = Time.time;
 
         if (destroySelf)
         {
@@ -1276,7 +1276,7 @@ public partial class GameEntity : Entity, IHackable
                 }
                 else
                 {
-                    UI.Debug.LogError("Enemy spawnroom is null, it would appear that something went wrong");
+                    Debug.LogError("Enemy spawnroom is null, it would appear that something went wrong");
                 }
             }
             // Destroying the GameObject comes last, because every earlier step reads this entity's
