@@ -26,7 +26,7 @@ public partial class GameEntity : Entity, IHackable
             }
 
             if (barHandler != null)
-                barHandler.SetReloadProgress(ErrorMargin);
+                barHandler.SetReloadProgress(0.01f);
 
             // A reload after attacking the current target is recorded for the current engagement.
             if (hasAttackedCurrentTarget)
@@ -50,7 +50,7 @@ public partial class GameEntity : Entity, IHackable
         usedTool = tool;
         // The use bar is shown only for tools that have a cast bar.
         if (barHandler != null && tool.castBar)
-            barHandler.SetUseProgress(ErrorMargin);
+            barHandler.SetUseProgress(0.01f);
 
         if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
         {
@@ -62,7 +62,7 @@ public partial class GameEntity : Entity, IHackable
         isUsingTool = true;
         usedTool = tool;
         if (barHandler != null && tool.castBar)
-            barHandler.SetUseProgress(ErrorMargin);
+            barHandler.SetUseProgress(0.01f);
 
         if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
         {
@@ -1020,7 +1020,7 @@ public partial class GameEntity : Entity, IHackable
                 // %arg% is substituted only when the line contains a '%'.
                 bubbleText = bubbleText.Replace("%arg%", arg);
             }
-            mostRecentChatBubble = MessageDisplay.instance.AddBubble(bubbleText, this, Camera.main.WorldToScreenPoint(transform.position - new Vector3(0f, 0f, 6f)), 0.05f, 0.4f, color, dialogueLine.deathMessage, PositionValidationInterval, false, false);
+            mostRecentChatBubble = MessageDisplay.instance.AddBubble(bubbleText, this, Camera.main.WorldToScreenPoint(transform.position - new Vector3(0f, 0f, 6f)), 0.05f, 0.4f, color, dialogueLine.deathMessage, 2.5f, false, false);
             previousLine = time;
             if (NetworkManager.instance.isHost)
             {

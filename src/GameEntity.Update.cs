@@ -325,7 +325,7 @@ public partial class GameEntity : Entity, IHackable
 		}
 		
 		// Handle AI pathfinding in crawling phase in 3D room transitions in elevators and such
-		if (isInAir && timeInAir > bulletParticlesMinInterval)
+		if (isInAir && timeInAir > 0.2f)
 			aiHandler.FlagAllPathsDirty();
 		
 		// rotate idle units once in a while for better aesthetics
@@ -376,7 +376,7 @@ public partial class GameEntity : Entity, IHackable
 				Vector3 pos = transform.position;
 				// The shadow sits 0.02 below the floor line and just in front of the room's decal
 				// plane, so it does not fight with the floor.
-				blobShadowInstance.transform.position = new Vector3(pos.x, currentRoom.FloorHeight(pos.x, pos.y, onPlatform)+floorOffset-0.02f, currentRoom.decalZ- ErrorMargin);
+				blobShadowInstance.transform.position = new Vector3(pos.x, currentRoom.FloorHeight(pos.x, pos.y, onPlatform)+floorOffset-0.02f, currentRoom.decalZ- 0.01f);
 				float yFromFloor = this.transform.position.y - (currentRoom.FloorHeight(pos.x, pos.y, onPlatform)+floorOffset);
 				// The shadow shrinks with height above the floor. At 1 unit up the scale is 0.5,
 				// at 3 units it is 0.25. Without a room it is hidden by scaling it to zero.

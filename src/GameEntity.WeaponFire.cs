@@ -284,19 +284,19 @@ public partial class GameEntity : Entity, IHackable {
                     }
                     // The defib's electric damage is extra and has no weapon source. It also
                     // delays any tool use or reload in progress on the target, by
-                    // bulletParticlesMinInterval.
+                    // 0.2 seconds.
                     if (!isNPC && tool != null && tool.type == ToolUsage.defib) {
                         targ.OnDamage(this, null, ((Defibrillator)tool).electricDamage, DamageType.physical);
 
                         // Push back any clicking from here											
                         if (targ.tool != null && targ.tool.beingUsed) {
-                            targ.tool.PushBack(bulletParticlesMinInterval);
+                            targ.tool.PushBack(0.2f);
                         }
                         if (targ.weapon != null && targ.weapon.reloading) {
-                            targ.weapon.PushBackReload(bulletParticlesMinInterval);
+                            targ.weapon.PushBackReload(0.2f);
                         }
                         if (targ.secondaryWeapon != null && targ.secondaryWeapon.reloading) {
-                            targ.secondaryWeapon.PushBackReload(bulletParticlesMinInterval);
+                            targ.secondaryWeapon.PushBackReload(0.2f);
                         }
                     }
                     
@@ -394,8 +394,8 @@ public partial class GameEntity : Entity, IHackable {
                         UnityEngine.Random.Range(0f, 1f) < 0.05f
                     ) {
                         // Burn damage scales with the equipped weapon's max damage times
-                        // bulletParticlesMinInterval, and the burn lasts 10 seconds.
-                        targ.actualStats.AddNewStatusEffect(new SE_Burning(targ, this, weapon.actualStats.actualMaxDmg * bulletParticlesMinInterval, 10f));
+                        // 0.2, and the burn lasts 10 seconds.
+                        targ.actualStats.AddNewStatusEffect(new SE_Burning(targ, this, weapon.actualStats.actualMaxDmg * 0.2f, 10f));
                     }
 
                     // Laser scope may disarm
