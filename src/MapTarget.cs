@@ -401,21 +401,21 @@ public class MapTarget
 		// Level is forced into 1..100 before being stored as the danger level.
 		level = Mathf.Clamp(level, 1, 100);
 		MapTarget mapTarget = null;
-		MapTargetType type2;
+		MapTargetType chosenTargetType;
 		if (type == MapType.mainShip)
 		{
 			mapTarget = new MapTarget(0, 0, 0);
-			type2 = MapTargetType.tutorialZone;
+			chosenTargetType = MapTargetType.tutorialZone;
 		}
 		else
 		{
 			mapTarget = new PlanetTarget(0, 0, 0);
-			type2 = MapTargetType.planet;
+			chosenTargetType = MapTargetType.planet;
 		}
 		// ID -1 keeps these one-off targets apart from galaxy targets, whose IDs come from the
 		// counter.
 		mapTarget.SetID(-1);
-		mapTarget.SetValues(name, seed, 0, level, false, type2, (byte)type, 0f);
+		mapTarget.SetValues(name, seed, 0, level, false, chosenTargetType, (byte)type, 0f);
 		return mapTarget;
 	}
 
@@ -441,9 +441,9 @@ public class MapTarget
 		}
 		this.mapSeed = UnityEngine.Random.Range(1, int.MaxValue);
 		this.targetPopulation = 50;
-		float num = Mathf.Max((float)GalaxyMap.instance.mapWidth, (float)GalaxyMap.instance.mapHeight);
-		float num2 = Vector2.Distance(new Vector2((float)this.posX, (float)this.posY), shipStartPos);
-		if (num2 < 8f)
+		float largerMapSide = Mathf.Max((float)GalaxyMap.instance.mapWidth, (float)GalaxyMap.instance.mapHeight);
+		float distanceFromStart = Vector2.Distance(new Vector2((float)this.posX, (float)this.posY), shipStartPos);
+		if (distanceFromStart < 8f)
 		{
 			this.targetDangerLevel = 1;
 		}
@@ -452,10 +452,10 @@ public class MapTarget
 			// Danger grows linearly from 8 units out, reaching 45 at a distance of 8 plus the
 			// larger map side divided by root 2. On a 64-wide map the divisor is about 45.25, so a
 			// target 30.6 units away gets (int)(45 * 22.6 / 45.25) = 22.
-			float num3 = 45f * ((num2 - 8f) / (num / Mathf.Sqrt(2f)));
+			float scaledDanger = 45f * ((distanceFromStart - 8f) / (largerMapSide / Mathf.Sqrt(2f)));
 			// Rounds down after clamping to at least 1, so anything just past the 8-unit ring
 			// still starts at level 1.
-			this.targetDangerLevel = (int)Mathf.Max(num3, 1f);
+			this.targetDangerLevel = (int)Mathf.Max(scaledDanger, 1f);
 		}
 		if (type == MapTargetType.strongHold)
 		{
@@ -479,32 +479,32 @@ public class MapTarget
 			{
 				// Planets within 4.5 units are collected so the zone roll can avoid repeating a
 				// neighbour's map type.
-				List<MapTarget> list = new List<MapTarget>();
-				float num4 = Vector2.Distance(shipStartPos, new Vector2((float)this.x, (float)this.y));
+				List<MapTarget> nearbyPlanets = new List<MapTarget>();
+				float distanceToShipStart = Vector2.Distance(shipStartPos, new Vector2((float)this.x, (float)this.y));
 				foreach (MapTarget mapTarget in Singleton<MapManager>.instance.galaxy.planets)
 				{
 					if (Vector2.Distance(new Vector2((float)this.x, (float)this.y), new Vector2((float)mapTarget.x, (float)mapTarget.y)) < 4.5f)
 					{
-						list.Add(mapTarget);
+						nearbyPlanets.Add(mapTarget);
 					}
 				}
-				bool flag = false;
+				bool typeIsUnique = false;
 				int i = 0;
 				// Rerolls up to 20 times until no neighbour shares the type; after 20 tries the
 				// last roll is kept even if it repeats.
 				do
 				{
-					float num5 = UnityEngine.Random.Range(0f, 100f);
-					float num6 = 6f;
+					float zoneRoll = UnityEngine.Random.Range(0f, 100f);
+					float zoneCount = 6f;
 					// Inside 7.5 units only the three starter zone types can appear, in roughly
 					// equal thirds.
-					if (num4 < 7.5f)
+					if (distanceToShipStart < 7.5f)
 					{
-						if (num5 < 33f)
+						if (zoneRoll < 33f)
 						{
 							this.targetMapType = MapType.palmDesertZone;
 						}
-						else if (num5 < 66f)
+						else if (zoneRoll < 66f)
 						{
 							this.targetMapType = MapType.forestZone;
 						}
@@ -513,23 +513,23 @@ public class MapTarget
 							this.targetMapType = MapType.snowZone;
 						}
 					}
-					else if (num5 < 1f * (100f / num6))
+					else if (zoneRoll < 1f * (100f / zoneCount))
 					{
 						this.targetMapType = MapType.palmDesertZone;
 					}
-					else if (num5 < 2f * (100f / num6))
+					else if (zoneRoll < 2f * (100f / zoneCount))
 					{
 						this.targetMapType = MapType.forestZone;
 					}
-					else if (num5 < 3f * (100f / num6))
+					else if (zoneRoll < 3f * (100f / zoneCount))
 					{
 						this.targetMapType = MapType.snowZone;
 					}
-					else if (num5 < 4f * (100f / num6))
+					else if (zoneRoll < 4f * (100f / zoneCount))
 					{
 						this.targetMapType = MapType.mushroomForest;
 					}
-					else if (num5 < 5f * (100f / num6))
+					else if (zoneRoll < 5f * (100f / zoneCount))
 					{
 						this.targetMapType = MapType.trychForest;
 					}
@@ -538,25 +538,25 @@ public class MapTarget
 						this.targetMapType = MapType.ruinedCity;
 					}
 					i++;
-					flag = true;
-					foreach (MapTarget mapTarget2 in list)
+					typeIsUnique = true;
+					foreach (MapTarget nearbyPlanet in nearbyPlanets)
 					{
-						if (mapTarget2.targetMapType == this.targetMapType)
+						if (nearbyPlanet.targetMapType == this.targetMapType)
 						{
-							flag = false;
+							typeIsUnique = false;
 							break;
 						}
 					}
 				}
-				while (!flag && i < 20);
+				while (!typeIsUnique && i < 20);
 			}
 		}
 		// Stored before the abyss check so ChooseAbyss can later compare every planet by its
 		// starting distance.
-		this.startDistanceToShip = num2;
+		this.startDistanceToShip = distanceFromStart;
 		// Tracks the planet nearest the ship start across all calls; ClearAbyss must reset it
 		// before a new galaxy is generated.
-		if (type == MapTargetType.planet && (MapTarget.closestTargetToShip == null || num2 < MapTarget.closestTargetToShip.originalDistanceToShip))
+		if (type == MapTargetType.planet && (MapTarget.closestTargetToShip == null || distanceFromStart < MapTarget.closestTargetToShip.originalDistanceToShip))
 		{
 			MapTarget.closestTargetToShip = this;
 		}
@@ -603,7 +603,7 @@ public class MapTarget
 		this.mapTargetName = NameGenerator.instance.GetPlanetName();
 		this.mapSeed = UnityEngine.Random.Range(1, int.MaxValue);
 		this.targetPopulation = 50;
-		float num = Vector2.Distance(shipStartPos, new Vector2((float)this.x, (float)this.y));
+		float distanceToShipStart = Vector2.Distance(shipStartPos, new Vector2((float)this.x, (float)this.y));
 		this.targetDangerLevel = ((dangerLevel < 1) ? 1 : dangerLevel);
 		if (type == MapTargetType.strongHold)
 		{
@@ -623,27 +623,27 @@ public class MapTarget
 			}
 			else
 			{
-				List<MapTarget> list = new List<MapTarget>();
+				List<MapTarget> nearbyPlanets = new List<MapTarget>();
 				foreach (MapTarget mapTarget in Singleton<MapManager>.instance.galaxy.planets)
 				{
 					if (Vector2.Distance(new Vector2((float)this.x, (float)this.y), new Vector2((float)mapTarget.x, (float)mapTarget.y)) < 4.5f)
 					{
-						list.Add(mapTarget);
+						nearbyPlanets.Add(mapTarget);
 					}
 				}
-				bool flag = false;
+				bool typeIsUnique = false;
 				int i = 0;
 				do
 				{
-					float num2 = UnityEngine.Random.Range(0f, 100f);
-					float num3 = 6f;
-					if (num < 7.5f)
+					float zoneRoll = UnityEngine.Random.Range(0f, 100f);
+					float zoneCount = 6f;
+					if (distanceToShipStart < 7.5f)
 					{
-						if (num2 < 33f)
+						if (zoneRoll < 33f)
 						{
 							this.targetMapType = MapType.palmDesertZone;
 						}
-						else if (num2 < 66f)
+						else if (zoneRoll < 66f)
 						{
 							this.targetMapType = MapType.forestZone;
 						}
@@ -652,23 +652,23 @@ public class MapTarget
 							this.targetMapType = MapType.snowZone;
 						}
 					}
-					else if (num2 < 1f * (100f / num3))
+					else if (zoneRoll < 1f * (100f / zoneCount))
 					{
 						this.targetMapType = MapType.palmDesertZone;
 					}
-					else if (num2 < 2f * (100f / num3))
+					else if (zoneRoll < 2f * (100f / zoneCount))
 					{
 						this.targetMapType = MapType.forestZone;
 					}
-					else if (num2 < 3f * (100f / num3))
+					else if (zoneRoll < 3f * (100f / zoneCount))
 					{
 						this.targetMapType = MapType.snowZone;
 					}
-					else if (num2 < 4f * (100f / num3))
+					else if (zoneRoll < 4f * (100f / zoneCount))
 					{
 						this.targetMapType = MapType.mushroomForest;
 					}
-					else if (num2 < 5f * (100f / num3))
+					else if (zoneRoll < 5f * (100f / zoneCount))
 					{
 						this.targetMapType = MapType.trychForest;
 					}
@@ -677,17 +677,17 @@ public class MapTarget
 						this.targetMapType = MapType.ruinedCity;
 					}
 					i++;
-					flag = true;
-					foreach (MapTarget mapTarget2 in list)
+					typeIsUnique = true;
+					foreach (MapTarget nearbyPlanet in nearbyPlanets)
 					{
-						if (mapTarget2.targetMapType == this.targetMapType)
+						if (nearbyPlanet.targetMapType == this.targetMapType)
 						{
-							flag = false;
+							typeIsUnique = false;
 							break;
 						}
 					}
 				}
-				while (!flag && i < 20);
+				while (!typeIsUnique && i < 20);
 			}
 		}
 		if (this.targetDangerLevel > 100)
@@ -963,8 +963,8 @@ public class MapTarget
 
 	public void AddLoot(InventoryItem item, Vector3 pos, Vector3 rot, bool isSpinning)
 	{
-		MapTargetLoot item2 = new MapTargetLoot(item, (Vector2)pos, rot.y, isSpinning);
-		this.lootList.Add(item2);
+		MapTargetLoot mapTargetLoot = new MapTargetLoot(item, (Vector2)pos, rot.y, isSpinning);
+		this.lootList.Add(mapTargetLoot);
 	}
 
 	public void RemoveAllLoot()
@@ -979,8 +979,8 @@ public class MapTarget
 
 	public void AddElevator(int room, float platform)
 	{
-		MapTargetElevator item = new MapTargetElevator(room, platform);
-		this.elevatorList.Add(item);
+		MapTargetElevator elevator = new MapTargetElevator(room, platform);
+		this.elevatorList.Add(elevator);
 	}
 
 	public MapTargetElevator GetElevator(int room)
@@ -995,25 +995,25 @@ public class MapTarget
 
 	public void AddDoor(int door, bool open, bool locked, bool blownUp)
 	{
-		MapTargetDoor item = new MapTargetDoor(door, open, locked, blownUp);
+		MapTargetDoor mapTargetDoor = new MapTargetDoor(door, open, locked, blownUp);
 		// Skips door numbers already present; the byte-flags overload below adds without this
 		// check.
 		if (this.GetDoor(door) == null)
 		{
-			this.doorList.Add(item);
+			this.doorList.Add(mapTargetDoor);
 		}
 	}
 
 	public void AddDoor(int door, byte doorFlags)
 	{
-		MapTargetDoor item = new MapTargetDoor(door, doorFlags);
-		this.doorList.Add(item);
+		MapTargetDoor mapTargetDoor = new MapTargetDoor(door, doorFlags);
+		this.doorList.Add(mapTargetDoor);
 	}
 
 	public void AddDestroyable(ushort roomID, byte destroyableID)
 	{
-		MapTargetDestroyableObject item = new MapTargetDestroyableObject(roomID, destroyableID);
-		this.destroyableObjectList.Add(item);
+		MapTargetDestroyableObject destroyable = new MapTargetDestroyableObject(roomID, destroyableID);
+		this.destroyableObjectList.Add(destroyable);
 	}
 
 	public MapTargetDoor GetDoor(int door)
@@ -1102,19 +1102,19 @@ public class MapTarget
 	{
 		// Indexes the prefab list by the MapType value, so the enum order must match the prefab
 		// order. A prefab without OutsideMap yields numTypes.
-		OutsideMap component = ((MonoSingletonMultiScene<GameManager>.instance != null) ? MonoSingletonMultiScene<GameManager>.instance.mapPrefabs[(int)this.targetMapType] : MonoSingleton<MapPrefabList>.instance.mapPrefabs[(int)this.targetMapType]).GetComponent<OutsideMap>();
-		if (component == null)
+		OutsideMap outsideMap = ((MonoSingletonMultiScene<GameManager>.instance != null) ? MonoSingletonMultiScene<GameManager>.instance.mapPrefabs[(int)this.targetMapType] : MonoSingleton<MapPrefabList>.instance.mapPrefabs[(int)this.targetMapType]).GetComponent<OutsideMap>();
+		if (outsideMap == null)
 		{
 			return OutsideZoneType.numTypes;
 		}
-		return component.zoneType;
+		return outsideMap.zoneType;
 	}
 
 	public InsideRoomType GetDeterministicBunkerType()
 	{
 		GameObject original = (MonoSingletonMultiScene<GameManager>.instance != null) ? MonoSingletonMultiScene<GameManager>.instance.mapPrefabs[(int)this.targetMapType] : MonoSingleton<MapPrefabList>.instance.mapPrefabs[(int)this.targetMapType];
-		OutsideMap component = original.GetComponent<OutsideMap>();
-		if (component == null)
+		OutsideMap outsideMap = original.GetComponent<OutsideMap>();
+		if (outsideMap == null)
 		{
 			return InsideRoomType.any;
 		}
@@ -1122,7 +1122,7 @@ public class MapTarget
 		// Seeds the random generator with the map seed so the same target always yields the same
 		// bunker type. EndRandom must follow.
 		Utils.BeginRandom(this.mapSeed);
-		result = component.insideRoomTypes.GetRandom(false);
+		result = outsideMap.insideRoomTypes.GetRandom(false);
 		Utils.EndRandom();
 		return result;
 	}
