@@ -47,9 +47,9 @@ public class MPhaseBooster : HealingTool
     /// </summary>
     public float ActualTotalHeal(GameEntityStats caster)
     {
-        float num = healBonus * 3f * (caster.ActualIntelligence() * 4f) / 230f + healBonus + caster.TotalHealingBonus();
-        num *= 1.7f;
-        return num;
+        float totalHeal = healBonus * 3f * (caster.ActualIntelligence() * 4f) / 230f + healBonus + caster.TotalHealingBonus();
+        totalHeal *= 1.7f;
+        return totalHeal;
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)
@@ -65,24 +65,24 @@ public class MPhaseBooster : HealingTool
         foreach (Entity entity in caster.currentRoom.entities)
         {
             // Distance is taken in 2D on x and y only; NPCs and dead entities are skipped.
-            if (!entity.isNPC && !entity.dead && Vector2.Distance(new Vector2(((Component)caster).transform.position.x, ((Component)caster).transform.position.y), new Vector2(((Component)entity).transform.position.x, ((Component)entity).transform.position.y)) < range)
+            if (!entity.isNPC && !entity.dead && Vector2.Distance(new Vector2(caster.transform.position.x, caster.transform.position.y), new Vector2(entity.transform.position.x, entity.transform.position.y)) < range)
             {
-                float num = ActualTotalHeal(caster.actualStatics);
+                float healAmount = ActualTotalHeal(caster.actualStatics);
                 // Only the host or a single-player game applies the heal and the toxic residue;
                 // clients still play the visuals and sound below.
                 if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
                 {
-                    entity.OnHeal(caster, num);
+                    entity.OnHeal(caster, healAmount);
                     if (caster.techs.metabWasteRel.achieved)
                     {
-                        SE_ToxicResidue instance = new SE_ToxicResidue((GameEntity)entity, caster, caster.actualStatics.ActualIntelligence() * 10f, 8f);
-                        ((GameEntity)entity).actualStatics.AddNewStatusEffect(instance);
+                        SE_ToxicResidue toxicResidue = new SE_ToxicResidue((GameEntity)entity, caster, caster.actualStatics.ActualIntelligence() * 10f, 8f);
+                        ((GameEntity)entity).actualStatics.AddNewStatusEffect(toxicResidue);
                     }
                 }
                 GameEntity gameEntity = (GameEntity)entity;
                 EntityEffect.Create(gameEntity, MonoSingleton<EffectContainer>.instance.healCastPrefab);
                 gameEntity.tintEntity.ApplyTintOverTime(Color.green, 0.75f, false, 1.2f, false, true);
-                AudioHandler.instance.PlaySoundFromGO(((Component)caster).gameObject, CombatSound.mPhaseBooster);
+                AudioHandler.instance.PlaySoundFromGO(caster.gameObject, CombatSound.mPhaseBooster);
             }
         }
         if (caster.techs.artifGuardAngels.achieved)
@@ -102,21 +102,21 @@ public class MPhaseBooster : HealingTool
         {
             return;
         }
-        string text = "healer_drone";
+        string droneName = "healer_drone";
         // The seed is read before spawning so the host can send the same value, letting clients
         // rebuild the drone the same way.
         int seed = UnityEngine.Random.seed;
-        Drone drone = Drone.Spawn(text, caster, 0f, 65535);
+        Drone drone = Drone.Spawn(droneName, caster, 0f, 65535);
         EnemyAbility_DroneHeal toolUsage = drone.GetToolUsage<EnemyAbility_DroneHeal>();
         if (toolUsage != null)
         {
             // Example: item level 10, quality 2 and healing bonus 50 give 5*10*(2+0.5)+5 = 130.
-            float num = 5f * (float)parentTool.itemLevel * (2f + (float)parentTool.quality * 0.25f) + caster.actualStatics.TotalHealingBonus() / 10f;
-            toolUsage.SetHealingAmount(num);
+            float droneHealAmount = 5f * (float)parentTool.itemLevel * (2f + (float)parentTool.quality * 0.25f) + caster.actualStatics.TotalHealingBonus() / 10f;
+            toolUsage.SetHealingAmount(droneHealAmount);
         }
         if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
         {
-            HostSend.EntitySync.SpawnDrone(text, drone.id, ((Component)drone).transform.position, drone.floorOffset, seed, caster, 0f, false);
+            HostSend.EntitySync.SpawnDrone(droneName, drone.id, drone.transform.position, drone.floorOffset, seed, caster, 0f, false);
         }
     }
 }
