@@ -429,10 +429,10 @@ public class ItemTag : MonoBehaviour, System.IComparable {
             collisionRect.x = x - collisionRect.width / 2;
             collisionRect.y = y - collisionRect.height / 2;
 
-            Camera camera210 = NGUITools.FindCameraForLayer(gameObject.layer);
-            Vector3 vector3 = camera210.ScreenToWorldPoint(nextPosition);
+            Camera uiCamera = NGUITools.FindCameraForLayer(gameObject.layer);
+            Vector3 worldPosition = uiCamera.ScreenToWorldPoint(nextPosition);
 
-            transform.position =  new Vector3(vector3.x, vector3.y, transform.position.z);
+            transform.position =  new Vector3(worldPosition.x, worldPosition.y, transform.position.z);
         }
         // Remembers how far the tag sits from its item in screen space, so UpdatePosition can keep
         // that same offset while the item moves, for example during screen shake.
@@ -496,9 +496,9 @@ public class ItemTag : MonoBehaviour, System.IComparable {
         Vector3 targetScreenPosition = (1 - lerpWeight) * startPosition + lerpWeight * endPosition + adjusted;
 
         Camera camera = NGUITools.FindCameraForLayer(goInstance.layer);
-        Vector3 vector3 = camera.ScreenToWorldPoint(targetScreenPosition);
+        Vector3 worldPosition = camera.ScreenToWorldPoint(targetScreenPosition);
 
-        goInstance.transform.position = new Vector3(vector3.x, vector3.y, transform.position.z);
+        goInstance.transform.position = new Vector3(worldPosition.x, worldPosition.y, transform.position.z);
 
 
         // The lerp weight also drives the scale, so the tag grows from zero size as it moves into

@@ -165,13 +165,13 @@ public class Language
         int biggestNum = 0;
         foreach(KeyValuePair<string, string> k in ReverseDictionary)
         {
-            string val = Regex.Match(k.Value, @"\d+").Value;
+            string keyDigits = Regex.Match(k.Value, @"\d+").Value;
 
-            int num = 0;
-            int.TryParse(val, out num);
+            int keyNumber = 0;
+            int.TryParse(keyDigits, out keyNumber);
 
-            if(num > biggestNum)
-                biggestNum = num;
+            if(keyNumber > biggestNum)
+                biggestNum = keyNumber;
         }
 
         biggestNum++;
