@@ -824,15 +824,15 @@ marketTab.isSelected = true;
     }
 
     private int GetAvailableItems() {
-        int val = 0;
+        int availableCount = 0;
 
         foreach(var item in currentlyVisibleItems) {
             if(item.gameObject.activeInHierarchy) {
-                val++;
+                availableCount++;
             }
         }
 
-        return val;
+        return availableCount;
     }
 
     #region Popup/Comparison

@@ -73,21 +73,21 @@ public class MarketStationTarget : MapTarget
 
     private int GetItemCount()
     {
-        int num = 10;
+        int itemCount = 10;
         // Base 10 items, plus 5 per achieved trade tech, up to 25.
         if (TechTree.host.intergalTradNegos.achieved)
         {
-            num += 5;
+            itemCount += 5;
         }
         if (TechTree.host.galTradOrg.achieved)
         {
-            num += 5;
+            itemCount += 5;
         }
         if (TechTree.host.penetratingTraBa.achieved)
         {
-            num += 5;
+            itemCount += 5;
         }
-        return num;
+        return itemCount;
     }
 
     private void RefreshStock()

@@ -27,10 +27,10 @@ public class ModAction_SpawnSpiders: ItemModifierAction {
 		GameObject model = EntityModelManager.instance.GetModel("subentity_spider");
 		if (model != null)
 		{
-			GameEntity entity2 = SubEntity.SpawnSubEntity(model, entity.currentRoom, 
+			GameEntity spider = SubEntity.SpawnSubEntity(model, entity.currentRoom, 
 				entity.transform.position + new Vector3(Random.Range(-0.5f, 0.5f), 0, 0), entity, true, false) as GameEntity;
 
-			entity2.ai.SetProfile(MonoSingleton<EntityAIProfileManager>.instance.GetProfile("pet_aggressive"));
+			spider.ai.SetProfile(MonoSingleton<EntityAIProfileManager>.instance.GetProfile("pet_aggressive"));
 		}
 
 		previousProc = Time.time;
@@ -42,7 +42,7 @@ public class ModAction_SpawnSpiders: ItemModifierAction {
 		newObj.parentItem = parentItem;
 		// Count is set on the instance being cloned, not the clone, from level/20 + 1; level 45
 		// gives 3. Only one spider spawns regardless.
-		this.spiderCount = (int)(parentItem.itemLevel/20)+1;
+		this.spiderCount = (parentItem.itemLevel/20)+1;
 		return newObj;
 	}
 }

@@ -30,15 +30,15 @@ public class ModAction_SpawnTumorAlly : ItemModifierAction
 			if (model != null)
 			{
 				// Spawns within half a unit left or right of the owner, on its floor height.
-				GameEntity entity2 = SubEntity.SpawnSubEntity(model, entity.currentRoom, 
+				GameEntity tumor = SubEntity.SpawnSubEntity(model, entity.currentRoom, 
 					entity.transform.position + new Vector3(Random.Range(-0.5f, 0.5f), 0, 0), entity, true, false) as GameEntity;
 
-				deployedTumor = entity2;
+				deployedTumor = tumor;
 
 				// The cast result is used unchecked; a spawn that is not a GameEntity would throw
 				// here.
-				entity2.ai.SetProfile(MonoSingleton<EntityAIProfileManager>.instance.GetProfile("pet_aggressive"));
-				entity2.OnEntityDeath += OnTumorDeath;
+				tumor.ai.SetProfile(MonoSingleton<EntityAIProfileManager>.instance.GetProfile("pet_aggressive"));
+				tumor.OnEntityDeath += OnTumorDeath;
 			}
 			
 			// Cooldown is reset even when the model lookup fails.
