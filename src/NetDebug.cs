@@ -96,65 +96,65 @@ public class NetDebug : Singleton<NetDebug>
 
     private void TestMapSeedList(NetPlayer player)
     {
-	    MapLoadData item = playerData[player];
-	    bool flag = false;
-	    if (mapLoadData.mapSeeds.Count == item.mapSeeds.Count)
+	    MapLoadData clientData = playerData[player];
+	    bool seedsMatch = false;
+	    if (mapLoadData.mapSeeds.Count == clientData.mapSeeds.Count)
 	    {
-		    flag = true;
-		    for (int i = 0; i < item.mapSeeds.Count; i++)
+		    seedsMatch = true;
+		    for (int i = 0; i < clientData.mapSeeds.Count; i++)
 		    {
-			    if (item.mapSeeds[i] != mapLoadData.mapSeeds[i])
+			    if (clientData.mapSeeds[i] != mapLoadData.mapSeeds[i])
 			    {
-				    flag = false;
+				    seedsMatch = false;
 				    break;
 			    }
 		    }
 	    }
-	    if (flag && mapLoadData.eventSeeds.Count != item.eventSeeds.Count)
+	    if (seedsMatch && mapLoadData.eventSeeds.Count != clientData.eventSeeds.Count)
 	    {
-		    flag = false;
+		    seedsMatch = false;
 	    }
-	    if (flag)
+	    if (seedsMatch)
 	    {
-		    for (int j = 0; j < item.eventSeeds.Count; j++)
+		    for (int j = 0; j < clientData.eventSeeds.Count; j++)
 		    {
-			    if (item.eventSeeds[j].Item2 != mapLoadData.eventSeeds[j].Item2)
+			    if (clientData.eventSeeds[j].Item2 != mapLoadData.eventSeeds[j].Item2)
 			    {
-				    flag = false;
+				    seedsMatch = false;
 				    break;
 			    }
 		    }
 	    }
-	    if (flag)
+	    if (seedsMatch)
 	    {
 		    return;
 	    }
 	    errorEncountered = true;
-	    IMap instance = MonoSingleton<IMap>.instance;
+	    IMap currentMap = MonoSingleton<IMap>.instance;
 	    MapTarget map = Singleton<MapManager>.instance.map;
 	    Logger.Write("Out of sync detected on map load! Player: (" + player.id + ") " + player.name);
 	    Logger.Write(string.Format("Map type: {0}, seed: {1}, level: {2}", map.mapType, map.seed, map.mapGenerationInitialDangerLevel));
-	    Logger.Write(string.Format("Seed stack: (Map seed host count: {0}, client: {1})", mapLoadData.mapSeeds.Count, item.mapSeeds.Count));
-	    for (int k = 0; k < item.mapSeeds.Count; k++)
+	    Logger.Write(string.Format("Seed stack: (Map seed host count: {0}, client: {1})", mapLoadData.mapSeeds.Count, clientData.mapSeeds.Count));
+	    for (int k = 0; k < clientData.mapSeeds.Count; k++)
 	    {
 		    if (k < mapLoadData.mapSeeds.Count)
 		    {
-			    Logger.Write(string.Format("[Step {0}] {1} - {2}", k + 1, mapLoadData.mapSeeds[k], item.mapSeeds[k]));
+			    Logger.Write(string.Format("[Step {0}] {1} - {2}", k + 1, mapLoadData.mapSeeds[k], clientData.mapSeeds[k]));
 		    }
 	    }
 	    Logger.Write("Room list:");
-	    for (int l = 0; l < item.eventSeeds.Count; l++)
+	    for (int l = 0; l < clientData.eventSeeds.Count; l++)
 	    {
 		    if (l < mapLoadData.eventSeeds.Count)
 		    {
-			    Room room = MonoSingleton<IMap>.instance.GetRoom(item.eventSeeds[l].Item1);
-			    Logger.Write(string.Format("[{0}] Event: {1}, enemies: {2}, completed: {3}, start room: {4}, host: {5} - client: {6}", room.name, room.randomEvent.eventData.name, room.randomEvent.entities.Count, (!room.IsRandomEventCompleted()) ? "no" : "yes", (room != instance.startRoom) ? "no" : "yes", mapLoadData.eventSeeds[l].Item2, item.eventSeeds[l].Item2));
+			    Room room = MonoSingleton<IMap>.instance.GetRoom(clientData.eventSeeds[l].Item1);
+			    Logger.Write(string.Format("[{0}] Event: {1}, enemies: {2}, completed: {3}, start room: {4}, host: {5} - client: {6}", room.name, room.randomEvent.eventData.name, room.randomEvent.entities.Count, (!room.IsRandomEventCompleted()) ? "no" : "yes", (room != currentMap.startRoom) ? "no" : "yes", mapLoadData.eventSeeds[l].Item2, clientData.eventSeeds[l].Item2));
 		    }
 	    }
 	    Logger.Write("Returning to main menu...");
-	    string arg = string.Format(Language.GetTranslationByOriginal("Player {0} went out of sync during map load."), player.name);
-	    string arg2 = Language.GetTranslationByOriginal("Please report this issue and upload your save file, privmplog.txt and output_log.txt.");
-	    string message = string.Format("{0}{2}{2}{1}", arg, arg2, System.Environment.NewLine);
+	    string outOfSyncText = string.Format(Language.GetTranslationByOriginal("Player {0} went out of sync during map load."), player.name);
+	    string reportText = Language.GetTranslationByOriginal("Please report this issue and upload your save file, privmplog.txt and output_log.txt.");
+	    string message = string.Format("{0}{2}{2}{1}", outOfSyncText, reportText, System.Environment.NewLine);
         MonoSingletonMultiScene<NetworkManager>.instance.StartCoroutine(this.HandleMapLoadErrorSometimeInTheFuture(message));
     }
 

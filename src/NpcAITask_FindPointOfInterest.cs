@@ -55,21 +55,21 @@ public class NpcAITask_FindPointOfInterest : EntityAITask
         {
             return;
         }
-        var list = new WeightedList<MainShipRoomPointOfInterest>();
+        var candidatePoints = new WeightedList<MainShipRoomPointOfInterest>();
         foreach (MainShipRoomPointOfInterest mainShipRoomPointOfInterest in mainShipMap.pointsOfInterest)
         {
             // In an elevator the entity's own height gives its deck; elsewhere the room's floor
             // height does.
-            float num = currentRoom.IsElevator() ? entity.transform.position.y : currentRoom.boundaries.y;
+            float deckHeight = currentRoom.IsElevator() ? entity.transform.position.y : currentRoom.boundaries.y;
             // Only points whose room floor lies within 0.3 of that height count, so the NPC stays
             // on its deck.
-            if (Mathf.Abs(num - mainShipRoomPointOfInterest.room.boundaries.y) < 0.3f)
+            if (Mathf.Abs(deckHeight - mainShipRoomPointOfInterest.room.boundaries.y) < 0.3f)
             {
-                list.Add(mainShipRoomPointOfInterest, mainShipRoomPointOfInterest.weight);
+                candidatePoints.Add(mainShipRoomPointOfInterest, mainShipRoomPointOfInterest.weight);
             }
         }
-        list.CalculateWeightSums();
-        pointOfInterest = list.GetRandom();
+        candidatePoints.CalculateWeightSums();
+        pointOfInterest = candidatePoints.GetRandom();
         if (pointOfInterest != null)
         {
             var task = new NpcAITask_MoveToPointOfInterest(entity.ai, pointOfInterest);

@@ -16,11 +16,11 @@ public class OnEquipModifier : ItemSubModifier
     /// </summary>
     private float value;
 
-    public OnEquipModifier(ModifiableStats statti, OnEquipOperation oprstn, float val)
+    public OnEquipModifier(ModifiableStats modifiedStat, OnEquipOperation equipOperation, float baseValue)
     {
-        value = val;
-        stat = statti;
-        operation = oprstn;
+        value = baseValue;
+        stat = modifiedStat;
+        operation = equipOperation;
         isStatModifying = true;
     }
 
