@@ -597,7 +597,7 @@ public class MapTargetQuest
 
 	private string GetCollectibleItemsString()
 	{
-		string text = string.Empty;
+		string collectiblesText = string.Empty;
 		// Names are joined as "A", "A and B", or "A, B and C". An empty list gives an empty
 		// string.
 		if (Collectibles.Count == 1)
@@ -612,18 +612,18 @@ public class MapTargetQuest
 		{
 			if (i == 0)
 			{
-				text += Utils.PluralizeNoun(Collectibles[i].Key);
+				collectiblesText += Utils.PluralizeNoun(Collectibles[i].Key);
 			}
 			else if (i == Collectibles.Count - 1)
 			{
-				text = text + " and " + Utils.PluralizeNoun(Collectibles[i].Key);
+				collectiblesText = collectiblesText + " and " + Utils.PluralizeNoun(Collectibles[i].Key);
 			}
 			else
 			{
-				text = text + ", " + Utils.PluralizeNoun(Collectibles[i].Key);
+				collectiblesText = collectiblesText + ", " + Utils.PluralizeNoun(Collectibles[i].Key);
 			}
 		}
-		return text;
+		return collectiblesText;
 	}
 
 	/// <summary>

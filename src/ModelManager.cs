@@ -91,9 +91,9 @@ public class ModelManager : MonoBehaviour
         Debug.LogWarning("Warning: Could not find a random enemy model for group '" + group + "', falling back to completely random...");
 
         // Fall back to a random model within the same group
-        List<int> list = modelGroups[group];
+        List<int> groupIndices = modelGroups[group];
         // The group exists only because some prefab added to it, so the list is never empty here.
-        int index = list[Random.Range(0, list.Count)];
+        int index = groupIndices[Random.Range(0, groupIndices.Count)];
 		return modelPrefabs[index];
 	}
 
@@ -106,7 +106,7 @@ public class ModelManager : MonoBehaviour
 
 	public List<string> GetModelNames(string modelGroup)
 	{
-		List<string> list = new List<string>();
+		List<string> modelNames = new List<string>();
 
 		if(modelGroups.ContainsKey(modelGroup))
 		{
@@ -116,25 +116,25 @@ public class ModelManager : MonoBehaviour
 				// Indices in groups always point at non-null prefabs with a ModelInfo, as only
 				// those were registered.
 				ModelInfo info = modelPrefabs[index].GetComponent<ModelInfo>();
-				list.Add(info.modelName);
+				modelNames.Add(info.modelName);
 			}
 		}
-		return list;
+		return modelNames;
 	}
 
 	public List<string> GetModelNames()
 	{
-		List<string> list = new List<string>();
+		List<string> modelNames = new List<string>();
 
-		foreach(GameObject obj in modelPrefabs)
+		foreach(GameObject prefab in modelPrefabs)
 		{
-			if(obj != null)
+			if(prefab != null)
 			{
-				ModelInfo info = obj.GetComponent<ModelInfo>();
-				list.Add(info.modelName);
+				ModelInfo info = prefab.GetComponent<ModelInfo>();
+				modelNames.Add(info.modelName);
 			}
 		}
-		return list;
+		return modelNames;
 	}
 
 	public bool IsModelGroup(string name)

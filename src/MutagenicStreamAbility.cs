@@ -47,12 +47,12 @@ public class MutagenicStreamAbility : CharacterAbilityHandler
 		StopUsing( user, true);
 
 		// The beam and sound play on every peer. The debuff is applied on the host only.
-		GameObject obj = (GameObject)Object.Instantiate(MonoSingleton<EffectContainer>.instance.mutagenicStreamBeamPrefab, user.transform.position, Quaternion.identity);
+		GameObject beam = (GameObject)Object.Instantiate(MonoSingleton<EffectContainer>.instance.mutagenicStreamBeamPrefab, user.transform.position, Quaternion.identity);
 
-		BeamAnimator anim = obj.GetComponent<BeamAnimator>();
+		BeamAnimator anim = beam.GetComponent<BeamAnimator>();
 		anim.SetupBeam(user, target);
 		// The beam object is destroyed after 2 seconds.
-		Object.Destroy(obj, 2f);
+		Object.Destroy(beam, 2f);
 
 		AudioHandler.instance.PlaySoundFromGO(user.gameObject, CombatSound.mutagenicStream);
 
