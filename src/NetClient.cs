@@ -21,7 +21,7 @@ public class NetClient : NetPeer
 	{
 		Debug.Log("[NetClient] Created a new connection to a multiplayer game");
 		// Joining gives up after 22 seconds of local fixed time without SetJoined(true).
-		connectionTimeout = NetTime.localFixedTime + 20f + (float)2; // 20 seconds for the connection, +2 seconds for Steam to ping out in the event of failing to connect
+		connectionTimeout = NetTime.localFixedTime + 20f + 2f; // 20 seconds for the connection, +2 seconds for Steam to ping out in the event of failing to connect
 	}
 
 	public override void Shutdown()

@@ -143,7 +143,7 @@ public class NetPacket
 	public int ReadInt()
 	{
 		if (!readOnly)
-			return (int)0;
+			return 0;
 
 		return reader.ReadInt32();
 	}
