@@ -89,7 +89,7 @@ public class MainShipMap : GameMap
     {
         int tempSeed = 0;
 
-        if ((Object)LoadingScreen.instance != (Object)null)
+        if (LoadingScreen.instance != null)
             LoadingScreen.instance.AddItem();
         this.seed = mapSeed;
         // The initial danger level is recorded only once, while it is still zero. Later loads then
@@ -99,18 +99,18 @@ public class MainShipMap : GameMap
         LootTableHandler.instance.ParseLootTables(this.mapTarget.mapGenerationInitialDangerLevel);
         Random.seed = this.seed;
         MapNodeLoader.instance.SetPixelSizeInWorldUnits((this.prefabDimensions[49].height + this.prefabDimensions[4].width) / 2f);
-        if ((Object)LoadingScreen.instance != (Object)null)
+        if (LoadingScreen.instance != null)
             LoadingScreen.instance.AddItem();
         tempSeed = Random.seed;
         yield return null;
         Random.seed = tempSeed;
-        if ((Object)LoadingScreen.instance != (Object)null)
+        if (LoadingScreen.instance != null)
             LoadingScreen.instance.AddItem();
         tempSeed = Random.seed;
         yield return null;
         Random.seed = tempSeed;
         this.GenerateRooms();
-        if ((Object)GameManager.instance == (Object)null || GameManager.instance.scene != GameManager.Scene.metaGame)
+        if (GameManager.instance == null || GameManager.instance.scene != GameManager.Scene.metaGame)
         {
             this.SetStartRoom();
             this.CreateDangerMap();
@@ -119,8 +119,8 @@ public class MainShipMap : GameMap
         // give 2, and fewer than 5 rooms give 0.
         this.SetSpecialEnemyMaxCoun(this.rooms.Count / 5);
         SetEventTables();
-        yield return (object)this.StartCoroutine(this.GenerateEvents());
-        if ((Object)LoadingScreen.instance != (Object)null)
+        yield return this.StartCoroutine(this.GenerateEvents());
+        if (LoadingScreen.instance != null)
             LoadingScreen.instance.AddItem();
 
         // Other code may draw from UnityEngine.Random while this coroutine waits a frame.
@@ -129,14 +129,14 @@ public class MainShipMap : GameMap
         yield return null;
         Random.seed = tempSeed;
 
-        if ((Object)GameManager.instance != (Object)null && GameManager.instance.scene != GameManager.Scene.metaGame)
+        if (GameManager.instance != null && GameManager.instance.scene != GameManager.Scene.metaGame)
             this.GetZonePrefabs();
         this.PreInstantiate();
-        if ((Object)GameManager.instance == (Object)null || GameManager.instance.scene != GameManager.Scene.metaGame)
+        if (GameManager.instance == null || GameManager.instance.scene != GameManager.Scene.metaGame)
         {
             if (this.roomList.Count > 0)
             {
-                yield return (object)this.StartCoroutine(this.roomList[0].Instantiate(this.roomList[0]));
+                yield return this.StartCoroutine(this.roomList[0].Instantiate(this.roomList[0]));
                 int numRoomsInstantiated = 0;
                 // Counts the rooms already flagged as instantiated and repeats the pass until
                 // every room in roomList is flagged. A room still unflagged after its coroutine
@@ -149,7 +149,7 @@ public class MainShipMap : GameMap
                         if (room.instantiated)
                             ++numRoomsInstantiated;
                         else
-                            yield return (object)this.StartCoroutine(room.Instantiate(room));
+                            yield return this.StartCoroutine(room.Instantiate(room));
 
                     }
 
@@ -166,7 +166,7 @@ public class MainShipMap : GameMap
                 DisableRoomSpecificNPCsAndAnimations();
             }
 
-            if ((Object)LoadingScreen.instance != (Object)null)
+            if (LoadingScreen.instance != null)
                 LoadingScreen.instance.AddItem();
 
             tempSeed = Random.seed;
@@ -187,7 +187,7 @@ public class MainShipMap : GameMap
                     this.mapTarget.roomsToInstantiateOnMiniMap.Add(mmRoom);
             }
 
-            if ((Object)LoadingScreen.instance != (Object)null)
+            if (LoadingScreen.instance != null)
                 LoadingScreen.instance.AddItem();
 
             tempSeed = Random.seed;
@@ -209,7 +209,7 @@ public class MainShipMap : GameMap
                 this.roomTable.Add((int)room.roomID, room);
             }
 
-            if ((Object)LoadingScreen.instance != (Object)null)
+            if (LoadingScreen.instance != null)
                 LoadingScreen.instance.AddItem();
             tempSeed = Random.seed;
             yield return null;
@@ -220,9 +220,9 @@ public class MainShipMap : GameMap
         // rather than the minimap setup above.
         if (this.mapTarget != null && TechTree.host.neutRadDetect.achieved)
             this.mapTarget.mapRevealed = true;
-        if ((UnityEngine.Object)GameManager.instance != (UnityEngine.Object)null && GameManager.instance.scene != GameManager.Scene.metaGame)
+        if (GameManager.instance != null && GameManager.instance.scene != GameManager.Scene.metaGame)
             TeleportFailureHandler.instance.HandleFailure();
-        if ((Object)LoadingScreen.instance != (Object)null)
+        if (LoadingScreen.instance != null)
             LoadingScreen.instance.AddItem();
         this.OnMapLoadComplete();
     }
