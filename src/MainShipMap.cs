@@ -525,7 +525,7 @@ public class MainShipMap : GameMap
         room.Generate();
         room.SetTextureSizeInWorldUnits(this.atlasSizeInWorlUnits);
 
-        if ((UnityEngine.Object)GameManager.instance == (UnityEngine.Object)null || GameManager.instance.scene != GameManager.Scene.metaGame)
+        if (GameManager.instance == null || GameManager.instance.scene != GameManager.Scene.metaGame)
         {
             if (Singleton<MapManager>.instance != null && Singleton<MapManager>.instance.map != null && Singleton<MapManager>.instance.map.GetRoomState(room.roomID))
                 room.visited = true;
@@ -853,7 +853,7 @@ public class MainShipMap : GameMap
         {
             room.Initialize();
             MainShipRoom mainShipRoom = room as MainShipRoom;
-            if ((UnityEngine.Object)mainShipRoom != (UnityEngine.Object)null && mainShipRoom.pointsOfInterest != null)
+            if (mainShipRoom != null && mainShipRoom.pointsOfInterest != null)
             {
                 foreach (MainShipRoomPointOfInterest point in mainShipRoom.pointsOfInterest)
                 {
@@ -876,7 +876,7 @@ public class MainShipMap : GameMap
         foreach (Room room in roomList)
         {
             MainShipRoom mainShipRoom = room as MainShipRoom;
-            if ((UnityEngine.Object)mainShipRoom != (UnityEngine.Object)null && mainShipRoom.pointsOfInterest != null)
+            if (mainShipRoom != null && mainShipRoom.pointsOfInterest != null)
             {
                 foreach (MainShipRoomPointOfInterest point in mainShipRoom.pointsOfInterest)
                 {

@@ -148,7 +148,7 @@ public class MainShipRoom : SpaceStationRoom {
 					if ( automatic != null ) {
 						automatic.SetDoor ( d );						
 					}
-					var floorHeight = ( Vector2 ) new Vector2 ( 
+					var floorHeight = new Vector2 ( 
 						MonoSingletonMultiScene<MapPrefabManager>.instance.GetPrefabDimensions ( MainShipPrefabs.door ).width,
 						MonoSingletonMultiScene<MapPrefabManager>.instance.GetPrefabDimensions ( MainShipPrefabs.door ).height);
 					// Only the width comes from the door prefab; the height is replaced with a
@@ -583,7 +583,7 @@ if(this.shipRoomType == MainShipRoomType.engineRoom	|| this.shipRoomType == Main
 			// panel widths plus a wall, on the right by 0.15 widths.
 			position.x += door.IsRoomToLeft ( this ) ? -1.15f * dimension.width - wallThickness : 0.15f * dimension.width; 
 			// Named after the room it stands in and the room beyond its door.
-			int id = AddSingleTile ( otherRoom.GetDoorPanelPrefab (), position.x, position.y, false, -1, "DoorButton "+name+" to "+((UnityEngine.Object)otherRoom).name, -0.01f );
+			int id = AddSingleTile ( otherRoom.GetDoorPanelPrefab (), position.x, position.y, false, -1, "DoorButton "+name+" to "+otherRoom.name, -0.01f );
             doorControl = layerList[ id ].itemList[ 0 ];
             DoorControl script = doorControl.GetComponent< DoorControl > (); 
             if( script != null ) {
