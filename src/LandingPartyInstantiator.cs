@@ -724,7 +724,7 @@ class LandingPartyInstantiator : MonoSingletonMultiScene<LandingPartyInstantiato
         Character newMember = newMemberInstance.GetComponent<Character>();
 
         // Assigns a network identification to the newly created object, which will then be synced between host and clients.
-        SyncManager.instance.AddSyncObject(newMember, 65535);
+        SyncManager.instance.AddSyncObject(newMember, SyncManager.InvalidNetworkID);
 
         newMember.InitializeFromCrewMember(member);
 
@@ -838,7 +838,7 @@ class LandingPartyInstantiator : MonoSingletonMultiScene<LandingPartyInstantiato
         Character newMember = newMemberInstance.GetComponent<Character>();
 
         // Assigns a network identification to the newly created object, which will then be synced between host and clients.
-        SyncManager.instance.AddSyncObject(newMember, 65535);
+        SyncManager.instance.AddSyncObject(newMember, SyncManager.InvalidNetworkID);
 
         newMember.InitializeFromCrewMember(member);
 

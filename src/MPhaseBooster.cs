@@ -106,7 +106,7 @@ public class MPhaseBooster : HealingTool
         // The seed is read before spawning so the host can send the same value, letting clients
         // rebuild the drone the same way.
         int seed = UnityEngine.Random.seed;
-        Drone drone = Drone.Spawn(droneName, caster, 0f, 65535);
+        Drone drone = Drone.Spawn(droneName, caster, 0f, SyncManager.InvalidNetworkID);
         EnemyAbility_DroneHeal toolUsage = drone.GetToolUsage<EnemyAbility_DroneHeal>();
         if (toolUsage != null)
         {
