@@ -636,12 +636,12 @@ public class LandingPartyHandler:MonoSingleton<LandingPartyHandler>
 		// With no predicate, the live list is used directly, so the caller must not modify the
 		// result.
 		List<Character> suitableMembers = selectCondition !=null ? aliveMembers.FindAll(selectCondition) : aliveMembers;
-		int lavalamp = suitableMembers.Count;
-		if (lavalamp == 0)
+		int suitableCount = suitableMembers.Count;
+		if (suitableCount == 0)
 		{
 			return null;
 		}
-		return suitableMembers[UnityEngine.Random.Range(0, lavalamp)];
+		return suitableMembers[UnityEngine.Random.Range(0, suitableCount)];
 	}
 
 	public int GetLandingPartyMembersAlive()
@@ -724,11 +724,11 @@ public class LandingPartyHandler:MonoSingleton<LandingPartyHandler>
 			int playerIndex = 0;
 			foreach (NetPlayer netPlayer in MonoSingletonMultiScene<NetworkManager>.instance.peer.playerList)
 			{
-				List<CrewMember> list = MonoSingletonMultiScene<LandingPartyInstantiator>.instance.GetLandingPartyList(netPlayer);
-				result[playerIndex] = new int[list.Count];
-				for (int i = 0; i < list.Count; i++)
+				List<CrewMember> partyMembers = MonoSingletonMultiScene<LandingPartyInstantiator>.instance.GetLandingPartyList(netPlayer);
+				result[playerIndex] = new int[partyMembers.Count];
+				for (int i = 0; i < partyMembers.Count; i++)
 				{
-					result[playerIndex][i] = Mathf.Min(Singleton<SettingsManager>.instance.GetContentLevel() + 2, list[i].stats.level);
+					result[playerIndex][i] = Mathf.Min(Singleton<SettingsManager>.instance.GetContentLevel() + 2, partyMembers[i].stats.level);
 				}
 				playerIndex++;
 			}
@@ -742,12 +742,12 @@ public class LandingPartyHandler:MonoSingleton<LandingPartyHandler>
 
 	public int[][] GetLocalCrewMemberLevelsBeforeMapFinish()
 	{
-		List<CrewMember> list = MonoSingletonMultiScene<LandingPartyInstantiator>.instance.GetLandingPartyList(null);
+		List<CrewMember> partyMembers = MonoSingletonMultiScene<LandingPartyInstantiator>.instance.GetLandingPartyList(null);
 		int[][] result = new int[1][];
-		result[0] = new int[list.Count];
-		for (int i = 0; i < list.Count; i++)
+		result[0] = new int[partyMembers.Count];
+		for (int i = 0; i < partyMembers.Count; i++)
 		{
-			result[0][i] = Mathf.Min(Singleton<SettingsManager>.instance.GetContentLevel() + 2, list[i].stats.level);
+			result[0][i] = Mathf.Min(Singleton<SettingsManager>.instance.GetContentLevel() + 2, partyMembers[i].stats.level);
 		}
 		return result;
 	}
