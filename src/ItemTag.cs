@@ -181,11 +181,11 @@ public class ItemTag : MonoBehaviour, System.IComparable {
 
     
 
-    public void SetupItemTag(LootItem parentItem, GameObject prefab, GameObject gameObjecti, LineRenderer LR) {
+    public void SetupItemTag(LootItem parentItem, GameObject prefab, GameObject tagObject, LineRenderer LR) {
 
         tagCamera = NGUITools.FindCameraForLayer(prefab.layer);
 
-        goInstance = gameObjecti;
+        goInstance = tagObject;
         parent = parentItem;
         // Screen position at setup; UpdateStartPositionTween measures the item's later movement
         // against it.
@@ -340,11 +340,11 @@ public class ItemTag : MonoBehaviour, System.IComparable {
                         Singleton<InventoryManager>.instance.AddToInventory(parent.item);
                     }
                 }
-                InventoryQuestMiscItem ciqmi = parent.item as InventoryQuestMiscItem;
+                InventoryQuestMiscItem questItem = parent.item as InventoryQuestMiscItem;
                 
-                if (ciqmi != null) {
-                    if (ciqmi.IsQuestCollectible()) {
-                        ciqmi.itemHandler.OnItemCollected(ciqmi, false);
+                if (questItem != null) {
+                    if (questItem.IsQuestCollectible()) {
+                        questItem.itemHandler.OnItemCollected(questItem, false);
                     }
                 }
 

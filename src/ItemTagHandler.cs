@@ -531,12 +531,12 @@ public class ItemTagHandler : MonoBehaviour
 			numOverlaps++;
 			Vector3 point = Camera.main.WorldToScreenPoint(t.parentItem.transform.position);
 			t.originalScreenPosition = point;
-			Vector3 localOverlapPo = t.originalScreenPosition + new Vector3(0, 15.0f*numOverlaps,0);
+			Vector3 overlapPosition = t.originalScreenPosition + new Vector3(0, 15.0f*numOverlaps,0);
 			if(numOverlaps == 1)
 			{
 				t.startPosition = t.originalScreenPosition;
 			}
-			t.SetPosition(localOverlapPo.x, localOverlapPo.y);
+			t.SetPosition(overlapPosition.x, overlapPosition.y);
 			t.numberOfOverlaps = 0;
 			foreach(ItemTag tag2 in itemTags)
 			{

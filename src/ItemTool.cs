@@ -380,19 +380,19 @@ public class ItemTool : MonoBehaviour {
 		}
 
 
-		string lol = string.Format("Elapsed time: {0:0.####}s {4}{1}  {4}{5} non-empty modifiers. {4}{2} modifiers total.", elapsedTime, templateString, modifierAmount, randomLoot.lootName, Environment.NewLine, nonEmptyModifierAmount);
-		Debug.Log(lol);
+		string statsText = string.Format("Elapsed time: {0:0.####}s {4}{1}  {4}{5} non-empty modifiers. {4}{2} modifiers total.", elapsedTime, templateString, modifierAmount, randomLoot.lootName, Environment.NewLine, nonEmptyModifierAmount);
+		Debug.Log(statsText);
 
-		lol += Environment.NewLine + Environment.NewLine;
+		statsText += Environment.NewLine + Environment.NewLine;
 
 		foreach (var kvp in Qualities)
 		{
 			// Percent of the per-pass amount; each count covers all nine passes, so the numbers
 			// can go past 100.
-			lol += string.Format("{0} - {1} ({3:0.###}%){2}", kvp.Key.ToString(), kvp.Value, Environment.NewLine, ((float)kvp.Value / (float)amount * 100f));
+			statsText += string.Format("{0} - {1} ({3:0.###}%){2}", kvp.Key.ToString(), kvp.Value, Environment.NewLine, ((float)kvp.Value / (float)amount * 100f));
 		}
 
-		string data = lol + Environment.NewLine;
+		string data = statsText + Environment.NewLine;
 
 
 		var go = NGUITools.AddChild(grid.gameObject, labelPrefab);

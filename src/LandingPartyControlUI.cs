@@ -334,17 +334,17 @@ public class LandingPartyControlUI : MonoBehaviour
         {
             // Only the first hoverable within 0.25 units is used; dark rooms and positions outside
             // any room show no hover.
-            List<IHoverable> idaops = roomAtMousePosition.GetIHoverablesAroundPosition(mouseWorldPosition, 0.25f, true);
+            List<IHoverable> hoverables = roomAtMousePosition.GetIHoverablesAroundPosition(mouseWorldPosition, 0.25f, true);
 
-            if(idaops.Count > 0)
+            if(hoverables.Count > 0)
             {
-                IHoverable idaop = idaops[0];
+                IHoverable hoverable = hoverables[0];
 
                 // The old hoverable gets a leave event before the new one enters, so the combat UI
                 // never holds two hovers.
                 if(currentHoverable != null)
                 {
-                    if(currentHoverable != idaop)
+                    if(currentHoverable != hoverable)
                     {
                         if(currentHoverable.hoverCollider != null && currentHoverable.hoverCollider.gameObject != null)
                         {
@@ -355,7 +355,7 @@ public class LandingPartyControlUI : MonoBehaviour
                     }
                 }
 
-                currentHoverable = idaop;
+                currentHoverable = hoverable;
                 // The enter event repeats every frame while the same object stays under the
                 // cursor.
                 MonoSingleton<CombatUI>.instance.OnCursorEnter(currentHoverable.hoverCollider.gameObject, currentHoverable.hoverObjectType);

@@ -1212,9 +1212,9 @@ public class LandingPartyHandler:MonoSingleton<LandingPartyHandler>
 		// automatically so the player has someone to control.
 		if (character.IsOwnedByLocalPlayer() && localParty.GetNumberOfAliveMembers() == 1)
 		{
-			List<Character> ugh = new List<Character>();
-			ugh.Add(character);
-			localParty.SelectMembers(ugh, true);
+			List<Character> selection = new List<Character>();
+			selection.Add(character);
+			localParty.SelectMembers(selection, true);
 		}
 	}
 

@@ -65,10 +65,10 @@ public class LootTableHandler : DataHandler<LootTableHandler>
         List<InventoryItem>  lootItems = new List<InventoryItem>();
         foreach (DroppedLootContainer x in lootList)
         {
-            InventoryItem ii = Singleton<InventoryManager>.instance.CreateRandomFromModel(x.template.lootName,
+            InventoryItem generatedItem = Singleton<InventoryManager>.instance.CreateRandomFromModel(x.template.lootName,
                 x.lootLvl, x.quality, true, true, !ignoreQualityLevelRestriction, true);
-            if (ii != null)
-                lootItems.Add(ii);
+            if (generatedItem != null)
+                lootItems.Add(generatedItem);
         }
         return lootItems.Count == 0 ? null : lootItems;
     }

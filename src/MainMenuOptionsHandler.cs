@@ -568,14 +568,14 @@ public class MainMenuOptionsHandler : MonoBehaviour {
 
     public void OnWindowModeChange() {
         if (!optionsEnabledRecently) {
-            WindowMode wm = WindowMode.fullScreen;
+            WindowMode selectedMode = WindowMode.fullScreen;
             for (WindowMode it = WindowMode.fullScreen; it < WindowMode.numWindowModes; it++) {
                 if (windowMode.value == windowModeNames[(int)it]) {
-                    wm = it;
+                    selectedMode = it;
                     break;
                 }
             }
-            Singleton<SettingsManager>.instance.SetWindowMode(wm);
+            Singleton<SettingsManager>.instance.SetWindowMode(selectedMode);
 
             AudioHandler.instance.PlayUISound(MetagameSound.hoverSmall);
         }

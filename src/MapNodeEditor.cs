@@ -107,29 +107,29 @@ public class MapNodeEditor : MonoBehaviour
 			li.SetVertexCount(vertexCounter + 1);
 		}
 
-        GameObject lollerBjifhrtbhhnurr;
+        GameObject doorMarker;
         for (y = 0; y < 8; y++)
         {
             for (x = 0; x < 8; x++)
             {
                 // Each cell of the first band gets two markers on the bottom edge, two on the top
                 // edge and one on each side.
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2 * x + 0.5f, (y), 0), Quaternion.identity);
-                lollerBjifhrtbhhnurr.transform.position = new Vector3(lollerBjifhrtbhhnurr.transform.position.x - xSize/2, lollerBjifhrtbhhnurr.transform.position.y, lollerBjifhrtbhhnurr.transform.position.z);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2 * x + 0.5f, (y), 0), Quaternion.identity);
+                doorMarker.transform.position = new Vector3(doorMarker.transform.position.x - xSize/2, doorMarker.transform.position.y, doorMarker.transform.position.z);
 
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2 * x + 1.5f, (y), 0), Quaternion.identity);
-                lollerBjifhrtbhhnurr.transform.position = new Vector3(lollerBjifhrtbhhnurr.transform.position.x - xSize/2, lollerBjifhrtbhhnurr.transform.position.y, lollerBjifhrtbhhnurr.transform.position.z);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2 * x + 1.5f, (y), 0), Quaternion.identity);
+                doorMarker.transform.position = new Vector3(doorMarker.transform.position.x - xSize/2, doorMarker.transform.position.y, doorMarker.transform.position.z);
 
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2*x + 0.5f, ((y + 1)), 0), Quaternion.identity);
-                lollerBjifhrtbhhnurr.transform.position = new Vector3(lollerBjifhrtbhhnurr.transform.position.x - xSize/2, lollerBjifhrtbhhnurr.transform.position.y - ySize, lollerBjifhrtbhhnurr.transform.position.z);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2*x + 0.5f, ((y + 1)), 0), Quaternion.identity);
+                doorMarker.transform.position = new Vector3(doorMarker.transform.position.x - xSize/2, doorMarker.transform.position.y - ySize, doorMarker.transform.position.z);
 
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2*x + 1.5f, ((y + 1)), 0), Quaternion.identity);
-                lollerBjifhrtbhhnurr.transform.position = new Vector3(lollerBjifhrtbhhnurr.transform.position.x - xSize/2, lollerBjifhrtbhhnurr.transform.position.y - ySize, lollerBjifhrtbhhnurr.transform.position.z);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2*x + 1.5f, ((y + 1)), 0), Quaternion.identity);
+                doorMarker.transform.position = new Vector3(doorMarker.transform.position.x - xSize/2, doorMarker.transform.position.y - ySize, doorMarker.transform.position.z);
 
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2 * x, (y + 0.5f - ySize/2), 0), Quaternion.identity);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2 * x, (y + 0.5f - ySize/2), 0), Quaternion.identity);
 
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2 * x + 2, y + 0.5f, 0), Quaternion.identity);
-                lollerBjifhrtbhhnurr.transform.position = new Vector3(lollerBjifhrtbhhnurr.transform.position.x - xSize, lollerBjifhrtbhhnurr.transform.position.y - ySize/2, lollerBjifhrtbhhnurr.transform.position.z);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(2 * x + 2, y + 0.5f, 0), Quaternion.identity);
+                doorMarker.transform.position = new Vector3(doorMarker.transform.position.x - xSize, doorMarker.transform.position.y - ySize/2, doorMarker.transform.position.z);
 
             }
         }
@@ -138,22 +138,22 @@ public class MapNodeEditor : MonoBehaviour
             for (x = 0; x < 16; x++)
             {
                 // Each tall cell gets two markers per side edge, one on top and one on the bottom.
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x, 2 * y + 0.5f, 0), Quaternion.identity);
-                lollerBjifhrtbhhnurr.transform.position = new Vector3(lollerBjifhrtbhhnurr.transform.position.x, lollerBjifhrtbhhnurr.transform.position.y - ySize / 2, lollerBjifhrtbhhnurr.transform.position.z);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x, 2 * y + 0.5f, 0), Quaternion.identity);
+                doorMarker.transform.position = new Vector3(doorMarker.transform.position.x, doorMarker.transform.position.y - ySize / 2, doorMarker.transform.position.z);
 
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x, 2 * y + 1.5f, 0), Quaternion.identity);
-                lollerBjifhrtbhhnurr.transform.position = new Vector3(lollerBjifhrtbhhnurr.transform.position.x, lollerBjifhrtbhhnurr.transform.position.y - ySize / 2, lollerBjifhrtbhhnurr.transform.position.z);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x, 2 * y + 1.5f, 0), Quaternion.identity);
+                doorMarker.transform.position = new Vector3(doorMarker.transform.position.x, doorMarker.transform.position.y - ySize / 2, doorMarker.transform.position.z);
 
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x + 1, 2 * y + 0.5f, 0), Quaternion.identity);
-                lollerBjifhrtbhhnurr.transform.position = new Vector3(lollerBjifhrtbhhnurr.transform.position.x - xSize, lollerBjifhrtbhhnurr.transform.position.y - ySize / 2, lollerBjifhrtbhhnurr.transform.position.z);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x + 1, 2 * y + 0.5f, 0), Quaternion.identity);
+                doorMarker.transform.position = new Vector3(doorMarker.transform.position.x - xSize, doorMarker.transform.position.y - ySize / 2, doorMarker.transform.position.z);
 
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x + 1, 2 * y + 1.5f, 0), Quaternion.identity);
-                lollerBjifhrtbhhnurr.transform.position = new Vector3(lollerBjifhrtbhhnurr.transform.position.x - xSize, lollerBjifhrtbhhnurr.transform.position.y - ySize / 2, lollerBjifhrtbhhnurr.transform.position.z);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x + 1, 2 * y + 1.5f, 0), Quaternion.identity);
+                doorMarker.transform.position = new Vector3(doorMarker.transform.position.x - xSize, doorMarker.transform.position.y - ySize / 2, doorMarker.transform.position.z);
 
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x + 0.5f, 2 * y + 2f, 0), Quaternion.identity);
-                lollerBjifhrtbhhnurr.transform.position = new Vector3(lollerBjifhrtbhhnurr.transform.position.x - xSize / 2, lollerBjifhrtbhhnurr.transform.position.y - ySize, lollerBjifhrtbhhnurr.transform.position.z);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x + 0.5f, 2 * y + 2f, 0), Quaternion.identity);
+                doorMarker.transform.position = new Vector3(doorMarker.transform.position.x - xSize / 2, doorMarker.transform.position.y - ySize, doorMarker.transform.position.z);
 
-                lollerBjifhrtbhhnurr = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x + 0.5f - xSize/2, 2 * y, 0), Quaternion.identity);
+                doorMarker = (GameObject)Instantiate(doorPositionPrefab, new Vector3(x + 0.5f - xSize/2, 2 * y, 0), Quaternion.identity);
 
 
             }
