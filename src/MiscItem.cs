@@ -7,21 +7,17 @@ public class MiscItem : Loot
 {
     protected MiscItemType pMiscType;
 
-    /// <summary>
-    /// The single-letter parameters map, in order, to name, icon, weight, minimum item level, base
-    /// price and description.
-    /// </summary>
-    public MiscItem(string n, string i, float e, int f, float g, MiscItemType type, string d, QualityTable quality = null, LootBaseData baseData = null) : base(baseData)
+    public MiscItem(string itemName, string icon, float weight, int minLvl, float basePrice, MiscItemType type, string description, QualityTable quality = null, LootBaseData baseData = null) : base(baseData)
     {
-        name = n;
-        iconFileName = i;
-        pWeight = e;
-        pMinILvl = f;
-        pBasePrice = g;
+        name = itemName;
+        iconFileName = icon;
+        pWeight = weight;
+        pMinILvl = minLvl;
+        pBasePrice = basePrice;
         lootType = LootType.misc;
         pCanBeEquipped = false;
         pMiscType = type;
-        itemDescription = d;
+        itemDescription = description;
         qualityTable = quality;
     }
 
@@ -46,12 +42,12 @@ public class AlienMiscItem : MiscItem
     private float pBaseResearchPoints;
 
     /// <summary>
-    /// h is stored as the base research points. It comes before weight here, unlike the base
-    /// constructor's order.
+    /// researchPoints is stored as the base research points. It comes before weight here,
+    /// unlike the base constructor's order.
     /// </summary>
-    public AlienMiscItem(string name, string icon, float h, float weight, int minLvl, float basePrice, MiscItemType type, string description, QualityTable quality = null, LootBaseData baseData = null) : base(name, icon, weight, minLvl, basePrice, type, description, quality, baseData)
+    public AlienMiscItem(string name, string icon, float researchPoints, float weight, int minLvl, float basePrice, MiscItemType type, string description, QualityTable quality = null, LootBaseData baseData = null) : base(name, icon, weight, minLvl, basePrice, type, description, quality, baseData)
     {
-        pBaseResearchPoints = h;
+        pBaseResearchPoints = researchPoints;
     }
 
     public float baseResearchPoints { get { return pBaseResearchPoints; } }

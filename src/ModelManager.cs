@@ -78,15 +78,15 @@ public class ModelManager : MonoBehaviour
 	{
 		if(!modelGroups.ContainsKey(group)) return null;
 
-        int d = 20;
-        while (d >= 0)
+        int attemptsLeft = 20;
+        while (attemptsLeft >= 0)
         {
             var entityStat = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetRandomEntityStat(group, level);
             if (entityStat != null && modelIndices.ContainsKey(entityStat.entityModelName))
             {
                 return modelPrefabs[modelIndices[entityStat.entityModelName]];
             }
-            d--;
+            attemptsLeft--;
         }
         Debug.LogWarning("Warning: Could not find a random enemy model for group '" + group + "', falling back to completely random...");
 
