@@ -12,13 +12,13 @@ public class MarineAITask_UseAerosol : GameEntityAITask_UseToolOnTarget<NerveGas
 
     protected override GameEntity GetTarget()
     {
-        GameEntity ge = entity.target as GameEntity;
+        GameEntity targetEntity = entity.target as GameEntity;
         // The target must be a GameEntity the aerosol can act on and must be in range; anything
         // else gives no target.
-        if (ge == null || !tool.CanBeUsedOn(entity, ge) || !IsWithinAcceptableRange(ge))
+        if (targetEntity == null || !tool.CanBeUsedOn(entity, targetEntity) || !IsWithinAcceptableRange(targetEntity))
         {
             return null;
         }
-        return ge;
+        return targetEntity;
     }
 }

@@ -58,10 +58,10 @@ public class MissileVolley : EnemySkillHandler {
 		// Damage grows with level, e.g. level 2 gives 50 + 50 = 100.
 		float damage = 50 + 25f*caster.stats.level;
 		
-		Projectile expl = Projectile.Spawn(caster, ProjectileModel.cyborgMissile, caster.transform.position, false);
-		if(expl != null)
+		Projectile missile = Projectile.Spawn(caster, ProjectileModel.cyborgMissile, caster.transform.position, false);
+		if(missile != null)
 		{
-			expl.FireMissile(caster, target, damage, false);
+			missile.FireMissile(caster, target, damage, false);
 		}
 		caster.TurnTowards(target);
 	}
