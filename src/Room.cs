@@ -645,8 +645,8 @@ public abstract class Room : MonoBehaviour
 	{
 		if (parentMap.shadowsActive)
 		{
-			GameObject obj = (GameObject)Object.Instantiate(shadowPrefab);
-			roomShadow = obj.GetComponent<RoomShadow>();
+			GameObject shadow = (GameObject)Object.Instantiate(shadowPrefab);
+			roomShadow = shadow.GetComponent<RoomShadow>();
 			roomShadow.SetRoom(this);
 		}
 	}
@@ -1845,8 +1845,8 @@ public abstract class Room : MonoBehaviour
 
 	protected GameObject AddBulkElement(GameObject elementPrefab, Vector3 position, ref float x, Material customMaterial = null, string objName = " bulkkielementti")
 	{
-		GameObject obj = (GameObject)Object.Instantiate(elementPrefab, position, Quaternion.identity);
-		PropSizeContainer propSizeContainer = obj.GetComponent<PropSizeContainer>();
+		GameObject element = (GameObject)Object.Instantiate(elementPrefab, position, Quaternion.identity);
+		PropSizeContainer propSizeContainer = element.GetComponent<PropSizeContainer>();
 		// A bulk element without a PropSizeContainer is reported and returns null, but the
 		// instance has already been created and is not destroyed here.
 		if (propSizeContainer == null)
@@ -1854,32 +1854,32 @@ public abstract class Room : MonoBehaviour
 			Debug.LogError("No PropSizeContainer on bulk element " + elementPrefab);
 			return null;
 		}
-		Vector3 vector = obj.transform.position;
+		Vector3 shiftedPosition = element.transform.position;
 		// The object is shifted right by half its prop size minus its pivot offset. The out
 		// parameter x then receives the prop width, so the caller can step to the next element.
-		vector.x += propSizeContainer.propSize.x / 2f - propSizeContainer.propPivot.x;
-		obj.transform.position = vector;
-		obj.transform.parent = InitGame.mapContainer.transform;
-		goList.Add(obj);
-		obj.name = objName;
-		for (int i = 0; i < obj.transform.childCount; i++)
+		shiftedPosition.x += propSizeContainer.propSize.x / 2f - propSizeContainer.propPivot.x;
+		element.transform.position = shiftedPosition;
+		element.transform.parent = InitGame.mapContainer.transform;
+		goList.Add(element);
+		element.name = objName;
+		for (int i = 0; i < element.transform.childCount; i++)
 		{
 			if (roomType == RoomType.outside)
 			{
-				InstantiateOutsideFloorPropsRecursively(obj.transform.GetChild(i).gameObject);
+				InstantiateOutsideFloorPropsRecursively(element.transform.GetChild(i).gameObject);
 			}
 			else
 			{
-				InstantiateInsideFloorPropsRecursively(obj.transform.GetChild(i).gameObject);
+				InstantiateInsideFloorPropsRecursively(element.transform.GetChild(i).gameObject);
 			}
 		}
 		if (customMaterial != null)
 		{
-			ChangeMaterialRecursively(obj, customMaterial);
+			ChangeMaterialRecursively(element, customMaterial);
 		}
-		SetupTweenersRecursively(obj);
+		SetupTweenersRecursively(element);
 		x = ((propSizeContainer != null) ? propSizeContainer.propSize.x : 0f);
-		return obj;
+		return element;
 	}
     
     protected GameObject AddRoomBGBulkElement(GameObject elementPrefab, Vector3 position, ref float x, string objName = " bulkkielementti", bool inverse = false, Material customMaterial = null)
@@ -1946,67 +1946,67 @@ public abstract class Room : MonoBehaviour
 
 	private void InstantiateOutsideFloorPropsRecursively(GameObject go)
 	{
-		WallPropInstantiator component = go.GetComponent<WallPropInstantiator>();
+		WallPropInstantiator propInstantiator = go.GetComponent<WallPropInstantiator>();
 		// A node without a floor-prop instantiator returns early, so its children are not visited
 		// either.
-		if (component == null || !component.floorProp)
+		if (propInstantiator == null || !propInstantiator.floorProp)
 		{
 			return;
 		}
-		if (component != null)
+		if (propInstantiator != null)
 		{
             Room roomOfTheFloorProp = this.parentMap.GetRoom(go.transform.position);
-			GameObject randomProp = component.GetRandomProp(roomOfTheFloorProp);
+			GameObject randomProp = propInstantiator.GetRandomProp(roomOfTheFloorProp);
 			if (randomProp != null)
 			{
-				GameObject obj = (GameObject)Object.Instantiate(randomProp, go.transform.position + new Vector3(0f, 0f, -0.001f), randomProp.transform.rotation);
-				obj.transform.parent = component.gameObject.transform;
-				PropSizeContainer component2 = obj.GetComponent<PropSizeContainer>();
+				GameObject prop = (GameObject)Object.Instantiate(randomProp, go.transform.position + new Vector3(0f, 0f, -0.001f), randomProp.transform.rotation);
+				prop.transform.parent = propInstantiator.gameObject.transform;
+				PropSizeContainer propSize = prop.GetComponent<PropSizeContainer>();
 				// Props outside the map's x range are destroyed. Their tweens are taken out of the
 				// toggle handler first so it keeps no reference to them.
-				if (obj.transform.position.x < ((GameMap)parentMap).mapMinX || obj.transform.position.x > ((GameMap)parentMap).width)
+				if (prop.transform.position.x < ((GameMap)parentMap).mapMinX || prop.transform.position.x > ((GameMap)parentMap).width)
 				{
-					this.RemoveToggleableObjectsFromHandler(obj);
-					Object.Destroy(obj);
+					this.RemoveToggleableObjectsFromHandler(prop);
+					Object.Destroy(prop);
 					return;
 				}
-				bool flag = true;
-				if (component2 != null)
+				bool clearOfRooms = true;
+				if (propSize != null)
 				{
-					if (!component.forceSpawnPropEverywhere)
+					if (!propInstantiator.forceSpawnPropEverywhere)
 					{
 						foreach (Room room in this.parentMap.rooms)
 						{
 							// An outside floor prop whose size rect overlaps any inside room is
 							// discarded, unless forceSpawnPropEverywhere is set. A prop without a
 							// PropSizeContainer is always discarded.
-							if (room.boundaries.OverlapsWithRect(new Rect(obj.transform.position.x - component2.propSize.x / 2f + component2.propPivot.x, obj.transform.position.y - component2.propSize.y / 2f + component2.propPivot.y, component2.propSize.x, component2.propSize.y)) && room.type != RoomType.outside)
+							if (room.boundaries.OverlapsWithRect(new Rect(prop.transform.position.x - propSize.propSize.x / 2f + propSize.propPivot.x, prop.transform.position.y - propSize.propSize.y / 2f + propSize.propPivot.y, propSize.propSize.x, propSize.propSize.y)) && room.type != RoomType.outside)
 							{
-								flag = false;
+								clearOfRooms = false;
 								break;
 							}
 						}
 					}
-					if (flag)
+					if (clearOfRooms)
 					{
-						this.goList.Add(obj);
-						RoomEventElement[] componentsInChildren = obj.GetComponentsInChildren<RoomEventElement>();
+						this.goList.Add(prop);
+						RoomEventElement[] componentsInChildren = prop.GetComponentsInChildren<RoomEventElement>();
 						for (int i = 0; i < componentsInChildren.Length; i++)
 						{
 							this.AddPreviouslyInstantiatedRoomCollidableElementToCollidableElementList(componentsInChildren[i]);
 						}
-						this.AddInstantiatedHatches(obj);
+						this.AddInstantiatedHatches(prop);
 					}
 					else
 					{
-						this.RemoveToggleableObjectsFromHandler(obj);
-						Object.Destroy(obj);
+						this.RemoveToggleableObjectsFromHandler(prop);
+						Object.Destroy(prop);
 					}
 				}
 				else
 				{
-					this.RemoveToggleableObjectsFromHandler(obj);
-					Object.Destroy(obj);
+					this.RemoveToggleableObjectsFromHandler(prop);
+					Object.Destroy(prop);
 				}
 			}
 		}
@@ -2018,26 +2018,26 @@ public abstract class Room : MonoBehaviour
 
 	private void InstantiateInsideFloorPropsRecursively(GameObject go)
 	{
-		WallPropInstantiator component = go.GetComponent<WallPropInstantiator>();
-		if (component == null || !component.floorProp)
+		WallPropInstantiator propInstantiator = go.GetComponent<WallPropInstantiator>();
+		if (propInstantiator == null || !propInstantiator.floorProp)
 		{
 			return;
 		}
-		if (component != null)
+		if (propInstantiator != null)
 		{
-			GameObject randomProp = component.GetRandomProp(this);
+			GameObject randomProp = propInstantiator.GetRandomProp(this);
 			if (randomProp != null)
 			{
-				GameObject gameObject = (GameObject)Object.Instantiate(randomProp, go.transform.position + new Vector3(0f, 0f, -0.001f), randomProp.transform.rotation);
-				gameObject.transform.parent = component.gameObject.transform;
-				PropSizeContainer component2 = gameObject.GetComponent<PropSizeContainer>();
-				goList.Add(gameObject);
-				RoomEventElement[] componentsInChildren = gameObject.GetComponentsInChildren<RoomEventElement>();
+				GameObject prop = (GameObject)Object.Instantiate(randomProp, go.transform.position + new Vector3(0f, 0f, -0.001f), randomProp.transform.rotation);
+				prop.transform.parent = propInstantiator.gameObject.transform;
+				PropSizeContainer propSize = prop.GetComponent<PropSizeContainer>();
+				goList.Add(prop);
+				RoomEventElement[] componentsInChildren = prop.GetComponentsInChildren<RoomEventElement>();
 				for (int i = 0; i < componentsInChildren.Length; i++)
 				{
 					this.AddPreviouslyInstantiatedRoomCollidableElementToCollidableElementList(componentsInChildren[i]);
 				}
-				this.AddInstantiatedHatches(gameObject);
+				this.AddInstantiatedHatches(prop);
 			}
 		}
 		for (int j = 0; j < go.transform.childCount; j++)
@@ -2337,76 +2337,76 @@ public abstract class Room : MonoBehaviour
 				RoomEventElement el = prefab.GetComponent<RoomEventElement>();
 				if (el != null)
 				{
-					GameObject gameObject = null;
-					float num = 0f;
-					float num2 = 0f;
+					GameObject element = null;
+					float x = 0f;
+					float y = 0f;
 					if (el.isCollidable)
 					{
-						num = dimensions.x + dimensions.width * 1f / 2f;
+						x = dimensions.x + dimensions.width * 1f / 2f;
 						// A collidable element is placed by default at the room's horizontal
 						// centre, half the floor depth up, raised by half the element's height.
-						num2 = dimensions.y + floorDimensions.height / 2f + this.parentMap.elementPrefabDimensions[def.model].height / 2f;
+						y = dimensions.y + floorDimensions.height / 2f + this.parentMap.elementPrefabDimensions[def.model].height / 2f;
 						// Negative floorX and floorY, the -1 defaults from AddEventObject, mean
 						// "use the default spot". Either one being zero or more switches to a
 						// normalised floor position plus the offsets.
 						if (def.floorX >= 0f || def.floorY >= 0f)
 						{
 							Vector3 floorPosition = GetFloorPosition(new Vector2(def.floorX, def.floorY));
-							num = floorPosition.x + def.xOffset;
-							num2 = floorPosition.y + def.yOffset;
+							x = floorPosition.x + def.xOffset;
+							y = floorPosition.y + def.yOffset;
 						}
-						gameObject = this.AddSingleRoomCollidableElement(prefab, num, num2);
+						element = this.AddSingleRoomCollidableElement(prefab, x, y);
 					}
 					else
 					{
 						// Non-collidable elements are lined up leftward from the centre, one
 						// element width per element placed so far.
-						num = dimensions.x + dimensions.width * 1f / 2f - elementCount * this.parentMap.elementPrefabDimensions[def.model].width;
-						num2 = dimensions.y + this.parentMap.prefabDimensions[0].height;
+						x = dimensions.x + dimensions.width * 1f / 2f - elementCount * this.parentMap.elementPrefabDimensions[def.model].width;
+						y = dimensions.y + this.parentMap.prefabDimensions[0].height;
 						if (def.floorX >= 0f || def.floorY >= 0f)
 						{
 							Vector3 floorPosition2 = GetFloorPosition(new Vector2(def.floorX, def.floorY));
-							num = floorPosition2.x + def.xOffset;
-							num2 = floorPosition2.y + def.yOffset;
+							x = floorPosition2.x + def.xOffset;
+							y = floorPosition2.y + def.yOffset;
 						}
-						gameObject = this.AddSingleRoomEventElement(prefab, num, num2, false, -1, this.roomID.ToString());
+						element = this.AddSingleRoomEventElement(prefab, x, y, false, -1, this.roomID.ToString());
 						elementCount++;
 					}
 					// overrideZ is applied only when it is nonzero, so zero cannot be forced as a
 					// Z value.
-					if (gameObject != null && def.overrideZ != 0f)
+					if (element != null && def.overrideZ != 0f)
 					{
-						Vector3 position3 = gameObject.transform.position;
-						position3.z = def.overrideZ;
-						gameObject.transform.position = position3;
+						Vector3 elementPosition = element.transform.position;
+						elementPosition.z = def.overrideZ;
+						element.transform.position = elementPosition;
 					}
-					if (gameObject != null)
+					if (element != null)
 					{
-						EnvironmentSample env = gameObject.GetComponent<EnvironmentSample>();
+						EnvironmentSample env = element.GetComponent<EnvironmentSample>();
 						if (env != null)
 						{
 							env.SampleName = prefab.name;
 							((GameMap)MonoSingleton<IMap>.instance).questEvent.itemHandler.OnEnvironmentSampleInstantiated(env, this);
 						}
-						AddInstantiatedHatches(gameObject);
+						AddInstantiatedHatches(element);
 					}
-					RoomLootContainer component = gameObject.GetComponent<RoomLootContainer>();
-					if (component != null)
+					RoomLootContainer lootContainer = element.GetComponent<RoomLootContainer>();
+					if (lootContainer != null)
 					{
 						// Each container's seed is the current random seed plus its container ID,
 						// so containers in one room get different loot.
-						component.SetSeed(Random.seed + (int)this.nextLootContainerID);
-						component.SetRoom(this, this.nextLootContainerID++);
-						component.GenerateLoot(null);
+						lootContainer.SetSeed(Random.seed + (int)this.nextLootContainerID);
+						lootContainer.SetRoom(this, this.nextLootContainerID++);
+						lootContainer.GenerateLoot(null);
 					}
-					RoomEventElement component2 = gameObject.GetComponent<RoomEventElement>();
+					RoomEventElement eventElement = element.GetComponent<RoomEventElement>();
 					// An explicit objectIdentifier takes precedence over the prefab's eventID. An
 					// identifier already in use keeps its first object.
-					string text = ((def.objectIdentifier != null) ? def.objectIdentifier : component2.eventID);
-					if (!string.IsNullOrEmpty(text) && !this.instantiatedEventObjects.ContainsKey(text))
+					string objectId = ((def.objectIdentifier != null) ? def.objectIdentifier : eventElement.eventID);
+					if (!string.IsNullOrEmpty(objectId) && !this.instantiatedEventObjects.ContainsKey(objectId))
 					{
-						this.instantiatedEventObjects.Add(text, gameObject);
-						component2.SetID(text);
+						this.instantiatedEventObjects.Add(objectId, element);
+						eventElement.SetID(objectId);
 					}
 				}
 			}
@@ -2434,27 +2434,27 @@ public abstract class Room : MonoBehaviour
 			Debug.LogError("Could not find model dimensions for loot container prefab " + modelPrefab.name + "!");
 			return null;
 		}
-		GameObject gameObject2;
+		GameObject element;
 		// A prefab carrying RoomCollidableElement goes through the stacking placement; any other
 		// goes in the centred row.
 		if ((bool)modelPrefab.GetComponent<RoomCollidableElement>())
 		{
-			gameObject2 = this.InstantiateCollidableElement(modelPrefab, spriteDimensions);
+			element = this.InstantiateCollidableElement(modelPrefab, spriteDimensions);
 		}
 		else
 		{
-			gameObject2 = this.InstantiateEventElement(modelPrefab, this.parentMap.prefabDimensions[0].height, spriteDimensions);
+			element = this.InstantiateEventElement(modelPrefab, this.parentMap.prefabDimensions[0].height, spriteDimensions);
 		}
-		RoomLootContainer component = gameObject2.GetComponent<RoomLootContainer>();
-		if (component != null)
+		RoomLootContainer lootContainer = element.GetComponent<RoomLootContainer>();
+		if (lootContainer != null)
 		{
-			component.GenerateLoot(null);
+			lootContainer.GenerateLoot(null);
 			if (createdByEvent)
 			{
-				component.SetGeneratedByEvent(this);
+				lootContainer.SetGeneratedByEvent(this);
 			}
 		}
-		return component;
+		return lootContainer;
 	}
 
 	protected void AddPredefinedCollidableElements(GameObject roomObject)
@@ -2495,63 +2495,63 @@ public abstract class Room : MonoBehaviour
 	protected GameObject InstantiateCollidableElement(GameObject prefab, SpriteDimensions spriteDimensions = null)
 	{
 		RoomCollidableElement roomCollidableElement = prefab.GetComponent<RoomCollidableElement>();
-		RoomCollidableElement roomCollidableElement2 = null;
-		SpriteDimensions spriteDimensions2 = ((spriteDimensions != null) ? spriteDimensions : this.parentMap.elementPrefabDimensions[prefab.name]);
+		RoomCollidableElement stackedOn = null;
+		SpriteDimensions newDimensions = ((spriteDimensions != null) ? spriteDimensions : this.parentMap.elementPrefabDimensions[prefab.name]);
 		// A random x keeps one element width clear of the left wall and two element widths clear
 		// of the right edge.
-		float x = Random.Range(dimensions.x + spriteDimensions2.width, dimensions.x + dimensions.width - 2f * spriteDimensions2.width);
+		float x = Random.Range(dimensions.x + newDimensions.width, dimensions.x + dimensions.width - 2f * newDimensions.width);
 		float y = Random.Range(floorDimensions.y + 0.05f, floorDimensions.y + floorDimensions.height - 0.1f);
-		float num = 0f;
-		float num2 = 0f;
+		float stackHeight = 0f;
+		float maxStackHeight = 0f;
 		foreach (RoomCollidableElement collidableElement in collidableElementList)
 		{
 			Vector3 position = collidableElement.transform.position;
 			SpriteDimensions elementDimensions = collidableElement.dimensions;
 			// A stackable element that falls horizontally near an existing element is raised to
 			// the top of it. stackHeight records the tallest stack found.
-			if (roomCollidableElement.isStackable && ((x < position.x && x > position.x - elementDimensions.width / 2f) || (x > position.x && x < position.x + spriteDimensions2.width / 2f)))
+			if (roomCollidableElement.isStackable && ((x < position.x && x > position.x - elementDimensions.width / 2f) || (x > position.x && x < position.x + newDimensions.width / 2f)))
 			{
 				y = position.y + elementDimensions.height - collidableElement.pivotFromBottom;
-				num = y - position.y + collidableElement.stackHeight;
-				if (num > num2)
+				stackHeight = y - position.y + collidableElement.stackHeight;
+				if (stackHeight > maxStackHeight)
 				{
-					num2 = num;
-					roomCollidableElement2 = collidableElement;
+					maxStackHeight = stackHeight;
+					stackedOn = collidableElement;
 				}
 			}
 		}
-		GameObject gameObject = AddSingleRoomCollidableElement(prefab, x, y, prefab.name + " " + roomCollidableElement2);
-		RoomCollidableElement component = gameObject.GetComponent<RoomCollidableElement>();
-		component.CalculateDimensions();
-		component.stackHeight = num2;
-		component.spawnedbyEvent = true;
-		RoomControl component2 = gameObject.GetComponent<RoomControl>();
-		if (component2 != null)
+		GameObject element = AddSingleRoomCollidableElement(prefab, x, y, prefab.name + " " + stackedOn);
+		RoomCollidableElement collidable = element.GetComponent<RoomCollidableElement>();
+		collidable.CalculateDimensions();
+		collidable.stackHeight = maxStackHeight;
+		collidable.spawnedbyEvent = true;
+		RoomControl control = element.GetComponent<RoomControl>();
+		if (control != null)
 		{
-			controlList.Add(component2);
-			component.interactable = true;
+			controlList.Add(control);
+			collidable.interactable = true;
 		}
-		return gameObject;
+		return element;
 	}
 
 	public GameObject InstantiateCollidableElementAt(GameObject prefab, Vector2 position)
 	{
 		RoomCollidableElement roomCollidableElement = null;
-		GameObject gameObject = AddSingleRoomCollidableElement(prefab, position.x, position.y, prefab.name + " " + roomCollidableElement);
-		RoomCollidableElement component = gameObject.GetComponent<RoomCollidableElement>();
-		component.CalculateDimensions();
-		component.stackHeight = 0f;
-		component.spawnedbyEvent = true;
-		RoomControl component2 = gameObject.GetComponent<RoomControl>();
-		if (component2 != null)
+		GameObject element = AddSingleRoomCollidableElement(prefab, position.x, position.y, prefab.name + " " + roomCollidableElement);
+		RoomCollidableElement collidable = element.GetComponent<RoomCollidableElement>();
+		collidable.CalculateDimensions();
+		collidable.stackHeight = 0f;
+		collidable.spawnedbyEvent = true;
+		RoomControl control = element.GetComponent<RoomControl>();
+		if (control != null)
 		{
-			component.interactable = true;
-			if (!controlList.Contains(component2))
+			collidable.interactable = true;
+			if (!controlList.Contains(control))
 			{
-				controlList.Add(component2);
+				controlList.Add(control);
 			}
 		}
-		return gameObject;
+		return element;
 	}
 
 	public bool IsInRoom(Vector3 position)
@@ -2913,15 +2913,15 @@ public abstract class Room : MonoBehaviour
 
 	public Room GetClosestConnectedRoom(Vector3 position)
 	{
-		float num = float.MaxValue;
+		float closestDistance = float.MaxValue;
 		Room result = null;
 		foreach (Door door in doorList)
 		{
-			float num2 = Vector2.Distance(position, door.position);
-			if (num2 < num)
+			float distance = Vector2.Distance(position, door.position);
+			if (distance < closestDistance)
 			{
 				result = door.GetOtherRoom(this);
-				num = num2;
+				closestDistance = distance;
 			}
 		}
 		return result;
@@ -3064,16 +3064,16 @@ public abstract class Room : MonoBehaviour
 	public Door GetClosestDoor(Vector3 pos, float maxDistance = 5000f)
 	{
 		Door result = null;
-		float num = maxDistance;
+		float closestDistance = maxDistance;
 		foreach (Door door in doorList)
 		{
 			if (!door.isVirtual)
 			{
-				float num2 = Vector2.Distance(door.position, pos);
-				if (num2 < num)
+				float distance = Vector2.Distance(door.position, pos);
+				if (distance < closestDistance)
 				{
 					result = door;
-					num = num2;
+					closestDistance = distance;
 				}
 			}
 		}
@@ -3213,7 +3213,7 @@ public abstract class Room : MonoBehaviour
 
 	public List<Entity> GetEntities(System.Predicate<Entity> match, bool includeNearbyRooms = false, bool ignoreClosedDoors = true)
 	{
-		List<Entity> list = entityList.FindAll(match);
+		List<Entity> matches = entityList.FindAll(match);
 		if (includeNearbyRooms)
 		{
 			foreach (Door door in doorList)
@@ -3227,12 +3227,12 @@ public abstract class Room : MonoBehaviour
 				{
 					if (match(entity))
 					{
-						list.Add(entity);
+						matches.Add(entity);
 					}
 				}
 			}
 		}
-		return list;
+		return matches;
 	}
 
 	public void UpdateVisibility(Rect cameraRect)
@@ -3410,12 +3410,12 @@ public abstract class Room : MonoBehaviour
 
 	public virtual float CalculateZFromFloorOffset(float x, float floorOffset, bool forcePlatformHax = false)
 	{
-		float num = (floor != null)? floor.GetMaxYforX(x, true) - floor.GetMinYforX(x, true) : floorDimensions.height;
-		if (num > 0)
+		float floorDepth = (floor != null)? floor.GetMaxYforX(x, true) - floor.GetMinYforX(x, true) : floorDimensions.height;
+		if (floorDepth > 0)
 		{
 			// Z goes from -4.01 at offset 0 to -1.01 at the full floor depth. For example, a depth
 			// of 1 and an offset of 0.5 give -2.51. A zero or negative depth gives -1.01.
-			return -1.01f - 3f * (1f - floorOffset / num);
+			return -1.01f - 3f * (1f - floorOffset / floorDepth);
 		}
 		return -1.01f;
 	}
@@ -3428,10 +3428,10 @@ public abstract class Room : MonoBehaviour
 	{
 		// The list is iterated on a copy, so Proc may register or unregister entities without
 		// breaking the loop.
-		List<Entity> list = Extensions.Extensions.Clone(entityList);
-		foreach (Entity item in list)
+		List<Entity> entitiesCopy = Extensions.Extensions.Clone(entityList);
+		foreach (Entity entity in entitiesCopy)
 		{
-			Proc(item);
+			Proc(entity);
 		}
 		if (!includeNearbyRooms)
 		{
@@ -3451,10 +3451,10 @@ public abstract class Room : MonoBehaviour
 
 	public void ForEachCollisionEntity(System.Action<CollisionEntity> Proc, bool includeNearbyRooms = false, bool ignoreClosedDoors = true)
 	{
-		List<CollisionEntity> list = Extensions.Extensions.Clone(collisionEntityList);
-		foreach (CollisionEntity item in list)
+		List<CollisionEntity> entitiesCopy = Extensions.Extensions.Clone(collisionEntityList);
+		foreach (CollisionEntity collisionEntity in entitiesCopy)
 		{
-			Proc(item);
+			Proc(collisionEntity);
 		}
 		if (!includeNearbyRooms)
 		{
@@ -3471,10 +3471,10 @@ public abstract class Room : MonoBehaviour
 
 	public void ForEachDestroyableObject(System.Action<DestroyableObject> Proc, bool includeNearbyRooms = false, bool ignoreClosedDoors = true)
 	{
-		List<DestroyableObject> list = Extensions.Extensions.Clone(destroyableObjects);
-		foreach (DestroyableObject obj in list)
+		List<DestroyableObject> objectsCopy = Extensions.Extensions.Clone(destroyableObjects);
+		foreach (DestroyableObject destroyable in objectsCopy)
 		{
-			Proc(obj);
+			Proc(destroyable);
 		}
 		if (!includeNearbyRooms)
 		{
@@ -3491,10 +3491,10 @@ public abstract class Room : MonoBehaviour
 
 	public void ForEachTrap(System.Action<Trap> Proc, bool includeNearbyRooms = false, bool ignoreClosedDoors = true)
 	{
-		List<Trap> list = Extensions.Extensions.Clone(trapList);
-		foreach (Trap item in list)
+		List<Trap> trapsCopy = Extensions.Extensions.Clone(trapList);
+		foreach (Trap trap in trapsCopy)
 		{
-			Proc(item);
+			Proc(trap);
 		}
 		if (!includeNearbyRooms)
 		{
@@ -3741,29 +3741,29 @@ public abstract class Room : MonoBehaviour
 		return roomObjectDefinition;
 	}
 
-	public void RemoveEventObjectBeforeInstantiation(RoomObjectDefinition obj)
+	public void RemoveEventObjectBeforeInstantiation(RoomObjectDefinition definition)
 	{
-		if (this.roomObjectDefinitions.Contains(obj))
+		if (this.roomObjectDefinitions.Contains(definition))
 		{
-			this.roomObjectDefinitions.Remove(obj);
+			this.roomObjectDefinitions.Remove(definition);
 		}
 	}
 
 	public void RemoveEventObject(string objectIdentifier)
 	{
-		GameObject gameObject = this.FindEventObjectByID(objectIdentifier);
-		if (gameObject == null)
+		GameObject eventObject = this.FindEventObjectByID(objectIdentifier);
+		if (eventObject == null)
 		{
 			return;
 		}
-		RoomEventElement component = gameObject.GetComponent<RoomEventElement>();
-		if (this.eventElementList.Contains(component))
+		RoomEventElement eventElement = eventObject.GetComponent<RoomEventElement>();
+		if (this.eventElementList.Contains(eventElement))
 		{
-			this.eventElementList.Remove(component);
+			this.eventElementList.Remove(eventElement);
 		}
-		if (component.isCollidable && this.collidableElementList.Contains((RoomCollidableElement)component))
+		if (eventElement.isCollidable && this.collidableElementList.Contains((RoomCollidableElement)eventElement))
 		{
-			this.collidableElementList.Remove((RoomCollidableElement)component);
+			this.collidableElementList.Remove((RoomCollidableElement)eventElement);
 			this.GenerateNavGrid();
 		}
 		this.instantiatedEventObjects.Remove(objectIdentifier);
@@ -3792,11 +3792,11 @@ public abstract class Room : MonoBehaviour
 			}
 			return;
 		}
-		foreach (GameEntity entity2 in entityList)
+		foreach (GameEntity roomEntity in entityList)
 		{
-			if (!entity2.dead && !entity2.isCritter && !entity2.IsType(GameEntityType.shipDude) && entity2.isNPC)
+			if (!roomEntity.dead && !roomEntity.isCritter && !roomEntity.IsType(GameEntityType.shipDude) && roomEntity.isNPC)
 			{
-				RegisterThreatEntity(entity2, aggroImmediately);
+				RegisterThreatEntity(roomEntity, aggroImmediately);
 			}
 		}
 	}
@@ -3812,11 +3812,11 @@ public abstract class Room : MonoBehaviour
 		}
 		if (!gameEntity.IsPlayerOrOwnedByPlayer())
 		{
-			foreach (Character item in MonoSingleton<LandingPartyHandler>.instance.crew)
+			foreach (Character crewMember in MonoSingleton<LandingPartyHandler>.instance.crew)
 			{
-				if (!item.dead && item != entity && gameEntity.owner != item)
+				if (!crewMember.dead && crewMember != entity && gameEntity.owner != crewMember)
 				{
-					item.RegisterThreatEntity(entity, aggroImmediately);
+					crewMember.RegisterThreatEntity(entity, aggroImmediately);
 				}
 			}
 		}
@@ -3824,28 +3824,28 @@ public abstract class Room : MonoBehaviour
 		{
 			return;
 		}
-		foreach (GameEntity entity2 in entityList)
+		foreach (GameEntity other in entityList)
 		{
 			// Pairs where both sides are players or owned by players are skipped, as are the
 			// entity's own owner, critters and ship dudes.
-			if (!entity2.dead
-				&& entity2 != entity
-				&& !entity2.isCritter
-				&& !entity2.IsType(GameEntityType.shipDude)
-				&& gameEntity.owner != entity2
-				&& (!gameEntity.IsPlayerOrOwnedByPlayer() || !entity2.IsPlayerOrOwnedByPlayer()))
+			if (!other.dead
+				&& other != entity
+				&& !other.isCritter
+				&& !other.IsType(GameEntityType.shipDude)
+				&& gameEntity.owner != other
+				&& (!gameEntity.IsPlayerOrOwnedByPlayer() || !other.IsPlayerOrOwnedByPlayer()))
 			{
-				if (!entity2.IsSupposedToBeFriendly(entity) && !entity.dontRegisterAsThreat)
+				if (!other.IsSupposedToBeFriendly(entity) && !entity.dontRegisterAsThreat)
 				{
-					entity2.threat.AddEntity(entity);
+					other.threat.AddEntity(entity);
 				}
-				if (!gameEntity.IsSupposedToBeFriendly(entity2))
+				if (!gameEntity.IsSupposedToBeFriendly(other))
 				{
-					entity.threat.AddEntity(entity2);
+					entity.threat.AddEntity(other);
 				}
 				if (aggroImmediately)
 				{
-					entity.threat.AggroUs(entity2);
+					entity.threat.AggroUs(other);
 				}
 			}
 		}
@@ -3853,11 +3853,11 @@ public abstract class Room : MonoBehaviour
 
 	public DestroyableObject GetDestroyableObject(byte id)
 	{
-		foreach(DestroyableObject obj in this.destroyableObjects)
+		foreach(DestroyableObject destroyable in this.destroyableObjects)
 		{
-			if (obj.id == id)
+			if (destroyable.id == id)
 			{
-				return obj;
+				return destroyable;
 			}
 		}
 		return null;
@@ -3945,36 +3945,36 @@ public abstract class Room : MonoBehaviour
 				}
 			}
 			BoxCollider boxCollider = ent.hoverCollider as BoxCollider;
-			float num = Vector2.Distance(boxCollider.bounds.center, pos);
+			float distance = Vector2.Distance(boxCollider.bounds.center, pos);
 			if (ent.IsFriendlyTowardsPlayer())
 			{
 				if (boxCollider.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider.bounds.center.z)) && !hoverablesAroundPosition.Contains(ent))
 				{
 					hoverablesAroundPosition.Add(ent);
-					hoverablesByDistance.Add(new Tuple<IHoverable, float>(ent, num));
+					hoverablesByDistance.Add(new Tuple<IHoverable, float>(ent, distance));
 				}
 			}
-			else if (num <= radius || boxCollider.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider.bounds.center.z)))
+			else if (distance <= radius || boxCollider.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider.bounds.center.z)))
 			{
 				if (!hoverablesAroundPosition.Contains(ent))
 				{
 					hoverablesAroundPosition.Add(ent);
-					hoverablesByDistance.Add(new Tuple<IHoverable, float>(ent, num));
+					hoverablesByDistance.Add(new Tuple<IHoverable, float>(ent, distance));
 				}
 			}
 		}, true, false);
 		foreach (LootItem lootDrop in lootDropList)
 		{
 			BoxCollider boxCollider2 = lootDrop.hoverCollider as BoxCollider;
-			float num2 = Vector2.Distance(boxCollider2.bounds.center, pos);
+			float distance = Vector2.Distance(boxCollider2.bounds.center, pos);
 			// Loot is picked up within half the radius, or when the cursor lies inside its
 			// collider.
-			if ((!(num2 <= radius * 0.5f) && !boxCollider2.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider2.bounds.center.z))) || hoverablesAroundPosition.Contains(lootDrop))
+			if ((!(distance <= radius * 0.5f) && !boxCollider2.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider2.bounds.center.z))) || hoverablesAroundPosition.Contains(lootDrop))
 			{
 				continue;
 			}
 			hoverablesAroundPosition.Add(lootDrop);
-			hoverablesByDistance.Add(new Tuple<IHoverable, float>(lootDrop, num2));
+			hoverablesByDistance.Add(new Tuple<IHoverable, float>(lootDrop, distance));
 		}
 		foreach (RoomControl control in controlList)
 		{
@@ -3983,11 +3983,11 @@ public abstract class Room : MonoBehaviour
 				continue;
 			}
 			BoxCollider boxCollider3 = control.hoverCollider as BoxCollider;
-			float num3 = Vector2.Distance(boxCollider3.bounds.center, pos);
+			float distance = Vector2.Distance(boxCollider3.bounds.center, pos);
 			if (boxCollider3.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider3.bounds.center.z)) && !hoverablesAroundPosition.Contains(control))
 			{
 				hoverablesAroundPosition.Add(control);
-				hoverablesByDistance.Add(new Tuple<IHoverable, float>(control, num3));
+				hoverablesByDistance.Add(new Tuple<IHoverable, float>(control, distance));
 			}
 		}
 		foreach (DestroyableObject destroyable in destroyableObjects)
@@ -3997,11 +3997,11 @@ public abstract class Room : MonoBehaviour
 				continue;
 			}
 			BoxCollider boxCollider4 = destroyable.hoverCollider as BoxCollider;
-			float num4 = Vector2.Distance(boxCollider4.bounds.center, pos);
+			float distance = Vector2.Distance(boxCollider4.bounds.center, pos);
 			if (boxCollider4.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider4.bounds.center.z)) && !hoverablesAroundPosition.Contains(destroyable))
 			{
 				hoverablesAroundPosition.Add(destroyable);
-				hoverablesByDistance.Add(new Tuple<IHoverable, float>(destroyable, num4));
+				hoverablesByDistance.Add(new Tuple<IHoverable, float>(destroyable, distance));
 			}
 		}
 		foreach (Door door in doors)
@@ -4012,11 +4012,11 @@ public abstract class Room : MonoBehaviour
 				continue;
 			}
 			BoxCollider boxCollider5 = automatic.hoverCollider as BoxCollider;
-			float num5 = Vector2.Distance(boxCollider5.bounds.center, pos);
+			float distance = Vector2.Distance(boxCollider5.bounds.center, pos);
 			if (boxCollider5.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider5.bounds.center.z)) && !hoverablesAroundPosition.Contains(automatic))
 			{
 				hoverablesAroundPosition.Add(automatic);
-				hoverablesByDistance.Add(new Tuple<IHoverable, float>(automatic, num5));
+				hoverablesByDistance.Add(new Tuple<IHoverable, float>(automatic, distance));
 			}
 		}
 		if (preferHostile)
@@ -4025,16 +4025,16 @@ public abstract class Room : MonoBehaviour
 			// nearest.
 			hoverablesByDistance.Sort(delegate(Tuple<IHoverable, float> x, Tuple<IHoverable, float> y)
 			{
-				int num6 = y.Item1.hoverPriority.CompareTo(x.Item1.hoverPriority);
-				if (num6 == 0)
+				int order = y.Item1.hoverPriority.CompareTo(x.Item1.hoverPriority);
+				if (order == 0)
 				{
-					num6 = x.Item1.hoverObjectType.CompareTo(y.Item1.hoverObjectType);
+					order = x.Item1.hoverObjectType.CompareTo(y.Item1.hoverObjectType);
 				}
-				if (num6 == 0)
+				if (order == 0)
 				{
-					num6 = x.Item2.CompareTo(y.Item2);
+					order = x.Item2.CompareTo(y.Item2);
 				}
-				return num6;
+				return order;
 			});
 		}
 		else
@@ -4042,16 +4042,16 @@ public abstract class Room : MonoBehaviour
 			hoverablesByDistance.Sort((Tuple<IHoverable, float> x, Tuple<IHoverable, float> y) => x.Item2.CompareTo(y.Item2));
 		}
 		hoverablesAroundPosition.Clear();
-		foreach (Tuple<IHoverable, float> item in hoverablesByDistance)
+		foreach (Tuple<IHoverable, float> entry in hoverablesByDistance)
 		{
-			hoverablesAroundPosition.Add(item.Item1);
+			hoverablesAroundPosition.Add(entry.Item1);
 		}
 		return hoverablesAroundPosition;
 	}
 
 	public List<Entity> GetEntitiesAtPosition(Vector3 pos, float radius = 0f)
 	{
-		List<Entity> list = new List<Entity>();
+		List<Entity> found = new List<Entity>();
 		foreach (Entity entity in entities)
 		{
 			BoxCollider[] componentsInChildren = entity.gameObject.GetComponentsInChildren<BoxCollider>();
@@ -4060,22 +4060,22 @@ public abstract class Room : MonoBehaviour
 				if (boxCollider.isTrigger)
 				{
 					Bounds bounds = boxCollider.bounds;
-					if (bounds.Contains(new Vector3(pos.x, pos.y, boxCollider.bounds.center.z)) && !list.Contains(entity))
+					if (bounds.Contains(new Vector3(pos.x, pos.y, boxCollider.bounds.center.z)) && !found.Contains(entity))
 					{
-						list.Add(entity);
+						found.Add(entity);
 					}
 				}
 			}
 		}
-		return list;
+		return found;
 	}
 
 	public bool HasHostileEntityAtPosition(Vector3 pos)
 	{
 		List<Entity> entitiesAtPosition = GetEntitiesAtPosition(pos);
-		foreach (Entity item in entitiesAtPosition)
+		foreach (Entity entity in entitiesAtPosition)
 		{
-			if (!item.IsFriendlyTowardsPlayer())
+			if (!entity.IsFriendlyTowardsPlayer())
 			{
 				return true;
 			}
@@ -4165,7 +4165,7 @@ public abstract class Room : MonoBehaviour
 
 	public bool IsNavGridWalkable()
 	{
-		List<Vector2> list = new List<Vector2>();
+		List<Vector2> path = new List<Vector2>();
 		float minY;
 		float maxY;
 		float x = dimensions.x;
@@ -4176,7 +4176,7 @@ public abstract class Room : MonoBehaviour
 		x = dimensions.x + dimensions.width - wallThickness;
 		FloorBoundaries(x, dimensions.y, false, out minY, out maxY);
 		Vector2 endPos = new Vector2(x, 0.5f * (maxY - minY));
-		if (Singleton<PathFinding>.instance.GeneratePath(this.navGrid, startPos, endPos, list, null, true))
+		if (Singleton<PathFinding>.instance.GeneratePath(this.navGrid, startPos, endPos, path, null, true))
 		{
 			return true;
 		}
@@ -4185,7 +4185,7 @@ public abstract class Room : MonoBehaviour
 
 	public void ValidateNavGrid()
 	{
-		List<Vector2> list = new List<Vector2>();
+		List<Vector2> path = new List<Vector2>();
 		float minY;
 		float maxY;
 		float x = dimensions.x;
@@ -4194,7 +4194,7 @@ public abstract class Room : MonoBehaviour
 		x = dimensions.x + dimensions.width - wallThickness;
 		FloorBoundaries(x, dimensions.y, false, out minY, out maxY);
 		Vector2 endPos = new Vector2(x, 0.5f * (maxY - minY));
-		if (Singleton<PathFinding>.instance.GeneratePath(this.navGrid, startPos, endPos, list, null, true))
+		if (Singleton<PathFinding>.instance.GeneratePath(this.navGrid, startPos, endPos, path, null, true))
 		{
 			return;
 		}
@@ -4208,7 +4208,7 @@ public abstract class Room : MonoBehaviour
 		bool success = false;
 		do
 		{
-			Vector3 pos = new Vector3(list[0].x, list[0].y);
+			Vector3 pos = new Vector3(path[0].x, path[0].y);
 			List<RoomCollidableElement> nearest = GetNearestCollidablesForRemoval(pos, 0.3f + (20 - retries) * 0.01f);
 			RoomCollidableElement removable = nearest.GetRandom(false);
 			if (removable != null)
@@ -4219,8 +4219,8 @@ public abstract class Room : MonoBehaviour
 			}
 
 			GenerateNavGrid();
-			list.Clear();
-			if (Singleton<PathFinding>.instance.GeneratePath(this.navGrid, startPos, endPos, list, null, true))
+			path.Clear();
+			if (Singleton<PathFinding>.instance.GeneratePath(this.navGrid, startPos, endPos, path, null, true))
 			{
 				success = true;
 				break;
@@ -4237,7 +4237,7 @@ public abstract class Room : MonoBehaviour
 			success = false;
 			do
 			{
-				Vector3 pos = new Vector3(list[0].x, list[0].y);
+				Vector3 pos = new Vector3(path[0].x, path[0].y);
 				List<RoomCollidableElement> nearest = GetNearestCollidablesForRemoval(pos, 0.5f, false);
 				nearest.ForEach(delegate (RoomCollidableElement lollidable) {
 					if (lollidable != null)
@@ -4249,8 +4249,8 @@ public abstract class Room : MonoBehaviour
 				});
 
 				GenerateNavGrid();
-				list.Clear();
-				if (Singleton<PathFinding>.instance.GeneratePath(this.navGrid, startPos, endPos, list, null, true))
+				path.Clear();
+				if (Singleton<PathFinding>.instance.GeneratePath(this.navGrid, startPos, endPos, path, null, true))
 				{
 					success = true;
 					break;
@@ -4267,7 +4267,7 @@ public abstract class Room : MonoBehaviour
 
 	public bool IsPathAvailableFromPosition(Vector3 position)
 	{
-		List<Vector2> list = new List<Vector2>();
+		List<Vector2> path = new List<Vector2>();
 		float minY;
 		float maxY;
 		FloorBoundaries(position.x, position.y, false, out minY, out maxY);
@@ -4277,7 +4277,7 @@ public abstract class Room : MonoBehaviour
 		float x = dimensions.x;
 		FloorBoundaries(x, dimensions.y, false, out minY, out maxY);
 		Vector2 leftPos = new Vector2(x, 0.5f * (maxY - minY));
-		if (!Singleton<PathFinding>.instance.GeneratePath(this.navGrid, position, leftPos, list, null, false))
+		if (!Singleton<PathFinding>.instance.GeneratePath(this.navGrid, position, leftPos, path, null, false))
 		{
 			return false;
 		}
@@ -4286,33 +4286,33 @@ public abstract class Room : MonoBehaviour
 
 	private List<RoomCollidableElement> GetNearestCollidablesForRemoval(Vector3 position, float maxDistance, bool prioritize = true)
 	{
-		List<RoomCollidableElement> list = new List<RoomCollidableElement>();
+		List<RoomCollidableElement> nearby = new List<RoomCollidableElement>();
 		foreach (RoomCollidableElement collidableElement in collidableElementList)
 		{
 			if (Utils.DistancePointToRectangle(position, collidableElement.collidableArea, false) < maxDistance)
 			{
-				list.Add(collidableElement);
+				nearby.Add(collidableElement);
 			}
 		}
 		if (prioritize)
 		{
 			// first, remove elements not added by events, and...
-			List<RoomCollidableElement> nonEventElements = list.FindAll((RoomCollidableElement x) => !x.spawnedbyEvent && !x.interactable);
+			List<RoomCollidableElement> nonEventElements = nearby.FindAll((RoomCollidableElement x) => !x.spawnedbyEvent && !x.interactable);
 			if (nonEventElements.Count > 0)
 			{
 				return nonEventElements;
 			}
-			List<RoomCollidableElement> nonEventElements2 = list.FindAll((RoomCollidableElement x) => !x.spawnedbyEvent);
+			List<RoomCollidableElement> nonEventElements2 = nearby.FindAll((RoomCollidableElement x) => !x.spawnedbyEvent);
 			if(nonEventElements2.Count > 0)
 			{
 				return nonEventElements2;
 			}
-			if (list.Count > 0)
+			if (nearby.Count > 0)
 			{
 				Debug.LogWarning("Unable to find non-event elements for removal, removed element may be spawned by an event!");
 			}
 		}
-		return list;
+		return nearby;
 	}
 	
 	public virtual float GetDoorFloorPositionY()
