@@ -217,39 +217,39 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 	private Room FindClosestAvailableRoomForRewardChest()
 	{
 		Room room = MonoSingleton<LandingPartyHandler>.instance.leader.currentRoom;
-		Room room2 = room;
-		bool flag = IsValidRewardRoom(room, true);
-		if (room != null && !flag)
+		Room leaderRoom = room;
+		bool found = IsValidRewardRoom(room, true);
+		if (room != null && !found)
 		{
-			Room room3 = room;
-			Room room4 = room;
+			Room leftRoom = room;
+			Room rightRoom = room;
 			for (int i = 0; i < 3; i++)
 			{
-				if (room3 != null)
+				if (leftRoom != null)
 				{
-					room3 = room3.GetRoomAtDirection(true, false, false);
-					if (IsValidRewardRoom(room3))
+					leftRoom = leftRoom.GetRoomAtDirection(true, false, false);
+					if (IsValidRewardRoom(leftRoom))
 					{
-						room = room3;
-						flag = true;
+						room = leftRoom;
+						found = true;
 					}
 				}
-				if (room4 != null)
+				if (rightRoom != null)
 				{
-					room4 = room4.GetRoomAtDirection(false, false, false);
-					if (IsValidRewardRoom(room4))
+					rightRoom = rightRoom.GetRoomAtDirection(false, false, false);
+					if (IsValidRewardRoom(rightRoom))
 					{
-						room = ((room3 == null || !flag) ? room4 : GetCloserRoom(room2, room3, room4));
-						flag = true;
+						room = ((leftRoom == null || !found) ? rightRoom : GetCloserRoom(leaderRoom, leftRoom, rightRoom));
+						found = true;
 					}
 				}
-				if (flag)
+				if (found)
 				{
 					break;
 				}
 			}
 		}
-		if (!flag)
+		if (!found)
 		{
 			room = null;
 		}
@@ -285,20 +285,20 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 	/// </summary>
 	private Room GetCloserRoom(Room source, Room r1, Room r2)
 	{
-		bool flag = source.DoorsOpenToRoom(r1) == r1;
-		bool flag2 = source.DoorsOpenToRoom(r2) == r2;
-		if (flag && !flag2)
+		bool r1Open = source.DoorsOpenToRoom(r1) == r1;
+		bool r2Open = source.DoorsOpenToRoom(r2) == r2;
+		if (r1Open && !r2Open)
 		{
 			return r1;
 		}
-		if (!flag && flag2)
+		if (!r1Open && r2Open)
 		{
 			return r2;
 		}
-		float num = source.boundaries.x + source.boundaries.width / 2f;
-		float num2 = r1.boundaries.x + r1.boundaries.width / 2f;
-		float num3 = r2.boundaries.x + r2.boundaries.width / 2f;
-		return (!(Mathf.Abs(num - num2) < Mathf.Abs(num - num3))) ? r2 : r1;
+		float sourceCentre = source.boundaries.x + source.boundaries.width / 2f;
+		float r1Centre = r1.boundaries.x + r1.boundaries.width / 2f;
+		float r2Centre = r2.boundaries.x + r2.boundaries.width / 2f;
+		return (!(Mathf.Abs(sourceCentre - r1Centre) < Mathf.Abs(sourceCentre - r2Centre))) ? r2 : r1;
 	}
 
 	public void SpawnRewardChest(MapTarget.RewardChest chest, bool spawnImmediately)
@@ -450,23 +450,23 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 		ElevatorShaft elevatorShaft = room as ElevatorShaft;
 		if (spawnBot)
 		{
-			bool flag = chest.questGiver == QuestGiverType.primordialAgent;
-			GameObject gameObject = ((GameMap)MonoSingleton<IMap>.instance).SpawnProp(room, flag ? "Stranger bot" : "Company bot", new Vector2(0.5f, 0.3f));
-			rewardBot = gameObject.GetComponent<CompanyBot>();
-			UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.transportINPrefab, gameObject.transform.position, Quaternion.identity);
+			bool isStranger = chest.questGiver == QuestGiverType.primordialAgent;
+			GameObject bot = ((GameMap)MonoSingleton<IMap>.instance).SpawnProp(room, isStranger ? "Stranger bot" : "Company bot", new Vector2(0.5f, 0.3f));
+			rewardBot = bot.GetComponent<CompanyBot>();
+			UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.transportINPrefab, bot.transform.position, Quaternion.identity);
 			AudioHandler.instance.PlaySoundFromGO(AudioHandler.instance.gameObject, CombatSound.transportLong);
 			if (elevatorShaft != null)
 			{
-				elevatorShaft.elevatorPlatform.AddStaticObjectToPlatform(gameObject);
+				elevatorShaft.elevatorPlatform.AddStaticObjectToPlatform(bot);
 			}
 		}
 		Vector3 floorPosition = room.GetFloorPosition(new Vector2(0.5f, 0.25f));
 		floorPosition += new Vector3(0.35f, 0f, 0f);
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(questChestsPrefab, floorPosition, Quaternion.identity) as GameObject;
-		rewardChest = gameObject2.GetComponent<QuestChest>();
+		GameObject chestObject = UnityEngine.Object.Instantiate(questChestsPrefab, floorPosition, Quaternion.identity) as GameObject;
+		rewardChest = chestObject.GetComponent<QuestChest>();
 		if (elevatorShaft != null)
 		{
-			elevatorShaft.elevatorPlatform.AddStaticObjectToPlatform(gameObject2);
+			elevatorShaft.elevatorPlatform.AddStaticObjectToPlatform(chestObject);
 		}
 		MapTargetQuest quest = Singleton<MapManager>.instance.map.quest;
 		if (quest != null && chest != null && !string.IsNullOrEmpty(quest.data.quest.RewardTableName))
@@ -483,7 +483,7 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 		}
 		// The chest's elements must be registered as collidables before the nav grid is rebuilt;
 		// otherwise the walkability test would ignore the chest.
-		RoomEventElement[] componentsInChildren = gameObject2.GetComponentsInChildren<RoomEventElement>(true);
+		RoomEventElement[] componentsInChildren = chestObject.GetComponentsInChildren<RoomEventElement>(true);
 		componentsInChildren.ForEach(delegate(RoomEventElement elem)
 		{
 			room.AddPreviouslyInstantiatedRoomCollidableElementToCollidableElementList(elem);
@@ -494,16 +494,15 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 		// logs an error.
 		if (!room.IsNavGridWalkable())
 		{
-			Vector2 vector = room.GetFloorPosition(new Vector2(0.75f, 0.35f));
-			Vector2 vector2 = room.GetFloorPosition(new Vector2(0.25f, 0.35f));
+			Vector2 rightSpot = room.GetFloorPosition(new Vector2(0.75f, 0.35f));
+			Vector2 leftSpot = room.GetFloorPosition(new Vector2(0.25f, 0.35f));
 			if (spawnBot)
 			{
-				rewardBot.transform.position = new Vector3(vector.x, rewardBot.transform.position.y, rewardBot.transform.position.z);
+				rewardBot.transform.position = new Vector3(rightSpot.x, rewardBot.transform.position.y, rewardBot.transform.position.z);
 				rewardBot.GetComponentInChildren<RoomCollidableElement>().room = room;
 			}
-			gameObject2.transform.position = new Vector3(vector.x + 0.35f, gameObject2.transform.position.y, gameObject2.transform.position.z);
-			RoomEventElement[] array = componentsInChildren;
-			foreach (RoomEventElement roomEventElement in array)
+			chestObject.transform.position = new Vector3(rightSpot.x + 0.35f, chestObject.transform.position.y, chestObject.transform.position.z);
+			foreach (RoomEventElement roomEventElement in componentsInChildren)
 			{
 				roomEventElement.room = room;
 			}
@@ -512,12 +511,11 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 			{
 				if (spawnBot)
 				{
-					rewardBot.transform.position = new Vector3(vector2.x, rewardBot.transform.position.y, rewardBot.transform.position.z);
+					rewardBot.transform.position = new Vector3(leftSpot.x, rewardBot.transform.position.y, rewardBot.transform.position.z);
 					rewardBot.GetComponentInChildren<RoomCollidableElement>().room = room;
 				}
-				gameObject2.transform.position = new Vector3(vector2.x + 0.35f, gameObject2.transform.position.y, gameObject2.transform.position.z);
-				array = componentsInChildren;
-				foreach (RoomEventElement roomEventElement2 in array)
+				chestObject.transform.position = new Vector3(leftSpot.x + 0.35f, chestObject.transform.position.y, chestObject.transform.position.z);
+				foreach (RoomEventElement roomEventElement2 in componentsInChildren)
 				{
 					roomEventElement2.room = room;
 				}
@@ -534,20 +532,20 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 		Entity entity = room.entities.Find((Entity e) => e is Boss);
 		if ((bool)entity)
 		{
-			float num = entity.collisionEntity.entityTriggerCollider.size.x + 0.2f;
-			float num2 = 0f;
+			float clearance = entity.collisionEntity.entityTriggerCollider.size.x + 0.2f;
+			float shift = 0f;
 			Vector3 position = entity.transform.position;
-			Vector3 position2 = gameObject2.transform.position;
-			if (position2.x >= position.x - num && position2.x <= position.x + num)
+			Vector3 chestPosition = chestObject.transform.position;
+			if (chestPosition.x >= position.x - clearance && chestPosition.x <= position.x + clearance)
 			{
-				num2 = ((!(position.x < room.boundaries.x + room.boundaries.width / 2f)) ? ((position.x - num) - position2.x) : ((position.x + num) - position2.x));
-				position2.x += num2;
-				gameObject2.transform.position = position2;
+				shift = ((!(position.x < room.boundaries.x + room.boundaries.width / 2f)) ? ((position.x - clearance) - chestPosition.x) : ((position.x + clearance) - chestPosition.x));
+				chestPosition.x += shift;
+				chestObject.transform.position = chestPosition;
 				if (rewardBot != null)
 				{
-					Vector3 position3 = rewardBot.transform.position;
-					position3.x += num2;
-					rewardBot.transform.position = position3;
+					Vector3 botPosition = rewardBot.transform.position;
+					botPosition.x += shift;
+					rewardBot.transform.position = botPosition;
 				}
 			}
 			room.GenerateNavGrid();

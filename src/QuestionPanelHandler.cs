@@ -68,75 +68,75 @@ public class QuestionPanelHandler : MonoSingleton<QuestionPanelHandler>
 	{
 		// Layout runs downward from -100; the question takes 80 units, then each answer takes its
 		// measured height plus padding.
-		float num = -100f;
-		GameObject gameObject;
-		this.AddQuestionElement(out gameObject, this.currentQuestion.theQuestion, true, num);
-		gameObject.transform.localPosition = new Vector3(0f, num, 0f);
+		float y = -100f;
+		GameObject box;
+		this.AddQuestionElement(out box, this.currentQuestion.theQuestion, true, y);
+		box.transform.localPosition = new Vector3(0f, y, 0f);
 		// The question box reuses the answer prefab, so its button is disabled to make it
 		// unclickable.
-		gameObject.GetComponentInChildren<UIButton>().enabled = false;
-		this.instantiatedBoxes.Add(gameObject);
-		num -= 80f;
-		int num2 = 0;
-		foreach (string text in this.currentQuestion.theAnswers)
+		box.GetComponentInChildren<UIButton>().enabled = false;
+		this.instantiatedBoxes.Add(box);
+		y -= 80f;
+		int answerId = 0;
+		foreach (string answer in this.currentQuestion.theAnswers)
 		{
-			float num3 = 0f;
-			num3 = this.AddQuestionElement(out gameObject, text, false, num);
-			num -= num3;
-			gameObject.GetComponentInChildren<QuestionButtonController>().SetQuestionID(num2++);
-			this.instantiatedBoxes.Add(gameObject);
+			float height = 0f;
+			height = this.AddQuestionElement(out box, answer, false, y);
+			y -= height;
+			box.GetComponentInChildren<QuestionButtonController>().SetQuestionID(answerId++);
+			this.instantiatedBoxes.Add(box);
 		}
 		// Back button sits 25 units below the last answer.
-		this.backButton.topAnchor.Set(1f, num - 25f);
-		this.backButton.bottomAnchor.Set(1f, num - 25f - this.backButton.GetComponent<UI2DSprite>().height);
+		this.backButton.topAnchor.Set(1f, y - 25f);
+		this.backButton.bottomAnchor.Set(1f, y - 25f - this.backButton.GetComponent<UI2DSprite>().height);
 	}
 
 	private float AddQuestionElement(out GameObject elementObject, string text, bool question, float y)
 	{
 		elementObject = NGUITools.AddChild(base.gameObject, this.dialogBoxPrefab);
-		UILabel component = elementObject.GetComponent<UILabel>();
-		component.alignment = NGUIText.Alignment.Center;
-		component.overflowMethod = UILabel.Overflow.ResizeHeight;
-		component.text = text;
+		UILabel label = elementObject.GetComponent<UILabel>();
+		label.alignment = NGUIText.Alignment.Center;
+		label.overflowMethod = UILabel.Overflow.ResizeHeight;
+		label.text = text;
 		if (!question)
 		{
-			component.fontSize = 0x10;
-			component.gradientTop = new Color(0f, 0.6627451f, 1f);
-			component.gradientBottom = new Color(0.69803923f, 0.69803923f, 0.69803923f);
-			component.effectColor = new Color(0f, 0f, 0.1f);
+			label.fontSize = 0x10;
+			label.gradientTop = new Color(0f, 0.6627451f, 1f);
+			label.gradientBottom = new Color(0.69803923f, 0.69803923f, 0.69803923f);
+			label.effectColor = new Color(0f, 0f, 0.1f);
 		}
 		else
 		{
-			component.fontSize = 0x20;
+			label.fontSize = 0x20;
 		}
-		Transform transform = this.questionPanel.transform;
-		component.leftAnchor.target = transform;
-		component.rightAnchor.target = transform;
-		component.topAnchor.target = transform;
+		Transform panelTransform = this.questionPanel.transform;
+		label.leftAnchor.target = panelTransform;
+		label.rightAnchor.target = panelTransform;
+		label.topAnchor.target = panelTransform;
 		// No bottom anchor, so ResizeHeight can grow the label downward with its text.
-		component.bottomAnchor.target = null;
-		component.leftAnchor.Set(0.5f, -470f);
-		component.rightAnchor.Set(0.5f, 470f);
-		component.topAnchor.Set(1f, (float)((int)y));
+		label.bottomAnchor.target = null;
+		label.leftAnchor.Set(0.5f, -470f);
+		label.rightAnchor.Set(0.5f, 470f);
+		label.topAnchor.Set(1f, (float)((int)y));
 		// Forces anchors and layout now so the sprite's height below reflects the new text this
 		// frame.
-		component.UpdateAnchors();
-		component.MarkAsChanged();
-		component.LateUpdate();
-		UI2DSprite componentInChildren = elementObject.GetComponentInChildren<UI2DSprite>();
-		if (componentInChildren == null)
+		label.UpdateAnchors();
+		label.MarkAsChanged();
+		label.LateUpdate();
+		UI2DSprite boxSprite = elementObject.GetComponentInChildren<UI2DSprite>();
+		if (boxSprite == null)
 		{
 			Debug.LogError("OLIN NULL");
 		}
-		componentInChildren.leftAnchor.target = transform;
-		componentInChildren.rightAnchor.target = transform;
-		componentInChildren.leftAnchor.Set(0f, 0f);
-		componentInChildren.rightAnchor.Set(1f, 0f);
-		componentInChildren.UpdateAnchors();
-		componentInChildren.MarkAsChanged();
-		componentInChildren.LateUpdate();
+		boxSprite.leftAnchor.target = panelTransform;
+		boxSprite.rightAnchor.target = panelTransform;
+		boxSprite.leftAnchor.Set(0f, 0f);
+		boxSprite.rightAnchor.Set(1f, 0f);
+		boxSprite.UpdateAnchors();
+		boxSprite.MarkAsChanged();
+		boxSprite.LateUpdate();
 		// Height consumed by this element, e.g. a 40-high box with 10 padding returns 50.
-		return componentInChildren.localSize.y + this.padding;
+		return boxSprite.localSize.y + this.padding;
 	}
 
 	public void GoToNextQuestion(int answer)
