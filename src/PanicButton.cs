@@ -114,10 +114,10 @@ public class PanicButton : MonoBehaviour
 			if (stackCount != this.stackCount)
 			{
 				// A zero count hides the label rather than showing "0".
-				bool flag = stackCount != 0;
-				if (flag != this.stackLabel.enabled)
+				bool showLabel = stackCount != 0;
+				if (showLabel != this.stackLabel.enabled)
 				{
-					this.stackLabel.enabled = flag;
+					this.stackLabel.enabled = showLabel;
 				}
 				this.stackLabel.text = stackCount.ToString();
 				this.stackCount = stackCount;
@@ -201,23 +201,23 @@ public class PanicButton : MonoBehaviour
 
 	public void OnPressPanicButton()
 	{
-		bool flag = false;
+		bool used = false;
 		if (this.panicHelpers.Count != 0)
 		{
 			PanicHelper panicHelper = null;
 			// Uses the first helper in list order that is still usable.
-			foreach (PanicHelper panicHelper2 in this.panicHelpers)
+			foreach (PanicHelper candidate in this.panicHelpers)
 			{
-				if (panicHelper2.IsStillUsableOn(this.character))
+				if (candidate.IsStillUsableOn(this.character))
 				{
-					panicHelper = panicHelper2;
+					panicHelper = candidate;
 					break;
 				}
 			}
 			if (panicHelper != null)
 			{
 				panicHelper.Use(this.character);
-				flag = true;
+				used = true;
 				TutorialManager.instance.hasUsedPanicBar = true;
 				AudioHandler.instance.PlayUISound(MetagameSound.clickButton);
 				// With nothing usable left, the button is removed at once instead of fading.

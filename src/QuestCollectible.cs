@@ -84,17 +84,17 @@ public class QuestItemHandler
     private void UpdateBountyQuestObjectiveText()
     {
         MapTargetQuest quest = ((GameMap)MonoSingleton<IMap>.instance).mapTarget.quest;
-        string text = string.Format(Language.GetTranslationByOriginal("Kill {0}"), bountyTarget.name);
-        string text2 = quest.questDescription + "\n\n";
+        string objective = string.Format(Language.GetTranslationByOriginal("Kill {0}"), bountyTarget.name);
+        string objectiveText = quest.questDescription + "\n\n";
         if (bountyTarget.dead)
         {
-            text2 += string.Format("* [s]{0}[/s]", text);
+            objectiveText += string.Format("* [s]{0}[/s]", objective);
         }
         else
         {
-            text2 += string.Format("* {0}", text);
+            objectiveText += string.Format("* {0}", objective);
         }
-        MessageDisplay.instance.ShowQuestObjective(quest, text2);
+        MessageDisplay.instance.ShowQuestObjective(quest, objectiveText);
     }
 
     public void OnBountyTargetKilled()

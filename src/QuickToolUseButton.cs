@@ -54,12 +54,12 @@ public class QuickToolUseButton : MonoBehaviour
 
 	private void Update()
 	{
-		bool flag = this.ShouldBeVisible();
-		if (!this.isVisible && flag)
+		bool shouldBeVisible = this.ShouldBeVisible();
+		if (!this.isVisible && shouldBeVisible)
 		{
 			this.ToggleVisible(true);
 		}
-		else if (this.isVisible && !flag)
+		else if (this.isVisible && !shouldBeVisible)
 		{
 			this.ToggleVisible(false);
 		}
@@ -90,26 +90,26 @@ public class QuickToolUseButton : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = this.charTransform.position;
+		Vector3 charPosition = this.charTransform.position;
 		// UI local positions are measured from screen centre, so screen coordinates are shifted by
 		// half the screen size.
-		Vector3 vector2 = new Vector3((float)Screen.width / 2f, (float)Screen.height / 2f, 0f);
+		Vector3 screenCentre = new Vector3((float)Screen.width / 2f, (float)Screen.height / 2f, 0f);
 		if (!this.isHovered && !this.isLerping)
 		{
-			Vector3 vector3 = Camera.main.WorldToScreenPoint(vector + this.offset) - vector2;
+			Vector3 screenOffset = Camera.main.WorldToScreenPoint(charPosition + this.offset) - screenCentre;
 			// Truncated to whole pixels so NGUI widgets don't render blurry.
-			this.myTransform.localPosition = new Vector3((float)((int)vector3.x), (float)((int)vector3.y), (float)((int)vector3.z));
+			this.myTransform.localPosition = new Vector3((float)((int)screenOffset.x), (float)((int)screenOffset.y), (float)((int)screenOffset.z));
 		}
 		else
 		{
 			// While hovered or lerping the button keeps its place; the line goes button to
 			// character and back to button, so its three points need setting.
-			Vector3 vector4 = new Vector3(vector.x, vector.y, -5f);
-			Vector3 vector5 = Camera.main.ScreenToWorldPoint(this.myTransform.localPosition + vector2);
-			vector5.z = -5f;
-			this.line.SetPosition(0, vector5);
-			this.line.SetPosition(1, vector4);
-			this.line.SetPosition(2, vector5);
+			Vector3 charPoint = new Vector3(charPosition.x, charPosition.y, -5f);
+			Vector3 buttonPoint = Camera.main.ScreenToWorldPoint(this.myTransform.localPosition + screenCentre);
+			buttonPoint.z = -5f;
+			this.line.SetPosition(0, buttonPoint);
+			this.line.SetPosition(1, charPoint);
+			this.line.SetPosition(2, buttonPoint);
 		}
 	}
 

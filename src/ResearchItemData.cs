@@ -69,15 +69,15 @@ public class ResearchItemData
     {
         // Colors holds 0-255 components and EncodeColor expects 0-1, hence the division; indexes 0
         // to 8 follow the quality order.
-        string item = NGUIText.EncodeColor(NumResearchedPoor.ToString(), ItemQualityColors.Colors[0] / 255.0f);
-        string item2 = NGUIText.EncodeColor(NumResearchedCommon.ToString(), ItemQualityColors.Colors[1] / 255.0f);
-        string item3 = NGUIText.EncodeColor(NumResearchedUncommon.ToString(), ItemQualityColors.Colors[2] / 255.0f);
-        string item4 = NGUIText.EncodeColor(NumResearchedExceptional.ToString(), ItemQualityColors.Colors[3] / 255.0f);
-        string item5 = NGUIText.EncodeColor(NumResearchedRare.ToString(), ItemQualityColors.Colors[4] / 255.0f);
-        string item6 = NGUIText.EncodeColor(NumResearchedEpic.ToString(), ItemQualityColors.Colors[5] / 255.0f);
-        string item7 = NGUIText.EncodeColor(NumResearchedArtifact.ToString(), ItemQualityColors.Colors[6] / 255.0f);
-        string item8 = NGUIText.EncodeColor(NumResearchedLegendary.ToString(), ItemQualityColors.Colors[7] / 255.0f);
-        string item9 = NGUIText.EncodeColor(NumResearchedUltimate.ToString(), ItemQualityColors.Colors[8] / 255.0f);
+        string poorCount = NGUIText.EncodeColor(NumResearchedPoor.ToString(), ItemQualityColors.Colors[0] / 255.0f);
+        string commonCount = NGUIText.EncodeColor(NumResearchedCommon.ToString(), ItemQualityColors.Colors[1] / 255.0f);
+        string uncommonCount = NGUIText.EncodeColor(NumResearchedUncommon.ToString(), ItemQualityColors.Colors[2] / 255.0f);
+        string exceptionalCount = NGUIText.EncodeColor(NumResearchedExceptional.ToString(), ItemQualityColors.Colors[3] / 255.0f);
+        string rareCount = NGUIText.EncodeColor(NumResearchedRare.ToString(), ItemQualityColors.Colors[4] / 255.0f);
+        string epicCount = NGUIText.EncodeColor(NumResearchedEpic.ToString(), ItemQualityColors.Colors[5] / 255.0f);
+        string artifactCount = NGUIText.EncodeColor(NumResearchedArtifact.ToString(), ItemQualityColors.Colors[6] / 255.0f);
+        string legendaryCount = NGUIText.EncodeColor(NumResearchedLegendary.ToString(), ItemQualityColors.Colors[7] / 255.0f);
+        string ultimateCount = NGUIText.EncodeColor(NumResearchedUltimate.ToString(), ItemQualityColors.Colors[8] / 255.0f);
 
         string tooltip = null;
 

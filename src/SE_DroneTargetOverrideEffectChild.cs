@@ -35,10 +35,10 @@ public class SE_DroneTargetOverrideEffectChild : AuraEffectChild
 		{
 			this.parentEntity.threat.UpdateThreatEntity();
 		}
-		float num = Vector2.Distance(this.parentEntity.transform.position, this.casterEntity.transform.position);
+		float distance = Vector2.Distance(this.parentEntity.transform.position, this.casterEntity.transform.position);
 		// Distance is measured in 2D, so depth is ignored. The override is cleared and threat
 		// refreshed before removal so the drone does not stay locked on the caster.
-		if (num > this.range || !this.casterEntity.actualStatics.HasDebuffOfType(StatusEffectType.droneTargetOverride) || this.casterEntity.dead)
+		if (distance > this.range || !this.casterEntity.actualStatics.HasDebuffOfType(StatusEffectType.droneTargetOverride) || this.casterEntity.dead)
 		{
 			this.parentEntity.SetOverrideTargetEntity(null);
 			this.parentEntity.threat.UpdateThreatEntity();
@@ -55,7 +55,7 @@ public class SE_DroneTargetOverrideEffectChild : AuraEffectChild
 	public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
 	{
 		// Rebuilds this child from the received range.
-		float num = p.ReadFloat();
-		return new SE_DroneTargetOverrideEffectChild(parent, caster, num);
+		float range = p.ReadFloat();
+		return new SE_DroneTargetOverrideEffectChild(parent, caster, range);
 	}
 }

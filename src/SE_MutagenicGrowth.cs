@@ -76,13 +76,13 @@ public class SE_MutagenicGrowth : StatusEffect
 	{
 		Room currentRoom = host.currentRoom;
 		// Random spawn height on the room floor between 0.1 and floor height minus 0.13.
-		float num = UnityEngine.Random.Range(0.1f, currentRoom.floorBoundaries.height - 0.13f);
-		Vector3 vector = host.weaponGripPoint.transform.position;
+		float floorOffset = UnityEngine.Random.Range(0.1f, currentRoom.floorBoundaries.height - 0.13f);
+		Vector3 spawnPosition = host.weaponGripPoint.transform.position;
 		// The seed is captured before spawning and sent so clients can reproduce the spawn.
 		int seed = UnityEngine.Random.seed;
-		vector.y += 0.15f;
+		spawnPosition.y += 0.15f;
 		// Spawned 0.15 above the host's weapon grip point.
-		GameEntity gameEntity = Enemy.Spawn(tumorPrefab, null, currentRoom, vector, num, false, null, 65535, -1, null) as GameEntity;
+		GameEntity gameEntity = Enemy.Spawn(tumorPrefab, null, currentRoom, spawnPosition, floorOffset, false, null, ushort.MaxValue, -1, null) as GameEntity;
 		currentRoom.randomEvent.AddEntity(gameEntity);
 		gameEntity.disabled = false;
 		gameEntity.rigidbody.isKinematic = false;
@@ -95,8 +95,8 @@ public class SE_MutagenicGrowth : StatusEffect
 		}
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
 		{
-			ModelInfo component = gameEntity.GetComponent<ModelInfo>();
-			HostSend.EntitySync.SpawnEnemy(component.modelName, gameEntity.id, vector, num, seed, null, NetEntity.SpawnFlags.none);
+			ModelInfo modelInfo = gameEntity.GetComponent<ModelInfo>();
+			HostSend.EntitySync.SpawnEnemy(modelInfo.modelName, gameEntity.id, spawnPosition, floorOffset, seed, null, NetEntity.SpawnFlags.none);
 		}
 		currentRoom.RegisterThreatEntity(gameEntity, true);
 		// Launched with a random sideways push and an upward component between 0.2 and 1.13.

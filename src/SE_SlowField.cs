@@ -64,9 +64,9 @@ public class SE_SlowField : StatMultiplyEffect
             parentEntity.SetState(Entity.State.snare, true);
             // Needs slowField set; an inhibitor with no trap throws here.
             beamGO = Object.Instantiate(MonoSingleton<EffectContainer>.instance.hackingBeamPrefab, slowField.transform.position + new Vector3(0f, 0.05f, 0f), Quaternion.identity) as GameObject;
-            BeamAnimator component = beamGO.GetComponent<BeamAnimator>();
-            component.ForceInFront();
-            component.SetupBeam(parentEntity);
+            BeamAnimator beam = beamGO.GetComponent<BeamAnimator>();
+            beam.ForceInFront();
+            beam.SetupBeam(parentEntity);
         }
     }
 
@@ -120,9 +120,9 @@ public class SE_SlowField : StatMultiplyEffect
     public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
     {
         float speedMultiplier = p.ReadFloat();
-        byte num = p.ReadByte();
+        byte trapId = p.ReadByte();
         bool inhibitor = p.ReadBool();
-        Trap trap = Singleton<NetObjectManager<Trap>>.instance.GetObject(num);
+        Trap trap = Singleton<NetObjectManager<Trap>>.instance.GetObject(trapId);
         return new SE_SlowField(parent, caster, speedMultiplier, trap, inhibitor);
     }
 }

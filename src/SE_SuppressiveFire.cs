@@ -64,11 +64,11 @@ public class SE_SuppressiveFire : AuraEffect<SE_SuppressiveFireChild>
 			GameEntity gameEntity = entity as GameEntity;
 			if (!(gameEntity == this.parentEntity) && this.AuraEffectCondition(gameEntity))
 			{
-				float num = Vector2.Distance(this.parentEntity.transform.position, gameEntity.transform.position);
-				bool flag = this.parentEntity.IsInFront(gameEntity);
+				float distance = Vector2.Distance(this.parentEntity.transform.position, gameEntity.transform.position);
+				bool inFront = this.parentEntity.IsInFront(gameEntity);
 				// Entities in front must be within range; entities behind qualify only when closer
 				// than 0.3.
-				if (flag && num < this.range || !flag && num < 0.3f)
+				if (inFront && distance < this.range || !inFront && distance < 0.3f)
 				{
 					StatusEffect statusEffect;
 					// The protective child goes only to pairs where neither side is an NPC. Every

@@ -34,10 +34,10 @@ public class SE_SuppressiveFireChild : AuraEffectChild
 			return;
 		}
 		base.ProcessStatusEffectClassRoot();
-		float num = Vector2.Distance(this.parentEntity.transform.position, this.caster.transform.position);
+		float distance = Vector2.Distance(this.parentEntity.transform.position, this.caster.transform.position);
 		// The child removes itself once it is out of range or no longer in front, or once the
 		// caster dies, is incapacitated, or loses the effect.
-		if (num > this.range || this.casterEntity.dead || this.casterEntity.incapacitated || !this.casterEntity.actualStatics.HasDebuffOfType(StatusEffectType.suppressiveFire) || !this.casterEntity.IsInFront(this.parentEntity))
+		if (distance > this.range || this.casterEntity.dead || this.casterEntity.incapacitated || !this.casterEntity.actualStatics.HasDebuffOfType(StatusEffectType.suppressiveFire) || !this.casterEntity.IsInFront(this.parentEntity))
 		{
 			this.toBeRemoved = true;
 		}

@@ -522,7 +522,7 @@ public class Ship : MonoBehaviour
                 playerWantsToStopShipMovement = true;
             }
 
-            Vector3 vector2 = (nextNodePos - lastNodePos).normalized;
+            Vector3 direction = (nextNodePos - lastNodePos).normalized;
             float travelDistance = (nextNodePos - lastNodePos).magnitude;
 
             movementTime += Time.deltaTime;
@@ -554,7 +554,7 @@ public class Ship : MonoBehaviour
             if (MonoSingleton<FuelConverter>.instance.rpConversionEnabled == false)
                 MonoSingleton<FuelConverter>.instance.ConsumeFuel(fuelConsumption);
 
-            shipGOInstance.transform.localPosition = lastNodePos + vector2 * movementTime * movementSpeed;
+            shipGOInstance.transform.localPosition = lastNodePos + direction * movementTime * movementSpeed;
             AudioHandler.instance.UpdateWarpLoopValues(oldShipPosition, shipGOInstance.transform.localPosition, nextShipPosition);
             MonoSingletonMultiScene<GameManager>.instance.ship.SetPosition(
                 (shipGOInstance.transform.localPosition.x + (GalaxyMap.instance.mapWidth * GalaxyMap.mapNodeSize / 2f)) / GalaxyMap.mapNodeSize,
@@ -562,7 +562,7 @@ public class Ship : MonoBehaviour
 
             // 57.29578 converts radians to degrees. The +90 turns the sprite, which points up, to
             // face the direction of travel.
-            shipGOInstance.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(vector2.y, vector2.x) * 57.29578f + 90f);
+            shipGOInstance.transform.localRotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(direction.y, direction.x) * 57.29578f + 90f);
             if (movementTime * movementSpeed > travelDistance)
             {
                 // Only the host or single player advances nodes. A client holds at the segment end
