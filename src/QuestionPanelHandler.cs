@@ -185,9 +185,9 @@ public class QuestionPanelHandler : MonoSingleton<QuestionPanelHandler>
 
 	private void RemoveQuestions()
 	{
-		foreach (GameObject gameObject in this.instantiatedBoxes)
+		foreach (GameObject box in this.instantiatedBoxes)
 		{
-			NGUITools.Destroy(gameObject.gameObject);
+			NGUITools.Destroy(box.gameObject);
 		}
 		this.instantiatedBoxes.Clear();
 	}

@@ -24,16 +24,16 @@ public class SE_BossShield : StatusEffect
     {
         base.Activate();
         GameObject original = MonoSingleton<EffectContainer>.instance.bossShieldPrefab;
-        GameObject gameObject = Object.Instantiate(original) as GameObject;
-        Transform transform = gameObject.transform;
+        GameObject shield = Object.Instantiate(original) as GameObject;
+        Transform shieldTransform = shield.transform;
         Boss boss = parentEntity as Boss;
-        particleSystem = gameObject.GetComponent<ParticleSystem>();
+        particleSystem = shield.GetComponent<ParticleSystem>();
         particleSystem.startRotation = (float)System.Math.PI / 2f;
         // Attached to a boss torso when there is one, so it follows torso movement.
-        transform.parent = (boss != null) ? boss.torso.transform : parentEntity.transform;
-        transform.localPosition = new UnityEngine.Vector3(0.13f, 0.12f, 0f);
+        shieldTransform.parent = (boss != null) ? boss.torso.transform : parentEntity.transform;
+        shieldTransform.localPosition = new UnityEngine.Vector3(0.13f, 0.12f, 0f);
         // Disabling EntityEffect leaves the particle object's lifetime to Destroy here.
-        gameObject.GetComponent<EntityEffect>().enabled = false;
+        shield.GetComponent<EntityEffect>().enabled = false;
     }
 
     public override void Destroy()

@@ -66,7 +66,7 @@ public class SE_DroneTargetOverrideEffect : AuraEffect<SE_DroneTargetOverrideEff
 
 	public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
 	{
-		float num = p.ReadFloat();
-		return new SE_DroneTargetOverrideEffect(parent, caster, num);
+		float range = p.ReadFloat();
+		return new SE_DroneTargetOverrideEffect(parent, caster, range);
 	}
 }

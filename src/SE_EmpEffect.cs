@@ -41,10 +41,10 @@ public class SE_EmpEffect : StatusEffect
         parentEntity.SetState(Entity.State.incapacitated, true);
         // Spawned at half the entity height and parented to it so it follows the entity; it is not
         // destroyed here.
-        GameObject gameObject = Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneDeathPrefab,
+        GameObject deathEffect = Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneDeathPrefab,
             parentEntity.transform.position + new Vector3(0f, parentEntity.entityHeight / 2f, 0f),
             Quaternion.identity) as GameObject;
-        gameObject.transform.parent = parentEntity.transform;
+        deathEffect.transform.parent = parentEntity.transform;
     }
 
     public override void Destroy()

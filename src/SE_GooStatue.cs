@@ -28,10 +28,10 @@ public class SE_GooStatue : StatusEffect
 		// Rebuilds the absolute shield from the fraction using the caster level, so the fraction
 		// is all that must be sent over the network.
 		this.absorbtionLeft = absorbtionLeftPercentage * this.damageMaxAbsorbtion;
-		GameObject gameObject = Extensions.Extensions.FindChildInChildren(this.parentEntity.gameObject, "goo");
-		if (gameObject != null)
+		GameObject goo = Extensions.Extensions.FindChildInChildren(this.parentEntity.gameObject, "goo");
+		if (goo != null)
 		{
-			this.gooEffect = gameObject;
+			this.gooEffect = goo;
 		}
 		this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.ccWhirlPrefab;
 		base.AddStatusEffectGroupsToDescription();

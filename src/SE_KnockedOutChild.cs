@@ -42,10 +42,10 @@ public class SE_KnockedOutChild : AuraEffectChild
 		}
 		// Skips the intermediate base Process and uses only the root class logic.
 		base.ProcessStatusEffectClassRoot();
-		float num = Vector2.Distance(this.parentEntity.transform.position, this.caster.transform.position);
+		float distance = Vector2.Distance(this.parentEntity.transform.position, this.caster.transform.position);
 		// The child removes itself once it is out of range, or once the caster dies, is
 		// incapacitated, or loses the knockedOut effect.
-		if (num > this.range || this.casterEntity.dead || this.casterEntity.incapacitated || !this.casterEntity.actualStatics.HasDebuffOfType(StatusEffectType.knockedOut))
+		if (distance > this.range || this.casterEntity.dead || this.casterEntity.incapacitated || !this.casterEntity.actualStatics.HasDebuffOfType(StatusEffectType.knockedOut))
 		{
             this.toBeRemoved = true;
 		}

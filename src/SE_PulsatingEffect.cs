@@ -55,8 +55,8 @@ public class SE_PulsatingEffect : StatusEffect
 			// Only crew in the same room count, and distance is measured along x alone.
 			if (!character.dead && !(character.currentRoom != this.parentEntity.currentRoom))
 			{
-				float num = Mathf.Abs(character.transform.position.x - this.parentEntity.transform.position.x);
-				if (num > 2f)
+				float xDistance = Mathf.Abs(character.transform.position.x - this.parentEntity.transform.position.x);
+				if (xDistance > 2f)
 				{
 					continue;
 				}

@@ -66,8 +66,8 @@ public class SE_RadioactiveShit : SE_HealthOverTime
     public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
     {
         float tick = p.ReadFloat();
-        byte num = p.ReadByte();
-        Trap trap = Singleton<NetObjectManager<Trap>>.instance.GetObject(num);
+        byte trapId = p.ReadByte();
+        Trap trap = Singleton<NetObjectManager<Trap>>.instance.GetObject(trapId);
         return new SE_RadioactiveShit(parent, caster, tick, trap);
     }
 }

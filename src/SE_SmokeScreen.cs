@@ -87,11 +87,11 @@ public class SE_SmokeScreen : SE_HealthOverTime
     public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
     {
         float tick = p.ReadFloat();
-        byte num = p.ReadByte();
+        byte trapId = p.ReadByte();
         // Trap ids are one byte; a lookup that fails or is not a smoke bomb yields null and no
         // range check.
-        Trap trap = Singleton<NetObjectManager<Trap>>.instance.GetObject(num);
-        TrapSmokeBomb trap2 = trap as TrapSmokeBomb;
-        return new SE_SmokeScreen(parent, caster, tick, trap2);
+        Trap trap = Singleton<NetObjectManager<Trap>>.instance.GetObject(trapId);
+        TrapSmokeBomb smokeBomb = trap as TrapSmokeBomb;
+        return new SE_SmokeScreen(parent, caster, tick, smokeBomb);
     }
 }

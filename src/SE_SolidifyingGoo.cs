@@ -100,10 +100,10 @@ public class SE_SolidifyingGoo : StatusEffect
 		base.Activate();
 		// Reuses an existing "goo" child so repeated application never stacks two visuals; the
 		// object is renamed so later lookups find it.
-		GameObject gameObject = Extensions.Extensions.FindChildInChildren(this.parentEntity.gameObject, "goo");
-		if (gameObject != null)
+		GameObject goo = Extensions.Extensions.FindChildInChildren(this.parentEntity.gameObject, "goo");
+		if (goo != null)
 		{
-			this.gooEffectInstance = gameObject.gameObject;
+			this.gooEffectInstance = goo.gameObject;
 		}
 		else
 		{
@@ -156,10 +156,10 @@ public class SE_SolidifyingGoo : StatusEffect
 	/// </summary>
 	public static void DestroyGooEffect(GameEntity entity)
 	{
-		GameObject gameObject = Extensions.Extensions.FindChildInChildren(entity.gameObject, "goo");
-		if (gameObject != null)
+		GameObject goo = Extensions.Extensions.FindChildInChildren(entity.gameObject, "goo");
+		if (goo != null)
 		{
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(goo);
 		}
 		entity.SetState(Entity.State.snare, false);
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)

@@ -39,11 +39,11 @@ public class SE_SuppressiveFireEnemyChild : StatMultiplyEffect
         ProcessStatusEffectClassRoot();
         // Reads both transform.position and casterEntity, so the caster handle and caster entity
         // must refer to the same live object for the whole aura.
-        float num = Vector2.Distance(parentEntity.transform.position, caster.transform.position);
+        float distance = Vector2.Distance(parentEntity.transform.position, caster.transform.position);
         // The child ends when out of range, when the caster is dead or incapacitated, when the
         // caster's own suppressiveFire debuff is gone, or when the parent leaves the caster's
         // front.
-        if (num > range || casterEntity.dead || casterEntity.incapacitated || !casterEntity.actualStatics.HasDebuffOfType(StatusEffectType.suppressiveFire) || !casterEntity.IsInFront(parentEntity))
+        if (distance > range || casterEntity.dead || casterEntity.incapacitated || !casterEntity.actualStatics.HasDebuffOfType(StatusEffectType.suppressiveFire) || !casterEntity.IsInFront(parentEntity))
         {
             toBeRemoved = true;
         }

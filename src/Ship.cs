@@ -319,16 +319,16 @@ public class Ship : MonoBehaviour
 
     public GameObject InstantiateShipPrefab(GameObject mapGO, int spriteDepth)
     {
-        GameObject gameObject = NGUITools.AddChild(mapGO, shipPrefab);
-        gameObject.GetComponent<UI2DSprite>().depth = spriteDepth + 3;
+        GameObject shipObject = NGUITools.AddChild(mapGO, shipPrefab);
+        shipObject.GetComponent<UI2DSprite>().depth = spriteDepth + 3;
         // Converts node coordinates to local map space centred on the map. For a width of 80, node
         // 40 maps to 40*s - 40*s = 0, where s is mapNodeSize.
-        gameObject.transform.localPosition = new Vector3(galaxyMapX * GalaxyMap.mapNodeSize - (GalaxyMap.instance.mapWidth * GalaxyMap.mapNodeSize / 2f), galaxyMapY * GalaxyMap.mapNodeSize - (GalaxyMap.instance.mapHeight * GalaxyMap.mapNodeSize / 2f), 0f);
+        shipObject.transform.localPosition = new Vector3(galaxyMapX * GalaxyMap.mapNodeSize - (GalaxyMap.instance.mapWidth * GalaxyMap.mapNodeSize / 2f), galaxyMapY * GalaxyMap.mapNodeSize - (GalaxyMap.instance.mapHeight * GalaxyMap.mapNodeSize / 2f), 0f);
 
-        MonoSingleton<DistressHandler>.instance.SetDistressMapEffect(gameObject.transform.GetChild(0).gameObject);
+        MonoSingleton<DistressHandler>.instance.SetDistressMapEffect(shipObject.transform.GetChild(0).gameObject);
 
-        shipGOInstance = gameObject;
-        return gameObject;
+        shipGOInstance = shipObject;
+        return shipObject;
     }
 
     /// <summary>
