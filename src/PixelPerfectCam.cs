@@ -97,8 +97,8 @@ public class PixelPerfectCam : MonoBehaviour
             var camPos = new Vector2(_camera.transform.position.x, _camera.transform.position.y);
             // Round to the nearest screen pixel on the locked grid and divide back, so the camera
             // never sits between pixels.
-            float x = Mathf.Round((float)(_pixelLockedPPU * camPos.x));
-            float y = Mathf.Round((float)(_pixelLockedPPU * camPos.y));
+            float x = Mathf.Round(_pixelLockedPPU * camPos.x);
+            float y = Mathf.Round(_pixelLockedPPU * camPos.y);
             _camera.transform.position = new Vector3(x / _pixelLockedPPU, y / _pixelLockedPPU,
                                           _camera.transform.position.z);
         }
@@ -110,8 +110,8 @@ public class PixelPerfectCam : MonoBehaviour
     public Vector3 GetPixelPerfectPosition(Vector3 position)
     {
         var v = new Vector2(position.x, position.y);
-        float x = Mathf.Round((float)(_pixelLockedPPU * v.x));
-        float y = Mathf.Round((float)(_pixelLockedPPU * v.y));
+        float x = Mathf.Round(_pixelLockedPPU * v.x);
+        float y = Mathf.Round(_pixelLockedPPU * v.y);
         return new Vector3(x / _pixelLockedPPU, y / _pixelLockedPPU, position.z);
     }
 }

@@ -21,8 +21,7 @@ public class SE_DroneTargetOverrideEffect : AuraEffect<SE_DroneTargetOverrideEff
 
 	private static SE_DroneTargetOverrideEffectChild ConstructChild(GameEntity parent, GameEntity caster, float auraRange, StatusEffect parentEffect)
 	{
-		SE_DroneTargetOverrideEffectChild se_DroneTargetOverrideEffectChild = new SE_DroneTargetOverrideEffectChild(parent, caster, auraRange);
-		return se_DroneTargetOverrideEffectChild;
+		return new SE_DroneTargetOverrideEffectChild(parent, caster, auraRange);
 	}
 
 	protected override bool AuraEffectCondition(Entity e)
