@@ -2365,9 +2365,9 @@ public abstract class Room : MonoBehaviour
 						y = dimensions.y + this.parentMap.prefabDimensions[0].height;
 						if (def.floorX >= 0f || def.floorY >= 0f)
 						{
-							Vector3 floorPosition2 = GetFloorPosition(new Vector2(def.floorX, def.floorY));
-							x = floorPosition2.x + def.xOffset;
-							y = floorPosition2.y + def.yOffset;
+							Vector3 floorPosition = GetFloorPosition(new Vector2(def.floorX, def.floorY));
+							x = floorPosition.x + def.xOffset;
+							y = floorPosition.y + def.yOffset;
 						}
 						element = this.AddSingleRoomEventElement(prefab, x, y, false, -1, this.roomID.ToString());
 						elementCount++;
@@ -3965,11 +3965,11 @@ public abstract class Room : MonoBehaviour
 		}, true, false);
 		foreach (LootItem lootDrop in lootDropList)
 		{
-			BoxCollider boxCollider2 = lootDrop.hoverCollider as BoxCollider;
-			float distance = Vector2.Distance(boxCollider2.bounds.center, pos);
+			BoxCollider boxCollider = lootDrop.hoverCollider as BoxCollider;
+			float distance = Vector2.Distance(boxCollider.bounds.center, pos);
 			// Loot is picked up within half the radius, or when the cursor lies inside its
 			// collider.
-			if ((!(distance <= radius * 0.5f) && !boxCollider2.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider2.bounds.center.z))) || hoverablesAroundPosition.Contains(lootDrop))
+			if ((!(distance <= radius * 0.5f) && !boxCollider.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider.bounds.center.z))) || hoverablesAroundPosition.Contains(lootDrop))
 			{
 				continue;
 			}
@@ -3982,9 +3982,9 @@ public abstract class Room : MonoBehaviour
 			{
 				continue;
 			}
-			BoxCollider boxCollider3 = control.hoverCollider as BoxCollider;
-			float distance = Vector2.Distance(boxCollider3.bounds.center, pos);
-			if (boxCollider3.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider3.bounds.center.z)) && !hoverablesAroundPosition.Contains(control))
+			BoxCollider boxCollider = control.hoverCollider as BoxCollider;
+			float distance = Vector2.Distance(boxCollider.bounds.center, pos);
+			if (boxCollider.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider.bounds.center.z)) && !hoverablesAroundPosition.Contains(control))
 			{
 				hoverablesAroundPosition.Add(control);
 				hoverablesByDistance.Add(new Tuple<IHoverable, float>(control, distance));
@@ -3996,9 +3996,9 @@ public abstract class Room : MonoBehaviour
 			{
 				continue;
 			}
-			BoxCollider boxCollider4 = destroyable.hoverCollider as BoxCollider;
-			float distance = Vector2.Distance(boxCollider4.bounds.center, pos);
-			if (boxCollider4.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider4.bounds.center.z)) && !hoverablesAroundPosition.Contains(destroyable))
+			BoxCollider boxCollider = destroyable.hoverCollider as BoxCollider;
+			float distance = Vector2.Distance(boxCollider.bounds.center, pos);
+			if (boxCollider.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider.bounds.center.z)) && !hoverablesAroundPosition.Contains(destroyable))
 			{
 				hoverablesAroundPosition.Add(destroyable);
 				hoverablesByDistance.Add(new Tuple<IHoverable, float>(destroyable, distance));
@@ -4011,9 +4011,9 @@ public abstract class Room : MonoBehaviour
 			{
 				continue;
 			}
-			BoxCollider boxCollider5 = automatic.hoverCollider as BoxCollider;
-			float distance = Vector2.Distance(boxCollider5.bounds.center, pos);
-			if (boxCollider5.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider5.bounds.center.z)) && !hoverablesAroundPosition.Contains(automatic))
+			BoxCollider boxCollider = automatic.hoverCollider as BoxCollider;
+			float distance = Vector2.Distance(boxCollider.bounds.center, pos);
+			if (boxCollider.bounds.Contains(new Vector3(pos.x, pos.y, boxCollider.bounds.center.z)) && !hoverablesAroundPosition.Contains(automatic))
 			{
 				hoverablesAroundPosition.Add(automatic);
 				hoverablesByDistance.Add(new Tuple<IHoverable, float>(automatic, distance));

@@ -18,10 +18,10 @@ public class SE_BiocidalToxicant : SE_HealthOverTime
             false, false, false, false,
             true, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Biocidal Toxicant");
-		string str = red + tick.ToString() + white;
+		string damageText = red + tick.ToString() + white;
 		this.statusEffectDescription = 
             string.Format(Language.GetTranslationByOriginal("Decreases effectiveness of heals by 50%. Does {0} amount of corrosive damage per second. Lasts for 12s."),
-                str);
+                damageText);
         this.effectPrefab = MonoSingleton<EffectContainer>.instance.nerveGasEffect;
         this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.healDebuffPrefab;
 

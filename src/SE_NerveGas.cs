@@ -19,10 +19,10 @@ public class SE_NerveGas : SE_HealthOverTime
             false, false, false, false,
             true, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Nerve Gas");
-		string str = red + tick.ToString() + white;
+		string damageText = red + tick.ToString() + white;
 		this.statusEffectDescription = 
             string.Format(Language.GetTranslationByOriginal("Decreases movement speed, reloading speed and fire rate by 40%. Does {0} amount of physical damage per second. Lasts for {1}s."),
-                str, effectDuration.ToString());
+                damageText, effectDuration.ToString());
         // The description is formatted before this point, so it shows the undoubled duration. The
         // serialized duration is the doubled one, and a client rebuilding from it doubles it
         // again.

@@ -19,10 +19,10 @@ public class SE_PoisonousGas : SE_HealthOverTime
             false, false, false, false,
             true, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Poisonous Gas");
-		string str = red + tick.ToString() + white;
+		string damageText = red + tick.ToString() + white;
 		this.statusEffectDescription = 
             string.Format(Language.GetTranslationByOriginal("Inside toxic gas cloud! Taking {0} amount of corrosion damage per second. Lasts for {1}s."),
-                str, effectDuration.ToString());
+                damageText, effectDuration.ToString());
         this.effectPrefab = MonoSingleton<EffectContainer>.instance.poisonousGasPrefab;
         this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.poisonPrefab;
 	}

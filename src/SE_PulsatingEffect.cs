@@ -18,10 +18,10 @@ public class SE_PulsatingEffect : StatusEffect
 		this.effectGlobalStacking = false;
 		this.stackAmount = 1;
 		this.statusEffectIconName = "SEIcon_Pulsating";
-        string str = "[C2565B]2[FFFFFF]";
+        string rangeText = "[C2565B]2[FFFFFF]";
         this.statusEffectDescription = 
             string.Format(Language.GetTranslationByOriginal("Interrupts any reloading or tool using actions inside range of {0} every {1}s."), 
-                str, pulseTick.ToString());
+                rangeText, pulseTick.ToString());
 		this.statusEffectGroup = new StatusEffectGroupContainer(
             false, false, false, 
             false, false, false, 

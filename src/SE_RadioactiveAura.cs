@@ -20,10 +20,10 @@ public class SE_RadioactiveAura : AuraEffect<SE_RadioactiveAuraChild>
             false, false, true, false,
             false, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Radioactive Aura");
-		string str = red + (2f + 1.5f * (float)caster.stats.level).ToString() + white;
+		string damageText = red + (2f + 1.5f * (float)caster.stats.level).ToString() + white;
 		this.statusEffectDescription = 
             string.Format(Language.GetTranslationByOriginal("This aura hurts units inside the range of {0} for {1} radiation damage per second."),
-                auraRange, str);
+                auraRange, damageText);
         this.effectPrefab = MonoSingleton<EffectContainer>.instance.radioactiveAuraPrefab;
 	}
     

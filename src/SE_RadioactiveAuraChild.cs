@@ -25,10 +25,10 @@ public class SE_RadioactiveAuraChild : AuraEffectChild
 		this.tickPeriod = 1f;
 		// The first hit comes one full period after creation, not straight away.
 		this.nextTick = Time.time + this.tickPeriod;
-		string str = red + this.damagePerTick.ToString() + white;
+		string damageText = red + this.damagePerTick.ToString() + white;
 		this.statusEffectDescription = 
             string.Format(Language.GetTranslationByOriginal("Inside radioactive aura! Taking {0} amount of damage per second."), 
-                str);
+                damageText);
         this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.radiationDotPrefab;
 	}
     private float damagePerTick;
