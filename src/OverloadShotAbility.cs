@@ -162,13 +162,13 @@ public class OverloadShotAbility : CharacterAbilityHandler
 		}
 		else
 		{
-			Object.Instantiate(MonoSingleton<ExplosionHandler>.instance.explosionPrefabs[28], target.transform.position + new Vector3(0f, target.entityHeight / 2f, 0f), Quaternion.identity);
+			Object.Instantiate(MonoSingleton<ExplosionHandler>.instance.explosionPrefabs[(int)ExplosionType.overloadExplosion1], target.transform.position + new Vector3(0f, target.entityHeight / 2f, 0f), Quaternion.identity);
 		}
 	}
 
 	private void DealSplashDamage(Entity ent)
 	{
-		GameEntity entity = (GameEntity)(object)ent;
+		GameEntity entity = (GameEntity)ent;
 		if (entity == currentTarget || entity.dead || entity.incapacitated || parentEntity.IsFriendly(entity))
 		{
 			return;

@@ -110,12 +110,12 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 				{
 					return true;
 				}
-				foreach (NetPlayer item in MonoSingletonMultiScene<NetworkManager>.instance.peer.playerList)
+				foreach (NetPlayer player in MonoSingletonMultiScene<NetworkManager>.instance.peer.playerList)
 				{
-					LandingParty party = MonoSingleton<LandingPartyHandler>.instance.GetParty(item);
+					LandingParty party = MonoSingleton<LandingPartyHandler>.instance.GetParty(player);
 					// The null party check comes before IsEveryoneDead, so a player with no party
 					// is skipped rather than dereferenced.
-					if (!playersWhoHaveCollectedReward.Contains(item) && party != null && !party.IsEveryoneDead())
+					if (!playersWhoHaveCollectedReward.Contains(player) && party != null && !party.IsEveryoneDead())
 					{
 						return false;
 					}
@@ -632,10 +632,10 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 		{
 			playersWhoHaveCollectedReward.Add(player);
 		}
-		foreach (NetPlayer item in MonoSingletonMultiScene<NetworkManager>.instance.peer.playerList)
+		foreach (NetPlayer otherPlayer in MonoSingletonMultiScene<NetworkManager>.instance.peer.playerList)
 		{
-			LandingParty party = MonoSingleton<LandingPartyHandler>.instance.GetParty(item);
-			if (!playersWhoHaveCollectedReward.Contains(item) && party != null && !party.IsEveryoneDead())
+			LandingParty party = MonoSingleton<LandingPartyHandler>.instance.GetParty(otherPlayer);
+			if (!playersWhoHaveCollectedReward.Contains(otherPlayer) && party != null && !party.IsEveryoneDead())
 			{
 				return;
 			}
@@ -662,24 +662,24 @@ public class QuestRewardHandler : MonoSingleton<QuestRewardHandler>
 	{
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
 		{
-			foreach (NetPlayer item in MonoSingletonMultiScene<NetworkManager>.instance.host.playerList)
+			foreach (NetPlayer player in MonoSingletonMultiScene<NetworkManager>.instance.host.playerList)
 			{
-				LandingParty party = MonoSingleton<LandingPartyHandler>.instance.GetParty(item);
+				LandingParty party = MonoSingleton<LandingPartyHandler>.instance.GetParty(player);
 				// A player with no party is skipped, as in the collection checks.
 				if (party == null || !party.IsEveryoneDead())
 				{
 					continue;
 				}
-				if (item.local)
+				if (player.local)
 				{
 					if (rewardBot != null && !hasLocalPlayerChosenRewards)
 					{
 						rewardBot.DisplayQuestWindow();
 					}
 				}
-				else if (!rewardedPlayers.Contains(item))
+				else if (!rewardedPlayers.Contains(player))
 				{
-					HostSend.WorldSync.DisplayQuestWindow(item);
+					HostSend.WorldSync.DisplayQuestWindow(player);
 				}
 			}
 		}

@@ -2795,11 +2795,11 @@ public abstract class Room : MonoBehaviour
 
 	public virtual bool RectCollidesWithElement(Rect rect)
 	{
-		foreach (RoomEventElement item in elementList)
+		foreach (RoomEventElement element in elementList)
 		{
-			float x = item.transform.position.x - item.dimensions.width / 2f;
-			Vector3 position = item.transform.position;
-			if (rect.OverlapsWithRect(new Rect(x, position.y - item.dimensions.height / 2f, item.dimensions.width, item.dimensions.height)))
+			float x = element.transform.position.x - element.dimensions.width / 2f;
+			Vector3 position = element.transform.position;
+			if (rect.OverlapsWithRect(new Rect(x, position.y - element.dimensions.height / 2f, element.dimensions.width, element.dimensions.height)))
 			{
 				return true;
 			}
