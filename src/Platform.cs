@@ -202,7 +202,7 @@ public class Platform
         }
         else
         {
-            AudioHandler.instance.ElevatorStopSound(CombatSoundContainer.instance.soundAssets[14]);
+            AudioHandler.instance.ElevatorStopSound(CombatSoundContainer.instance.soundAssets[(int)CombatSound.elevatorEnd]);
         }
 
         //update all collisions
@@ -244,7 +244,7 @@ public class Platform
         }
         else
         {
-            AudioHandler.instance.ElevatorStopSound(CombatSoundContainer.instance.soundAssets[14]);
+            AudioHandler.instance.ElevatorStopSound(CombatSoundContainer.instance.soundAssets[(int)CombatSound.elevatorEnd]);
         }
     }
 
@@ -396,7 +396,7 @@ public class Platform
         }
         else
         {
-            AudioHandler.instance.ElevatorStartSound(elevatorPlatform, CombatSoundContainer.instance.soundAssets[13], CombatSoundContainer.instance.soundAssets[12]);
+            AudioHandler.instance.ElevatorStartSound(elevatorPlatform, CombatSoundContainer.instance.soundAssets[(int)CombatSound.elevatorRideLoop], CombatSoundContainer.instance.soundAssets[(int)CombatSound.elevatorStart]);
         }
 
         //Unstick all collisions; clear char tasks if any present

@@ -69,15 +69,15 @@ public class ResearchItemData
     {
         // Colors holds 0-255 components and EncodeColor expects 0-1, hence the division; indexes 0
         // to 8 follow the quality order.
-        string poorCount = NGUIText.EncodeColor(NumResearchedPoor.ToString(), ItemQualityColors.Colors[0] / 255.0f);
-        string commonCount = NGUIText.EncodeColor(NumResearchedCommon.ToString(), ItemQualityColors.Colors[1] / 255.0f);
-        string uncommonCount = NGUIText.EncodeColor(NumResearchedUncommon.ToString(), ItemQualityColors.Colors[2] / 255.0f);
-        string exceptionalCount = NGUIText.EncodeColor(NumResearchedExceptional.ToString(), ItemQualityColors.Colors[3] / 255.0f);
-        string rareCount = NGUIText.EncodeColor(NumResearchedRare.ToString(), ItemQualityColors.Colors[4] / 255.0f);
-        string epicCount = NGUIText.EncodeColor(NumResearchedEpic.ToString(), ItemQualityColors.Colors[5] / 255.0f);
-        string artifactCount = NGUIText.EncodeColor(NumResearchedArtifact.ToString(), ItemQualityColors.Colors[6] / 255.0f);
-        string legendaryCount = NGUIText.EncodeColor(NumResearchedLegendary.ToString(), ItemQualityColors.Colors[7] / 255.0f);
-        string ultimateCount = NGUIText.EncodeColor(NumResearchedUltimate.ToString(), ItemQualityColors.Colors[8] / 255.0f);
+        string poorCount = NGUIText.EncodeColor(NumResearchedPoor.ToString(), ItemQualityColors.Colors[(int)ItemQuality.poor] / 255.0f);
+        string commonCount = NGUIText.EncodeColor(NumResearchedCommon.ToString(), ItemQualityColors.Colors[(int)ItemQuality.common] / 255.0f);
+        string uncommonCount = NGUIText.EncodeColor(NumResearchedUncommon.ToString(), ItemQualityColors.Colors[(int)ItemQuality.uncommon] / 255.0f);
+        string exceptionalCount = NGUIText.EncodeColor(NumResearchedExceptional.ToString(), ItemQualityColors.Colors[(int)ItemQuality.exceptional] / 255.0f);
+        string rareCount = NGUIText.EncodeColor(NumResearchedRare.ToString(), ItemQualityColors.Colors[(int)ItemQuality.rare] / 255.0f);
+        string epicCount = NGUIText.EncodeColor(NumResearchedEpic.ToString(), ItemQualityColors.Colors[(int)ItemQuality.epic] / 255.0f);
+        string artifactCount = NGUIText.EncodeColor(NumResearchedArtifact.ToString(), ItemQualityColors.Colors[(int)ItemQuality.artifact] / 255.0f);
+        string legendaryCount = NGUIText.EncodeColor(NumResearchedLegendary.ToString(), ItemQualityColors.Colors[(int)ItemQuality.legendary] / 255.0f);
+        string ultimateCount = NGUIText.EncodeColor(NumResearchedUltimate.ToString(), ItemQualityColors.Colors[(int)ItemQuality.ultimate] / 255.0f);
 
         string tooltip = null;
 

@@ -2362,7 +2362,7 @@ public abstract class Room : MonoBehaviour
 						// Non-collidable elements are lined up leftward from the centre, one
 						// element width per element placed so far.
 						x = dimensions.x + dimensions.width * 1f / 2f - elementCount * this.parentMap.elementPrefabDimensions[def.model].width;
-						y = dimensions.y + this.parentMap.prefabDimensions[0].height;
+						y = dimensions.y + this.parentMap.prefabDimensions[(int)SpaceStationRoomElementType.floor].height;
 						if (def.floorX >= 0f || def.floorY >= 0f)
 						{
 							Vector3 floorPosition = GetFloorPosition(new Vector2(def.floorX, def.floorY));
@@ -2443,7 +2443,7 @@ public abstract class Room : MonoBehaviour
 		}
 		else
 		{
-			element = this.InstantiateEventElement(modelPrefab, this.parentMap.prefabDimensions[0].height, spriteDimensions);
+			element = this.InstantiateEventElement(modelPrefab, this.parentMap.prefabDimensions[(int)SpaceStationRoomElementType.floor].height, spriteDimensions);
 		}
 		RoomLootContainer lootContainer = element.GetComponent<RoomLootContainer>();
 		if (lootContainer != null)
