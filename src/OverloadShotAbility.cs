@@ -53,7 +53,7 @@ public class OverloadShotAbility : CharacterAbilityHandler
 		associatedSniper = null;
 		if (user.techs.marine_I.achieved && target.actualStatics != null)
 		{
-			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sortedStatusEffect in target.actualStatics.casterSortedStatusEffects[122])
+			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sortedStatusEffect in target.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim])
 			{
 				if (sortedStatusEffect.Value.Count > sniperStackCount)
 				{
@@ -71,7 +71,7 @@ public class OverloadShotAbility : CharacterAbilityHandler
 		{
 			return false;
 		}
-		GameEntity targetEntity = (GameEntity)(object)user.target;
+		GameEntity targetEntity = (GameEntity)user.target;
 		if (!CanBeUsedOn(user, targetEntity))
 		{
 			return false;

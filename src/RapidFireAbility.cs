@@ -62,10 +62,10 @@ public class RapidFireAbility : CharacterAbilityHandler
 		// Immediate reloads give the burst a full clip from both weapons.
 		user.weapon.ReloadWeapon(canFireImmediately: true);
 		user.secondaryWeapon.ReloadWeapon(canFireImmediately: true);
-		((Character)(object)user).firingRapidly = true;
+		((Character)user).firingRapidly = true;
 		if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 		{
-			GameEntity targetEntity = (GameEntity)(object)user.target;
+			GameEntity targetEntity = (GameEntity)user.target;
 			// Depends on CanBeUsed having just set associatedSniper and on the user still having a
 			// target.
 			if (targetEntity.actualStatics.NumStatusEffectsInStack(user, statusEffectStackType) < stackRequirement && associatedSniper != null)
@@ -95,7 +95,7 @@ public class RapidFireAbility : CharacterAbilityHandler
 		// run before Use.
 		if (user.techs.marine_I.achieved && user.target != null)
 		{
-			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sortedStatusEffect in ((GameEntity)(object)user.target).actualStatics.casterSortedStatusEffects[122])
+			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sortedStatusEffect in ((GameEntity)user.target).actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim])
 			{
 				if (sortedStatusEffect.Value.Count > sniperStackCount)
 				{
@@ -104,7 +104,7 @@ public class RapidFireAbility : CharacterAbilityHandler
 				}
 			}
 		}
-		if (user.target != null && (((GameEntity)(object)user.target).actualStatics.NumStatusEffectsInStack(user, statusEffectStackType) >= statusEffectStackRequirement || sniperStackCount >= statusEffectStackRequirement))
+		if (user.target != null && (((GameEntity)user.target).actualStatics.NumStatusEffectsInStack(user, statusEffectStackType) >= statusEffectStackRequirement || sniperStackCount >= statusEffectStackRequirement))
 		{
 			return !IsInCooldown();
 		}
