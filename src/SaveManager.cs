@@ -1517,14 +1517,14 @@ public class SaveManager : Singleton<SaveManager>
         {
             file.Read(out baseNameAdditional, 16);
         }
-        else if (itemQuality == 6 || itemQuality == 7 || itemQuality == 8)
+        else if (itemQuality == (byte)ItemQuality.artifact || itemQuality == (byte)ItemQuality.legendary || itemQuality == (byte)ItemQuality.ultimate)
         {
             file.Read(out baseNameAdditional, 14);
         }
 
         // Whether the misc type byte is read must follow the same rule SaveInventoryItem uses to
         // write it.
-        if (itemType == 4)
+        if (itemType == (byte)InventoryItem.Type.misc)
         {
             file.Read(out itemType2, 2);
         }
@@ -1566,7 +1566,7 @@ public class SaveManager : Singleton<SaveManager>
         {
             loadedItem.SetName(baseNameAdditional, baseName);
         }
-        else if (loadedItem != null && (itemQuality == 6 || itemQuality == 7 || itemQuality == 8))
+        else if (loadedItem != null && (itemQuality == (byte)ItemQuality.artifact || itemQuality == (byte)ItemQuality.legendary || itemQuality == (byte)ItemQuality.ultimate))
         {
             if (baseNameAdditional != string.Empty && baseNameAdditional != null)
             {
@@ -1625,7 +1625,7 @@ public class SaveManager : Singleton<SaveManager>
             }
             break;
         case InventoryItem.Type.misc:
-            if (itemType2 == 3) {
+            if (itemType2 == (byte)MiscItemType.credits) {
                 int creditsBaseAmount;
                 file.Read(out creditsBaseAmount, 2);
                 InventoryCreditsMiscItem miscItem = (InventoryCreditsMiscItem)loadedItem;
