@@ -519,16 +519,16 @@ public class Platform
         }
     }
 
-    public void AddStaticObjectToPlatform(GameObject obj)
+    public void AddStaticObjectToPlatform(GameObject staticObject)
     {
-        if (!objectsOnPlatform.Contains(obj))
-            objectsOnPlatform.Add(obj);
+        if (!objectsOnPlatform.Contains(staticObject))
+            objectsOnPlatform.Add(staticObject);
     }
 
-    public void RemoveStaticObjectFromPlatform(GameObject obj)
+    public void RemoveStaticObjectFromPlatform(GameObject staticObject)
     {
-        if (objectsOnPlatform.Contains(obj))
-            objectsOnPlatform.Remove(obj);
+        if (objectsOnPlatform.Contains(staticObject))
+            objectsOnPlatform.Remove(staticObject);
     }
     
     public void AddEntityToPlatform(Entity entity)

@@ -29,10 +29,10 @@ public class PointyArrowSystem : MonoBehaviour
                 }
                 else
                 {
-                    GameObject obj = (GameObject)Instantiate(Resources.Load<GameObject>("PointyArrowSystem"));
-                    obj.name = "PointyArrowSystem";
-                    myInstance = obj.GetComponent<PointyArrowSystem>();
-                    DontDestroyOnLoad(obj);
+                    GameObject systemObject = (GameObject)Instantiate(Resources.Load<GameObject>("PointyArrowSystem"));
+                    systemObject.name = "PointyArrowSystem";
+                    myInstance = systemObject.GetComponent<PointyArrowSystem>();
+                    DontDestroyOnLoad(systemObject);
                 }
             }
 

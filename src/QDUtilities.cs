@@ -309,9 +309,9 @@ public class QDUtilities
                         {
                             // Array elements that are not simple are built with a parameterless
                             // constructor and filled recursively.
-                            object obj2 = Activator.CreateInstance(listType);
-                            FromXmlElement(obj2, item);
-                            arr.SetValue(obj2, i);
+                            object entry = Activator.CreateInstance(listType);
+                            FromXmlElement(entry, item);
+                            arr.SetValue(entry, i);
                         }
                     }
                     property.SetValue(obj, arr);
@@ -354,9 +354,9 @@ public class QDUtilities
                             Type _type = Type.GetType(item.Name);
                             if (_type == null)
                                 _type = Array.Find(listType.Assembly.GetTypes(), x => x.Name == item.Name && listType.IsAssignableFrom(x)) ?? listType;
-                            object obj2 = Activator.CreateInstance(_type);
-                            FromXmlElement(obj2, item);
-                            arr.Add(obj2);
+                            object entry = Activator.CreateInstance(_type);
+                            FromXmlElement(entry, item);
+                            arr.Add(entry);
                         }
                     }
                     property.SetValue(obj, arr);
@@ -384,9 +384,9 @@ public class QDUtilities
                     filledFields.Add(property);
                     // A nested object is always created new with a parameterless constructor,
                     // rather than filling the existing field value.
-                    object obj2 = Activator.CreateInstance(property.FieldType);
-                    FromXmlElement(obj2, child);
-                    property.SetValue(obj, obj2);
+                    object nested = Activator.CreateInstance(property.FieldType);
+                    FromXmlElement(nested, child);
+                    property.SetValue(obj, nested);
                 }
             }
         }
@@ -617,9 +617,9 @@ public class QDUtilities
     public static float PrcBetween(float num, float min, float max)
     {
         float total = max - min;
-        float num2 = num - min;
+        float offset = num - min;
 
-        return (num2 / total);
+        return (offset / total);
     }
 
     /// <summary>
@@ -652,9 +652,7 @@ public class QDUtilities
     {
         // The fraction is clamped to 0..1, so input outside scale 1 behaves like its nearest end.
         float prc = Mathf.Clamp01(PrcBetween(scale1Value, scale1Min, scale1Max));
-        float val = PrcValue(prc, scale2Min, scale2Max);
-
-        return val;
+        return PrcValue(prc, scale2Min, scale2Max);
     }
     #endregion
 }

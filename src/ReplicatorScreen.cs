@@ -111,10 +111,10 @@ public class ReplicatorScreen : MetaGameScreen
 		// Done before Hide so the panel corners are read while the scroll view is still laid out.
 		SetReplicatedItemCutRect();
 		
-		GameObject obj = NGUITools.AddChild(MonoSingleton<MetaGameHandler>.instance.uiRoot,itemPopupPrefab);
-		itemInfoPopupWindow = obj.GetComponent<UIItemInfoWindow>();
-		obj.transform.position = new Vector3(0f,0f,-5f);
-		obj.SetActive(false);
+		GameObject popup = NGUITools.AddChild(MonoSingleton<MetaGameHandler>.instance.uiRoot,itemPopupPrefab);
+		itemInfoPopupWindow = popup.GetComponent<UIItemInfoWindow>();
+		popup.transform.position = new Vector3(0f,0f,-5f);
+		popup.SetActive(false);
 		
 		// These subscriptions must be matched by the removals in OnDestroy, or the singletons keep
 		// calling a destroyed screen.
