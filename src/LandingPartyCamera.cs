@@ -394,8 +394,8 @@ public class LandingPartyCamera : MonoBehaviour {
                 // remainingTime is actually the elapsed fraction, 0 to 1. Amplitude is intensity *
                 // e^(-2t): halfway through it is about 0.37 of intensity, and it ends near 0.14.
                 float remainingTime = 1f - ((shakeTimer - time) / shakeDuration);
-                shakingVector.x = position.x + (shakeIntensity * Mathf.Exp(-2f * remainingTime) * Mathf.Cos(Random.Range(0f, movementAcc) * remainingTime)) + offsetX;
-                shakingVector.y = position.y + (shakeIntensity * Mathf.Exp(-2f * remainingTime) * Mathf.Sin(Random.Range(0f, movementAcc) * remainingTime)) + offsetY;
+                shakingVector.x = position.x + (shakeIntensity * Mathf.Exp(-2f * remainingTime) * Mathf.Cos(Random.Range(0f, 20f) * remainingTime)) + offsetX;
+                shakingVector.y = position.y + (shakeIntensity * Mathf.Exp(-2f * remainingTime) * Mathf.Sin(Random.Range(0f, 20f) * remainingTime)) + offsetY;
             } else {
                 // Once the shake time has passed, the flag is cleared and only the scroll offset
                 // is applied.
@@ -633,8 +633,8 @@ public class LandingPartyCamera : MonoBehaviour {
 			float time = newTime;
 			if (time < shakeTimer) {
                 float remainingTime = 1f - ((shakeTimer - time) / shakeDuration);
-                shakingVector.x = (shakeIntensity * Mathf.Exp(-2f * remainingTime) * Mathf.Cos(Random.Range(0f, movementAcc) * remainingTime));
-                shakingVector.y = (shakeIntensity * Mathf.Exp(-2f * remainingTime) * Mathf.Sin(Random.Range(0f, movementAcc) * remainingTime));
+                shakingVector.x = (shakeIntensity * Mathf.Exp(-2f * remainingTime) * Mathf.Cos(Random.Range(0f, 20f) * remainingTime));
+                shakingVector.y = (shakeIntensity * Mathf.Exp(-2f * remainingTime) * Mathf.Sin(Random.Range(0f, 20f) * remainingTime));
                 position.x += shakingVector.x;
                 position.y += shakingVector.y;
             } else {

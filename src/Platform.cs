@@ -21,8 +21,7 @@ public class Platform
     /// </summary>
     private const float MultiplayerSyncInterval = 0.25f;
     /// <summary>
-    /// Reused for two things: the height gap (world units) a sync must exceed before snapping, and
-    /// the seconds of motion blur after a stop.
+    /// The height gap (world units) a sync must exceed before snapping.
     /// </summary>
     private const float MaxElevatorDrift = 0.5f;
     /// <summary>
@@ -212,7 +211,7 @@ public class Platform
                 continue;
             test.collisionEntity.ForceUpdate();
         }
-        motionBlurTimeout = Time.time + MaxElevatorDrift;
+        motionBlurTimeout = Time.time + 0.5f;
         platformSpeed = 0;
         isMoving = false;
 

@@ -43,22 +43,22 @@ public class RemoveElementInsideRoom : MonoBehaviour
             {
                 if (room.boundaries.OverlapsWithRect(new Rect(spriteRenderer.bounds.min.x, spriteRenderer.bounds.min.y, spriteRenderer.bounds.max.x - spriteRenderer.bounds.min.x, spriteRenderer.bounds.max.y - spriteRenderer.bounds.min.y)))
                 {
-                    var right = room.GetRoomAtDirection(true);
-                    var left = room.GetRoomAtDirection(false);
-                    if (right != null && right.type != RoomType.outside)
+                    var leftRoom = room.GetRoomAtDirection(true);
+                    var rightRoom = room.GetRoomAtDirection(false);
+                    if (leftRoom != null && leftRoom.type != RoomType.outside)
                     {
                         // Right edge of the neighbour plus its entrance width.
-                        if (transform.position.x < right.boundaries.x + right.boundaries.width + right.entranceWidth)
+                        if (transform.position.x < leftRoom.boundaries.x + leftRoom.boundaries.width + leftRoom.entranceWidth)
                         {
                             room.RemoveToggleableObjectsFromHandler(this.gameObject);
                             RemoveReferencesToObject();
                             MonoBehaviour.Destroy(this.gameObject);
                         }
                     }
-                    if (left != null && left.type != RoomType.outside)
+                    if (rightRoom != null && rightRoom.type != RoomType.outside)
                     {
                         // Left edge of the neighbour, minus its wall thickness and entrance width.
-                        if (transform.position.x > left.boundaries.x - left.thicknessOfWalls - left.entranceWidth)
+                        if (transform.position.x > rightRoom.boundaries.x - rightRoom.thicknessOfWalls - rightRoom.entranceWidth)
                         {
                             room.RemoveToggleableObjectsFromHandler(this.gameObject);
                             RemoveReferencesToObject();

@@ -914,7 +914,7 @@ public class RoomShadow : MonoBehaviour
 			Vector3 cPos = c.transform.position;
 
 			float dist = Mathf.Abs(cPos.x - roomCenter.x);
-			bool distEquals = Utils.FloatEquals(closestCharPos.x - cPos.x, 0, ShadowDarknessForScouts);
+			bool distEquals = Utils.FloatEquals(closestCharPos.x - cPos.x, 0, 0.05f);
 
 			// Picks the character closest to this room's centre in x. When two share nearly the
 			// same x, the lower one wins.

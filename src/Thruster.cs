@@ -79,9 +79,8 @@ public class Thruster : MonoBehaviour {
 		// target and wobble apply.
 		Vector3 targetPosition = entity.HoldingPosition() ? currentPosition : position;
 
-		// The horizontal wobble reuses proximityHysteresis as its amplitude: 0.05 *
-		// wobbleMultiplier.
-		targetPosition.x += proximityHysteresis * Mathf.Cos(wobbleSpeed * 5.5f * time + wobbleOffset) * wobbleMultiplier;
+		// The horizontal wobble's amplitude is 0.05 * wobbleMultiplier.
+		targetPosition.x += 0.05f * Mathf.Cos(wobbleSpeed * 5.5f * time + wobbleOffset) * wobbleMultiplier;
 		targetPosition.y = currentRoom.FloorHeight(
 			targetPosition.x,
 			targetPosition.y,
