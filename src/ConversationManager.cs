@@ -207,12 +207,12 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 		}
 		for (int j = 0; j < 10; j++)
 		{
-			GameObject gameObject = NGUITools.AddChild(conversationLabelParent, conversationLabelPrefab);
-			UIConversationLabel component = gameObject.GetComponent<UIConversationLabel>();
-			if (component != null)
+			GameObject labelObject = NGUITools.AddChild(conversationLabelParent, conversationLabelPrefab);
+			UIConversationLabel label = labelObject.GetComponent<UIConversationLabel>();
+			if (label != null)
 			{
-				conversationLabels.Add(component);
-				gameObject.SetActive(value: false);
+				conversationLabels.Add(label);
+				labelObject.SetActive(value: false);
 			}
 		}
 		conversationLabelParent.GetComponent<UIGrid>().Reposition();
@@ -231,11 +231,11 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 		}
 		if (voteInProgress)
 		{
-			float num = votingEnds - Time.time;
-			float num2 = num / 10f;
-			voteLabel.text = "0:" + ((int)Mathf.Max(0f, num)).ToString("D2");
-			VoteTimerObject.GetComponent<UISprite>().fillAmount = Mathf.Clamp01(num2);
-			if (NetworkManager.instance.isHost && num <= 0f)
+			float timeLeft = votingEnds - Time.time;
+			float timerFill = timeLeft / 10f;
+			voteLabel.text = "0:" + ((int)Mathf.Max(0f, timeLeft)).ToString("D2");
+			VoteTimerObject.GetComponent<UISprite>().fillAmount = Mathf.Clamp01(timerFill);
+			if (NetworkManager.instance.isHost && timeLeft <= 0f)
 			{
 				RevokeVotingRightsFromSlowPlayersIfNecessary();
 				CountVotes();
@@ -243,11 +243,11 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 		}
 		else if (confirmableBubbleVisible)
 		{
-			float num3 = autoProceedIn - Time.time;
-			float num4 = num3 / 10f;
-			voteLabel.text = "0:" + ((int)Mathf.Max(0f, num3)).ToString("D2");
-			VoteTimerObject.GetComponent<UISprite>().fillAmount = Mathf.Clamp01(num4);
-			if (NetworkManager.instance.isHost && num3 <= 0f)
+			float timeLeft = autoProceedIn - Time.time;
+			float timerFill = timeLeft / 10f;
+			voteLabel.text = "0:" + ((int)Mathf.Max(0f, timeLeft)).ToString("D2");
+			VoteTimerObject.GetComponent<UISprite>().fillAmount = Mathf.Clamp01(timerFill);
+			if (NetworkManager.instance.isHost && timeLeft <= 0f)
 			{
 				RevokeVotingRightsFromSlowPlayersIfNecessary();
 				confirmableButtonWasNotPressed = true;
@@ -265,98 +265,98 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 		TextAsset textAsset = Resources.Load<TextAsset>(fileName.Split('.')[0]);
 		StreamReader streamReader = new StreamReader(new MemoryStream(textAsset.bytes));
 		RawNode rawNode = null;
-		string text;
-		while ((text = streamReader.ReadLine()) != null)
+		string line;
+		while ((line = streamReader.ReadLine()) != null)
 		{
-			if (text.Length == 0)
+			if (line.Length == 0)
 			{
 				continue;
 			}
-			if (text.StartsWith(":: "))
+			if (line.StartsWith(":: "))
 			{
-				string[] array = text.Split(new char[1] { ' ' }, 3);
-				if (array.Length <= 1)
+				string[] parts = line.Split(new char[1] { ' ' }, 3);
+				if (parts.Length <= 1)
 				{
 					continue;
 				}
-				string text2 = array[1];
-				rawNode = new RawNode(text2);
-				if (nodes.ContainsKey(text2))
+				string nodeName = parts[1];
+				rawNode = new RawNode(nodeName);
+				if (nodes.ContainsKey(nodeName))
 				{
 					UnityEngine.Debug.Log("OMG!");
 				}
 				// Dictionary.Add throws on a duplicate node name, so the log above is followed by
 				// an exception and the rest of the file is not read.
-				nodes.Add(text2, rawNode);
-				if (array.Length <= 2)
+				nodes.Add(nodeName, rawNode);
+				if (parts.Length <= 2)
 				{
 					continue;
 				}
 				// The tag part is split on brackets and spaces, so "[market entity:guard]" gives
 				// the two tags "market" and "entity:guard".
-				string[] array2 = array[2].Split(new char[3] { '[', ']', ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
-				foreach (string item in array2)
+				string[] tags = parts[2].Split(new char[3] { '[', ']', ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
+				foreach (string tag in tags)
 				{
-					rawNode.tags.Add(item);
+					rawNode.tags.Add(tag);
 				}
 			}
-			else if (!text.StartsWith("[["))
+			else if (!line.StartsWith("[["))
 			{
-				rawNode.value = text;
+				rawNode.value = line;
 			}
 			else
 			{
 				// "[[target]]" splits into one part and becomes the node's jump target.
 				// "[[text|target]]" becomes an option whose shown text is the first part and whose
 				// link is the second part. Any third part is ignored.
-				string[] array3 = text.Split(new string[3] { "[[", "]]", "|" }, System.StringSplitOptions.RemoveEmptyEntries);
-				if (array3.Length == 1)
+				string[] linkParts = line.Split(new string[3] { "[[", "]]", "|" }, System.StringSplitOptions.RemoveEmptyEntries);
+				if (linkParts.Length == 1)
 				{
-					rawNode.jumpTarget = array3[0];
+					rawNode.jumpTarget = linkParts[0];
 					continue;
 				}
-				bool flag = array3[0].Contains("%once%");
-				bool flag2 = array3[0].Contains("%action%");
-				string text3 = array3[0];
-				string text4 = null;
-				string value = array3[1];
+				bool removeAfterUsed = linkParts[0].Contains("%once%");
+				bool isAction = linkParts[0].Contains("%action%");
+				string optionText = linkParts[0];
+				string actualValue = null;
+				string link = linkParts[1];
 				// "text#actual" separates the text shown on the label from a second value stored
 				// on the option node. Only the first two '#' parts are used.
-				if (text3.Contains("#"))
+				if (optionText.Contains("#"))
 				{
-					string[] array4 = text3.Split('#');
-					text3 = array4[0];
-					if (array4.Length > 1)
+					string[] textParts = optionText.Split('#');
+					optionText = textParts[0];
+					if (textParts.Length > 1)
 					{
-						text4 = array4[1];
+						actualValue = textParts[1];
 					}
 				}
 				// The markers are only stripped from the text. The flags keep them, so "%once%"
 				// makes the option single-use and "%action%" marks it as an action that is not
 				// spoken.
-				if (flag)
+				if (removeAfterUsed)
 				{
-					if (!string.IsNullOrEmpty(text3))
+					if (!string.IsNullOrEmpty(optionText))
 					{
-						text3 = text3.Replace("%once%", string.Empty);
+						optionText = optionText.Replace("%once%", string.Empty);
 					}
-					if (!string.IsNullOrEmpty(text4))
+					if (!string.IsNullOrEmpty(actualValue))
 					{
-						text4 = text4.Replace("%once%", string.Empty);
+						actualValue = actualValue.Replace("%once%", string.Empty);
 					}
 				}
-				if (flag2)
+				if (isAction)
 				{
-					if (!string.IsNullOrEmpty(text3))
+					if (!string.IsNullOrEmpty(optionText))
 					{
-						text3 = text3.Replace("%action%", string.Empty);
+						optionText = optionText.Replace("%action%", string.Empty);
 					}
-					if (!string.IsNullOrEmpty(text4))
+					if (!string.IsNullOrEmpty(actualValue))
 					{
-						text4 = text4.Replace("%action%", string.Empty);
+						actualValue = actualValue.Replace("%action%", string.Empty);
 					}
 				}
-				rawNode.options.Add(new RawNode.Option(text3, text4, value, flag, flag2));
+				rawNode.options.Add(new RawNode.Option(optionText, actualValue, link, removeAfterUsed, isAction));
 			}
 		}
 	}
@@ -370,37 +370,37 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 	{
 		foreach (KeyValuePair<string, RawNode> node in nodes)
 		{
-			RawNode value = node.Value;
-			if (!string.IsNullOrEmpty(value.jumpTarget))
+			RawNode rawNode = node.Value;
+			if (!string.IsNullOrEmpty(rawNode.jumpTarget))
 			{
-				RawNode rawNode = (nodes.ContainsKey(value.jumpTarget) ? nodes[value.jumpTarget] : null);
-				if (rawNode != null)
+				RawNode targetNode = (nodes.ContainsKey(rawNode.jumpTarget) ? nodes[rawNode.jumpTarget] : null);
+				if (targetNode != null)
 				{
-					rawNode.SetLinked();
+					targetNode.SetLinked();
 				}
 			}
-			if (value.options.Count == 0)
+			if (rawNode.options.Count == 0)
 			{
 				continue;
 			}
-			foreach (RawNode.Option option in value.options)
+			foreach (RawNode.Option option in rawNode.options)
 			{
 				if (!string.IsNullOrEmpty(option.link))
 				{
-					RawNode rawNode2 = (nodes.ContainsKey(option.link) ? nodes[option.link] : null);
-					if (rawNode2 != null)
+					RawNode linkedNode = (nodes.ContainsKey(option.link) ? nodes[option.link] : null);
+					if (linkedNode != null)
 					{
-						rawNode2.SetLinked();
+						linkedNode.SetLinked();
 					}
 				}
 			}
 		}
-		foreach (KeyValuePair<string, RawNode> node2 in nodes)
+		foreach (KeyValuePair<string, RawNode> node in nodes)
 		{
-			RawNode value2 = node2.Value;
-			if (value2.startsConversation)
+			RawNode rawNode = node.Value;
+			if (rawNode.startsConversation)
 			{
-				conversations.Add(value2);
+				conversations.Add(rawNode);
 			}
 		}
 	}
@@ -417,21 +417,21 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 			}
 			// Every conversation gets an empty root node. ProceedToNextNode always moves to
 			// children[0] before it acts, so the root is never displayed itself.
-			ConversationNode conversationNode = new ConversationNode(conversation.name, null, null, null, ConversationNode.Type.empty, ConversationNode.Target.owner);
-			Conversation conversation2 = new Conversation(conversation.name, conversationNode);
-			conversations.Add(conversation.name, conversation2);
+			ConversationNode rootNode = new ConversationNode(conversation.name, null, null, null, ConversationNode.Type.empty, ConversationNode.Target.owner);
+			Conversation newConversation = new Conversation(conversation.name, rootNode);
+			conversations.Add(conversation.name, newConversation);
 			foreach (string tag in conversation.tags)
 			{
 				if (tag.Contains(":"))
 				{
-					string[] array = tag.Split(':');
+					string[] keyValue = tag.Split(':');
 					// Only tags of the form "key:value" become conversation triggers. A tag with
 					// more than one ':' keeps just its first two parts.
-					conversation2.AddTrigger(array[0], array[1]);
+					newConversation.AddTrigger(keyValue[0], keyValue[1]);
 				}
 			}
-			ConversationNode child = ParseConversationNode(conversation2, conversation, nodes);
-			conversationNode.AddChild(child);
+			ConversationNode child = ParseConversationNode(newConversation, conversation, nodes);
+			rootNode.AddChild(child);
 		}
 	}
 
@@ -442,49 +442,49 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 	private ConversationNode ParseConversationNode(Conversation conversation, RawNode root, Dictionary<string, RawNode> nodes, ConversationNode.Type nodeType = ConversationNode.Type.line)
 	{
 		ConversationNode.Type type = nodeType;
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
-		bool flag4 = false;
-		bool flag5 = false;
-		bool flag6 = false;
+		bool isMarket = false;
+		bool isAction = false;
+		bool spokenByPlayer = false;
+		bool spokenByRandomMember = false;
+		bool spokenByEntity = false;
+		bool spokenByObject = false;
 		string talkingEntityID = null;
-		List<string> list = new List<string>();
+		List<string> globalTriggers = new List<string>();
 		foreach (string tag in root.tags)
 		{
 			if (tag == "market")
 			{
-				flag = true;
+				isMarket = true;
 				continue;
 			}
 			if (tag == "player")
 			{
-				flag3 = true;
+				spokenByPlayer = true;
 				continue;
 			}
 			if (tag == "player_random")
 			{
-				flag4 = true;
+				spokenByRandomMember = true;
 				continue;
 			}
 			if (tag.StartsWith("entity:"))
 			{
-				flag5 = true;
+				spokenByEntity = true;
 				talkingEntityID = tag.Remove(0, 7);
 				continue;
 			}
 			if (tag.StartsWith("object:"))
 			{
-				flag6 = true;
+				spokenByObject = true;
 				talkingEntityID = tag.Remove(0, 7);
 				continue;
 			}
 			if (tag.StartsWith("globaltrigger:"))
 			{
-				string item = tag.Remove(0, 14);
-				if (!string.IsNullOrEmpty(item))
+				string trigger = tag.Remove(0, 14);
+				if (!string.IsNullOrEmpty(trigger))
 				{
-					list.Add(item);
+					globalTriggers.Add(trigger);
 				}
 				continue;
 			}
@@ -497,24 +497,24 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 		ConversationNode.Target target = ConversationNode.Target.owner;
 		// Option and sell nodes are always spoken by the player. Among the tags, "player" takes
 		// priority over "player_random", then "entity:", then "object:".
-		if (type == ConversationNode.Type.option || type == ConversationNode.Type.sell || flag3)
+		if (type == ConversationNode.Type.option || type == ConversationNode.Type.sell || spokenByPlayer)
 		{
 			target = ConversationNode.Target.player;
 		}
-		else if (flag4)
+		else if (spokenByRandomMember)
 		{
 			target = ConversationNode.Target.playerRandom;
 		}
-		else if (flag5)
+		else if (spokenByEntity)
 		{
 			target = ConversationNode.Target.eventEntity;
 		}
-		else if (flag6)
+		else if (spokenByObject)
 		{
 			target = ConversationNode.Target.eventObject;
 		}
 		ConversationNode actualNode = new ConversationNode(root.name, root.value, null, talkingEntityID, type, target);
-		list.ForEach(delegate(string s)
+		globalTriggers.ForEach(delegate(string s)
 		{
 			actualNode.AddGlobalTrigger(s);
 		});
@@ -523,35 +523,35 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 		{
 			foreach (RawNode.Option option in root.options)
 			{
-				ConversationNode.Type type2 = ConversationNode.Type.option;
+				ConversationNode.Type optionType = ConversationNode.Type.option;
 				// An option in a "market" node becomes a sell entry only if its text is a valid
 				// loot item name. Otherwise it stays an ordinary answer.
-				if (flag && MonoSingletonMultiScene<LootHandler>.instance.IsValidItemName(option.value))
+				if (isMarket && MonoSingletonMultiScene<LootHandler>.instance.IsValidItemName(option.value))
 				{
-					type2 = ConversationNode.Type.sell;
+					optionType = ConversationNode.Type.sell;
 				}
-				ConversationNode conversationNode = new ConversationNode(option.value, option.value, option.actualValue, null, type2, ConversationNode.Target.player);
+				ConversationNode optionNode = new ConversationNode(option.value, option.value, option.actualValue, null, optionType, ConversationNode.Target.player);
 				// The option node sits between the question and its answer node, so choosing it
 				// can show the player's line before the conversation goes on.
-				ConversationNode conversationNode2 = conversation.FindNode(option.link) ?? ParseConversationNode(conversation, nodes[option.link], nodes);
+				ConversationNode answerNode = conversation.FindNode(option.link) ?? ParseConversationNode(conversation, nodes[option.link], nodes);
 				if (option.RemoveAfterUsed)
 				{
-					conversationNode.DisableAfterChoosing = true;
+					optionNode.DisableAfterChoosing = true;
 				}
 				if (option.dontShowAsLine)
 				{
-					conversationNode.DontShowAsSpeech = true;
+					optionNode.DontShowAsSpeech = true;
 				}
-				conversationNode.AddChild(conversationNode2);
-				actualNode.AddChild(conversationNode);
+				optionNode.AddChild(answerNode);
+				actualNode.AddChild(optionNode);
 			}
 		}
-		else if (type != ConversationNode.Type.jump && type != ConversationNode.Type.end && !flag2)
+		else if (type != ConversationNode.Type.jump && type != ConversationNode.Type.end && !isAction)
 		{
-			ConversationNode conversationNode3 = conversation.FindNode(root.jumpTarget) ?? ParseConversationNode(conversation, nodes[root.jumpTarget], nodes);
-			actualNode.AddChild(conversationNode3);
+			ConversationNode nextNode = conversation.FindNode(root.jumpTarget) ?? ParseConversationNode(conversation, nodes[root.jumpTarget], nodes);
+			actualNode.AddChild(nextNode);
 		}
-		else if (flag2)
+		else if (isAction)
 		{
 			// An "%action%" node with no options hands its jump target to a jump node, which
 			// switches to another conversation by name. It is not followed as a node inside this
@@ -611,9 +611,9 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 					// to a market node prices new stock. This needs parentEvent to be set.
 					InventoryItem inventoryItem = Singleton<InventoryManager>.instance.CreateRandomFromModel(conversationNode.value, parentEvent.eventLevel, null, true, true, true, true);
 					conversationNode.AddItem(inventoryItem);
-					string item = inventoryItem.name;
-					float num = inventoryItem.ActualPrice();
-					label = item + " ($" + num.ToString("N0") + ")";
+					string itemName = inventoryItem.name;
+					float price = inventoryItem.ActualPrice();
+					label = itemName + " ($" + price.ToString("N0") + ")";
 				}
 				else
 				{
@@ -697,13 +697,13 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 					}
 					else if (currentNode.target == ConversationNode.Target.eventObject)
 					{
-						GameObject gameObject = parentEvent.eventRoom.FindEventObjectByID(currentNode.targetEventID);
-						if (gameObject != null)
+						GameObject eventObject = parentEvent.eventRoom.FindEventObjectByID(currentNode.targetEventID);
+						if (eventObject != null)
 						{
-							TalkingObject talkingObject2 = gameObject.GetComponent<TalkingObject>();
-							if (talkingObject2 != null)
+							TalkingObject eventTalkingObject = eventObject.GetComponent<TalkingObject>();
+							if (eventTalkingObject != null)
 							{
-								talkingObject = talkingObject2;
+								talkingObject = eventTalkingObject;
 								gameEntity = null;
 							}
 						}
