@@ -28,32 +28,32 @@ public class Action_SpawnRandomEnemyGroup : Action_EnemySpawnParent
 		{
 			return;
 		}
-		float num = 0f;
-		float num2 = 0f;
-		List<EnemyGroup> list = new List<EnemyGroup>();
+		float centerX = 0f;
+		float centerY = 0f;
+		List<EnemyGroup> groups = new List<EnemyGroup>();
 		// The lookup window is the five danger points up to and including the room's danger level,
 		// e.g. room danger 12 gives groups rated 7 to 12.
-		List<EnemyGroup> list2 = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetEnemyGroups(randomEvent.eventRoom.dangerLevel - 5f, randomEvent.eventRoom.dangerLevel, tags);
-		if (list2 == null)
+		List<EnemyGroup> candidates = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetEnemyGroups(randomEvent.eventRoom.dangerLevel - 5f, randomEvent.eventRoom.dangerLevel, tags);
+		if (candidates == null)
 		{
 			Debug.Log("No enemygroups found for danger range: " + (randomEvent.eventRoom.dangerLevel - 5f) + " - " + randomEvent.eventRoom.dangerLevel + "  | tags: " + tags + " roomID: " + randomEvent.eventRoom.roomID);
 		}
-		if (list2 != null && list2.Count > 0)
+		if (candidates != null && candidates.Count > 0)
 		{
 			for (int i = 0; i < 150; i++)
 			{
-				EnemyGroup random = list2.GetRandom();
+				EnemyGroup candidate = candidates.GetRandom();
 				// Maps generated at an initial danger level of 4 or less skip groups that contain
 				// an elite at this event level.
-				if (((GameMap)randomEvent.eventRoom.parentMap).mapTarget.mapGenerationInitialDangerLevel <= 4 && random.ContainsElite(randomEvent.eventLevel))
+				if (((GameMap)randomEvent.eventRoom.parentMap).mapTarget.mapGenerationInitialDangerLevel <= 4 && candidate.ContainsElite(randomEvent.eventLevel))
 				{
 					continue;
 				}
-				list.Add(random);
+				groups.Add(candidate);
 				break;
 			}
 		}
-		if (list.Count == 0)
+		if (groups.Count == 0)
 		{
 			// The fallback spawns minions by the first tag, so tags must hold at least one entry
 			// or this line throws.
@@ -67,81 +67,81 @@ public class Action_SpawnRandomEnemyGroup : Action_EnemySpawnParent
 			return;
 		}
 		EnemyGroup enemyGroup = null;
-		if (list.Count == 1)
+		if (groups.Count == 1)
 		{
-			enemyGroup = list[0];
+			enemyGroup = groups[0];
 		}
 		// Sub-groups of the chosen group are spawned alongside it and take part in the same
 		// centring and patrol setup.
-		list.AddRange(MonoSingletonMultiScene<EnemyStatHandler>.instance.GetSubGroups(enemyGroup));
+		groups.AddRange(MonoSingletonMultiScene<EnemyStatHandler>.instance.GetSubGroups(enemyGroup));
 		if (centered)
 		{
 			// Min and max start at ±100000 so the first enemy offset always replaces them.
-			float num3 = 100000f;
-			float num4 = -100000f;
-			float num5 = 100000f;
-			float num6 = -100000f;
-			foreach (EnemyGroup item in list)
+			float minX = 100000f;
+			float maxX = -100000f;
+			float minY = 100000f;
+			float maxY = -100000f;
+			foreach (EnemyGroup group in groups)
 			{
-				foreach (EnemyGroup.EnemyData enemy in item.Enemies)
+				foreach (EnemyGroup.EnemyData enemy in group.Enemies)
 				{
-					if (enemy.xOffset > num4)
+					if (enemy.xOffset > maxX)
 					{
-						num4 = enemy.xOffset;
+						maxX = enemy.xOffset;
 					}
-					if (enemy.xOffset < num3)
+					if (enemy.xOffset < minX)
 					{
-						num3 = enemy.xOffset;
+						minX = enemy.xOffset;
 					}
-					if (enemy.yOffset > num6)
+					if (enemy.yOffset > maxY)
 					{
-						num6 = enemy.yOffset;
+						maxY = enemy.yOffset;
 					}
-					if (enemy.yOffset < num5)
+					if (enemy.yOffset < minY)
 					{
-						num5 = enemy.yOffset;
+						minY = enemy.yOffset;
 					}
 				}
 			}
-			// The midpoint of the offset box, e.g. x offsets from -2 to 4 give num = 1, so the
+			// The midpoint of the offset box, e.g. x offsets from -2 to 4 give centerX = 1, so the
 			// spawned spread runs from -3 to 3.
-			num = num3 + (num4 - num3) / 2f;
-			num2 = num5 + (num6 - num5) / 2f;
+			centerX = minX + (maxX - minX) / 2f;
+			centerY = minY + (maxY - minY) / 2f;
 		}
-		List<GameEntity> list3 = new List<GameEntity>();
-		foreach (EnemyGroup item2 in list)
+		List<GameEntity> spawnedEntities = new List<GameEntity>();
+		foreach (EnemyGroup group in groups)
 		{
-			foreach (EnemyGroup.EnemyData enemy2 in item2.Enemies)
+			foreach (EnemyGroup.EnemyData enemy in group.Enemies)
 			{
-				Entity entity2 = null;
-				if (!string.IsNullOrEmpty(enemy2.group))
+				Entity entity = null;
+				if (!string.IsNullOrEmpty(enemy.group))
 				{
-					EntityStats randomEntityStat = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetRandomEntityStat(enemy2.group, randomEvent.eventLevel);
+					EntityStats randomEntityStat = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetRandomEntityStat(enemy.group, randomEvent.eventLevel);
 					if (randomEntityStat != null)
 					{
 						// Every enemy is anchored to the room centre (0.5, 0.5), and the group
 						// midpoint is subtracted so centring moves all members equally.
-						entity2 = Enemy.Spawn(EntityModelManager.instance.GetModel(randomEntityStat.entityModelName), enemy2.aiProfile, randomEvent.eventRoom, new Vector2(0.5f, 0.5f), new Vector2(enemy2.xOffset, enemy2.yOffset) - new Vector2(num, num2), Singleton<SettingsManager>.instance.GetContentLevel());
+						entity = Enemy.Spawn(EntityModelManager.instance.GetModel(randomEntityStat.entityModelName), enemy.aiProfile, randomEvent.eventRoom, new Vector2(0.5f, 0.5f), new Vector2(enemy.xOffset, enemy.yOffset) - new Vector2(centerX, centerY), Singleton<SettingsManager>.instance.GetContentLevel());
 					}
 				}
 				else
 				{
-					entity2 = Enemy.Spawn(EntityModelManager.instance.GetModel(enemy2.model), enemy2.aiProfile, randomEvent.eventRoom, new Vector2(0.5f, 0.5f), new Vector2(enemy2.xOffset, enemy2.yOffset) - new Vector2(num, num2), Singleton<SettingsManager>.instance.GetContentLevel());
+					entity = Enemy.Spawn(EntityModelManager.instance.GetModel(enemy.model), enemy.aiProfile, randomEvent.eventRoom, new Vector2(0.5f, 0.5f), new Vector2(enemy.xOffset, enemy.yOffset) - new Vector2(centerX, centerY), Singleton<SettingsManager>.instance.GetContentLevel());
 				}
-				if (entity2 != null)
+				if (entity != null)
 				{
-					AddSpawnedEnemy(entity2);
-					Enemy enemy3 = entity2 as Enemy;
-					if (enemy3 != null)
+					AddSpawnedEnemy(entity);
+					Enemy spawnedEnemy = entity as Enemy;
+					if (spawnedEnemy != null)
 					{
-						enemy3.spawnRoom = randomEvent.eventRoom;
+						spawnedEnemy.spawnRoom = randomEvent.eventRoom;
 					}
-					randomEvent.entities.Add(entity2);
-					if (entity2.stats.hint != null)
+					randomEvent.entities.Add(entity);
+					if (entity.stats.hint != null)
 					{
-						randomEvent.entityHints.Add(entity2.stats.hint);
+						randomEvent.entityHints.Add(entity.stats.hint);
 					}
-					list3.Add(entity2 as GameEntity);
+					spawnedEntities.Add(entity as GameEntity);
 				}
 			}
 		}
@@ -149,16 +149,16 @@ public class Action_SpawnRandomEnemyGroup : Action_EnemySpawnParent
 		// follow through the formation.
 		if (enemyGroup.Patrol)
 		{
-			FormationGroup formationGroup = new FormationGroup(list3);
+			FormationGroup formationGroup = new FormationGroup(spawnedEntities);
 			if (formationGroup.leader != null)
 			{
 				formationGroup.leader.ai.AddTask(new EnemyAITask_Patrol(formationGroup.leader.ai, formationGroup.leader.currentRoom), 5, false);
 			}
-			foreach (GameEntity item3 in list3)
+			foreach (GameEntity member in spawnedEntities)
 			{
-				if (!item3.SupportsWalking())
+				if (!member.SupportsWalking())
 				{
-					Debug.LogError(item3.name + " was added to a patrolling formation (" + enemyGroup.id + "), but the entity does not support walking!");
+					Debug.LogError(member.name + " was added to a patrolling formation (" + enemyGroup.id + "), but the entity does not support walking!");
 				}
 			}
 		}
