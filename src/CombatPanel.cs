@@ -251,9 +251,9 @@ public class CombatPanel : MonoBehaviour
 		tweenPosition.to = new Vector3(tweenPosition.from.x, tweenPosition.from.y + 102f);
 		// The item info window is parented to the root so it is not clipped by this panel. A z of
 		// -5 puts it in front.
-		GameObject gameObject = NGUITools.AddChild(GameObject.Find("UI Root"), itemInfoPrefab);
-		gameObject.transform.position = new Vector3(0f, 0f, -5f);
-		itemInfo = gameObject.GetComponent<UIItemInfoWindow>();
+		GameObject itemInfoObject = NGUITools.AddChild(GameObject.Find("UI Root"), itemInfoPrefab);
+		itemInfoObject.transform.position = new Vector3(0f, 0f, -5f);
+		itemInfo = itemInfoObject.GetComponent<UIItemInfoWindow>();
 		itemInfo.Hide();
 		itemInfo.is2D = true;
 		itemInfo.SetIconLayer("UICombat");
@@ -340,21 +340,21 @@ public class CombatPanel : MonoBehaviour
 			paperDoll.ApplyTextures();
 			CrewMember crewMember = character.crewMember;
 			// Slots holding the shared empty item count as unequipped, just like null slots.
-			bool flag = crewMember.armor != null && crewMember.armor != InventoryArmorItem.empty;
-			bool flag2 = crewMember.weapon != null && crewMember.weapon != InventoryWeaponItem.empty;
-			bool flag3 = crewMember.helmet != null && crewMember.helmet != InventoryHelmetItem.empty;
-			bool flag4 = crewMember.tool != null && crewMember.tool != InventoryToolItem.empty;
-			bool flag5 = crewMember.secondaryWeapon != null && crewMember.secondaryWeapon != InventoryWeaponItem.empty;
-			armorItem.item = (flag ? crewMember.armor : InventoryArmorItem.empty);
-			weaponItem.item = (flag2 ? crewMember.weapon : InventoryWeaponItem.empty);
-			helmetItem.item = (flag3 ? crewMember.helmet : InventoryHelmetItem.empty);
+			bool hasArmor = crewMember.armor != null && crewMember.armor != InventoryArmorItem.empty;
+			bool hasWeapon = crewMember.weapon != null && crewMember.weapon != InventoryWeaponItem.empty;
+			bool hasHelmet = crewMember.helmet != null && crewMember.helmet != InventoryHelmetItem.empty;
+			bool hasTool = crewMember.tool != null && crewMember.tool != InventoryToolItem.empty;
+			bool hasSecondaryWeapon = crewMember.secondaryWeapon != null && crewMember.secondaryWeapon != InventoryWeaponItem.empty;
+			armorItem.item = (hasArmor ? crewMember.armor : InventoryArmorItem.empty);
+			weaponItem.item = (hasWeapon ? crewMember.weapon : InventoryWeaponItem.empty);
+			helmetItem.item = (hasHelmet ? crewMember.helmet : InventoryHelmetItem.empty);
 			// The tool slot shows the tool first, then the secondary weapon, and the empty tool
 			// item when neither is equipped.
-			if (flag4)
+			if (hasTool)
 			{
 				toolItem.item = crewMember.tool;
 			}
-			else if (flag5)
+			else if (hasSecondaryWeapon)
 			{
 				toolItem.item = crewMember.secondaryWeapon;
 			}
@@ -398,9 +398,9 @@ public class CombatPanel : MonoBehaviour
 	private void UpdateInfo()
 	{
 		// A max health or morale of zero would make the bar value non-finite.
-		healthBar.value = (float)currentCharacter.actualStatics.health / currentCharacter.actualStatics.TotalMaxHealth(false);
-		moraleBar.value = (float)currentCharacter.actualStatics.morale / currentCharacter.actualStatics.TotalMaxMorale();
-		xpBar.value = (float)currentCharacter.stats.experience / (float)currentCharacter.stats.experienceToNextLvl;
+		healthBar.value = currentCharacter.actualStatics.health / currentCharacter.actualStatics.TotalMaxHealth(false);
+		moraleBar.value = currentCharacter.actualStatics.morale / currentCharacter.actualStatics.TotalMaxMorale();
+		xpBar.value = currentCharacter.stats.experience / currentCharacter.stats.experienceToNextLvl;
 		healthValue.text = ((!currentCharacter.dead) ? ("[56C25B]" + currentCharacter.actualStatics.health.ToString("N0") + "[0090DA] / [56C25B]" + currentCharacter.actualStatics.TotalMaxHealth(false).ToString("N0")) : "[56C25B]DEAD");
 		moraleValue.text = "[56C25B]" + currentCharacter.actualStatics.morale.ToString("N0") + "[0090DA] / [56C25B]" + currentCharacter.actualStatics.TotalMaxMorale().ToString("N0");
 		xpValue.text = "[56C25B]" + currentCharacter.stats.experience.ToString("N0") + "[0090DA] / [56C25B]" + currentCharacter.stats.experienceToNextLvl.ToString("N0");
@@ -409,18 +409,18 @@ public class CombatPanel : MonoBehaviour
 		InventoryWeaponItem inventoryWeaponItem2 = (currentCharacter.secondaryWeapon != null) ? currentCharacter.secondaryWeapon.actualStats : null;
 		// Damage sums the minimum and maximum of both weapons. For example, 10-20 plus a secondary
 		// 5-8 shows 43.
-		float num = currentCharacter.actualStatics.TotalMinDmg(inventoryWeaponItem) + currentCharacter.actualStatics.TotalMaxDmg(inventoryWeaponItem) + ((inventoryWeaponItem2 != null) ? (currentCharacter.actualStatics.TotalMinDmg(inventoryWeaponItem2) + currentCharacter.actualStatics.TotalMaxDmg(inventoryWeaponItem2)) : 0f);
-		float num2 = currentCharacter.actualStatics.TotalFireDmg(inventoryWeaponItem) + ((inventoryWeaponItem2 != null) ? currentCharacter.actualStatics.TotalFireDmg(inventoryWeaponItem2) : 0f);
-		float num3 = currentCharacter.actualStatics.TotalCorrDmg(inventoryWeaponItem) + ((inventoryWeaponItem2 != null) ? currentCharacter.actualStatics.TotalCorrDmg(inventoryWeaponItem2) : 0f);
-		float num4 = currentCharacter.actualStatics.TotalRadDmg(inventoryWeaponItem) + ((inventoryWeaponItem2 != null) ? currentCharacter.actualStatics.TotalRadDmg(inventoryWeaponItem2) : 0f);
+		float damage = currentCharacter.actualStatics.TotalMinDmg(inventoryWeaponItem) + currentCharacter.actualStatics.TotalMaxDmg(inventoryWeaponItem) + ((inventoryWeaponItem2 != null) ? (currentCharacter.actualStatics.TotalMinDmg(inventoryWeaponItem2) + currentCharacter.actualStatics.TotalMaxDmg(inventoryWeaponItem2)) : 0f);
+		float fireDamage = currentCharacter.actualStatics.TotalFireDmg(inventoryWeaponItem) + ((inventoryWeaponItem2 != null) ? currentCharacter.actualStatics.TotalFireDmg(inventoryWeaponItem2) : 0f);
+		float corrosionDamage = currentCharacter.actualStatics.TotalCorrDmg(inventoryWeaponItem) + ((inventoryWeaponItem2 != null) ? currentCharacter.actualStatics.TotalCorrDmg(inventoryWeaponItem2) : 0f);
+		float radiationDamage = currentCharacter.actualStatics.TotalRadDmg(inventoryWeaponItem) + ((inventoryWeaponItem2 != null) ? currentCharacter.actualStatics.TotalRadDmg(inventoryWeaponItem2) : 0f);
 		// Mitigations are fractions scaled to percent, for example 0.35 shows as 35.
-		float num5 = 100f * currentCharacter.actualStatics.ArmorDamageMitigation(level);
-		float num6 = 100f * currentCharacter.actualStatics.FireResistanceDamageMitigation(level);
-		float num7 = 100f * currentCharacter.actualStatics.CorrosionResistanceDamageMitigation(level);
-		float num8 = 100f * currentCharacter.actualStatics.RadiationResistanceDamageMitigation(level);
+		float armorMitigation = 100f * currentCharacter.actualStatics.ArmorDamageMitigation(level);
+		float fireMitigation = 100f * currentCharacter.actualStatics.FireResistanceDamageMitigation(level);
+		float corrosionMitigation = 100f * currentCharacter.actualStatics.CorrosionResistanceDamageMitigation(level);
+		float radiationMitigation = 100f * currentCharacter.actualStatics.RadiationResistanceDamageMitigation(level);
 		dpsLabel.text = "[56C25B]" + character.damagePerSecond.ToString("N1");
-		damageLabel.text = "[56C25B]" + num.ToString("N0") + "[0090DA] / [ffa000]" + num2.ToString("N0") + "[0090DA] / [40d000]" + num3.ToString("N0") + "[0090DA] / [0090ff]" + num4.ToString("N0");
-		mitigationLabel.text = "[56C25B]" + num5.ToString("N0") + "[0090DA] / [ffa000]" + num6.ToString("N0") + "[0090DA] / [40d000]" + num7.ToString("N0") + "[0090DA] / [0090ff]" + num8.ToString("N0");
+		damageLabel.text = "[56C25B]" + damage.ToString("N0") + "[0090DA] / [ffa000]" + fireDamage.ToString("N0") + "[0090DA] / [40d000]" + corrosionDamage.ToString("N0") + "[0090DA] / [0090ff]" + radiationDamage.ToString("N0");
+		mitigationLabel.text = "[56C25B]" + armorMitigation.ToString("N0") + "[0090DA] / [ffa000]" + fireMitigation.ToString("N0") + "[0090DA] / [40d000]" + corrosionMitigation.ToString("N0") + "[0090DA] / [0090ff]" + radiationMitigation.ToString("N0");
 		// The label shows the previous task's description as the current action.
 		aiTaskLabel.text = "[56C25B]" + ((!currentCharacter.ai.activeTask) ? "IDLE" : currentCharacter.ai.previouslyExecutedTask.GetDescription().ToUpper());
 		hitChanceLabel.text = "[56C25B]" + (100f * currentCharacter.actualStatics.ChanceToHit(level, inventoryWeaponItem)).ToString("N1") + "%" + ((inventoryWeaponItem2 != null) ? ("[0090DA] / [56C25B]" + (100f * currentCharacter.actualStatics.ChanceToHit(level, inventoryWeaponItem2)).ToString("N1") + "%") : string.Empty);
@@ -431,13 +431,13 @@ public class CombatPanel : MonoBehaviour
 		ToolUsageHandler toolUsageHandler = currentCharacter.tool;
 		if (toolUsageHandler != null)
 		{
-			bool flag = toolUsageHandler.IsInCooldown();
+			bool inCooldown = toolUsageHandler.IsInCooldown();
 			// Enabled is written only when it changes, to avoid redundant label updates.
-			if (toolButtonCooldown.enabled != flag)
+			if (toolButtonCooldown.enabled != inCooldown)
 			{
-				toolButtonCooldown.enabled = flag;
+				toolButtonCooldown.enabled = inCooldown;
 			}
-			if (flag)
+			if (inCooldown)
 			{
 				toolButtonCooldown.text = Utils.FormatDuration(toolUsageHandler.cooldownLeft);
 			}
@@ -533,19 +533,19 @@ public class CombatPanel : MonoBehaviour
 		{
 			return string.Empty;
 		}
-		string text = " (";
-		bool flag = true;
+		string modifierText = " (";
+		bool isFirst = true;
 		foreach (EnemyModifier modifier in enemy.modifiers)
 		{
-			if (!flag)
+			if (!isFirst)
 			{
-				text += ", ";
+				modifierText += ", ";
 			}
-			text += modifier.name.ToUpper();
-			flag = false;
+			modifierText += modifier.name.ToUpper();
+			isFirst = false;
 		}
-		text += ") ";
-		return text;
+		modifierText += ") ";
+		return modifierText;
 	}
 
 	private void UpdateTargetInfo()
@@ -555,8 +555,8 @@ public class CombatPanel : MonoBehaviour
 			return;
 		}
 		// Both branches use this fraction, so the percentage view and the health bar agree.
-		float num = (float)targetEntity.actualStatics.health / targetEntity.actualStatics.TotalMaxHealth(false);
-		enemyHealthBar.value = num;
+		float healthFraction = targetEntity.actualStatics.health / targetEntity.actualStatics.TotalMaxHealth(false);
+		enemyHealthBar.value = healthFraction;
 		// Without this research, only a rounded percentage is shown instead of exact health.
 		if (TechTree.local.xenotaxo.achieved)
 		{
@@ -564,7 +564,7 @@ public class CombatPanel : MonoBehaviour
 		}
 		else
 		{
-			enemyHealthValue.text = (targetEntity.dead ? "DEAD" : (100f * num).ToString("N0") + "%");
+			enemyHealthValue.text = (targetEntity.dead ? "DEAD" : (100f * healthFraction).ToString("N0") + "%");
 		}
 		if (TechTree.local.evoGameTheory.achieved)
 		{
@@ -579,18 +579,18 @@ public class CombatPanel : MonoBehaviour
 
 	private UIInventoryItem InstantiateItemButton(GameObject parent)
 	{
-		GameObject gameObject = NGUITools.AddChild(parent, inventoryItemPrefab);
-		gameObject.layer = LayerMask.NameToLayer("UICombat");
-		UIInventoryItem component = gameObject.GetComponent<UIInventoryItem>();
-		component.dragDropActivated = false;
+		GameObject buttonObject = NGUITools.AddChild(parent, inventoryItemPrefab);
+		buttonObject.layer = LayerMask.NameToLayer("UICombat");
+		UIInventoryItem itemButton = buttonObject.GetComponent<UIInventoryItem>();
+		itemButton.dragDropActivated = false;
 		// Buttons are display-only. Drag-drop is off and hovering opens the shared info window.
-		component.ReparentTo(parent.gameObject, true);
-		component.OnMouseHover = new UIItem.OnHoverCB(ShowInventoryItem);
-		component.icon.sortingLayerName = "Foreground";
+		itemButton.ReparentTo(parent.gameObject, true);
+		itemButton.OnMouseHover = new UIItem.OnHoverCB(ShowInventoryItem);
+		itemButton.icon.sortingLayerName = "Foreground";
 		// The sprite default shader is swapped in so icons render in the 2D combat UI.
-		component.icon.material.shader = spriteDefaultShader;
-		component.icon.gameObject.layer = LayerMask.NameToLayer("UICombat");
-		return component;
+		itemButton.icon.material.shader = spriteDefaultShader;
+		itemButton.icon.gameObject.layer = LayerMask.NameToLayer("UICombat");
+		return itemButton;
 	}
 
 	private void ShowInventoryItem(UIItem item, bool over)
@@ -727,9 +727,9 @@ public class CombatPanel : MonoBehaviour
 		// Only a left click toggles hold position. The button mirrors the new state.
 		if (UICamera.currentTouchID == -1 && currentCharacter != null)
 		{
-			bool flag = !currentCharacter.GetState(Entity.State.holdPosition);
-			currentCharacter.SetState(Entity.State.holdPosition, flag);
-			holdPosButton.toggled = flag;
+			bool holdPosition = !currentCharacter.GetState(Entity.State.holdPosition);
+			currentCharacter.SetState(Entity.State.holdPosition, holdPosition);
+			holdPosButton.toggled = holdPosition;
 		}
 	}
 
