@@ -199,40 +199,40 @@ namespace ClientRecv
 		private static void GalaxyMap(NetPacket p)
 		{
 			GalaxyMapData galaxyMapData = new GalaxyMapData();
-			int num = p.ReadInt();
-			for (int i = 0; i < num; i++)
+			int planetCount = p.ReadInt();
+			for (int i = 0; i < planetCount; i++)
 			{
-				MapTarget mapTarget = NetUtils.ReadMapTargetFromPacket(p, galaxyMapData);
-				if (mapTarget != null)
+				MapTarget planet = NetUtils.ReadMapTargetFromPacket(p, galaxyMapData);
+				if (planet != null)
 				{
-					galaxyMapData.AddTarget(mapTarget);
+					galaxyMapData.AddTarget(planet);
 				}
 			}
-			int num2 = p.ReadInt();
-			for (int j = 0; j < num2; j++)
+			int strongholdCount = p.ReadInt();
+			for (int j = 0; j < strongholdCount; j++)
 			{
-				MapTarget mapTarget2 = NetUtils.ReadMapTargetFromPacket(p, galaxyMapData);
-				if (mapTarget2 != null)
+				MapTarget stronghold = NetUtils.ReadMapTargetFromPacket(p, galaxyMapData);
+				if (stronghold != null)
 				{
-					galaxyMapData.AddTarget(mapTarget2);
+					galaxyMapData.AddTarget(stronghold);
 				}
 			}
-			int num3 = p.ReadInt();
-			for (int k = 0; k < num3; k++)
+			int enemyShipCount = p.ReadInt();
+			for (int k = 0; k < enemyShipCount; k++)
 			{
-				MapTarget mapTarget3 = NetUtils.ReadMapTargetFromPacket(p, galaxyMapData);
-				if (mapTarget3 != null)
+				MapTarget enemyShip = NetUtils.ReadMapTargetFromPacket(p, galaxyMapData);
+				if (enemyShip != null)
 				{
-					galaxyMapData.AddTarget(mapTarget3);
+					galaxyMapData.AddTarget(enemyShip);
 				}
 			}
-			int num4 = p.ReadInt();
-			for (int l = 0; l < num4; l++)
+			int marketStationCount = p.ReadInt();
+			for (int l = 0; l < marketStationCount; l++)
 			{
-				MapTarget mapTarget4 = NetUtils.ReadMapTargetFromPacket(p, galaxyMapData);
-				if (mapTarget4 != null)
+				MapTarget marketStation = NetUtils.ReadMapTargetFromPacket(p, galaxyMapData);
+				if (marketStation != null)
 				{
-					galaxyMapData.AddTarget(mapTarget4);
+					galaxyMapData.AddTarget(marketStation);
 				}
 			}
 			// This single target is added without a null check, unlike the counted lists above.
@@ -308,16 +308,16 @@ namespace ClientRecv
 		/// </summary>
 		private static void ShipState(NetPacket p)
 		{
-			float num = p.ReadFloat();
-			float num2 = p.ReadFloat();
-			float num3 = p.ReadFloat();
-			Ship.NetState.x = num;
-			Ship.NetState.y = num2;
-			Ship.NetState.fuel = num3;
+			float x = p.ReadFloat();
+			float y = p.ReadFloat();
+			float fuel = p.ReadFloat();
+			Ship.NetState.x = x;
+			Ship.NetState.y = y;
+			Ship.NetState.fuel = fuel;
 			if (MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.ship != null)
 			{
-				MonoSingletonMultiScene<GameManager>.instance.ship.ForcePosition(num, num2);
-				MonoSingletonMultiScene<GameManager>.instance.ship.SetFuel(num3);
+				MonoSingletonMultiScene<GameManager>.instance.ship.ForcePosition(x, y);
+				MonoSingletonMultiScene<GameManager>.instance.ship.SetFuel(fuel);
 			}
 		}
 
