@@ -67,9 +67,9 @@ public class CrewMemberInfoPanel : MonoBehaviour
 		this.weaponItem = this.InstantiateItemButton(this.weaponBG.gameObject);
 		this.helmetItem = this.InstantiateItemButton(this.helmetBG.gameObject);
 		this.toolItem = this.InstantiateItemButton(this.toolBG.gameObject);
-		GameObject gameObject = NGUITools.AddChild(this.uiRoot, this.itemInfoPrefab);
-		gameObject.transform.position = new Vector3(0f, 0f, -5f);
-		this.itemInfo = gameObject.GetComponent<UIItemInfoWindow>();
+		GameObject itemInfoObject = NGUITools.AddChild(this.uiRoot, this.itemInfoPrefab);
+		itemInfoObject.transform.position = new Vector3(0f, 0f, -5f);
+		this.itemInfo = itemInfoObject.GetComponent<UIItemInfoWindow>();
 		this.itemInfo.is2D = true;
 		this.itemInfo.SetIconLayer("UICombat");
 		this.itemInfo.Hide();
@@ -123,27 +123,27 @@ public class CrewMemberInfoPanel : MonoBehaviour
 		this.paperDoll.SetParentCrewMember(this.member);
 		// A slot shows only when the item is non-null and not the slot's empty sentinel. Hidden
 		// slots keep their previous item.
-		bool flag = this.member.armor != null && this.member.armor != InventoryArmorItem.empty;
-		bool flag2 = this.member.weapon != null && this.member.weapon != InventoryWeaponItem.empty;
-		bool flag3 = this.member.helmet != null && this.member.helmet != InventoryHelmetItem.empty;
-		bool flag4 = this.member.tool != null && this.member.tool != InventoryToolItem.empty;
-		this.armorItem.gameObject.SetActive(flag);
-		this.weaponItem.gameObject.SetActive(flag2);
-		this.helmetItem.gameObject.SetActive(flag3);
-		this.toolItem.gameObject.SetActive(flag4);
-		if (flag)
+		bool hasArmor = this.member.armor != null && this.member.armor != InventoryArmorItem.empty;
+		bool hasWeapon = this.member.weapon != null && this.member.weapon != InventoryWeaponItem.empty;
+		bool hasHelmet = this.member.helmet != null && this.member.helmet != InventoryHelmetItem.empty;
+		bool hasTool = this.member.tool != null && this.member.tool != InventoryToolItem.empty;
+		this.armorItem.gameObject.SetActive(hasArmor);
+		this.weaponItem.gameObject.SetActive(hasWeapon);
+		this.helmetItem.gameObject.SetActive(hasHelmet);
+		this.toolItem.gameObject.SetActive(hasTool);
+		if (hasArmor)
 		{
 			this.armorItem.item = this.member.armor;
 		}
-		if (flag2)
+		if (hasWeapon)
 		{
 			this.weaponItem.item = this.member.weapon;
 		}
-		if (flag3)
+		if (hasHelmet)
 		{
 			this.helmetItem.item = this.member.helmet;
 		}
-		if (flag4)
+		if (hasTool)
 		{
 			this.toolItem.item = this.member.tool;
 		}
@@ -161,14 +161,14 @@ public class CrewMemberInfoPanel : MonoBehaviour
 
 	private UIInventoryItem InstantiateItemButton(GameObject parent)
 	{
-		GameObject gameObject = NGUITools.AddChild(parent, this.inventoryItemPrefab);
-		UIInventoryItem component = gameObject.GetComponent<UIInventoryItem>();
+		GameObject buttonObject = NGUITools.AddChild(parent, this.inventoryItemPrefab);
+		UIInventoryItem itemButton = buttonObject.GetComponent<UIInventoryItem>();
 		// Drag and drop is off, so the panel only displays gear. Hovering a slot shows the item
 		// info.
-		component.dragDropActivated = false;
-		component.ReparentTo(parent.gameObject, true);
-		component.OnMouseHover = new UIItem.OnHoverCB(this.ShowInventoryItem);
-		return component;
+		itemButton.dragDropActivated = false;
+		itemButton.ReparentTo(parent.gameObject, true);
+		itemButton.OnMouseHover = new UIItem.OnHoverCB(this.ShowInventoryItem);
+		return itemButton;
 	}
 
 	private void ShowInventoryItem(UIItem item, bool hover)
