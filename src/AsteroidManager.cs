@@ -40,8 +40,8 @@ public class AsteroidManager : MonoBehaviour
         }
         if (this.inactiveAsteroidPool.Count > 0)
         {
-            Vector3 vector = new Vector3(LandingPartyCamera.instance.boundaries.x, LandingPartyCamera.instance.boundaries.y, 0f);
-            Vector3 vector2 = new Vector3(LandingPartyCamera.instance.boundaries.z, LandingPartyCamera.instance.boundaries.w, 0f);
+            Vector3 boundsMin = new Vector3(LandingPartyCamera.instance.boundaries.x, LandingPartyCamera.instance.boundaries.y, 0f);
+            Vector3 boundsMax = new Vector3(LandingPartyCamera.instance.boundaries.z, LandingPartyCamera.instance.boundaries.w, 0f);
             AsteroidController asteroidController = this.inactiveAsteroidPool[0];
             this.inactiveAsteroidPool.RemoveAt(0);
             this.activeAsteroidPool.Add(asteroidController);
@@ -51,12 +51,12 @@ public class AsteroidManager : MonoBehaviour
             {
                 // The start-up fill scatters asteroids over the whole visible area plus a 10 unit
                 // margin so the field is not empty at first.
-                asteroidController.transform.position = new Vector3(Random.Range(vector.x - 10f, vector2.x + 10f), Random.Range(vector.y - 10f, vector2.y + 10f), asteroidController.transform.position.z);
+                asteroidController.transform.position = new Vector3(Random.Range(boundsMin.x - 10f, boundsMax.x + 10f), Random.Range(boundsMin.y - 10f, boundsMax.y + 10f), asteroidController.transform.position.z);
             }
             else
             {
                 // Later asteroids enter just beyond the right edge so they appear off screen.
-                asteroidController.transform.position = new Vector3(vector2.x + 10f, Random.Range(vector.y - 10f, vector2.y + 10f), asteroidController.transform.position.z);
+                asteroidController.transform.position = new Vector3(boundsMax.x + 10f, Random.Range(boundsMin.y - 10f, boundsMax.y + 10f), asteroidController.transform.position.z);
             }
             asteroidController.transform.rotation = Quaternion.Euler(0f, 0f, Random.Range(-180f, 180f));
             asteroidController.rigidbody.angularVelocity = new Vector3(0f, 0f, Random.Range(this.minRotationSpeed, this.maxRotationSpeed));
@@ -90,11 +90,11 @@ public class AsteroidManager : MonoBehaviour
         }
         if (!this.started)
         {
-            Vector3 vector = new Vector3(LandingPartyCamera.instance.boundaries.x, LandingPartyCamera.instance.boundaries.y, 0f);
-            Vector3 vector2 = new Vector3(LandingPartyCamera.instance.boundaries.z, LandingPartyCamera.instance.boundaries.w, 0f);
+            Vector3 boundsMin = new Vector3(LandingPartyCamera.instance.boundaries.x, LandingPartyCamera.instance.boundaries.y, 0f);
+            Vector3 boundsMax = new Vector3(LandingPartyCamera.instance.boundaries.z, LandingPartyCamera.instance.boundaries.w, 0f);
             // Area times density, e.g. a 40 by 20 boundary with maxAsteroidsPerUnit 0.05 gives 40
             // asteroids.
-            this.maxAsteroids = (int)((vector2.x - vector.x) * (vector2.y - vector.y) * this.maxAsteroidsPerUnit);
+            this.maxAsteroids = (int)((boundsMax.x - boundsMin.x) * (boundsMax.y - boundsMin.y) * this.maxAsteroidsPerUnit);
             for (int i = 0; i < this.maxAsteroids; i++)
             {
                 this.ActivateAsteroid(true);
@@ -112,21 +112,21 @@ public class AsteroidManager : MonoBehaviour
         {
             while (enumerator.MoveNext())
             {
-                AsteroidController current = enumerator.Current;
-                if (current.transform.position.x < LandingPartyCamera.instance.boundaries.x - 10f)
+                AsteroidController asteroid = enumerator.Current;
+                if (asteroid.transform.position.x < LandingPartyCamera.instance.boundaries.x - 10f)
                 {
                     // Collected first and inactivated afterwards because removing from
                     // activeAsteroidPool while enumerating it would throw.
-                    this.toBeInactivatedList.Add(current);
+                    this.toBeInactivatedList.Add(asteroid);
                 }
             }
         }
-        using (List<AsteroidController>.Enumerator enumerator2 = this.toBeInactivatedList.GetEnumerator())
+        using (List<AsteroidController>.Enumerator enumerator = this.toBeInactivatedList.GetEnumerator())
         {
-            while (enumerator2.MoveNext())
+            while (enumerator.MoveNext())
             {
-                AsteroidController current2 = enumerator2.Current;
-                this.InactivateAsteroidController(current2);
+                AsteroidController asteroid = enumerator.Current;
+                this.InactivateAsteroidController(asteroid);
             }
         }
     }
