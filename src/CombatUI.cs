@@ -555,22 +555,22 @@ public class CombatUI : MonoSingleton<CombatUI>
 			{
 				if (party.selected.Contains(button.myCharacter))
 				{
-					List<Character> list = new List<Character>(party.selected);
-					list.Remove(button.myCharacter);
-					party.SelectMembers(list, false);
+					List<Character> selection = new List<Character>(party.selected);
+					selection.Remove(button.myCharacter);
+					party.SelectMembers(selection, false);
 				}
 				else
 				{
-					List<Character> list2 = new List<Character>(party.selected);
-					list2.Add(button.myCharacter);
-					party.SelectMembers(list2, false);
+					List<Character> selection = new List<Character>(party.selected);
+					selection.Add(button.myCharacter);
+					party.SelectMembers(selection, false);
 				}
 			}
 			else
 			{
-				List<Character> list3 = new List<Character>();
-				list3.Add(button.myCharacter);
-				party.SelectMembers(list3, true);
+				List<Character> selection = new List<Character>();
+				selection.Add(button.myCharacter);
+				party.SelectMembers(selection, true);
 				this.SelectCrewMember(button.myCharacter, false);
 			}
 		}
@@ -662,20 +662,20 @@ public class CombatUI : MonoSingleton<CombatUI>
 		// left.
 		if (this.hoveredObject != null)
 		{
-			GameObject gameObject = this.hoveredObject;
-			HoveredObjectType hoveredObjectType = this.hoveredObjectType;
+			GameObject previousObject = this.hoveredObject;
+			HoveredObjectType previousType = this.hoveredObjectType;
 			this.OnCursorLeave(this.hoveredObject, false);
-			this.queuedHoveredObject = gameObject;
-			this.queuedHoveredObjectType = hoveredObjectType;
+			this.queuedHoveredObject = previousObject;
+			this.queuedHoveredObjectType = previousType;
 			this.queued_isIUObject = false;
 		}
 		else if (this.hoveredUIObject != null)
 		{
-			GameObject gameObject2 = this.hoveredUIObject;
-			HoveredObjectType hoveredObjectType2 = this.hoveredObjectType;
+			GameObject previousObject = this.hoveredUIObject;
+			HoveredObjectType previousType = this.hoveredObjectType;
 			this.OnCursorLeave(this.hoveredUIObject, true);
-			this.queuedHoveredObject = gameObject2;
-			this.queuedHoveredObjectType = hoveredObjectType2;
+			this.queuedHoveredObject = previousObject;
+			this.queuedHoveredObjectType = previousType;
 			this.queued_isIUObject = true;
 		}
 		if (isUIObject)
@@ -724,7 +724,7 @@ public class CombatUI : MonoSingleton<CombatUI>
 		{
 			// Whether an entity was hovered is captured before the fields are cleared, because
 			// only leaving an entity triggers the queued re-enter below.
-			bool flag = this.hoveredEntity != null;
+			bool wasHoveringEntity = this.hoveredEntity != null;
 			if (this.hoveredObject == hovered)
 			{
 				if (this.hoveredEntity != null && this.hoveredEntity.HealthBar != null)
@@ -794,7 +794,7 @@ public class CombatUI : MonoSingleton<CombatUI>
 				this.hoverCircleGO.transform.parent = null;
 				this.hoverCircleGO.SetActive(false);
 			}
-			if (flag && this.queuedHoveredObject != null && this.hoveredObject == null)
+			if (wasHoveringEntity && this.queuedHoveredObject != null && this.hoveredObject == null)
 			{
 				this.OnCursorEnter(this.queuedHoveredObject, this.queuedHoveredObjectType, this.queued_isIUObject);
 				this.queuedHoveredObject = null;
