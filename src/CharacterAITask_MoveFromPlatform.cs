@@ -38,9 +38,9 @@ public class CharacterAITask_MoveFromPlatform : EntityAITask
 		targetFloorHeight = elevatorShaft.GetFloorHeight(elevatorShaft.elevatorPlatform.level);
 		// The formation offset is used when set. Otherwise the depth is random, between 10% and
 		// 70% of the floor height.
-		float num = ((character.formation.formationOffset != 0f) ? character.formation.formationOffset : (UnityEngine.Random.Range(0.1f, 0.7f) * elevatorShaft.floorBoundaries.height));
+		float depth = ((character.formation.formationOffset != 0f) ? character.formation.formationOffset : (UnityEngine.Random.Range(0.1f, 0.7f) * elevatorShaft.floorBoundaries.height));
 		targetPosition = character.transform.position;
-		targetPosition.y = targetFloorHeight + num;
+		targetPosition.y = targetFloorHeight + depth;
 	}
 
 	public override string GetDescription()
@@ -64,25 +64,25 @@ public class CharacterAITask_MoveFromPlatform : EntityAITask
 		{
 			character.ToggleWalkState(walking: true, character.walkingLeft);
 			// The 0.075 factor slows the step-down compared with normal walking speed.
-			float num = Time.deltaTime * character.GetMovementSpeed() * 0.075f;
-			Vector2 vector = targetPosition - position;
-			vector.Normalize();
-			vector *= num;
-			Vector3 vector2 = new Vector3(position.x + vector.x, position.y + vector.y, position.z);
-			character.floorOffset = vector2.y - targetFloorHeight;
-			vector2.z = character.currentRoom.CalculateZFromFloorOffset(vector2.x, character.floorOffset, targetFloorHeight + character.currentRoom.floorBoundaries.height < vector2.y);
-			character.transform.position = vector2;
+			float step = Time.deltaTime * character.GetMovementSpeed() * 0.075f;
+			Vector2 offset = targetPosition - position;
+			offset.Normalize();
+			offset *= step;
+			Vector3 newPosition = new Vector3(position.x + offset.x, position.y + offset.y, position.z);
+			character.floorOffset = newPosition.y - targetFloorHeight;
+			newPosition.z = character.currentRoom.CalculateZFromFloorOffset(newPosition.x, character.floorOffset, targetFloorHeight + character.currentRoom.floorBoundaries.height < newPosition.y);
+			character.transform.position = newPosition;
 			if (character.currentRoom.IsElevator() && character.specialPlatform != null)
 			{
 				ElevatorShaft elevatorShaft = (ElevatorShaft)character.currentRoom;
 				// A jetpack user who leaves the special platform finishes here and takes a random
 				// floor offset.
-				if (!elevatorShaft.IsOnSpecialPlatform(vector2))
+				if (!elevatorShaft.IsOnSpecialPlatform(newPosition))
 				{
 					elevatorShaft.elevatorPlatform.RemoveEntityFromPlatform(character);
 					if (character.hasJetpack)
 					{
-						character.floorOffset = character.currentRoom.CalculateRandomFloorOffset(vector2);
+						character.floorOffset = character.currentRoom.CalculateRandomFloorOffset(newPosition);
 						character.ToggleWalkState(walking: false, character.walkingLeft);
 						Complete();
 					}

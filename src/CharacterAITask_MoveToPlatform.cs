@@ -142,13 +142,13 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 			else
 			{
 				character.ToggleWalkState(walking: true, character.walkingLeft);
-				float num = Time.deltaTime * movementSpeedTarget.GetMovementSpeed() * movementSpeedMultiplier;
-				Vector2 vector = platformPosition - position;
-				vector.Normalize();
-				vector *= num;
-				Vector3 position2 = new Vector3(position.x + vector.x, position.y + vector.y, position.z);
-				character.transform.position = position2;
-				character.floorOffset = position2.y - character.currentRoom.FloorHeight(position2.x, position2.y);
+				float step = Time.deltaTime * movementSpeedTarget.GetMovementSpeed() * movementSpeedMultiplier;
+				Vector2 offset = platformPosition - position;
+				offset.Normalize();
+				offset *= step;
+				Vector3 newPosition = new Vector3(position.x + offset.x, position.y + offset.y, position.z);
+				character.transform.position = newPosition;
+				character.floorOffset = newPosition.y - character.currentRoom.FloorHeight(newPosition.x, newPosition.y);
 			}
 		}
 		else
