@@ -50,9 +50,9 @@ public class CraftingCube : MonoBehaviour
 		instance = this;
 		// Hide runs before processing can be true, so the panel always starts inactive.
 		Hide();
-		GameObject gameObject = NGUITools.AddChild(GameObject.Find("UI Root"), itemInfoPrefab);
-		gameObject.transform.position = new Vector3(0f, 0f, -5f);
-		itemInfo = gameObject.GetComponent<UIItemInfoWindow>();
+		GameObject itemInfoObject = NGUITools.AddChild(GameObject.Find("UI Root"), itemInfoPrefab);
+		itemInfoObject.transform.position = new Vector3(0f, 0f, -5f);
+		itemInfo = itemInfoObject.GetComponent<UIItemInfoWindow>();
 		activationEffect.Stop(true);
 		itemInfo.Hide();
 		// Hover popups for the cube grid are routed to this panel's own info window.
@@ -185,7 +185,7 @@ public class CraftingCube : MonoBehaviour
 	/// </summary>
 	private List<InventoryItem> GetRequiredItemsForRecipe(List<InventoryItem> allItemsInCube, Recipes recipe)
 	{
-		List<InventoryItem> list = new List<InventoryItem>();
+		List<InventoryItem> requiredItems = new List<InventoryItem>();
 		switch (recipe)
 		{
 		case Recipes.QualityResearchPaper:
@@ -195,14 +195,14 @@ public class CraftingCube : MonoBehaviour
 			{
 				if (item.baseName == "QDT Research Report #1" || item.baseName == "QDT Research Report #2" || item.baseName == "QDT Research Report #3" || item.baseName == "QDT Research Report #4")
 				{
-					list.Add(item);
+					requiredItems.Add(item);
 					continue;
 				}
 				return null;
 			}
-			if (list.Count == 4)
+			if (requiredItems.Count == 4)
 			{
-				return list;
+				return requiredItems;
 			}
 			return null;
 		case Recipes.Connect4:
@@ -214,9 +214,9 @@ public class CraftingCube : MonoBehaviour
 			{
 				for (int i = 0; i < 4; i++)
 				{
-					list.Add(allEquipment[i]);
+					requiredItems.Add(allEquipment[i]);
 				}
-				return list;
+				return requiredItems;
 			}
 			break;
 		}
@@ -225,16 +225,16 @@ public class CraftingCube : MonoBehaviour
 			// one slot does not count.
 			if (allItemsInCube.Count == 9)
 			{
-				foreach (InventoryItem item2 in allItemsInCube)
+				foreach (InventoryItem item in allItemsInCube)
 				{
-					if (item2.baseName == "Pan-Temporal Skipget" && item2.stack == 1)
+					if (item.baseName == "Pan-Temporal Skipget" && item.stack == 1)
 					{
-						list.Add(item2);
+						requiredItems.Add(item);
 						continue;
 					}
 					return null;
 				}
-				return list;
+				return requiredItems;
 			}
 			break;
 		}
@@ -296,7 +296,7 @@ public class CraftingCube : MonoBehaviour
 					if (requiredItemsForRecipe != null)
 					{
 						int crewLevel = Singleton<CrewManager>.instance.GetCrewLevel();
-						List<Loot> list;
+						List<Loot> templates;
 						// Mixed types draw from all equippable templates. Uniform types narrow the
 						// pool, most specific first: same model, melee, ranged, light armour,
 						// other armour, then any template of the type.
@@ -304,41 +304,41 @@ public class CraftingCube : MonoBehaviour
 						{
 							// The lambdas capture crewLevel and type. Templates above the crew
 							// level or flagged QDTExclude are never offered.
-							list = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && !x.QDTExclude);
+							templates = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && !x.QDTExclude);
 						}
 						else
 						{
 							LootType type = (LootType)requiredItemsForRecipe[0].type;
 							if (AllItemsShareModel(requiredItemsForRecipe))
 							{
-								list = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && x.lootName == requiredItemsForRecipe[0].baseName && !x.QDTExclude);
+								templates = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && x.lootName == requiredItemsForRecipe[0].baseName && !x.QDTExclude);
 							}
 							else if (AllItemsAreMeleeWeapons(requiredItemsForRecipe))
 							{
-								list = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && x.type == LootType.weapon && ((WeaponItem)x).isMelee && !x.QDTExclude);
+								templates = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && x.type == LootType.weapon && ((WeaponItem)x).isMelee && !x.QDTExclude);
 							}
 							else if (AllItemsAreRangedWeapons(requiredItemsForRecipe))
 							{
-								list = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && x.type == LootType.weapon && !((WeaponItem)x).isMelee && !x.QDTExclude);
+								templates = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && x.type == LootType.weapon && !((WeaponItem)x).isMelee && !x.QDTExclude);
 							}
 							else if (AllItemsAreLightArmor(requiredItemsForRecipe))
 							{
-								list = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && x.type == LootType.armour && ((ArmorItem)x).armorType == ArmorType.light && !x.QDTExclude);
+								templates = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && x.type == LootType.armour && ((ArmorItem)x).armorType == ArmorType.light && !x.QDTExclude);
 							}
 							else if (AllItemsAreHeavyArmor(requiredItemsForRecipe))
 							{
-								list = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && x.type == LootType.armour && ((ArmorItem)x).armorType == ArmorType.heavy && !x.QDTExclude);
+								templates = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && x.type == LootType.armour && ((ArmorItem)x).armorType == ArmorType.heavy && !x.QDTExclude);
 							}
 							else
 							{
-								list = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && !x.QDTExclude);
+								templates = MonoSingletonMultiScene<LootHandler>.instance.GetTemplates((Loot x) => x.canBeEquipped && x.minILvl <= crewLevel && x.type == type && !x.QDTExclude);
 							}
 						}
 						// If no template fits, OnRecipeProcessed still runs and the ingredients
 						// are kept.
-						if (list.Count > 0)
+						if (templates.Count > 0)
 						{
-							Loot random = list.GetRandom();
+							Loot template = templates.GetRandom();
 							InventoryItem modifiedItem;
 							// With uniform quality the result keeps that tier or moves up one.
 							// Chances are poor 75%, common 50%, uncommon 25%, and 10% from
@@ -378,7 +378,7 @@ public class CraftingCube : MonoBehaviour
 									}
 									break;
 								}
-								modifiedItem = Singleton<InventoryManager>.instance.CreateRandomFromModel(random.lootName, crewLevel, new QualityTable(itemQuality), true, true, false, false);
+								modifiedItem = Singleton<InventoryManager>.instance.CreateRandomFromModel(template.lootName, crewLevel, new QualityTable(itemQuality), true, true, false, false);
 							}
 							else
 							{
@@ -388,13 +388,13 @@ public class CraftingCube : MonoBehaviour
 								// never above the best ingredient.
 								List<ItemQuality> qualities = GetQualities(requiredItemsForRecipe);
 								WeightedList<ItemQuality> weightedList = new WeightedList<ItemQuality>();
-								foreach (ItemQuality item3 in qualities)
+								foreach (ItemQuality quality in qualities)
 								{
-									float weight = QualityTable.defaultTable[item3];
-									weightedList.Add(item3, weight);
+									float weight = QualityTable.defaultTable[quality];
+									weightedList.Add(quality, weight);
 								}
-								ItemQuality random2 = weightedList.GetRandom();
-								modifiedItem = Singleton<InventoryManager>.instance.CreateRandomFromModel(random.lootName, crewLevel, new QualityTable(random2), true, true, false, false);
+								ItemQuality rolledQuality = weightedList.GetRandom();
+								modifiedItem = Singleton<InventoryManager>.instance.CreateRandomFromModel(template.lootName, crewLevel, new QualityTable(rolledQuality), true, true, false, false);
 							}
 							// Ingredients are removed only after the new item is created, so an
 							// item is never lost without a replacement.
@@ -453,14 +453,14 @@ public class CraftingCube : MonoBehaviour
 	/// </summary>
 	private bool AllItemsShareType(List<InventoryItem> items)
 	{
-		List<InventoryItem.Type> list = new List<InventoryItem.Type>();
+		List<InventoryItem.Type> types = new List<InventoryItem.Type>();
 		foreach (InventoryItem item in items)
 		{
-			if (!list.Contains(item.type) && list.Count > 0)
+			if (!types.Contains(item.type) && types.Count > 0)
 			{
 				return false;
 			}
-			list.Add(item.type);
+			types.Add(item.type);
 		}
 		return true;
 	}
@@ -535,38 +535,38 @@ public class CraftingCube : MonoBehaviour
 
 	private bool AllItemsShareModel(List<InventoryItem> items)
 	{
-		List<string> list = new List<string>();
+		List<string> names = new List<string>();
 		foreach (InventoryItem item in items)
 		{
-			if (list.Count > 0 && !list.Contains(item.baseName))
+			if (names.Count > 0 && !names.Contains(item.baseName))
 			{
 				return false;
 			}
-			list.Add(item.baseName);
+			names.Add(item.baseName);
 		}
 		return true;
 	}
 
 	private bool AllItemsShareQuality(List<InventoryItem> items)
 	{
-		List<ItemQuality> list = new List<ItemQuality>();
+		List<ItemQuality> qualities = new List<ItemQuality>();
 		foreach (InventoryItem item in items)
 		{
-			if (list.Count > 0 && !list.Contains(item.actualQuality))
+			if (qualities.Count > 0 && !qualities.Contains(item.actualQuality))
 			{
 				return false;
 			}
-			list.Add(item.actualQuality);
+			qualities.Add(item.actualQuality);
 		}
 		return true;
 	}
 
 	private List<ItemQuality> GetQualities(List<InventoryItem> items)
 	{
-		List<ItemQuality> list = new List<ItemQuality>();
+		List<ItemQuality> qualities = new List<ItemQuality>();
 		foreach (InventoryItem item in items)
 		{
-			list.Add(item.actualQuality);
+			qualities.Add(item.actualQuality);
 		}
 		return list;
 	}
