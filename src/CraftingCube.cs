@@ -568,6 +568,6 @@ public class CraftingCube : MonoBehaviour
 		{
 			qualities.Add(item.actualQuality);
 		}
-		return list;
+		return qualities;
 	}
 }
