@@ -114,25 +114,25 @@ public class AbyssGemHandler
 
 	private string GetDescriptionString(AbyssGemMiscItem.Type gemType)
 	{
-		string translationByOriginal = Language.GetTranslationByOriginal("ESSENCE OF ELECTROMAGNETISM");
-		string translationByOriginal2 = Language.GetTranslationByOriginal("ESSENCE OF LOGIC");
-		string translationByOriginal3 = Language.GetTranslationByOriginal("ESSENCE OF MUTATION");
-		string translationByOriginal4 = Language.GetTranslationByOriginal("ESSENCE OF GRAVITY");
-		string translationByOriginal5 = Language.GetTranslationByOriginal("ESSENCE OF MORPHALLAXIS");
+		string electromagnetismName = Language.GetTranslationByOriginal("ESSENCE OF ELECTROMAGNETISM");
+		string logicName = Language.GetTranslationByOriginal("ESSENCE OF LOGIC");
+		string mutationName = Language.GetTranslationByOriginal("ESSENCE OF MUTATION");
+		string gravityName = Language.GetTranslationByOriginal("ESSENCE OF GRAVITY");
+		string morphallaxisName = Language.GetTranslationByOriginal("ESSENCE OF MORPHALLAXIS");
 		switch (gemType)
 		{
 		case AbyssGemMiscItem.Type.green:
 			// The NGUI colour tag tints the name, and [FFFFFF] resets the colour for the text that
 			// follows.
-			return string.Format("[00FF00]{0}[FFFFFF]", translationByOriginal);
+			return string.Format("[00FF00]{0}[FFFFFF]", electromagnetismName);
 		case AbyssGemMiscItem.Type.blue:
-			return string.Format("[0000FF]{0}[FFFFFF]", translationByOriginal2);
+			return string.Format("[0000FF]{0}[FFFFFF]", logicName);
 		case AbyssGemMiscItem.Type.pink:
-			return string.Format("[FF50BE]{0}[FFFFFF]", translationByOriginal3);
+			return string.Format("[FF50BE]{0}[FFFFFF]", mutationName);
 		case AbyssGemMiscItem.Type.yellow:
-			return string.Format("[FFFF00]{0}[FFFFFF]", translationByOriginal4);
+			return string.Format("[FFFF00]{0}[FFFFFF]", gravityName);
 		case AbyssGemMiscItem.Type.red:
-			return string.Format("[FF0000]{0}[FFFFFF]", translationByOriginal5);
+			return string.Format("[FF0000]{0}[FFFFFF]", morphallaxisName);
 		default:
 			return "GEM WHICH LACKS IMPLEMENTATION";
 		}
@@ -145,10 +145,10 @@ public class AbyssGemHandler
 	public void OnGemPickedUp(AbyssGemMiscItem.Type gemType)
 	{
 		this.AddCollectedGem(gemType);
-		string str = string.Format(Language.GetTranslationByOriginal("PICKED UP {0}"), this.GetDescriptionString(gemType));
+		string message = string.Format(Language.GetTranslationByOriginal("PICKED UP {0}"), this.GetDescriptionString(gemType));
 		if (MessageDisplay.instance != null)
 		{
-			MessageDisplay.instance.ShowMessage(str, 3f);
+			MessageDisplay.instance.ShowMessage(message, 3f);
 		}
 		AudioHandler.instance.PlayUISound(CombatSound.levelUp);
 		if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
