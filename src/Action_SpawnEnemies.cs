@@ -49,28 +49,28 @@ public class Action_SpawnEnemies : Action_EnemySpawnParent
             return;
         }
         // The +1 makes maxEnemies reachable because Unity's int Range excludes the upper bound.
-        int num = global::UnityEngine.Random.Range(this.minEnemies, this.maxEnemies + 1);
-        for (int i = 0; i < num; i++)
+        int enemyCount = global::UnityEngine.Random.Range(this.minEnemies, this.maxEnemies + 1);
+        for (int i = 0; i < enemyCount; i++)
         {
-            GameObject gameObject;
+            GameObject model;
             // Null checks, not empty checks: an empty type string is still looked up as a model
             // name.
             if (this.enemyType != null)
             {
-                gameObject = EntityModelManager.instance.GetModel(this.enemyType);
+                model = EntityModelManager.instance.GetModel(this.enemyType);
             }
             else if (this.enemyGroup != null)
             {
-                gameObject = EntityModelManager.instance.GetRandomModel(this.enemyGroup, this.randomEvent.eventLevel);
+                model = EntityModelManager.instance.GetRandomModel(this.enemyGroup, this.randomEvent.eventLevel);
             }
             else
             {
-                gameObject = EntityModelManager.instance.GetRandomModel();
+                model = EntityModelManager.instance.GetRandomModel();
             }
-            if (!(gameObject == null))
+            if (!(model == null))
             {
                 Entity entity = Enemy.Spawn(
-                    gameObject, 
+                    model, 
                     MonoSingleton<EntityAIProfileManager>.instance.GetProfile(this.aiProfile, null), 
                     this.randomEvent.eventRoom, 
                     this.spawnFromCeiling, 
@@ -90,13 +90,13 @@ public class Action_SpawnEnemies : Action_EnemySpawnParent
                     {
                         this.randomEvent.entityHints.Add(entity.stats.hint);
                     }
-                    this.randomEvent.eventRoom.SetDangerLevel(this.randomEvent.eventRoom.dangerLevel - (float)entity.stats.dangerCost, this.randomEvent.eventRoom.eventDangerLevel, this.randomEvent.eventRoom.distanceFromStartRoom);
+                    this.randomEvent.eventRoom.SetDangerLevel(this.randomEvent.eventRoom.dangerLevel - entity.stats.dangerCost, this.randomEvent.eventRoom.eventDangerLevel, this.randomEvent.eventRoom.distanceFromStartRoom);
                     if (this.spawnEffect != null)
                     {
-                        GameObject gameObject2 = MonoSingleton<EffectContainer>.instance.SpawnEffect(this.spawnEffect, this.randomEvent.eventRoom);
-                        if (gameObject2 != null)
+                        GameObject effect = MonoSingleton<EffectContainer>.instance.SpawnEffect(this.spawnEffect, this.randomEvent.eventRoom);
+                        if (effect != null)
                         {
-                            gameObject2.transform.position = entity.transform.position;
+                            effect.transform.position = entity.transform.position;
                         }
                     }
                     if (this.disableEnemies)
@@ -109,9 +109,9 @@ public class Action_SpawnEnemies : Action_EnemySpawnParent
         }
         // This pass covers every entity of the event, including ones added by earlier actions, not
         // just this batch.
-        foreach (GameEntity gameEntity2 in this.randomEvent.entities)
+        foreach (GameEntity gameEntity in this.randomEvent.entities)
         {
-            Enemy enemy = gameEntity2 as Enemy;
+            Enemy enemy = gameEntity as Enemy;
             if (enemy != null)
             {
                 enemy.spawnRoom = this.randomEvent.eventRoom;
