@@ -81,7 +81,7 @@ public class Action_SpawnEnemy : Action_EnemySpawnParent
                 }
             }
             // The spawned enemy's cost is drawn from the room's danger level.
-            this.randomEvent.eventRoom.SetDangerLevel(this.randomEvent.eventRoom.dangerLevel - (float)entity.stats.dangerCost, this.randomEvent.eventRoom.eventDangerLevel, this.randomEvent.eventRoom.distanceFromStartRoom);
+            this.randomEvent.eventRoom.SetDangerLevel(this.randomEvent.eventRoom.dangerLevel - entity.stats.dangerCost, this.randomEvent.eventRoom.eventDangerLevel, this.randomEvent.eventRoom.distanceFromStartRoom);
         }
     }
 

@@ -126,7 +126,7 @@ public class Action_SpawnEnemyAtPosition : Action_EnemySpawnParent
                     this.randomEvent.namedEntities.Add(this.enemyIdentifier, entity);
                 }
             }
-            this.randomEvent.eventRoom.SetDangerLevel(this.randomEvent.eventRoom.dangerLevel - (float)entity.stats.dangerCost, this.randomEvent.eventRoom.eventDangerLevel, this.randomEvent.eventRoom.distanceFromStartRoom);
+            this.randomEvent.eventRoom.SetDangerLevel(this.randomEvent.eventRoom.dangerLevel - entity.stats.dangerCost, this.randomEvent.eventRoom.eventDangerLevel, this.randomEvent.eventRoom.distanceFromStartRoom);
             entity.attacksOnlyWhenProvoked = this.attacksOnlyProvoked;
             // The flag is only turned on, never cleared from an entity already marked.
             entity.dontRegisterAsThreat = (entity.dontRegisterAsThreat || this.dontRegisterAsThreat);

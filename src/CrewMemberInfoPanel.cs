@@ -101,14 +101,14 @@ public class CrewMemberInfoPanel : MonoBehaviour
 		// Example: morale 30 of 60 gives "50% - (30 / 60)".
 		this.moraleValue.text = string.Concat(new object[]
 		{
-			(100f * this.member.actualStats.morale / (float)this.member.actualStats.TotalMaxMorale()).ToString("N0"),
+			(100f * this.member.actualStats.morale / this.member.actualStats.TotalMaxMorale()).ToString("N0"),
 			"% - (",
 			this.member.actualStats.morale,
 			" / ",
 			this.member.actualStats.TotalMaxMorale(),
 			")"
 		});
-		this.moraleBar.value = this.member.actualStats.morale / (float)this.member.actualStats.TotalMaxMorale();
+		this.moraleBar.value = this.member.actualStats.morale / this.member.actualStats.TotalMaxMorale();
 	}
 
 	public void SetInfo(Character character)
