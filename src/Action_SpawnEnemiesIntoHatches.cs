@@ -94,61 +94,61 @@ public class Action_SpawnEnemiesIntoHatches : EventAction
 			Debug.LogError("Action_SpawnEnemiesIntoHatches: Not enough hatches to spawn " + enemyCountToBeSpawned + " enemies! Event: " + randomEvent.eventData.name + ", room: " + eventRoom.name);
 			return;
 		}
-		bool flag = false;
+		bool eliteSpawned = false;
 		for (int i = 0; i < enemyCountToBeSpawned; i++)
 		{
-			GameObject gameObject = null;
+			GameObject model = null;
 			if (enemyType != null)
 			{
-				gameObject = EntityModelManager.instance.GetModel(enemyType);
+				model = EntityModelManager.instance.GetModel(enemyType);
 			}
 			else if (enemyGroup != null)
 			{
-				List<ModelInfo> list = new List<ModelInfo>();
-				// Only the first hatch whose elite pick succeeds gets an elite; after that, flag
+				List<ModelInfo> eliteModels = new List<ModelInfo>();
+				// Only the first hatch whose elite pick succeeds gets an elite; after that, eliteSpawned
 				// keeps later hatches on the normal group pick.
-				if (!flag && hatches[i].validElitePrefabs.Length != 0)
+				if (!eliteSpawned && hatches[i].validElitePrefabs.Length != 0)
 				{
 					for (int j = 0; j < hatches[i].validElitePrefabs.Length; j++)
 					{
-						GameObject gameObject2 = hatches[i].validElitePrefabs[j];
-						ModelInfo component = gameObject2.GetComponent<ModelInfo>();
-						if (component != null)
+						GameObject elitePrefab = hatches[i].validElitePrefabs[j];
+						ModelInfo modelInfo = elitePrefab.GetComponent<ModelInfo>();
+						if (modelInfo != null)
 						{
-							EntityStats entityStats = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetEntityStats(component.modelName);
+							EntityStats entityStats = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetEntityStats(modelInfo.modelName);
 							// An elite qualifies only if the event level reaches its minimum level
 							// and the room's danger budget covers its cost.
 							if (entityStats.minLevel <= randomEvent.eventLevel && entityStats.dangerCost <= randomEvent.eventRoom.dangerLevel)
 							{
-								list.Add(component);
+								eliteModels.Add(modelInfo);
 							}
 						}
 					}
 				}
-				if (list.Count != 0)
+				if (eliteModels.Count != 0)
 				{
-					gameObject = EntityModelManager.instance.GetModel(list.GetRandom().modelName);
+					model = EntityModelManager.instance.GetModel(eliteModels.GetRandom().modelName);
 				}
-				if (gameObject != null)
+				if (model != null)
 				{
-					flag = true;
+					eliteSpawned = true;
 				}
 				else
 				{
-					gameObject = EntityModelManager.instance.GetRandomModel(enemyGroup, randomEvent.eventLevel);
+					model = EntityModelManager.instance.GetRandomModel(enemyGroup, randomEvent.eventLevel);
 				}
 			}
 			else
 			{
-				gameObject = EntityModelManager.instance.GetRandomModel();
+				model = EntityModelManager.instance.GetRandomModel();
 			}
-			if (gameObject == null)
+			if (model == null)
 			{
 				continue;
 			}
 			EntityAIProfile profile = MonoSingleton<EntityAIProfileManager>.instance.GetProfile(aiProfile);
 			Vector3 position = hatches[i].enemySpawnPoint.position;
-			GameEntity gameEntity = Enemy.Spawn(gameObject, profile, eventRoom, position) as GameEntity;
+			GameEntity gameEntity = Enemy.Spawn(model, profile, eventRoom, position) as GameEntity;
 			if (!(gameEntity != null))
 			{
 				continue;
