@@ -25,9 +25,9 @@ public class Action_SpawnMoney : EventAction
 		}
 		// The upper bound is max + 1 because the int overload of Random.Range excludes its upper
 		// limit.
-		int num = UnityEngine.Random.Range(minCount, maxCount + 1);
+		int pickupCount = UnityEngine.Random.Range(minCount, maxCount + 1);
 		Room eventRoom = randomEvent.eventRoom;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < pickupCount; i++)
 		{
 			// x stays inside the walls; the right margin is two wall thicknesses from the right
 			// edge.
@@ -36,13 +36,13 @@ public class Action_SpawnMoney : EventAction
 			float y = UnityEngine.Random.Range(eventRoom.floorBoundaries.y + 0.05f, eventRoom.floorBoundaries.y + eventRoom.floorBoundaries.height - 0.05f);
 			Vector3 position = new Vector3(x, y, -1f);
 			Quaternion identity = Quaternion.identity;
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(WeaponModelManager.instance.weaponLootPrefab, position, identity);
-			LootItem component = gameObject.GetComponent<LootItem>();
-			component.CreateItem("credits", randomEvent.eventLevel, QualityTable.defaultTable);
+			GameObject lootObject = (GameObject)UnityEngine.Object.Instantiate(WeaponModelManager.instance.weaponLootPrefab, position, identity);
+			LootItem lootItem = lootObject.GetComponent<LootItem>();
+			lootItem.CreateItem("credits", randomEvent.eventLevel, QualityTable.defaultTable);
 			// Each pickup is registered with the loot handler and the room so it can be tracked.
-			MonoSingletonMultiScene<LootHandler>.instance.lootableItems.Add(component);
-			component.SetGeneratedByEvent();
-			eventRoom.RegisterMoney(component);
+			MonoSingletonMultiScene<LootHandler>.instance.lootableItems.Add(lootItem);
+			lootItem.SetGeneratedByEvent();
+			eventRoom.RegisterMoney(lootItem);
 		}
 	}
 

@@ -50,33 +50,33 @@ public class Action_SpawnPrisonersIntoHatches : EventAction
 		List<RoomHatch> hatches = eventRoom.hatches.GetHatches(hatchType, (RoomHatch x) => !x.IsOccupied() && !x.destroyed);
 		// Between 1 and the number of free hatches inclusive; with no free hatches the count is 0
 		// and nothing spawns.
-		int num = (hatches.Count == 0) ? 0 : UnityEngine.Random.Range(1, hatches.Count + 1);
-		GameObject gameObject = null;
+		int prisonerCount = (hatches.Count == 0) ? 0 : UnityEngine.Random.Range(1, hatches.Count + 1);
+		GameObject model = null;
 		// "crewmember" selects the shared NPC character prefab instead of a named model.
 		if (enemyType == "crewmember")
 		{
-			gameObject = EntityModelManager.instance.npcCharacterPrefab;
+			model = EntityModelManager.instance.npcCharacterPrefab;
 		}
 		else
 		{
-			gameObject = EntityModelManager.instance.GetModel(enemyType);
+			model = EntityModelManager.instance.GetModel(enemyType);
 		}
-		if (gameObject == null)
+		if (model == null)
 		{
 			return;
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < prisonerCount; i++)
 		{
 			// GetRandom(true) is called with a flag on each pass; a repeated pick would put two
 			// prisoners in one hatch.
-			RoomHatch random = hatches.GetRandom(true);
+			RoomHatch hatch = hatches.GetRandom(true);
 			EntityAIProfile profile = MonoSingleton<EntityAIProfileManager>.instance.GetProfile(aiProfile);
-			Vector3 position = random.enemySpawnPoint.position;
-			GameEntity gameEntity = GameEntity.SpawnNPC(gameObject, profile, eventRoom);
+			Vector3 position = hatch.enemySpawnPoint.position;
+			GameEntity gameEntity = GameEntity.SpawnNPC(model, profile, eventRoom);
 			if (gameEntity != null)
 			{
 				gameEntity.SetPosition(position, true);
-				random.AddOccupant(gameEntity);
+				hatch.AddOccupant(gameEntity);
 				gameEntity.ai.RefreshState();
 				gameEntity.ai.AddTask(new GameEntityAITask_StayBehindHatch(gameEntity.ai), 10, false);
 				if (!string.IsNullOrEmpty(idGroup))
@@ -88,9 +88,9 @@ public class Action_SpawnPrisonersIntoHatches : EventAction
 		}
 		// Props are spawned in every hatch from the list fetched before the loop, whether or not a
 		// prisoner was placed there.
-		foreach (RoomHatch item in hatches)
+		foreach (RoomHatch hatch in hatches)
 		{
-			item.SpawnRandomProp();
+			hatch.SpawnRandomProp();
 		}
 	}
 
