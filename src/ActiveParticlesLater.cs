@@ -37,10 +37,10 @@ public class ActiveParticlesLater : MonoBehaviour
         }
         else
         {
-            List<ParticleSystem> componentsInChidrenEvenInactiveOnes = this.gameObject.GetComponentsInChidrenEvenInactiveOnes<ParticleSystem>();
-            foreach (ParticleSystem current in componentsInChidrenEvenInactiveOnes)
+            List<ParticleSystem> childSystems = this.gameObject.GetComponentsInChidrenEvenInactiveOnes<ParticleSystem>();
+            foreach (ParticleSystem childSystem in childSystems)
             {
-                current.gameObject.SetActive(false);
+                childSystem.gameObject.SetActive(false);
             }
         }
     }
@@ -81,10 +81,10 @@ public class ActiveParticlesLater : MonoBehaviour
         }
         else
         {
-            List<ParticleSystem> componentsInChidrenEvenInactiveOnes = this.gameObject.GetComponentsInChidrenEvenInactiveOnes<ParticleSystem>();
-            foreach (ParticleSystem current in componentsInChidrenEvenInactiveOnes)
+            List<ParticleSystem> childSystems = this.gameObject.GetComponentsInChidrenEvenInactiveOnes<ParticleSystem>();
+            foreach (ParticleSystem childSystem in childSystems)
             {
-                current.gameObject.SetActive(true);
+                childSystem.gameObject.SetActive(true);
             }
         }
     }

@@ -113,16 +113,16 @@ public class BeamAnimator : MonoBehaviour
                 // Without a receiver the beam ends at this object's own position.
                 this.endLocalPos = ((this.receiver != null) ? (this.receiver.transform.position + new Vector3(0f, this.receiver.entityHeight / 2f, 0.1f)) : position) - position;
             }
-            float num = this.endLocalPos.x - this.startLocalPos.x;
-            float num2 = this.endLocalPos.y - this.startLocalPos.y;
-            float d = Mathf.Sqrt(num * num + num2 * num2);
+            float dx = this.endLocalPos.x - this.startLocalPos.x;
+            float dy = this.endLocalPos.y - this.startLocalPos.y;
+            float length = Mathf.Sqrt(dx * dx + dy * dy);
             for (int i = 0; i < this.lineRenderer.materials.Length; i++)
             {
                 this.curOffsets[i] = new Vector2(this.curOffsets[i].x + Time.deltaTime * this.scrollSpeeds[i], 0f);
                 this.lineRenderer.materials[i].SetTextureOffset("_MainTex", this.curOffsets[i]);
                 // Texture repeats once per startWidth of length, e.g. a 1 unit beam at width 0.05
                 // tiles 20 times, keeping the pattern unstretched.
-                this.lineRenderer.materials[i].SetTextureScale("_MainTex", new Vector2(d / this.startWidth, 1f));
+                this.lineRenderer.materials[i].SetTextureScale("_MainTex", new Vector2(length / this.startWidth, 1f));
             }
             // Both ends share one z so the beam does not slant in depth; ForceInFront pins it at
             // -0.1.

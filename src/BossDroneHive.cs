@@ -249,15 +249,15 @@ public class BossDroneHive : Boss
 	/// </summary>
 	public float GetTargetPointDamageMultiplier()
 	{
-		int num = 0;
+		int damagedPoints = 0;
 		for (int i = 0; i < this.targetPoints.Length; i++)
 		{
 			if (this.targetPoints[i].wasDamagedRecently)
 			{
-				num++;
+				damagedPoints++;
 			}
 		}
-		return (float)num / (float)this.targetPoints.Length;
+		return (float)damagedPoints / (float)this.targetPoints.Length;
 	}
 
 	public void SetActiveTeslaCoil(int index)

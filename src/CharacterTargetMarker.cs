@@ -21,14 +21,14 @@ public class CharacterTargetMarker : MonoBehaviour
             return;
         // The distance is measured in 2D, so the z offset given to the marker in Create has no
         // effect on it.
-        float num = Vector2.Distance((Vector2) this.target, (Vector2) this.entity.transform.position);
+        float distance = Vector2.Distance((Vector2) this.target, (Vector2) this.entity.transform.position);
         // Removed once within 0.075 units, or within 0.225 units when the entity has stopped
         // walking. Execution carries on afterwards, but DestroySelf only runs once.
-        if (num < TargetDistance || !this.entity.walking && num < 0.225f)
+        if (distance < TargetDistance || !this.entity.walking && distance < 0.225f)
             this.DestroySelf(true);
         // Within 0.5 units and not walking, the 0.5 s stationary timer starts; moving away or
         // walking again resets it.
-        if (num < 0.5f && !this.entity.walking)
+        if (distance < 0.5f && !this.entity.walking)
         {
             if (this.hasBeenStationary)
             {
