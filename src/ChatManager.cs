@@ -103,8 +103,8 @@ public class ChatManager : MonoBehaviour
     /// </summary>
     public void AddChatMessage(NetPlayer player, string message)
     {
-        string str2 = System.DateTime.Now.GetTimestamp2();
-        string str1 = string.Empty;
+        string timestamp = System.DateTime.Now.GetTimestamp2();
+        string line = string.Empty;
         // The unread count only goes up while the window is closed; opening the window sets it
         // back to 0.
         if (!this.chatWindowGO.activeInHierarchy)
@@ -113,10 +113,10 @@ public class ChatManager : MonoBehaviour
             this.messageCountLbl.text = this.unreadMessages.ToString();
         }
         if (player == null)
-            str1 = "[" + str2 + "] " + message;
+            line = "[" + timestamp + "] " + message;
         else
-            str1 = "[" + str2 + "] [" + player.teamColor.ToHex() + "]" + player.name + ":[ffffff] " + message;
-        this.textList.Add(str1);
+            line = "[" + timestamp + "] [" + player.teamColor.ToHex() + "]" + player.name + ":[ffffff] " + message;
+        this.textList.Add(line);
     }
 
     public void AddItemTagToChat(NetPlayer player, InventoryItem item)
@@ -196,22 +196,22 @@ public class ChatManager : MonoBehaviour
             return;
         // Symbols are stripped so that typed NGUI markup doesn't get through. Chat is sent only in
         // multiplayer, as client or host; otherwise the input is just cleared.
-        string str1 = NGUIText.StripSymbols(this.mInput.value);
-        if (!string.IsNullOrEmpty(str1))
+        string chatText = NGUIText.StripSymbols(this.mInput.value);
+        if (!string.IsNullOrEmpty(chatText))
         {
             if (MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer)
             {
                 // A leading slash marks a command, split once at the first space. Unknown commands
                 // are dropped without a message.
-                if (str1[0] == '/')
+                if (chatText[0] == '/')
                 {
-                    string[] strArray = str1.Split(new char[1]
+                    string[] parts = chatText.Split(new char[1]
                     {
             ' '
                     }, 2);
-                    string str2 = strArray[0];
-                    string msg = strArray.Length > 1 ? strArray[1] : null;
-                    switch (str2)
+                    string command = parts[0];
+                    string msg = parts.Length > 1 ? parts[1] : null;
+                    switch (command)
                     {
                         case "/me":
                             if (msg != null)
@@ -250,9 +250,9 @@ public class ChatManager : MonoBehaviour
                     }
                 }
                 else if (MonoSingletonMultiScene<NetworkManager>.instance.isClient)
-                    ClientSend.Misc.Chat(str1);
+                    ClientSend.Misc.Chat(chatText);
                 else if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
-                    HostSend.Misc.Chat(MonoSingletonMultiScene<NetworkManager>.instance.host.localPlayer, str1);
+                    HostSend.Misc.Chat(MonoSingletonMultiScene<NetworkManager>.instance.host.localPlayer, chatText);
             }
             this.mInput.value = string.Empty;
             // Focus is put back on the input so the player can keep typing.
