@@ -843,7 +843,7 @@ public static class EntitySync
     static void SetEntityMovementFlag(NetPacket p) {
         GameEntity entity = p.ReadEntity();
         byte flagType = p.ReadByte();
-        bool flag = p.ReadBool();
+        bool enabled = p.ReadBool();
 
         ClientSend.EntitySync.MovementFlag movementFlag = (ClientSend.EntitySync.MovementFlag)flagType;
 
@@ -855,16 +855,16 @@ public static class EntitySync
         if(entity != null) {
             if(movementFlag == ClientSend.EntitySync.MovementFlag.holdPosition) {
                 if(SkillBar.instance.character == entity)
-                    SkillBar.instance.holdPositionButton.borderToggled = flag;
+                    SkillBar.instance.holdPositionButton.borderToggled = enabled;
 
                 // The hold state is applied to the entity whether or not it is the one shown on
                 // the skill bar. The button is updated only for that character.
-                entity.SetState(Entity.State.holdPosition, flag);
+                entity.SetState(Entity.State.holdPosition, enabled);
             } else if(movementFlag == ClientSend.EntitySync.MovementFlag.stopAllTasks) {
-                entity.stopAllTasks = flag;
+                entity.stopAllTasks = enabled;
 
                 if(SkillBar.instance.character == entity) {
-                    SkillBar.instance.stopButton.Toggle(flag);
+                    SkillBar.instance.stopButton.Toggle(enabled);
                     // The tooltip is rebuilt from the new stopAllTasks value, so it offers "Resume
                     // tasks" while stopped.
                     SkillBar.instance.stopButton.SetTooltipText("[22FF22]" + Language.GetTranslationByOriginal("STOP") + "\n\n[FFFFFF]" +
@@ -872,19 +872,19 @@ public static class EntitySync
                 }
             } else if(movementFlag == ClientSend.EntitySync.MovementFlag.attackMyTarget) {
                 if(SkillBar.instance.character == entity)
-                    SkillBar.instance.attackMyTargetButton.borderToggled = flag;
+                    SkillBar.instance.attackMyTargetButton.borderToggled = enabled;
             } else if(movementFlag == ClientSend.EntitySync.MovementFlag.automaticTool) {
-                entity.usingToolAutomatically = flag;
+                entity.usingToolAutomatically = enabled;
 
                 if(SkillBar.instance.character == entity) {
                     // The manual toggle is cleared, and the auto-cast animation reflects the new
                     // flag.
                     SkillBar.instance.toolUsageButton.toggled = false;
-                    SkillBar.instance.toolUsageButton.AutoCastAnimation.SetActive(flag);
+                    SkillBar.instance.toolUsageButton.AutoCastAnimation.SetActive(enabled);
                 }
             }
         } else if(movementFlag == ClientSend.EntitySync.MovementFlag.holdPosition) {
-            MonoSingleton<LandingPartyHandler>.instance.party.SetHoldPositionForSelected(flag);
+            MonoSingleton<LandingPartyHandler>.instance.party.SetHoldPositionForSelected(enabled);
             SkillBar.instance.UpdateHoldPositionButton();
         }
     }
@@ -1020,28 +1020,28 @@ public static class EntitySync
             if(p.ReadBool()) {
                 // The value is read even when the entity is unknown, so the stream stays aligned
                 // and later records still parse, unlike FullSync, which stops.
-                float val = p.ReadFloat();
+                float damage = p.ReadFloat();
 
                 if(entity != null) {
-                    DamageMeter.instance.OnDamage(val, entity.id, entity.stats.entityName);
+                    DamageMeter.instance.OnDamage(damage, entity.id, entity.stats.entityName);
                 }
             }
 
             // Damage taken results
             if(p.ReadBool()) {
-                float val = p.ReadFloat();
+                float damageTaken = p.ReadFloat();
 
                 if(entity != null) {
-                    DamageMeter.instance.OnDamageTaken(val, entity.id, entity.stats.entityName);
+                    DamageMeter.instance.OnDamageTaken(damageTaken, entity.id, entity.stats.entityName);
                 }
             }
 
             // Healing results
             if(p.ReadBool()) {
-                float val = p.ReadFloat();
+                float healing = p.ReadFloat();
 
                 if(entity != null) {
-                    DamageMeter.instance.OnHealing(val, entity.id, entity.stats.entityName);
+                    DamageMeter.instance.OnHealing(healing, entity.id, entity.stats.entityName);
                 }
             }
         }
