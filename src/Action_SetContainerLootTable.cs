@@ -19,10 +19,10 @@ public class Action_SetContainerLootTable : EventAction
     {
         if (!happened) { return; }
 
-        GameObject gameObject = randomEvent.eventRoom.FindEventObjectByID(entity);
-        if (gameObject != null)
+        GameObject containerObject = randomEvent.eventRoom.FindEventObjectByID(entity);
+        if (containerObject != null)
         {
-            RoomLootContainer container = gameObject.gameObject.GetComponent<RoomLootContainer>() as RoomLootContainer;
+            RoomLootContainer container = containerObject.gameObject.GetComponent<RoomLootContainer>();
             if (container != null)
             {
                 container.GenerateLoot(lootTableName);

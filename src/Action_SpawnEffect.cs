@@ -44,16 +44,16 @@ public class Action_SpawnEffect : EventAction
 		// unchanged.
 		float positionX = this.positionX;
 		float positionY = this.positionY;
-		GameObject gameObject = MonoSingleton<EffectContainer>.instance.SpawnEffect(effectType, randomEvent.eventRoom, positionX, positionY, offsetX, offsetY, overrideZ);
+		GameObject effect = MonoSingleton<EffectContainer>.instance.SpawnEffect(effectType, randomEvent.eventRoom, positionX, positionY, offsetX, offsetY, overrideZ);
 		// An object ID takes priority over an entity ID; only one target is applied.
 		if (targetObjectID != string.Empty && targetObjectID != null)
 		{
-			GameObject gameObject2 = randomEvent.eventRoom.FindEventObjectByID(targetObjectID);
-			if (gameObject2 != null)
+			GameObject targetObject = randomEvent.eventRoom.FindEventObjectByID(targetObjectID);
+			if (targetObject != null)
 			{
 				// Only the position is moved to the target; the effect does not follow the target
 				// later.
-				gameObject.transform.position = gameObject2.transform.position;
+				effect.transform.position = targetObject.transform.position;
 			}
 			else
 			{
@@ -66,7 +66,7 @@ public class Action_SpawnEffect : EventAction
 			Entity entityByEventID = randomEvent.GetEntityByEventID(targetEntityID);
 			if (entityByEventID != null)
 			{
-				gameObject.transform.position = entityByEventID.transform.position;
+				effect.transform.position = entityByEventID.transform.position;
 			}
 			else
 			{

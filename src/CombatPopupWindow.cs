@@ -81,12 +81,12 @@ public class CombatPopupWindow : MonoSingleton<CombatPopupWindow>
 			{
 				// Rounds the time left up to whole seconds, with a minimum of 1. For example, 2.3
 				// s left shows 3.
-				int num = (int)Mathf.Max(0f, timeToHide - time) + 1;
+				int secondsLeft = (int)Mathf.Max(0f, timeToHide - time) + 1;
 				// The label and tick sound update once per second change, not every frame.
-				if (num != currentTick)
+				if (secondsLeft != currentTick)
 				{
-					currentTick = num;
-					messageLabel.text = message + " " + num + "...";
+					currentTick = secondsLeft;
+					messageLabel.text = message + " " + secondsLeft + "...";
 					OnTick();
 				}
 			}

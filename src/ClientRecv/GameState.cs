@@ -1029,10 +1029,10 @@ namespace ClientRecv
             Room room = MonoSingleton<IMap>.instance.GetRoom(roomId);
             if (room != null)
             {
-                GameObject gameObject = room.FindEventObjectByID(objectUniqueID);
-                if (gameObject != null)
+                GameObject eventObject = room.FindEventObjectByID(objectUniqueID);
+                if (eventObject != null)
                 {
-                    TalkingObject talkingObject = gameObject.GetComponent<TalkingObject>();
+                    TalkingObject talkingObject = eventObject.GetComponent<TalkingObject>();
                     if (talkingObject != null)
                     {
                         talkingObject.SayLineSynced(key, isTip);
