@@ -37,7 +37,7 @@ public class CleaveAbility : CharacterAbilityHandler
 		associatedSniper = null;
 		if (user.techs.marine_I.achieved && user.target != null)
 		{
-			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sortedStatusEffect in ((GameEntity)(object)user.target).actualStatics.casterSortedStatusEffects[122])
+			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sortedStatusEffect in ((GameEntity)user.target).actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim])
 			{
 				if (sortedStatusEffect.Value.Count > sniperStackCount)
 				{
@@ -46,7 +46,7 @@ public class CleaveAbility : CharacterAbilityHandler
 				}
 			}
 		}
-		if (user.target != null && (((GameEntity)(object)user.target).actualStatics.NumStatusEffectsInStack(user, statusEffectStackType) >= statusEffectStackRequirement || sniperStackCount >= statusEffectStackRequirement))
+		if (user.target != null && (((GameEntity)user.target).actualStatics.NumStatusEffectsInStack(user, statusEffectStackType) >= statusEffectStackRequirement || sniperStackCount >= statusEffectStackRequirement))
 		{
 			return !IsInCooldown();
 		}
@@ -62,7 +62,7 @@ public class CleaveAbility : CharacterAbilityHandler
 		// 1 gives 45.
 		cleaveDamage = 3f * Random.Range(user.actualStatics.TotalMinDmg(actualStats), user.actualStatics.TotalMaxDmg(actualStats)) * user.actualStatics.TotalFireRate(actualStats);
 		LandingPartyCamera.instance.ShakeCamera(0.06f, 0.5f);
-		GameEntity targetEntity = (GameEntity)(object)parent.target;
+		GameEntity targetEntity = (GameEntity)parent.target;
 		if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 		{
 			if (targetEntity.actualStatics.NumStatusEffectsInStack(user, statusEffectStackType) < stackRequirement && associatedSniper != null)
@@ -85,7 +85,7 @@ public class CleaveAbility : CharacterAbilityHandler
 
 	private void ProcessCleaveAttack(Entity e)
 	{
-		GameEntity entity = (GameEntity)(object)e;
+		GameEntity entity = (GameEntity)e;
 		if (!parentEntity.IsFriendly(entity) && !entity.dead && !entity.incapacitated)
 		{
 			float distance = Vector2.Distance(parentEntity.transform.position, entity.transform.position);
