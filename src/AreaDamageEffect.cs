@@ -419,8 +419,8 @@ public class AreaDamageEffect : MonoBehaviour {
 			if(ge.techs.marine_III.achieved) {
 				// Strike combinations are only carried over when the target switched within the
 				// last 5 seconds.
-				if(Time.time - ((Character)ge).lastTargetChange < 5 && ((Character)ge).previousTarget != null && ((Character)ge).previousTarget.actualStatics.casterSortedStatusEffects[124].ContainsKey(ge)) {
-					int statusTickCount = ((Character)ge).previousTarget.actualStatics.casterSortedStatusEffects[124][ge].Count;
+				if(Time.time - ((Character)ge).lastTargetChange < 5 && ((Character)ge).previousTarget != null && ((Character)ge).previousTarget.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.strikeCombination].ContainsKey(ge)) {
+					int statusTickCount = ((Character)ge).previousTarget.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.strikeCombination][ge].Count;
 					if(statusTickCount > 0) {
 						for(int i = 0; i < statusTickCount; i++) {
 							(ge.target as GameEntity).actualStatics.AddNewStatusEffect(new SE_StrikeCombination(ge.target as GameEntity, ge));

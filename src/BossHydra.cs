@@ -19,7 +19,7 @@ public class BossHydra : Boss
 		this.heads = new BossHydraHead[4];
 		// HydraHead values 0 to 3 index the heads array and each animation name array, so their
 		// orders must match.
-		for (HydraHead i = HydraHead.left; i < (HydraHead)4; i++)
+		for (HydraHead i = HydraHead.left; i < HydraHead.numHeads; i++)
 		{
 			BossHydraHead head = BossHydraHead.Spawn(this, i);
 			head.OnEntityDamage += new Entity.OnEntityDamageCB(this.OnHeadDamage);
@@ -50,7 +50,7 @@ public class BossHydra : Boss
 	{
 		base.OnAIStateChange(state);
 		bool aggro = state == EntityAI.State.aggro;
-		for (HydraHead i = HydraHead.left; i < (HydraHead)4; i++)
+		for (HydraHead i = HydraHead.left; i < HydraHead.numHeads; i++)
 		{
 			BossHydraHead head = this.heads[(int)i];
 			if (aggro)
@@ -70,7 +70,7 @@ public class BossHydra : Boss
 
 	public override void OnGenerateThreat(Entity target, float amount)
 	{
-		for (HydraHead i = HydraHead.left; i < (HydraHead)4; i++)
+		for (HydraHead i = HydraHead.left; i < HydraHead.numHeads; i++)
 		{
 			BossHydraHead head = this.heads[(int)i];
 			if (!head.dead)
@@ -91,7 +91,7 @@ public class BossHydra : Boss
 		}
 		this.hasActuallyDied = true;
 		base.OnDeath(killer);
-		for (HydraHead i = HydraHead.left; i < (HydraHead)4; i++)
+		for (HydraHead i = HydraHead.left; i < HydraHead.numHeads; i++)
 		{
 			if (!this.heads[(int)i].dead)
 			{
@@ -124,7 +124,7 @@ public class BossHydra : Boss
 		this.SetHealthSynced(Mathf.Clamp01(this.actualStats.relativeHealth - 0.15f) * this.actualStats.TotalMaxHealth(), killer);
 		base.StartCoroutine(this.RegenerateHeadSometimeInTheFuture(head));
 		// The boss dies only if every head is dead at the same moment.
-		for (HydraHead i = HydraHead.left; i < (HydraHead)4; i++)
+		for (HydraHead i = HydraHead.left; i < HydraHead.numHeads; i++)
 		{
 			if (!this.heads[(int)i].dead)
 			{
