@@ -862,9 +862,9 @@ public class Consumable_CombatTeleporter : ConsumableHandler
         
         // The check uses the local selection; an empty selection counts as all dead.
         bool hasAlive = false;
-        foreach (Character character2 in selected)
+        foreach (Character member in selected)
         {
-            if (!character2.dead)
+            if (!member.dead)
             {
                 hasAlive = true;
                 break;
