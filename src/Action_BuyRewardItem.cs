@@ -55,22 +55,22 @@ public class Action_BuyRewardItem : EventCinematicAction
 	protected void InstantiateRewardItem(InventoryItem item, Vector3 position)
 	{
 		// The random flips on x and y and the random z spin make each drop look different.
-		Quaternion quaternion = Quaternion.Euler(new Vector3((float)((UnityEngine.Random.Range(0, 2) != 1) ? 0 : 180), (float)((UnityEngine.Random.Range(0, 2) != 1) ? 0 : 180), UnityEngine.Random.Range(0f, 360f)));
-		Vector3 b = new Vector3(UnityEngine.Random.Range(-0.01f, 0.01f), UnityEngine.Random.Range(0.1f, 0.5f), 0f);
+		Quaternion rotation = Quaternion.Euler(new Vector3((float)((UnityEngine.Random.Range(0, 2) != 1) ? 0 : 180), (float)((UnityEngine.Random.Range(0, 2) != 1) ? 0 : 180), UnityEngine.Random.Range(0f, 360f)));
+		Vector3 offset = new Vector3(UnityEngine.Random.Range(-0.01f, 0.01f), UnityEngine.Random.Range(0.1f, 0.5f), 0f);
 		// z is set to -1 to match the other loot spawns in the room; the offset and velocity then
 		// push the drop upward in a small arc.
 		position.z = -1f;
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(WeaponModelManager.instance.weaponLootPrefab, position + b, quaternion);
-		LootItem component = gameObject.GetComponent<LootItem>();
-		component.CreateItem(item);
-		MonoSingletonMultiScene<LootHandler>.instance.lootableItems.Add(component);
-		gameObject.rigidbody.velocity = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(0.2f, 1.13f), 0f);
-		if (gameObject.GetComponent<DontGoThroughThings>() != null)
+		GameObject lootObject = (GameObject)UnityEngine.Object.Instantiate(WeaponModelManager.instance.weaponLootPrefab, position + offset, rotation);
+		LootItem lootItem = lootObject.GetComponent<LootItem>();
+		lootItem.CreateItem(item);
+		MonoSingletonMultiScene<LootHandler>.instance.lootableItems.Add(lootItem);
+		lootObject.rigidbody.velocity = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(0.2f, 1.13f), 0f);
+		if (lootObject.GetComponent<DontGoThroughThings>() != null)
 		{
 			// ForceUpdate is called right after the velocity is set, before the object moves.
-			gameObject.GetComponent<DontGoThroughThings>().ForceUpdate();
+			lootObject.GetComponent<DontGoThroughThings>().ForceUpdate();
 		}
-		component.SetSpawnRoom(randomEvent.eventRoom);
+		lootItem.SetSpawnRoom(randomEvent.eventRoom);
 		AudioHandler.instance.PlaySoundFromPosition(position, CombatSound.lootdrop_general);
 	}
 }

@@ -24,8 +24,8 @@ public class Action_DestroyStaticObject : EventCinematicAction
 			return;
         }
         Room eventRoom = randomEvent.eventRoom;
-        GameObject gameObject = eventRoom.FindEventObjectByID(identifier);
-		if (gameObject == null)
+        GameObject staticObject = eventRoom.FindEventObjectByID(identifier);
+		if (staticObject == null)
 		{
 			return;
 		}
@@ -36,21 +36,21 @@ public class Action_DestroyStaticObject : EventCinematicAction
 		{
 			// A smooth destroy hides the sprites and stops new particles, so particles already
 			// emitted can finish during the delay.
-			SpriteRenderer[] componentsInChildren = gameObject.GetComponentsInChildren<SpriteRenderer>();
-			componentsInChildren.ForEach(delegate(SpriteRenderer r)
+			SpriteRenderer[] sprites = staticObject.GetComponentsInChildren<SpriteRenderer>();
+			sprites.ForEach(delegate(SpriteRenderer r)
 			{
 				r.enabled = false;
 			});
-			ParticleSystem[] componentsInChildren2 = gameObject.GetComponentsInChildren<ParticleSystem>();
-			componentsInChildren2.ForEach(delegate(ParticleSystem p)
+			ParticleSystem[] particleSystems = staticObject.GetComponentsInChildren<ParticleSystem>();
+			particleSystems.ForEach(delegate(ParticleSystem p)
 			{
 				p.emissionRate = 0f;
 			});
-			UnityEngine.Object.Destroy(gameObject, 1f);
+			UnityEngine.Object.Destroy(staticObject, 1f);
 		}
 		else
 		{
-			UnityEngine.Object.Destroy(gameObject);
+			UnityEngine.Object.Destroy(staticObject);
 		}
 	}
 
