@@ -44,10 +44,10 @@ public class Action_MoveEntityToPosition : EventAction
             // object overrides it.
             Vector3 position = room.GetFloorPosition(new Vector2(floorPositionX, floorPositionY));
 
-            GameObject obj = room.FindEventObjectByID(objectIdentifier);
-            if (obj != null)
+            GameObject eventObject = room.FindEventObjectByID(objectIdentifier);
+            if (eventObject != null)
             {
-                position = obj.transform.position;
+                position = eventObject.transform.position;
             }
 
             position.x += offsetX;

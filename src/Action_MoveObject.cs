@@ -39,8 +39,8 @@ public class Action_MoveObject : EventCinematicAction
         if( !happened )
             return;
 
-        var obj = randomEvent.eventRoom.FindEventObjectByID( objectId );
-        if( obj != null )
+        var eventObject = randomEvent.eventRoom.FindEventObjectByID( objectId );
+        if( eventObject != null )
         {
             Vector3 posOffset = Vector3.zero;
             switch( moveType )
@@ -52,7 +52,7 @@ public class Action_MoveObject : EventCinematicAction
                     break;
                 case MoveTypes.Relative:
                     // The object's current z is kept; only x and y are offset in Relative mode.
-                    posOffset = obj.transform.position + new Vector3( targetPosition.x, targetPosition.y, 0f );
+                    posOffset = eventObject.transform.position + new Vector3( targetPosition.x, targetPosition.y, 0f );
                     break;
                 case MoveTypes.FloorNormalized:
                     posOffset = randomEvent.eventRoom.GetFloorPosition( targetPosition );
@@ -65,14 +65,14 @@ public class Action_MoveObject : EventCinematicAction
             // A duration of zero or less snaps the object into place without a tween.
             if( timeInSeconds <= 0 )
             {
-                obj.transform.position = posOffset;
+                eventObject.transform.position = posOffset;
             }
             else
             {
                 // A new tween is added on every trigger and destroyed when it finishes, so tweens
                 // do not pile up on the object.
-                var move = obj.AddComponent<TweenPosition>();
-                move.from = obj.transform.position;
+                var move = eventObject.AddComponent<TweenPosition>();
+                move.from = eventObject.transform.position;
                 move.to = posOffset;
                 move.duration = timeInSeconds;
                 if( moveAnimationCurveName != null )

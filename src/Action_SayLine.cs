@@ -33,10 +33,10 @@ public class Action_SayLine : EventCinematicAction {
 
         } else if (!string.IsNullOrEmpty(objID)) {
 
-            GameObject obj = randomEvent.eventRoom.FindEventObjectByID(objID);
+            GameObject eventObject = randomEvent.eventRoom.FindEventObjectByID(objID);
 
-            if (obj != null) {
-                TalkingObject talkingObject = obj.GetComponent<TalkingObject>();
+            if (eventObject != null) {
+                TalkingObject talkingObject = eventObject.GetComponent<TalkingObject>();
 
                 if (talkingObject != null) {
                     // Object lines always skip confirmation, whatever the confirmation flag is set

@@ -20,10 +20,10 @@ public class Action_SetLootContainerLockedByEvent : EventAction
         // Only for events that happened; missing objects or objects without a container are
         // skipped.
         if (!happened){return;}
-        GameObject obj = randomEvent.eventRoom.FindEventObjectByID(id);
-        if (obj != null)
+        GameObject eventObject = randomEvent.eventRoom.FindEventObjectByID(id);
+        if (eventObject != null)
         {
-            RoomLootContainer container = obj.gameObject.GetComponent<RoomLootContainer>() as RoomLootContainer;
+            RoomLootContainer container = eventObject.gameObject.GetComponent<RoomLootContainer>();
             if (container != null)
             {
                 container.LockedByEvent = lockedByEvent;

@@ -19,10 +19,10 @@ public class Action_SetRoomControlUsable : EventAction
     {
         if (!happened){return;}
 
-        GameObject obj = randomEvent.eventRoom.FindEventObjectByID(identifier);
-        if (obj != null)
+        GameObject eventObject = randomEvent.eventRoom.FindEventObjectByID(identifier);
+        if (eventObject != null)
         {
-            RoomControl rControl = obj.GetComponent<RoomControl>();
+            RoomControl rControl = eventObject.GetComponent<RoomControl>();
             if (rControl != null)
             {
                 // The flag is stored inverted, so usable true clears disabled.

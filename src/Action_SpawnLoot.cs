@@ -54,10 +54,10 @@ public class Action_SpawnLoot : EventCinematicAction
         }
         else if (!string.IsNullOrEmpty(objectID))
         {
-            GameObject obj = room.FindEventObjectByID(objectID);
-            if (obj != null)
+            GameObject eventObject = room.FindEventObjectByID(objectID);
+            if (eventObject != null)
             {
-                lootPosition = obj.transform.position;
+                lootPosition = eventObject.transform.position;
             }
         }
         else if (!string.IsNullOrEmpty(hatchID))

@@ -19,18 +19,18 @@ public class Action_TeleportObject : EventCinematicAction {
         if (string.IsNullOrEmpty(objectID))
             return;
 
-        GameObject obj = randomEvent.eventRoom.FindEventObjectByID(objectID);
+        GameObject eventObject = randomEvent.eventRoom.FindEventObjectByID(objectID);
 
-        if (obj == null)
+        if (eventObject == null)
             return;
 
-        Object.Instantiate(MonoSingleton<EffectContainer>.instance.itemTeleportPrefab, obj.transform.position, Quaternion.identity);
+        Object.Instantiate(MonoSingleton<EffectContainer>.instance.itemTeleportPrefab, eventObject.transform.position, Quaternion.identity);
 
-        TintableEntity tintableEntity = obj.GetComponent<TintableEntity>();
+        TintableEntity tintableEntity = eventObject.GetComponent<TintableEntity>();
         // Props that cannot be tinted toggle at once without any fade.
         if(tintableEntity == null) {
-            Debug.LogWarning("[Action_TeleportObject] Trying to teleport a prop which is not tintable! (" + obj.name + ")");
-            obj.SetActive(teleportIn);
+            Debug.LogWarning("[Action_TeleportObject] Trying to teleport a prop which is not tintable! (" + eventObject.name + ")");
+            eventObject.SetActive(teleportIn);
             randomEvent.eventRoom.navgridIsDirty = true;
             return;
         }
@@ -41,11 +41,11 @@ public class Action_TeleportObject : EventCinematicAction {
         // The object is toggled after a 1 second delay so that the cloak fade can play, and the
         // nav grid is marked dirty because the prop may block paths.
         Utils.ExecuteAfter(() => {
-            obj.SetActive(teleportIn);
+            eventObject.SetActive(teleportIn);
             randomEvent.eventRoom.navgridIsDirty = true;
         }, 1.0f);
 
-        ParticleSystem[] particleSystems = obj.GetComponentsInChildren<ParticleSystem>();
+        ParticleSystem[] particleSystems = eventObject.GetComponentsInChildren<ParticleSystem>();
 
         // Stops new particles at once, while particles already emitted finish.
         particleSystems.ForEach((p) => p.emissionRate = 0);

@@ -15,10 +15,10 @@ public class Action_ToggleObjectDoor : EventCinematicAction {
     }
 
     public override void Trigger() {
-        GameObject obj = randomEvent.eventRoom.FindEventObjectByID(objectID);
+        GameObject eventObject = randomEvent.eventRoom.FindEventObjectByID(objectID);
 
-        if (obj != null) {
-            RoomEventToilet toilet = obj.GetComponent<RoomEventToilet>();
+        if (eventObject != null) {
+            RoomEventToilet toilet = eventObject.GetComponent<RoomEventToilet>();
 
             if (toilet != null) {
                 if (doorState == true)
