@@ -213,10 +213,10 @@ public class Action_SetEventObjectValues : EventAction
         // affects the first match on every element in the room.
         if( objectId != null )
         {
-            GameObject obj = randomEvent.eventRoom.FindEventObjectByID( objectId );
-            if( obj != null )
+            GameObject eventObject = randomEvent.eventRoom.FindEventObjectByID( objectId );
+            if( eventObject != null )
             {
-                Component component = obj.GetComponentInChildren( targetType );
+                Component component = eventObject.GetComponentInChildren( targetType );
                 if( component != null )
                     objectList.Add( component );
             }
@@ -323,10 +323,10 @@ public class Action_CallEventObjectMethod : EventAction
         List<Component> objectList = new List<Component>( );
         if( objectId != null )
         {
-            GameObject obj = randomEvent.eventRoom.FindEventObjectByID( objectId );
-            if( obj != null )
+            GameObject eventObject = randomEvent.eventRoom.FindEventObjectByID( objectId );
+            if( eventObject != null )
             {
-                Component component = obj.GetComponentInChildren( targetType );
+                Component component = eventObject.GetComponentInChildren( targetType );
                 if( component != null )
                     objectList.Add( component );
             }

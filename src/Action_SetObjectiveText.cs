@@ -78,8 +78,8 @@ public class Action_SetObjectiveText : EventCinematicAction
             EventQuest.QuestVar var = !string.IsNullOrEmpty(variable) ? currentQuest.GetVariableData(variable) : null;
             // Complete needs a nonzero max, so a counter with max 0 is never struck through.
             bool isComplete = var != null && var.maxValue != 0 && var.value >= var.maxValue;
-            string text =  string.Empty;
-            if (isComplete) { text += "[s]"; }
+            string objectiveText =  string.Empty;
+            if (isComplete) { objectiveText += "[s]"; }
 
             // The placeholders are written back into message, so later calls reuse the replaced
             // text and won't pick up a changed ship objective or map.
@@ -98,22 +98,22 @@ public class Action_SetObjectiveText : EventCinematicAction
                 }
             }
 
-            text += message;
+            objectiveText += message;
             if (var != null)
             {
                 // Example: value 2, max 5 gives "Find keys (2/5)"; max 0 gives "Find keys (2)".
-                text = string.Concat(new object[]
+                objectiveText = string.Concat(new object[]
                 {
-                    text,
+                    objectiveText,
                     " (",
                     var.value,
                     (var.maxValue != 0) ? ("/" + var.maxValue) : string.Empty,
                     ")"
                 });
             }
-            if (isComplete) { text += "[/s]"; }
+            if (isComplete) { objectiveText += "[/s]"; }
 
-            MessageDisplay.instance.ShowQuestObjective(parent, text);
+            MessageDisplay.instance.ShowQuestObjective(parent, objectiveText);
         }
         else
         {

@@ -37,25 +37,25 @@ public class Action_SpawnEnemy : Action_EnemySpawnParent
         {
             return;
         }
-        GameObject gameObject;
+        GameObject model;
         // The type wins over the group; with neither set, any model can be picked.
         if (this.enemyType != null)
         {
-            gameObject = EntityModelManager.instance.GetModel(this.enemyType);
+            model = EntityModelManager.instance.GetModel(this.enemyType);
         }
         else if (this.enemyGroup != null)
         {
-            gameObject = EntityModelManager.instance.GetRandomModel(this.enemyGroup, this.randomEvent.eventLevel);
+            model = EntityModelManager.instance.GetRandomModel(this.enemyGroup, this.randomEvent.eventLevel);
         }
         else
         {
-            gameObject = EntityModelManager.instance.GetRandomModel();
+            model = EntityModelManager.instance.GetRandomModel();
         } 
-        if (gameObject == null)
+        if (model == null)
         {
             return;
         }
-        Entity entity = Enemy.Spawn(gameObject, MonoSingleton<EntityAIProfileManager>.instance.GetProfile(this.aiProfile, null), this.randomEvent.eventRoom, this.spawnFromCeiling, this.aiOverride);
+        Entity entity = Enemy.Spawn(model, MonoSingleton<EntityAIProfileManager>.instance.GetProfile(this.aiProfile, null), this.randomEvent.eventRoom, this.spawnFromCeiling, this.aiOverride);
         entity.attacksOnlyWhenProvoked = attacksOnlyProvoked;
         if (entity != null)
         {

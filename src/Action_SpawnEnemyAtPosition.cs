@@ -75,20 +75,20 @@ public class Action_SpawnEnemyAtPosition : Action_EnemySpawnParent
         {
             return;
         }
-        GameObject gameObject;
+        GameObject model;
         if (this.enemyType != null)
         {
-            gameObject = EntityModelManager.instance.GetModel(this.enemyType);
+            model = EntityModelManager.instance.GetModel(this.enemyType);
         }
         else if (this.enemyGroup != null)
         {
-            gameObject = EntityModelManager.instance.GetRandomModel(this.enemyGroup, this.randomEvent.eventLevel);
+            model = EntityModelManager.instance.GetRandomModel(this.enemyGroup, this.randomEvent.eventLevel);
         }
         else
         {
-            gameObject = EntityModelManager.instance.GetRandomModel();
+            model = EntityModelManager.instance.GetRandomModel();
         }
-        if (gameObject == null)
+        if (model == null)
         {
             return;
         }
@@ -98,11 +98,11 @@ public class Action_SpawnEnemyAtPosition : Action_EnemySpawnParent
         // is used, otherwise the room chooses the spot.
         if (this.FloorPositionX >= 0f || this.FloorPositionY >= 0f)
         {
-            entity = Enemy.Spawn(gameObject, profile, this.randomEvent.eventRoom, this.spawnFromCeiling, this.aiOverride, null, this.FloorPositionX, this.FloorPositionY, this.dx, this.dy);
+            entity = Enemy.Spawn(model, profile, this.randomEvent.eventRoom, this.spawnFromCeiling, this.aiOverride, null, this.FloorPositionX, this.FloorPositionY, this.dx, this.dy);
         }
         else
         {
-            entity = Enemy.Spawn(gameObject, profile, this.randomEvent.eventRoom, this.spawnFromCeiling, this.aiOverride);
+            entity = Enemy.Spawn(model, profile, this.randomEvent.eventRoom, this.spawnFromCeiling, this.aiOverride);
         }
         if (entity != null)
         {

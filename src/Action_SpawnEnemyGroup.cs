@@ -29,33 +29,33 @@ public class Action_SpawnEnemyGroup : Action_EnemySpawnParent
         {
             return;
         }
-        List<EnemyGroup> list = new List<EnemyGroup>();
+        List<EnemyGroup> groups = new List<EnemyGroup>();
         // A missing or unknown group name falls back to a random group matching the tags.
         if (this.groupName == null || !MonoSingletonMultiScene<EnemyStatHandler>.instance.enemyGroups.ContainsKey(this.groupName))
 		{
 			List<EnemyGroup> enemyGroups = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetEnemyGroups(this.tags);
 			if (enemyGroups != null && enemyGroups.Count > 0)
 			{
-				list.Add(enemyGroups.GetRandom(false));
+				groups.Add(enemyGroups.GetRandom(false));
 			}
 		}
 		else
 		{
-			list.Add(MonoSingletonMultiScene<EnemyStatHandler>.instance.enemyGroups[this.groupName]);
+			groups.Add(MonoSingletonMultiScene<EnemyStatHandler>.instance.enemyGroups[this.groupName]);
 		}
-		if (list.Count == 0)
+		if (groups.Count == 0)
 		{
 			return;
 		}
 		EnemyGroup parentObject = null;
-		// Only a single chosen group is passed as parent for subgroup lookup; list holds at most
+		// Only a single chosen group is passed as parent for subgroup lookup; groups holds at most
 		// one entry here, so this is always set.
-		if (list.Count == 1)
+		if (groups.Count == 1)
 		{
-			parentObject = list[0];
+			parentObject = groups[0];
 		}
-		list.AddRange(MonoSingletonMultiScene<EnemyStatHandler>.instance.GetSubGroups(parentObject));
-        foreach (EnemyGroup enemyGroup in list)
+		groups.AddRange(MonoSingletonMultiScene<EnemyStatHandler>.instance.GetSubGroups(parentObject));
+        foreach (EnemyGroup enemyGroup in groups)
         {
             foreach (EnemyGroup.EnemyData enemyData in enemyGroup.Enemies)
             {

@@ -124,21 +124,21 @@ public class Action_SpawnEntities : Action_EnemySpawnParent
         int i = 0;
         while (i < entityCount)
         {
-            GameObject result = null;
+            GameObject prefab = null;
             // This literal name selects the shared NPC character prefab instead of a model lookup.
             if (this.model == "crewmember")
             {
-                result = EntityModelManager.instance.npcCharacterPrefab;
+                prefab = EntityModelManager.instance.npcCharacterPrefab;
             }
             else if (!string.IsNullOrEmpty(this.model))
             {
-                result = EntityModelManager.instance.GetModel(this.model);
+                prefab = EntityModelManager.instance.GetModel(this.model);
             }
             else if (!string.IsNullOrEmpty(this.modelGroup))
             {
-                result = EntityModelManager.instance.GetRandomModel(this.modelGroup, this.randomEvent.eventLevel);
+                prefab = EntityModelManager.instance.GetRandomModel(this.modelGroup, this.randomEvent.eventLevel);
             }
-            if (result == null)
+            if (prefab == null)
             {
                 string extraText = ", no model or model group defined";
                 if (!string.IsNullOrEmpty(this.model))
@@ -156,11 +156,11 @@ public class Action_SpawnEntities : Action_EnemySpawnParent
                 GameEntity gameEntity;
                 if (this.npc)
                 {
-                    gameEntity = GameEntity.SpawnNPC(result, this.GetAIProfile(), this.randomEvent.eventRoom, this.name, this.floorX, this.floorY, this.xOffset, this.yOffset);
+                    gameEntity = GameEntity.SpawnNPC(prefab, this.GetAIProfile(), this.randomEvent.eventRoom, this.name, this.floorX, this.floorY, this.xOffset, this.yOffset);
                 } 
                 else 
                 {
-                    gameEntity = Enemy.Spawn(result, this.GetAIProfile(), this.randomEvent.eventRoom, false, false, null, this.floorX, this.floorY, this.xOffset, this.yOffset) as GameEntity;
+                    gameEntity = Enemy.Spawn(prefab, this.GetAIProfile(), this.randomEvent.eventRoom, false, false, null, this.floorX, this.floorY, this.xOffset, this.yOffset) as GameEntity;
                 }
 
                 if (gameEntity != null)

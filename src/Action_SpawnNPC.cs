@@ -45,23 +45,23 @@ public class Action_SpawnNPC : Action_EnemySpawnParent
 		}
 		float x = positionX;
 		float y = positionY;
-		GameObject gameObject = null;
+		GameObject model = null;
 		// "crewmember" uses the shared NPC character prefab; any other type is looked up as a
 		// model name.
 		if (npcType == "crewmember")
 		{
-			gameObject = EntityModelManager.instance.npcCharacterPrefab;
+			model = EntityModelManager.instance.npcCharacterPrefab;
 		}
 		else
 		{
-			gameObject = EntityModelManager.instance.GetModel(npcType);
+			model = EntityModelManager.instance.GetModel(npcType);
 		}
-		if (gameObject == null)
+		if (model == null)
 		{
 			return;
 		}
 		EntityAIProfile profile = MonoSingleton<EntityAIProfileManager>.instance.GetProfile(aiProfile);
-		GameEntity gameEntity = GameEntity.SpawnNPC(gameObject, profile, randomEvent.eventRoom, npcName, x, y, offsetX, offsetY);
+		GameEntity gameEntity = GameEntity.SpawnNPC(model, profile, randomEvent.eventRoom, npcName, x, y, offsetX, offsetY);
 		if (gameEntity != null)
 		{
 			AddSpawnedEnemy(gameEntity);
