@@ -92,12 +92,12 @@ public class AssassinateAbility : CharacterAbilityHandler
 
             // Extra ricochet targets come from the target's room. They must be hostile, alive, not
             // critters and not the main target.
-            List<Entity> list = target.currentRoom.GetEntities(e => !user.IsFriendly(e) && !e.dead && target != e && !e.isCritter, true);
+            List<Entity> ricochetCandidates = target.currentRoom.GetEntities(e => !user.IsFriendly(e) && !e.dead && target != e && !e.isCritter, true);
             int targetHitCount = 0;
             
             // scout_XVI allows up to 2 extra targets, scout_VIII up to 1, and with neither tech
             // the loop ends at once, so no ricochet happens.
-            foreach(Entity ent in list)
+            foreach(Entity ent in ricochetCandidates)
             {
                 if(user.techs.scout_XVI.achieved && targetHitCount >=2)
                 {

@@ -172,12 +172,12 @@ public class BeamAnimator : MonoBehaviour
 
     public static BeamAnimator CreateBeam(GameObject prefab, GameEntity source, GameEntity target)
     {
-        GameObject gameObject = (GameObject)Instantiate(prefab);
-        if (gameObject != null)
+        GameObject beamObject = (GameObject)Instantiate(prefab);
+        if (beamObject != null)
         {
-            BeamAnimator component = gameObject.GetComponent<BeamAnimator>();
-            component.SetupBeam(source, target);
-            return component;
+            BeamAnimator beam = beamObject.GetComponent<BeamAnimator>();
+            beam.SetupBeam(source, target);
+            return beam;
         }
         return null;
     }

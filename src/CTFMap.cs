@@ -278,14 +278,14 @@ public class CTFMap : GameMap
 		for (float xPos = 0f; xPos < (numRooms * roomWidth); xPos += (roomWidth + wallThickness))
 		{
 			// Spawn room
-			GameObject obj = null;
-			obj = ((GameObject) (Instantiate(roomPrefabs[(int)RoomType.room]	, new Vector3(xPos, 0, 0)	, Quaternion.identity)));
-			CTFRoom newRoomType = obj.GetComponent<CTFRoom>();
+			GameObject roomObject = null;
+			roomObject = ((GameObject) (Instantiate(roomPrefabs[(int)RoomType.room]	, new Vector3(xPos, 0, 0)	, Quaternion.identity)));
+			CTFRoom newRoomType = roomObject.GetComponent<CTFRoom>();
 			newRoomType.ForceRoomType(RoomType.room);
-			obj.name = "company training facility room " + newRoomType.roomID;
-			obj.transform.position = new Vector3(xPos,0f,0f);
+			roomObject.name = "company training facility room " + newRoomType.roomID;
+			roomObject.transform.position = new Vector3(xPos,0f,0f);
 			
-			if (obj == null)
+			if (roomObject == null)
 			{
 				break; // break since we do not have enough prefabs to continue generation
 			}
@@ -310,11 +310,11 @@ public class CTFMap : GameMap
 			
 			if(InitGame.mapContainer != null)
 			{
-				obj.transform.parent = InitGame.mapContainer.transform;
+				roomObject.transform.parent = InitGame.mapContainer.transform;
 			}
 			
 			// End of generating while loop; We have actual room now to work with; check boundaries and insert into room tree
-			Room newRoomComponent = obj.GetComponent<Room>();
+			Room newRoomComponent = roomObject.GetComponent<Room>();
 			newRoomComponent.SetParentMap(this);
 			// The rect includes one wall thickness so that each room ends where the next one
 			// starts.

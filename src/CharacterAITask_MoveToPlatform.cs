@@ -221,10 +221,10 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 		// with the elevator.
 		if (!ourJobHereIsDone && character.currentRoom.IsElevator())
 		{
-			ElevatorShaft obj = (ElevatorShaft)character.currentRoom;
-			if (obj.IsOnPlatform(character.transform.position))
+			ElevatorShaft elevatorShaft = (ElevatorShaft)character.currentRoom;
+			if (elevatorShaft.IsOnPlatform(character.transform.position))
 			{
-				obj.elevatorPlatform.AddEntityToPlatform(character);
+				elevatorShaft.elevatorPlatform.AddEntityToPlatform(character);
 			}
 		}
 	}

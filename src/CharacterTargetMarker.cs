@@ -60,36 +60,36 @@ public class CharacterTargetMarker : MonoBehaviour
         GameObject targetMarkerPrefab = MonoSingleton<CombatUI>.instance.targetMarkerPrefab;
         if (targetMarkerPrefab == null)
             return null;
-        Vector3 position1 = position;
+        Vector3 targetPosition = position;
         float minY;
         float maxY;
         // The marker y is clamped into the room's floor band at that x.
-        targetRoom.FloorBoundaries(position1.x, position1.y, false, out minY, out maxY);
-        position1.y = Mathf.Clamp(position1.y, minY, maxY);
+        targetRoom.FloorBoundaries(targetPosition.x, targetPosition.y, false, out minY, out maxY);
+        targetPosition.y = Mathf.Clamp(targetPosition.y, minY, maxY);
         // In formation, the marker is shifted by formationDistance against the group's direction
         // of movement. Example: moving left with distance 0.3 puts it 0.3 units to the right.
         if (moveInFormation && character.formation.group != null && (!moveToObject || character.formation.target != null))
         {
-            position1.x += (character.formation.group.IsMovingLeft() ? 1f : -1f) * character.formation.formationDistance;
-            position1.y = targetRoom.FloorHeight(position1.x, position1.y, false) + character.formation.formationOffset;
+            targetPosition.x += (character.formation.group.IsMovingLeft() ? 1f : -1f) * character.formation.formationDistance;
+            targetPosition.y = targetRoom.FloorHeight(targetPosition.x, targetPosition.y, false) + character.formation.formationOffset;
         }
-        Vector3 vector3 = position1;
+        Vector3 markerPosition = targetPosition;
         // A small negative z draws the marker in front of things at z = 0. target keeps the
         // original z.
-        vector3.z = -0.01f;
-        GameObject gameObject = (GameObject) Object.Instantiate(targetMarkerPrefab, vector3, Quaternion.identity);
-        CharacterTargetMarker component = gameObject.GetComponent<CharacterTargetMarker>();
-        component.target = position1;
-        component.entity = character;
+        markerPosition.z = -0.01f;
+        GameObject markerObject = (GameObject) Object.Instantiate(targetMarkerPrefab, markerPosition, Quaternion.identity);
+        CharacterTargetMarker marker = markerObject.GetComponent<CharacterTargetMarker>();
+        marker.target = targetPosition;
+        marker.entity = character;
         if (autoFade)
         {
-            component.alphaTweenerAutoFade.AddOnFinished(new EventDelegate.Callback(component.OnTweenerFinished));
-            component.alphaTweenerAutoFade.enabled = true;
+            marker.alphaTweenerAutoFade.AddOnFinished(new EventDelegate.Callback(marker.OnTweenerFinished));
+            marker.alphaTweenerAutoFade.enabled = true;
         }
         else
-            component.alphaTweenerFadeIn.enabled = true;
-        character.SetTargetMarker(component);
-        return component;
+            marker.alphaTweenerFadeIn.enabled = true;
+        character.SetTargetMarker(marker);
+        return marker;
     }
 
     /// <summary>

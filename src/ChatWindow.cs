@@ -220,23 +220,23 @@ public class ChatWindow : MonoSingletonMultiScene<ChatWindow>
             chatMessage = "[" + time + "] [" + player.teamColor.ToHex() + "]" + player.name + ":[ffffff] " + message;
         }
 
-        var instance = NGUITools.AddChild(chatMessagesTable.gameObject, chatLabelPrefab);
+        var chatLine = NGUITools.AddChild(chatMessagesTable.gameObject, chatLabelPrefab);
         // Newest line goes first among the table's children.
-        instance.transform.SetAsFirstSibling();
+        chatLine.transform.SetAsFirstSibling();
 
-        instance.GetComponent<UILabel>().leftAnchor.target = ScrollViewRect.transform;
-        instance.GetComponent<UILabel>().rightAnchor.target = ScrollViewRect.transform;
+        chatLine.GetComponent<UILabel>().leftAnchor.target = ScrollViewRect.transform;
+        chatLine.GetComponent<UILabel>().rightAnchor.target = ScrollViewRect.transform;
 
-        instance.GetComponent<UILabel>().text = chatMessage;
+        chatLine.GetComponent<UILabel>().text = chatMessage;
         if (ViewState == ViewStates.FullWindow)
         {
-            instance.GetComponent<ChatMessage>().OverrideShow = true;
+            chatLine.GetComponent<ChatMessage>().OverrideShow = true;
         }
         else
         {
             // In fade mode lines cannot be clicked or hovered until the full window enables their
             // colliders.
-            instance.GetComponent<BoxCollider>().enabled = false;
+            chatLine.GetComponent<BoxCollider>().enabled = false;
         }
         // Trims only one message per call, so the count stays at ChatHistoryLimit as long as it
         // never starts above it.
@@ -245,7 +245,7 @@ public class ChatWindow : MonoSingletonMultiScene<ChatWindow>
             ChatMessage mess = chatMessageQueue.Dequeue();
             Destroy(mess.gameObject);
         }
-        chatMessageQueue.Enqueue(instance.GetComponent<ChatMessage>());
+        chatMessageQueue.Enqueue(chatLine.GetComponent<ChatMessage>());
         RefreshContent = true;
     }
 
