@@ -621,21 +621,21 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 				}
 				// Only ten labels are created in Start, so a node with more than ten options that
 				// are enabled at once throws here.
-				UIConversationLabel uIConversationLabel = conversationLabels[activeLabels++];
-				uIConversationLabel.Add(label, position, isAllowedToVote);
+				UIConversationLabel optionLabel = conversationLabels[activeLabels++];
+				optionLabel.Add(label, position, isAllowedToVote);
 				// The id is the index in children. Votes and SelectDialogueOptionByVote send this
 				// index over the network, so every peer must build the same child order.
 				conversationNode.SetID(i);
-				conversationNode.SetLabel(uIConversationLabel);
+				conversationNode.SetLabel(optionLabel);
 				if (MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer)
 				{
-					uIConversationLabel.SetSelectHandler(OnVoteDialogueOption, conversationNode);
+					optionLabel.SetSelectHandler(OnVoteDialogueOption, conversationNode);
 				}
 				else
 				{
-					uIConversationLabel.SetSelectHandler(OnSelectDialogueOption, conversationNode);
+					optionLabel.SetSelectHandler(OnSelectDialogueOption, conversationNode);
 				}
-				position.y += uIConversationLabel.label.height + labelMargin;
+				position.y += optionLabel.label.height + labelMargin;
 			}
 			conversationLabelParent.GetComponent<UIGrid>().Reposition();
 			DialogBox.instance.Show();
