@@ -827,8 +827,7 @@ public class BossAITask_FistTarget : GameEntityAITask_UseToolOnTarget<BossAbilit
         List<Entity> potentialTargets = 
             entity.threat.GetEntities(e => CanUseToolOn(e as GameEntity));
 
-        GameEntity target = potentialTargets.GetRandom() as GameEntity;
-        return target;
+        return potentialTargets.GetRandom() as GameEntity;
     }
 
     public override bool Process()

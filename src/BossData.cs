@@ -42,8 +42,7 @@ public class BossData : MonoSingleton<BossData>
 		// case-sensitive here.
 		try
 		{
-			BossType parsed = (BossType)Enum.Parse(typeof(BossType), text);
-			return parsed;
+			return (BossType)Enum.Parse(typeof(BossType), text);
 		}
 		catch
 		{
