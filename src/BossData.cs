@@ -31,7 +31,7 @@ public class BossData : MonoSingleton<BossData>
 	{
 		// Only indices 0 to 9 are accepted; out of range returns null instead of throwing, and
 		// data must hold at least 10 entries.
-		get { if ((int)type < 0 || (int)type >= 10) return null; return data[(int)type]; }
+		get { if ((int)type < 0 || (int)type >= (int)BossType.numTypes) return null; return data[(int)type]; }
 	}
 
 	public BossDataContainer Get(BossType type) { return this[type]; }
