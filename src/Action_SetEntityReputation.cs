@@ -26,7 +26,7 @@ public class Action_SetEntityReputation : EventCinematicAction
             gameEntity.reputation = gameEntity.reputation.Clone();
 
             // The array must hold at least eight entries or this throws.
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < (int)Faction.numFactions; i++)
             {
                 if (!float.IsInfinity(reputations[i]))
                 {

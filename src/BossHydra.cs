@@ -16,7 +16,7 @@ public class BossHydra : Boss
 	protected override void Awake()
 	{
 		base.Awake();
-		this.heads = new BossHydraHead[4];
+		this.heads = new BossHydraHead[(int)HydraHead.numHeads];
 		// HydraHead values 0 to 3 index the heads array and each animation name array, so their
 		// orders must match.
 		for (HydraHead i = HydraHead.left; i < HydraHead.numHeads; i++)

@@ -54,13 +54,13 @@ public class CrewMember {
 		entityStats = new EntityStats();
 		entityStats.SetCrewMember(this);
 		// There is one slot per InventoryItem.Type value, indexed by casting the type.
-		inventory = new InventoryItem[5];
+		inventory = new InventoryItem[(int)InventoryItem.Type.numTypes];
 
 		// Looks depend on the stats' gender and on PaperdollManager, so this must run after
 		// entityStats exists.
 		GenerateRandomLooks();
 
-		for(int i = 0; i < 5; i++) inventory[i] = null;
+		for(int i = 0; i < (int)InventoryItem.Type.numTypes; i++) inventory[i] = null;
 	}
 
 	// property access to stats data
@@ -779,7 +779,7 @@ public class CrewMember {
 	}
 
 	public void DestroyItems() {
-		for(int i = 0; i < 5; i++) {
+		for(int i = 0; i < (int)InventoryItem.Type.numTypes; i++) {
 			// Items are removed from the inventory manager, but the slots here keep their
 			// references.
 			InventoryItem item = inventory[i];
