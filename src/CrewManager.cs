@@ -164,15 +164,15 @@ public class CrewManager : Singleton<CrewManager>
 
     public List<CrewMember> GetAllDeadCrewMembers()
     {
-        List<CrewMember> list = new List<CrewMember>();
-        foreach (CrewMember item in crewMembers)
+        List<CrewMember> deadMembers = new List<CrewMember>();
+        foreach (CrewMember member in crewMembers)
         {
-            if (item.dead)
+            if (member.dead)
             {
-                list.Add(item);
+                deadMembers.Add(member);
             }
         }
-        return list;
+        return deadMembers;
     }
 
     public CrewMember Create(string name, bool addToCrew = true)

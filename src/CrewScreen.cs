@@ -2390,7 +2390,7 @@ public class CrewScreen : MetaGameScreen
 
 	List<UICharacterGridListItem> GetSortedListFromGrid(UISortableGrid grid)
 	{
-		List<UICharacterGridListItem> list = new List<UICharacterGridListItem>();
+		List<UICharacterGridListItem> sortedItems = new List<UICharacterGridListItem>();
 
 		for (int i = 0; i < grid.transform.childCount; i++)
 		{
@@ -2399,24 +2399,24 @@ public class CrewScreen : MetaGameScreen
 			// will return false for items that are being dragged
 			if (item != null && item.crewMember.IsOwnedByLocalPlayer())
 			{
-				list.Add(item);
+				sortedItems.Add(item);
 			}
 		}
 
 		// Sorts by world y descending, so the topmost card in the grid comes first and gets order
 		// 0.
-		list.Sort((x, y) => -1 * x.transform.position.y.CompareTo(y.transform.position.y));
+		sortedItems.Sort((x, y) => -1 * x.transform.position.y.CompareTo(y.transform.position.y));
 
-		return list;
+		return sortedItems;
 	}
 
 	public void OrderCrew()
 	{
 		byte index = 0;
-		List<UICharacterGridListItem> list = GetSortedListFromGrid((UISortableGrid)crewGrid);
+		List<UICharacterGridListItem> sortedItems = GetSortedListFromGrid((UISortableGrid)crewGrid);
 		// Order is a byte, so index wraps after 255 entries; the order follows on-screen position,
 		// not the previous crew list.
-		list.ForEach(c => c.crewMember.order = index++);
+		sortedItems.ForEach(c => c.crewMember.order = index++);
 		CrewManager.instance.SortCrew();
 	}
 
