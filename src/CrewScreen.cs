@@ -2420,7 +2420,7 @@ public class CrewScreen : MetaGameScreen
 		CrewManager.instance.SortCrew();
 	}
 
-	public void DoThing()
+	public void RepositionCrewGrid()
 	{
 		crewGrid.Reposition();
 	}

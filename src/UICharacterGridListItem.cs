@@ -430,7 +430,7 @@ public class UICharacterGridListItem : UIDragDropItem
             // On the crew screen the crew is re-sorted before the drop is processed.
             CrewScreen.instance.OrderCrew();
 
-            CrewScreen.instance.DoThing();
+            CrewScreen.instance.RepositionCrewGrid();
 
             CrewScreen.instance.ProcessCrewMemberDrop(this, surfaceObj);
         }
