@@ -174,20 +174,20 @@ public class DamageMeter : MonoBehaviour
 			return;
 		}
 		float totalDamageDone = 0f;
-		List<DamageMeter.DamageMeterData>.Enumerator enumerator;
-		for (enumerator = this.damageMeterDataList.GetEnumerator(); enumerator.MoveNext(); )
+		List<DamageMeter.DamageMeterData>.Enumerator dataEnumerator;
+		for (dataEnumerator = this.damageMeterDataList.GetEnumerator(); dataEnumerator.MoveNext(); )
 		{
-			totalDamageDone += enumerator.Current.damageDone;
+			totalDamageDone += dataEnumerator.Current.damageDone;
 		}
 		float totalHealingDone = 0f;
-		for (enumerator = this.damageMeterDataList.GetEnumerator(); enumerator.MoveNext(); )
+		for (dataEnumerator = this.damageMeterDataList.GetEnumerator(); dataEnumerator.MoveNext(); )
 		{
-			totalHealingDone += enumerator.Current.healingDone;
+			totalHealingDone += dataEnumerator.Current.healingDone;
 		}
 		float totalDamageTaken = 0f;
-		for (enumerator = this.damageMeterDataList.GetEnumerator(); enumerator.MoveNext(); )
+		for (dataEnumerator = this.damageMeterDataList.GetEnumerator(); dataEnumerator.MoveNext(); )
 		{
-			totalDamageTaken += enumerator.Current.damageTaken;
+			totalDamageTaken += dataEnumerator.Current.damageTaken;
 		}
 		if (this.displayMode == DamageMeter.DisplayModes.DamageDone)
 		{
@@ -210,70 +210,70 @@ public class DamageMeter : MonoBehaviour
 			{
 			case DamageMeter.DisplayModes.Healing:
 			{
-				int num2 = y.healingDone.CompareTo(x.healingDone);
-				result = ((num2 != 0) ? num2 : y.entityID.CompareTo(x.entityID));
+				int healingOrder = y.healingDone.CompareTo(x.healingDone);
+				result = ((healingOrder != 0) ? healingOrder : y.entityID.CompareTo(x.entityID));
 				break;
 			}
 			case DamageMeter.DisplayModes.DamageTaken:
 			{
-				int num3 = y.damageTaken.CompareTo(x.damageTaken);
-				result = ((num3 != 0) ? num3 : y.entityID.CompareTo(x.entityID));
+				int damageTakenOrder = y.damageTaken.CompareTo(x.damageTaken);
+				result = ((damageTakenOrder != 0) ? damageTakenOrder : y.entityID.CompareTo(x.entityID));
 				break;
 			}
 			default:
 			{
-				int num = y.damageDone.CompareTo(x.damageDone);
-				result = (num != 0) ? num : y.entityID.CompareTo(x.entityID);
+				int damageDoneOrder = y.damageDone.CompareTo(x.damageDone);
+				result = (damageDoneOrder != 0) ? damageDoneOrder : y.entityID.CompareTo(x.entityID);
 				break;
 			}
 			}
 			return result;
 		});
 		// Bars are filled by index from the sorted list; any bar beyond the list length is hidden.
-		int num4 = 0;
-		using (List<DamageMeterBar>.Enumerator enumerator2 = this.dudeBars.GetEnumerator())
+		int barIndex = 0;
+		using (List<DamageMeterBar>.Enumerator barEnumerator = this.dudeBars.GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (barEnumerator.MoveNext())
 			{
-				DamageMeterBar bar = enumerator2.Current;
-				if (num4 < this.damageMeterDataList.Count)
+				DamageMeterBar bar = barEnumerator.Current;
+				if (barIndex < this.damageMeterDataList.Count)
 				{
-					DamageMeter.DamageMeterData data = this.damageMeterDataList[num4];
+					DamageMeter.DamageMeterData data = this.damageMeterDataList[barIndex];
 					// Falls back to the numeric ID when no name is known, e.g. "3. 12".
-					bar.nameLabel.text = string.Format("{0}. {1}", num4 + 1, (data.entityName != null) ? data.entityName : data.entityID.ToString());
-					float num5 = 0f;
-					float num6 = 0f;
-					float num7 = 0f;
-					float num8 = 0f;
-					float num9 = 0f;
-					float num10 = 0f;
+					bar.nameLabel.text = string.Format("{0}. {1}", barIndex + 1, (data.entityName != null) ? data.entityName : data.entityID.ToString());
+					float damageDonePerSecond = 0f;
+					float damageDoneShare = 0f;
+					float healingPerSecond = 0f;
+					float healingShare = 0f;
+					float damageTakenPerSecond = 0f;
+					float damageTakenShare = 0f;
 					// The figure in brackets is per second of combat; with zero combat time it
 					// stays 0 rather than dividing by zero.
 					if (data.timeInCombat != 0f)
 					{
-						num5 = data.damageDoneSinceStartOfCombat / data.timeInCombat;
-						num7 = data.healingDoneSinceStartOfCombat / data.timeInCombat;
-						num9 = data.damageTakenSinceStartOfCombat / data.timeInCombat;
+						damageDonePerSecond = data.damageDoneSinceStartOfCombat / data.timeInCombat;
+						healingPerSecond = data.healingDoneSinceStartOfCombat / data.timeInCombat;
+						damageTakenPerSecond = data.damageTakenSinceStartOfCombat / data.timeInCombat;
 					}
 					if (totalDamageDone != 0f)
 					{
 						// Share of the total for the mode, e.g. 250 of 1000 gives 0.25, shown as
 						// 25.0%; it also sets the bar fill.
-						num6 = Mathf.Clamp01(data.damageDone / totalDamageDone);
+						damageDoneShare = Mathf.Clamp01(data.damageDone / totalDamageDone);
 					}
 					if (totalHealingDone != 0f)
 					{
-						num8 = Mathf.Clamp01(data.healingDone / totalHealingDone);
+						healingShare = Mathf.Clamp01(data.healingDone / totalHealingDone);
 					}
 					if (totalDamageTaken != 0f)
 					{
-						num10 = Mathf.Clamp01(data.damageTaken / totalDamageTaken);
+						damageTakenShare = Mathf.Clamp01(data.damageTaken / totalDamageTaken);
 					}
-					bar.bar.color = this.damageMeterDataList[num4].dudeColor;
+					bar.bar.color = this.damageMeterDataList[barIndex].dudeColor;
 					if (this.displayMode == DamageMeter.DisplayModes.DamageDone)
 					{
-						bar.infoLabel.text = string.Format("{0:0} ({1:0.0}, {2:0.0}%)", data.damageDone, num5, num6 * 100f);
-						bar.bar.fillAmount = num6;
+						bar.infoLabel.text = string.Format("{0:0} ({1:0.0}, {2:0.0}%)", data.damageDone, damageDonePerSecond, damageDoneShare * 100f);
+						bar.bar.fillAmount = damageDoneShare;
 						// Entries with nothing to show for the current mode are hidden, so their
 						// bar slots stay empty rather than showing a zero row.
 						if (data.damageDone > 0f)
@@ -287,8 +287,8 @@ public class DamageMeter : MonoBehaviour
 					}
 					else if (this.displayMode == DamageMeter.DisplayModes.Healing)
 					{
-						bar.infoLabel.text = string.Format("{0:0} ({1:0.0}, {2:0.0}%)", data.healingDone, num7, num8 * 100f);
-						bar.bar.fillAmount = num8;
+						bar.infoLabel.text = string.Format("{0:0} ({1:0.0}, {2:0.0}%)", data.healingDone, healingPerSecond, healingShare * 100f);
+						bar.bar.fillAmount = healingShare;
 						if (data.healingDone > 0f)
 						{
 							bar.gameObject.SetActive(true);
@@ -300,8 +300,8 @@ public class DamageMeter : MonoBehaviour
 					}
 					else if (this.displayMode == DamageMeter.DisplayModes.DamageTaken)
 					{
-						bar.infoLabel.text = string.Format("{0:0} ({1:0.0}, {2:0.0}%)", data.damageTaken, num9, num10 * 100f);
-						bar.bar.fillAmount = num10;
+						bar.infoLabel.text = string.Format("{0:0} ({1:0.0}, {2:0.0}%)", data.damageTaken, damageTakenPerSecond, damageTakenShare * 100f);
+						bar.bar.fillAmount = damageTakenShare;
 						if (data.damageTaken > 0f)
 						{
 							bar.gameObject.SetActive(true);
@@ -316,7 +316,7 @@ public class DamageMeter : MonoBehaviour
 				{
 					bar.gameObject.SetActive(false);
 				}
-				num4++;
+				barIndex++;
 			}
 		}
 		// The code below adds random sample data from the keyboard and runs only while testing is
@@ -526,26 +526,26 @@ public class DamageMeter : MonoBehaviour
 		{
 			return;
 		}
-		List<DamageMeter.DamageMeterData> list = this.damageMeterDataList.FindAll((DamageMeter.DamageMeterData x) => x.hasChanged);
-		p.Write((ushort)list.Count);
-		foreach (DamageMeter.DamageMeterData damageMeterData in list)
+		List<DamageMeter.DamageMeterData> changedData = this.damageMeterDataList.FindAll((DamageMeter.DamageMeterData x) => x.hasChanged);
+		p.Write((ushort)changedData.Count);
+		foreach (DamageMeter.DamageMeterData damageMeterData in changedData)
 		{
 			p.Write(SyncManager.instance.FindSyncObject(damageMeterData.entityID));
-			bool flag = damageMeterData.damageDoneSinceLastUpdate != 0f;
-			p.Write(flag);
-			if (flag)
+			bool hasDamageDone = damageMeterData.damageDoneSinceLastUpdate != 0f;
+			p.Write(hasDamageDone);
+			if (hasDamageDone)
 			{
 				p.Write(damageMeterData.damageDoneSinceLastUpdate);
 			}
-			bool flag2 = damageMeterData.damageTakenSinceLastUpdate != 0f;
-			p.Write(flag2);
-			if (flag2)
+			bool hasDamageTaken = damageMeterData.damageTakenSinceLastUpdate != 0f;
+			p.Write(hasDamageTaken);
+			if (hasDamageTaken)
 			{
 				p.Write(damageMeterData.damageTakenSinceLastUpdate);
 			}
-			bool flag3 = damageMeterData.healingDoneSinceLastUpdate != 0f;
-			p.Write(flag3);
-			if (flag3)
+			bool hasHealing = damageMeterData.healingDoneSinceLastUpdate != 0f;
+			p.Write(hasHealing);
+			if (hasHealing)
 			{
 				p.Write(damageMeterData.healingDoneSinceLastUpdate);
 			}
