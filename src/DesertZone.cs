@@ -15,24 +15,24 @@ public class DesertZone : OutsideZone
     /// </summary>
     protected override void InstantiateSky()
     {
-        float num = 0f;
+        float zoneWidth = 0f;
         if (dimensions.x < 0f)
         {
             // Zone starts left of the map: cover the overhang plus the whole map, e.g. x = -3 on a
             // 20-wide map gives 23.
-            num = Mathf.Abs(dimensions.x) + ((GameMap)parentMap).mapSize.x;
+            zoneWidth = Mathf.Abs(dimensions.x) + ((GameMap)parentMap).mapSize.x;
         }
         else if (dimensions.x + dimensions.width > ((GameMap)parentMap).mapSize.x)
         {
             // Zone runs past the right edge: add the overhang to the map width, e.g. x = 15, width
             // 10 on a 20-wide map gives 25.
-            num = ((GameMap)parentMap).mapSize.x + (dimensions.width - (((GameMap)parentMap).mapSize.x - dimensions.x));
+            zoneWidth = ((GameMap)parentMap).mapSize.x + (dimensions.width - (((GameMap)parentMap).mapSize.x - dimensions.x));
         }
         else
         {
-            num = ((GameMap)parentMap).mapSize.x;
+            zoneWidth = ((GameMap)parentMap).mapSize.x;
         }
-        actualZoneWidth = num;
+        actualZoneWidth = zoneWidth;
         // The start side depends on which half of the zone the first door sits in.
         if (doors[0].position.x < dimensions.x + dimensions.width / 2f)
         {
@@ -42,71 +42,71 @@ public class DesertZone : OutsideZone
         {
             actualZoneX = boundaries.x;
         }
-        float num2 = actualZoneX;
+        float tileX = actualZoneX;
         // A do-while always places at least one sky tile, even when the width is zero.
         do
         {
-            AddSingleTile(parentMap.roomElementPrefabs[89], num2, dimensions.y + parentMap.prefabDimensions[88].height, false, true, -1);
+            AddSingleTile(parentMap.roomElementPrefabs[(int)SpaceStationRoomElementType.desert_background], tileX, dimensions.y + parentMap.prefabDimensions[(int)SpaceStationRoomElementType.desert_floor].height, false, true, -1);
             // Step is a hair under the tile width so neighbouring tiles overlap slightly.
-            num2 += parentMap.prefabDimensions[89].width - 0.001f;
+            tileX += parentMap.prefabDimensions[(int)SpaceStationRoomElementType.desert_background].width - 0.001f;
         }
-        while (!(num2 >= actualZoneX + actualZoneWidth));
+        while (!(tileX >= actualZoneX + actualZoneWidth));
     }
 
     protected override void InstantiateMountains()
     {
         // Four passes from back to front; each restarts up to half a unit left of the zone start
         // so the first tile covers the edge.
-        float num = 1f;
-        float num2 = dimensions.y;
-        float num3 = actualZoneX - Random.Range(0f, 0.5f);
-        GameObject[] array = new GameObject[8] { roomPrefabs[97], roomPrefabs[96], roomPrefabs[95], roomPrefabs[94], roomPrefabs[93], roomPrefabs[92], roomPrefabs[91], roomPrefabs[90] };
+        float heightOffset = 1f;
+        float groundY = dimensions.y;
+        float tileX = actualZoneX - Random.Range(0f, 0.5f);
+        GameObject[] layerPrefabs = new GameObject[8] { roomPrefabs[(int)SpaceStationRoomElementType.desert_back_bigrock1], roomPrefabs[(int)SpaceStationRoomElementType.desert_back_bigrock2], roomPrefabs[(int)SpaceStationRoomElementType.desert_back_bigrock3], roomPrefabs[(int)SpaceStationRoomElementType.desert_back_bigrock4], roomPrefabs[(int)SpaceStationRoomElementType.desert_back_bigrock5], roomPrefabs[(int)SpaceStationRoomElementType.desert_back_bigrock6], roomPrefabs[(int)SpaceStationRoomElementType.desert_back_bigrock7], roomPrefabs[(int)SpaceStationRoomElementType.desert_back_bigrock8] };
         do
         {
-            num = Random.Range(1.41473f, 1.56061f);
-            GameObject gameObject = AddSingleTile(array[Random.Range(0, array.Length)], num3, num2 + num, false, true, -1, "mountain");
+            heightOffset = Random.Range(1.41473f, 1.56061f);
+            GameObject backRock = AddSingleTile(layerPrefabs[Random.Range(0, layerPrefabs.Length)], tileX, groundY + heightOffset, false, true, -1, "mountain");
             // Depth is derived from the random height offset, so taller placements in this layer
             // sit at a different parallax depth.
-            gameObject.GetComponent<CameraPerspectiveDisplacement>().SetDepth(1.5f - num);
-            num3 += Random.Range(0.7f, 2.3f);
+            backRock.GetComponent<CameraPerspectiveDisplacement>().SetDepth(1.5f - heightOffset);
+            tileX += Random.Range(0.7f, 2.3f);
         }
-        while (!(num3 >= actualZoneX + actualZoneWidth));
-        num3 = actualZoneX - Random.Range(0f, 0.5f);
-        array = new GameObject[15]
+        while (!(tileX >= actualZoneX + actualZoneWidth));
+        tileX = actualZoneX - Random.Range(0f, 0.5f);
+        layerPrefabs = new GameObject[15]
         {
-            roomPrefabs[65], roomPrefabs[64], roomPrefabs[63], roomPrefabs[62], roomPrefabs[61], roomPrefabs[60], roomPrefabs[59], roomPrefabs[73], roomPrefabs[72], roomPrefabs[71],
-            roomPrefabs[70], roomPrefabs[69], roomPrefabs[68], roomPrefabs[67], roomPrefabs[66]
+            roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_smallrock1], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_smallrock2], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_smallrock3], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_smallrock4], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_smallrock5], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_smallrock6], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_smallrock7], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_bigrock1], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_bigrock2], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_bigrock3],
+            roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_bigrock4], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_bigrock5], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_bigrock6], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_bigrock7], roomPrefabs[(int)SpaceStationRoomElementType.desert_middle_bigrock8]
         };
         do
         {
-            num = Random.Range(0.71548f, 0.88652f);
-            GameObject gameObject2 = AddSingleTile(array[Random.Range(0, array.Length)], num3, num2 + num, false, true, -1, "mountain");
-            gameObject2.GetComponent<CameraPerspectiveDisplacement>().SetDepth(1f - num);
-            num3 += Random.Range(0.7f, 2.3f);
+            heightOffset = Random.Range(0.71548f, 0.88652f);
+            GameObject middleRock = AddSingleTile(layerPrefabs[Random.Range(0, layerPrefabs.Length)], tileX, groundY + heightOffset, false, true, -1, "mountain");
+            middleRock.GetComponent<CameraPerspectiveDisplacement>().SetDepth(1f - heightOffset);
+            tileX += Random.Range(0.7f, 2.3f);
         }
-        while (!(num3 >= actualZoneX + actualZoneWidth));
-        num3 = actualZoneX - Random.Range(0f, 0.5f);
-        array = new GameObject[7]
+        while (!(tileX >= actualZoneX + actualZoneWidth));
+        tileX = actualZoneX - Random.Range(0f, 0.5f);
+        layerPrefabs = new GameObject[7]
         {
-            roomPrefabs[87], roomPrefabs[86], roomPrefabs[85], roomPrefabs[84], roomPrefabs[83], roomPrefabs[82], roomPrefabs[81]
+            roomPrefabs[(int)SpaceStationRoomElementType.desert_front_bigrock1], roomPrefabs[(int)SpaceStationRoomElementType.desert_front_bigrock2], roomPrefabs[(int)SpaceStationRoomElementType.desert_front_bigrock3], roomPrefabs[(int)SpaceStationRoomElementType.desert_front_bigrock4], roomPrefabs[(int)SpaceStationRoomElementType.desert_front_bigrock5], roomPrefabs[(int)SpaceStationRoomElementType.desert_front_bigrock6], roomPrefabs[(int)SpaceStationRoomElementType.desert_front_bigrock7]
         };
         // This layer uses a fixed height and sets no depth.
-        num = 0.59475f;
+        heightOffset = 0.59475f;
         do
         {
-            AddSingleTile(array[Random.Range(0, array.Length)], num3, num2 + num, false, true, -1, "mountain");
-            num3 += Random.Range(0.7f, 2.3f);
+            AddSingleTile(layerPrefabs[Random.Range(0, layerPrefabs.Length)], tileX, groundY + heightOffset, false, true, -1, "mountain");
+            tileX += Random.Range(0.7f, 2.3f);
         }
-        while (!(num3 >= actualZoneX + actualZoneWidth));
-        num3 = actualZoneX - Random.Range(0f, 0.5f);
-        array = new GameObject[6] { roomPrefabs[80], roomPrefabs[79], roomPrefabs[78], roomPrefabs[77], roomPrefabs[76], roomPrefabs[75] };
+        while (!(tileX >= actualZoneX + actualZoneWidth));
+        tileX = actualZoneX - Random.Range(0f, 0.5f);
+        layerPrefabs = new GameObject[6] { roomPrefabs[(int)SpaceStationRoomElementType.desert_front_smallrock1], roomPrefabs[(int)SpaceStationRoomElementType.desert_front_smallrock2], roomPrefabs[(int)SpaceStationRoomElementType.desert_front_smallrock3], roomPrefabs[(int)SpaceStationRoomElementType.desert_front_smallrock4], roomPrefabs[(int)SpaceStationRoomElementType.desert_front_smallrock5], roomPrefabs[(int)SpaceStationRoomElementType.desert_front_smallrock6] };
         do
         {
-            num = Random.Range(0.4287f, 0.47402f);
-            AddSingleTile(array[Random.Range(0, array.Length)], num3, num2 + num, false, true, -1, "mountain");
-            num3 += Random.Range(0.7f, 2.3f);
+            heightOffset = Random.Range(0.4287f, 0.47402f);
+            AddSingleTile(layerPrefabs[Random.Range(0, layerPrefabs.Length)], tileX, groundY + heightOffset, false, true, -1, "mountain");
+            tileX += Random.Range(0.7f, 2.3f);
         }
-        while (!(num3 >= actualZoneX + actualZoneWidth));
+        while (!(tileX >= actualZoneX + actualZoneWidth));
     }
 
     public override IEnumerator Instantiate(Room fromRoom = null)
@@ -116,8 +116,8 @@ public class DesertZone : OutsideZone
         GameObject.Find("Green Clouds").SetActive(false);
         GameObject.Find("Orange Bits").SetActive(false);
         InstantiateBackground();
-        FillRowWithEdgeCut(roomPrefabs[88], dimensions.y, new Rect(dimensions.x, dimensions.y, dimensions.width - (float)wallThickness, dimensions.height));
-        FillRowWithEdgeCut(roomPrefabs[74], dimensions.y - parentMap.prefabDimensions[74].height, new Rect(dimensions.x, dimensions.y - parentMap.prefabDimensions[74].height, dimensions.width - (float)wallThickness, dimensions.height));
+        FillRowWithEdgeCut(roomPrefabs[(int)SpaceStationRoomElementType.desert_floor], dimensions.y, new Rect(dimensions.x, dimensions.y, dimensions.width - wallThickness, dimensions.height));
+        FillRowWithEdgeCut(roomPrefabs[(int)SpaceStationRoomElementType.desert_ground_dark], dimensions.y - parentMap.prefabDimensions[(int)SpaceStationRoomElementType.desert_ground_dark].height, new Rect(dimensions.x, dimensions.y - parentMap.prefabDimensions[(int)SpaceStationRoomElementType.desert_ground_dark].height, dimensions.width - wallThickness, dimensions.height));
         // Entrance elements belong to whichever room on the far side of the first door is not this
         // zone.
         if (doors[0].getRooms[0].roomID != roomID)
@@ -139,10 +139,10 @@ public class DesertZone : OutsideZone
             AddSingleTile(narnia, actualZoneX + 0.3f, dimensions.y + 0.1f, false, -1, "no name (AddSingleTile)");
         }
         instantiated = true;
-        elevatorPanelDimensions = parentMap.prefabDimensions[26];
-        elevatorPanelPrefab = roomPrefabs[26];
-        doorButtonDimensions = parentMap.prefabDimensions[52];
-        doorButtonPrefab = roomPrefabs[52];
+        elevatorPanelDimensions = parentMap.prefabDimensions[(int)SpaceStationRoomElementType.elevatorPanel];
+        elevatorPanelPrefab = roomPrefabs[(int)SpaceStationRoomElementType.elevatorPanel];
+        doorButtonDimensions = parentMap.prefabDimensions[(int)SpaceStationRoomElementType.doorButton1];
+        doorButtonPrefab = roomPrefabs[(int)SpaceStationRoomElementType.doorButton1];
         InstantiateEventElements();
         // Other code may consume Random during the frame yield, so the seed is restored to keep
         // generation repeatable for the same seed.
