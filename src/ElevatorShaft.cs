@@ -96,14 +96,12 @@ public abstract class ElevatorShaft : Room
 	public override float FloorHeight(float x, float y, bool isOnPlatform)
 	{
 		// Positions are placed 0.1 above the platform surface.
-		float num = 0.1f;
-		return platform.height + num;
+		return platform.height + 0.1f;
 	}
 
 	public override float BaseFloorHeight(float x)
 	{
-		float num = 0f;
-		return floorDimensions.y + num;
+		return floorDimensions.y + 0f;
 	}
 
 	/// <summary>
@@ -119,10 +117,10 @@ public abstract class ElevatorShaft : Room
 			{
 				return i;
 			}
-			float num = floorLevels[i];
+			float floorBottom = floorLevels[i];
 			// The top floor's upper bound is the room top minus the wall thickness.
-			float num2 = ((i >= floorLevels.Count - 1) ? (dimensions.y + dimensions.height - thicknessOfWalls) : floorLevels[i + 1]);
-			if (ignorePlatform && y >= num && y < num2)
+			float floorTop = ((i >= floorLevels.Count - 1) ? (dimensions.y + dimensions.height - thicknessOfWalls) : floorLevels[i + 1]);
+			if (ignorePlatform && y >= floorBottom && y < floorTop)
 			{
 				return i;
 			}
@@ -143,12 +141,12 @@ public abstract class ElevatorShaft : Room
 	public float GetFloorHeightForFloorWhichIsRelativelyClose(float y, bool ignoreMagicConstants = true)
 	{
 		int floor = GetFloor(y, false);
-		float num = floorLevels[0];
+		float floorLevel = floorLevels[0];
 		if (floor < floorLevels.Count)
 		{
-			num = floorLevels[floor];
+			floorLevel = floorLevels[floor];
 		}
-		return num + (ignoreMagicConstants ? 0f : GetDoorPositionY());
+		return floorLevel + (ignoreMagicConstants ? 0f : GetDoorPositionY());
 	}
 
 	public GameObject platformGO
@@ -258,20 +256,20 @@ public abstract class ElevatorShaft : Room
 	/// </summary>
 	public void CalculateFloorHeights()
 	{
-		int num = -1;
-		float num2 = -1000f;
+		int floor = -1;
+		float highestDoorY = -1000f;
 		foreach (Door door in doors)
 		{
-			Room key = ((door.getRooms[0] == this) ? door.getRooms[1] : door.getRooms[0]);
-			if (door.position.y > num2)
+			Room otherRoom = ((door.getRooms[0] == this) ? door.getRooms[1] : door.getRooms[0]);
+			if (door.position.y > highestDoorY)
 			{
-				num2 = door.position.y;
-				floorLevels.Add(num2);
-				roomFloors.Add(key, ++num);
+				highestDoorY = door.position.y;
+				floorLevels.Add(highestDoorY);
+				roomFloors.Add(otherRoom, ++floor);
 			}
 			else
 			{
-				roomFloors.Add(key, num);
+				roomFloors.Add(otherRoom, floor);
 			}
 		}
 	}
@@ -290,14 +288,14 @@ public abstract class ElevatorShaft : Room
 	/// </summary>
 	protected int GetFloorNumber(float height)
 	{
-		int num = 0;
+		int floor = 0;
 		foreach (float floorLevel in floorLevels)
 		{
 			if (height > floorLevel - 0.2f && height < floorLevel + 0.2f)
 			{
-				return num;
+				return floor;
 			}
-			num++;
+			floor++;
 		}
 		return 0;
 	}
@@ -532,11 +530,11 @@ public abstract class ElevatorShaft : Room
 
 	public void OpenDoorsLeadingToPlatform(bool overrideHeight, float height = 0f)
 	{
-		float num = (overrideHeight ? height : platform.height);
+		float platformHeight = (overrideHeight ? height : platform.height);
 		foreach (Door door in doorList)
 		{
 			// Clients match door heights within ±0.2, the host within ±0.01.
-			if ((MonoSingletonMultiScene<NetworkManager>.instance.isClient ? (num > door.position.y - 0.2f && num < door.position.y + 0.2f) : (num > door.position.y - 0.01f && num < door.position.y + 0.01f)) && !door.open)
+			if ((MonoSingletonMultiScene<NetworkManager>.instance.isClient ? (platformHeight > door.position.y - 0.2f && platformHeight < door.position.y + 0.2f) : (platformHeight > door.position.y - 0.01f && platformHeight < door.position.y + 0.01f)) && !door.open)
 			{
 				Room otherRoom = door.GetOtherRoom(this);
 				if (otherRoom != null && otherRoom.IsElevator())
@@ -544,7 +542,7 @@ public abstract class ElevatorShaft : Room
 					ElevatorShaft elevatorShaft = (ElevatorShaft)otherRoom;
 					// If the neighbouring shaft's platform is not at this door, that shaft is
 					// called to this room's floor instead of the door opening.
-					if (MonoSingletonMultiScene<NetworkManager>.instance.isClient ? (num > elevatorShaft.platform.height + 0.3f || num < elevatorShaft.platform.height - 0.3f) : (num > elevatorShaft.platform.height + 0.1f || num < elevatorShaft.platform.height - 0.1f))
+					if (MonoSingletonMultiScene<NetworkManager>.instance.isClient ? (platformHeight > elevatorShaft.platform.height + 0.3f || platformHeight < elevatorShaft.platform.height - 0.3f) : (platformHeight > elevatorShaft.platform.height + 0.1f || platformHeight < elevatorShaft.platform.height - 0.1f))
 					{
 						elevatorShaft.CallElevator(null, this);
 					}
@@ -706,12 +704,12 @@ public abstract class ElevatorShaft : Room
 		{
 			return;
 		}
-		GameObject gameObject = new GameObject(base.name + " collider container");
-		gameObject.transform.position = new Vector3(dimensions.x, dimensions.y, 0f);
-		gameObject.transform.parent = InitGame.mapContainer.transform;
-		colliderParent = gameObject;
-		colliderLower = gameObject.AddComponent<BoxCollider>();
-		colliderUpper = gameObject.AddComponent<BoxCollider>();
+		GameObject colliderContainer = new GameObject(base.name + " collider container");
+		colliderContainer.transform.position = new Vector3(dimensions.x, dimensions.y, 0f);
+		colliderContainer.transform.parent = InitGame.mapContainer.transform;
+		colliderParent = colliderContainer;
+		colliderLower = colliderContainer.AddComponent<BoxCollider>();
+		colliderUpper = colliderContainer.AddComponent<BoxCollider>();
 		ResizeElevatorColliders();
 	}
 
@@ -722,15 +720,15 @@ public abstract class ElevatorShaft : Room
 			float x = dimensions.width - wallThickness;
 			// The lower box reaches from the shaft bottom to the platform height plus half the
 			// door offset. The upper box starts 1.57 above the platform. Both are 10 deep on z.
-			float num = Mathf.Max(0f, platform.height - dimensions.y) + GetDoorPositionY() / 2f;
-			float num3 = x / 2f;
-			float num4 = num / 2f;
-			colliderLower.center = new Vector3(num3, num4, 0f);
-			colliderLower.size = new Vector3(x, num, 10f);
-			num = Mathf.Max(0f, dimensions.height - (platform.height - dimensions.y + 1.57f) - wallThickness) + GetDoorPositionY();
-			num4 = platform.height - dimensions.y + 1.57f + num / 2f - GetDoorPositionY();
-			colliderUpper.center = new Vector3(num3, num4, 0f);
-			colliderUpper.size = new Vector3(x, num, 10f);
+			float boxHeight = Mathf.Max(0f, platform.height - dimensions.y) + GetDoorPositionY() / 2f;
+			float centerX = x / 2f;
+			float centerY = boxHeight / 2f;
+			colliderLower.center = new Vector3(centerX, centerY, 0f);
+			colliderLower.size = new Vector3(x, boxHeight, 10f);
+			boxHeight = Mathf.Max(0f, dimensions.height - (platform.height - dimensions.y + 1.57f) - wallThickness) + GetDoorPositionY();
+			centerY = platform.height - dimensions.y + 1.57f + boxHeight / 2f - GetDoorPositionY();
+			colliderUpper.center = new Vector3(centerX, centerY, 0f);
+			colliderUpper.size = new Vector3(x, boxHeight, 10f);
 		}
 	}
 
