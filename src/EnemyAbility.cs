@@ -159,8 +159,8 @@ public class EnemyAbility_DroneShield : EnemyAbilityHandler
 		// Shield strength grows with caster level through a base-12 log curve; the whole
 		// expression is scaled by 20000 and lasts 8 seconds. Level must be above zero, since level
 		// 0 makes the log argument infinite.
-		float num = 20000f * (0.01f + (caster.stats.level * 0.06f * -0.012f * Mathf.Log(1f / (caster.stats.level * 0.06f * 100f), 12f) + 0.0053f) * 9f);
-		caster.actualStatics.AddNewStatusEffect(new SE_CastShieldEffect(caster, caster, 8f, num), false);
+		float shieldStrength = 20000f * (0.01f + (caster.stats.level * 0.06f * -0.012f * Mathf.Log(1f / (caster.stats.level * 0.06f * 100f), 12f) + 0.0053f) * 9f);
+		caster.actualStatics.AddNewStatusEffect(new SE_CastShieldEffect(caster, caster, 8f, shieldStrength), false);
 	}
 }
 public class EnemyAbility_TremorDevice : EnemyAbilityHandler
@@ -398,13 +398,13 @@ public class EnemyAbility_Irradiate : EnemyAbilityHandler
 	private void Irradiate(Entity target)
 	{
 		GameEntity gameEntity = (GameEntity)target;
-		float num = 60f;
+		float duration = 60f;
 		// The total is spread over a 60 s radiation effect, at 4/3 per level; e.g. level 3 gives
 		// 4.
 		float amountOfDamage = 1.3333334f * (float)parentEntity.stats.level;
 		if (gameEntity.actualStatics != null)
 		{
-			gameEntity.actualStatics.AddNewStatusEffect(new SE_RadiationPoisoning(gameEntity, parentEntity, amountOfDamage, num), false);
+			gameEntity.actualStatics.AddNewStatusEffect(new SE_RadiationPoisoning(gameEntity, parentEntity, amountOfDamage, duration), false);
 		}
 	}
 }
@@ -544,16 +544,16 @@ public class EnemyAbility_TeslaCoilZap : EnemyAbilityHandler
 		// Chain length scales with crew size: 3 or fewer gives 1 target, 4 to 5 gives 2, more
 		// gives 3.
 		int count = MonoSingleton<LandingPartyHandler>.instance.crew.Count;
-		int num = 3;
+		int targetCount = 3;
 		if (count <= 3)
 		{
-			num = 1;
+			targetCount = 1;
 		}
 		else if (count <= 5)
 		{
-			num = 2;
+			targetCount = 2;
 		}
-		List<GameEntity> closestTargets = GetClosestTargets(user, num);
+		List<GameEntity> closestTargets = GetClosestTargets(user, targetCount);
 		// With no one in reach the zap ends here without effect, animation or sound, though the
 		// cooldown from base.Use still applies.
 		if (closestTargets.Count == 0)
@@ -573,38 +573,38 @@ public class EnemyAbility_TeslaCoilZap : EnemyAbilityHandler
 		// Candidates are gathered once; the loop below then hops from each chosen target to the
 		// next nearest one.
 		List<Entity> aliveEnemies = user.currentRoom.entities.FindAll((Entity e) => !e.dead && !e.incapacitated && !user.IsFriendly(e));
-		List<GameEntity> list = new List<GameEntity>();
+		List<GameEntity> chain = new List<GameEntity>();
 		Vector3 position = user.transform.position;
 		// Runs exactly count times, each pass adding at most one target; a pass that finds nothing
 		// in range adds nothing, so fewer targets than count can come back, or none.
 		do
 		{
-			GameEntity gameEntity = null;
-			float num = float.MaxValue;
-			foreach (GameEntity item in aliveEnemies)
+			GameEntity closest = null;
+			float closestDistance = float.MaxValue;
+			foreach (GameEntity candidate in aliveEnemies)
 			{
-				if (list.Contains(item))
+				if (chain.Contains(candidate))
 				{
 					continue;
 				}
-				float num2 = Vector2.Distance(position, item.transform.position);
+				float distance = Vector2.Distance(position, candidate.transform.position);
 				// Range is measured from the previous link in the chain, not from the caster, so
 				// the chain can reach beyond 0.75 of the caster.
-				if (num2 < num && num2 < (float)range)
+				if (distance < closestDistance && distance < range)
 				{
-					gameEntity = item;
-					num = num2;
+					closest = candidate;
+					closestDistance = distance;
 				}
 			}
-			if (gameEntity != null)
+			if (closest != null)
 			{
-				list.Add(gameEntity);
-				position = gameEntity.transform.position;
+				chain.Add(closest);
+				position = closest.transform.position;
 			}
 			count--;
 		}
 		while (count > 0);
-		return list;
+		return chain;
 	}
 
 	private void Zap(GameEntity user, List<GameEntity> targets)
@@ -615,16 +615,16 @@ public class EnemyAbility_TeslaCoilZap : EnemyAbilityHandler
 			EntityEffect.DestroyEffect(effect, 1f);
 		}, 1f);
 		AudioHandler.instance.AttachSoundToGameObject(CombatSound.ability_emp, user.gameObject, -1f);
-		GameEntity gameEntity = user;
+		GameEntity beamSource = user;
 		foreach (GameEntity target in targets)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneHiveTeslaCoilZapBeamPrefab, gameEntity.transform.position + new Vector3(0f, 0.35f), Quaternion.identity);
-			BeamAnimator component = gameObject.GetComponent<BeamAnimator>();
-			component.SetupBeam(gameEntity, target);
-			component.ForceInFront();
-			UnityEngine.Object.Destroy(gameObject, 2f);
-			GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneDeathPrefab, target.transform.position + new Vector3(0f, target.entityHeight / 2f), Quaternion.identity);
-			gameObject2.transform.parent = target.transform;
+			GameObject beam = (GameObject)UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneHiveTeslaCoilZapBeamPrefab, beamSource.transform.position + new Vector3(0f, 0.35f), Quaternion.identity);
+			BeamAnimator beamAnimator = beam.GetComponent<BeamAnimator>();
+			beamAnimator.SetupBeam(beamSource, target);
+			beamAnimator.ForceInFront();
+			UnityEngine.Object.Destroy(beam, 2f);
+			GameObject deathEffect = (GameObject)UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneDeathPrefab, target.transform.position + new Vector3(0f, target.entityHeight / 2f), Quaternion.identity);
+			deathEffect.transform.parent = target.transform;
 			// Damage is applied only on the host; clients show beams and effects but do not deal
 			// damage.
 			if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
@@ -636,7 +636,7 @@ public class EnemyAbility_TeslaCoilZap : EnemyAbilityHandler
 				target.OnDamage(parentEntity, null, damage, DamageType.radiation, false, true, null);
 			}
 			// The next beam starts from this target, drawing the chain link by link.
-			gameEntity = target;
+			beamSource = target;
 		}
 	}
 }
