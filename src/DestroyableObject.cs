@@ -100,8 +100,7 @@ public class DestroyableObject : MonoBehaviour, IHoverable
         if (spawnDestroyed)
         {
             objectHealth = 0f;
-            Animator[] array = objectAnimators;
-            foreach (Animator animator in array)
+            foreach (Animator animator in objectAnimators)
             {
                 animator.CrossFade("death", 0f);
             }
@@ -120,15 +119,15 @@ public class DestroyableObject : MonoBehaviour, IHoverable
             Color color = hoverRenderer.color;
             color.a = 1f;
             hoverRenderer.color = color;
-            Animator component = hoverRenderer.GetComponent<Animator>();
-            if ((bool)component)
+            Animator hoverAnimator = hoverRenderer.GetComponent<Animator>();
+            if ((bool)hoverAnimator)
             {
-                component.enabled = false;
+                hoverAnimator.enabled = false;
             }
-            UITweener component2 = hoverRenderer.GetComponent<UITweener>();
-            if ((bool)component2)
+            UITweener hoverTweener = hoverRenderer.GetComponent<UITweener>();
+            if ((bool)hoverTweener)
             {
-                component2.enabled = false;
+                hoverTweener.enabled = false;
             }
             hoverRenderer.enabled = false;
         }
@@ -182,11 +181,10 @@ public class DestroyableObject : MonoBehaviour, IHoverable
         {
             objectHealth = ((health < 0f) ? 0f : health);
             // Animators receive health as a whole percentage, e.g. 30 of 125 gives 24.
-            int @int = (int)(100f * objectHealth / objectMaxHealth);
-            Animator[] array = objectAnimators;
-            foreach (Animator animator in array)
+            int healthPercent = (int)(100f * objectHealth / objectMaxHealth);
+            foreach (Animator animator in objectAnimators)
             {
-                animator.SetInteger("health", @int);
+                animator.SetInteger("health", healthPercent);
             }
         }
     }
@@ -194,8 +192,7 @@ public class DestroyableObject : MonoBehaviour, IHoverable
     public void Kill(GameEntity attacker)
     {
         objectHealth = 0f;
-        Animator[] array = objectAnimators;
-        foreach (Animator animator in array)
+        foreach (Animator animator in objectAnimators)
         {
             animator.SetTrigger("death");
         }
@@ -259,35 +256,35 @@ public class DestroyableObject : MonoBehaviour, IHoverable
         {
             return;
         }
-        int num = 0;
+        int playerIndex = 0;
         int mapGenerationInitialDangerLevel = Singleton<MapManager>.instance.map.mapGenerationInitialDangerLevel;
-        Vector3 vector = ((lootSpawnPosition != null) ? lootSpawnPosition.position : base.transform.position);
+        Vector3 spawnPosition = ((lootSpawnPosition != null) ? lootSpawnPosition.position : base.transform.position);
         if (isHost)
         {
             NetPlayer[] playerList = MonoSingletonMultiScene<NetworkManager>.instance.peer.playerList.ToArray();
             foreach (NetPlayer netPlayer in playerList)
             {
                 // The index is read before incrementing, so player i gets list i.
-                List<InventoryItem> items = MonoSingletonMultiScene<LootTableHandler>.instance.GenerateLoot(randomLoot[num++]);
+                List<InventoryItem> items = MonoSingletonMultiScene<LootTableHandler>.instance.GenerateLoot(randomLoot[playerIndex++]);
                 if (netPlayer.local)
                 {
-                    StartCoroutine(RoomLootContainer.SpawnLootInSequence(null, items, vector, objectRoom));
+                    StartCoroutine(RoomLootContainer.SpawnLootInSequence(null, items, spawnPosition, objectRoom));
                 }
                 else
                 {
-                    HostSend.WorldSync.SpawnLootInSequence(netPlayer, items, vector, 0f);
+                    HostSend.WorldSync.SpawnLootInSequence(netPlayer, items, spawnPosition, 0f);
                 }
             }
             return;
         }
         // Without a host, one list is rolled and spawned locally.
-        List<InventoryItem> items2 = MonoSingletonMultiScene<LootTableHandler>.instance.GenerateLoot(randomLoot[0]);
-        StartCoroutine(RoomLootContainer.SpawnLootInSequence(null, items2, vector, objectRoom));
+        List<InventoryItem> lootItems = MonoSingletonMultiScene<LootTableHandler>.instance.GenerateLoot(randomLoot[0]);
+        StartCoroutine(RoomLootContainer.SpawnLootInSequence(null, lootItems, spawnPosition, objectRoom));
     }
 
     public void ToggleHover(bool hover)
     {
-        if ((bool)(Object)hoverRenderer)
+        if ((bool)hoverRenderer)
         {
             hoverRenderer.enabled = hover;
         }
