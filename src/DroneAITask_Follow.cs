@@ -63,8 +63,8 @@ public class DroneAITask_Follow : DroneAITask_Hover
 					// along.
 					if (previousPositionSet)
 					{
-						Vector3 vector = targetEntity.transform.position - previousPosition;
-						drone.transform.position += vector;
+						Vector3 targetMovement = targetEntity.transform.position - previousPosition;
+						drone.transform.position += targetMovement;
 					}
 					previousPosition = targetEntity.transform.position;
 					previousPositionSet = true;
@@ -74,25 +74,25 @@ public class DroneAITask_Follow : DroneAITask_Hover
 					previousPositionSet = false;
 				}
 			}
-			bool flag = currentRoom.IsElevator() && !((ElevatorShaft)currentRoom).fullSizePlatform && !((ElevatorShaft)currentRoom).IsPlatformMoving();
-			bool flag2 = r != null && (currentRoom != r || !r.IsSafelyInsideRoom(drone.transform.position));
+			bool inStoppedSmallElevator = currentRoom.IsElevator() && !((ElevatorShaft)currentRoom).fullSizePlatform && !((ElevatorShaft)currentRoom).IsPlatformMoving();
+			bool mustCloseIn = r != null && (currentRoom != r || !r.IsSafelyInsideRoom(drone.transform.position));
 			Vector3 position = targetEntity.transform.position;
-			float num = Mathf.Abs(position.x - drone.transform.position.x);
+			float horizontalDistance = Mathf.Abs(position.x - drone.transform.position.x);
 			// In another room or near a wall, both limits drop to zero, so the drone always closes
 			// in.
-			float num2 = (flag2 ? 0f : maxDistance);
-			float num3 = (flag2 ? 0f : minDistance);
-			if (flag && Vector2.Distance(thruster.targetPosition, drone.transform.position) >= num2)
+			float maxFollowDistance = (mustCloseIn ? 0f : maxDistance);
+			float minFollowDistance = (mustCloseIn ? 0f : minDistance);
+			if (inStoppedSmallElevator && Vector2.Distance(thruster.targetPosition, drone.transform.position) >= maxFollowDistance)
 			{
 				thruster.SetTargetPosition(position);
 				hovering = false;
 			}
-			if (num >= num2)
+			if (horizontalDistance >= maxFollowDistance)
 			{
 				thruster.SetTargetPosition(position);
 				hovering = false;
 			}
-			else if (!hovering && num >= num3)
+			else if (!hovering && horizontalDistance >= minFollowDistance)
 			{
 				thruster.SetTargetPosition(position);
 			}

@@ -66,23 +66,23 @@ public class EndCreditsScroller : MonoSingleton<EndCreditsScroller>
 	{
 		if (this.r_scrollTime > 0f)
 		{
-			float num = 1f;
+			float speedMultiplier = 1f;
 			if (Singleton<InputManager>.instance != null && Singleton<InputManager>.instance.IsAnyKeyPressed())
 			{
-				num = 10f;
+				speedMultiplier = 10f;
 			}
 			if (Input.GetKey(KeyCode.Space) && !Singleton<InputManager>.instance.IsAnyInputBoxActive())
 			{
-				num = 10f;
+				speedMultiplier = 10f;
 			}
 			// Any held key speeds scrolling up tenfold. For a ten-second ScrollTime it ends after
 			// about one second.
-			this.r_scrollTime -= Time.deltaTime * num;
+			this.r_scrollTime -= Time.deltaTime * speedMultiplier;
 			float d = this.r_scrollTime / this.ScrollTime;
-			float num2 = Mathf.Abs(this.endOffset - this.startOffset);
+			float scrollDistance = Mathf.Abs(this.endOffset - this.startOffset);
 			// Uses the absolute distance, so it assumes endOffset is above startOffset. Halfway
 			// through, going from 0 to 2000 gives 1000.
-			float y = this.startOffset + num2 * (1f - d);
+			float y = this.startOffset + scrollDistance * (1f - d);
 			this.SetPosition(y);
 			if (this.r_scrollTime < 0f)
 			{
@@ -122,19 +122,19 @@ public class EndCreditsScroller : MonoSingleton<EndCreditsScroller>
 		// cleared so it is not used again.
 		if (!this.creditsScrolling && this.multiplayerCredits && MonoSingletonMultiScene<NetworkManager>.instance.isHost)
 		{
-			bool flag = true;
-			using (List<NetPlayer>.Enumerator enumerator = MonoSingletonMultiScene<NetworkManager>.instance.host.playerList.GetEnumerator())
+			bool allFinished = true;
+			using (List<NetPlayer>.Enumerator playerEnumerator = MonoSingletonMultiScene<NetworkManager>.instance.host.playerList.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (playerEnumerator.MoveNext())
 				{
-					if (!this.finishedPlayers.Contains(enumerator.Current))
+					if (!this.finishedPlayers.Contains(playerEnumerator.Current))
 					{
-						flag = false;
+						allFinished = false;
 						break;
 					}
 				}
 			}
-			if (flag)
+			if (allFinished)
 			{
 				MonoSingletonMultiScene<GameManager>.instance.StartNewGamePlus();
 				this.finishedPlayers.Clear();

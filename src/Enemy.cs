@@ -225,34 +225,34 @@ public class Enemy : GameEntity
 	/// </summary>
 	public float EnemyStatScaler(int level, float stat)
 	{
-        float num = (Mathf.Sqrt((float)level/4f) * stat * Mathf.Log((level), 40f) + (((float)level / 28000f) * ((stat * level * level) / 3f)) + (stat));
+        float scaledStat = (Mathf.Sqrt((float)level/4f) * stat * Mathf.Log((level), 40f) + (((float)level / 28000f) * ((stat * level * level) / 3f)) + (stat));
 
 		if (level == 1)
 		{
-			num *= 0.5f;
+			scaledStat *= 0.5f;
 		}
 
 		if (level == 2)
 		{
-            num *= 0.6f;
+            scaledStat *= 0.6f;
         }
 
 		if (level == 3)
 		{
-            num *= 0.7f;
+            scaledStat *= 0.7f;
         }
 
 		if (level == 4)
 		{
-            num *= 0.8f;
+            scaledStat *= 0.8f;
         }
 
 		if (level == 5)
 		{
-            num *= 0.9f;
+            scaledStat *= 0.9f;
         }
 
-        return num;
+        return scaledStat;
     }
 
     public override void ScaleStats()

@@ -123,13 +123,13 @@ public class EntityStats{
 				// For levels 1 to 3 the party size enters here as well. With 4 crew members at
 				// level 1 the factor is 0.83 + 0.5 * (8 - 4) / 8 = 1.08. With more than 8 members
 				// the added term turns negative.
-				experienceGain *= 0.83f + 0.5f * (((float)8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
+				experienceGain *= 0.83f + 0.5f * ((8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
 			}
 			if(tempKillerLevel == 2){
-				experienceGain *= 0.53f + 0.25f * (((float)8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
+				experienceGain *= 0.53f + 0.25f * ((8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
 			}
 			if(tempKillerLevel == 3){
-				experienceGain *= 0.66f  + 0.15f * (((float)8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
+				experienceGain *= 0.66f  + 0.15f * ((8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
 			}
 			if(tempKillerLevel == 4){
 				experienceGain *= 0.6f;
@@ -255,13 +255,13 @@ public class EntityStats{
 		if(tempKillerLevel < 8){
 			
 			if(tempKillerLevel == 1){
-				experienceGain *= 0.83f + 0.5f * (((float)8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
+				experienceGain *= 0.83f + 0.5f * ((8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
 			}
 			if(tempKillerLevel == 2){
-				experienceGain *= 0.53f + 0.25f * (((float)8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
+				experienceGain *= 0.53f + 0.25f * ((8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
 			}
 			if(tempKillerLevel == 3){
-				experienceGain *= 0.66f  + 0.15f * (((float)8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
+				experienceGain *= 0.66f  + 0.15f * ((8f - LandingPartyHandler.instance.crewMemberTotalCount)/8f);
 			}
 			if(tempKillerLevel == 4){
 				experienceGain *= 0.6f;
