@@ -10,7 +10,7 @@ public class DroneAITask_Attack : DroneAITask_Follow
 	public DroneAITask_Attack(EntityAI ai)
 		: base(ai, null, 0.7f)
 	{
-		taskType = 483;
+		taskType = DroneAITask.droneAttack;
 		thruster.SetWobbleMultiplier(2.5f);
 		thruster.SetPower(0.6f);
 		// For example, actualRange 0.5 and base range 2 give a range of 3, so minDistance is 2.1.
@@ -30,31 +30,31 @@ public class DroneAITask_Attack : DroneAITask_Follow
 		{
 			return base.Process();
 		}
-		bool flag = drone.actualStatics.HasDebuffOfType(StatusEffectType.droneTargetOverrideChild);
-		bool flag2 = false;
+		bool hasTargetOverride = drone.actualStatics.HasDebuffOfType(StatusEffectType.droneTargetOverrideChild);
+		bool faceLeft = false;
 		// The owner's target wins over the drone's own. A droneTargetOverrideChild debuff then
 		// overrides both with the caster of that effect.
 		targetEntity = ((!(drone.owner != null)) ? drone.target : drone.owner.target);
-		if (flag)
+		if (hasTargetOverride)
 		{
-			targetEntity = drone.actualStatics.typeSortedStatusEffects[69][0].caster;
+			targetEntity = drone.actualStatics.typeSortedStatusEffects[(int)StatusEffectType.droneTargetOverrideChild][0].caster;
 		}
 		if (targetEntity != null)
 		{
 			Room currentRoom = drone.currentRoom;
-			Room currentRoom2 = targetEntity.currentRoom;
-			flag2 = drone.IsToTheLeft(targetEntity);
-			float num = Vector2.Distance(thruster.targetPosition, drone.transform.position);
+			Room targetRoom = targetEntity.currentRoom;
+			faceLeft = drone.IsToTheLeft(targetEntity);
+			float distance = Vector2.Distance(thruster.targetPosition, drone.transform.position);
 			// Fires only within range and only when the rooms are the same or joined by an open
 			// door.
-			if (num < weaponRange && (currentRoom == currentRoom2 || currentRoom.DoorsOpenToRoom(currentRoom2) == currentRoom2))
+			if (distance < weaponRange && (currentRoom == targetRoom || currentRoom.DoorsOpenToRoom(targetRoom) == targetRoom))
 			{
 				if (MonoSingletonMultiScene<NetworkManager>.instance.isHost && targetEntity != drone.target)
 				{
 					HostSend.EntitySync.TargetChange(drone);
 				}
 				// The altitude is lowered when firing through a door into another room.
-				wt = ((currentRoom != currentRoom2) ? 0.25f : 0.7f);
+				wt = ((currentRoom != targetRoom) ? 0.25f : 0.7f);
 				drone.SetTargetEntity(targetEntity, false);
 				if (drone.weapon != null)
 				{
@@ -65,12 +65,12 @@ public class DroneAITask_Attack : DroneAITask_Follow
 		else
 		{
 			targetEntity = drone.owner;
-			flag2 = ((!(drone.owner != null)) ? bpv.IsFacingLeft() : drone.IsToTheLeft(drone.owner));
+			faceLeft = ((!(drone.owner != null)) ? bpv.IsFacingLeft() : drone.IsToTheLeft(drone.owner));
 		}
 		bool result = base.Process();
 		if (drone.rotateTowardsTarget)
 		{
-			drone.TurnTowards(flag2);
+			drone.TurnTowards(faceLeft);
 		}
 		return result;
 	}

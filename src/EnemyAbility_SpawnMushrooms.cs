@@ -20,7 +20,7 @@ public class EnemyAbility_SpawnMushrooms : EnemyAbilityHandler
 		castBarVisible = false;
 		range = 0.15f;
 		usageType = ToolUsage.enemy_spawn_worms;
-		aiTaskIDs = new int[2] { 431, 432 };
+		aiTaskIDs = new int[2] { EnemyAITask.spawnMushrooms, EnemyAITask.spawnMushroomsMounted };
 		spawnedEnemies = new List<GameEntity>();
 	}
 
@@ -43,20 +43,20 @@ public class EnemyAbility_SpawnMushrooms : EnemyAbilityHandler
 		{
 			return;
 		}
-		string key = "trychfilian_mushroom_minion";
-		bool flag = false;
+		string modelName = "trychfilian_mushroom_minion";
+		bool isDreamshroom = false;
 		// Each spawn has an even chance of being the other model, which is placed at a random
 		// height on the floor.
 		if (Utils.FlipCoin(0.5f))
 		{
-			key = "trychfilian_dreamshroom";
-			flag = true;
+			modelName = "trychfilian_dreamshroom";
+			isDreamshroom = true;
 		}
-		GameObject model = EntityModelManager.instance.GetModel(key);
+		GameObject model = EntityModelManager.instance.GetModel(modelName);
 		if (model != null)
 		{
 			Vector3 position = ((user.weaponGripPoint != null) ? user.weaponGripPoint.transform.position : user.transform.position);
-			if (flag)
+			if (isDreamshroom)
 			{
 				Room currentRoom = user.currentRoom;
 				position.y = currentRoom.FloorHeight(position.x, position.y) + currentRoom.CalculateRandomFloorOffset(position);
@@ -72,10 +72,10 @@ public class EnemyAbility_SpawnMushrooms : EnemyAbilityHandler
 
 	private void OnMushroomDeath(Entity e, Entity killer)
 	{
-		GameEntity item = (GameEntity)e;
-		if (spawnedEnemies.Contains(item))
+		GameEntity mushroom = (GameEntity)e;
+		if (spawnedEnemies.Contains(mushroom))
 		{
-			spawnedEnemies.Remove(item);
+			spawnedEnemies.Remove(mushroom);
 		}
 	}
 }

@@ -619,12 +619,12 @@ public class EntityAIProfile
 
     public EntityAIProfileTask GetNextTask(EntityAI.State state, int taskListID = 0)
     {
-        List<EntityAIProfileTask> list = tasks[(int)state];
-        if (taskListID >= list.Count)
+        List<EntityAIProfileTask> stateTasks = tasks[(int)state];
+        if (taskListID >= stateTasks.Count)
         {
             return null;
         }
-        return list[taskListID];
+        return stateTasks[taskListID];
     }
 
     public int GetTaskCount(EntityAI.State state)
@@ -644,8 +644,8 @@ public class EntityAIProfile
         for (int index = 0; index < (int)EntityAI.State.numStates; ++index)
         {
             EntityAI.State state = (EntityAI.State)index;
-            List<EntityAIProfileTask> list = tasks[index];
-            foreach (EntityAIProfileTask task in list)
+            List<EntityAIProfileTask> stateTasks = tasks[index];
+            foreach (EntityAIProfileTask task in stateTasks)
             {
                 if (task.condition == null || task.condition(techTree))
                 {

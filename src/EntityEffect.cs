@@ -71,8 +71,8 @@ public class EntityEffect : MonoBehaviour
 		// stacking order between overlapping effects.
 		offset.z -= Random.Range(0.1f,0.2f);
 
-		// The same conversion is redone at line 418, and that second result is the one kept.
-		Vector3 vector = transform.TransformPoint(offset);
+		// The same conversion is redone below, and that second result is the one kept.
+		Vector3 worldPoint = transform.TransformPoint(offset);
 
 		GameObject go = (GameObject)Instantiate(prefab);
 
@@ -88,9 +88,9 @@ public class EntityEffect : MonoBehaviour
 				Quaternion q = transform.transform.rotation;
 				transform.transform.rotation = Quaternion.identity;
 
-				vector = transform.TransformPoint(offset);
+				worldPoint = transform.TransformPoint(offset);
 
-				ef.worldOffset = vector - transform.transform.position;
+				ef.worldOffset = worldPoint - transform.transform.position;
 
 				transform.transform.rotation = q;
 			}
@@ -142,16 +142,16 @@ public class EntityEffect : MonoBehaviour
 
 		offset.z -= Random.Range(0.1f,0.2f);
 
-		Vector3 vector = transform.TransformPoint(offset);
+		Vector3 worldPoint = transform.TransformPoint(offset);
 
 		if(keepWorldOffset && !dontKeepWorldOffset)
 		{
 			Quaternion q = transform.transform.rotation;
 			transform.transform.rotation = Quaternion.identity;
 			
-			vector = transform.TransformPoint(offset);
+			worldPoint = transform.TransformPoint(offset);
 			
-			worldOffset = vector - transform.transform.position;
+			worldOffset = worldPoint - transform.transform.position;
 			
 			transform.transform.rotation = q;
 		}
