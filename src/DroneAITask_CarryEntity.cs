@@ -25,7 +25,7 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 	public DroneAITask_CarryEntity(EntityAI ai)
 		: base(ai, Vector3.zero, 0.75f)
 	{
-		taskType = 493;
+		taskType = DroneAITask.carryEntity;
 		wt = 1f;
 		Room currentRoom = drone.currentRoom;
 		// The x is picked in 0.1–0.3 or 0.7–0.9 of the room width, so drops never happen at the

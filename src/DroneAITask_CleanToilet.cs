@@ -11,7 +11,7 @@ public class DroneAITask_CleanToilet : DroneAITask_Hover
 	public DroneAITask_CleanToilet(EntityAI ai)
 		: base(ai, Vector3.zero, 0.75f)
 	{
-		taskType = 490;
+		taskType = DroneAITask.cleanToilet;
 		((GameEntity)ai.entity).canbeAttacked = false;
 		wt = 0.1f;
 	}

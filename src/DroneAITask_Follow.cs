@@ -23,7 +23,7 @@ public class DroneAITask_Follow : DroneAITask_Hover
 	public DroneAITask_Follow(EntityAI ai, Entity target, float altitude = 1f)
 		: base(ai, (target != null) ? target.transform.position : ai.entity.transform.position, altitude)
 	{
-		taskType = 481;
+		taskType = DroneAITask.followTarget;
 		targetEntity = target;
 	}
 

@@ -6,7 +6,7 @@ public class DroneAITask_FollowOwner : DroneAITask_Follow
 	public DroneAITask_FollowOwner(EntityAI ai)
 		: base(ai, null)
 	{
-		taskType = 482;
+		taskType = DroneAITask.followOwner;
 		thruster.SetAltitude(0.75f);
 		minDistance = 0.2f;
 		maxDistance = 0.4f;

@@ -11,7 +11,7 @@ public class DroneAITask_Guard : DroneAITask_FollowOwner
 	public DroneAITask_Guard(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 484;
+		taskType = DroneAITask.droneGuard;
 		thruster.SetAltitude(0.75f);
 		minDistance = 0.2f;
 		maxDistance = 0.4f;

@@ -5,7 +5,7 @@ public class DroneAITask_HealFriendly : GameEntityAITask_UseToolWhileFlying<Enem
 	public DroneAITask_HealFriendly(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 486;
+		taskType = DroneAITask.healFriendly;
 	}
 
 	public override string GetDescription()

@@ -12,7 +12,7 @@ public class DroneAITask_Hover : EntityAITask_Hover
 	public DroneAITask_Hover(EntityAI ai, Vector3 pos, float alt = 0.75f)
 		: base(ai)
 	{
-		taskType = 480;
+		taskType = DroneAITask.droneHover;
 		drone = (GameEntity)parentAI.entity;
 		thruster.SetTargetPosition(pos);
 		wt = alt;

@@ -10,7 +10,7 @@ public class DroneAITask_HoverOutOfToilet : DroneAITask_HoverTo
 	public DroneAITask_HoverOutOfToilet(EntityAI ai)
 		: base(ai, Vector3.zero)
 	{
-		taskType = 491;
+		taskType = DroneAITask.hoverOutOfToilet;
 		permanentTask = true;
 		foreach (RoomEventElement element in bpv.currentRoom.elementList)
 		{

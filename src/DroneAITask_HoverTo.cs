@@ -7,7 +7,7 @@ public class DroneAITask_HoverTo : DroneAITask_Hover
 	public DroneAITask_HoverTo(EntityAI ai, Vector3 pos, float maxDist = 0.5f)
 		: base(ai, pos)
 	{
-		taskType = 485;
+		taskType = DroneAITask.hoverTo;
 		maxDistance = maxDist;
 		thruster.SetAltitude(0.75f);
 	}

@@ -3,7 +3,7 @@ public class DroneAITask_PlayerDroneAttack : DroneAITask_Attack
 	public DroneAITask_PlayerDroneAttack(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 488;
+		taskType = DroneAITask.playerDroneAttack;
 	}
 
 	protected override void SetThrusterParameters()

@@ -18,7 +18,7 @@ public class DroneAITask_StayBehindHatch : DroneAITask_Hover
 	public DroneAITask_StayBehindHatch(EntityAI ai, Room room, Vector3 position, float hoverTime)
 		: base(ai, position)
 	{
-		taskType = 492;
+		taskType = DroneAITask.stayBehindHatch;
 		floorOffset = drone.floorOffset;
 		drone.canbeAttacked = false;
 		drone.SetPosition(position);

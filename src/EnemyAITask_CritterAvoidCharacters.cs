@@ -9,7 +9,7 @@ public class EnemyAITask_CritterAvoidCharacters : EntityAITask_Move {
 	float waitTimer;
 
 	public EnemyAITask_CritterAvoidCharacters(EntityAI ai):base(ai, 0f, 0f) {
-		taskType = 452;
+		taskType = EnemyAITask.critterAvoidCharacters;
 		entity = (GameEntity)ai.entity;
 		movementSpeedMultiplier = 3f;
 	}

@@ -3,7 +3,7 @@ using UnityEngine;
 public class EnemyAITask_CyborgMeleeSlap : GameEntityAITask_UseToolOnTarget<EnemyAbility_CyborgMeleeSlap> {
 
 	public EnemyAITask_CyborgMeleeSlap(EntityAI ai):base(ai) {
-		taskType = 450;
+		taskType = EnemyAITask.cyborgMeleeSlap;
 	}
 
 	public override string GetDescription() { return "Slapping"; }

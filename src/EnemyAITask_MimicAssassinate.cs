@@ -3,7 +3,7 @@ using UnityEngine;
 public class EnemyAITask_MimicAssassinate : GameEntityAITask_UseToolOnTarget<EnemyAbility_MimicAssassinate> {
 
 	public EnemyAITask_MimicAssassinate(EntityAI ai):base(ai) {
-		taskType = 447;
+		taskType = EnemyAITask.mimicAssassinate;
 	}
 
 	public override string GetDescription() { return "Assassinating"; }

@@ -3,7 +3,7 @@ using UnityEngine;
 public class EnemyAITask_MimicDrones : GameEntityAITask_UseStaticTool<EnemyAbility_MimicDrones> {
 
 	public EnemyAITask_MimicDrones(EntityAI ai):base(ai) {
-		taskType = 448;
+		taskType = EnemyAITask.mimicDrones;
 	}
 
 	public override string GetDescription() { return "Spawning drones"; }

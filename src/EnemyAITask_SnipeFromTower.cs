@@ -10,7 +10,7 @@ public class EnemyAITask_SnipeFromTower : EntityAITask {
 	bool initialized;
 
 	public EnemyAITask_SnipeFromTower(EntityAI ai):base(ai) {
-		taskType = 451;
+		taskType = EnemyAITask.snipeFromTower;
 		entity = (GameEntity)ai.entity;
 		tower = entity.occupiedHatch;
 		// Without an occupied, intact tower there is nothing to snipe from, so the task deletes

@@ -16,7 +16,7 @@ public class EnemyAbility_SleepCover : EnemyAbilityHandler
 		stationaryTime = 1f;
 		castBarVisible = false;
 		usageType = ToolUsage.enemy_sleep_cover;
-		aiTaskIDs = new int[1] { 361 };
+		aiTaskIDs = new int[1] { EnemyAITask.sleepCover };
 	}
 
 	public override void StartUsing(GameEntity caster)
@@ -51,7 +51,7 @@ public class EnemyAbility_Stalk : EnemyAbilityHandler
 		executionTime = 1f;
 		stationaryTime = 1f;
 		usageType = ToolUsage.enemy_stalk;
-		aiTaskIDs = new int[1] { 362 };
+		aiTaskIDs = new int[1] { EnemyAITask.stalk };
 	}
 
 	public override bool CanBeUsedOn(GameEntity user, GameEntity target)
@@ -140,7 +140,7 @@ public class EnemyAbility_DroneShield : EnemyAbilityHandler
 		stationaryTime = 0.5f;
 		isStaticTool = true;
 		usageType = ToolUsage.enemy_drone_shield;
-		aiTaskIDs = new int[1] { 363 };
+		aiTaskIDs = new int[1] { EnemyAITask.droneShield };
 	}
 
 	public override void StartUsing(GameEntity caster)
@@ -173,7 +173,7 @@ public class EnemyAbility_TremorDevice : EnemyAbilityHandler
 		executionTime = 0.8f;
 		castBarVisible = false;
 		usageType = ToolUsage.enemy_tremor_device;
-		aiTaskIDs = new int[1] { 364 };
+		aiTaskIDs = new int[1] { EnemyAITask.causeTremors };
 	}
 
 	public override void StartUsing(GameEntity caster)
@@ -216,7 +216,7 @@ public class EnemyAbility_ShieldBash : EnemyAbilityHandler
 		castBarVisible = false;
 		range = 0.4f;
 		usageType = ToolUsage.enemy_shield_bash;
-		aiTaskIDs = new int[1] { 365 };
+		aiTaskIDs = new int[1] { EnemyAITask.shieldBash };
 	}
 
 	public override bool CanBeUsedOn(GameEntity user, GameEntity target)
@@ -356,7 +356,7 @@ public class EnemyAbility_Irradiate : EnemyAbilityHandler
 		castBarVisible = false;
 		range = 1.5f;
 		usageType = ToolUsage.enemy_irradiate;
-		aiTaskIDs = new int[1] { 367 };
+		aiTaskIDs = new int[1] { EnemyAITask.irradiate };
 	}
 
 	public override bool CanBeUsedOn(GameEntity user, GameEntity target)
@@ -453,7 +453,7 @@ public class EnemyAbility_TeleportAway : EnemyAbilityHandler
 		cooldownTime = 10f;
 		executionTime = 9.36f;
 		usageType = ToolUsage.enemy_teleport_away;
-		aiTaskIDs = new int[2] { 385, 372 };
+		aiTaskIDs = new int[2] { EnemyAITask.useTeleportAbility, EnemyAITask.startRunningAway };
 	}
 
 	public override void StartUsing(GameEntity user)
@@ -534,7 +534,7 @@ public class EnemyAbility_TeslaCoilZap : EnemyAbilityHandler
 		executionTime = 0f;
 		stationaryTime = 0f;
 		usageType = ToolUsage.enemy_tesla_coil_zap;
-		aiTaskIDs = new int[1] { 374 };
+		aiTaskIDs = new int[1] { EnemyAITask.teslaCoilZap };
 	}
 
 	public override void Use(GameEntity user)
@@ -656,7 +656,7 @@ public class EnemyAbility_Hook : EnemyAbilityHandler
 		stationaryTime = 2f;
 		castBarVisible = false;
 		usageType = ToolUsage.enemy_hook;
-		aiTaskIDs = new int[1] { 376 };
+		aiTaskIDs = new int[1] { EnemyAITask.useHook };
 		hose = parentEntity.gameObject.GetComponentInChildren<Hose>();
 		if (hose != null)
 		{
@@ -788,7 +788,7 @@ public class EnemyAbility_SpitLaser : EnemyAbilityHandler
 		stationaryTime = 4f;
 		castBarVisible = false;
 		usageType = ToolUsage.enemy_mouth_laser;
-		aiTaskIDs = new int[1] { 377 };
+		aiTaskIDs = new int[1] { EnemyAITask.spitLaser };
 	}
 
 	public override void Use(GameEntity user)

@@ -17,7 +17,7 @@ public class EnemyAbility_AlertOthers : EnemyAbilityHandler
 		isInterrutable = false;
 
 		usageType = ToolUsage.enemy_alert_others;
-		aiTaskIDs = new int[1] { 344 };
+		aiTaskIDs = new int[1] { EnemyAITask.alertEnemies };
 		
 		// The animation state follows this entity's combat state through SetMode, independent of
 		// whether the ability is used.

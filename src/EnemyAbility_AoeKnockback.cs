@@ -14,7 +14,7 @@ public class EnemyAbility_AoeKnockback : EnemyAbilityHandler
 		isInterrutable = false;
 
 		usageType = ToolUsage.enemy_aoe_knockback;
-		aiTaskIDs = new int [] { 387 };
+		aiTaskIDs = new int [] { EnemyAITask.aoeKnockback };
 	}
 
 	public override void StartUsing (GameEntity caster)

@@ -15,7 +15,7 @@ public class EnemyAbility_AoeResurrect : EnemyAbilityHandler
 		stationaryTime = 1.5f;
 		castBarVisible = true;
 		usageType = ToolUsage.enemy_aoe_resurrect;
-		aiTaskIDs = new int[1] { 379 };
+		aiTaskIDs = new int[1] { EnemyAITask.aoeResurrect };
 
 		// The drain ability may not be registered yet while this constructor runs, so it is looked
 		// up each frame until it is found.

@@ -16,7 +16,7 @@ public class EnemyAbility_ArbiterAttack : EnemyAbilityHandler
 		stationaryTime = 0.4f;
 		castBarVisible = false;
 		usageType = ToolUsage.enemy_arbiter_attack;
-		aiTaskIDs = new int[1] { 429 };
+		aiTaskIDs = new int[1] { EnemyAITask.arbiterAttack };
 		toolModeList.Add(0);
 		toolModeList.Add(1);
 	}

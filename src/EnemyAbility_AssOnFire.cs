@@ -16,7 +16,7 @@ public class EnemyAbility_AssOnFire : EnemyAbilityHandler
 		castBarVisible = false;
 		isInterrutable = false;
 		usageType = ToolUsage.enemy_ass_on_fire;
-		aiTaskIDs = new int[1] { 425 };
+		aiTaskIDs = new int[1] { EnemyAITask.assOnFire };
 	}
 
 	public override bool CanBeUsedOn(GameEntity user, GameEntity target)

@@ -13,7 +13,7 @@ public class EnemyAbility_Barricade : EnemyAbilityHandler
         castBarVisible = false;
 
         usageType = ToolUsage.enemy_barricade;
-        aiTaskIDs = new int[] { 353 };
+        aiTaskIDs = new int[] { EnemyAITask.barricade };
     }
     
     public override void StartUsing(GameEntity caster)

@@ -15,7 +15,7 @@ public class EnemyAbility_BehemothSpit : EnemyAbilityHandler
         this.stationaryTime = 1.5f;
         this.usageType = ToolUsage.enemy_behemoth_spit;
 
-        this.aiTaskIDs = new int[]{ 336 };
+        this.aiTaskIDs = new int[]{ EnemyAITask.behemothSpit };
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

@@ -13,7 +13,7 @@ public class EnemyAbility_BiteFace : EnemyAbilityHandler
 		executionTime = 0f;
 		stationaryTime = 2;
 		usageType = ToolUsage.enemy_bite_face;
-		aiTaskIDs = new int[] { 440 };
+		aiTaskIDs = new int[] { EnemyAITask.biteFace };
 	}
 
 	public override bool CanBeUsedOn(GameEntity user, GameEntity target) {

@@ -15,7 +15,7 @@ public class EnemyAbility_BloodLust : EnemyAbilityHandler
         this.castBarVisible = false;
         this.usageType = ToolUsage.enemy_blood_lust;
 
-        this.aiTaskIDs = new int[]{ 337 };
+        this.aiTaskIDs = new int[]{ EnemyAITask.triggerBloodLust };
     }
 
     public override void Use(GameEntity caster)

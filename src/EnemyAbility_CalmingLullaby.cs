@@ -16,7 +16,7 @@ public class EnemyAbility_CalmingLullaby : EnemyAbilityHandler
         castBarVisible = false;
 
         usageType = ToolUsage.enemy_calming_lullaby;
-        aiTaskIDs = new int[] { 360 };
+        aiTaskIDs = new int[] { EnemyAITask.calmingLullaby };
     }
     
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

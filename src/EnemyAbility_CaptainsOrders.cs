@@ -7,7 +7,7 @@ public class EnemyAbility_CaptainsOrders : EnemyAbility_ShoutOrders
 {
 	public EnemyAbility_CaptainsOrders (GameEntity parent) : base(parent) {
 		usageType = ToolUsage.enemy_captains_orders;
-		aiTaskIDs = new int[] { 437 };
+		aiTaskIDs = new int[] { EnemyAITask.shoutCaptainsOrders };
 
 		buffType = StatusEffectType.captainsOrders;
 		buffCastPrefab = MonoSingleton<EffectContainer>.instance.enemyShoutYellowPrefab;

@@ -13,7 +13,7 @@ public class EnemyAbility_CauseFear : EnemyAbilityHandler
         stationaryTime = 1f;
 
         usageType = ToolUsage.enemy_cause_fear;
-        aiTaskIDs = new int[] { 354 };
+        aiTaskIDs = new int[] { EnemyAITask.causeFear };
     }
     
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

@@ -13,7 +13,7 @@ public class EnemyAbility_CheckSituation : EnemyAbilityHandler
 		executionTime = 0f;
 		stationaryTime = 1f;
 		usageType = ToolUsage.enemy_check_situation;
-		aiTaskIDs = new int[1] { 427 };
+		aiTaskIDs = new int[1] { EnemyAITask.checkSituation };
 	}
 
 	public override void Use(GameEntity user)

@@ -21,7 +21,7 @@ public class EnemyAbility_CocoonHatch : EnemyAbilityHandler
         isInterrutable = false;
 
         usageType = ToolUsage.enemy_cocoon_hatch;
-        aiTaskIDs = new int[] {411};
+        aiTaskIDs = new int[] {EnemyAITask.cocoonHatch};
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ public class EnemyAbility_ConfusionBeam : EnemyAbilityHandler
         this.isInterrutable = false;
         this.range = 3.0f;
         this.usageType = ToolUsage.enemy_confusion_beam;
-        aiTaskIDs = new int[] { 412 };
+        aiTaskIDs = new int[] { EnemyAITask.confusionBeam };
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

@@ -19,7 +19,7 @@ public class EnemyAbility_CoreFragmentGlow : EnemyAbilityHandler
         this.castBarVisible = false;
         this.stationaryTime = 1f;
         this.usageType = ToolUsage.enemy_core_fragment_glow;
-        this.aiTaskIDs = new int[]{ 338 };
+        this.aiTaskIDs = new int[]{ EnemyAITask.glowCoreFragment };
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

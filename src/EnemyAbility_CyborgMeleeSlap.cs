@@ -20,7 +20,7 @@ public class EnemyAbility_CyborgMeleeSlap : EnemyAbilityHandler
             executionTime = 0.2f;
         }
         usageType                = ToolUsage.enemy_cyborg_melee_slap;
-        aiTaskIDs                = new int[]{ 450 };
+        aiTaskIDs                = new int[]{ EnemyAITask.cyborgMeleeSlap };
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target) {

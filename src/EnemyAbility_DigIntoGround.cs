@@ -15,7 +15,7 @@ public class EnemyAbility_DigIntoGround : EnemyAbilityHandler
         this.castBarVisible = false;
         this.isInterrutable = false;
         this.usageType = ToolUsage.enemy_dig_into_ground;
-        aiTaskIDs = new int[] { 415 };
+        aiTaskIDs = new int[] { EnemyAITask.digIntoGround };
     }
 
     public override void StartUsing(GameEntity user)

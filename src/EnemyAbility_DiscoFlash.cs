@@ -32,7 +32,7 @@ public class EnemyAbility_DiscoFlash : EnemyAbilityHandler
         toolModeList.Add(ToolModeIdle);
         toolModeList.Add(ToolModePulsating);
 
-        aiTaskIDs = new int[] { 393 };
+        aiTaskIDs = new int[] { EnemyAITask.prepareDiscoFlash };
 	}
 
     public void IncreaseStareTime(float time) {

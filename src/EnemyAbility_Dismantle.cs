@@ -17,7 +17,7 @@ public class EnemyAbility_Dismantle : EnemyAbilityHandler
 		executionTime = 2f;
 		stationaryTime = 0.25f;
 		usageType = ToolUsage.enemy_dismantle;
-		aiTaskIDs = new int[] { 441 };
+		aiTaskIDs = new int[] { EnemyAITask.dismantle };
 	}
 
 	public override void StartUsing (GameEntity user) {

@@ -23,7 +23,7 @@ public class EnemyAbility_DrainBlood : EnemyAbilityHandler
 		ticksPerSecond = 2.0f;
 		stationaryTime = 1.0f;
 		castBarVisible = true;
-		aiTaskIDs = new int[1] { 378 };
+		aiTaskIDs = new int[1] { EnemyAITask.drainBlood };
 	}
 
 	#region properties

@@ -21,7 +21,7 @@ public class EnemyAbility_EggHost : EnemyAbilityHandler
         this.stationaryTime = 0.5f;
         this.usageType = ToolUsage.enemy_egg_host;
 
-        this.aiTaskIDs = new int[] { 401 };
+        this.aiTaskIDs = new int[] { EnemyAITask.eggHost };
 
         this.spawnedEnemies = new List<GameEntity>();
         int crewCount = MonoSingleton<LandingPartyHandler>.instance.crewMemberTotalCount;

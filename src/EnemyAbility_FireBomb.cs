@@ -14,7 +14,7 @@ public class EnemyAbility_FireBomb : EnemyAbilityHandler
 		stationaryTime = 1.5f;
 		range = 0.15f;
 		usageType = ToolUsage.enemy_fire_bomb;
-		aiTaskIDs = new int[1] { 426 };
+		aiTaskIDs = new int[1] { EnemyAITask.dropFireBombs };
 	}
 
 	public override bool CanBeUsedOn(GameEntity user, GameEntity target)

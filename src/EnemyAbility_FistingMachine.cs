@@ -27,7 +27,7 @@ public class EnemyAbility_FistingMachine : EnemyAbilityHandler
         toolIdleTime = 1f;
         castBarVisible = true;
 
-        aiTaskIDs = new int[] { 391 };
+        aiTaskIDs = new int[] { EnemyAITask.fistVictim };
 	}
 
     /// <summary>

@@ -13,7 +13,7 @@ public class EnemyAbility_FlowerTheGuns : EnemyAbilityHandler
         castBarVisible = false;
 
         usageType = ToolUsage.enemy_flower_the_guns;
-        aiTaskIDs = new int[] { 352 };
+        aiTaskIDs = new int[] { EnemyAITask.flowerTheGuns };
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

@@ -14,7 +14,7 @@ public class EnemyAbility_FlyMindSpit : EnemyAbilityHandler
         this.isStaticTool = true;
         this.castBarVisible = false;
         this.usageType = ToolUsage.enemy_fly_mind_spit;
-        aiTaskIDs = new int[] { 410 };
+        aiTaskIDs = new int[] { EnemyAITask.flyMindSpit };
     }
 
     public override void StartUsing(GameEntity caster)

@@ -23,7 +23,7 @@ public class EnemyAbility_GrabAndFlyAway : EnemyAbilityHandler
         this.castBarVisible = false;
         this.isInterrutable = false;
         this.usageType = ToolUsage.enemy_grab_and_fly_away;
-        aiTaskIDs = new int[] { 414 };
+        aiTaskIDs = new int[] { EnemyAITask.grabAndFlyAway };
         // If the user dies mid grab, the target must still be released.
         parent.OnEntityDeath += OnEntityDeath;
 

@@ -19,7 +19,7 @@ public class EnemyAbility_GreenShit : EnemyAbilityHandler
         isInterrutable = false;
         usageType = ToolUsage.enemy_green_shit;
 
-        aiTaskIDs = new int[] { 398 };
+        aiTaskIDs = new int[] { EnemyAITask.spitGreenShit };
 	}
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target) {

@@ -42,7 +42,7 @@ public class EnemyAbility_GuruMeditation : EnemyAbilityHandler
         range = 0.15f; // default: lower hitbox
 
         usageType = ToolUsage.enemy_guru_meditation;
-        aiTaskIDs = new int[] { 350, 433 };
+        aiTaskIDs = new int[] { EnemyAITask.guruMeditation, EnemyAITask.guruMeditationMounted };
 
         // Subscribed once in the constructor and never removed, so damage is recorded for this
         // handler's whole lifetime.

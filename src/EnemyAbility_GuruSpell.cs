@@ -12,7 +12,7 @@ public class EnemyAbility_GuruSpell : EnemyAbilityHandler
         stationaryTime = 1.0f;
 
         usageType = ToolUsage.enemy_guru_spell;
-        aiTaskIDs = new int[] { 351 };
+        aiTaskIDs = new int[] { EnemyAITask.guruSpell };
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

@@ -21,7 +21,7 @@ public class EnemyAbility_Helicopter : EnemyAbility_FrontalAoeAssault<SE_Helicop
         toolIdleTime = 0.25f;
         castBarVisible = false;
 
-        aiTaskIDs = new int[] { 392 };
+        aiTaskIDs = new int[] { EnemyAITask.spinHelicopter };
 	}
 
     public override void StartUsing(GameEntity user) {

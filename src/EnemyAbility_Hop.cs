@@ -16,7 +16,7 @@ public class EnemyAbility_Hop : EnemyAbilityHandler
 		castBarVisible = false;
 		isInterrutable = false;
 		usageType = ToolUsage.enemy_hop;
-		aiTaskIDs = new int[] { 434 };
+		aiTaskIDs = new int[] { EnemyAITask.hop };
 	}
 
 	/// <summary>

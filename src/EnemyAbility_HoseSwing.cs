@@ -14,7 +14,7 @@ public class EnemyAbility_HoseSwing : EnemyAbility_Hook
         this.executionTime = 0.5f;
         this.stationaryTime = 2.5f;
         this.usageType = ToolUsage.enemy_hose_swing;
-        aiTaskIDs = new int[] { 413 };
+        aiTaskIDs = new int[] { EnemyAITask.hoseSwing };
 
         // The hose stays hidden until a swing starts.
         if (hose != null)

@@ -17,7 +17,7 @@ public class EnemyAbility_Hug : EnemyAbilityHandler
 		castBarVisible = true;
 
 		usageType = ToolUsage.enemy_hug;
-		aiTaskIDs = new int [] { 388 };
+		aiTaskIDs = new int [] { EnemyAITask.hug };
 
 		parent.OnEntityDeath += OnEntityDeath;
 	}

@@ -16,7 +16,7 @@ public class EnemyAbility_InterruptHeals : EnemyAbilityHandler
 		isInterrutable = false;
 
 		usageType = ToolUsage.enemy_stalk;
-		aiTaskIDs = new int[1] { 389 };
+		aiTaskIDs = new int[1] { EnemyAITask.interruptHeals };
 
 		// The stealth ability is looked up once, here, so it is found only if it was added before
 		// this one.

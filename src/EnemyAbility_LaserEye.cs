@@ -16,7 +16,7 @@ public class EnemyAbility_LaserEye : EnemyAbilityHandler
 		castBarVisible = false;
 		isInterrutable = false;
 		usageType = ToolUsage.enemy_laser_eye;
-		aiTaskIDs = new int[1] { 419 };
+		aiTaskIDs = new int[1] { EnemyAITask.laserEyeSurgery };
 	}
 
 	/// <summary>

@@ -21,7 +21,7 @@ public class EnemyAbility_LayEggs : EnemyAbilityHandler
         this.stationaryTime = 1f;
         this.usageType = ToolUsage.enemy_lay_eggs;
 
-        this.aiTaskIDs = new int[] { 334 };
+        this.aiTaskIDs = new int[] { EnemyAITask.layEggs };
 
         this.spawnedEggs = new List<GameEntity>();
     }

@@ -20,7 +20,7 @@ public class EnemyAbility_LethalSpinalSpasms : EnemyAbilityHandler
         this.stationaryTime = 0.5f;
         this.castBarVisible = false;
         this.usageType = ToolUsage.enemy_lethal_spinal_spasms;
-        this.aiTaskIDs = new int[] { 345 };
+        this.aiTaskIDs = new int[] { EnemyAITask.lethalSpinalSpasms };
 
         // The tweener may be absent. In that case the caster simply does not grow.
         this.scaleTweener = parent.GetComponent<TweenScale>();

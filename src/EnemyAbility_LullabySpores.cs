@@ -15,7 +15,7 @@ public class EnemyAbility_LullabySpores : EnemyAbilityHandler
         this.castBarVisible = false;
         this.usageType = ToolUsage.enemy_lullaby_spores;
 
-        this.aiTaskIDs = new int[] { 341 };
+        this.aiTaskIDs = new int[] { EnemyAITask.spawnLullabySpores };
     }
 
     public override void Use(GameEntity caster)

@@ -10,7 +10,7 @@ public class EnemyAbility_MakeProne : EnemyAbilityHandler
 		hasTarget = false;
 		canBeUsedAlways = true;
 		usageType = ToolUsage.enemy_make_prone;
-		aiTaskIDs = new int[] { 435 };
+		aiTaskIDs = new int[] { EnemyAITask.useMakeProne };
 	}
 
 	public override void Use (GameEntity user) {

@@ -14,7 +14,7 @@ public class EnemyAbility_MimicAssassinate : EnemyAbilityHandler
         stationaryTime   = 1f;
         castBarVisible   = false;
         usageType        = ToolUsage.enemy_mimic_assassinate;
-        aiTaskIDs        = new int[]{ 447 };
+        aiTaskIDs        = new int[]{ EnemyAITask.mimicAssassinate };
     }
 
 

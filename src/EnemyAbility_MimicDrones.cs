@@ -19,7 +19,7 @@ public class EnemyAbility_MimicDrones : EnemyAbilityHandler
 		stationaryTime = 1f;
 		castBarVisible = false;
 		usageType = ToolUsage.enemy_mimic_drones;
-		aiTaskIDs = new int[] { 448 };
+		aiTaskIDs = new int[] { EnemyAITask.mimicDrones };
 		deployedDrones = new List<Drone>();
 	}
 

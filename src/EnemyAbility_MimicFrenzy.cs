@@ -14,7 +14,7 @@ public class EnemyAbility_MimicFrenzy : EnemyAbilityHandler
 		stationaryTime = 1f;
 		castBarVisible = false;
 		usageType = ToolUsage.enemy_mimic_frenzy;
-		aiTaskIDs = new int[] { 449 };
+		aiTaskIDs = new int[] { EnemyAITask.mimicFrenzy };
 	}
 
 	public override void Use (GameEntity user) {

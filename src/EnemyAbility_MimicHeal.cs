@@ -8,6 +8,6 @@ public class EnemyAbility_MimicHeal : EnemyAbility_TissueRepair
 	public EnemyAbility_MimicHeal (GameEntity parent) : base(parent) {
 		usageType = ToolUsage.enemy_mimic_heal;
 		isInterrutable = true;
-		aiTaskIDs = new int[] { 446 };
+		aiTaskIDs = new int[] { EnemyAITask.mimicHeal };
 	}
 }

@@ -10,7 +10,7 @@ public class EnemyAbility_MimicTractorBeam : EnemyAbilityHandler
 		executionTime = 0f;
 		stationaryTime = 1f;
 		usageType = ToolUsage.enemy_mimic_tractor_beam;
-		aiTaskIDs = new int[] { 445 };
+		aiTaskIDs = new int[] { EnemyAITask.mimicTractorBeam };
 	}
 
 	public override bool CanBeUsedOn(GameEntity user, GameEntity target) {

@@ -16,7 +16,7 @@ public class EnemyAbility_MindControl : EnemyAbilityHandler
 		castBarVisible = false;
 		isInterrutable = false;
 		usageType = ToolUsage.enemy_mind_control;
-		aiTaskIDs = new int[1] { 421 };
+		aiTaskIDs = new int[1] { EnemyAITask.mindControl };
 	}
 
 	public override bool CanBeUsedOn(GameEntity user, GameEntity target)

@@ -14,7 +14,7 @@ public class EnemyAbility_MindflayerStuff : EnemyAbilityHandler
         this.stationaryTime = 0.5f;
         this.usageType = ToolUsage.enemy_mindflayer_stuff;
 
-        this.aiTaskIDs = new int[]{ 342 };
+        this.aiTaskIDs = new int[]{ EnemyAITask.mindflayerCastShit };
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

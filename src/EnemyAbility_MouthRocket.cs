@@ -26,7 +26,7 @@ public class EnemyAbility_MouthRocket : EnemyAbilityHandler
         toolModeList.Add(ToolModeMouthLeft);
         toolModeList.Add(ToolModeMouthRight);
 
-        aiTaskIDs = new int[] { 394 };
+        aiTaskIDs = new int[] { EnemyAITask.fireRocketsFromMouth };
 	}
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target) {

@@ -26,7 +26,7 @@ public class EnemyAbility_MouthRocketSpam : EnemyAbilityHandler
         toolIdleTime = 0.5f;
         castBarVisible = true;
 
-        aiTaskIDs = new int[] { 395 };
+        aiTaskIDs = new int[] { EnemyAITask.spamRocketsFromMouth };
 	}
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target) {

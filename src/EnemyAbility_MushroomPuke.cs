@@ -23,7 +23,7 @@ public class EnemyAbility_MushroomPuke : EnemyAbilityHandler
 		castBarVisible = false;
 		isInterrutable = false;
 		usageType = ToolUsage.enemy_mushroom_puke;
-		aiTaskIDs = new int[1] { 430 };
+		aiTaskIDs = new int[1] { EnemyAITask.mushroomPuke };
 		tickDamage = 5f * parentEntity.stats.level;
 	}
 

@@ -18,7 +18,7 @@ public class EnemyAbility_Mutate : EnemyAbilityHandler
         isInterrutable      = false;
         castBarVisible      = false;
         usageType           = ToolUsage.enemy_mutate;
-        aiTaskIDs           = new int[]{ 332 };
+        aiTaskIDs           = new int[]{ EnemyAITask.mutate };
     }
 
     public override bool CanBeUsed() {

@@ -21,7 +21,7 @@ public class EnemyAbility_PresidentialHealBeam : EnemyAbilityHandler
         this.castBarVisible = true;
         this.isInterrutable = true;
         this.toolInterruptMultiplier = 3f;
-        aiTaskIDs = new int[] { 405 };
+        aiTaskIDs = new int[] { EnemyAITask.usePresidentialHealBeam };
         this.usageType = ToolUsage.enemy_presidential_heal_beam;
     }
 

@@ -12,7 +12,7 @@ public class EnemyAbility_PutToSleep : EnemyAbilityHandler
         castBarVisible = false;
 
         usageType = ToolUsage.enemy_put_to_sleep;
-        aiTaskIDs = new int[] { 347 };
+        aiTaskIDs = new int[] { EnemyAITask.putToSleep };
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

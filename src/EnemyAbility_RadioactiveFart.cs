@@ -17,7 +17,7 @@ public class EnemyAbility_RadioactiveFart : EnemyAbilityHandler
 		isInterrutable = false;
 
 		usageType = ToolUsage.enemy_radioactive_fart;
-		aiTaskIDs = new int[1] { 380 };
+		aiTaskIDs = new int[1] { EnemyAITask.radioactiveFart };
 	}
 
 	public override void StartUsing(GameEntity caster)

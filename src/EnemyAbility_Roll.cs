@@ -27,7 +27,7 @@ public class EnemyAbility_Roll : EnemyAbilityHandler
 
 		toolModeList.Add(ToolModeDirectionLeft);
 		toolModeList.Add(ToolModeDirectionRight);
-		aiTaskIDs = new int[] { 442 };
+		aiTaskIDs = new int[] { EnemyAITask.roll };
 	}
 
 	public override bool CanBeUsed() {

@@ -17,7 +17,7 @@ public class EnemyAbility_RunAndTaunt : EnemyAbilityHandler
         castBarVisible = false;
         usageType = ToolUsage.enemy_run_and_taunt;
 
-        aiTaskIDs = new int[] { 400 };
+        aiTaskIDs = new int[] { EnemyAITask.runAndTaunt };
 	}
 
     public override void StartUsing(GameEntity user, GameEntity target) {

@@ -13,7 +13,7 @@ public class EnemyAbility_SawBlade : EnemyAbility_FrontalAoeAssault<SE_SawBlade>
 
 		range = 0.85f;
 
-		aiTaskIDs = new int[1] { 390 };
+		aiTaskIDs = new int[1] { EnemyAITask.activateSaw };
 
 		toolModeList.Add(ToolModeEmitBlood);
 

@@ -17,7 +17,7 @@ public class EnemyAbility_Scream : EnemyAbilityHandler
         range = 0.75f;
         usageType = ToolUsage.enemy_scream;
 
-        aiTaskIDs = new int[] { 397 };
+        aiTaskIDs = new int[] { EnemyAITask.scream };
 	}
 
     public override void StartUsing(GameEntity caster) {

@@ -12,7 +12,7 @@ public class EnemyAbility_ScytheCleave : EnemyAbilityHandler
 		stationaryTime = 1;
 		range = 0.5f;
 		usageType = ToolUsage.enemy_scythe_cleave;
-		aiTaskIDs = new int[] { 444 };
+		aiTaskIDs = new int[] { EnemyAITask.scytheCleave };
 	}
 
 	public override bool CanBeUsed() {

@@ -7,7 +7,7 @@ public class EnemyAbility_SergeantsOrders : EnemyAbility_ShoutOrders
 {
 	public EnemyAbility_SergeantsOrders (GameEntity parent) : base(parent) {
 		usageType = ToolUsage.enemy_sergeants_orders;
-		aiTaskIDs = new int[] { 436 };
+		aiTaskIDs = new int[] { EnemyAITask.shoutSergeantsOrders };
 
 		buffType = StatusEffectType.sergeantsOrders;
 		buffCastPrefab = MonoSingleton<EffectContainer>.instance.enemyShoutRedPrefab;

@@ -16,7 +16,7 @@ public abstract class EnemyAbility_ShoutOrders : EnemyAbilityHandler
 		cooldownTime = 11;
 		range = 1;
 		usageType = ToolUsage.enemy_sergeants_orders;
-		aiTaskIDs = new int[] { 436 };
+		aiTaskIDs = new int[] { EnemyAITask.shoutSergeantsOrders };
 	}
 
 	public override bool CanBeUsedOn(GameEntity user, GameEntity target) {

@@ -15,7 +15,7 @@ public class EnemyAbility_SlimyVomit : EnemyAbilityHandler
         this.stationaryTime = 1.5f;
         this.usageType = ToolUsage.enemy_slimy_vomit;
 
-        this.aiTaskIDs = new int[]{ 331 };
+        this.aiTaskIDs = new int[]{ EnemyAITask.vomitShit };
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

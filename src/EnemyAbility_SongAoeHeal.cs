@@ -23,7 +23,7 @@ public class EnemyAbility_SongAoeHeal : EnemyAbilityHandler
 		castBarVisible = false;
 		isInterrutable = false;
 		usageType = ToolUsage.enemy_song_aoe_heal;
-		aiTaskIDs = new int[1] { 422 };
+		aiTaskIDs = new int[1] { EnemyAITask.singAoeHealSong };
 		// This starting value is replaced on the first heal tick.
 		tickAmount = 5f * parent.stats.level;
 	}

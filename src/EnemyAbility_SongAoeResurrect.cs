@@ -17,7 +17,7 @@ public class EnemyAbility_SongAoeResurrect : EnemyAbilityHandler
 		castBarVisible = false;
 		isInterrutable = false;
 		usageType = ToolUsage.enemy_song_aoe_resurrect;
-		aiTaskIDs = new int[1] { 423 };
+		aiTaskIDs = new int[1] { EnemyAITask.singAoeResurrectSong };
 	}
 
 	public override bool CanBeUsedOn(GameEntity user, GameEntity target)

@@ -17,7 +17,7 @@ public class EnemyAbility_SongDamageBuff : EnemyAbilityHandler
 		castBarVisible = false;
 		isInterrutable = false;
 		usageType = ToolUsage.enemy_song_damage_buff;
-		aiTaskIDs = new int[1] { 424 };
+		aiTaskIDs = new int[1] { EnemyAITask.singDamageBuffSong };
 	}
 
 	public override bool CanBeUsed()

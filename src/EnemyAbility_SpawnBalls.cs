@@ -19,7 +19,7 @@ public class EnemyAbility_SpawnBalls : EnemyAbilityHandler
         this.executionTime = 0.75f;
         this.stationaryTime = 0.5f;
         this.usageType = ToolUsage.enemy_spawn_balls;
-        aiTaskIDs = new int[] { 416 };
+        aiTaskIDs = new int[] { EnemyAITask.spawnBalls };
 
         spawnedBalls = new List<GameEntity>();
         parentEntity.OnEntityDeath += OnParentDeath;

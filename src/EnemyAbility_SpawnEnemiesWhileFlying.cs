@@ -15,7 +15,7 @@ public class EnemyAbility_SpawnEnemiesWhileFlying : EnemyAbilityHandler
         castBarVisible = false;
 
         usageType = ToolUsage.enemy_spawn_enemies_while_flying;
-        aiTaskIDs = new int[] { 357 };
+        aiTaskIDs = new int[] { EnemyAITask.spawnEnemiesWhileFlying };
     }
 
     public override void StartUsing(GameEntity caster)

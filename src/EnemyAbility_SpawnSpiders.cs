@@ -26,7 +26,7 @@ public class EnemyAbility_SpawnSpiders : EnemyAbilityHandler
         toolIdleTime = 0.5f;
         castBarVisible = true;
 
-        aiTaskIDs = new int[] { 396 };
+        aiTaskIDs = new int[] { EnemyAITask.spawnSpiders };
 	}
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target) {

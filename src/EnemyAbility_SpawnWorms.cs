@@ -20,7 +20,7 @@ public class EnemyAbility_SpawnWorms : EnemyAbilityHandler
         castBarVisible = false;
 
         usageType = ToolUsage.enemy_spawn_worms;
-        aiTaskIDs = new int[] { 355 };
+        aiTaskIDs = new int[] { EnemyAITask.spawnWorms };
     }
 
     public override bool CanBeUsed()

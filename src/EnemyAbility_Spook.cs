@@ -13,7 +13,7 @@ public class EnemyAbility_Spook : EnemyAbilityHandler
 		executionTime = 0.5f;
 		stationaryTime = 1f;
 		usageType = ToolUsage.enemy_spook;
-		aiTaskIDs = new int[] { 439 };
+		aiTaskIDs = new int[] { EnemyAITask.spook };
 	}
 
 	public override bool CanBeUsedOn(GameEntity user, GameEntity target) {

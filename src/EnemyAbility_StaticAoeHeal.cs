@@ -16,7 +16,7 @@ public class EnemyAbility_StaticAoeHeal : EnemyAbilityHandler
         this.isHealingTool = true;
         this.usageType = ToolUsage.enemy_static_aoe_heal;
 
-        this.aiTaskIDs = new int[]{ 339 };
+        this.aiTaskIDs = new int[]{ EnemyAITask.staticAoeHeal };
     }
 
     public override void Use(GameEntity caster)

@@ -16,7 +16,7 @@ public class EnemyAbility_StealthTeleport : EnemyAbilityHandler
 		isInterrutable = false;
 		castBarVisible = false;
 		usageType = ToolUsage.enemy_stealth_teleport;
-		aiTaskIDs = new int[] { 438 };
+		aiTaskIDs = new int[] { EnemyAITask.stealthTeleport };
 	}
 
 	public override void StartUsing (GameEntity user) {

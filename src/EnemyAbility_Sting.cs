@@ -15,7 +15,7 @@ public class EnemyAbility_Sting : EnemyAbilityHandler
         castBarVisible = false;
 
         usageType = ToolUsage.enemy_sting;
-        aiTaskIDs = new int[] { 359 };
+        aiTaskIDs = new int[] { EnemyAITask.sting };
     }
     
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

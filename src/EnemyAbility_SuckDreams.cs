@@ -12,7 +12,7 @@ public class EnemyAbility_SuckDreams : EnemyAbilityHandler
         castBarVisible = false;
 
         usageType = ToolUsage.enemy_suck_dreams;
-        aiTaskIDs = new int[] { 348 };
+        aiTaskIDs = new int[] { EnemyAITask.suckDreams };
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

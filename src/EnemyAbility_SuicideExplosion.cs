@@ -17,7 +17,7 @@ public class EnemyAbility_SuicideExplosion : EnemyAbilityHandler
         stationaryTime = 0f;
 
         usageType = ToolUsage.enemy_suicide_explosion;
-        aiTaskIDs = new int[] { 358 };
+        aiTaskIDs = new int[] { EnemyAITask.suicideExplosion };
 
         if (parent != null)
         {

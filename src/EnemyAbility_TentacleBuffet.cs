@@ -19,7 +19,7 @@ public class EnemyAbility_TentacleBuffet : EnemyAbilityHandler
 		castBarVisible = false;
 		isInterrutable = false;
 		usageType = ToolUsage.enemy_tentacle_buffet;
-		aiTaskIDs = new int[1] { 420 };
+		aiTaskIDs = new int[1] { EnemyAITask.tentacleBuffet };
 	}
 
 	/// <summary>

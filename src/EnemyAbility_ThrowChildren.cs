@@ -19,7 +19,7 @@ public class EnemyAbility_ThrowChildren : EnemyAbilityHandler
 
 		usageType = ToolUsage.enemy_throw_children;
 		spawnedEntities = new List<Entity>();
-		aiTaskIDs = new int [] { 381 };
+		aiTaskIDs = new int [] { EnemyAITask.throwChildren };
 	}
 
 	public bool canSpawnMoreChildren

@@ -19,7 +19,7 @@ public class EnemyAbility_TumorSpawner : EnemyAbilityHandler
         this.stationaryTime = 1.5f;
         this.usageType = ToolUsage.enemy_tumor_spawner;
 
-        this.aiTaskIDs = new int[] { 335 };
+        this.aiTaskIDs = new int[] { EnemyAITask.spawnTumors };
 
         this.spawnedEnemies = new List<GameEntity>();
         int crewCount = MonoSingleton<LandingPartyHandler>.instance.crewMemberTotalCount;

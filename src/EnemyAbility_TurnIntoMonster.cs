@@ -22,7 +22,7 @@ public class EnemyAbility_TurnIntoMonster : EnemyAbilityHandler
     {
         hasTarget = false;
         usageType = ToolUsage.enemy_turn_into_monster;
-        aiTaskIDs = new int[] { 428 };
+        aiTaskIDs = new int[] { EnemyAITask.turnIntoMonster };
 
         // A shift to the monster form needs 75% of max health in damage taken. At 1000 max health
         // the threshold is 750.

@@ -14,7 +14,7 @@ public class EnemyAbility_Watch : EnemyAbilityHandler
         castBarVisible = false;
 
         usageType = ToolUsage.enemy_watch;
-        aiTaskIDs = new int[] { 356 };
+        aiTaskIDs = new int[] { EnemyAITask.watch };
     }
     
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

@@ -18,7 +18,7 @@ public class EnemyAbility_WaxSpit : EnemyAbilityHandler
         this.toolInterruptMultiplier = 2.0f;
         this.usageType = ToolUsage.enemy_wax_spit;
 
-        this.aiTaskIDs = new int[]{ 330 };
+        this.aiTaskIDs = new int[]{ EnemyAITask.flyAndSpit };
     }
 
     public override bool CanBeUsedOn(GameEntity user, GameEntity target)

@@ -17,7 +17,7 @@ public class EnemyAbility_Zombification : EnemyAbilityHandler
         this.stationaryTime = 1f;
         this.usageType = ToolUsage.enemy_zombification;
 
-        this.aiTaskIDs = new int[] { 340 };
+        this.aiTaskIDs = new int[] { EnemyAITask.zombifyPeople };
     }
 
     public override void StartUsing(GameEntity caster)
