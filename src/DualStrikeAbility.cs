@@ -48,7 +48,7 @@ public class DualStrikeAbility : CharacterAbilityHandler
 		{
 			// Keeps the caster with the most stacks; on a tie the first one enumerated wins, and
 			// with no entries the count stays 0 and the fallback cannot pass.
-			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sortedStatusEffect in target.actualStatics.casterSortedStatusEffects[122])
+			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sortedStatusEffect in target.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim])
 			{
 				if (sortedStatusEffect.Value.Count > sniperStackCount)
 				{

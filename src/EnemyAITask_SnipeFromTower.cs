@@ -33,9 +33,9 @@ public class EnemyAITask_SnipeFromTower : EntityAITask {
 	public override bool Process() {
 		if(!initialized) {
 			initialized = true;
-			// The first Process call only clears tasks of type 227 and returns, so sniping starts
+			// The first Process call only clears stayBehindHatch tasks and returns, so sniping starts
 			// on the next tick.
-			ai.RemoveAllTasks(227);
+			ai.RemoveAllTasks(GameEntityAITask.stayBehindHatch);
 			return false;
 		}
 

@@ -322,7 +322,7 @@ public class EntityAITask_ProcessAttack : EntityAITask_Move
       if (!entity.actualStatics.HasDebuffOfType(StatusEffectType.weaponJam)) {
         return;
       }
-      StatusEffect jamEffect = entity.actualStatics.typeSortedStatusEffects[38][0];
+      StatusEffect jamEffect = entity.actualStatics.typeSortedStatusEffects[(int)StatusEffectType.weaponJam][0];
       if (!jamEffect.caster.techs.weapRepro.achieved) {
         return;
       }
