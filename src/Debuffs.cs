@@ -437,12 +437,12 @@ public class SE_WeaponBurning : SE_HealthOverTime
         base.Destroy();
         if (fireObject != null)
         {
-            ParticleSystem component = fireObject.GetComponent<ParticleSystem>();
-            if (component != null)
+            ParticleSystem fireParticles = fireObject.GetComponent<ParticleSystem>();
+            if (fireParticles != null)
             {
                 // Emission stops first, and the object is destroyed a second later, so live
                 // particles can fade out instead of vanishing.
-                component.enableEmission = false;
+                fireParticles.enableEmission = false;
             }
             Object.Destroy(fireObject, 1f);
             fireObject = null;

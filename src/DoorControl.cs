@@ -161,8 +161,8 @@ public class DoorControl : MonoBehaviour, IHackable
         // The beam is placed at z = -1, unlike the effect.
         position.z = -1f;
         hackingBeamObject = Object.Instantiate(MonoSingleton<EffectContainer>.instance.hackingBeamPrefab, position, Quaternion.identity);
-        BeamAnimator component = hackingBeamObject.GetComponent<BeamAnimator>();
-        component.SetupBeam(entity);
+        BeamAnimator beamAnimator = hackingBeamObject.GetComponent<BeamAnimator>();
+        beamAnimator.SetupBeam(entity);
         AudioHandler.instance.AttachSoundToGameObject(CombatSound.ability_hacking, base.gameObject);
         if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
         {

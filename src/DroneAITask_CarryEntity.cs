@@ -63,10 +63,10 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 		}
 		else if (hasReachedDropZone)
 		{
-			float num = Vector2.Distance(drone.transform.position, targetPosition);
+			float distanceToDropPoint = Vector2.Distance(drone.transform.position, targetPosition);
 			// Dropping happens once the drone is within the rider's height, plus 0.05, of the
 			// floor point.
-			if (num < targetAltitude + 0.05f)
+			if (distanceToDropPoint < targetAltitude + 0.05f)
 			{
 				hasDroppedTarget = true;
 				warpAwayTimer = Time.time + 3f;
@@ -81,8 +81,8 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 		}
 		else
 		{
-			float num2 = Mathf.Abs(targetPosition.x - drone.transform.position.x);
-			if (num2 < 0.1f)
+			float horizontalDistance = Mathf.Abs(targetPosition.x - drone.transform.position.x);
+			if (horizontalDistance < 0.1f)
 			{
 				hasReachedDropZone = true;
 				// Without a mount or a rider, the descent stops at 0.2.

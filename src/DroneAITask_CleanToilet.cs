@@ -49,10 +49,10 @@ public class DroneAITask_CleanToilet : DroneAITask_Hover
 			toilet.occupyingEntities.Add(drone);
 			Vector3 position = toilet.enemySpawnPoint.transform.position;
 			drone.SetPosition(position);
-			Drone obj = drone as Drone;
-			if (obj != null)
+			Drone typedDrone = drone as Drone;
+			if (typedDrone != null)
 			{
-				obj.rotating = true;
+				typedDrone.rotating = true;
 			}
 			position.x += UnityEngine.Random.Range(-0.1f, 0.1f);
 			position.y += UnityEngine.Random.Range(0f, 0.3f);

@@ -17,7 +17,7 @@ public class DroneAITask_HealFriendly : GameEntityAITask_UseToolWhileFlying<Enem
 	{
 		Character result = null;
 		// Only crew below 99% health count, and the lowest health wins.
-		float num = 0.99f;
+		float lowestHealth = 0.99f;
 		Vector3 position = bpv.transform.position;
 		Room currentRoom = bpv.currentRoom;
 		foreach (Character crew in MonoSingleton<LandingPartyHandler>.instance.crew)
@@ -27,13 +27,13 @@ public class DroneAITask_HealFriendly : GameEntityAITask_UseToolWhileFlying<Enem
 				continue;
 			}
 			float relativeHealth = crew.actualStatics.relativeHealth;
-			if (!(relativeHealth >= num))
+			if (!(relativeHealth >= lowestHealth))
 			{
-				Room currentRoom2 = crew.currentRoom;
+				Room crewRoom = crew.currentRoom;
 				// A candidate counts if in the same room, through an open door, or within 4 units.
-				if (!(currentRoom != currentRoom2) || !(currentRoom.DoorsOpenToRoom(currentRoom2) != currentRoom2) || !(Vector2.Distance(position, crew.transform.position) > 4f))
+				if (!(currentRoom != crewRoom) || !(currentRoom.DoorsOpenToRoom(crewRoom) != crewRoom) || !(Vector2.Distance(position, crew.transform.position) > 4f))
 				{
-					num = relativeHealth;
+					lowestHealth = relativeHealth;
 					result = crew;
 				}
 			}

@@ -16,10 +16,10 @@ public class DroneAITask_Hover : EntityAITask_Hover
 		drone = (GameEntity)parentAI.entity;
 		thruster.SetTargetPosition(pos);
 		wt = alt;
-		Drone obj = drone as Drone;
-		if (obj != null)
+		Drone typedDrone = drone as Drone;
+		if (typedDrone != null)
 		{
-			thruster.TurnTowardsPosition(obj.rotateTowardsTarget);
+			thruster.TurnTowardsPosition(typedDrone.rotateTowardsTarget);
 		}
 	}
 

@@ -22,10 +22,10 @@ public class DroneAITask_StayBehindHatch : DroneAITask_Hover
 		floorOffset = drone.floorOffset;
 		drone.canbeAttacked = false;
 		drone.SetPosition(position);
-		Drone obj = drone as Drone;
-		if (obj != null)
+		Drone typedDrone = drone as Drone;
+		if (typedDrone != null)
 		{
-			obj.rotating = true;
+			typedDrone.rotating = true;
 		}
 		stationaryPos = position;
 		// The altitude is the height above the floor after removing the stored floor offset and
@@ -44,12 +44,12 @@ public class DroneAITask_StayBehindHatch : DroneAITask_Hover
 
 	public override bool Process()
 	{
-		float num = Time.time;
-		if (num >= hoveringEnds)
+		float now = Time.time;
+		if (now >= hoveringEnds)
 		{
 			Complete();
 		}
-		else if (num >= resetOffset)
+		else if (now >= resetOffset)
 		{
 			drone.floorOffset = floorOffset;
 		}

@@ -88,26 +88,26 @@ public class EnemyAITask_FindHealthLinkTarget : EntityAITask_Hover
 
         Vector3 position = linkTarget.transform.position;
 
-        Vector3 position2 = bpv.transform.position;
+        Vector3 ownPosition = bpv.transform.position;
 
-        bool flag = bpv.IsToTheLeft(linkTarget);
+        bool targetIsLeft = bpv.IsToTheLeft(linkTarget);
 
         Vector3 pos = position;
         // Aim a quarter unit to our side of the target rather than at its centre.
-        pos.x += flag ? 0.25f : -0.25f;
+        pos.x += targetIsLeft ? 0.25f : -0.25f;
         thruster.SetTargetPosition(pos);
         
-        float num = Mathf.Abs(position2.x - position.x);
+        float horizontalDistance = Mathf.Abs(ownPosition.x - position.x);
         // Closer than half a unit horizontally counts as arrived, so the link is formed and this
         // task ends.
-        if (num < 0.5f)
+        if (horizontalDistance < 0.5f)
         {
             FormLinkWith(linkTarget);
             return false;
         }
 
         base.Process();
-        bpv.TurnTowards(flag);
+        bpv.TurnTowards(targetIsLeft);
         return true;
     }
     

@@ -61,23 +61,23 @@ public class EnemyAITask_ProcessLinkedFlight : EntityAITask_Hover
 
         Vector3 position = linkTarget.transform.position;
 
-        Vector3 position2 = entity.transform.position;
+        Vector3 ownPosition = entity.transform.position;
 
-        float num = Mathf.Abs(position2.x - position.x);
+        float horizontalDistance = Mathf.Abs(ownPosition.x - position.x);
 
-        bool flag = entity.IsToTheLeft(linkTarget);
-        entity.TurnTowards(flag);
+        bool targetIsLeft = entity.IsToTheLeft(linkTarget);
+        entity.TurnTowards(targetIsLeft);
         
         // Inside 80% of maxDistance the current target position is kept. With maxDistance 0.5 that
         // means within 0.4, and otherwise the entity aims 0.25 to its own side.
-        if (num < 0.8f * maxDistance)
+        if (horizontalDistance < 0.8f * maxDistance)
         {
             base.Process();
             return true;
         }
         
         Vector3 pos = position;
-        pos.x += flag ? 0.5f * maxDistance : -0.5f * maxDistance;
+        pos.x += targetIsLeft ? 0.5f * maxDistance : -0.5f * maxDistance;
         thruster.SetTargetPosition(pos);
         
         base.Process();

@@ -36,12 +36,12 @@ public class EnemyAbility_ArbiterAttack : EnemyAbilityHandler
 		// chance is 20 percent.
 		if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
 		{
-			bool flag = toolMode != 1 && Utils.FlipCoin(0.2f);
-			if (flag && toolMode != 1)
+			bool useKick = toolMode != 1 && Utils.FlipCoin(0.2f);
+			if (useKick && toolMode != 1)
 			{
 				SetMode(1);
 			}
-			else if (!flag && toolMode != 0)
+			else if (!useKick && toolMode != 0)
 			{
 				SetMode(0);
 			}

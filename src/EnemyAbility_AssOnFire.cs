@@ -37,10 +37,10 @@ public class EnemyAbility_AssOnFire : EnemyAbilityHandler
 		{
 			user.entityAnimator.SetSpecialState(1, true);
 		}
-		AreaDamageEffect component = user.GetComponent<AreaDamageEffect>();
-		if (component != null && user.weapon.actualStats.baseStats.areaDamageEffectProperties != null)
+		AreaDamageEffect areaDamageEffect = user.GetComponent<AreaDamageEffect>();
+		if (areaDamageEffect != null && user.weapon.actualStats.baseStats.areaDamageEffectProperties != null)
 		{
-			component.SetupEffect(user.weapon, user.currentRoom);
+			areaDamageEffect.SetupEffect(user.weapon, user.currentRoom);
 		}
 	}
 

@@ -49,21 +49,21 @@ public class EnemyAbility_FireBomb : EnemyAbilityHandler
 		projectile.DropBomb(user, 0f);
 		projectile.OnExplode += delegate
 		{
-			Vector3 vector = projectile.transform.position;
+			Vector3 firePosition = projectile.transform.position;
 			// The point is lowered slightly so the room lookup lands on the floor under the
 			// explosion.
-			vector.y += -0.05f;
-			Room room = MonoSingleton<IMap>.instance.GetRoom(vector);
+			firePosition.y += -0.05f;
+			Room room = MonoSingleton<IMap>.instance.GetRoom(firePosition);
 			if (room != null)
 			{
-				room.FloorBoundaries(vector.x, vector.y, false, out var minY, out var maxY);
+				room.FloorBoundaries(firePosition.x, firePosition.y, false, out var minY, out var maxY);
 				// Fire is placed only if the explosion is less than 0.2 above the floor's top. The
 				// position is then clamped inside the floor band.
-				if (vector.y < maxY + 0.2f)
+				if (firePosition.y < maxY + 0.2f)
 				{
-					vector.y = Mathf.Clamp(vector.y, minY + 0.025f, maxY - 0.1f);
-					vector.z = room.decalZ;
-					TrapFire trapFire = Trap.Create("trap_fire", parentEntity.stats.level, ItemQuality.common, vector, parentEntity) as TrapFire;
+					firePosition.y = Mathf.Clamp(firePosition.y, minY + 0.025f, maxY - 0.1f);
+					firePosition.z = room.decalZ;
+					TrapFire trapFire = Trap.Create("trap_fire", parentEntity.stats.level, ItemQuality.common, firePosition, parentEntity) as TrapFire;
 				}
 			}
 		};

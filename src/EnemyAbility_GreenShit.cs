@@ -58,10 +58,10 @@ public class EnemyAbility_GreenShit : EnemyAbilityHandler
         // The balloons carry 0 damage. The harm comes from the puddles.
         float baseDamage = 60f * entity.stats.level;
 
-        foreach (GameObject obj in spewSpots) {
-            if (obj == null) continue;
+        foreach (GameObject spewSpot in spewSpots) {
+            if (spewSpot == null) continue;
 
-            Vector3 firePosition = obj.transform.position;
+            Vector3 firePosition = spewSpot.transform.position;
             firePosition.z += -1f;
 
             Vector3 target = entity.transform.position;

@@ -38,12 +38,12 @@ public class EnemyAbility_LaserEye : EnemyAbilityHandler
 		{
 			user.entityAnimator.TriggerSpecialAttack();
 		}
-		AreaDamageEffect component = user.GetComponent<AreaDamageEffect>();
+		AreaDamageEffect areaDamageEffect = user.GetComponent<AreaDamageEffect>();
 		// The area effect is set up only when the entity has that component and its weapon defines
 		// area-damage properties.
-		if (component != null && user.weapon.actualStats.baseStats.areaDamageEffectProperties != null)
+		if (areaDamageEffect != null && user.weapon.actualStats.baseStats.areaDamageEffectProperties != null)
 		{
-			component.SetupEffect(user.weapon, user.currentRoom);
+			areaDamageEffect.SetupEffect(user.weapon, user.currentRoom);
 		}
 	}
 

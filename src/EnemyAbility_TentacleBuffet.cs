@@ -59,12 +59,12 @@ public class EnemyAbility_TentacleBuffet : EnemyAbilityHandler
 			if (!gameEntity.dead && !gameEntity.incapacitated && !user.IsFriendly(gameEntity))
 			{
 				// Reach is measured along the horizontal only, so height difference is ignored.
-				float num = Mathf.Abs(origin.x - gameEntity.transform.position.x);
-				if (!(num >= range))
+				float distance = Mathf.Abs(origin.x - gameEntity.transform.position.x);
+				if (!(distance >= range))
 				{
 					// The push gets weaker with distance: 3 at zero distance, down to 0 at the
 					// edge of the range. At half range it is 1.5. The upward speed is always 1.5.
-					Vector3 velocity = new Vector3((user.IsToTheLeft(gameEntity) ? (-1f) : 1f) * Mathf.Lerp(3f, 0f, num / range), 1.5f);
+					Vector3 velocity = new Vector3((user.IsToTheLeft(gameEntity) ? (-1f) : 1f) * Mathf.Lerp(3f, 0f, distance / range), 1.5f);
 					gameEntity.SetVelocity(velocity);
 					if (gameEntity.usingTool)
 					{
