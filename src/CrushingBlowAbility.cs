@@ -26,16 +26,16 @@ public class CrushingBlowAbility : CharacterAbilityHandler
             abilityDescription = Language.GetTranslationByOriginal("Massive damage swing which applies 400% damage to the target.");
         }
 
-        string description2 = Language.GetTranslationByOriginal("Also interrupts tools, abilities and weapon reloads.");
+        string interruptText = Language.GetTranslationByOriginal("Also interrupts tools, abilities and weapon reloads.");
 
         if (parent.techs.marine_VII.achieved)
         {
-            abilityDescription += " " + description2;
+            abilityDescription += " " + interruptText;
         }
 
-        string description3 = string.Format(Language.GetTranslationByOriginal("Requires {0} Strike Combinations."), statusEffectStackRequirement);
+        string requirementText = string.Format(Language.GetTranslationByOriginal("Requires {0} Strike Combinations."), statusEffectStackRequirement);
 
-        abilityDescription += string.Format("\n\n{0}", description3);
+        abilityDescription += string.Format("\n\n{0}", requirementText);
     }
 
     /// <summary>

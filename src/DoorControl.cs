@@ -32,10 +32,10 @@ public class DoorControl : MonoBehaviour, IHackable
             myDoor.automatic.OnDoorStateChange += OnDoorStateChange;
         }
         roomControl.CanBeUsed = CanBeUsed;
-        MapTargetDoor door2 = Singleton<MapManager>.instance.map.GetDoor(door.id);
+        MapTargetDoor mapDoor = Singleton<MapManager>.instance.map.GetDoor(door.id);
         // A door recorded as closed, blown up or not found starts the button in its other animator
         // state.
-        if ((door2 == null || !door2.open || door2.blownUp) && buttonAnimator != null)
+        if ((mapDoor == null || !mapDoor.open || mapDoor.blownUp) && buttonAnimator != null)
         {
             buttonAnimator.SetTrigger("Door button");
         }

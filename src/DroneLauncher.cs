@@ -97,19 +97,19 @@ public class DroneLauncher : ToolUsageHandler
 
     public override string GetModeDescription(int mode)
     {
-        string text = Language.GetTranslationByOriginal("Drone behaviour can be changed by right clicking the tool usage button.");
-        string translationByOriginal = string.Format(Language.GetTranslationByOriginal("{0}Current mode:{1} Attack any enemies in sight."), "[0090DA]", "[FFFFFF]");
-        string translationByOriginal2 = string.Format(Language.GetTranslationByOriginal("{0}Current mode:{1} Protect the engineer, only attack enemies in range."), "[0090DA]", "[FFFFFF]");
+        string description = Language.GetTranslationByOriginal("Drone behaviour can be changed by right clicking the tool usage button.");
+        string attackModeText = string.Format(Language.GetTranslationByOriginal("{0}Current mode:{1} Attack any enemies in sight."), "[0090DA]", "[FFFFFF]");
+        string guardModeText = string.Format(Language.GetTranslationByOriginal("{0}Current mode:{1} Protect the engineer, only attack enemies in range."), "[0090DA]", "[FFFFFF]");
         switch (mode)
         {
             case 0:
-                text = text + Environment.NewLine + Environment.NewLine + $"{translationByOriginal}";
+                description = description + Environment.NewLine + Environment.NewLine + $"{attackModeText}";
                 break;
             case 1:
-                text = text + Environment.NewLine + Environment.NewLine + $"{translationByOriginal2}";
+                description = description + Environment.NewLine + Environment.NewLine + $"{guardModeText}";
                 break;
         }
-        return text;
+        return description;
     }
 
     public override string GetModeSkillBarIcon(int mode)
@@ -136,14 +136,14 @@ public class DroneLauncher : ToolUsageHandler
             Drone d = deployedDrones[0];
             DestroyDrone(d);
         }
-        string text = "assault_drone";
+        string droneModel = "assault_drone";
         int seed = UnityEngine.Random.seed;
-        Drone drone = Drone.Spawn(text, user, damageBonus + user.actualStatics.TotalDroneDmgBonus(), 65535);
+        Drone drone = Drone.Spawn(droneModel, user, damageBonus + user.actualStatics.TotalDroneDmgBonus(), 65535);
         if (drone != null)
         {
             if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
             {
-                HostSend.EntitySync.SpawnDrone(text, drone.id, drone.transform.position, drone.floorOffset, seed, user, damageBonus, false);
+                HostSend.EntitySync.SpawnDrone(droneModel, drone.id, drone.transform.position, drone.floorOffset, seed, user, damageBonus, false);
             }
             EntityAIProfile profile = MonoSingleton<EntityAIProfileManager>.instance.GetProfile((mode != 1) ? "drone_assault" : "drone_guard");
             if (profile != null)

@@ -140,9 +140,9 @@ public class EnemyAbility_BallBarrage : EnemyAbilityHandler
 		// Targets are sorted nearest first, using 2D distance from where the entity died.
 		targets.Sort(delegate(Entity e1, Entity e2)
 		{
-			float value = Vector2.Distance(e1.transform.position, origin);
-			float value2 = Vector2.Distance(e2.transform.position, origin);
-			return value.CompareTo(value2);
+			float distance1 = Vector2.Distance(e1.transform.position, origin);
+			float distance2 = Vector2.Distance(e2.transform.position, origin);
+			return distance1.CompareTo(distance2);
 		});
 		List<Entity> targetList = targets.Clone();
 		int shot = 0;

@@ -364,11 +364,11 @@ public class EntityAITask_Move : EntityAITask
         bool doorBlockingPath = room.IsUnderDoor(checkpoint, true);
         if(!room.IsInRoom(checkpoint) || doorBlockingPath){
             checkpoint.y = room.FloorHeight(checkpoint.x,checkpoint.y)+entity.targetFloorOffset;
-            Room room2 = MonoSingleton<IMap>.instance.GetRoom(checkpoint);
-            if(!doorBlockingPath && room2 != null){
+            Room probeRoom = MonoSingleton<IMap>.instance.GetRoom(checkpoint);
+            if(!doorBlockingPath && probeRoom != null){
                 // A probe leaving the room is fine only if it lands in this room or behind an open
                 // door; under a door or outside any room blocks.
-                if(room == room2 || room.IsDoorBetweenRoomsOpen(room2))
+                if(room == probeRoom || room.IsDoorBetweenRoomsOpen(probeRoom))
                     return false;
             }
             StopMovement();
