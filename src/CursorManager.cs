@@ -168,7 +168,7 @@ public class CursorManager : MonoSingletonMultiScene<CursorManager>
 		
 		Vector3 pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		
-		objectCursor = Instantiate(turretScript.cursorObject, pos, Quaternion.identity) as GameObject;
+		objectCursor = Instantiate(turretScript.cursorObject, pos, Quaternion.identity);
 		
 		TintableEntity tintable = objectCursor.GetComponent<TintableEntity>();
 		if(tintable != null)

@@ -25,7 +25,7 @@ public class CuteRobot : NPC
 		timesInteracted = 0;
 		interactLimit = Random.Range(10,50);
 		SayLine("crab_talk");
-		GameObject LT = (GameObject) Instantiate(WeaponModelManager.instance.weaponLootPrefab, transform.position, Quaternion.identity);
+		GameObject LT = Instantiate(WeaponModelManager.instance.weaponLootPrefab, transform.position, Quaternion.identity);
 
 		LootItem item = LT.GetComponent<LootItem>();
 		// The credit amount is scaled by the current room event's level.

@@ -426,7 +426,7 @@ public class SE_WeaponBurning : SE_HealthOverTime
         base.Activate();
         if (parentEntity.weapon != null && parentEntity.weaponGripPoint != null)
         {
-            fireObject = (GameObject)Object.Instantiate(EffectContainer.instance.weaponJamFire, Vector3.zero, Quaternion.identity);
+            fireObject = Object.Instantiate(EffectContainer.instance.weaponJamFire, Vector3.zero, Quaternion.identity);
             fireObject.transform.parent = parentEntity.weaponGripPoint.transform;
             fireObject.transform.localPosition = new Vector3(0.05f, 0, 0);
         }

@@ -45,7 +45,7 @@ public class DecalPooler : MonoBehaviour
 
 		for (int i = 0; i < Pooler.maxDecals; i++)
 		{
-			GameObject decal = (GameObject)Instantiate(prefdata.Prefab);
+			GameObject decal = Instantiate(prefdata.Prefab);
 			decal.SetActive(false);
 			Pooler.decalPool[i] = decal.GetComponent<FloorDecal>();
 		}

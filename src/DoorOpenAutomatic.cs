@@ -362,7 +362,7 @@ public class DoorOpenAutomatic : MonoBehaviour, IHoverable {
             pos.y += door.getRooms[0].GetDoorPositionY();            
 
             if(instantiateEffect) {
-                GameObject explosion = (GameObject)Instantiate(explosionPrefab, pos, Quaternion.Euler(0,explodeFromLeft ? 0 : 180 ,0));
+                GameObject explosion = Instantiate(explosionPrefab, pos, Quaternion.Euler(0,explodeFromLeft ? 0 : 180 ,0));
                 Destroy(explosion, 5.0f);
                 AudioHandler.instance.PlaySoundFromGO(explosion, CombatSound.grenadeExplosion);
             }

@@ -96,7 +96,7 @@ public class Drone : GameEntity
 	{
 		base.OnDeath (killer);
 
-		GameObject deathEffect = (GameObject) Instantiate(MonoSingleton<EffectContainer>.instance.droneDeathPrefab,transform.position,Quaternion.identity);
+		GameObject deathEffect = Instantiate(MonoSingleton<EffectContainer>.instance.droneDeathPrefab,transform.position,Quaternion.identity);
 		deathEffect.transform.parent = transform;
 
 		rotating = false;

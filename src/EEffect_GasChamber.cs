@@ -8,7 +8,7 @@ public class EEffect_GasChamber : EnvironmentalEffect {
 		// Centred on the room minus one wall thickness in width, at z -6 so the gas draws in front
 		// of the room.
 		transform.position = new Vector3(parent.boundaries.x + (parent.boundaries.width - parent.thicknessOfWalls) / 2f, parent.boundaries.y + parent.boundaries.height / 2f, -6f);
-		GameObject newEffect = Instantiate(effectPrefab, transform.position, Quaternion.identity) as GameObject;
+		GameObject newEffect = Instantiate(effectPrefab, transform.position, Quaternion.identity);
 		newEffect.transform.parent = transform;
 		// Searched after the prefab is parented, so the new instance's particle systems get scaled
 		// as well.

@@ -337,7 +337,7 @@ public class EffectContainer : MonoSingleton<EffectContainer> {
 		if (prefab==null){
 			Debug.LogError("Trying to spawn non-existent effect "+effect);
 		}
-		GameObject paintEffect = (GameObject) Instantiate (prefab, new Vector3 (posX, posY, overrideZ), Quaternion.identity);
+		GameObject paintEffect = Instantiate (prefab, new Vector3 (posX, posY, overrideZ), Quaternion.identity);
 
         return paintEffect;
     }
@@ -359,7 +359,7 @@ public class EffectContainer : MonoSingleton<EffectContainer> {
 		if (prefab==null){
 			Debug.LogError("Trying to spawn non-existent effect "+effect);
 		}
-		GameObject paintEffect = (GameObject) Instantiate (prefab, location, Quaternion.identity);
+		GameObject paintEffect = Instantiate (prefab, location, Quaternion.identity);
 
 		return paintEffect;
 	}

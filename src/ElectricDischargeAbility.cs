@@ -65,7 +65,7 @@ public class ElectricDischargeAbility : CharacterAbilityHandler
 			entity.OnDamage(this.userEntity, null, shockDamage, DamageType.physical, false, true);            
 
 			// The effect is parented to the hit entity so it follows the entity as it moves.
-			GameObject effect = (GameObject)Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneDeathPrefab, entity.transform.position, Quaternion.identity);
+			GameObject effect = Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneDeathPrefab, entity.transform.position, Quaternion.identity);
 			effect.transform.parent = entity.transform;
 		}
 	}

@@ -703,7 +703,7 @@ public class Enemy : GameEntity
     {
         GameObject clone;
 
-        clone = (GameObject)Instantiate(prefab, position, Quaternion.identity);
+        clone = Instantiate(prefab, position, Quaternion.identity);
 
         if (clone != null)
         {

@@ -618,12 +618,12 @@ public class EnemyAbility_TeslaCoilZap : EnemyAbilityHandler
 		GameEntity beamSource = user;
 		foreach (GameEntity target in targets)
 		{
-			GameObject beam = (GameObject)UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneHiveTeslaCoilZapBeamPrefab, beamSource.transform.position + new Vector3(0f, 0.35f), Quaternion.identity);
+			GameObject beam = UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneHiveTeslaCoilZapBeamPrefab, beamSource.transform.position + new Vector3(0f, 0.35f), Quaternion.identity);
 			BeamAnimator beamAnimator = beam.GetComponent<BeamAnimator>();
 			beamAnimator.SetupBeam(beamSource, target);
 			beamAnimator.ForceInFront();
 			UnityEngine.Object.Destroy(beam, 2f);
-			GameObject deathEffect = (GameObject)UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneDeathPrefab, target.transform.position + new Vector3(0f, target.entityHeight / 2f), Quaternion.identity);
+			GameObject deathEffect = UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.droneDeathPrefab, target.transform.position + new Vector3(0f, target.entityHeight / 2f), Quaternion.identity);
 			deathEffect.transform.parent = target.transform;
 			// Damage is applied only on the host; clients show beams and effects but do not deal
 			// damage.

@@ -47,7 +47,7 @@ public class EnemyAbility_Barricade : EnemyAbilityHandler
             pos.x += caster.IsFacingLeft() ? -0.75f : 0.75f;
             pos.y = currentRoom.FloorHeight(pos.x, pos.y, caster.onPlatform);
 
-            GameObject newBarricade = (GameObject)UnityEngine.Object.Instantiate(prefab, pos, Quaternion.identity);
+            GameObject newBarricade = UnityEngine.Object.Instantiate(prefab, pos, Quaternion.identity);
             // This assumes the prefab has a DestroyableObject component.
             DestroyableObject dest = newBarricade.GetComponent<DestroyableObject>();
 

@@ -45,7 +45,7 @@ public class EnemyAbility_ConfusionBeam : EnemyAbilityHandler
 
         StopUsing(user, true);
 
-        GameObject beamGO = (GameObject)UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.devourerEyeLaserPrefab, user.transform.position, UnityEngine.Quaternion.identity);
+        GameObject beamGO = UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.devourerEyeLaserPrefab, user.transform.position, UnityEngine.Quaternion.identity);
         SimpleBulletTweener beamTweener = beamGO.GetComponent<SimpleBulletTweener>();
 
         beamTweener.SetupBullet(user, new UnityEngine.Vector3(0.0f, user.entityHeight * 0.5f, 0.0f), target, new UnityEngine.Vector3(0.0f, target.entityHeight * 0.5f, 0.0f), 8.0f, delegate (GameEntity c, GameEntity t)

@@ -46,13 +46,13 @@ public class EnemyAbility_CoreFragmentGlow : EnemyAbilityHandler
         if ((hasMutaDebuff && !hasVirulentDebuff) || (!hasMutaDebuff && !hasVirulentDebuff && Utils.FlipCoin(0.5f)))
         {
             isVirulent = true;
-            beamObject = (GameObject)GameObject.Instantiate(MonoSingleton<EffectContainer>.instance.virulentBeamPrefab, caster.transform.position, Quaternion.identity);
+            beamObject = GameObject.Instantiate(MonoSingleton<EffectContainer>.instance.virulentBeamPrefab, caster.transform.position, Quaternion.identity);
             AudioHandler.instance.AttachSoundToGameObject(CombatSound.faceless_mutator_black_beam_loop, beamObject);
         }
         else
         {
             isVirulent = false;
-            beamObject = (GameObject)GameObject.Instantiate(MonoSingleton<EffectContainer>.instance.mutagenicBeamPrefab, caster.transform.position, Quaternion.identity);
+            beamObject = GameObject.Instantiate(MonoSingleton<EffectContainer>.instance.mutagenicBeamPrefab, caster.transform.position, Quaternion.identity);
             AudioHandler.instance.AttachSoundToGameObject(CombatSound.faceless_mutator_tumor_beam_loop, beamObject);
         }
 

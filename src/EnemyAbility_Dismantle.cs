@@ -37,7 +37,7 @@ public class EnemyAbility_Dismantle : EnemyAbilityHandler
 		Vector3 beamPos = trapPosition;
 		// z of -1 draws the beam in front of the entities.
 		beamPos.z = -1;
-		GameObject beam = (GameObject)Object.Instantiate(MonoSingleton<EffectContainer>.instance.hackingBeamPrefab, beamPos, Quaternion.identity);
+		GameObject beam = Object.Instantiate(MonoSingleton<EffectContainer>.instance.hackingBeamPrefab, beamPos, Quaternion.identity);
 		dismantleBeam = beam.GetComponent<BeamAnimator>();
 		dismantleBeam.SetupBeam(user);
 

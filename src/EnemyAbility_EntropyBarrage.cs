@@ -25,7 +25,7 @@ public class EnemyAbility_EntropyBarrage : EnemyAbilityHandler
             user.entityAnimator.TriggerSpecialAction(MutantAnimatorState.special_attack2);
         }
 
-        GameObject beamGO = (GameObject)Object.Instantiate(MonoSingleton<EffectContainer>.instance.overloadShotPrefab, user.transform.position, Quaternion.identity);
+        GameObject beamGO = Object.Instantiate(MonoSingleton<EffectContainer>.instance.overloadShotPrefab, user.transform.position, Quaternion.identity);
         SimpleBulletTweener beamTweener = beamGO.GetComponent<SimpleBulletTweener>();
 
         beamTweener.SetupBullet(user, new Vector3(0.0f, user.entityHeight * 0.5f, 0.0f), target, new Vector3(0.0f, target.entityHeight * 0.5f, 0.0f), 8.0f, delegate (GameEntity c, GameEntity t)

@@ -49,7 +49,7 @@ public class EnemyAbility_MimicAssassinate : EnemyAbilityHandler
 
         user.TurnTowards(user.IsToTheLeft(target));
 
-        GameObject assassinateBullet    = (GameObject) Object.Instantiate(MonoSingleton<EffectContainer>.instance.assassinateBulletPrefab, user.transform.position, Quaternion.identity);
+        GameObject assassinateBullet    = Object.Instantiate(MonoSingleton<EffectContainer>.instance.assassinateBulletPrefab, user.transform.position, Quaternion.identity);
         SimpleBulletTweener bulletTweener = assassinateBullet.GetComponent<SimpleBulletTweener>();
         // The offsets aim from half the user's height to half the target's height. The callback
         // fires on impact, so the target may have died or moved by the time it runs.

@@ -49,7 +49,7 @@ public class EnemyAbility_PresidentialHealBeam : EnemyAbilityHandler
 
         // The beam starts 0.35 units above the user's feet so it leaves from the body rather than
         // the floor.
-        GameObject beamAnimatorGo = (GameObject)Object.Instantiate(MonoSingleton<EffectContainer>.instance.enemyHealBeamPrefab, user.transform.position + new Vector3(0f, 0.35f, 0f), Quaternion.identity);
+        GameObject beamAnimatorGo = Object.Instantiate(MonoSingleton<EffectContainer>.instance.enemyHealBeamPrefab, user.transform.position + new Vector3(0f, 0.35f, 0f), Quaternion.identity);
         beamAnimator = beamAnimatorGo.GetComponent<BeamAnimator>();
         beamAnimator.fadeTime = 0f;
         beamAnimator.ForceInFront();

@@ -24,7 +24,7 @@ public class EnemyBeamGuy : Enemy
 
         GameObject   beamPrefab               = MonoSingleton<EffectContainer>.instance.damagingBeamPrefab;
 
-        GameObject   currentBeam              = (GameObject)GameObject.Instantiate(beamPrefab);
+        GameObject   currentBeam              = GameObject.Instantiate(beamPrefab);
         currentBeam.transform.parent          = weaponGripPoint.transform;
         currentBeam.transform.localPosition   = Vector3.zero;
         currentBeam.transform.localRotation   = Quaternion.identity;

@@ -33,7 +33,7 @@ public class EnemyGasser : Enemy
         Vector3 startRotation       = MonoSingleton<EffectContainer>.instance.gasSprayPrefab.transform.rotation.eulerAngles;
         startRotation.y             = transform.rotation.eulerAngles.y; //Sprays in the direction this entity is facing
         
-        GameObject preSpray         = (GameObject) GameObject.Instantiate(MonoSingleton<EffectContainer>.instance.gasSprayPrefab, Vector3.zero, Quaternion.identity);
+        GameObject preSpray         = GameObject.Instantiate(MonoSingleton<EffectContainer>.instance.gasSprayPrefab, Vector3.zero, Quaternion.identity);
         preSpray.transform.parent   = weaponGripPoint.transform;
         preSpray.transform.localPosition = Vector3.zero;
         preSpray.transform.rotation = Quaternion.Euler(startRotation.x, startRotation.y, startRotation.z);

@@ -43,7 +43,7 @@ public class EnemyShapeShifter : Enemy
         if (newBlobShadowPrefab != null)
         {
             Destroy(blobShadowInstance);
-            blobShadowInstance = (GameObject)Object.Instantiate(newBlobShadowPrefab, transform.position, Quaternion.identity);
+            blobShadowInstance = Object.Instantiate(newBlobShadowPrefab, transform.position, Quaternion.identity);
         }
     }
 }

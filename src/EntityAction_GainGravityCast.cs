@@ -27,7 +27,7 @@ public class EntityAction_GainGravityCast : EntityActionHandler {
 		base.Use (user);
 		
 		// Shoot a projectile at president
-		GameObject projPrefab = (GameObject)Object.Instantiate (MonoSingleton<EffectContainer>.instance.presidentGravityProjectilePrefab, randy.transform.position, Quaternion.identity);
+		GameObject projPrefab = Object.Instantiate (MonoSingleton<EffectContainer>.instance.presidentGravityProjectilePrefab, randy.transform.position, Quaternion.identity);
 		// The callback runs when the tweened bullet arrives; only the non-client side queues the
 		// 1.5 second idle.
 		projPrefab.GetComponent<SimpleBulletTweener> ().SetupBullet (randy, new Vector3 (0f, randy.entityHeight / 2f, -1f), user, new Vector3 (0f, user.entityHeight / 2f, -1f), 1.5f, (e, t) => {

@@ -74,7 +74,7 @@ public class EntityEffect : MonoBehaviour
 		// The same conversion is redone below, and that second result is the one kept.
 		Vector3 worldPoint = transform.TransformPoint(offset);
 
-		GameObject go = (GameObject)Instantiate(prefab);
+		GameObject go = Instantiate(prefab);
 
 		EntityEffect ef = go.GetComponent<EntityEffect>();
 

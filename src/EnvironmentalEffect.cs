@@ -45,7 +45,7 @@ public class EnvironmentalEffect : MonoBehaviour
 	{
 		// The enum value indexes the prefab array, so the array order must match
 		// EnvironmentalEffectType.
-		GameObject newEffectGO = Instantiate(MapPrefabManager.instance.environmentalEffects[(int)type], Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject newEffectGO = Instantiate(MapPrefabManager.instance.environmentalEffects[(int)type], Vector3.zero, Quaternion.identity);
 		EnvironmentalEffect newEffect = newEffectGO.GetComponent<EnvironmentalEffect>();
 		newEffect.SetupEffect(activeAtStart, parent);
 		return newEffect;
