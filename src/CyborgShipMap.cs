@@ -243,38 +243,38 @@ public class CyborgShipMap : GameMap
 			
 			foreach(TileMapRoom tileRoom in node.node.rooms)
 			{
-				GameObject obj = null;
+				GameObject roomObject = null;
 
 				// convert tile map room to actual room
 				switch(tileRoom.type)
 				{
 				case TileMapRoomType.room:
 					// spawn cyborg space station room
-					obj = ((GameObject) (Instantiate(roomPrefabs[(int)RoomType.room]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity)));
-					obj.name = "room (room) " + obj.GetComponent<SpaceStationRoom>().roomID;
+					roomObject = Instantiate(roomPrefabs[(int)RoomType.room]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity);
+					roomObject.name = "room (room) " + roomObject.GetComponent<SpaceStationRoom>().roomID;
 					break;
 				case TileMapRoomType.corridor:
-					obj = ((GameObject) (Instantiate(roomPrefabs[(int)RoomType.corridor]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity)));
-					obj.name = "room (corridor) " + obj.GetComponent<SpaceStationCorridor>().roomID;
+					roomObject = Instantiate(roomPrefabs[(int)RoomType.corridor]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity);
+					roomObject.name = "room (corridor) " + roomObject.GetComponent<SpaceStationCorridor>().roomID;
 					break;
 				case TileMapRoomType.elevator:
-					obj = ((GameObject) (Instantiate(roomPrefabs[(int)RoomType.elevator]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity)));
-					obj.name = "room (elevator) " + obj.GetComponent<SpaceStationElevatorShaft>().roomID;
+					roomObject = Instantiate(roomPrefabs[(int)RoomType.elevator]	, new Vector3(tileRoom.x + node.offsetX, tileRoom.y + node.offsetY, 0)	, Quaternion.identity);
+					roomObject.name = "room (elevator) " + roomObject.GetComponent<SpaceStationElevatorShaft>().roomID;
 					break;
 				default:
 					// An unknown tile type gets a bare GameObject with no Room, so GetComponent
 					// below returns null and SetParentMap fails.
-					obj = new GameObject();
+					roomObject = new GameObject();
 					break;
 				}
 				
 				if(InitGame.mapContainer != null)
 				{
-					obj.transform.parent = InitGame.mapContainer.transform;
+					roomObject.transform.parent = InitGame.mapContainer.transform;
 				}
 				
 				// End of generating while loop; We have actual room now to work with; check boundaries and insert into room tree
-				Room newRoomComponent = obj.GetComponent<Room>();
+				Room newRoomComponent = roomObject.GetComponent<Room>();
 				newRoomComponent.SetParentMap(this);
 				// Tile coordinates are local to the node; adding the node offset puts them in
 				// world space.
