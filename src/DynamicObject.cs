@@ -108,9 +108,9 @@ public class DynamicObject : NetObject
 
         // Spawn z comes from the target room floor, matching clients' interpolated z.
         position.z = targetRoom.CalculateZFromFloorOffset(position.x, targetRoom.CalculateFloorOffset(position.x, position.y, false, true), false);
-        GameObject gameObject = (GameObject)MonoBehaviour.Instantiate(modelObject, position, Quaternion.identity);
+        GameObject spawnedObject = MonoBehaviour.Instantiate(modelObject, position, Quaternion.identity);
 
-        DynamicObject dynamicObject = gameObject.GetComponent<DynamicObject>();
+        DynamicObject dynamicObject = spawnedObject.GetComponent<DynamicObject>();
         if (dynamicObject != null)
         {
             dynamicObject.CreateObject();

@@ -86,9 +86,9 @@ public class EnemyAbility_TentacleBuffet : EnemyAbilityHandler
 	private bool IsSomeoneWithinRange()
 	{
 		Vector3 position = parentEntity.transform.position;
-		foreach (Character item in MonoSingleton<LandingPartyHandler>.instance.crew)
+		foreach (Character crewMember in MonoSingleton<LandingPartyHandler>.instance.crew)
 		{
-			if (!item.dead && !item.incapacitated && Mathf.Abs(position.x - item.transform.position.x) < range)
+			if (!crewMember.dead && !crewMember.incapacitated && Mathf.Abs(position.x - crewMember.transform.position.x) < range)
 			{
 				return true;
 			}

@@ -17,12 +17,12 @@ public class EventCondition_CrewMemberNearObject : EventCondition
 
 	public override bool HasBeenMet()
 	{
-        GameObject gameObject = randomEvent.eventRoom.FindEventObjectByID(objectID);
+        GameObject eventObject = randomEvent.eventRoom.FindEventObjectByID(objectID);
         // A missing object never meets the condition.
-        if (gameObject == null)
+        if (eventObject == null)
             return false;
 
-        Vector3 location = gameObject.transform.position;
+        Vector3 location = eventObject.transform.position;
 
         foreach (Character player in LandingPartyHandler.instance.crew)
         {
