@@ -32,7 +32,7 @@ public class CyborgShipMap : GameMap
 		}
 		UnityEngine.Random.seed = seed;
 		
-		MapNodeLoader.instance.SetPixelSizeInWorldUnits((prefabDimensions[49].height+prefabDimensions[4].width)/2);
+		MapNodeLoader.instance.SetPixelSizeInWorldUnits((prefabDimensions[(int)SpaceStationRoomElementType.sideWall].height+prefabDimensions[(int)SpaceStationRoomElementType.elevatorCar].width)/2);
 		// This is the first random draw after seeding, so the same seed always picks the same
 		// layout texture.
 		int textureIndex = UnityEngine.Random.Range(0,this.mapNodeTextures.Length);
