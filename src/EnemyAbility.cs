@@ -762,17 +762,17 @@ public class EnemyAbility_Hook : EnemyAbilityHandler
 			position.x = boundaries.x;
 		}
 		// The right and top edges subtract wall thickness; the left and bottom edges do not.
-		if (position.x > boundaries.x + boundaries.width - (float)room.thicknessOfWalls)
+		if (position.x > boundaries.x + boundaries.width - room.thicknessOfWalls)
 		{
-			position.x = boundaries.x + boundaries.width - (float)room.thicknessOfWalls;
+			position.x = boundaries.x + boundaries.width - room.thicknessOfWalls;
 		}
 		if (position.y < boundaries.y)
 		{
 			position.y = boundaries.y;
 		}
-		if (position.y > boundaries.y + boundaries.height - (float)room.thicknessOfWalls)
+		if (position.y > boundaries.y + boundaries.height - room.thicknessOfWalls)
 		{
-			position.y = boundaries.y + boundaries.height - (float)room.thicknessOfWalls;
+			position.y = boundaries.y + boundaries.height - room.thicknessOfWalls;
 		}
 		hook.transform.position = position;
 	}
