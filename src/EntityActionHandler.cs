@@ -15,8 +15,7 @@ public class EntityActionHandler : ToolUsageHandler {
 		}
 
 		try {
-			var handler = System.Activator.CreateInstance(abilityType, enemy) as EntityActionHandler;
-			return handler;
+			return System.Activator.CreateInstance(abilityType, enemy) as EntityActionHandler;
 		} catch (Exception ex) {
 			Debug.LogWarning("Could not instantiate entity action " + abilityType.Name + ": " + ex.Message);
 			return null;
