@@ -48,12 +48,12 @@ public class DualStrikeAbility : CharacterAbilityHandler
 		{
 			// Keeps the caster with the most stacks; on a tie the first one enumerated wins, and
 			// with no entries the count stays 0 and the fallback cannot pass.
-			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sortedStatusEffect in target.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim])
+			foreach (System.Collections.Generic.KeyValuePair<GameEntity, System.Collections.Generic.List<StatusEffect>> sniperStacks in target.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim])
 			{
-				if (sortedStatusEffect.Value.Count > sniperStackCount)
+				if (sniperStacks.Value.Count > sniperStackCount)
 				{
-					sniperStackCount = sortedStatusEffect.Value.Count;
-					associatedSniper = sortedStatusEffect.Key;
+					sniperStackCount = sniperStacks.Value.Count;
+					associatedSniper = sniperStacks.Key;
 				}
 			}
 		}
@@ -68,7 +68,7 @@ public class DualStrikeAbility : CharacterAbilityHandler
 		{
 			return false;
 		}
-		GameEntity targetEntity = (GameEntity)(object)user.target;
+		GameEntity targetEntity = (GameEntity)user.target;
 		if (!CanBeUsedOn(user, targetEntity))
 		{
 			return false;
