@@ -97,7 +97,7 @@ public class EnemySpawner : Enemy {
 			entityAnimator.entityAnimator.SetInteger("health", (int)(100f * actualStatics.relativeHealth));
 	}
 
-	public override void OnHeal(Entity healer, float healAmount, bool lol = false, bool lol2 = false, bool lol3 = false) {
+	public override void OnHeal(Entity healer, float healAmount, bool healFromPills = false, bool healFromConsumable = false, bool healFromLeech = false) {
 		base.OnHeal(healer, healAmount, false, false, false);
 		if (spawnMethod != EnemySpawnMethod.health)
 			return;
