@@ -102,7 +102,7 @@ public class Drone : GameEntity
 		rotating = false;
 	}
 	
-	public static Drone Spawn(string modelName, GameEntity owner, float damageBonus = 0,ushort entityID = 65535)
+	public static Drone Spawn(string modelName, GameEntity owner, float damageBonus = 0,ushort entityID = SyncManager.InvalidNetworkID)
 	{
 		GameObject model = EntityModelManager.instance.GetModel(modelName);
 		
@@ -134,7 +134,7 @@ public class Drone : GameEntity
 		d.disabled = false;
 		d.spawnedInAir = true;
 		
-		// 65535 is the default entity ID passed to the sync manager.
+		// InvalidNetworkID, the default, lets the sync manager pick a free ID.
 		SyncManager.instance.AddSyncObject(d,entityID);
 		
 		EntityStats cloneStats = MonoSingletonMultiScene<EnemyStatHandler>.instance.GetEntityStats(d.GetComponent<ModelInfo>().modelName);

@@ -138,7 +138,7 @@ public class DroneLauncher : ToolUsageHandler
         }
         string droneModel = "assault_drone";
         int seed = UnityEngine.Random.seed;
-        Drone drone = Drone.Spawn(droneModel, user, damageBonus + user.actualStatics.TotalDroneDmgBonus(), 65535);
+        Drone drone = Drone.Spawn(droneModel, user, damageBonus + user.actualStatics.TotalDroneDmgBonus(), SyncManager.InvalidNetworkID);
         if (drone != null)
         {
             if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)

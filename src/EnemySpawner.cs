@@ -175,7 +175,7 @@ public class EnemySpawner : Enemy {
 		position.y += 0.15f;
 
 		GameEntity gameEntity = Enemy.Spawn(subEntityPrefabs[UnityEngine.Random.Range(0, subEntityPrefabs.Length)].gameObject,
-			null, room, position, floorOffset, false, null, 65535, -1, null) as GameEntity;
+			null, room, position, floorOffset, false, null, SyncManager.InvalidNetworkID, -1, null) as GameEntity;
 		room.randomEvent.AddEntity(gameEntity);
 		gameEntity.disabled = false;
 		gameEntity.rigidbody.isKinematic = false;
