@@ -15,7 +15,7 @@ public class DroneHive : EnemySkillHandler
         hasTarget = false;
         isPassive = true;
         enemySkill = EnemySkill.droneHive;
-        aiTaskID = 500;
+        aiTaskID = EnemySkillAITask.droneHive;
     }
 
     public override void Use(GameEntity caster)

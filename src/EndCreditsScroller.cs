@@ -78,11 +78,11 @@ public class EndCreditsScroller : MonoSingleton<EndCreditsScroller>
 			// Any held key speeds scrolling up tenfold. For a ten-second ScrollTime it ends after
 			// about one second.
 			this.r_scrollTime -= Time.deltaTime * speedMultiplier;
-			float d = this.r_scrollTime / this.ScrollTime;
+			float remainingFraction = this.r_scrollTime / this.ScrollTime;
 			float scrollDistance = Mathf.Abs(this.endOffset - this.startOffset);
 			// Uses the absolute distance, so it assumes endOffset is above startOffset. Halfway
 			// through, going from 0 to 2000 gives 1000.
-			float y = this.startOffset + scrollDistance * (1f - d);
+			float y = this.startOffset + scrollDistance * (1f - remainingFraction);
 			this.SetPosition(y);
 			if (this.r_scrollTime < 0f)
 			{
