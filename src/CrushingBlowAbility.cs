@@ -49,12 +49,12 @@ public class CrushingBlowAbility : CharacterAbilityHandler
 
         if (user.techs.marine_I.achieved && target.actualStatics != null)
         {
-            foreach(var item in target.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim])
+            foreach(var sniperStacks in target.actualStatics.casterSortedStatusEffects[(int)StatusEffectType.snipersAim])
             {
-                if(item.Value.Count > count)
+                if(sniperStacks.Value.Count > count)
                 {
-                    count = item.Value.Count;
-                    associatedSniper = item.Key;
+                    count = sniperStacks.Value.Count;
+                    associatedSniper = sniperStacks.Key;
                 }
             }
         }

@@ -107,7 +107,7 @@ public class DialogBox : MonoBehaviour
 		this.Show();
 	}
 
-	public void DisplayMessage(string message, string speakerName, TalkingObject obj)
+	public void DisplayMessage(string message, string speakerName, TalkingObject talkingObject)
 	{
 		this.currentChar = 0;
 		this.message = message;
@@ -116,7 +116,7 @@ public class DialogBox : MonoBehaviour
 		this.textLabel.text = string.Empty;
 		this.ready = false;
 		this.speakerEntity = null;
-		this.speakerObject = obj;
+		this.speakerObject = talkingObject;
 		this.Show();
 	}
 
