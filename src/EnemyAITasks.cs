@@ -239,10 +239,10 @@ public class EnemyAITask_CastScintillatorFragments : GameEntityAITask_UseToolOnT
     /// </summary>
     protected override GameEntity GetTarget()
     {
-        GameEntity gameEntity = (GameEntity)entity.target;
+        GameEntity currentTarget = (GameEntity)entity.target;
         
-        if (gameEntity != null && CanUseToolOn(gameEntity))
-            return gameEntity;
+        if (currentTarget != null && CanUseToolOn(currentTarget))
+            return currentTarget;
         
         return null;
     }
@@ -265,10 +265,10 @@ public class EnemyAITask_CastDisruptorShards : GameEntityAITask_UseToolOnTarget<
     /// </summary>
     protected override GameEntity GetTarget()
     {
-        GameEntity gameEntity = (GameEntity)entity.target;
+        GameEntity currentTarget = (GameEntity)entity.target;
         
-        if (gameEntity != null && CanUseToolOn(gameEntity))
-            return gameEntity;
+        if (currentTarget != null && CanUseToolOn(currentTarget))
+            return currentTarget;
         
         return null;
     }
@@ -304,10 +304,10 @@ public class EnemyAITask_OverrideDrones : GameEntityAITask_UseToolOnTarget<Enemy
         if (drones.Count == 0)
             return null;
         
-        GameEntity gameEntity = (GameEntity)entity.target;
+        GameEntity currentTarget = (GameEntity)entity.target;
         
-        if (gameEntity != null && CanUseToolOn(gameEntity))
-            return gameEntity;
+        if (currentTarget != null && CanUseToolOn(currentTarget))
+            return currentTarget;
         
         return null;
     }
@@ -339,10 +339,10 @@ public class EnemyAITask_Stomp : GameEntityAITask_UseToolOnTarget<EnemyAbility_S
     /// </summary>
     protected override GameEntity GetTarget()
     {
-        GameEntity gameEntity = (GameEntity)entity.target;
+        GameEntity currentTarget = (GameEntity)entity.target;
         
-        if (gameEntity != null && CanUseToolOn(gameEntity))
-            return gameEntity;
+        if (currentTarget != null && CanUseToolOn(currentTarget))
+            return currentTarget;
         
         return null;
     }
@@ -365,10 +365,10 @@ public class EnemyAITask_Jump : GameEntityAITask_UseToolOnTarget<EnemyAbility_Ju
     /// </summary>
     protected override GameEntity GetTarget()
     {
-        GameEntity gameEntity = (GameEntity)entity.target;
+        GameEntity currentTarget = (GameEntity)entity.target;
         
-        if (gameEntity != null && CanUseToolOn(gameEntity))
-            return gameEntity;
+        if (currentTarget != null && CanUseToolOn(currentTarget))
+            return currentTarget;
         
         return null;
     }
@@ -509,10 +509,10 @@ public class EnemyAITask_JumpStomp : GameEntityAITask_UseToolOnTarget<EnemyAbili
     /// </summary>
     protected override GameEntity GetTarget()
     {
-        GameEntity gameEntity = (GameEntity)entity.target;
+        GameEntity currentTarget = (GameEntity)entity.target;
         
-        if (gameEntity != null && CanUseToolOn(gameEntity))
-            return gameEntity;
+        if (currentTarget != null && CanUseToolOn(currentTarget))
+            return currentTarget;
         
         return null;
     }
