@@ -54,7 +54,7 @@ public class DroneAITask_Attack : DroneAITask_Follow
 					HostSend.EntitySync.TargetChange(drone);
 				}
 				// The altitude is lowered when firing through a door into another room.
-				wt = ((currentRoom != targetRoom) ? 0.25f : 0.7f);
+				thrusterAltitude = ((currentRoom != targetRoom) ? 0.25f : 0.7f);
 				drone.SetTargetEntity(targetEntity, false);
 				if (drone.weapon != null)
 				{

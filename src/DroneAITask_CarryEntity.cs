@@ -26,7 +26,7 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 		: base(ai, Vector3.zero, 0.75f)
 	{
 		taskType = DroneAITask.carryEntity;
-		wt = 1f;
+		thrusterAltitude = 1f;
 		Room currentRoom = drone.currentRoom;
 		// The x is picked in 0.1–0.3 or 0.7–0.9 of the room width, so drops never happen at the
 		// centre.
@@ -44,7 +44,7 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 	protected override void SetThrusterParameters()
 	{
 		thruster.TurnTowardsPosition(turnTowards: false);
-		thruster.SetAltitude(wt);
+		thruster.SetAltitude(thrusterAltitude);
 		thruster.SetTargetPosition(targetPosition);
 		thruster.SetPower(0.5f);
 		drone.TurnTowards(turnTowardsLeft);
@@ -70,7 +70,7 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 			{
 				hasDroppedTarget = true;
 				warpAwayTimer = Time.time + 3f;
-				wt = 0.9f;
+				thrusterAltitude = 0.9f;
 				EnemyAbility_DropCarriedEntity toolUsage = bpv.GetToolUsage<EnemyAbility_DropCarriedEntity>();
 				if (toolUsage != null)
 				{
@@ -87,7 +87,7 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 				hasReachedDropZone = true;
 				// Without a mount or a rider, the descent stops at 0.2.
 				targetAltitude = ((!(mountable != null) || !(mountable.rider != null)) ? 0.2f : mountable.rider.entityHeight);
-				wt = targetAltitude;
+				thrusterAltitude = targetAltitude;
 			}
 		}
 		return true;

@@ -13,7 +13,7 @@ public class DroneAITask_CleanToilet : DroneAITask_Hover
 	{
 		taskType = DroneAITask.cleanToilet;
 		((GameEntity)ai.entity).canbeAttacked = false;
-		wt = 0.1f;
+		thrusterAltitude = 0.1f;
 	}
 
 	public override string GetDescription()

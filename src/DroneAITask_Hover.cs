@@ -1,13 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Base drone hover; wt is the altitude re-applied whenever thruster parameters are set.
+/// Base drone hover; thrusterAltitude is re-applied whenever thruster parameters are set.
 /// </summary>
 public class DroneAITask_Hover : EntityAITask_Hover
 {
 	protected GameEntity drone;
 
-	protected float wt;
+	protected float thrusterAltitude;
 
 	public DroneAITask_Hover(EntityAI ai, Vector3 pos, float alt = 0.75f)
 		: base(ai)
@@ -15,7 +15,7 @@ public class DroneAITask_Hover : EntityAITask_Hover
 		taskType = DroneAITask.droneHover;
 		drone = (GameEntity)parentAI.entity;
 		thruster.SetTargetPosition(pos);
-		wt = alt;
+		thrusterAltitude = alt;
 		Drone typedDrone = drone as Drone;
 		if (typedDrone != null)
 		{
@@ -25,6 +25,6 @@ public class DroneAITask_Hover : EntityAITask_Hover
 
 	protected override void SetThrusterParameters()
 	{
-		thruster.SetAltitude(wt);
+		thruster.SetAltitude(thrusterAltitude);
 	}
 }

@@ -17,7 +17,7 @@ public class DroneAITask_PatrolShip : DroneAITask_Hover
     public DroneAITask_PatrolShip(EntityAI ai) : base(ai, Vector3.zero, 0.75f)
     {
         taskType = DroneAITask.dronePatrolShip;
-        wt = 0.25f;
+        thrusterAltitude = 0.25f;
         // Entities with an even id start heading left and odd ones head right, so a group of
         // drones splits both ways.
         isMovingLeft = (ai.entity.id & 1) == 0;
