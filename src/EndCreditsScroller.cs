@@ -21,7 +21,7 @@ public class EndCreditsScroller : MonoSingleton<EndCreditsScroller>
 
 	public float endOffset;
 
-	private float r_scrollTime;
+	private float remainingScrollTime;
 
 	public UILabel multiplayerLabel;
 
@@ -36,7 +36,7 @@ public class EndCreditsScroller : MonoSingleton<EndCreditsScroller>
 		AudioHandler.instance.PlayMusic(MusicPiece.cantineSong1, 0f);
 		base.StartCoroutine(this.WaitForFadeOut());
 		this.SetPosition(this.startOffset);
-		this.r_scrollTime = this.ScrollTime;
+		this.remainingScrollTime = this.ScrollTime;
 		this.multiplayerCredits = (MonoSingletonMultiScene<NetworkManager>.instance != null && MonoSingletonMultiScene<NetworkManager>.instance.isInMultiplayer);
 		this.finishedPlayers = new List<NetPlayer>();
 	}
@@ -64,7 +64,7 @@ public class EndCreditsScroller : MonoSingleton<EndCreditsScroller>
 
 	private void UpdatePosition()
 	{
-		if (this.r_scrollTime > 0f)
+		if (this.remainingScrollTime > 0f)
 		{
 			float speedMultiplier = 1f;
 			if (Singleton<InputManager>.instance != null && Singleton<InputManager>.instance.IsAnyKeyPressed())
@@ -77,16 +77,16 @@ public class EndCreditsScroller : MonoSingleton<EndCreditsScroller>
 			}
 			// Any held key speeds scrolling up tenfold. For a ten-second ScrollTime it ends after
 			// about one second.
-			this.r_scrollTime -= Time.deltaTime * speedMultiplier;
-			float remainingFraction = this.r_scrollTime / this.ScrollTime;
+			this.remainingScrollTime -= Time.deltaTime * speedMultiplier;
+			float remainingFraction = this.remainingScrollTime / this.ScrollTime;
 			float scrollDistance = Mathf.Abs(this.endOffset - this.startOffset);
 			// Uses the absolute distance, so it assumes endOffset is above startOffset. Halfway
 			// through, going from 0 to 2000 gives 1000.
 			float y = this.startOffset + scrollDistance * (1f - remainingFraction);
 			this.SetPosition(y);
-			if (this.r_scrollTime < 0f)
+			if (this.remainingScrollTime < 0f)
 			{
-				this.r_scrollTime = 0f;
+				this.remainingScrollTime = 0f;
 				this.SetPosition(this.endOffset);
 				this.OnCreditsScrolled();
 			}
