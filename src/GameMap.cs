@@ -122,7 +122,7 @@ public class GameMap : IMap
 	/// </summary>
 	private TileMapNodeCondition[] GetTileConditions(int x, int y, bool horizontal)
 	{
-		TileMapNodeCondition[] array = new TileMapNodeCondition[6];
+		TileMapNodeCondition[] conditions = new TileMapNodeCondition[6];
 		if (horizontal)
 		{
 			if (x - 1 >= 0 && y - 1 >= 0)
@@ -131,21 +131,21 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x - 1, y].node.connections[4] != null)
 					{
-						array[1] = TileMapNodeCondition.connection;
+						conditions[1] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[1] = TileMapNodeCondition.noConnection;
+						conditions[1] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[1] = TileMapNodeCondition.dontCare;
+					conditions[1] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[1] = TileMapNodeCondition.noConnection;
+				conditions[1] = TileMapNodeCondition.noConnection;
 			}
 			if (x - 1 >= 0 && y + 1 < (int)(this.mapHeight / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)))
 			{
@@ -153,21 +153,21 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x, y + 1].node.connections[4] != null)
 					{
-						array[3] = TileMapNodeCondition.connection;
+						conditions[3] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[3] = TileMapNodeCondition.noConnection;
+						conditions[3] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[3] = TileMapNodeCondition.dontCare;
+					conditions[3] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[3] = TileMapNodeCondition.noConnection;
+				conditions[3] = TileMapNodeCondition.noConnection;
 			}
 			if (x + 1 < (int)(this.mapWidth / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)) && y + 2 < (int)(this.mapHeight / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)))
 			{
@@ -175,21 +175,21 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x + 1, y + 1].node.connections[1] != null)
 					{
-						array[2] = TileMapNodeCondition.connection;
+						conditions[2] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[2] = TileMapNodeCondition.noConnection;
+						conditions[2] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[2] = TileMapNodeCondition.dontCare;
+					conditions[2] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[2] = TileMapNodeCondition.noConnection;
+				conditions[2] = TileMapNodeCondition.noConnection;
 			}
 			if (x + 2 < (int)(this.mapWidth / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)) && y + 1 < (int)(this.mapHeight / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)))
 			{
@@ -197,21 +197,21 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x + 2, y].node.connections[3] != null)
 					{
-						array[0] = TileMapNodeCondition.connection;
+						conditions[0] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[0] = TileMapNodeCondition.noConnection;
+						conditions[0] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[0] = TileMapNodeCondition.dontCare;
+					conditions[0] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[0] = TileMapNodeCondition.noConnection;
+				conditions[0] = TileMapNodeCondition.noConnection;
 			}
 			if (x + 2 < (int)(this.mapWidth / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)) && y - 1 >= 0)
 			{
@@ -219,21 +219,21 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x + 1, y - 1].node.connections[3] != null)
 					{
-						array[4] = TileMapNodeCondition.connection;
+						conditions[4] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[4] = TileMapNodeCondition.noConnection;
+						conditions[4] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[4] = TileMapNodeCondition.dontCare;
+					conditions[4] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[4] = TileMapNodeCondition.noConnection;
+				conditions[4] = TileMapNodeCondition.noConnection;
 			}
 			if (y - 2 >= 0)
 			{
@@ -241,21 +241,21 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x, y - 1].node.connections[0] != null)
 					{
-						array[5] = TileMapNodeCondition.connection;
+						conditions[5] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[5] = TileMapNodeCondition.noConnection;
+						conditions[5] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[5] = TileMapNodeCondition.dontCare;
+					conditions[5] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[5] = TileMapNodeCondition.noConnection;
+				conditions[5] = TileMapNodeCondition.noConnection;
 			}
 		}
 		else
@@ -266,21 +266,21 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x - 1, y].node.connections[0] != null)
 					{
-						array[3] = TileMapNodeCondition.connection;
+						conditions[3] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[3] = TileMapNodeCondition.noConnection;
+						conditions[3] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[3] = TileMapNodeCondition.dontCare;
+					conditions[3] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[3] = TileMapNodeCondition.noConnection;
+				conditions[3] = TileMapNodeCondition.noConnection;
 			}
 			if (x - 1 >= 0 && y + 2 < (int)(this.mapHeight / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)))
 			{
@@ -288,21 +288,21 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x - 1, y + 1].node.connections[5] != null)
 					{
-						array[2] = TileMapNodeCondition.connection;
+						conditions[2] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[2] = TileMapNodeCondition.noConnection;
+						conditions[2] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[2] = TileMapNodeCondition.dontCare;
+					conditions[2] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[2] = TileMapNodeCondition.noConnection;
+				conditions[2] = TileMapNodeCondition.noConnection;
 			}
 			if (x + 1 < (int)(this.mapWidth / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)) && y + 2 < (int)(this.mapHeight / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)))
 			{
@@ -310,21 +310,21 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x, y + 2].node.connections[5] != null)
 					{
-						array[0] = TileMapNodeCondition.connection;
+						conditions[0] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[0] = TileMapNodeCondition.noConnection;
+						conditions[0] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[0] = TileMapNodeCondition.dontCare;
+					conditions[0] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[0] = TileMapNodeCondition.noConnection;
+				conditions[0] = TileMapNodeCondition.noConnection;
 			}
 			if (x + 2 < (int)(this.mapWidth / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)) && y + 1 < (int)(this.mapHeight / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)))
 			{
@@ -332,21 +332,21 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x + 1, y + 1].node.connections[1] != null)
 					{
-						array[4] = TileMapNodeCondition.connection;
+						conditions[4] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[4] = TileMapNodeCondition.noConnection;
+						conditions[4] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[4] = TileMapNodeCondition.dontCare;
+					conditions[4] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[4] = TileMapNodeCondition.noConnection;
+				conditions[4] = TileMapNodeCondition.noConnection;
 			}
 			if (x + 1 < (int)(this.mapWidth / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits)) && y - 1 >= 0)
 			{
@@ -354,21 +354,21 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x + 1, y].node.connections[2] != null)
 					{
-						array[5] = TileMapNodeCondition.connection;
+						conditions[5] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[5] = TileMapNodeCondition.noConnection;
+						conditions[5] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[5] = TileMapNodeCondition.dontCare;
+					conditions[5] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[5] = TileMapNodeCondition.noConnection;
+				conditions[5] = TileMapNodeCondition.noConnection;
 			}
 			if (x - 1 >= 0 && y - 1 >= 0)
 			{
@@ -376,24 +376,24 @@ public class GameMap : IMap
 				{
 					if (this.nodesCreated[x, y - 1].node.connections[2] != null)
 					{
-						array[1] = TileMapNodeCondition.connection;
+						conditions[1] = TileMapNodeCondition.connection;
 					}
 					else
 					{
-						array[1] = TileMapNodeCondition.noConnection;
+						conditions[1] = TileMapNodeCondition.noConnection;
 					}
 				}
 				else
 				{
-					array[1] = TileMapNodeCondition.dontCare;
+					conditions[1] = TileMapNodeCondition.dontCare;
 				}
 			}
 			else
 			{
-				array[1] = TileMapNodeCondition.noConnection;
+				conditions[1] = TileMapNodeCondition.noConnection;
 			}
 		}
-		return array;
+		return conditions;
 	}
 
 	/// <summary>
@@ -404,14 +404,14 @@ public class GameMap : IMap
 	/// </summary>
 	private YetAnotherMapNode AddTileMapNodeRecursively(int x, int y, bool horizontal)
 	{
-		int num = (int)(this.mapWidth / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits));
-		int num2 = (int)(this.mapHeight / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits));
-		TileMapNodeCondition[] array = new TileMapNodeCondition[6];
+		int gridWidth = (int)(this.mapWidth / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits));
+		int gridHeight = (int)(this.mapHeight / (MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits));
+		TileMapNodeCondition[] conditions = new TileMapNodeCondition[6];
 		YetAnotherMapNode yetAnotherMapNode = null;
 		if (horizontal)
 		{
-			// A horizontal node occupies (x, y) and (x + 1, y), so x may go up to num - 2 at most.
-			if (x < 0 || x > num - 2 || y < 0 || y > num2 - 1)
+			// A horizontal node occupies (x, y) and (x + 1, y), so x may go up to gridWidth - 2 at most.
+			if (x < 0 || x > gridWidth - 2 || y < 0 || y > gridHeight - 1)
 			{
 				return null;
 			}
@@ -425,8 +425,8 @@ public class GameMap : IMap
 			{
 				return this.nodesCreated[x + 1, y];
 			}
-			array = this.GetTileConditions(x, y, horizontal);
-			yetAnotherMapNode = new YetAnotherMapNode(MapNodeLoader.instance.GetRandomNode(false, array));
+			conditions = this.GetTileConditions(x, y, horizontal);
+			yetAnotherMapNode = new YetAnotherMapNode(MapNodeLoader.instance.GetRandomNode(false, conditions));
 			// A constructor never yields null, so this log cannot fire. A failed lookup appears
 			// later as a null node.
 			if (yetAnotherMapNode == null)
@@ -434,17 +434,17 @@ public class GameMap : IMap
 				Debug.Log(string.Concat(new object[]
 				{
 					"Horizontal newNode == null -> Conditions: BottomLeft:",
-					array[5],
+					conditions[5],
 					" BottomRight: ",
-					array[4],
+					conditions[4],
 					" Left: ",
-					array[1],
+					conditions[1],
 					" Right: ",
-					array[0],
+					conditions[0],
 					" TopLeft: ",
-					array[3],
+					conditions[3],
 					" TopRight: ",
-					array[2]
+					conditions[2]
 				}));
 			}
 			yetAnotherMapNode.SetNodeOffset((float)x * (float)MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits, (float)y * (float)MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits);
@@ -462,8 +462,8 @@ public class GameMap : IMap
 		}
 		else
 		{
-			// A vertical node occupies (x, y) and (x, y + 1), so y may go up to num2 - 2 at most.
-			if (x < 0 || x > num - 1 || y < 0 || y > num2 - 2)
+			// A vertical node occupies (x, y) and (x, y + 1), so y may go up to gridHeight - 2 at most.
+			if (x < 0 || x > gridWidth - 1 || y < 0 || y > gridHeight - 2)
 			{
 				return null;
 			}
@@ -475,24 +475,24 @@ public class GameMap : IMap
 			{
 				return this.nodesCreated[x, y + 1];
 			}
-			array = this.GetTileConditions(x, y, horizontal);
-			yetAnotherMapNode = new YetAnotherMapNode(MapNodeLoader.instance.GetRandomNode(true, array));
+			conditions = this.GetTileConditions(x, y, horizontal);
+			yetAnotherMapNode = new YetAnotherMapNode(MapNodeLoader.instance.GetRandomNode(true, conditions));
 			if (yetAnotherMapNode == null)
 			{
 				Debug.Log(string.Concat(new object[]
 				{
 					"Vertical newNode == null -> Conditions: Bottom:",
-					array[1],
+					conditions[1],
 					" LeftLower: ",
-					array[3],
+					conditions[3],
 					" LeftUpper: ",
-					array[2],
+					conditions[2],
 					" RightLower: ",
-					array[5],
+					conditions[5],
 					" RightUpper: ",
-					array[4],
+					conditions[4],
 					" Top: ",
-					array[0]
+					conditions[0]
 				}));
 			}
 			yetAnotherMapNode.SetNodeOffset((float)x * (float)MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits, (float)y * (float)MapNodeLoader.instance.tileSize * MapNodeLoader.pixelUnits);
@@ -529,60 +529,60 @@ public class GameMap : IMap
 			{
 				foreach (TileMapRoom tileMapRoom in yetAnotherMapNode.node.rooms)
 				{
-					GameObject gameObject;
+					GameObject roomObject;
 					switch (tileMapRoom.type)
 					{
 					case TileMapRoomType.room:
 						// Room prefab indices are 0 for rooms, 2 for corridors and 3 for
 						// elevators. An unknown type gets an empty GameObject, and
 						// GetComponent<Room> below then returns null for it.
-						gameObject = (GameObject)UnityEngine.Object.Instantiate(this.roomPrefabs[0], new Vector3(tileMapRoom.x + yetAnotherMapNode.offsetX, tileMapRoom.y + yetAnotherMapNode.offsetY, 0f), Quaternion.identity);
-						gameObject.name = "room (room) " + gameObject.GetComponent<SpaceStationRoom>().roomID;
+						roomObject = (GameObject)UnityEngine.Object.Instantiate(this.roomPrefabs[0], new Vector3(tileMapRoom.x + yetAnotherMapNode.offsetX, tileMapRoom.y + yetAnotherMapNode.offsetY, 0f), Quaternion.identity);
+						roomObject.name = "room (room) " + roomObject.GetComponent<SpaceStationRoom>().roomID;
 						break;
 					case TileMapRoomType.corridor:
-						gameObject = (GameObject)UnityEngine.Object.Instantiate(this.roomPrefabs[2], new Vector3(tileMapRoom.x + yetAnotherMapNode.offsetX, tileMapRoom.y + yetAnotherMapNode.offsetY, 0f), Quaternion.identity);
-						gameObject.name = "room (corridor) " + gameObject.GetComponent<SpaceStationCorridor>().roomID;
+						roomObject = (GameObject)UnityEngine.Object.Instantiate(this.roomPrefabs[2], new Vector3(tileMapRoom.x + yetAnotherMapNode.offsetX, tileMapRoom.y + yetAnotherMapNode.offsetY, 0f), Quaternion.identity);
+						roomObject.name = "room (corridor) " + roomObject.GetComponent<SpaceStationCorridor>().roomID;
 						break;
 					case TileMapRoomType.elevator:
-						gameObject = (GameObject)UnityEngine.Object.Instantiate(this.roomPrefabs[3], new Vector3(tileMapRoom.x + yetAnotherMapNode.offsetX, tileMapRoom.y + yetAnotherMapNode.offsetY, 0f), Quaternion.identity);
-						gameObject.name = "room (elevator) " + gameObject.GetComponent<SpaceStationElevatorShaft>().roomID;
+						roomObject = (GameObject)UnityEngine.Object.Instantiate(this.roomPrefabs[3], new Vector3(tileMapRoom.x + yetAnotherMapNode.offsetX, tileMapRoom.y + yetAnotherMapNode.offsetY, 0f), Quaternion.identity);
+						roomObject.name = "room (elevator) " + roomObject.GetComponent<SpaceStationElevatorShaft>().roomID;
 						break;
 					default:
-						gameObject = new GameObject();
+						roomObject = new GameObject();
 						break;
 					}
 					if (InitGame.mapContainer != null)
 					{
-						gameObject.transform.parent = InitGame.mapContainer.transform;
+						roomObject.transform.parent = InitGame.mapContainer.transform;
 					}
-					Room component = gameObject.GetComponent<Room>();
-					component.SetParentMap(this);
+					Room newRoom = roomObject.GetComponent<Room>();
+					newRoom.SetParentMap(this);
 					Rect rect = new Rect(tileMapRoom.rect.x + yetAnotherMapNode.offsetX, tileMapRoom.rect.y + yetAnotherMapNode.offsetY, tileMapRoom.rect.width, tileMapRoom.rect.height);
-					component.SetDimensions(rect);
-					component.Generate();
-					component.SetTextureSizeInWorldUnits(this.atlasSizeInWorlUnits);
+					newRoom.SetDimensions(rect);
+					newRoom.Generate();
+					newRoom.SetTextureSizeInWorldUnits(this.atlasSizeInWorlUnits);
 					// Outside the meta game, rooms whose saved state is set are marked visited, so
 					// the minimap can restore them.
 					if (MonoSingletonMultiScene<GameManager>.instance == null || MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.metaGame)
 					{
-						if (Singleton<MapManager>.instance != null && Singleton<MapManager>.instance.map != null && Singleton<MapManager>.instance.map.GetRoomState(component.roomID))
+						if (Singleton<MapManager>.instance != null && Singleton<MapManager>.instance.map != null && Singleton<MapManager>.instance.map.GetRoomState(newRoom.roomID))
 						{
-							component.visited = true;
+							newRoom.visited = true;
 						}
 					}
-					component.SetParentMapNode(yetAnotherMapNode);
-					this.roomList.Add(component);
+					newRoom.SetParentMapNode(yetAnotherMapNode);
+					this.roomList.Add(newRoom);
 					this.roomCount++;
-					this.roomLinkTileMapRoom[yetAnotherMapNode].Add(component, tileMapRoom);
-					this.tileMapRoomLinkRoom[yetAnotherMapNode].Add(tileMapRoom, component);
+					this.roomLinkTileMapRoom[yetAnotherMapNode].Add(newRoom, tileMapRoom);
+					this.tileMapRoomLinkRoom[yetAnotherMapNode].Add(tileMapRoom, newRoom);
 				}
 			}
 		}
-		using (List<Room>.Enumerator enumerator5 = this.roomList.GetEnumerator())
+		using (List<Room>.Enumerator roomEnumerator = this.roomList.GetEnumerator())
 		{
-			while (enumerator5.MoveNext())
+			while (roomEnumerator.MoveNext())
 			{
-				Room room = enumerator5.Current;
+				Room room = roomEnumerator.Current;
 				TileMapRoom tileMapRoom2 = this.roomLinkTileMapRoom[room.parentNode][room];
 				// Doors inside a node link its own rooms, and positions are moved from node-local
 				// to world coordinates.
@@ -1132,8 +1132,7 @@ public class GameMap : IMap
 			{
 				Door door = room.doors[0];
 				MapTargetDoor door2 = Singleton<MapManager>.instance.map.GetDoor(door.id);
-				bool flag = Utils.FlipCoin(0.28f);
-				if (flag)
+				if (Utils.FlipCoin(0.28f))
 				{
 					room.SetSecretRoom();
 					if (!this.mapTarget.mapGenerated || (door2 != null && door2.locked))
@@ -1304,8 +1303,7 @@ public class GameMap : IMap
 
 	private void GenerateQuestEvents(RandomEvent randomEvent)
 	{
-		bool flag = MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode;
-		if (!flag)
+		if (!(MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode))
 		{
 			return;
 		}
@@ -1423,9 +1421,9 @@ public class GameMap : IMap
 			}
 			else
 			{
-				foreach (MiniMapRoom item in this.mapTarget.miniMapRooms)
+				foreach (MiniMapRoom miniMapRoom in this.mapTarget.miniMapRooms)
 				{
-					this.mapTarget.roomsToInstantiateOnMiniMap.Add(item);
+					this.mapTarget.roomsToInstantiateOnMiniMap.Add(miniMapRoom);
 				}
 			}
 			if (LoadingScreen.instance != null)
@@ -1437,9 +1435,9 @@ public class GameMap : IMap
 			UnityEngine.Random.seed = tempSeed;
 			if (Singleton<MapManager>.instance != null && Singleton<MapManager>.instance.map.miniMapDoors.Count > 0 && Singleton<MapManager>.instance.map.doorsToInstantiateOnMiniMap.Count == 0)
 			{
-				foreach (MiniMapDoor item2 in Singleton<MapManager>.instance.map.miniMapDoors)
+				foreach (MiniMapDoor miniMapDoor in Singleton<MapManager>.instance.map.miniMapDoors)
 				{
-					Singleton<MapManager>.instance.map.doorsToInstantiateOnMiniMap.Add(item2);
+					Singleton<MapManager>.instance.map.doorsToInstantiateOnMiniMap.Add(miniMapDoor);
 				}
 			}
 			foreach (Room room4 in this.roomList)
@@ -1460,8 +1458,7 @@ public class GameMap : IMap
 		{
 			this.mapTarget.mapRevealed = true;
 		}
-		bool flag2 = MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.metaGame;
-		if (flag2)
+		if (MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.metaGame)
 		{
 			MonoSingleton<TeleportFailureHandler>.instance.HandleFailure();
 		}
@@ -1571,7 +1568,7 @@ public class GameMap : IMap
 
 	protected void GenerateGuaranteedArtifacts()
 	{
-		List<GameEntity> list = new List<GameEntity>();
+		List<GameEntity> hostileEntities = new List<GameEntity>();
 		foreach (Room room in this.roomList)
 		{
 			foreach (Entity entity in room.randomEvent.entities)
@@ -1581,7 +1578,7 @@ public class GameMap : IMap
 				// the list. GetRandom may then return null, which the check below skips.
 				if (entity != null && !entity.IsFriendlyTowardsPlayer())
 				{
-					list.Add(gameEntity);
+					hostileEntities.Add(gameEntity);
 				}
 			}
 		}
@@ -1589,20 +1586,19 @@ public class GameMap : IMap
 		// removed once chosen, so none is picked twice.
 		for (int i = 0; i < this.mapTarget.artifactsToBeGenerated; i++)
 		{
-			if (list.Count <= 0)
+			if (hostileEntities.Count <= 0)
 			{
 				break;
 			}
-			GameEntity random = list.GetRandom(false);
+			GameEntity random = hostileEntities.GetRandom(false);
 			if (random != null)
 			{
-				list.Remove(random);
-				int[][] array = new int[1][];
-				int num = 0;
-				int[] array2 = new int[1];
-				array2[0] = this.mapTarget.mapGenerationInitialDangerLevel;
-				array[num] = array2;
-				List<DroppedLootContainer>[] randomLoot = MonoSingletonMultiScene<LootTableHandler>.instance.GetRandomLoot("guaranteed_alien_items", array, 0, -1, null);
+				hostileEntities.Remove(random);
+				int[][] lootLevels = new int[1][];
+				int[] playerLevels = new int[1];
+				playerLevels[0] = this.mapTarget.mapGenerationInitialDangerLevel;
+				lootLevels[0] = playerLevels;
+				List<DroppedLootContainer>[] randomLoot = MonoSingletonMultiScene<LootTableHandler>.instance.GetRandomLoot("guaranteed_alien_items", lootLevels, 0, -1, null);
 				if (randomLoot != null && randomLoot[0].Count != 0)
 				{
 					InventoryItem item = Singleton<InventoryManager>.instance.CreateRandomFromModel(randomLoot[0][0].template.lootName, this.mapTarget.mapGenerationInitialDangerLevel, randomLoot[0][0].template.quality, true, true, true, true);
@@ -1654,18 +1650,18 @@ public class GameMap : IMap
 		{
 			this.Claimed = true;
 		}
-		int num = 0;
-		float num2 = 0f;
+		int enemyCount = 0;
+		float totalXP = 0f;
 		foreach (Room room2 in this.rooms)
 		{
 			foreach (GameEntity gameEntity in room2.entities)
 			{
 				if (gameEntity is Enemy && !gameEntity.isCritter)
 				{
-					num++;
+					enemyCount++;
 					// Total XP is computed for a fixed player level of 28 and is used only for the
 					// log line below.
-					num2 += gameEntity.actualStatics.baseStats.XPGainedByKilling(28);
+					totalXP += gameEntity.actualStatics.baseStats.XPGainedByKilling(28);
 				}
 			}
 		}
@@ -1690,7 +1686,7 @@ public class GameMap : IMap
 		InitGame.totalRPLooted = 0f;
 		InitGame.totalCreditsLooted = 0f;
 		Debug.Log("Finished startup.");
-		Debug.Log("Enemy count: " + num + " Total XP Available for lvl 28: " + num2);
+		Debug.Log("Enemy count: " + enemyCount + " Total XP Available for lvl 28: " + totalXP);
 		this.hasFinishedStartup = true;
 	}
 
@@ -1793,7 +1789,7 @@ public class GameMap : IMap
 		{
 			return null;
 		}
-		GameObject gameObject = this.roomEventElements[modelName];
+		GameObject prefab = this.roomEventElements[modelName];
 		int roomEventElementModel = MonoSingletonMultiScene<MapPrefabManager>.instance.GetRoomEventElementModel(modelName);
 		if (roomEventElementModel == -1)
 		{
@@ -1801,14 +1797,14 @@ public class GameMap : IMap
 			return null;
 		}
 		GameObject result;
-		if (gameObject.GetComponent<RoomCollidableElement>())
+		if (prefab.GetComponent<RoomCollidableElement>())
 		{
 			// With no position given, the prop is placed at the centre of the floor, (0.5, 0.5).
-			result = room.InstantiateCollidableElementAt(gameObject, room.GetFloorPosition((floorNormalizedPosition == null) ? new Vector2(0.5f, 0.5f) : floorNormalizedPosition.Value));
+			result = room.InstantiateCollidableElementAt(prefab, room.GetFloorPosition((floorNormalizedPosition == null) ? new Vector2(0.5f, 0.5f) : floorNormalizedPosition.Value));
 		}
 		else
 		{
-			result = room.InstantiateEventElementAt(gameObject, room.GetFloorPosition((floorNormalizedPosition == null) ? new Vector2(0.5f, 0.5f) : floorNormalizedPosition.Value));
+			result = room.InstantiateEventElementAt(prefab, room.GetFloorPosition((floorNormalizedPosition == null) ? new Vector2(0.5f, 0.5f) : floorNormalizedPosition.Value));
 		}
 		return result;
 	}
@@ -1823,29 +1819,29 @@ public class GameMap : IMap
 		{
 			return null;
 		}
-		GameObject gameObject = this.roomEventElements[modelName];
+		GameObject prefab = this.roomEventElements[modelName];
 		int lootContainerModel = MonoSingletonMultiScene<MapPrefabManager>.instance.GetLootContainerModel(modelName);
 		if (lootContainerModel == -1)
 		{
 			Debug.LogError("Could not spawn loot container " + modelName + " because its model index is invalid!");
 			return null;
 		}
-		GameObject gameObject2;
-		if (gameObject.GetComponent<RoomCollidableElement>())
+		GameObject containerObject;
+		if (prefab.GetComponent<RoomCollidableElement>())
 		{
-			gameObject2 = room.InstantiateCollidableElementAt(gameObject, room.GetFloorPosition(new Vector2(0.5f, 0.5f)));
+			containerObject = room.InstantiateCollidableElementAt(prefab, room.GetFloorPosition(new Vector2(0.5f, 0.5f)));
 		}
 		else
 		{
-			gameObject2 = room.InstantiateEventElementAt(gameObject, room.GetFloorPosition(new Vector2(0.5f, 0.5f)));
+			containerObject = room.InstantiateEventElementAt(prefab, room.GetFloorPosition(new Vector2(0.5f, 0.5f)));
 		}
-		RoomLootContainer component = gameObject2.GetComponent<RoomLootContainer>();
-		if (component != null)
+		RoomLootContainer lootContainer = containerObject.GetComponent<RoomLootContainer>();
+		if (lootContainer != null)
 		{
-			component.SetRoom(room, room.GetNextLootContainerID());
-			component.GenerateLoot(lootTableName);
+			lootContainer.SetRoom(room, room.GetNextLootContainerID());
+			lootContainer.GenerateLoot(lootTableName);
 		}
-		return gameObject2;
+		return containerObject;
 	}
 
 	protected void GenerateNavGrids()
@@ -1869,21 +1865,21 @@ public class GameMap : IMap
 			{
 				Vector3 position = new Vector3(mapTargetLoot.position.x, mapTargetLoot.position.y, -1f);
 				Quaternion rotation = Quaternion.Euler(0f, mapTargetLoot.rotation, 0f);
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate((!mapTargetLoot.spinning) ? WeaponModelManager.instance.weaponLootPrefab : WeaponModelManager.instance.spinningLootPrefab, position, rotation);
-				LootItem component = gameObject.GetComponent<LootItem>();
-				component.CreateItem(mapTargetLoot.item);
-				MonoSingletonMultiScene<LootHandler>.instance.lootableItems.Add(component);
+				GameObject lootObject = (GameObject)UnityEngine.Object.Instantiate((!mapTargetLoot.spinning) ? WeaponModelManager.instance.weaponLootPrefab : WeaponModelManager.instance.spinningLootPrefab, position, rotation);
+				LootItem lootItem = lootObject.GetComponent<LootItem>();
+				lootItem.CreateItem(mapTargetLoot.item);
+				MonoSingletonMultiScene<LootHandler>.instance.lootableItems.Add(lootItem);
 				if (mapTargetLoot.item.type == InventoryItem.Type.misc && ((InventoryMiscItem)mapTargetLoot.item).stats.miscType == MiscItemType.credits)
 				{
 					Room room = this.GetRoom(mapTargetLoot.position);
 					if (room != null)
 					{
-						room.RegisterMoney(component);
+						room.RegisterMoney(lootItem);
 					}
 				}
-				if (component.isSpinningThing)
+				if (lootItem.isSpinningThing)
 				{
-					component.InstantiateParent(mapTargetLoot.position);
+					lootItem.InstantiateParent(mapTargetLoot.position);
 				}
 			}
 			// Saved loot is spawned and then removed from the target, so the same items are not
@@ -1906,10 +1902,10 @@ public class GameMap : IMap
 		}
 		else
 		{
-			int num = UnityEngine.Random.Range(0, 100);
+			int roll = UnityEngine.Random.Range(0, 100);
 			if (this.roomCount % 2 == 0)
 			{
-				if (num > 40)
+				if (roll > 40)
 				{
 					Room room = this.roomGenerator.CreateRoom(0, doorX, doorY);
 					if (room != null)
@@ -1917,18 +1913,18 @@ public class GameMap : IMap
 						this.roomList.Add(room);
 						this.LinkRooms(new Vector3(doorX, doorY, 0f), fromRoom, room);
 						this.roomCount++;
-						float num2;
+						float nextDoorX;
 						if (directionRight)
 						{
-							num2 = room.boundaries.x + room.boundaries.width + this.roomOffset;
+							nextDoorX = room.boundaries.x + room.boundaries.width + this.roomOffset;
 						}
 						else
 						{
-							num2 = room.boundaries.x - this.roomOffset;
+							nextDoorX = room.boundaries.x - this.roomOffset;
 						}
-						float num3 = room.boundaries.y;
-						this.GenerateBranchRecursively(num2, num3, room, true);
-						this.GenerateBranchRecursively(num2, num3, room, false);
+						float nextDoorY = room.boundaries.y;
+						this.GenerateBranchRecursively(nextDoorX, nextDoorY, room, true);
+						this.GenerateBranchRecursively(nextDoorX, nextDoorY, room, false);
 					}
 				}
 				else
@@ -1941,31 +1937,31 @@ public class GameMap : IMap
 						this.roomCount++;
 						// The elevator side-branch loop scans down the shaft in steps of 0.5. It
 						// stops once more than 3 to 9 branches have added rooms.
-						int num4 = UnityEngine.Random.Range(3, 10);
-						float num5 = room2.boundaries.y + room2.boundaries.height - ((ElevatorShaft)room2).elevatorCarHeight - 0.2f;
+						int maxBranches = UnityEngine.Random.Range(3, 10);
+						float branchY = room2.boundaries.y + room2.boundaries.height - ((ElevatorShaft)room2).elevatorCarHeight - 0.2f;
 						Room room3 = room2;
-						int num6 = 0;
-						while (num5 > room3.boundaries.y + 0.5f)
+						int branchCount = 0;
+						while (branchY > room3.boundaries.y + 0.5f)
 						{
-							float num2 = room3.boundaries.x + room3.boundaries.width + this.roomOffset;
+							float nextDoorX = room3.boundaries.x + room3.boundaries.width + this.roomOffset;
 							int count = this.roomList.Count;
-							this.GenerateBranchRecursively(num2, num5, room3, true);
+							this.GenerateBranchRecursively(nextDoorX, branchY, room3, true);
 							if (count != this.roomList.Count)
 							{
-								num6++;
+								branchCount++;
 							}
-							num2 = room3.boundaries.x - this.roomOffset;
+							nextDoorX = room3.boundaries.x - this.roomOffset;
 							count = this.roomList.Count;
-							this.GenerateBranchRecursively(num2, num5, room3, false);
+							this.GenerateBranchRecursively(nextDoorX, branchY, room3, false);
 							if (count != this.roomList.Count)
 							{
-								num6++;
+								branchCount++;
 							}
-							if (num6 > num4)
+							if (branchCount > maxBranches)
 							{
 								break;
 							}
-							num5 -= 0.5f;
+							branchY -= 0.5f;
 						}
 					}
 				}
@@ -1978,18 +1974,18 @@ public class GameMap : IMap
 					this.roomList.Add(room4);
 					this.LinkRooms(new Vector3(doorX, doorY, 0f), fromRoom, room4);
 					this.roomCount++;
-					float num2;
+					float nextDoorX;
 					if (directionRight)
 					{
-						num2 = room4.boundaries.x + room4.boundaries.width + this.roomOffset;
+						nextDoorX = room4.boundaries.x + room4.boundaries.width + this.roomOffset;
 					}
 					else
 					{
-						num2 = room4.boundaries.x - this.roomOffset;
+						nextDoorX = room4.boundaries.x - this.roomOffset;
 					}
-					float num3 = room4.boundaries.y;
-					this.GenerateBranchRecursively(num2, num3, room4, true);
-					this.GenerateBranchRecursively(num2, num3, room4, false);
+					float nextDoorY = room4.boundaries.y;
+					this.GenerateBranchRecursively(nextDoorX, nextDoorY, room4, true);
+					this.GenerateBranchRecursively(nextDoorX, nextDoorY, room4, false);
 				}
 			}
 			result = this.roomCount;
@@ -2027,10 +2023,10 @@ public class GameMap : IMap
 			SpriteRenderer spriteRenderer = this.roomElementPrefabs[i].GetComponent<SpriteRenderer>();
 			if (spriteRenderer == null)
 			{
-				RoomEventElement component = this.roomElementPrefabs[i].GetComponent<RoomEventElement>();
-				if (component != null)
+				RoomEventElement eventElement = this.roomElementPrefabs[i].GetComponent<RoomEventElement>();
+				if (eventElement != null)
 				{
-					spriteRenderer = component.sizeDefiningObject;
+					spriteRenderer = eventElement.sizeDefiningObject;
 				}
 			}
 			if (!(spriteRenderer == null))
@@ -2220,13 +2216,13 @@ public class GameMap : IMap
 				if (this.mapQuestEvent.itemHandler != null && this.mapQuestEvent.itemHandler.collectibles.Count != 0)
 				{
 					// There is one byte for each collectible, and the byte index wraps past 255.
-					byte[] array = new byte[this.mapQuestEvent.itemHandler.collectibles.Count];
+					byte[] collectedCounts = new byte[this.mapQuestEvent.itemHandler.collectibles.Count];
 					byte b = 0;
 					foreach (QuestCollectible questCollectible in this.mapQuestEvent.itemHandler.collectibles)
 					{
-						array[b++] = questCollectible.collected;
+						collectedCounts[b++] = questCollectible.collected;
 					}
-					this.mapTarget.quest.SetCollectedItemCounts(array);
+					this.mapTarget.quest.SetCollectedItemCounts(collectedCounts);
 				}
 				this.mapTarget.quest.variables.Clear();
 				if (this.mapQuestEvent.quest.variables.Count != 0)
@@ -2339,9 +2335,9 @@ public class GameMap : IMap
 	{
 		this.SetDangerLevels(this.startRoom);
 		this.roomsSortedByDistanceFromStart = new List<Room>();
-		foreach (Room item in this.roomList)
+		foreach (Room room in this.roomList)
 		{
-			this.roomsSortedByDistanceFromStart.Add(item);
+			this.roomsSortedByDistanceFromStart.Add(room);
 		}
 		GameMap.QuicksortByDistance(this.roomsSortedByDistanceFromStart, 0, this.roomsSortedByDistanceFromStart.Count - 1);
 	}
@@ -2349,7 +2345,7 @@ public class GameMap : IMap
 	public int GetDangerBaseData(int index)
 	{
 		// This is the size of the repeating tail that indexes beyond the table cycle through.
-		int num = 5;
+		int tailLength = 5;
 		if (index < this.dangerBaseData.Length)
 		{
 			return this.dangerBaseData[index];
@@ -2357,70 +2353,70 @@ public class GameMap : IMap
 		// Indexes past the table wrap around its last five entries. The table has 33 entries, so
 		// index 33 maps to 28, index 37 maps to 32 and index 38 maps to 28 again. A table shorter
 		// than five entries would give a negative index here.
-		int num2 = this.dangerBaseData.Length - num;
-		int num3 = num2 + (index - num2) % num;
-		return this.dangerBaseData[num3];
+		int tailStart = this.dangerBaseData.Length - tailLength;
+		int wrappedIndex = tailStart + (index - tailStart) % tailLength;
+		return this.dangerBaseData[wrappedIndex];
 	}
 
 	public float DangerFunction(int counter, bool eventDanger)
 	{
-		float num = 0f;
+		float danger = 0f;
 		if (!eventDanger)
 		{
 			int totalLandingPartySize = MonoSingletonMultiScene<LandingPartyInstantiator>.instance.GetTotalLandingPartySize();
-			float num2 = (float)Singleton<SettingsManager>.instance.actualASSLevel;
-			float num3 = (float)counter + 1f;
+			float assLevel = (float)Singleton<SettingsManager>.instance.actualASSLevel;
+			float distanceStep = (float)counter + 1f;
 			// This term fades linearly from 0.12 at counter 0 to 0 at counter 34 and stays at 0
-			// after that. num3 is counter + 1, so at counter 0 the term is 0.12 * 34/35, about
+			// after that. distanceStep is counter + 1, so at counter 0 the term is 0.12 * 34/35, about
 			// 0.1166.
-			float num4 = 0.12f * Mathf.Max(0f, (35f - num3) / 35f);
+			float fadeTerm = 0.12f * Mathf.Max(0f, (35f - distanceStep) / 35f);
 			// This term grows with distance up to counter 34 and is scaled by party size. With a
 			// party of 2 at counter 34 it is -0.08 * 1 * 6/6 = -0.08. A party of 8 makes it 0.
-			float num5 = -0.08f * Mathf.Min(1f, num3 / 35f) * (6f - ((float)totalLandingPartySize - 2f)) / 6f;
+			float partyTerm = -0.08f * Mathf.Min(1f, distanceStep / 35f) * (6f - ((float)totalLandingPartySize - 2f)) / 6f;
 			// The base value is multiplied by a factor that is exactly 1 at ASS level 3. Above
 			// level 3 the factor moves by the two terms above for each level, and below level 3 it
 			// moves the other way. A base value of 0 stays 0 whatever the factor.
-			num = (float)this.GetDangerBaseData(counter) * ((num2 - 3f) * (num5 + num4) + 1f);
+			danger = (float)this.GetDangerBaseData(counter) * ((assLevel - 3f) * (partyTerm + fadeTerm) + 1f);
 			// On the main ship, values below 10 get a 50% chance of a random extra 15 to 34. Range
 			// with ints excludes the upper bound.
-			if (this is MainShipMap && num < 10f && UnityEngine.Random.Range(0, 100) < 50)
+			if (this is MainShipMap && danger < 10f && UnityEngine.Random.Range(0, 100) < 50)
 			{
-				num += (float)UnityEngine.Random.Range(15, 35);
+				danger += (float)UnityEngine.Random.Range(15, 35);
 			}
-			if (!(this is MainShipMap) && num > 0f && this.mapTarget.mapGenerationInitialDangerLevel < 8)
+			if (!(this is MainShipMap) && danger > 0f && this.mapTarget.mapGenerationInitialDangerLevel < 8)
 			{
 				// Below initial danger 8, the value is scaled by 0.5 + 0.06 * level. The result is
-				// then clamped to between 10 and 20 + 6 * level. At level 4 with num 40, this
+				// then clamped to between 10 and 20 + 6 * level. At level 4 with danger 40, this
 				// gives 40 * 0.74 = 29.6, then clamped to the range [10, 44]. This step only
-				// applies when num > 0, so rooms at base 0 stay at 0.
-				num *= 0.5f + (float)this.mapTarget.mapGenerationInitialDangerLevel * 0.06f;
-				num = Mathf.Clamp(num, 10f, (float)(20 + 6 * this.mapTarget.mapGenerationInitialDangerLevel));
+				// applies when danger > 0, so rooms at base 0 stay at 0.
+				danger *= 0.5f + (float)this.mapTarget.mapGenerationInitialDangerLevel * 0.06f;
+				danger = Mathf.Clamp(danger, 10f, (float)(20 + 6 * this.mapTarget.mapGenerationInitialDangerLevel));
 			}
-			if (MonoSingletonMultiScene<GameManager>.instance.playthrough > 1 && num > 0f)
+			if (MonoSingletonMultiScene<GameManager>.instance.playthrough > 1 && danger > 0f)
 			{
-				num *= 1.5f;
+				danger *= 1.5f;
 			}
 			if (this is MainShipMap && TechTree.host.general_III.achieved && MonoSingletonMultiScene<GameManager>.instance.shipEventSet)
 			{
-				num *= 0.75f;
+				danger *= 0.75f;
 			}
 			// The running maximum is updated on every call, so the extra calls in SetDangerLevels
 			// only matter there for the maximum.
-			if (num > this.highestDangerLevel)
+			if (danger > this.highestDangerLevel)
 			{
-				this.highestDangerLevel = num;
+				this.highestDangerLevel = danger;
 			}
 		}
 		else
 		{
 			// Event danger is the raw table value and skips every multiplier above.
-			num = (float)this.GetDangerBaseData(counter);
-			if (num > this.highestEventDangerLevel)
+			danger = (float)this.GetDangerBaseData(counter);
+			if (danger > this.highestEventDangerLevel)
 			{
-				this.highestEventDangerLevel = num;
+				this.highestEventDangerLevel = danger;
 			}
 		}
-		return num;
+		return danger;
 	}
 
 	protected string GetFirstEncounterEventTableName(Room room)
@@ -2435,18 +2431,18 @@ public class GameMap : IMap
 	/// </summary>
 	protected void SetupFirstEncounters()
 	{
-		int num = 0;
+		int newGroupCount = 0;
 		EnemyEncounterGroup enemyEncounterGroup = EnemyEncounterGroup.invalid;
-		List<EnemyEncounterGroup> list = new List<EnemyEncounterGroup>();
+		List<EnemyEncounterGroup> seenGroups = new List<EnemyEncounterGroup>();
 		foreach (Room room in this.roomList)
 		{
-			if (!MonoSingletonMultiScene<FirstEncounterHandler>.instance.RoomTypeHasHadEncounterBefore(room, ref enemyEncounterGroup, 0) && enemyEncounterGroup != EnemyEncounterGroup.invalid && !list.Contains(enemyEncounterGroup))
+			if (!MonoSingletonMultiScene<FirstEncounterHandler>.instance.RoomTypeHasHadEncounterBefore(room, ref enemyEncounterGroup, 0) && enemyEncounterGroup != EnemyEncounterGroup.invalid && !seenGroups.Contains(enemyEncounterGroup))
 			{
-				list.Add(enemyEncounterGroup);
+				seenGroups.Add(enemyEncounterGroup);
 			}
 		}
-		num = list.Count;
-		list.Clear();
+		newGroupCount = seenGroups.Count;
+		seenGroups.Clear();
 		for (;;)
 		{
 			Room room2 = null;
@@ -2455,9 +2451,9 @@ public class GameMap : IMap
 				Room room3 = this.roomsSortedByDistanceFromStart[i];
 				if (!room3.overrideEventAssigned)
 				{
-					if (!MonoSingletonMultiScene<FirstEncounterHandler>.instance.RoomTypeHasHadEncounterBefore(room3, ref enemyEncounterGroup, (ushort)this.mapTarget.ID) && !list.Contains(enemyEncounterGroup) && room3.distanceFromStartRoom >= MonoSingletonMultiScene<FirstEncounterHandler>.instance.GetEncounterGroupDistanceFromStartRoom(enemyEncounterGroup))
+					if (!MonoSingletonMultiScene<FirstEncounterHandler>.instance.RoomTypeHasHadEncounterBefore(room3, ref enemyEncounterGroup, (ushort)this.mapTarget.ID) && !seenGroups.Contains(enemyEncounterGroup) && room3.distanceFromStartRoom >= MonoSingletonMultiScene<FirstEncounterHandler>.instance.GetEncounterGroupDistanceFromStartRoom(enemyEncounterGroup))
 					{
-						list.Add(enemyEncounterGroup);
+						seenGroups.Add(enemyEncounterGroup);
 						room2 = room3;
 						break;
 					}
@@ -2469,8 +2465,8 @@ public class GameMap : IMap
 				room2.SetEventTableTemplate(MonoSingletonMultiScene<EventTableHandler>.instance.GetTable(MonoSingletonMultiScene<FirstEncounterHandler>.instance.GetEncounterEventTableName(enemyEncounterGroup)));
 				room2.overrideEventAssigned = true;
 			}
-			num--;
-			if (num <= 0)
+			newGroupCount--;
+			if (newGroupCount <= 0)
 			{
 				break;
 			}
@@ -2490,9 +2486,9 @@ public class GameMap : IMap
 			return this.bossRoom;
 		}
 		Room room = null;
-		bool flag = false;
+		bool allowNearerRooms = false;
 		RoomType roomType = requirement.roomType;
-		InsideRoomType[] array = requirement.bunkerTypes.ToArray();
+		InsideRoomType[] bunkerTypes = requirement.bunkerTypes.ToArray();
 		bool searchAgain;
 		do
 		{
@@ -2516,7 +2512,7 @@ public class GameMap : IMap
 						{
 							continue;
 						}
-						if (room2.type != RoomType.outside && array.Length != 0 && !array.Contains(InsideRoomType.any, -1) && !array.Contains(room2.insideRoomType, -1))
+						if (room2.type != RoomType.outside && bunkerTypes.Length != 0 && !bunkerTypes.Contains(InsideRoomType.any, -1) && !bunkerTypes.Contains(room2.insideRoomType, -1))
 						{
 							continue;
 						}
@@ -2537,8 +2533,7 @@ public class GameMap : IMap
 							continue;
 						}
 					}
-					bool flag2 = room2.distanceFromStartRoom >= questRoom.distanceFromStartRoom;
-					if (flag2 || flag)
+					if (room2.distanceFromStartRoom >= questRoom.distanceFromStartRoom || allowNearerRooms)
 					{
 						if (room == null)
 						{
@@ -2551,9 +2546,9 @@ public class GameMap : IMap
 					}
 				}
 			}
-			if (room == null && !strictMatch && !flag)
+			if (room == null && !strictMatch && !allowNearerRooms)
 			{
-				flag = true;
+				allowNearerRooms = true;
 				searchAgain = true;
 			}
 		}
@@ -2581,87 +2576,87 @@ public class GameMap : IMap
 			}
 			return result;
 		}
-		int num = 0;
-		List<Room> list = new List<Room>();
-		List<Room> list2 = new List<Room>();
-		List<Room> list3 = new List<Room>();
-		list2.Add(startRoom);
+		int distance = 0;
+		List<Room> visited = new List<Room>();
+		List<Room> currentRing = new List<Room>();
+		List<Room> nextRing = new List<Room>();
+		currentRing.Add(startRoom);
 		do
 		{
-			foreach (Room room in list2)
+			foreach (Room room in currentRing)
 			{
-				bool flag = false;
+				bool skip = false;
 				if (ignoreRooms != null)
 				{
 					foreach (Room room2 in ignoreRooms)
 					{
 						if (room == room2)
 						{
-							flag = true;
+							skip = true;
 							break;
 						}
 					}
 				}
 				if (room == this.startRoom)
 				{
-					flag = true;
+					skip = true;
 				}
 				if (IgnoreRoomsWithEvent && room.randomEvent != null && room.randomEvent.eventData != EventData.empty && room.overrideEventAssigned)
 				{
-					flag = true;
+					skip = true;
 				}
-				if (minDistance > 0 && num < minDistance)
+				if (minDistance > 0 && distance < minDistance)
 				{
-					flag = true;
+					skip = true;
 				}
-				if (maxDistance > 0 && num > maxDistance)
+				if (maxDistance > 0 && distance > maxDistance)
 				{
-					flag = true;
+					skip = true;
 				}
 				// Rooms of type notSet match any requested type.
 				if (room.type != roomType && room.type != RoomType.notSet)
 				{
-					flag = true;
+					skip = true;
 				}
-				if (roomRequirements != null && !flag)
+				if (roomRequirements != null && !skip)
 				{
 					foreach (EventCondition eventCondition in roomRequirements)
 					{
 						if (!eventCondition.TestRoom(room))
 						{
-							flag = true;
+							skip = true;
 							break;
 						}
 					}
 				}
-				if (room != startRoom && !flag)
+				if (room != startRoom && !skip)
 				{
 					return room;
 				}
-				list.Add(room);
+				visited.Add(room);
 				foreach (Door door in room.doors)
 				{
 					Room room3 = door.getRooms[0];
 					Room room4 = door.getRooms[1];
-					if (room3 != room && !list3.Contains(room3) && !list.Contains(room3))
+					if (room3 != room && !nextRing.Contains(room3) && !visited.Contains(room3))
 					{
-						list3.Add(room3);
+						nextRing.Add(room3);
 					}
-					if (room4 != room && !list3.Contains(room4) && !list.Contains(room4))
+					if (room4 != room && !nextRing.Contains(room4) && !visited.Contains(room4))
 					{
-						list3.Add(room4);
+						nextRing.Add(room4);
 					}
 				}
 			}
-			list2.Clear();
-			foreach (Room item in list3)
+			currentRing.Clear();
+			foreach (Room nextRoom in nextRing)
 			{
-				list2.Add(item);
+				currentRing.Add(nextRoom);
 			}
-			list3.Clear();
-			num++;
+			nextRing.Clear();
+			distance++;
 		}
-		while (list2.Count > 0 && num < 1000);
+		while (currentRing.Count > 0 && distance < 1000);
 		return null;
 	}
 
@@ -2672,24 +2667,24 @@ public class GameMap : IMap
 	/// </summary>
 	private Room HandleElevatorSideRooms(Room room)
 	{
-		Room room2 = null;
-		bool flag = false;
+		Room neighbour = null;
+		bool elevatorOnLeft = false;
 		Room result = null;
-		room2 = room.GetRoomAtDirection(false, true, false, 0f);
-		if (room2 == null || room2.type != RoomType.elevator || !room2.dangerLevelAssigned)
+		neighbour = room.GetRoomAtDirection(false, true, false, 0f);
+		if (neighbour == null || neighbour.type != RoomType.elevator || !neighbour.dangerLevelAssigned)
 		{
-			room2 = room.GetRoomAtDirection(true, true, false, 0f);
-			flag = true;
+			neighbour = room.GetRoomAtDirection(true, true, false, 0f);
+			elevatorOnLeft = true;
 		}
-		if (room2 != null && room2.type == RoomType.elevator && room2.dangerLevelAssigned)
+		if (neighbour != null && neighbour.type == RoomType.elevator && neighbour.dangerLevelAssigned)
 		{
-			if (flag)
+			if (elevatorOnLeft)
 			{
-				result = room2.GetRoomAtDirection(true, true, true, room.FloorHeight(room.boundaries.x, room.boundaries.y, false));
+				result = neighbour.GetRoomAtDirection(true, true, true, room.FloorHeight(room.boundaries.x, room.boundaries.y, false));
 			}
 			else
 			{
-				result = room2.GetRoomAtDirection(false, true, true, room.FloorHeight(room.boundaries.x, room.boundaries.y, false));
+				result = neighbour.GetRoomAtDirection(false, true, true, room.FloorHeight(room.boundaries.x, room.boundaries.y, false));
 			}
 		}
 		return result;
@@ -2703,20 +2698,20 @@ public class GameMap : IMap
 	/// </summary>
 	private void SetDangerLevels(Room startRoom)
 	{
-		int num = 0;
-		List<Room> list = new List<Room>();
-		List<Room> list2 = new List<Room>();
-		list.Add(startRoom);
+		int distance = 0;
+		List<Room> currentRing = new List<Room>();
+		List<Room> nextRing = new List<Room>();
+		currentRing.Add(startRoom);
 		do
 		{
-			foreach (Room room in list)
+			foreach (Room room in currentRing)
 			{
 				if (!room.dangerLevelAssigned)
 				{
-					room.SetDangerLevel(this.DangerFunction(num, false), this.DangerFunction(num, true), num);
-					if (this.mapHighestRoomDistance < num)
+					room.SetDangerLevel(this.DangerFunction(distance, false), this.DangerFunction(distance, true), distance);
+					if (this.mapHighestRoomDistance < distance)
 					{
-						this.mapHighestRoomDistance = num;
+						this.mapHighestRoomDistance = distance;
 					}
 				}
 				Room room2 = this.HandleElevatorSideRooms(room);
@@ -2725,41 +2720,41 @@ public class GameMap : IMap
 					// A room beside an elevator is given the danger of a ring 18 steps closer,
 					// with a minimum of 1. Its stored distance stays at its first value if one was
 					// already assigned.
-					room2.SetDangerLevel(this.DangerFunction(Mathf.Max(1, num - 18), false), this.DangerFunction(Mathf.Max(1, num - 18), true), (!room2.dangerLevelAssigned) ? num : room2.distanceFromStartRoom);
-					if (this.mapHighestRoomDistance < num)
+					room2.SetDangerLevel(this.DangerFunction(Mathf.Max(1, distance - 18), false), this.DangerFunction(Mathf.Max(1, distance - 18), true), (!room2.dangerLevelAssigned) ? distance : room2.distanceFromStartRoom);
+					if (this.mapHighestRoomDistance < distance)
 					{
-						this.mapHighestRoomDistance = num;
+						this.mapHighestRoomDistance = distance;
 					}
 				}
-				if (this.DangerFunction(num, false) > this.highestDangerLevel)
+				if (this.DangerFunction(distance, false) > this.highestDangerLevel)
 				{
-					this.highestDangerLevel = this.DangerFunction(num, false);
+					this.highestDangerLevel = this.DangerFunction(distance, false);
 				}
-				if (this.DangerFunction(num, true) > this.highestEventDangerLevel)
+				if (this.DangerFunction(distance, true) > this.highestEventDangerLevel)
 				{
-					this.highestEventDangerLevel = this.DangerFunction(num, true);
+					this.highestEventDangerLevel = this.DangerFunction(distance, true);
 				}
 				foreach (Door door in room.doors)
 				{
 					if (door.getRooms[0].roomID != room.roomID && !door.getRooms[0].dangerLevelAssigned)
 					{
-						list2.Add(door.getRooms[0]);
+						nextRing.Add(door.getRooms[0]);
 					}
 					if (door.getRooms[1].roomID != room.roomID && !door.getRooms[1].dangerLevelAssigned)
 					{
-						list2.Add(door.getRooms[1]);
+						nextRing.Add(door.getRooms[1]);
 					}
 				}
 			}
-			list.Clear();
-			foreach (Room item in list2)
+			currentRing.Clear();
+			foreach (Room nextRoom in nextRing)
 			{
-				list.Add(item);
+				currentRing.Add(nextRoom);
 			}
-			list2.Clear();
-			num++;
+			nextRing.Clear();
+			distance++;
 		}
-		while (list.Count > 0 && num < 100000);
+		while (currentRing.Count > 0 && distance < 100000);
 	}
 
 	public int highestRoomDistance
@@ -2793,11 +2788,11 @@ public class GameMap : IMap
 	protected virtual void GenerateCeilingSortedList()
 	{
 		this.ceilingSortedSingleDoorRooms = new List<Room>();
-		using (List<Room>.Enumerator enumerator = this.rooms.GetEnumerator())
+		using (List<Room>.Enumerator roomEnumerator = this.rooms.GetEnumerator())
 		{
-			while (enumerator.MoveNext())
+			while (roomEnumerator.MoveNext())
 			{
-				Room r = enumerator.Current;
+				Room r = roomEnumerator.Current;
 				if (r.doors.Count == 1)
 				{
 					this.ceilingSortedSingleDoorRooms.Add(r);
@@ -2822,11 +2817,11 @@ public class GameMap : IMap
 	protected virtual void GenerateCeilingSortedPseudoRoomList()
 	{
 		this.ceilingSortedPseudoRooms = new List<TileMapRoom>();
-		using (List<TileMapRoom>.Enumerator enumerator = this.tileMapNodes[0].node.rooms.GetEnumerator())
+		using (List<TileMapRoom>.Enumerator roomEnumerator = this.tileMapNodes[0].node.rooms.GetEnumerator())
 		{
-			while (enumerator.MoveNext())
+			while (roomEnumerator.MoveNext())
 			{
-				TileMapRoom tr = enumerator.Current;
+				TileMapRoom tr = roomEnumerator.Current;
 				if (tr.doors.Count == 1)
 				{
 					this.ceilingSortedPseudoRooms.Add(tr);
@@ -2853,30 +2848,30 @@ public class GameMap : IMap
 	/// </summary>
 	protected Room FindValidEntranceRoom()
 	{
-		bool flag = false;
+		bool blocked = false;
 		Room result = null;
-		bool flag2 = false;
-		using (List<Room>.Enumerator enumerator = this.ceilingSortedSingleDoorRooms.GetEnumerator())
+		bool doorOnLeft = false;
+		using (List<Room>.Enumerator roomEnumerator = this.ceilingSortedSingleDoorRooms.GetEnumerator())
 		{
-			while (enumerator.MoveNext())
+			while (roomEnumerator.MoveNext())
 			{
-				Room room = enumerator.Current;
-				flag = false;
-				flag2 = (room.doors[0].position.x < room.boundaries.x + room.boundaries.width / 2f);
-				if (flag2)
+				Room room = roomEnumerator.Current;
+				blocked = false;
+				doorOnLeft = (room.doors[0].position.x < room.boundaries.x + room.boundaries.width / 2f);
+				if (doorOnLeft)
 				{
-					float num = room.boundaries.x + room.boundaries.width;
+					float probeX = room.boundaries.x + room.boundaries.width;
 					do
 					{
-						num += MapNodeLoader.pixelUnits;
-						if (this.GetRoom(new Vector3(num, room.boundaries.y, 0f)) != null)
+						probeX += MapNodeLoader.pixelUnits;
+						if (this.GetRoom(new Vector3(probeX, room.boundaries.y, 0f)) != null)
 						{
-							flag = true;
+							blocked = true;
 							break;
 						}
 					}
-					while (num < this.mapWidth);
-					if (!flag)
+					while (probeX < this.mapWidth);
+					if (!blocked)
 					{
 						result = room;
 						break;
@@ -2884,18 +2879,18 @@ public class GameMap : IMap
 				}
 				else
 				{
-					float num2 = room.boundaries.x;
+					float probeX = room.boundaries.x;
 					do
 					{
-						num2 -= MapNodeLoader.pixelUnits;
-						if (this.GetRoom(new Vector3(num2, room.boundaries.y, 0f)) != null)
+						probeX -= MapNodeLoader.pixelUnits;
+						if (this.GetRoom(new Vector3(probeX, room.boundaries.y, 0f)) != null)
 						{
-							flag = true;
+							blocked = true;
 							break;
 						}
 					}
-					while (num2 > 0f);
-					if (!flag)
+					while (probeX > 0f);
+					if (!blocked)
 					{
 						result = room;
 						break;
@@ -2908,58 +2903,58 @@ public class GameMap : IMap
 
 	protected void CreateOutsideRoom()
 	{
-		bool flag = false;
+		bool blocked = false;
 		Room room = null;
-		bool flag2 = false;
-		bool flag3 = false;
+		bool doorOnLeft = false;
+		bool openOnLeft = false;
 		foreach (Room room2 in this.ceilingSortedSingleDoorRooms)
 		{
-			flag = false;
-			flag2 = (room2.doors[0].position.x < room2.boundaries.x + room2.boundaries.width / 2f);
-			if (flag2)
+			blocked = false;
+			doorOnLeft = (room2.doors[0].position.x < room2.boundaries.x + room2.boundaries.width / 2f);
+			if (doorOnLeft)
 			{
-				float num = room2.boundaries.x + room2.boundaries.width;
+				float probeX = room2.boundaries.x + room2.boundaries.width;
 				do
 				{
-					num += MapNodeLoader.pixelUnits;
-					if (this.GetRoom(new Vector3(num, room2.boundaries.y, 0f)) != null)
+					probeX += MapNodeLoader.pixelUnits;
+					if (this.GetRoom(new Vector3(probeX, room2.boundaries.y, 0f)) != null)
 					{
-						flag = true;
+						blocked = true;
 						break;
 					}
 				}
-				while (num < this.mapWidth);
-				if (!flag)
+				while (probeX < this.mapWidth);
+				if (!blocked)
 				{
 					room = room2;
-					flag3 = false;
+					openOnLeft = false;
 					break;
 				}
 			}
 			else
 			{
-				float num2 = room2.boundaries.x;
+				float probeX = room2.boundaries.x;
 				do
 				{
-					num2 -= MapNodeLoader.pixelUnits;
-					if (this.GetRoom(new Vector3(num2, room2.boundaries.y, 0f)) != null)
+					probeX -= MapNodeLoader.pixelUnits;
+					if (this.GetRoom(new Vector3(probeX, room2.boundaries.y, 0f)) != null)
 					{
-						flag = true;
+						blocked = true;
 						break;
 					}
 				}
-				while (num2 > 0f);
-				if (!flag)
+				while (probeX > 0f);
+				if (!blocked)
 				{
 					room = room2;
-					flag3 = true;
+					openOnLeft = true;
 					break;
 				}
 			}
 		}
 		if (room != null)
 		{
-			if (flag3)
+			if (openOnLeft)
 			{
 				// The outside zone is attached on the open side. The two doors list the rooms in
 				// opposite order, and each door is added to one room only.
@@ -2982,30 +2977,30 @@ public class GameMap : IMap
 
 	protected Room AddOutsideRoom(Rect rect)
 	{
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(this.roomPrefabs[4], new Vector3(rect.x, rect.y, 0f), Quaternion.identity);
-		gameObject.name = "outside room " + gameObject.GetComponent<OutsideZone>().roomID;
+		GameObject roomObject = (GameObject)UnityEngine.Object.Instantiate(this.roomPrefabs[4], new Vector3(rect.x, rect.y, 0f), Quaternion.identity);
+		roomObject.name = "outside room " + roomObject.GetComponent<OutsideZone>().roomID;
 		if (InitGame.mapContainer != null)
 		{
-			gameObject.transform.parent = InitGame.mapContainer.transform;
+			roomObject.transform.parent = InitGame.mapContainer.transform;
 		}
-		Room component = gameObject.GetComponent<Room>();
-		component.SetParentMap(this);
+		Room room = roomObject.GetComponent<Room>();
+		room.SetParentMap(this);
 		Rect rect2 = new Rect(rect.x, rect.y, rect.width, rect.height);
-		component.SetDimensions(rect2);
-		component.Generate();
-		component.SetTextureSizeInWorldUnits(new Vector2(this.atlasSprite.bounds.max.x - this.atlasSprite.bounds.min.x, this.atlasSprite.bounds.max.y - this.atlasSprite.bounds.min.y));
-		component.ForceRoomType(RoomType.outside);
+		room.SetDimensions(rect2);
+		room.Generate();
+		room.SetTextureSizeInWorldUnits(new Vector2(this.atlasSprite.bounds.max.x - this.atlasSprite.bounds.min.x, this.atlasSprite.bounds.max.y - this.atlasSprite.bounds.min.y));
+		room.ForceRoomType(RoomType.outside);
 		if (MonoSingletonMultiScene<GameManager>.instance == null || MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.metaGame)
 		{
-			if (Singleton<MapManager>.instance != null && Singleton<MapManager>.instance.map != null && Singleton<MapManager>.instance.map.GetRoomState(component.roomID))
+			if (Singleton<MapManager>.instance != null && Singleton<MapManager>.instance.map != null && Singleton<MapManager>.instance.map.GetRoomState(room.roomID))
 			{
-				component.visited = true;
+				room.visited = true;
 			}
 		}
-		this.outsideRoom = component;
-		this.roomList.Add(component);
+		this.outsideRoom = room;
+		this.roomList.Add(room);
 		this.roomCount++;
-		return component;
+		return room;
 	}
 
 	/// <summary>
@@ -3014,25 +3009,25 @@ public class GameMap : IMap
 	/// </summary>
 	protected float GetMapWidthAtRoom(Room room)
 	{
-		float num = 0f;
+		float width = 0f;
 		if (room.doors.Count != 1)
 		{
 			Debug.LogError("Room isn't an edge room!");
 			return 0f;
 		}
-		bool flag = false;
+		bool towardsLeft = false;
 		if (room.GetRoomAtDirection(true, false, false, 0f) != null)
 		{
-			flag = true;
+			towardsLeft = true;
 		}
 		Room room2 = room;
 		do
 		{
-			num += room2.boundaries.width;
-			room2 = room2.GetRoomAtDirection(flag, false, false, 0f);
+			width += room2.boundaries.width;
+			room2 = room2.GetRoomAtDirection(towardsLeft, false, false, 0f);
 		}
 		while (room2 != null);
-		return num;
+		return width;
 	}
 
 	public void AddGeneratedUniqueEvent(EventData data)
@@ -3058,9 +3053,9 @@ public class GameMap : IMap
 		{
 			return null;
 		}
-		Dictionary<Room, EventData> dictionary = new Dictionary<Room, EventData>();
-		List<Room> list = new List<Room>();
-		bool flag = quest.mapQuest && quest.HasSubEventsForEnemyGroup(this.mapTarget.quest.enemyGroup);
+		Dictionary<Room, EventData> eventRooms = new Dictionary<Room, EventData>();
+		List<Room> chosenRooms = new List<Room>();
+		bool ownGroupHasSubEvents = quest.mapQuest && quest.HasSubEventsForEnemyGroup(this.mapTarget.quest.enemyGroup);
 		string enemyGroup = null;
 		foreach (EventQuest.Requirement requirement in quest.requirements)
 		{
@@ -3069,11 +3064,11 @@ public class GameMap : IMap
 				// A map quest keeps only the requirements for its own enemy group when the quest
 				// has them, or the generic ones when it does not. Generic requirements then use
 				// the target's enemy group.
-				if (!flag && requirement.enemyGroup != "generic")
+				if (!ownGroupHasSubEvents && requirement.enemyGroup != "generic")
 				{
 					continue;
 				}
-				if (flag && requirement.enemyGroup != this.mapTarget.quest.enemyGroup)
+				if (ownGroupHasSubEvents && requirement.enemyGroup != this.mapTarget.quest.enemyGroup)
 				{
 					continue;
 				}
@@ -3084,10 +3079,10 @@ public class GameMap : IMap
 			}
 			// Each requirement asks for minRooms to maxRooms rooms, both inclusive. If exactly one
 			// room is wanted and none is found, the whole placement fails with null.
-			int num = UnityEngine.Random.Range(requirement.minRooms, requirement.maxRooms + 1);
-			for (int i = 0; i < num; i++)
+			int wantedRooms = UnityEngine.Random.Range(requirement.minRooms, requirement.maxRooms + 1);
+			for (int i = 0; i < wantedRooms; i++)
 			{
-				Room room = this.FindRoomForQuestEvent(requirement, currentRoom, list, requirement.template.requirements, false, enemyGroup);
+				Room room = this.FindRoomForQuestEvent(requirement, currentRoom, chosenRooms, requirement.template.requirements, false, enemyGroup);
 				if (room != null)
 				{
 					if (room.hasBoss && this.mapTarget.spawnsBoss)
@@ -3095,21 +3090,21 @@ public class GameMap : IMap
 						this.mapTarget.SetRoomState((int)room.roomID, false);
 						this.mapTarget.ResetRoomState(room.roomID);
 					}
-					dictionary.Add(room, requirement.template);
-					list.Add(room);
+					eventRooms.Add(room, requirement.template);
+					chosenRooms.Add(room);
 				}
-				else if (num == 1)
+				else if (wantedRooms == 1)
 				{
 					return null;
 				}
 			}
 		}
-		return dictionary;
+		return eventRooms;
 	}
 
 	public List<GameEntity> FindEntitiesMatchingTypes(List<string> modelGroups, bool ignoreEnemieDroppingQuestitems = true, bool ignoreCloakedEnemies = true)
 	{
-		List<GameEntity> list = new List<GameEntity>();
+		List<GameEntity> matches = new List<GameEntity>();
 		foreach (Room room in this.roomList)
 		{
 			if (!room.secretRoom)
@@ -3122,18 +3117,18 @@ public class GameMap : IMap
 						{
 							if (gameEntity.model != null)
 							{
-								foreach (string text in modelGroups)
+								foreach (string modelGroup in modelGroups)
 								{
-									if (EntityModelManager.instance.IsModelGroup(text))
+									if (EntityModelManager.instance.IsModelGroup(modelGroup))
 									{
-										if (gameEntity.model.modelGroups.StringArrayContains(text))
+										if (gameEntity.model.modelGroups.StringArrayContains(modelGroup))
 										{
-											list.Add(gameEntity);
+											matches.Add(gameEntity);
 										}
 									}
-									else if (gameEntity.model.name == text)
+									else if (gameEntity.model.name == modelGroup)
 									{
-										list.Add(gameEntity);
+										matches.Add(gameEntity);
 									}
 								}
 							}
@@ -3142,7 +3137,7 @@ public class GameMap : IMap
 				}
 			}
 		}
-		return list;
+		return matches;
 	}
 
 	public List<Room> GetPotentialSpawnRoomsForEnemyType(string modelGroup)
@@ -3172,29 +3167,29 @@ public class GameMap : IMap
 	/// </summary>
 	protected static void QuicksortByDistance(List<Room> rooms, int a, int b)
 	{
-		int num = 0;
+		int pivotIndex = 0;
 		if (a < b)
 		{
-			num = GameMap.PartitionQuicksortList(rooms, a, b);
-			GameMap.QuicksortByDistance(rooms, a, num - 1);
-			GameMap.QuicksortByDistance(rooms, num + 1, b);
+			pivotIndex = GameMap.PartitionQuicksortList(rooms, a, b);
+			GameMap.QuicksortByDistance(rooms, a, pivotIndex - 1);
+			GameMap.QuicksortByDistance(rooms, pivotIndex + 1, b);
 		}
 	}
 
 	protected static int PartitionQuicksortList(List<Room> rooms, int a, int b)
 	{
 		int distanceFromStartRoom = rooms[b].distanceFromStartRoom;
-		int num = a - 1;
+		int storeIndex = a - 1;
 		for (int i = a; i < b; i++)
 		{
 			if (rooms[i].distanceFromStartRoom <= distanceFromStartRoom)
 			{
-				num++;
-				GameMap.SwapRoomsInList(rooms, num, i);
+				storeIndex++;
+				GameMap.SwapRoomsInList(rooms, storeIndex, i);
 			}
 		}
-		GameMap.SwapRoomsInList(rooms, num + 1, b);
-		return num + 1;
+		GameMap.SwapRoomsInList(rooms, storeIndex + 1, b);
+		return storeIndex + 1;
 	}
 
 	protected static void SwapRoomsInList(List<Room> rooms, int a, int b)
