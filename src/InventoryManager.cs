@@ -106,11 +106,11 @@ public class InventoryManager : Singleton<InventoryManager>
 		}
 		if (item.stackable)
 		{
-			int num = (int)item.stack;
-			List<InventoryItem> list = this.FindAllItems(item.name);
-			if (list.Count > 0)
+			int remaining = (int)item.stack;
+			List<InventoryItem> sameNameItems = this.FindAllItems(item.name);
+			if (sameNameItems.Count > 0)
 			{
-				foreach (InventoryItem inventoryItem in list)
+				foreach (InventoryItem inventoryItem in sameNameItems)
 				{
 					// The item is skipped when compared with itself, so a stack already in storage
 					// is not counted against its own room.
@@ -121,10 +121,10 @@ public class InventoryManager : Singleton<InventoryManager>
 						// change stored quantities during a simple check. The counting is done on
 						// stack values, which are bytes.
 						byte stack = inventoryItem.stack;
-						while (num > 0 && (int)inventoryItem.stack < (int)inventoryItem.maxStack)
+						while (remaining > 0 && (int)inventoryItem.stack < (int)inventoryItem.maxStack)
 						{
 							inventoryItem.stack += 1;
-							num--;
+							remaining--;
 						}
 						inventoryItem.stack = stack;
 					}
@@ -132,7 +132,7 @@ public class InventoryManager : Singleton<InventoryManager>
 			}
 			// A non-stackable item that gets past the fullness check above fits, as the final
 			// return reports.
-			if (num == 0)
+			if (remaining == 0)
 			{
 				return true;
 			}
@@ -191,7 +191,7 @@ public class InventoryManager : Singleton<InventoryManager>
 	{
 		get
 		{
-			int num = 0;
+			int emptySpace = 0;
 			using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -199,11 +199,11 @@ public class InventoryManager : Singleton<InventoryManager>
 					InventoryItemContainer inventoryItemContainer = enumerator.Current;
 					if (inventoryItemContainer.IsAvailable)
 					{
-						num += inventoryItemContainer.EmptySpace;
+						emptySpace += inventoryItemContainer.EmptySpace;
 					}
 				}
 			}
-			return num;
+			return emptySpace;
 		}
 	}
 
@@ -283,14 +283,14 @@ public class InventoryManager : Singleton<InventoryManager>
     /// </summary>
     public int GetNumItems(string itemName)
     {
-        int num = 0;
+        int count = 0;
         foreach (InventoryItemContainer cont in this.shipStorageContainers)
         {
             for (int i = 0; i < cont.Size; i++)
             {
                 if (cont[i] != null && cont[i].name == itemName)
                 {
-                    num++;
+                    count++;
                 }
             }
         }
@@ -300,11 +300,11 @@ public class InventoryManager : Singleton<InventoryManager>
             {
                 if (cont[i] != null && cont[i].name == itemName)
                 {
-                    num++;
+                    count++;
                 }
             }
         }
-        return num;
+        return count;
     }
 
     /// <summary>
@@ -821,12 +821,12 @@ public class InventoryManager : Singleton<InventoryManager>
 	/// </summary>
 	public bool IsStorageContainerAvailable(int containerIndex)
 	{
-		int num = this.StorageContainerBaseAmount + MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.storageRoom);
+		int availableCount = this.StorageContainerBaseAmount + MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.storageRoom);
 		for (int i = 0; i < this.shipStorageContainers.Count; i++)
 		{
 			if (i == containerIndex)
 			{
-				return i <= num - 1 || !this.shipStorageContainers[i].Empty;
+				return i <= availableCount - 1 || !this.shipStorageContainers[i].Empty;
 			}
 		}
 		return false;
@@ -845,51 +845,51 @@ public class InventoryManager : Singleton<InventoryManager>
 		{
 			return true;
 		}
-		int num = MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.storageRoom);
+		int storageRooms = MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.storageRoom);
 		// A hypothetical removal is applied only when at least one module of that type exists, so
 		// the counts never go below zero.
-		if (roomTypeToRemove == MainShipRoomType.storageRoom && num > 0)
+		if (roomTypeToRemove == MainShipRoomType.storageRoom && storageRooms > 0)
 		{
-			num--;
+			storageRooms--;
 		}
 		if (roomTypeToAdd == MainShipRoomType.storageRoom)
 		{
-			num++;
+			storageRooms++;
 		}
-		int num2 = MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.scienceLab);
-		if (roomTypeToRemove == MainShipRoomType.scienceLab && num2 > 0)
+		int scienceLabs = MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.scienceLab);
+		if (roomTypeToRemove == MainShipRoomType.scienceLab && scienceLabs > 0)
 		{
-			num2--;
+			scienceLabs--;
 		}
 		if (roomTypeToAdd == MainShipRoomType.scienceLab)
 		{
-			num2++;
+			scienceLabs++;
 		}
-		int num3 = MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.armory);
-		if (roomTypeToRemove == MainShipRoomType.armory && num3 > 0)
+		int armories = MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.GetNumberOfModules(MainShipRoomType.armory);
+		if (roomTypeToRemove == MainShipRoomType.armory && armories > 0)
 		{
-			num3--;
+			armories--;
 		}
 		if (roomTypeToAdd == MainShipRoomType.armory)
 		{
-			num3++;
+			armories++;
 		}
 		// Storage capacity is the base amount plus the storage rooms plus the armories. For
 		// example, a base of 2 with 1 storage room and 1 armory gives 4, so indices 0 to 3 are
 		// available and index 4 is not.
 		if (container.IsStorageContainer)
 		{
-			int num4 = this.shipStorageContainers.IndexOf(container);
-			int num5 = this.StorageContainerBaseAmount + num + num3;
-			return num4 <= num5 - 1;
+			int storageIndex = this.shipStorageContainers.IndexOf(container);
+			int storageCapacity = this.StorageContainerBaseAmount + storageRooms + armories;
+			return storageIndex <= storageCapacity - 1;
 		}
 		// Research capacity is the research base amount plus the storage rooms plus the science
 		// labs.
 		if (container.IsResearchContainer)
 		{
-			int num6 = this.researchLabContainers.IndexOf(container);
-			int num7 = this.ResearchContainerBaseAmount + num + num2;
-			return num6 <= num7 - 1;
+			int researchIndex = this.researchLabContainers.IndexOf(container);
+			int researchCapacity = this.ResearchContainerBaseAmount + storageRooms + scienceLabs;
+			return researchIndex <= researchCapacity - 1;
 		}
 		// A container that is neither a storage container nor a research container is always
 		// available.
@@ -937,10 +937,10 @@ public class InventoryManager : Singleton<InventoryManager>
 		// to each maxStack. Stack values are bytes, so a stack's count stays within 0 to 255.
 		if (item.stackable)
 		{
-			List<InventoryItem> list = this.FindAllItems(item.name);
-			if (list.Count > 0)
+			List<InventoryItem> sameNameItems = this.FindAllItems(item.name);
+			if (sameNameItems.Count > 0)
 			{
-				foreach (InventoryItem inventoryItem in list)
+				foreach (InventoryItem inventoryItem in sameNameItems)
 				{
 					if (!(inventoryItem == item))
 					{
@@ -988,18 +988,18 @@ public class InventoryManager : Singleton<InventoryManager>
 	/// </summary>
 	private List<InventoryItem> FindAllItems(string ItemName)
 	{
-		List<InventoryItem> list = new List<InventoryItem>();
+		List<InventoryItem> matches = new List<InventoryItem>();
 		foreach (InventoryItemContainer inventoryItemContainer in this.shipStorageContainers)
 		{
 			foreach (InventoryItem inventoryItem in inventoryItemContainer.ItemGrid)
 			{
 				if (inventoryItem != null && inventoryItem.name == ItemName)
 				{
-					list.Add(inventoryItem);
+					matches.Add(inventoryItem);
 				}
 			}
 		}
-		return list;
+		return matches;
 	}
 
 	/// <summary>
@@ -1139,7 +1139,7 @@ public class InventoryManager : Singleton<InventoryManager>
 	/// </summary>
 	public List<InventoryItem> GetMiscItems(MiscItemType subType, string itemName = null)
 	{
-		List<InventoryItem> list = new List<InventoryItem>();
+		List<InventoryItem> matches = new List<InventoryItem>();
 		using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
@@ -1151,21 +1151,21 @@ public class InventoryManager : Singleton<InventoryManager>
 						InventoryMiscItem inventoryMiscItem = (InventoryMiscItem)inventoryItem;
 						if ((inventoryMiscItem.stats.miscType == subType && itemName == null) || itemName == inventoryMiscItem.name)
 						{
-							list.Add(inventoryItem);
+							matches.Add(inventoryItem);
 						}
 					}
 				}
 			}
 		}
-		return list;
+		return matches;
 	}
 
 	public List<InventoryItem> GetAnyItemsByBaseName(string itemName)
 	{
-		List<InventoryItem> list = new List<InventoryItem>();
-		list.AddRange(this.GetItemsByName(itemName));
-		list.AddRange(this.GetUnidentifiedItemsByName(itemName));
-		return list;
+		List<InventoryItem> matches = new List<InventoryItem>();
+		matches.AddRange(this.GetItemsByName(itemName));
+		matches.AddRange(this.GetUnidentifiedItemsByName(itemName));
+		return matches;
 	}
 
 	/// <summary>
@@ -1174,7 +1174,7 @@ public class InventoryManager : Singleton<InventoryManager>
 	/// </summary>
 	public List<InventoryItem> GetItemsByName(string itemName)
 	{
-		List<InventoryItem> list = new List<InventoryItem>();
+		List<InventoryItem> matches = new List<InventoryItem>();
 		using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
@@ -1183,17 +1183,17 @@ public class InventoryManager : Singleton<InventoryManager>
 				{
 					if (inventoryItem != null && inventoryItem.baseName == itemName)
 					{
-						list.Add(inventoryItem);
+						matches.Add(inventoryItem);
 					}
 				}
 			}
 		}
-		return list;
+		return matches;
 	}
 
 	public List<InventoryItem> GetUnidentifiedItemsByName(string itemName)
 	{
-		List<InventoryItem> list = new List<InventoryItem>();
+		List<InventoryItem> matches = new List<InventoryItem>();
 		using (List<InventoryItemContainer>.Enumerator enumerator = this.researchLabContainers.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
@@ -1202,32 +1202,32 @@ public class InventoryManager : Singleton<InventoryManager>
 				{
 					if (inventoryItem != null && inventoryItem.baseName == itemName)
 					{
-						list.Add(inventoryItem);
+						matches.Add(inventoryItem);
 					}
 				}
 			}
 		}
-		return list;
+		return matches;
 	}
 
 	public int GetHighestSlotID()
 	{
-		int num = -1;
+		int highestSlot = -1;
 		foreach (InventoryItem inventoryItem in this.shipItems)
 		{
-			if (inventoryItem.inventorySlot > num)
+			if (inventoryItem.inventorySlot > highestSlot)
 			{
-				num = inventoryItem.inventorySlot;
+				highestSlot = inventoryItem.inventorySlot;
 			}
 		}
 		foreach (InventoryItem inventoryItem2 in this.shipItems)
 		{
-			if (inventoryItem2.inventorySlot > num)
+			if (inventoryItem2.inventorySlot > highestSlot)
 			{
-				num = inventoryItem2.inventorySlot;
+				highestSlot = inventoryItem2.inventorySlot;
 			}
 		}
-		return num;
+		return highestSlot;
 	}
 
 	/// <summary>
@@ -1254,14 +1254,14 @@ public class InventoryManager : Singleton<InventoryManager>
 	{
 		get
 		{
-			int num = 0;
+			int count = 0;
 			foreach (InventoryItemContainer cont in this.shipStorageContainers)
 			{
 				for (int i = 0; i < cont.Size; i++)
 				{
 					if (cont[i] != null && cont[i] is InventoryFuelPacketMiscItem)
 					{
-						num++;
+						count++;
 					}
 				}
 			}
@@ -1271,11 +1271,11 @@ public class InventoryManager : Singleton<InventoryManager>
 				{
 					if (cont[i] != null && cont[i] is InventoryFuelPacketMiscItem)
 					{
-						num++;
+						count++;
 					}
 				}
 			}
-			return num;
+			return count;
 		}
 	}
 
@@ -1283,14 +1283,14 @@ public class InventoryManager : Singleton<InventoryManager>
 	{
 		get
 		{
-			int num = 0;
+			int count = 0;
 			foreach (InventoryItemContainer cont in this.shipStorageContainers)
 			{
 				for (int i = 0; i < cont.Size; i++)
 				{
 					if (cont[i] != null && cont[i] is InventoryMatterPacketMiscItem)
 					{
-						num++;
+						count++;
 					}
 				}
 			}
@@ -1300,17 +1300,17 @@ public class InventoryManager : Singleton<InventoryManager>
 				{
 					if (cont[i] != null && cont[i] is InventoryMatterPacketMiscItem)
 					{
-						num++;
+						count++;
 					}
 				}
 			}
-			return num;
+			return count;
 		}
 	}
 
     private List<InventoryItem> GetAllItems(bool researchInventory = false)
 	{
-		List<InventoryItem> list = new List<InventoryItem>();
+		List<InventoryItem> allItems = new List<InventoryItem>();
 		using (List<InventoryItemContainer>.Enumerator enumerator = (researchInventory ? this.researchLabContainers : this.shipStorageContainers).GetEnumerator())
 		{
 			while (enumerator.MoveNext())
@@ -1319,12 +1319,12 @@ public class InventoryManager : Singleton<InventoryManager>
 				{
 					if (inventoryItem != null)
 					{
-						list.Add(inventoryItem);
+						allItems.Add(inventoryItem);
 					}
 				}
 			}
 		}
-		return list;
+		return allItems;
 	}
 
 	/// <summary>
@@ -1490,16 +1490,16 @@ public class InventoryManager : Singleton<InventoryManager>
 		{
 			return 0;
 		}
-		int num = item1.baseName.CompareTo(item2.baseName);
-		if (num == 0)
+		int comparison = item1.baseName.CompareTo(item2.baseName);
+		if (comparison == 0)
 		{
-			num = item2.itemLevel.CompareTo(item1.itemLevel);
+			comparison = item2.itemLevel.CompareTo(item1.itemLevel);
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.actualQuality.CompareTo(item1.actualQuality);
+			comparison = item2.actualQuality.CompareTo(item1.actualQuality);
 		}
-		return num;
+		return comparison;
 	}
 
 	/// <summary>
@@ -1519,26 +1519,26 @@ public class InventoryManager : Singleton<InventoryManager>
 		{
 			return -1;
 		}
-		int num = 0;
+		int comparison = 0;
 		if (item1.type == InventoryItem.Type.misc && item2.type == InventoryItem.Type.misc)
 		{
-			num = item2.actualQuality.CompareTo(item1.actualQuality);
-			if (num == 0)
+			comparison = item2.actualQuality.CompareTo(item1.actualQuality);
+			if (comparison == 0)
 			{
-				num = item2.name.CompareTo(item1.name);
+				comparison = item2.name.CompareTo(item1.name);
 			}
-			return num;
+			return comparison;
 		}
-		num = item2.itemLevel.CompareTo(item1.itemLevel);
-		if (num == 0)
+		comparison = item2.itemLevel.CompareTo(item1.itemLevel);
+		if (comparison == 0)
 		{
-			num = item2.actualQuality.CompareTo(item1.actualQuality);
+			comparison = item2.actualQuality.CompareTo(item1.actualQuality);
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.name.CompareTo(item1.name);
+			comparison = item2.name.CompareTo(item1.name);
 		}
-		return num;
+		return comparison;
 	}
 
 	private int CompareByWeight(InventoryItem item1, InventoryItem item2)
@@ -1547,20 +1547,20 @@ public class InventoryManager : Singleton<InventoryManager>
 		{
 			return 0;
 		}
-		int num = item2.actualWeight.CompareTo(item1.actualWeight);
-		if (num == 0)
+		int comparison = item2.actualWeight.CompareTo(item1.actualWeight);
+		if (comparison == 0)
 		{
-			num = item2.actualQuality.CompareTo(item1.actualQuality);
+			comparison = item2.actualQuality.CompareTo(item1.actualQuality);
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.name.CompareTo(item1.name);
+			comparison = item2.name.CompareTo(item1.name);
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.itemLevel.CompareTo(item1.itemLevel);
+			comparison = item2.itemLevel.CompareTo(item1.itemLevel);
 		}
-		return num;
+		return comparison;
 	}
 
 	private int CompareByQuality(InventoryItem item1, InventoryItem item2)
@@ -1569,16 +1569,16 @@ public class InventoryManager : Singleton<InventoryManager>
 		{
 			return 0;
 		}
-		int num = item2.actualQuality.CompareTo(item1.actualQuality);
-		if (num == 0)
+		int comparison = item2.actualQuality.CompareTo(item1.actualQuality);
+		if (comparison == 0)
 		{
-			num = item2.name.CompareTo(item1.name);
+			comparison = item2.name.CompareTo(item1.name);
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.itemLevel.CompareTo(item1.itemLevel);
+			comparison = item2.itemLevel.CompareTo(item1.itemLevel);
 		}
-		return num;
+		return comparison;
 	}
 
 	/// <summary>
@@ -1591,37 +1591,37 @@ public class InventoryManager : Singleton<InventoryManager>
 		{
 			return 0;
 		}
-		int num = item1.type.CompareTo(item2.type);
+		int comparison = item1.type.CompareTo(item2.type);
 		if (item1.type == InventoryItem.Type.tool && item2.type == InventoryItem.Type.tool)
 		{
 			InventoryToolItem inventoryToolItem = item1 as InventoryToolItem;
 			InventoryToolItem inventoryToolItem2 = item2 as InventoryToolItem;
-			num = inventoryToolItem.baseStats.characterClassToggle.CompareTo(inventoryToolItem2.baseStats.characterClassToggle);
-			if (num == 0)
+			comparison = inventoryToolItem.baseStats.characterClassToggle.CompareTo(inventoryToolItem2.baseStats.characterClassToggle);
+			if (comparison == 0)
 			{
-				num = item2.baseName.CompareTo(item1.baseName);
+				comparison = item2.baseName.CompareTo(item1.baseName);
 			}
-			if (num == 0)
+			if (comparison == 0)
 			{
-				num = item2.actualQuality.CompareTo(item1.actualQuality);
+				comparison = item2.actualQuality.CompareTo(item1.actualQuality);
 			}
 		}
 		else
 		{
-			if (num == 0)
+			if (comparison == 0)
 			{
-				num = item2.actualQuality.CompareTo(item1.actualQuality);
+				comparison = item2.actualQuality.CompareTo(item1.actualQuality);
 			}
-			if (num == 0)
+			if (comparison == 0)
 			{
-				num = item2.baseName.CompareTo(item1.baseName);
+				comparison = item2.baseName.CompareTo(item1.baseName);
 			}
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.itemLevel.CompareTo(item1.itemLevel);
+			comparison = item2.itemLevel.CompareTo(item1.itemLevel);
 		}
-		return num;
+		return comparison;
 	}
 
 	private int CompareByNone(InventoryItem item1, InventoryItem item2)
@@ -1654,26 +1654,26 @@ public class InventoryManager : Singleton<InventoryManager>
 		{
 			return -1;
 		}
-		int num = 0;
+		int comparison = 0;
 		if (item1.type == InventoryItem.Type.weapon && item2.type == InventoryItem.Type.weapon)
 		{
 			InventoryWeaponItem inventoryWeaponItem = item1 as InventoryWeaponItem;
 			InventoryWeaponItem inventoryWeaponItem2 = item2 as InventoryWeaponItem;
-			num = inventoryWeaponItem2.dps.CompareTo(inventoryWeaponItem.dps);
+			comparison = inventoryWeaponItem2.dps.CompareTo(inventoryWeaponItem.dps);
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.itemLevel.CompareTo(item1.itemLevel);
+			comparison = item2.itemLevel.CompareTo(item1.itemLevel);
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.actualQuality.CompareTo(item1.actualQuality);
+			comparison = item2.actualQuality.CompareTo(item1.actualQuality);
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.name.CompareTo(item1.name);
+			comparison = item2.name.CompareTo(item1.name);
 		}
-		return num;
+		return comparison;
 	}
 
 	/// <summary>
@@ -1710,36 +1710,36 @@ public class InventoryManager : Singleton<InventoryManager>
 		{
 			return -1;
 		}
-		int num = 0;
+		int comparison = 0;
 		if (item1.type == InventoryItem.Type.armour && item2.type == InventoryItem.Type.armour)
 		{
 			InventoryArmorItem inventoryArmorItem = item1 as InventoryArmorItem;
 			InventoryArmorItem inventoryArmorItem2 = item2 as InventoryArmorItem;
-			num = inventoryArmorItem2.baseStats.armorType.CompareTo(inventoryArmorItem.baseStats.armorType);
-			if (num == 0)
+			comparison = inventoryArmorItem2.baseStats.armorType.CompareTo(inventoryArmorItem.baseStats.armorType);
+			if (comparison == 0)
 			{
-				num = inventoryArmorItem2.actualArmor.CompareTo(inventoryArmorItem.actualArmor);
+				comparison = inventoryArmorItem2.actualArmor.CompareTo(inventoryArmorItem.actualArmor);
 			}
 		}
 		if (item1.type == InventoryItem.Type.helmet && item2.type == InventoryItem.Type.helmet)
 		{
 			InventoryHelmetItem inventoryHelmetItem = item1 as InventoryHelmetItem;
 			InventoryHelmetItem inventoryHelmetItem2 = item2 as InventoryHelmetItem;
-			num = inventoryHelmetItem2.actualArmor.CompareTo(inventoryHelmetItem.actualArmor);
+			comparison = inventoryHelmetItem2.actualArmor.CompareTo(inventoryHelmetItem.actualArmor);
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.itemLevel.CompareTo(item1.itemLevel);
+			comparison = item2.itemLevel.CompareTo(item1.itemLevel);
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.actualQuality.CompareTo(item1.actualQuality);
+			comparison = item2.actualQuality.CompareTo(item1.actualQuality);
 		}
-		if (num == 0)
+		if (comparison == 0)
 		{
-			num = item2.name.CompareTo(item1.name);
+			comparison = item2.name.CompareTo(item1.name);
 		}
-		return num;
+		return comparison;
 	}
 
 	/// <summary>
@@ -1748,8 +1748,7 @@ public class InventoryManager : Singleton<InventoryManager>
 	/// </summary>
 	public void CreateMissionConsumable(ConsumableType type, int amount)
 	{
-		ConsumableType consumableType = type;
-		if (consumableType != ConsumableType.environmentScanner)
+		if (type != ConsumableType.environmentScanner)
 		{
 			return;
 		}
@@ -1767,52 +1766,52 @@ public class InventoryManager : Singleton<InventoryManager>
 	public void CreateMissionConsumables()
 	{
 		this.missionConsumableList.Clear();
-		InventoryConsumableMiscItem inventoryConsumableMiscItem = Singleton<InventoryManager>.instance.CreateRandomFromModel("Medkit", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
-		if (inventoryConsumableMiscItem != null)
+		InventoryConsumableMiscItem medkits = Singleton<InventoryManager>.instance.CreateRandomFromModel("Medkit", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
+		if (medkits != null)
 		{
 			// Medkits number 5, or 10 with general_VI researched. A medical bay adds 3, for a
 			// total of 8 or 13.
-			inventoryConsumableMiscItem.stack = (byte)(TechTree.local.general_VI.achieved ? 10 : 5);
+			medkits.stack = (byte)(TechTree.local.general_VI.achieved ? 10 : 5);
 			if (MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.HasModuleOfType(MainShipRoomType.medicalBay))
 			{
-				inventoryConsumableMiscItem.stack = (byte)((int)inventoryConsumableMiscItem.stack + 3);
+				medkits.stack = (byte)((int)medkits.stack + 3);
 			}
-			this.missionConsumableList.Add(inventoryConsumableMiscItem);
+			this.missionConsumableList.Add(medkits);
 		}
 		if (TechTree.local.combatTeleporter.achieved)
 		{
-			InventoryConsumableMiscItem inventoryConsumableMiscItem2 = Singleton<InventoryManager>.instance.CreateRandomFromModel("Combat Teleporter", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
-			if (inventoryConsumableMiscItem2 != null)
+			InventoryConsumableMiscItem combatTeleporters = Singleton<InventoryManager>.instance.CreateRandomFromModel("Combat Teleporter", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
+			if (combatTeleporters != null)
 			{
-				inventoryConsumableMiscItem2.stack = 5;
-				this.missionConsumableList.Add(inventoryConsumableMiscItem2);
+				combatTeleporters.stack = 5;
+				this.missionConsumableList.Add(combatTeleporters);
 			}
 		}
 		if (TechTree.local.general_XI.achieved)
 		{
-			InventoryConsumableMiscItem inventoryConsumableMiscItem5 = Singleton<InventoryManager>.instance.CreateRandomFromModel("Drone Swarm", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
-			if (inventoryConsumableMiscItem5 != null)
+			InventoryConsumableMiscItem droneSwarm = Singleton<InventoryManager>.instance.CreateRandomFromModel("Drone Swarm", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
+			if (droneSwarm != null)
 			{
-				inventoryConsumableMiscItem5.stack = 1;
-				this.missionConsumableList.Add(inventoryConsumableMiscItem5);
+				droneSwarm.stack = 1;
+				this.missionConsumableList.Add(droneSwarm);
 			}
 		}
 		if (TechTree.local.general_XII.achieved)
 		{
-			InventoryConsumableMiscItem inventoryConsumableMiscItem6 = Singleton<InventoryManager>.instance.CreateRandomFromModel("Air Strike", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
-			if (inventoryConsumableMiscItem6 != null)
+			InventoryConsumableMiscItem airStrike = Singleton<InventoryManager>.instance.CreateRandomFromModel("Air Strike", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
+			if (airStrike != null)
 			{
-				inventoryConsumableMiscItem6.stack = 1;
-				this.missionConsumableList.Add(inventoryConsumableMiscItem6);
+				airStrike.stack = 1;
+				this.missionConsumableList.Add(airStrike);
 			}
 		}
 		if (MonoSingletonMultiScene<GameManager>.instance.ship.playerShip.HasModuleOfType(MainShipRoomType.medicalBay))
 		{
-			InventoryConsumableMiscItem inventoryConsumableMiscItem8 = Singleton<InventoryManager>.instance.CreateRandomFromModel("Hyper Wound Gel", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
-			if (inventoryConsumableMiscItem8 != null)
+			InventoryConsumableMiscItem woundGel = Singleton<InventoryManager>.instance.CreateRandomFromModel("Hyper Wound Gel", 1, null, true, true, true, true) as InventoryConsumableMiscItem;
+			if (woundGel != null)
 			{
-				inventoryConsumableMiscItem8.stack = 3;
-				this.missionConsumableList.Add(inventoryConsumableMiscItem8);
+				woundGel.stack = 3;
+				this.missionConsumableList.Add(woundGel);
 			}
 		}
 	}
