@@ -24,7 +24,7 @@ public class GalaxyMap : MonoBehaviour
 	/// This is about 20 pixels around quest planets. GetShipCurrentLocation also reuses it as a
 	/// matching tolerance in map-local units.
 	/// </summary>
-	private const float planetQuestFogRadius = 10 / (float)1000f;
+	private const float planetQuestFogRadius = 10 / 1000f;
 
 	private static GalaxyMap myInstance;
 

@@ -147,19 +147,18 @@ public abstract class IMap : MonoSingleton<IMap>
 		if (MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode)
 		{
 			List<GameObject> roomEventElementPrefabs = MonoSingletonMultiScene<MapPrefabManager>.instance.roomEventElementPrefabs;
-			foreach (GameObject obj in roomEventElementPrefabs)
+			foreach (GameObject prefab in roomEventElementPrefabs)
 			{
-				AddInstantiableElement(obj);
+				AddInstantiableElement(prefab);
 			}
-			GameObject[] array = roomCollidableElementPrefabs;
-			foreach (GameObject obj2 in array)
+			foreach (GameObject prefab in roomCollidableElementPrefabs)
 			{
-				AddInstantiableElement(obj2);
+				AddInstantiableElement(prefab);
 			}
 			List<GameObject> lootContainerPrefabs = MonoSingletonMultiScene<MapPrefabManager>.instance.lootContainerPrefabs;
-			foreach (GameObject obj3 in lootContainerPrefabs)
+			foreach (GameObject prefab in lootContainerPrefabs)
 			{
-				AddInstantiableElement(obj3);
+				AddInstantiableElement(prefab);
 			}
 		}
 		if (Camera.main != null)
@@ -168,30 +167,30 @@ public abstract class IMap : MonoSingleton<IMap>
 		}
 	}
 
-	private void AddInstantiableElement(GameObject obj)
+	private void AddInstantiableElement(GameObject prefab)
 	{
-		if (obj == null)
+		if (prefab == null)
 		{
 			return;
 		}
 		// The first prefab registered under a given name wins; later duplicates are ignored for
 		// both the element and its size.
-		if (!roomEventElements.ContainsKey(obj.name))
+		if (!roomEventElements.ContainsKey(prefab.name))
 		{
-			roomEventElements.Add(obj.name, obj);
+			roomEventElements.Add(prefab.name, prefab);
 		}
-		SpriteRenderer sizeDefiningObject = obj.GetComponent<RoomEventElement>().sizeDefiningObject;
+		SpriteRenderer sizeDefiningObject = prefab.GetComponent<RoomEventElement>().sizeDefiningObject;
 		// Without a size-defining sprite the element is recorded as 0 by 0.
-		SpriteDimensions value = new SpriteDimensions(0f, 0f);
+		SpriteDimensions dimensions = new SpriteDimensions(0f, 0f);
 		if (sizeDefiningObject != null)
 		{
 			Sprite sprite = sizeDefiningObject.sprite;
-			value.width = sprite.bounds.max.x - sprite.bounds.min.x;
-			value.height = sprite.bounds.max.y - sprite.bounds.min.y;
+			dimensions.width = sprite.bounds.max.x - sprite.bounds.min.x;
+			dimensions.height = sprite.bounds.max.y - sprite.bounds.min.y;
 		}
-		if (!elementPrefabDimensions.ContainsKey(obj.name))
+		if (!elementPrefabDimensions.ContainsKey(prefab.name))
 		{
-			elementPrefabDimensions.Add(obj.name, value);
+			elementPrefabDimensions.Add(prefab.name, dimensions);
 		}
 	}
 
@@ -252,16 +251,16 @@ public abstract class IMap : MonoSingleton<IMap>
 	/// </summary>
 	public virtual Room GetNextRoom(Room room)
 	{
-		bool flag = false;
+		bool foundRoom = false;
 		for (int i = 0; i < roomList.Count; i++)
 		{
-			if (flag)
+			if (foundRoom)
 			{
 				return roomList[i];
 			}
 			if (roomList[i] == room)
 			{
-				flag = true;
+				foundRoom = true;
 			}
 		}
 		return null;
@@ -324,37 +323,37 @@ public abstract class IMap : MonoSingleton<IMap>
 	/// </summary>
 	public List<Room> GetFurthestRooms(Room startRoom, int maxDistance = 10000)
 	{
-		List<Room> list = new List<Room>();
-		List<Room> list2 = new List<Room>();
-		HashSet<Room> hashSet = new HashSet<Room>();
-		int num = 0;
-		list.Add(startRoom);
-		hashSet.Add(startRoom);
+		List<Room> currentRing = new List<Room>();
+		List<Room> nextRing = new List<Room>();
+		HashSet<Room> visited = new HashSet<Room>();
+		int distance = 0;
+		currentRing.Add(startRoom);
+		visited.Add(startRoom);
 		do
 		{
-			foreach (Room item in list)
+			foreach (Room room in currentRing)
 			{
-				foreach (Door door in item.doors)
+				foreach (Door door in room.doors)
 				{
-					Room otherRoom = door.GetOtherRoom(item);
-					if (otherRoom != null && !hashSet.Contains(otherRoom))
+					Room otherRoom = door.GetOtherRoom(room);
+					if (otherRoom != null && !visited.Contains(otherRoom))
 					{
-						list2.Add(otherRoom);
-						hashSet.Add(otherRoom);
+						nextRing.Add(otherRoom);
+						visited.Add(otherRoom);
 					}
 				}
 			}
-			// Stopping before the swap keeps the deepest ring in list instead of an empty one.
-			if (list2.Count == 0)
+			// Stopping before the swap keeps the deepest ring in currentRing instead of an empty one.
+			if (nextRing.Count == 0)
 			{
 				break;
 			}
-			list.Clear();
-			list.AddRange(list2);
-			list2.Clear();
+			currentRing.Clear();
+			currentRing.AddRange(nextRing);
+			nextRing.Clear();
 		}
-		while (list.Count != 0 && num++ < maxDistance);
-		return list;
+		while (currentRing.Count != 0 && distance++ < maxDistance);
+		return currentRing;
 	}
 
 	/// <summary>
@@ -363,39 +362,39 @@ public abstract class IMap : MonoSingleton<IMap>
 	/// </summary>
 	public Room GetClosestRoom(Room startRoom, Predicate<Room> condition)
 	{
-		List<Room> list = new List<Room>();
-		List<Room> list2 = new List<Room>();
-		HashSet<Room> hashSet = new HashSet<Room>();
-		int num = 10000;
-		list.Add(startRoom);
-		hashSet.Add(startRoom);
+		List<Room> currentRing = new List<Room>();
+		List<Room> nextRing = new List<Room>();
+		HashSet<Room> visited = new HashSet<Room>();
+		int stepsLeft = 10000;
+		currentRing.Add(startRoom);
+		visited.Add(startRoom);
 		do
 		{
-			foreach (Room item in list)
+			foreach (Room room in currentRing)
 			{
-				if (condition(item))
+				if (condition(room))
 				{
-					return item;
+					return room;
 				}
-				foreach (Door door in item.doors)
+				foreach (Door door in room.doors)
 				{
-					Room otherRoom = door.GetOtherRoom(item);
-					if (otherRoom != null && !hashSet.Contains(otherRoom))
+					Room otherRoom = door.GetOtherRoom(room);
+					if (otherRoom != null && !visited.Contains(otherRoom))
 					{
-						list2.Add(otherRoom);
-						hashSet.Add(otherRoom);
+						nextRing.Add(otherRoom);
+						visited.Add(otherRoom);
 					}
 				}
 			}
-			list.Clear();
-			list.AddRange(list2);
-			list2.Clear();
-			if (list.Count == 0)
+			currentRing.Clear();
+			currentRing.AddRange(nextRing);
+			nextRing.Clear();
+			if (currentRing.Count == 0)
 			{
 				break;
 			}
 		}
-		while (num-- > 0);
+		while (stepsLeft-- > 0);
 		return null;
 	}
 
@@ -413,7 +412,7 @@ public abstract class IMap : MonoSingleton<IMap>
 
 	public List<Room> GetRoomsOfType(InsideRoomType roomType, bool excludeLockedRooms = true, params RoomType[] excludeRoomTypes)
 	{
-		List<Room> list = new List<Room>();
+		List<Room> matches = new List<Room>();
 		foreach (Room room in roomList)
 		{
 			// A room whose only door is locked counts as locked.
@@ -421,39 +420,38 @@ public abstract class IMap : MonoSingleton<IMap>
 			{
 				continue;
 			}
-			bool flag = false;
-			RoomType[] array = excludeRoomTypes;
-			foreach (RoomType roomType2 in array)
+			bool excluded = false;
+			foreach (RoomType excludedType in excludeRoomTypes)
 			{
-				if (room.type == roomType2)
+				if (room.type == excludedType)
 				{
-					flag = true;
+					excluded = true;
 				}
 			}
-			if (!flag)
+			if (!excluded)
 			{
 				InsideRoom insideRoom = room as InsideRoom;
 				if (insideRoom != null && insideRoom.insideRoomType == roomType)
 				{
-					list.Add(room);
+					matches.Add(room);
 				}
 			}
 		}
-		return list;
+		return matches;
 	}
 
 	public List<Room> GetAllOutsideRooms()
 	{
-		List<Room> list = new List<Room>();
+		List<Room> outsideRooms = new List<Room>();
 		foreach (Room room in roomList)
 		{
 			OutsideRoom outsideRoom = room as OutsideRoom;
 			if (outsideRoom != null)
 			{
-				list.Add(room);
+				outsideRooms.Add(room);
 			}
 		}
-		return list;
+		return outsideRooms;
 	}
 
 	public void AddDoor(Door door)
@@ -500,18 +498,18 @@ public abstract class IMap : MonoSingleton<IMap>
 
 	public float GetCompletionPercentage()
 	{
-		int num = 0;
+		int completedRooms = 0;
 		for (int i = 0; i < roomList.Count; i++)
 		{
 			Room room = roomList[i];
 			if (room.IsRandomEventCompleted() && !room.secretRoom)
 			{
-				num++;
+				completedRooms++;
 			}
 		}
 		// Secret rooms are left out of both counts. With 6 of 8 non-secret rooms completed this
 		// gives 0.75.
-		return (float)num / (float)nonSecretRoomCount;
+		return (float)completedRooms / (float)nonSecretRoomCount;
 	}
 
 	public Vector4 GetMapBoundaries()
@@ -521,30 +519,30 @@ public abstract class IMap : MonoSingleton<IMap>
 		if (cachedBoundaries == Vector4.zero || (GameMap)MonoSingleton<IMap>.instance != prevGameMap)
 		{
 			Room room = roomList[0];
-			float num = room.boundaries.x;
-			float num2 = num;
-			float num3 = room.boundaries.y;
-			float num4 = num3;
+			float minX = room.boundaries.x;
+			float maxX = minX;
+			float minY = room.boundaries.y;
+			float maxY = minY;
 			foreach (Room room2 in roomList)
 			{
-				if (room2.boundaries.x < num)
+				if (room2.boundaries.x < minX)
 				{
-					num = room2.boundaries.x;
+					minX = room2.boundaries.x;
 				}
-				if (room2.boundaries.y < num3)
+				if (room2.boundaries.y < minY)
 				{
-					num3 = room2.boundaries.y;
+					minY = room2.boundaries.y;
 				}
-				if (room2.boundaries.x + room2.boundaries.width > num2)
+				if (room2.boundaries.x + room2.boundaries.width > maxX)
 				{
-					num2 = room2.boundaries.x + room2.boundaries.width;
+					maxX = room2.boundaries.x + room2.boundaries.width;
 				}
-				if (room2.boundaries.y + room2.boundaries.height > num4)
+				if (room2.boundaries.y + room2.boundaries.height > maxY)
 				{
-					num4 = room2.boundaries.y + room2.boundaries.height;
+					maxY = room2.boundaries.y + room2.boundaries.height;
 				}
 			}
-			cachedBoundaries = new Vector4(num, num3, num2, num4);
+			cachedBoundaries = new Vector4(minX, minY, maxX, maxY);
 			prevGameMap = (GameMap)MonoSingleton<IMap>.instance;
 		}
 		return cachedBoundaries;
