@@ -143,28 +143,27 @@ public class Haxx : MonoBehaviour
             // ScreenToWorldPoint with mousePosition uses z = 0, so the point sits at the camera's
             // near depth. This suits an orthographic camera; a perspective camera would return the
             // camera position.
-            Vector3 vector = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector3 mouseWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-            Debug.DrawRay(vector, Vector3.right + Vector3.up);
-            RaycastHit[] array = Physics.RaycastAll(ray);
-            foreach (RaycastHit raycastHit in array)
+            Debug.DrawRay(mouseWorldPos, Vector3.right + Vector3.up);
+            foreach (RaycastHit raycastHit in Physics.RaycastAll(ray))
             {
                 Debug.Log(raycastHit.collider.gameObject.name);
             }
             if (Input.GetKeyUp(KeyCode.KeypadEnter))
             {
-                List<InventoryItem> list = new List<InventoryItem>();
+                List<InventoryItem> spawnItems = new List<InventoryItem>();
                 // Runs exactly once, so at most one item is spawned per press.
                 for (int j = 0; j < 1; j++)
                 {
-                    List<InventoryItem.Type> list2 =
+                    List<InventoryItem.Type> itemTypes =
                         new List<InventoryItem.Type>();
-                    list2.Add(InventoryItem.Type.armour);
-                    list2.Add(InventoryItem.Type.helmet);
-                    list2.Add(InventoryItem.Type.tool);
-                    list2.Add(InventoryItem.Type.weapon);
+                    itemTypes.Add(InventoryItem.Type.armour);
+                    itemTypes.Add(InventoryItem.Type.helmet);
+                    itemTypes.Add(InventoryItem.Type.tool);
+                    itemTypes.Add(InventoryItem.Type.weapon);
                     InventoryItem.Type type =
-                        list2.GetRandom<InventoryItem.Type>(false);
+                        itemTypes.GetRandom<InventoryItem.Type>(false);
                     // Only equippable loot is accepted. CreateRandom can return null, and null
                     // items are skipped, so the list may be empty.
                     InventoryItem inventoryItem = Singleton<InventoryManager>
@@ -174,13 +173,13 @@ public class Haxx : MonoBehaviour
                         true, true, true);
                     if (inventoryItem != null)
                     {
-                        list.Add(inventoryItem);
+                        spawnItems.Add(inventoryItem);
                     }
                 }
                 Room closestRoomByDistance = MonoSingleton<IMap>.instance
-                    .GetClosestRoomByDistance(vector);
+                    .GetClosestRoomByDistance(mouseWorldPos);
                 StartCoroutine(RoomLootContainer.SpawnLootInSequence(null,
-                    list, vector, closestRoomByDistance, 0f));
+                    spawnItems, mouseWorldPos, closestRoomByDistance, 0f));
             }
         }
         // L shows the debug rectangle only while held, and not while the chat window has focus, so
@@ -233,7 +232,7 @@ public class Haxx : MonoBehaviour
         Character character = MonoSingleton<CombatUI>.instance.selectedCharacter;
         if (character != null)
         {
-            List<InventoryWeaponItem> list = new List<InventoryWeaponItem>();
+            List<InventoryWeaponItem> rangedWeapons = new List<InventoryWeaponItem>();
             List<Loot> templates = MonoSingletonMultiScene<LootHandler>
                 .instance.GetTemplates((Loot x) => x.type == LootType.weapon);
             foreach (Loot loot in templates)
@@ -248,50 +247,50 @@ public class Haxx : MonoBehaviour
                 if (inventoryWeaponItem.baseStats.weaponType !=
                     WeaponItem.Type.melee)
                 {
-                    list.Add(inventoryWeaponItem);
+                    rangedWeapons.Add(inventoryWeaponItem);
                 }
             }
             // The current weapon's name is read before the weapon is destroyed, because the name
             // is needed afterwards to find the neighbour in the list.
             string baseName = character.weapon.actualStats.baseName;
             character.DestroyCurrentWeapon();
-            InventoryWeaponItem inventoryWeaponItem2 = null;
+            InventoryWeaponItem newWeaponItem = null;
             // The loop does not break, so if several templates share the base name, the last match
             // decides. Example: with 4 weapons and the match at index 3, increase picks index 0.
-            for (int j = 0; j < list.Count; j++)
+            for (int j = 0; j < rangedWeapons.Count; j++)
             {
-                if (list[j].baseName == baseName)
+                if (rangedWeapons[j].baseName == baseName)
                 {
                     if (increase)
                     {
-                        if (j == list.Count - 1)
+                        if (j == rangedWeapons.Count - 1)
                         {
-                            inventoryWeaponItem2 = list[0];
+                            newWeaponItem = rangedWeapons[0];
                         }
                         else
                         {
-                            inventoryWeaponItem2 = list[j + 1];
+                            newWeaponItem = rangedWeapons[j + 1];
                         }
                     }
                     else if (j == 0)
                     {
-                        inventoryWeaponItem2 = list[list.Count - 1];
+                        newWeaponItem = rangedWeapons[rangedWeapons.Count - 1];
                     }
                     else
                     {
-                        inventoryWeaponItem2 = list[j - 1];
+                        newWeaponItem = rangedWeapons[j - 1];
                     }
                 }
             }
             // If the current weapon is melee or otherwise not in the list, the first ranged weapon
             // is used. An empty list throws here, after the old weapon is already gone.
-            if (inventoryWeaponItem2 == null)
+            if (newWeaponItem == null)
             {
-                inventoryWeaponItem2 = list[0];
+                newWeaponItem = rangedWeapons[0];
             }
-            Weapon weapon = character.AddWeapon(inventoryWeaponItem2);
+            Weapon weapon = character.AddWeapon(newWeaponItem);
             character.SetCurrentWeapon(weapon);
-            Debug.Log("Set character's new weapon to " + inventoryWeaponItem2.baseName);
+            Debug.Log("Set character's new weapon to " + newWeaponItem.baseName);
         }
     }
 
@@ -330,16 +329,16 @@ public class Haxx : MonoBehaviour
         {
             return;
         }
-        Vector3 vector = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-        List<InventoryItem> list = new List<InventoryItem>();
+        Vector3 mouseWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        List<InventoryItem> spawnItems = new List<InventoryItem>();
         if (type == InventoryItem.Type.numTypes)
         {
-            List<InventoryItem.Type> list2 = new List<InventoryItem.Type>();
-            list2.Add(InventoryItem.Type.armour);
-            list2.Add(InventoryItem.Type.helmet);
-            list2.Add(InventoryItem.Type.tool);
-            list2.Add(InventoryItem.Type.weapon);
-            type = list2.GetRandom<InventoryItem.Type>(false);
+            List<InventoryItem.Type> itemTypes = new List<InventoryItem.Type>();
+            itemTypes.Add(InventoryItem.Type.armour);
+            itemTypes.Add(InventoryItem.Type.helmet);
+            itemTypes.Add(InventoryItem.Type.tool);
+            itemTypes.Add(InventoryItem.Type.weapon);
+            type = itemTypes.GetRandom<InventoryItem.Type>(false);
         }
         List<Loot> templates = MonoSingletonMultiScene<LootHandler>
             .instance.GetTemplates((Loot x) => x.type == (LootType)type);
@@ -354,7 +353,7 @@ public class Haxx : MonoBehaviour
                     InventoryItem item = Singleton<InventoryManager>.instance.CreateRandomFromModel(loot.lootName,
                         Singleton<CrewManager>.instance.GetCrewLevel(),
                         new QualityTable((ItemQuality)j), true, true, true, true);
-                    list.Add(item);
+                    spawnItems.Add(item);
                 }
                 break;
             }
@@ -369,9 +368,9 @@ public class Haxx : MonoBehaviour
                 (inventoryItemType == typeof(InventoryItem) ||
                 inventoryItem.GetType() == inventoryItemType))
             {
-                if (list.Count < amount)
+                if (spawnItems.Count < amount)
                 {
-                    list.Add(inventoryItem);
+                    spawnItems.Add(inventoryItem);
                 }
                 else
                 {
@@ -380,9 +379,9 @@ public class Haxx : MonoBehaviour
             }
         }
         Room closestRoomByDistance = MonoSingleton<IMap>
-            .instance.GetClosestRoomByDistance(vector);
+            .instance.GetClosestRoomByDistance(mouseWorldPos);
         StartCoroutine(RoomLootContainer.SpawnLootInSequence(null,
-            list, vector, closestRoomByDistance, 0f));
+            spawnItems, mouseWorldPos, closestRoomByDistance, 0f));
     }
 
     public void SpawnLootAtMousePos(string lootName,
@@ -393,8 +392,8 @@ public class Haxx : MonoBehaviour
         {
             return;
         }
-        Vector3 vector = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-        List<InventoryItem> list = new List<InventoryItem>();
+        Vector3 mouseWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        List<InventoryItem> spawnItems = new List<InventoryItem>();
         Loot itemTemplate = MonoSingletonMultiScene<LootHandler>.instance
             .GetItemTemplate(lootName);
         if (itemTemplate == null)
@@ -410,7 +409,7 @@ public class Haxx : MonoBehaviour
                     .instance.CreateRandomFromModel(itemTemplate.lootName,
                     Singleton<CrewManager>.instance.GetCrewLevel(),
                     new QualityTable((ItemQuality)j), true, true, true, true);
-                list.Add(item);
+                spawnItems.Add(item);
             }
         }
         else
@@ -424,14 +423,14 @@ public class Haxx : MonoBehaviour
                 // The same instance is added amount times, not amount separate items.
                 for (int j = 0; j < amount; j++)
                 {
-                    list.Add(inventoryItem);
+                    spawnItems.Add(inventoryItem);
                 }
             }
         }
         Room closestRoomByDistance = MonoSingleton<IMap>
-            .instance.GetClosestRoomByDistance(vector);
+            .instance.GetClosestRoomByDistance(mouseWorldPos);
         StartCoroutine(RoomLootContainer.SpawnLootInSequence(null,
-            list, vector, closestRoomByDistance, 0f));
+            spawnItems, mouseWorldPos, closestRoomByDistance, 0f));
     }
 
     public void OnMouseOut(GameEntity target)
