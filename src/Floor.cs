@@ -84,31 +84,31 @@ public class Floor : MonoBehaviour
 		topEndVector = ScaleByVector(topEndVector, scale);
 		if (topEndVector.x < topStartVector.x)
 		{
-			Vector3 vector = topEndVector;
+			Vector3 oldTopEnd = topEndVector;
 			topEndVector = topStartVector;
-			topStartVector = vector;
+			topStartVector = oldTopEnd;
 		}
 		if (bottomEndVector.x < bottomStartVector.x)
 		{
-			Vector3 vector2 = bottomEndVector;
+			Vector3 oldBottomEnd = bottomEndVector;
 			bottomEndVector = bottomStartVector;
-			bottomStartVector = vector2;
+			bottomStartVector = oldBottomEnd;
 		}
 		topY *= scale.y;
 		bottomY *= scale.y;
 		if (topY < bottomY)
 		{
-			float num = bottomY;
+			float oldBottomY = bottomY;
 			bottomY = topY;
-			topY = num;
+			topY = oldBottomY;
 		}
 		minX *= scale.x;
 		maxX *= scale.x;
 		if (maxX < minX)
 		{
-			float num2 = minX;
+			float oldMinX = minX;
 			minX = maxX;
-			maxX = num2;
+			maxX = oldMinX;
 		}
 		if (scale.x < 0f)
 		{
@@ -122,9 +122,9 @@ public class Floor : MonoBehaviour
 		}
 		if (scale.y < 0f)
 		{
-			float[] array = minFloorY;
+			float[] oldMinFloorY = minFloorY;
 			minFloorY = maxFloorY;
-			maxFloorY = array;
+			maxFloorY = oldMinFloorY;
 		}
 		for (int i = 0; i < floorNodeList.Count; i++)
 		{
@@ -190,14 +190,14 @@ public class Floor : MonoBehaviour
 			minFloorY[i] = 1000000f;
 			maxFloorY[i] = -100000f;
 		}
-		float num = 0.02f;
+		float step = 0.02f;
 		topY = -100000f;
 		bottomY = 100000f;
 		maxX = -100000f;
 		minX = 100000f;
-		for (float num2 = 0f; num2 < 1f; num2 += num)
+		for (float t = 0f; t < 1f; t += step)
 		{
-			Vector3 point = topSpline.GetPoint(num2);
+			Vector3 point = topSpline.GetPoint(t);
 			if (point.y < bottomY)
 			{
 				bottomY = point.y;
@@ -215,7 +215,7 @@ public class Floor : MonoBehaviour
 				maxX = point.x;
 			}
 			topSplineNodeList.Add(point);
-			point = bottomSpline.GetPoint(num2);
+			point = bottomSpline.GetPoint(t);
 			if (point.y < bottomY)
 			{
 				bottomY = point.y;
@@ -234,42 +234,42 @@ public class Floor : MonoBehaviour
 			}
 			bottomSplineNodeList.Add(point);
 		}
-		int num3 = 0;
-		for (float num4 = topY; num4 > bottomY; num4 -= resolution)
+		int column = 0;
+		for (float y = topY; y > bottomY; y -= resolution)
 		{
 			// The column index restarts on every row, so each column collects its min and max
 			// across all rows.
-			num3 = 0;
-			for (float num5 = minX; num5 < maxX; num5 += resolution)
+			column = 0;
+			for (float x = minX; x < maxX; x += resolution)
 			{
-				Vector3 p = new Vector3(num5, num4, 0f);
+				Vector3 p = new Vector3(x, y, 0f);
 				for (int j = 0; j < topSplineNodeList.Count - 1; j++)
 				{
-					Vector3 vector = topSplineNodeList[j];
-					Vector3 vector2 = topSplineNodeList[j + 1];
-					if (!(vector.x - resolution < p.x) || !(vector2.x + resolution > p.x) || !Utils.areClockwise(vector2 - vector, p - vector))
+					Vector3 topFrom = topSplineNodeList[j];
+					Vector3 topTo = topSplineNodeList[j + 1];
+					if (!(topFrom.x - resolution < p.x) || !(topTo.x + resolution > p.x) || !Utils.areClockwise(topTo - topFrom, p - topFrom))
 					{
 						continue;
 					}
 					for (int k = 0; k < bottomSplineNodeList.Count - 1; k++)
 					{
-						Vector3 vector3 = bottomSplineNodeList[k];
-						Vector3 vector4 = bottomSplineNodeList[k + 1];
-						if (vector3.x - resolution < p.x && vector4.x + resolution > p.x && !Utils.areClockwise(vector4 - vector3, p - vector3))
+						Vector3 bottomFrom = bottomSplineNodeList[k];
+						Vector3 bottomTo = bottomSplineNodeList[k + 1];
+						if (bottomFrom.x - resolution < p.x && bottomTo.x + resolution > p.x && !Utils.areClockwise(bottomTo - bottomFrom, p - bottomFrom))
 						{
 							floorNodeList.Add(p);
-							if (num3 < minFloorY.Length && minFloorY[num3] > p.y)
+							if (column < minFloorY.Length && minFloorY[column] > p.y)
 							{
-								minFloorY[num3] = p.y;
+								minFloorY[column] = p.y;
 							}
-							if (num3 < maxFloorY.Length && maxFloorY[num3] < p.y)
+							if (column < maxFloorY.Length && maxFloorY[column] < p.y)
 							{
-								maxFloorY[num3] = p.y;
+								maxFloorY[column] = p.y;
 							}
 						}
 					}
 				}
-				num3++;
+				column++;
 			}
 		}
 	}
@@ -279,49 +279,49 @@ public class Floor : MonoBehaviour
 		// x is measured from the room boundary. Outside the sampled columns, the spline endpoint
 		// height is returned. Example with resolution 0.05 and offset 0.12: column 2, t = 0.4
 		// toward column 3.
-		float num = x - parentRoom.boundaries.x;
-		int num2 = (int)(num / resolution);
-		if (num2 <= 0)
+		float localX = x - parentRoom.boundaries.x;
+		int column = (int)(localX / resolution);
+		if (column <= 0)
 		{
 			return parentRoom.boundaries.y + bottomStartVector.y;
 		}
-		if (num2 >= minFloorY.Length - 1)
+		if (column >= minFloorY.Length - 1)
 		{
 			return parentRoom.boundaries.y + bottomEndVector.y;
 		}
 		if (useLerp)
 		{
-			float t = (num - (float)num2 * resolution) / resolution;
-			float num3 = parentRoom.boundaries.y + Mathf.Lerp(minFloorY[num2], minFloorY[num2 + 1], t);
-			if (num3 > 100f)
+			float t = (localX - (float)column * resolution) / resolution;
+			float y = parentRoom.boundaries.y + Mathf.Lerp(minFloorY[column], minFloorY[column + 1], t);
+			if (y > 100f)
 			{
-				Debug.Log("yhyy " + num3 + " intX " + num2 + " / " + minFloorY.Length + " minfloorY[intX] " + minFloorY[num2] + " minfloorY[intX+1] " + minFloorY[num2 + 1] + " t " + t);
+				Debug.Log("yhyy " + y + " intX " + column + " / " + minFloorY.Length + " minfloorY[intX] " + minFloorY[column] + " minfloorY[intX+1] " + minFloorY[column + 1] + " t " + t);
 			}
-			return parentRoom.boundaries.y + Mathf.Lerp(minFloorY[num2], minFloorY[num2 + 1], t);
+			return parentRoom.boundaries.y + Mathf.Lerp(minFloorY[column], minFloorY[column + 1], t);
 		}
-		return parentRoom.boundaries.y + minFloorY[num2];
+		return parentRoom.boundaries.y + minFloorY[column];
 	}
 
 	public float GetMaxYforX(float x, bool useLerp = true)
 	{
-		float num = x - parentRoom.boundaries.x;
+		float localX = x - parentRoom.boundaries.x;
 		// Same column lookup as GetMinYforX, but against the upper heights and the top spline's
 		// endpoints.
-		int num2 = (int)((x - parentRoom.boundaries.x) / resolution);
-		if (num2 <= 0)
+		int column = (int)((x - parentRoom.boundaries.x) / resolution);
+		if (column <= 0)
 		{
 			return parentRoom.boundaries.y + topStartVector.y;
 		}
-		if (num2 >= maxFloorY.Length - 1)
+		if (column >= maxFloorY.Length - 1)
 		{
 			return parentRoom.boundaries.y + topEndVector.y;
 		}
 		if (useLerp)
 		{
-			float t = (num - (float)num2 * resolution) / resolution;
-			return parentRoom.boundaries.y + Mathf.Lerp(maxFloorY[num2], maxFloorY[num2 + 1], t);
+			float t = (localX - (float)column * resolution) / resolution;
+			return parentRoom.boundaries.y + Mathf.Lerp(maxFloorY[column], maxFloorY[column + 1], t);
 		}
-		return parentRoom.boundaries.y + maxFloorY[num2];
+		return parentRoom.boundaries.y + maxFloorY[column];
 	}
 
 	private void Awake()
