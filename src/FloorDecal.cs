@@ -24,44 +24,44 @@ public class FloorDecal : MonoBehaviour
 			pooledDecal.transform.parent = ((ElevatorShaft)room).platformGO.transform;
 		}
 		pooledDecal.gameObject.SetActive(true);
-		TweenScale component = pooledDecal.gameObject.GetComponent<TweenScale>();
-		component.from = Vector3.zero;
-		component.to = Vector3.one * 0.4f * scale;
+		TweenScale scaleTween = pooledDecal.gameObject.GetComponent<TweenScale>();
+		scaleTween.from = Vector3.zero;
+		scaleTween.to = Vector3.one * 0.4f * scale;
 		pooledDecal.ResetStates();
-		bool flag = room.IsDoorOpenAtDirection(true);
-		bool flag2 = room.IsDoorOpenAtDirection(false);
+		bool leftDoorOpen = room.IsDoorOpenAtDirection(true);
+		bool rightDoorOpen = room.IsDoorOpenAtDirection(false);
 		// Elevators never extend the clip rect sideways. Other rooms extend it 2 units through
 		// each open side door.
 		if (room.type == RoomType.elevator)
 		{
-			flag = false;
-			flag2 = false;
+			leftDoorOpen = false;
+			rightDoorOpen = false;
 		}
-		Rect floorBoundaries = new Rect(flag ? (room.boundaries.x - 2f) : room.boundaries.x, room.floorBoundaries.y + 0.03f, (flag ? 2f : 0f) + (flag2 ? 2f : 0f) + room.boundaries.width - room.thicknessOfWalls, room.floorBoundaries.height - 0.03f + room.decalExtraFloorHeight);
+		Rect floorBoundaries = new Rect(leftDoorOpen ? (room.boundaries.x - 2f) : room.boundaries.x, room.floorBoundaries.y + 0.03f, (leftDoorOpen ? 2f : 0f) + (rightDoorOpen ? 2f : 0f) + room.boundaries.width - room.thicknessOfWalls, room.floorBoundaries.height - 0.03f + room.decalExtraFloorHeight);
 		if (room.type == RoomType.elevator)
 		{
 			// Moves the clip rect up to the platform's current floor height.
 			floorBoundaries.y += ((ElevatorShaft)room).FloorHeight(position.x, position.y, false) - room.boundaries.y - 0.100366f;
 		}
-		Vector3 vector = new Vector3(floorBoundaries.x, floorBoundaries.y, 0f);
-		Vector3 vector2 = new Vector3(floorBoundaries.x + floorBoundaries.width, floorBoundaries.y + floorBoundaries.height, 0f);
-		vector = pooledDecal.gameObject.transform.InverseTransformPoint(vector);
-		vector2 = pooledDecal.gameObject.transform.InverseTransformPoint(vector2);
+		Vector3 cutMin = new Vector3(floorBoundaries.x, floorBoundaries.y, 0f);
+		Vector3 cutMax = new Vector3(floorBoundaries.x + floorBoundaries.width, floorBoundaries.y + floorBoundaries.height, 0f);
+		cutMin = pooledDecal.gameObject.transform.InverseTransformPoint(cutMin);
+		cutMax = pooledDecal.gameObject.transform.InverseTransformPoint(cutMax);
 		// Rotation or a negative scale can swap the corners. Sorting restores the min/max order
 		// the shader rect expects.
-		if (vector.x > vector2.x)
+		if (cutMin.x > cutMax.x)
 		{
-			float x = vector.x;
-			vector.x = vector2.x;
-			vector2.x = x;
+			float x = cutMin.x;
+			cutMin.x = cutMax.x;
+			cutMax.x = x;
 		}
-		if (vector.y > vector2.y)
+		if (cutMin.y > cutMax.y)
 		{
-			float y = vector.y;
-			vector.y = vector2.y;
-			vector2.y = y;
+			float y = cutMin.y;
+			cutMin.y = cutMax.y;
+			cutMax.y = y;
 		}
-		pooledDecal.spriteRenderer.material.SetVector("_CutRect", new Vector4(vector.x, vector.y, vector2.x, vector2.y));
+		pooledDecal.spriteRenderer.material.SetVector("_CutRect", new Vector4(cutMin.x, cutMin.y, cutMax.x, cutMax.y));
 
 		pooledDecal.spriteRenderer.material.SetVector("_FloorBounds", new Vector4(room.floorBoundaries.y, room.floorBoundaries.yMax, room.floorBoundaries.y, room.floorBoundaries.yMax));
 	}
@@ -74,11 +74,11 @@ public class FloorDecal : MonoBehaviour
 			// Random.Range with ints excludes the maximum, so the tilt is a whole number of
 			// degrees from -15 to 14.
 			base.gameObject.transform.localEulerAngles = new Vector3(0f, 0f, UnityEngine.Random.Range(-15, 15));
-			TweenScale component = base.gameObject.GetComponent<TweenScale>();
-			if (component != null)
+			TweenScale scaleTween = base.gameObject.GetComponent<TweenScale>();
+			if (scaleTween != null)
 			{
-				component.ResetToBeginning();
-				component.PlayForward();
+				scaleTween.ResetToBeginning();
+				scaleTween.PlayForward();
 			}
 		}
 	}
