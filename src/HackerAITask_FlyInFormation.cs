@@ -68,13 +68,13 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 			HoldPositionRightHere();
 			return false;
 		}
-		if (engineer.formation.group == null || (int)engineer.formation.group.formation == 0)
+		if (engineer.formation.group == null || engineer.formation.group.formation == Formation.none)
 		{
 			HoldPositionRightHere();
 			engineer.SetTargetMarker(null);
 			return false;
 		}
-		Room room2 = ((engineer.formation.group != null && engineer.formation.group.leader != null) ? engineer.formation.group.leader.currentRoom : room);
+		Room leaderRoom = ((engineer.formation.group != null && engineer.formation.group.leader != null) ? engineer.formation.group.leader.currentRoom : room);
 		Vector3 position = bpv.transform.position;
 		GameEntity leader = engineer.formation.group?.leader;
 		GameEntity target = engineer.formation.target;
@@ -82,9 +82,9 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 		{
 			return false;
 		}
-		Vector3 vector = target.transform.position;
-		Vector3 pos = vector;
-		if (room == null || room2 == null)
+		Vector3 slotPosition = target.transform.position;
+		Vector3 pos = slotPosition;
+		if (room == null || leaderRoom == null)
 		{
 			HoldPositionRightHere();
 			return false;
@@ -102,42 +102,42 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 		}
 		// Offset is placed behind the direction of travel: moving left puts the slot
 		// formationDistance to the right.
-		vector.x += ((!engineer.formation.group.IsMovingLeft()) ? (0f - engineer.formation.formationDistance) : engineer.formation.formationDistance);
+		slotPosition.x += ((!engineer.formation.group.IsMovingLeft()) ? (0f - engineer.formation.formationDistance) : engineer.formation.formationDistance);
 		// No flying while an elevator platform moves unless the member is safely inside the
 		// leader's room.
-		if (room.IsElevator() && (room != room2 || !room.IsSafelyInsideRoom(position)) && ((ElevatorShaft)room).IsPlatformMoving())
+		if (room.IsElevator() && (room != leaderRoom || !room.IsSafelyInsideRoom(position)) && ((ElevatorShaft)room).IsPlatformMoving())
 		{
 			HoldPositionRightHere();
 			engineer.SetTargetMarker(null);
 			return false;
 		}
-		float num = Mathf.Abs(vector.x - position.x);
+		float distanceX = Mathf.Abs(slotPosition.x - position.x);
 		float tightness = engineer.formation.group.tightness;
-		bool flag = !room2.IsElevator() || room2.IsSafelyInsideRoom(position);
-		bool flag2 = target.GetState(Entity.State.incapacitated) || target.HoldingPosition() || target.incapacitated;
+		bool safeInLeaderRoom = !leaderRoom.IsElevator() || leaderRoom.IsSafelyInsideRoom(position);
+		bool targetHolding = target.GetState(Entity.State.incapacitated) || target.HoldingPosition() || target.incapacitated;
 		// Catch up when already catching up, out of tightness range outside an elevator, while the
 		// target or leader is moving on, or when outside the leader's elevator.
-		if (shouldMoveCloser || (!room.IsElevator() && num > tightness && !engineer.usingTool && !engineer.movingToToolTarget) || (target.formation.updating && !flag2) || (leader.IsExecutingControlTask() && !flag2) || !flag)
+		if (shouldMoveCloser || (!room.IsElevator() && distanceX > tightness && !engineer.usingTool && !engineer.movingToToolTarget) || (target.formation.updating && !targetHolding) || (leader.IsExecutingControlTask() && !targetHolding) || !safeInLeaderRoom)
 		{
 			shouldMoveCloser = true;
-			if (leader.reachedTargetPosition && room2 == leader.currentRoom && room2.IsElevator() && !room2.IsSafelyInsideRoom(vector))
+			if (leader.reachedTargetPosition && leaderRoom == leader.currentRoom && leaderRoom.IsElevator() && !leaderRoom.IsSafelyInsideRoom(slotPosition))
 			{
-				vector = room2.GetClosestSafePositionInsideRoom(vector, 2.5f);
+				slotPosition = leaderRoom.GetClosestSafePositionInsideRoom(slotPosition, 2.5f);
 			}
 			holdingPosition = false;
-			thruster.SetTargetPosition(vector);
+			thruster.SetTargetPosition(slotPosition);
 			engineer.TurnTowards(pos);
-			bool flag3 = engineer.formation.group.IsMovingLeft();
+			bool movingLeft = engineer.formation.group.IsMovingLeft();
 			// Recomputed only when the leader's target moves beyond hysteresis, so small jitter
 			// does not flip the allowance.
 			if (!Utils.FloatEquals(leaderTargetX, leader.targetPosition.x, hysteresis))
 			{
 				leaderTargetX = leader.targetPosition.x;
-				wrongDirectionAllowed = flag3 != position.x > leaderTargetX;
+				wrongDirectionAllowed = movingLeft != position.x > leaderTargetX;
 			}
 			// Refuses to overshoot past the leader while it is still moving, unless the member
 			// started on the far side.
-			if (!wrongDirectionAllowed && !leader.reachedTargetPosition && flag3 != position.x > thruster.targetPosition.x)
+			if (!wrongDirectionAllowed && !leader.reachedTargetPosition && movingLeft != position.x > thruster.targetPosition.x)
 			{
 				HoldPositionRightHere();
 				return true;
@@ -145,7 +145,7 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 			bool result = base.Process();
 			// Stops catching up within a quarter of tightness, never under 0.05; tightness 1 gives
 			// 0.25.
-			if (Mathf.Abs(vector.x - position.x) < Mathf.Max(0.05f, 0.25f * tightness))
+			if (Mathf.Abs(slotPosition.x - position.x) < Mathf.Max(0.05f, 0.25f * tightness))
 			{
 				shouldMoveCloser = false;
 			}

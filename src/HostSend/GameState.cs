@@ -182,9 +182,9 @@ namespace HostSend
                             NetUtils.WriteInventoryItemToPacket(p, item);
                         }
 
-                        List<InventoryItem> list = market.GetItemList(MapTargetMarket.Type.blackMarket);
-                        p.Write((byte) list.Count);
-                        foreach (InventoryItem item in list)
+                        List<InventoryItem> blackMarketItems = market.GetItemList(MapTargetMarket.Type.blackMarket);
+                        p.Write((byte) blackMarketItems.Count);
+                        foreach (InventoryItem item in blackMarketItems)
                         {
                             p.Write(item.marketIndex);
                             NetUtils.WriteInventoryItemToPacket(p, item);
@@ -578,9 +578,9 @@ namespace HostSend
                     NetUtils.WriteInventoryItemToPacket(netPacket, item);
                 }
                 
-                List<InventoryItem> list = market.GetItemList(MapTargetMarket.Type.blackMarket);
-                netPacket.Write((byte) list.Count);
-                foreach (InventoryItem item in list)
+                List<InventoryItem> blackMarketItems = market.GetItemList(MapTargetMarket.Type.blackMarket);
+                netPacket.Write((byte) blackMarketItems.Count);
+                foreach (InventoryItem item in blackMarketItems)
                 {
                     netPacket.Write(item.marketIndex);
                     NetUtils.WriteInventoryItemToPacket(netPacket, item);

@@ -613,13 +613,13 @@ namespace HostSend
 		public static void PlaceAbyssGem(AbyssGem gem)
 		{
 			NetPacket packet = NetPacket.Create(PacketGroup.worldSync, WorldSyncPacket.placeAbyssGem, NetPacket.Reliability.reliable);
-			RoomControl component = gem.GetComponent<RoomControl>();
-			if (component == null)
+			RoomControl roomControl = gem.GetComponent<RoomControl>();
+			if (roomControl == null)
 			{
 				return;
 			}
-			packet.Write(component.room.roomID);
-			packet.Write(component.id);
+			packet.Write(roomControl.room.roomID);
+			packet.Write(roomControl.id);
 			NetworkManager.instance.host.SendPacketToAllExceptLocal(packet);
 		}
 
