@@ -48,27 +48,27 @@ public class GameEntityAITask_ResearchBotPatrol : EntityAITask_Hover
         }
         target.y += 0.1f * Mathf.Sin(wobbleSpeed * ((MonoSingleton<LandingPartyHandler>.instance.crew.Count != 0) ? 2f : 0.8f) * Time.time + wobbleOffset) + altitude;
         target.x += 0.05f * Mathf.Cos(wobbleSpeed * 5.5f * Time.time + wobbleOffset) * wobbleMultiplier;
-        float num = ((MonoSingleton<LandingPartyHandler>.instance.crew.Count != 0) ? (0.1f * Mathf.Sin(wobbleSpeed * 2f * Time.time + wobbleOffset)) : 0f);
+        float wobble = ((MonoSingleton<LandingPartyHandler>.instance.crew.Count != 0) ? (0.1f * Mathf.Sin(wobbleSpeed * 2f * Time.time + wobbleOffset)) : 0f);
         Room currentRoom = bpv.currentRoom;
         if (currentRoom != null)
         {
             // Caps height below the ceiling minus two wall thicknesses.
-            target.y = Mathf.Min(target.y, currentRoom.boundaries.y + currentRoom.boundaries.height - 2f * currentRoom.thicknessOfWalls - num);
+            target.y = Mathf.Min(target.y, currentRoom.boundaries.y + currentRoom.boundaries.height - 2f * currentRoom.thicknessOfWalls - wobble);
             // Distance to the nearer side wall; under 0.325 raises to door level, and the alert
             // clears past 0.425.
-            float num2 = Mathf.Min(Mathf.Abs(currentPosition.x - currentRoom.boundaries.x), Mathf.Abs(currentRoom.boundaries.x + currentRoom.boundaries.width - currentRoom.thicknessOfWalls - currentPosition.x));
-            if (!proximityAlert && num2 < 0.325f)
+            float wallDistance = Mathf.Min(Mathf.Abs(currentPosition.x - currentRoom.boundaries.x), Mathf.Abs(currentRoom.boundaries.x + currentRoom.boundaries.width - currentRoom.thicknessOfWalls - currentPosition.x));
+            if (!proximityAlert && wallDistance < 0.325f)
             {
                 Door closestDoor = currentRoom.GetClosestDoor(target);
                 if (closestDoor != null && !closestDoor.isVirtual)
                 {
-                    target.y = closestDoor.position.y + 0.5f - num;
+                    target.y = closestDoor.position.y + 0.5f - wobble;
                     proximityAlert = true;
                 }
             }
             else if (proximityAlert)
             {
-                if (num2 > 0.425f)
+                if (wallDistance > 0.425f)
                 {
                     proximityAlert = false;
                 }
@@ -82,19 +82,19 @@ public class GameEntityAITask_ResearchBotPatrol : EntityAITask_Hover
                 }
             }
         }
-        Vector3 vector = target - ((Component)bpv).transform.position;
-        vector.z = 0f;
+        Vector3 direction = target - ((Component)bpv).transform.position;
+        direction.z = 0f;
         // Speed scales with distance over 0.3, capped by thrusters (1 by default).
-        float num3 = Mathf.Clamp(vector.magnitude / 0.3f, 0f, thrusters);
-        vector.Normalize();
+        float speed = Mathf.Clamp(direction.magnitude / 0.3f, 0f, thrusters);
+        direction.Normalize();
         // Horizontal push is dropped while touching a collider.
         if (bpv.collisionEntity.contactingCollider)
         {
-            vector.x = 0f;
+            direction.x = 0f;
         }
         if (!((Component)bpv).rigidbody.isKinematic)
         {
-            ((Component)bpv).rigidbody.velocity = num3 * vector;
+            ((Component)bpv).rigidbody.velocity = speed * direction;
         }
         Vector3 eulerAngles = ((Component)bpv).transform.rotation.eulerAngles;
         eulerAngles.z = 10f * Mathf.Cos(rotationSpeed * (Time.time + rotationOffset));

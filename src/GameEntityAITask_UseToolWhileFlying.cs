@@ -151,30 +151,30 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		{
 			position = this.bpv.transform.position;
 		}
-		bool flag = this.toolUser.IsToTheLeft(position);
-		Vector3 position2 = this.toolUser.transform.position;
-		Vector3 position3 = position;
-		float num = 0f;
+		bool targetIsLeft = this.toolUser.IsToTheLeft(position);
+		Vector3 userPosition = this.toolUser.transform.position;
+		Vector3 approachPosition = position;
+		float distance = 0f;
 		if (this.useHorizontalDistance)
 		{
-			num = Mathf.Abs(position2.x - position.x);
+			distance = Mathf.Abs(userPosition.x - position.x);
 		}
 		else
 		{
 			Room currentRoom = this.bpv.currentRoom;
 			// Without the horizontal rule, distance is measured to the point where a hovering user
 			// would sit above the target's floor.
-			num = Vector2.Distance(position2, new Vector2(position.x, currentRoom.FloorHeight(position.x, position.y, false) + this.bpv.floorOffset + this.thruster.flightAltitude));
+			distance = Vector2.Distance(userPosition, new Vector2(position.x, currentRoom.FloorHeight(position.x, position.y, false) + this.bpv.floorOffset + this.thruster.flightAltitude));
 		}
 		// A static tool fires anywhere when only horizontal distance is used.
-		if (num < this.tool.toolRange || (this.tool.staticTool && this.useHorizontalDistance))
+		if (distance < this.tool.toolRange || (this.tool.staticTool && this.useHorizontalDistance))
 		{
 			if (this.isMoving)
 			{
 				this.StopMoving();
 			}
 			this.isMoving = false;
-			this.stationaryPosition = position2;
+			this.stationaryPosition = userPosition;
 			this.thruster.SetTargetPosition(this.stationaryPosition);
 			if (this.tool.targetNeeded && this.tool.targetNeededBeforeUsing)
 			{
@@ -193,10 +193,10 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		}
 		// The user flies to a point 80% of range to the target's near side; with range 2 that is
 		// 1.6 off.
-		position3.x += (flag ? (0.8f * this.tool.toolRange) : (-0.8f * this.tool.toolRange));
+		approachPosition.x += (targetIsLeft ? (0.8f * this.tool.toolRange) : (-0.8f * this.tool.toolRange));
 		this.isMoving = true;
-		this.thruster.SetTargetPosition(position3);
-		this.toolUser.TurnTowards(flag);
+		this.thruster.SetTargetPosition(approachPosition);
+		this.toolUser.TurnTowards(targetIsLeft);
 		base.Process();
 		return true;
 	}
@@ -238,13 +238,11 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 			{
 				return false;
 			}
-			float num = Vector2.Distance(this.bpv.transform.position, targetPos);
-			return num < Mathf.Max(3f, 2f * this.tool.toolRange);
+			return Vector2.Distance(this.bpv.transform.position, targetPos) < Mathf.Max(3f, 2f * this.tool.toolRange);
 		}
 		else
 		{
-			float num2 = Vector2.Distance(targetPos, this.bpv.transform.position);
-			return num2 < this.tool.toolRange;
+			return Vector2.Distance(targetPos, this.bpv.transform.position) < this.tool.toolRange;
 		}
 	}
 

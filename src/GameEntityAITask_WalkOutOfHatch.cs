@@ -32,36 +32,36 @@ public class GameEntityAITask_WalkOutOfHatch : EntityAITask_Move
 			flaggedForDeletion = true;
 			return;
 		}
-		Vector3 vector = hatch.enemySpawnPoint.transform.position;
+		Vector3 exitPosition = hatch.enemySpawnPoint.transform.position;
 		Vector3 position = entity.transform.position;
 		Room currentRoom = entity.currentRoom;
-		float floorHeight;
-		float floorHeight2;
-		currentRoom.FloorBoundaries(vector.x, vector.y, isOnPlatform: false, out floorHeight, out floorHeight2);
+		float floorMinY;
+		float floorMaxY;
+		currentRoom.FloorBoundaries(exitPosition.x, exitPosition.y, isOnPlatform: false, out floorMinY, out floorMaxY);
 		if (MonoSingleton<LandingPartyHandler>.instance.leader != null)
 		{
 			// Lands 0.25 to 0.5 units on the occupant's own side of the leader, so exits do not
 			// cross over the leader.
-			vector.x += ((!(entity.transform.position.x > MonoSingleton<LandingPartyHandler>.instance.leader.transform.position.x)) ? UnityEngine.Random.Range(-0.5f, -0.25f) : UnityEngine.Random.Range(0.25f, 0.5f));
+			exitPosition.x += ((!(entity.transform.position.x > MonoSingleton<LandingPartyHandler>.instance.leader.transform.position.x)) ? UnityEngine.Random.Range(-0.5f, -0.25f) : UnityEngine.Random.Range(0.25f, 0.5f));
 		}
 		// A walker more than 0.15 above the upper floor boundary jumps down instead of walking.
-		if (position.y > floorHeight2 + 0.15f && !isFlyingEntity)
+		if (position.y > floorMaxY + 0.15f && !isFlyingEntity)
 		{
-			float num = currentRoom.CalculateRandomFloorOffset(vector);
-			vector.y = floorHeight + num;
-			float y = position.y - vector.y;
+			float floorOffset = currentRoom.CalculateRandomFloorOffset(exitPosition);
+			exitPosition.y = floorMinY + floorOffset;
+			float drop = position.y - exitPosition.y;
 			// Jump duration grows with the drop: a drop of 0.5 gives about 0.335 before jitter,
 			// and any drop of 1 or more gives 0.55.
-			float num2 = Mathf.Lerp(0.12f, 0.55f, Mathf.Clamp01(y / 1f)) + UnityEngine.Random.Range(-0.025f, 0.025f);
+			float jumpDuration = Mathf.Lerp(0.12f, 0.55f, Mathf.Clamp01(drop / 1f)) + UnityEngine.Random.Range(-0.025f, 0.025f);
 			position.z = -5f;
 			entity.SetPosition(position);
 			// Kinematic while the curve drives the position; the completion callback hands control
 			// back to physics.
 			entity.rigidbody.isKinematic = true;
-			entity.floorOffset = num;
-			GameEntityAITask_PlaybackMovement gameEntityAITask_PlaybackMovement = new GameEntityAITask_PlaybackMovement(ai, MonoSingletonMultiScene<AnimationCurveContainer>.instance.hatchJumpCurve, num2, vector);
-			ai.AddTask(gameEntityAITask_PlaybackMovement, 100, ignoreState: true);
-			gameEntityAITask_PlaybackMovement.OnPlaybackComplete += delegate
+			entity.floorOffset = floorOffset;
+			GameEntityAITask_PlaybackMovement jumpTask = new GameEntityAITask_PlaybackMovement(ai, MonoSingletonMultiScene<AnimationCurveContainer>.instance.hatchJumpCurve, jumpDuration, exitPosition);
+			ai.AddTask(jumpTask, 100, ignoreState: true);
+			jumpTask.OnPlaybackComplete += delegate
 			{
 				entity.rigidbody.isKinematic = false;
 				entity.overrideDepth = false;
@@ -75,23 +75,23 @@ public class GameEntityAITask_WalkOutOfHatch : EntityAITask_Move
 		{
 			// Collidable hatches keep the walker nearer the back of the floor (10 to 25 percent of
 			// its depth) and draw it in front until it is below the hatch.
-			entity.targetFloorOffset = UnityEngine.Random.Range(0.1f, 0.25f) * (floorHeight2 - floorHeight);
+			entity.targetFloorOffset = UnityEngine.Random.Range(0.1f, 0.25f) * (floorMaxY - floorMinY);
 			entity.overrideDepth = true;
 		}
 		else
 		{
-			entity.targetFloorOffset = UnityEngine.Random.Range(0.1f, 0.5f) * (floorHeight2 - floorHeight);
+			entity.targetFloorOffset = UnityEngine.Random.Range(0.1f, 0.5f) * (floorMaxY - floorMinY);
 			entity.overrideDepth = false;
 		}
 		if (isFlyingEntity)
 		{
 			entity.floorOffset = entity.targetFloorOffset;
-			thruster.SetTargetPosition(vector);
+			thruster.SetTargetPosition(exitPosition);
 			thruster.SetAltitude(0.5f);
 		}
 		else
 		{
-			SetTargetPosition(vector);
+			SetTargetPosition(exitPosition);
 		}
 		hatch.RemoveOccupant(entity);
 	}
