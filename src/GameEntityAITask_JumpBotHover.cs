@@ -103,12 +103,12 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
         target.y += 0.1f * Mathf.Sin(wobbleSpeed * ((MonoSingleton<LandingPartyHandler>.instance.crew.Count != 0) ? 2f : 0.8f) * Time.time + wobbleOffset) + altitude;
         target.x += 0.05f * Mathf.Cos(wobbleSpeed * 5.5f * Time.time + wobbleOffset) * wobbleMultiplier;
         // Extra ±0.1 sway under the ceiling used only when the crew is not empty.
-        float num = ((MonoSingleton<LandingPartyHandler>.instance.crew.Count != 0) ? (0.1f * Mathf.Sin(wobbleSpeed * 2f * Time.time + wobbleOffset)) : 0f);
+        float wobble = ((MonoSingleton<LandingPartyHandler>.instance.crew.Count != 0) ? (0.1f * Mathf.Sin(wobbleSpeed * 2f * Time.time + wobbleOffset)) : 0f);
         Room currentRoom = bpv.currentRoom;
         if (currentRoom != null)
         {
             // Caps height below the ceiling minus two wall thicknesses.
-            target.y = Mathf.Min(target.y, currentRoom.boundaries.y + currentRoom.boundaries.height - 2f * currentRoom.thicknessOfWalls - num);
+            target.y = Mathf.Min(target.y, currentRoom.boundaries.y + currentRoom.boundaries.height - 2f * currentRoom.thicknessOfWalls - wobble);
             // Near a side wall (under 0.325) it rises to door height plus 0.5 so it can clear the
             // doorway; virtual doors do not trigger this.
             if (!proximityAlert && Mathf.Min(Mathf.Abs(currentPosition.x - currentRoom.boundaries.x), Mathf.Abs(currentRoom.boundaries.x + currentRoom.boundaries.width - currentRoom.thicknessOfWalls - currentPosition.x)) < 0.325f)
@@ -116,7 +116,7 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
                 Door closestDoor = currentRoom.GetClosestDoor(target);
                 if (closestDoor != null && !closestDoor.isVirtual)
                 {
-                    target.y = closestDoor.position.y + 0.5f - num;
+                    target.y = closestDoor.position.y + 0.5f - wobble;
                     proximityAlert = true;
                 }
             }
@@ -137,20 +137,20 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
                 }
             }
         }
-        Vector3 vector = target - ((Component)bpv).transform.position;
-        vector.z = 0f;
+        Vector3 direction = target - ((Component)bpv).transform.position;
+        direction.z = 0f;
         // Speed scales with distance over 0.3 and is capped by thrusters; at 0.15 away that is
         // 0.5, capped at 0.7.
-        float num2 = Mathf.Clamp(vector.magnitude / 0.3f, 0f, thrusters);
-        vector.Normalize();
+        float speed = Mathf.Clamp(direction.magnitude / 0.3f, 0f, thrusters);
+        direction.Normalize();
         // Horizontal push is dropped while touching a collider so it does not grind into walls.
         if (bpv.collisionEntity.contactingCollider)
         {
-            vector.x = 0f;
+            direction.x = 0f;
         }
         if (!((Component)bpv).rigidbody.isKinematic)
         {
-            ((Component)bpv).rigidbody.velocity = num2 * vector;
+            ((Component)bpv).rigidbody.velocity = speed * direction;
         }
         Vector3 eulerAngles = ((Component)bpv).transform.rotation.eulerAngles;
         eulerAngles.z = 10f * Mathf.Cos(rotationSpeed * (Time.time + rotationOffset));

@@ -54,8 +54,8 @@ public class GameEntityAITask_PlaybackMovement : EntityAITask
         }
         // Normalised progress; with duration 2 and 1 second elapsed this is 0.5. A zero duration
         // gives infinity or NaN and ends at once.
-        float num = (Time.time - started) / duration;
-        if (num >= 1f || float.IsNaN(num) || curve == null)
+        float progress = (Time.time - started) / duration;
+        if (progress >= 1f || float.IsNaN(progress) || curve == null)
         {
             if (entity.target != null)
             {
@@ -76,23 +76,23 @@ public class GameEntityAITask_PlaybackMovement : EntityAITask
         }
         Vector3 position = source;
         // Curve samples are clamped to 0..1, so the path never overshoots either endpoint.
-        float value = Mathf.Clamp01(curve.verticalMovement.Evaluate(num));
-        float value2 = Mathf.Clamp01(curve.horizontalMovement.Evaluate(num));
-        position.x = Mathf.Lerp(source.x, target.x, value2);
-        position.y = Mathf.Lerp(source.y, target.y, value);
+        float verticalT = Mathf.Clamp01(curve.verticalMovement.Evaluate(progress));
+        float horizontalT = Mathf.Clamp01(curve.horizontalMovement.Evaluate(progress));
+        position.x = Mathf.Lerp(source.x, target.x, horizontalT);
+        position.y = Mathf.Lerp(source.y, target.y, verticalT);
         Room currentRoom = entity.currentRoom;
         // Keeps the entity from sinking below the floor plus its offset.
-        float num2 = currentRoom.FloorHeight(position.x, position.y);
-        if (position.y < num2 + entity.floorOffset)
+        float floorHeight = currentRoom.FloorHeight(position.x, position.y);
+        if (position.y < floorHeight + entity.floorOffset)
         {
-            position.y = num2 + entity.floorOffset;
+            position.y = floorHeight + entity.floorOffset;
         }
         entityTransform.position = position;
         if (curve.animateRotation)
         {
             Vector3 eulerAngles = entityTransform.rotation.eulerAngles;
             // Rotation blends from 0 to rotationTarget using its own curve.
-            eulerAngles.z = Mathf.Lerp(0f, curve.rotationTarget, curve.rotationMovement.Evaluate(num));
+            eulerAngles.z = Mathf.Lerp(0f, curve.rotationTarget, curve.rotationMovement.Evaluate(progress));
             entityTransform.rotation = Quaternion.Euler(eulerAngles);
         }
         return true;

@@ -39,27 +39,27 @@ public class GameEntityAITask_StayBehindHatch : EntityAITask
 	private void OccupyHatch()
 	{
 		// Assumes occupiedHatch is set before this task is built; a null hatch throws here.
-		Vector3 vector = entity.occupiedHatch.enemySpawnPoint.transform.position;
+		Vector3 hidePosition = entity.occupiedHatch.enemySpawnPoint.transform.position;
 		if (isFlyingEntity)
 		{
 			// Drones get a small random offset so several occupants of one hatch do not stack on
 			// the same point.
-			vector.x += UnityEngine.Random.Range(-0.1f, 0.1f);
-			vector.y += UnityEngine.Random.Range(0f, 0.3f);
-			entity.SetPosition(vector);
+			hidePosition.x += UnityEngine.Random.Range(-0.1f, 0.1f);
+			hidePosition.y += UnityEngine.Random.Range(0f, 0.3f);
+			entity.SetPosition(hidePosition);
 			if (isFlyingEntity)
 			{
 				// Falls back to looking up the room by position when the hatch has no room
 				// assigned.
-				Room room = entity.occupiedHatch.room ?? MonoSingleton<IMap>.instance.GetRoom(vector);
-				float floorHeight;
-				float floorHeight2;
-				room.FloorBoundaries(vector.x, vector.y, isOnPlatform: false, out floorHeight, out floorHeight2);
+				Room room = entity.occupiedHatch.room ?? MonoSingleton<IMap>.instance.GetRoom(hidePosition);
+				float floorMinY;
+				float floorMaxY;
+				room.FloorBoundaries(hidePosition.x, hidePosition.y, isOnPlatform: false, out floorMinY, out floorMaxY);
 				entity.floorOffset = 0f;
-				thruster.SetTargetPosition(vector);
+				thruster.SetTargetPosition(hidePosition);
 				// Altitude is measured from the upper floor boundary, plus 0.4 to 0.5 so the drone
 				// hovers just above the spawn point.
-				thruster.SetAltitude(entity.occupiedHatch.enemySpawnPoint.transform.position.y - floorHeight2 + UnityEngine.Random.Range(0.4f, 0.5f));
+				thruster.SetAltitude(entity.occupiedHatch.enemySpawnPoint.transform.position.y - floorMaxY + UnityEngine.Random.Range(0.4f, 0.5f));
 			}
 		}
 	}

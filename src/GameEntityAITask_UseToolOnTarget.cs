@@ -99,31 +99,30 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 			return true;
 		}
 		Room currentRoom = this.entity.currentRoom;
-		Room currentRoom2 = potentialTarget.currentRoom;
-		if (currentRoom == currentRoom2)
+		Room targetRoom = potentialTarget.currentRoom;
+		if (currentRoom == targetRoom)
 		{
 			return true;
 		}
-		if (currentRoom == null || currentRoom2 == null)
+		if (currentRoom == null || targetRoom == null)
 		{
 			return false;
 		}
 		// The target's room must be the one returned as reachable through open doors and must be
 		// accessible to this entity.
-		if (currentRoom.DoorsOpenToRoom(currentRoom2, 6) != currentRoom2 || !currentRoom2.CanBeAccessedBy(this.entity))
+		if (currentRoom.DoorsOpenToRoom(targetRoom, 6) != targetRoom || !targetRoom.CanBeAccessedBy(this.entity))
 		{
 			return false;
 		}
 		Vector3 position = this.entity.transform.position;
-		Vector3 position2 = potentialTarget.transform.position;
-		if (this.discardTargetIfInaccessible && (currentRoom.IsBulkheadBlockingPath(position, position2) || (currentRoom != currentRoom2 && currentRoom2.IsBulkheadBlockingPath(position, position2))))
+		Vector3 targetPosition = potentialTarget.transform.position;
+		if (this.discardTargetIfInaccessible && (currentRoom.IsBulkheadBlockingPath(position, targetPosition) || (currentRoom != targetRoom && targetRoom.IsBulkheadBlockingPath(position, targetPosition))))
 		{
 			return false;
 		}
-		float num = Mathf.Abs(position.x - position2.x);
 		// Same reach as the generic tool, at least 3 units and otherwise twice the range, but
 		// horizontal only.
-		return num < Mathf.Max(3f, 2f * this.tool.toolRange);
+		return Mathf.Abs(position.x - targetPosition.x) < Mathf.Max(3f, 2f * this.tool.toolRange);
 	}
 
 	// Token: 0x06002421 RID: 9249 RVA: 0x000E8828 File Offset: 0x000E6A28
@@ -195,11 +194,11 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 			}
 			if (this.tool.IsReadyToUse())
 			{
-				float num = (this.targetEntity != null) ? this.targetEntity.transform.position.x : this.entity.toolPosition.x;
-				float num2 = Mathf.Abs(this.entity.transform.position.x - num);
+				float targetX = (this.targetEntity != null) ? this.targetEntity.transform.position.x : this.entity.toolPosition.x;
+				float distanceX = Mathf.Abs(this.entity.transform.position.x - targetX);
 				// If the target moved out of range before the use, interruptable tools give it up
 				// and release any hold placed on the target.
-				if (num2 > this.tool.toolRange && this.tool.interruptable)
+				if (distanceX > this.tool.toolRange && this.tool.interruptable)
 				{
 					if (this.targetEntity != null && this.targetShouldRemainStationary && this.targetEntity.GetState(Entity.State.avoidMovement))
 					{

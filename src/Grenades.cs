@@ -43,13 +43,13 @@ public class Grenades : ToolUsageHandler
         if (!(parentTool == null))
         {
             int itemLevel = parentTool.itemLevel;
-            int num = (int)parentTool.quality;
+            int qualityIndex = (int)parentTool.quality;
             // Example: level 9, quality 1 give 15*(1+1*(9+18)) = 420; level 0 gives just 15.
-            damage = 15f * (1f + Mathf.Log10(itemLevel + 1) * (float)(itemLevel + itemLevel * (num + 1)));
+            damage = 15f * (1f + Mathf.Log10(itemLevel + 1) * (float)(itemLevel + itemLevel * (qualityIndex + 1)));
             // With no parent entity the local tech tree is used, so the shown stats can still be
             // computed outside combat.
-            TechTree obj = ((!((Object)parentEntity != (Object)null)) ? TechTree.local : parentEntity.techs);
-            if (obj != null && obj.marine_XIV != null && obj.marine_XIV.achieved)
+            TechTree techs = ((!((Object)parentEntity != (Object)null)) ? TechTree.local : parentEntity.techs);
+            if (techs != null && techs.marine_XIV != null && techs.marine_XIV.achieved)
             {
                 damage *= 1.3f;
                 intenseTinnitus = true;
@@ -172,11 +172,11 @@ public class Grenades : ToolUsageHandler
         parentEntity.SayLine("grenade_door_open");
         if (targetDoor != null)
         {
-            bool flag = !parentEntity.IsToTheLeft(targetDoor.position);
-            targetDoor.automatic.BlowUp(flag);
+            bool explodeFromLeft = !parentEntity.IsToTheLeft(targetDoor.position);
+            targetDoor.automatic.BlowUp(explodeFromLeft);
             if (MonoSingletonMultiScene<NetworkManager>.instance.isHost)
             {
-                HostSend.WorldSync.BlowUpLockedDoor(parentEntity, targetDoor, flag);
+                HostSend.WorldSync.BlowUpLockedDoor(parentEntity, targetDoor, explodeFromLeft);
             }
             // Clearing the target means a later explosion cannot blow up the door a second time.
             targetDoor = null;
