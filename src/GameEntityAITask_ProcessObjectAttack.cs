@@ -84,10 +84,10 @@ public class GameEntityAITask_ProcessObjectAttack : EntityAITask_Move
             targetDistanceMin = maxRange * 0.75f;
             targetDistanceMax = maxRange;
         }
-        float num = Vector2.Distance((Vector2)((Component)entity).transform.position, targetPos);
+        float distance = Vector2.Distance((Vector2)((Component)entity).transform.position, targetPos);
         // Out of range: holding position stops movement; otherwise the base movement keeps
         // walking.
-        if (!isInRange && num >= targetDistanceMax)
+        if (!isInRange && distance >= targetDistanceMax)
         {
             if (entity.HoldingPosition())
             {
@@ -100,7 +100,7 @@ public class GameEntityAITask_ProcessObjectAttack : EntityAITask_Move
             base.Process();
             return true;
         }
-        if (num < targetDistanceMax)
+        if (distance < targetDistanceMax)
         {
             // Zombification or incapacitation pauses firing without ending the task.
             if (entity.GetState(Entity.State.zombified) || entity.incapacitated)
@@ -127,12 +127,12 @@ public class GameEntityAITask_ProcessObjectAttack : EntityAITask_Move
             return;
         }
         // Distance uses the object centre, not the barricade-offset point.
-        float num = Vector2.Distance((Vector2)((Component)entity).transform.position, (Vector2)((Component)destroyable).transform.position);
+        float distance = Vector2.Distance((Vector2)((Component)entity).transform.position, (Vector2)((Component)destroyable).transform.position);
         entity.TurnTowards(((Component)destroyable).transform.position);
         Weapon nextWeapon = entity.GetNextWeapon();
         // Switches to a lower-id weapon when the object is beyond a tenth of that weapon's total
         // range, and fires on a later frame.
-        if (nextWeapon != null && nextWeapon.id < entity.weapon.id && 0.1f * entity.actualStatics.TotalRange(nextWeapon.actualStats) < num)
+        if (nextWeapon != null && nextWeapon.id < entity.weapon.id && 0.1f * entity.actualStatics.TotalRange(nextWeapon.actualStats) < distance)
         {
             entity.SetCurrentWeapon(nextWeapon);
             return;

@@ -136,9 +136,8 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 			{
 				// The target's height above the room floor is stored as the floor offset, so the
 				// move ends at the target's level and not on the floor.
-				float y = this.entity.currentRoom.FloorHeight(this.entity.toolPosition.x, this.entity.toolPosition.y, false);
-				float num = this.entity.toolPosition.y - y;
-				this.entity.targetFloorOffset = num;
+				float floorHeight = this.entity.currentRoom.FloorHeight(this.entity.toolPosition.x, this.entity.toolPosition.y, false);
+				this.entity.targetFloorOffset = this.entity.toolPosition.y - floorHeight;
 				this.targetDistanceMax = this.tool.toolRange;
 				// The arrival band is 90%–100% of tool range; with range 2 the entity stops
 				// between 1.8 and 2.
@@ -240,10 +239,9 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 		{
 			return false;
 		}
-		float num = Vector2.Distance(this.entity.transform.position, targetPos);
 		// Through an open door the reach is twice the tool range with a floor of 3; range 1 gives
 		// 3, range 2.5 gives 5.
-		return num < Mathf.Max(3f, 2f * this.tool.toolRange);
+		return Vector2.Distance(this.entity.transform.position, targetPos) < Mathf.Max(3f, 2f * this.tool.toolRange);
 	}
 
 	// Token: 0x060023E5 RID: 9189 RVA: 0x000E746F File Offset: 0x000E566F

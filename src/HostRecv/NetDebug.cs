@@ -17,13 +17,13 @@ namespace HostRecv
         private static void MapSeedList(NetPlayer player, NetPacket p)
         {
             global::NetDebug.MapLoadData data = new global::NetDebug.MapLoadData();
-            int num = p.ReadInt();
-            for (int i = 0; i < num; i++)
+            int count = p.ReadInt();
+            for (int i = 0; i < count; i++)
             {
                 data.mapSeeds.Add(p.ReadInt());
             }
-            num = p.ReadInt();
-            for (int j = 0; j < num; j++)
+            count = p.ReadInt();
+            for (int j = 0; j < count; j++)
             {
                 data.eventSeeds.Add(new Tuple<ushort, int>(p.ReadUShort(), p.ReadInt()));
             }
