@@ -1172,8 +1172,7 @@ public class GameMap : IMap
 	/// </summary>
 	public virtual IEnumerator GenerateEvents()
 	{
-		bool thisIsCombatScene = MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode;
-		if (!thisIsCombatScene)
+		if (!(MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode))
 		{
 			yield break;
 		}
@@ -1353,8 +1352,7 @@ public class GameMap : IMap
 		this.ConvertMapNodesToActualRooms();
 		yield return null;
 		this.MergeElevators();
-		bool shouldSetupDangerAndStart = MonoSingletonMultiScene<GameManager>.instance == null || MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.metaGame;
-		if (shouldSetupDangerAndStart)
+		if (MonoSingletonMultiScene<GameManager>.instance == null || MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.metaGame)
 		{
 			this.SetStartRoom();
 			this.CreateDangerMap();
@@ -1372,8 +1370,7 @@ public class GameMap : IMap
 		yield return null;
 		UnityEngine.Random.seed = tempSeed;
 		this.PreInstantiate();
-		bool mapEnabled2 = MonoSingletonMultiScene<GameManager>.instance == null || MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.metaGame;
-		if (mapEnabled2)
+		if (MonoSingletonMultiScene<GameManager>.instance == null || MonoSingletonMultiScene<GameManager>.instance.scene != GameManager.Scene.metaGame)
 		{
 			if (this.roomList.Count > 0)
 			{
