@@ -73,7 +73,7 @@ public class GalaxyMapPlayerShip : MonoSingleton<GalaxyMapPlayerShip>
 			{
 				NGUITools.SetActive(this.clientShips[i].gameObject, false);
 			}
-			int num = 0;
+			int iconIndex = 0;
 			// Checks four player slots and fills icons from index 0 with no gaps, so clientShips
 			// must hold at least as many icons as there can be clients.
 			for (int j = 0; j < 4; j++)
@@ -81,7 +81,7 @@ public class GalaxyMapPlayerShip : MonoSingleton<GalaxyMapPlayerShip>
 				NetPlayer netPlayer = MonoSingletonMultiScene<NetworkManager>.instance.peer.players[j];
 				if (netPlayer != null && netPlayer.client)
 				{
-					this.SetPlayer(num++, netPlayer);
+					this.SetPlayer(iconIndex++, netPlayer);
 				}
 			}
 		}

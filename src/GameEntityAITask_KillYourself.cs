@@ -18,11 +18,11 @@ public class GameEntityAITask_KillYourself : EntityAITask
 	public override bool Process()
 	{
 		GameEntity gameEntity = (GameEntity)this.ai.entity;
-		DeathDissolve component = gameEntity.GetComponent<DeathDissolve>();
-		if (component != null)
+		DeathDissolve deathDissolve = gameEntity.GetComponent<DeathDissolve>();
+		if (deathDissolve != null)
 		{
 			// Disabling the dissolve suppresses the death dissolve effect before the kill.
-			component.enabled = false;
+			deathDissolve.enabled = false;
 		}
 		gameEntity.Kill(gameEntity);
 		gameEntity.Deactivate(3f, true);

@@ -54,18 +54,18 @@ public class GameEntityAITask_MoveAwayFromElevatorDoors : EntityAITask_Move
 		{
 			room = gameEntity.formation.group.leader.currentRoom;
 		}
-		Vector2 vector = room.GetClosestSafePositionInsideRoom(gameEntity.transform.position, 1.5f);
+		Vector2 safePosition = room.GetClosestSafePositionInsideRoom(gameEntity.transform.position, 1.5f);
 		Character character = gameEntity as Character;
 		if (character != null && character.hasJetpack)
 		{
-			character.thruster.SetTargetPosition(vector);
+			character.thruster.SetTargetPosition(safePosition);
 			// Jetpack units only get a thruster target; the task ends and the thruster finishes
 			// the move.
 			flaggedForDeletion = true;
 		}
 		else
 		{
-			SetTargetPosition(vector);
+			SetTargetPosition(safePosition);
 		}
 		targetPositionSet = true;
 	}

@@ -129,8 +129,7 @@ public class HackerAITask_FlyToPosition : EntityAITask_Hover
 	protected bool IsInTargetRange()
 	{
 		// Only horizontal distance counts; altitude is left to the thruster.
-		float num = Mathf.Abs(thruster.targetPosition.x - character.transform.position.x);
-		return num < maxDistance;
+		return Mathf.Abs(thruster.targetPosition.x - character.transform.position.x) < maxDistance;
 	}
 
 	protected bool ProcessBase()

@@ -86,8 +86,7 @@ public class HasteField : ToolUsageHandler
         GameEntity gameEntity = (GameEntity)e;
         if (CanBeUsedOn(parentEntity, gameEntity))
         {
-            float num = Vector2.Distance(parentEntity.transform.position, gameEntity.transform.position);
-            if (num < range)
+            if (Vector2.Distance(parentEntity.transform.position, gameEntity.transform.position) < range)
             {
                 EntityEffect.Create(gameEntity, MonoSingleton<EffectContainer>.instance.hasteTargetPrefab);
                 if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
