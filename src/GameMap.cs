@@ -696,11 +696,11 @@ public class GameMap : IMap
 									{
 										if (belongTo.getRooms[0] != room)
 										{
-											using (List<Door>.Enumerator enumerator2 = belongTo.getRooms[0].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[0].doors.GetEnumerator())
 											{
-												while (enumerator2.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door = enumerator2.Current;
+													Door door = doorEnumerator.Current;
 													door.ReplaceRooms(room, room3);
 												}
 												continue;
@@ -708,11 +708,11 @@ public class GameMap : IMap
 										}
 										if (belongTo.getRooms[1] != room)
 										{
-											using (List<Door>.Enumerator enumerator3 = belongTo.getRooms[1].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[1].doors.GetEnumerator())
 											{
-												while (enumerator3.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door2 = enumerator3.Current;
+													Door door2 = doorEnumerator.Current;
 													door2.ReplaceRooms(room, room3);
 												}
 												continue;
@@ -750,11 +750,11 @@ public class GameMap : IMap
 									{
 										if (belongTo2.getRooms[0] != room)
 										{
-											using (List<Door>.Enumerator enumerator5 = belongTo2.getRooms[0].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo2.getRooms[0].doors.GetEnumerator())
 											{
-												while (enumerator5.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door4 = enumerator5.Current;
+													Door door4 = doorEnumerator.Current;
 													door4.ReplaceRooms(room, room5);
 												}
 												continue;
@@ -762,11 +762,11 @@ public class GameMap : IMap
 										}
 										if (belongTo2.getRooms[1] != room)
 										{
-											using (List<Door>.Enumerator enumerator6 = belongTo2.getRooms[1].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo2.getRooms[1].doors.GetEnumerator())
 											{
-												while (enumerator6.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door5 = enumerator6.Current;
+													Door door5 = doorEnumerator.Current;
 													door5.ReplaceRooms(room, room5);
 												}
 												continue;
@@ -804,11 +804,11 @@ public class GameMap : IMap
 									{
 										if (belongTo3.getRooms[0] != room7)
 										{
-											using (List<Door>.Enumerator enumerator8 = belongTo3.getRooms[0].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo3.getRooms[0].doors.GetEnumerator())
 											{
-												while (enumerator8.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door7 = enumerator8.Current;
+													Door door7 = doorEnumerator.Current;
 													door7.ReplaceRooms(room7, room);
 												}
 												continue;
@@ -816,11 +816,11 @@ public class GameMap : IMap
 										}
 										if (belongTo3.getRooms[1] != room7)
 										{
-											using (List<Door>.Enumerator enumerator9 = belongTo3.getRooms[1].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo3.getRooms[1].doors.GetEnumerator())
 											{
-												while (enumerator9.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door8 = enumerator9.Current;
+													Door door8 = doorEnumerator.Current;
 													door8.ReplaceRooms(room7, room);
 												}
 												continue;
@@ -856,11 +856,11 @@ public class GameMap : IMap
 									{
 										if (belongTo4.getRooms[0] != room9)
 										{
-											using (List<Door>.Enumerator enumerator11 = belongTo4.getRooms[0].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo4.getRooms[0].doors.GetEnumerator())
 											{
-												while (enumerator11.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door10 = enumerator11.Current;
+													Door door10 = doorEnumerator.Current;
 													door10.ReplaceRooms(room9, room);
 												}
 												continue;
@@ -868,11 +868,11 @@ public class GameMap : IMap
 										}
 										if (belongTo4.getRooms[1] != room9)
 										{
-											using (List<Door>.Enumerator enumerator12 = belongTo4.getRooms[1].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo4.getRooms[1].doors.GetEnumerator())
 											{
-												while (enumerator12.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door11 = enumerator12.Current;
+													Door door11 = doorEnumerator.Current;
 													door11.ReplaceRooms(room9, room);
 												}
 												continue;
@@ -908,11 +908,11 @@ public class GameMap : IMap
 									{
 										if (belongTo5.getRooms[0] != room11)
 										{
-											using (List<Door>.Enumerator enumerator14 = belongTo5.getRooms[0].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo5.getRooms[0].doors.GetEnumerator())
 											{
-												while (enumerator14.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door13 = enumerator14.Current;
+													Door door13 = doorEnumerator.Current;
 													door13.ReplaceRooms(room11, room);
 												}
 												continue;
@@ -920,11 +920,11 @@ public class GameMap : IMap
 										}
 										if (belongTo5.getRooms[1] != room11)
 										{
-											using (List<Door>.Enumerator enumerator15 = belongTo5.getRooms[1].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo5.getRooms[1].doors.GetEnumerator())
 											{
-												while (enumerator15.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door14 = enumerator15.Current;
+													Door door14 = doorEnumerator.Current;
 													door14.ReplaceRooms(room11, room);
 												}
 												continue;
@@ -960,11 +960,11 @@ public class GameMap : IMap
 									{
 										if (belongTo6.getRooms[0] != room)
 										{
-											using (List<Door>.Enumerator enumerator17 = belongTo6.getRooms[0].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo6.getRooms[0].doors.GetEnumerator())
 											{
-												while (enumerator17.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door16 = enumerator17.Current;
+													Door door16 = doorEnumerator.Current;
 													door16.ReplaceRooms(room, room13);
 												}
 												continue;
@@ -972,11 +972,11 @@ public class GameMap : IMap
 										}
 										if (belongTo6.getRooms[1] != room)
 										{
-											using (List<Door>.Enumerator enumerator18 = belongTo6.getRooms[1].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo6.getRooms[1].doors.GetEnumerator())
 											{
-												while (enumerator18.MoveNext())
+												while (doorEnumerator.MoveNext())
 												{
-													Door door17 = enumerator18.Current;
+													Door door17 = doorEnumerator.Current;
 													door17.ReplaceRooms(room, room13);
 												}
 												continue;
@@ -2214,10 +2214,10 @@ public class GameMap : IMap
 				{
 					// There is one byte for each collectible, and the byte index wraps past 255.
 					byte[] collectedCounts = new byte[this.mapQuestEvent.itemHandler.collectibles.Count];
-					byte b = 0;
+					byte index = 0;
 					foreach (QuestCollectible questCollectible in this.mapQuestEvent.itemHandler.collectibles)
 					{
-						collectedCounts[b++] = questCollectible.collected;
+						collectedCounts[index++] = questCollectible.collected;
 					}
 					this.mapTarget.quest.SetCollectedItemCounts(collectedCounts);
 				}

@@ -77,11 +77,11 @@ public class InventoryManager : Singleton<InventoryManager>
 	{
 		get
 		{
-			using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+			using (List<InventoryItemContainer>.Enumerator containerEnumerator = this.shipStorageContainers.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (containerEnumerator.MoveNext())
 				{
-					InventoryItemContainer inventoryItemContainer = enumerator.Current;
+					InventoryItemContainer inventoryItemContainer = containerEnumerator.Current;
 					if (inventoryItemContainer.IsAvailable && !inventoryItemContainer.Full)
 					{
 						return false;
@@ -144,11 +144,11 @@ public class InventoryManager : Singleton<InventoryManager>
 	{
 		get
 		{
-			using (List<InventoryItemContainer>.Enumerator enumerator = this.researchLabContainers.GetEnumerator())
+			using (List<InventoryItemContainer>.Enumerator containerEnumerator = this.researchLabContainers.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (containerEnumerator.MoveNext())
 				{
-					InventoryItemContainer inventoryItemContainer = enumerator.Current;
+					InventoryItemContainer inventoryItemContainer = containerEnumerator.Current;
 					if (inventoryItemContainer.IsAvailable && !inventoryItemContainer.Full)
 					{
 						return false;
@@ -163,21 +163,21 @@ public class InventoryManager : Singleton<InventoryManager>
 	{
 		get
 		{
-			using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+			using (List<InventoryItemContainer>.Enumerator containerEnumerator = this.shipStorageContainers.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (containerEnumerator.MoveNext())
 				{
-					if (enumerator.Current.IsOverburdened)
+					if (containerEnumerator.Current.IsOverburdened)
 					{
 						return true;
 					}
 				}
 			}
-			using (List<InventoryItemContainer>.Enumerator enumerator2 = this.researchLabContainers.GetEnumerator())
+			using (List<InventoryItemContainer>.Enumerator containerEnumerator = this.researchLabContainers.GetEnumerator())
 			{
-				while (enumerator2.MoveNext())
+				while (containerEnumerator.MoveNext())
 				{
-					if (enumerator2.Current.IsOverburdened)
+					if (containerEnumerator.Current.IsOverburdened)
 					{
 						return true;
 					}
@@ -192,11 +192,11 @@ public class InventoryManager : Singleton<InventoryManager>
 		get
 		{
 			int emptySpace = 0;
-			using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+			using (List<InventoryItemContainer>.Enumerator containerEnumerator = this.shipStorageContainers.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (containerEnumerator.MoveNext())
 				{
-					InventoryItemContainer inventoryItemContainer = enumerator.Current;
+					InventoryItemContainer inventoryItemContainer = containerEnumerator.Current;
 					if (inventoryItemContainer.IsAvailable)
 					{
 						emptySpace += inventoryItemContainer.EmptySpace;
@@ -217,11 +217,11 @@ public class InventoryManager : Singleton<InventoryManager>
 		{
 			return false;
 		}
-		using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+		using (List<InventoryItemContainer>.Enumerator containerEnumerator = this.shipStorageContainers.GetEnumerator())
 		{
-			while (enumerator.MoveNext())
+			while (containerEnumerator.MoveNext())
 			{
-				InventoryItemContainer inventoryItemContainer = enumerator.Current;
+				InventoryItemContainer inventoryItemContainer = containerEnumerator.Current;
 				if (!inventoryItemContainer.Empty && !this.IsContainerAvailable(inventoryItemContainer, roomTypeToRemove, roomTypeToAdd))
 				{
 					return true;
@@ -1140,11 +1140,11 @@ public class InventoryManager : Singleton<InventoryManager>
 	public List<InventoryItem> GetMiscItems(MiscItemType subType, string itemName = null)
 	{
 		List<InventoryItem> matches = new List<InventoryItem>();
-		using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+		using (List<InventoryItemContainer>.Enumerator containerEnumerator = this.shipStorageContainers.GetEnumerator())
 		{
-			while (enumerator.MoveNext())
+			while (containerEnumerator.MoveNext())
 			{
-				foreach (InventoryItem inventoryItem in enumerator.Current.ItemGrid)
+				foreach (InventoryItem inventoryItem in containerEnumerator.Current.ItemGrid)
 				{
 					if (inventoryItem != null && inventoryItem.type == InventoryItem.Type.misc)
 					{
@@ -1175,11 +1175,11 @@ public class InventoryManager : Singleton<InventoryManager>
 	public List<InventoryItem> GetItemsByName(string itemName)
 	{
 		List<InventoryItem> matches = new List<InventoryItem>();
-		using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+		using (List<InventoryItemContainer>.Enumerator containerEnumerator = this.shipStorageContainers.GetEnumerator())
 		{
-			while (enumerator.MoveNext())
+			while (containerEnumerator.MoveNext())
 			{
-				foreach (InventoryItem inventoryItem in enumerator.Current.ItemGrid)
+				foreach (InventoryItem inventoryItem in containerEnumerator.Current.ItemGrid)
 				{
 					if (inventoryItem != null && inventoryItem.baseName == itemName)
 					{
@@ -1194,11 +1194,11 @@ public class InventoryManager : Singleton<InventoryManager>
 	public List<InventoryItem> GetUnidentifiedItemsByName(string itemName)
 	{
 		List<InventoryItem> matches = new List<InventoryItem>();
-		using (List<InventoryItemContainer>.Enumerator enumerator = this.researchLabContainers.GetEnumerator())
+		using (List<InventoryItemContainer>.Enumerator containerEnumerator = this.researchLabContainers.GetEnumerator())
 		{
-			while (enumerator.MoveNext())
+			while (containerEnumerator.MoveNext())
 			{
-				foreach (InventoryItem inventoryItem in enumerator.Current.ItemGrid)
+				foreach (InventoryItem inventoryItem in containerEnumerator.Current.ItemGrid)
 				{
 					if (inventoryItem != null && inventoryItem.baseName == itemName)
 					{
@@ -1236,11 +1236,11 @@ public class InventoryManager : Singleton<InventoryManager>
 	/// </summary>
 	public InventoryItemContainer GetFirstNonEmptyShipStorageContainer()
 	{
-		using (List<InventoryItemContainer>.Enumerator enumerator = this.shipStorageContainers.GetEnumerator())
+		using (List<InventoryItemContainer>.Enumerator containerEnumerator = this.shipStorageContainers.GetEnumerator())
 		{
-			while (enumerator.MoveNext())
+			while (containerEnumerator.MoveNext())
 			{
-				InventoryItemContainer inventoryItemContainer = enumerator.Current;
+				InventoryItemContainer inventoryItemContainer = containerEnumerator.Current;
 				if (!inventoryItemContainer.Full)
 				{
 					return inventoryItemContainer;
@@ -1311,11 +1311,11 @@ public class InventoryManager : Singleton<InventoryManager>
     private List<InventoryItem> GetAllItems(bool researchInventory = false)
 	{
 		List<InventoryItem> allItems = new List<InventoryItem>();
-		using (List<InventoryItemContainer>.Enumerator enumerator = (researchInventory ? this.researchLabContainers : this.shipStorageContainers).GetEnumerator())
+		using (List<InventoryItemContainer>.Enumerator containerEnumerator = (researchInventory ? this.researchLabContainers : this.shipStorageContainers).GetEnumerator())
 		{
-			while (enumerator.MoveNext())
+			while (containerEnumerator.MoveNext())
 			{
-				foreach (InventoryItem inventoryItem in enumerator.Current.ItemGrid)
+				foreach (InventoryItem inventoryItem in containerEnumerator.Current.ItemGrid)
 				{
 					if (inventoryItem != null)
 					{
