@@ -583,61 +583,61 @@ public class GameMap : IMap
 			while (roomEnumerator.MoveNext())
 			{
 				Room room = roomEnumerator.Current;
-				TileMapRoom tileMapRoom2 = this.roomLinkTileMapRoom[room.parentNode][room];
+				TileMapRoom tileRoom = this.roomLinkTileMapRoom[room.parentNode][room];
 				// Doors inside a node link its own rooms, and positions are moved from node-local
 				// to world coordinates.
-				foreach (TileMapDoor tileMapDoor in tileMapRoom2.doors)
+				foreach (TileMapDoor tileMapDoor in tileRoom.doors)
 				{
-					Room room2 = this.tileMapRoomLinkRoom[room.parentNode][tileMapDoor.rooms[0]];
-					Room room3 = this.tileMapRoomLinkRoom[room.parentNode][tileMapDoor.rooms[1]];
-					Door door = new Door(tileMapDoor.pos + new Vector2(room.parentNode.offsetX, room.parentNode.offsetY), room2, room3, false);
+					Room firstRoom = this.tileMapRoomLinkRoom[room.parentNode][tileMapDoor.rooms[0]];
+					Room secondRoom = this.tileMapRoomLinkRoom[room.parentNode][tileMapDoor.rooms[1]];
+					Door door = new Door(tileMapDoor.pos + new Vector2(room.parentNode.offsetX, room.parentNode.offsetY), firstRoom, secondRoom, false);
 					room.doors.Add(door);
 				}
 				// A room whose connection value names a node edge gets a door to the facing room
 				// of the neighbouring node. The facing slot is the opposite one, for example 1
 				// pairs with 4 and 0 pairs with 3. The door sits on the left or right edge of the
 				// room's boundaries.
-				if (!room.parentNode.node.vertical && room.parentNode.connections[1] != null && tileMapRoom2.connection == 1)
+				if (!room.parentNode.node.vertical && room.parentNode.connections[1] != null && tileRoom.connection == 1)
 				{
-					Room room4 = room;
-					Room room5 = this.tileMapRoomLinkRoom[room.parentNode.connections[1]][room.parentNode.connections[1].node.connections[4]];
-					Door door2 = new Door(new Vector2(room4.boundaries.x, room4.boundaries.y), room4, room5, false);
-					room.doors.Add(door2);
+					Room ownRoom = room;
+					Room neighbourRoom = this.tileMapRoomLinkRoom[room.parentNode.connections[1]][room.parentNode.connections[1].node.connections[4]];
+					Door edgeDoor = new Door(new Vector2(ownRoom.boundaries.x, ownRoom.boundaries.y), ownRoom, neighbourRoom, false);
+					room.doors.Add(edgeDoor);
 				}
-				if (!room.parentNode.node.vertical && room.parentNode.connections[0] != null && tileMapRoom2.connection == 0)
+				if (!room.parentNode.node.vertical && room.parentNode.connections[0] != null && tileRoom.connection == 0)
 				{
-					Room room6 = room;
-					Room room7 = this.tileMapRoomLinkRoom[room.parentNode.connections[0]][room.parentNode.connections[0].node.connections[3]];
-					Door door3 = new Door(new Vector2(room6.boundaries.x + room6.boundaries.width, room6.boundaries.y), room6, room7, false);
-					room.doors.Add(door3);
+					Room ownRoom = room;
+					Room neighbourRoom = this.tileMapRoomLinkRoom[room.parentNode.connections[0]][room.parentNode.connections[0].node.connections[3]];
+					Door edgeDoor = new Door(new Vector2(ownRoom.boundaries.x + ownRoom.boundaries.width, ownRoom.boundaries.y), ownRoom, neighbourRoom, false);
+					room.doors.Add(edgeDoor);
 				}
-				if (room.parentNode.node.vertical && room.parentNode.connections[3] != null && tileMapRoom2.connection == 3)
+				if (room.parentNode.node.vertical && room.parentNode.connections[3] != null && tileRoom.connection == 3)
 				{
-					Room room8 = room;
-					Room room9 = this.tileMapRoomLinkRoom[room.parentNode.connections[3]][room.parentNode.connections[3].node.connections[0]];
-					Door door4 = new Door(new Vector2(room8.boundaries.x, room8.boundaries.y), room8, room9, false);
-					room.doors.Add(door4);
+					Room ownRoom = room;
+					Room neighbourRoom = this.tileMapRoomLinkRoom[room.parentNode.connections[3]][room.parentNode.connections[3].node.connections[0]];
+					Door edgeDoor = new Door(new Vector2(ownRoom.boundaries.x, ownRoom.boundaries.y), ownRoom, neighbourRoom, false);
+					room.doors.Add(edgeDoor);
 				}
-				if (room.parentNode.node.vertical && room.parentNode.connections[2] != null && tileMapRoom2.connection == 2)
+				if (room.parentNode.node.vertical && room.parentNode.connections[2] != null && tileRoom.connection == 2)
 				{
-					Room room10 = room;
-					Room room11 = this.tileMapRoomLinkRoom[room.parentNode.connections[2]][room.parentNode.connections[2].node.connections[5]];
-					Door door5 = new Door(new Vector2(room10.boundaries.x, room10.boundaries.y), room10, room11, false);
-					room.doors.Add(door5);
+					Room ownRoom = room;
+					Room neighbourRoom = this.tileMapRoomLinkRoom[room.parentNode.connections[2]][room.parentNode.connections[2].node.connections[5]];
+					Door edgeDoor = new Door(new Vector2(ownRoom.boundaries.x, ownRoom.boundaries.y), ownRoom, neighbourRoom, false);
+					room.doors.Add(edgeDoor);
 				}
-				if (room.parentNode.node.vertical && room.parentNode.connections[5] != null && tileMapRoom2.connection == 5)
+				if (room.parentNode.node.vertical && room.parentNode.connections[5] != null && tileRoom.connection == 5)
 				{
-					Room room12 = room;
-					Room room13 = this.tileMapRoomLinkRoom[room.parentNode.connections[5]][room.parentNode.connections[5].node.connections[2]];
-					Door door6 = new Door(new Vector2(room12.boundaries.x + room12.boundaries.width, room12.boundaries.y), room12, room13, false);
-					room.doors.Add(door6);
+					Room ownRoom = room;
+					Room neighbourRoom = this.tileMapRoomLinkRoom[room.parentNode.connections[5]][room.parentNode.connections[5].node.connections[2]];
+					Door edgeDoor = new Door(new Vector2(ownRoom.boundaries.x + ownRoom.boundaries.width, ownRoom.boundaries.y), ownRoom, neighbourRoom, false);
+					room.doors.Add(edgeDoor);
 				}
-				if (room.parentNode.node.vertical && room.parentNode.connections[4] != null && tileMapRoom2.connection == 4)
+				if (room.parentNode.node.vertical && room.parentNode.connections[4] != null && tileRoom.connection == 4)
 				{
-					Room room14 = room;
-					Room room15 = this.tileMapRoomLinkRoom[room.parentNode.connections[4]][room.parentNode.connections[4].node.connections[1]];
-					Door door7 = new Door(new Vector2(room14.boundaries.x + room14.boundaries.width, room14.boundaries.y), room14, room15, false);
-					room.doors.Add(door7);
+					Room ownRoom = room;
+					Room neighbourRoom = this.tileMapRoomLinkRoom[room.parentNode.connections[4]][room.parentNode.connections[4].node.connections[1]];
+					Door edgeDoor = new Door(new Vector2(ownRoom.boundaries.x + ownRoom.boundaries.width, ownRoom.boundaries.y), ownRoom, neighbourRoom, false);
+					room.doors.Add(edgeDoor);
 				}
 			}
 		}
@@ -678,19 +678,19 @@ public class GameMap : IMap
 						{
 							if (tileMapRoom.connection == 5 || (parentNode.node.connections[5] == tileMapRoom && parentNode.node.connections[3] == tileMapRoom))
 							{
-								YetAnotherMapNode yetAnotherMapNode = parentNode.connections[5];
-								TileMapRoom room2 = yetAnotherMapNode.node.connections[0];
-								Room room3 = this.tileMapRoomLinkRoom[yetAnotherMapNode][room2];
+								YetAnotherMapNode neighbourNode = parentNode.connections[5];
+								TileMapRoom neighbourTileRoom = neighbourNode.node.connections[0];
+								Room neighbourRoom = this.tileMapRoomLinkRoom[neighbourNode][neighbourTileRoom];
 								// The neighbour may already have been merged away, so the walk
 								// follows the chain to the room that survives. A null result skips
 								// the merge.
-								room3 = this.FindNextActualRoomVertically(room3, 1);
-								if (!(room3 == null) && !room3.toBeDestroyed)
+								neighbourRoom = this.FindNextActualRoomVertically(neighbourRoom, 1);
+								if (!(neighbourRoom == null) && !neighbourRoom.toBeDestroyed)
 								{
 									// The surviving room below grows upward by this shaft's
 									// height, because only the height changes and y stays the
 									// same.
-									room3.SetDimensions(new Rect(room3.boundaries.x, room3.boundaries.y, room3.boundaries.width, room3.boundaries.height + room.boundaries.height));
+									neighbourRoom.SetDimensions(new Rect(neighbourRoom.boundaries.x, neighbourRoom.boundaries.y, neighbourRoom.boundaries.width, neighbourRoom.boundaries.height + room.boundaries.height));
 									room.toBeDestroyed = true;
 									foreach (Door belongTo in room.doors)
 									{
@@ -701,7 +701,7 @@ public class GameMap : IMap
 												while (doorEnumerator.MoveNext())
 												{
 													Door door = doorEnumerator.Current;
-													door.ReplaceRooms(room, room3);
+													door.ReplaceRooms(room, neighbourRoom);
 												}
 												continue;
 											}
@@ -712,8 +712,8 @@ public class GameMap : IMap
 											{
 												while (doorEnumerator.MoveNext())
 												{
-													Door door2 = doorEnumerator.Current;
-													door2.ReplaceRooms(room, room3);
+													Door door = doorEnumerator.Current;
+													door.ReplaceRooms(room, neighbourRoom);
 												}
 												continue;
 											}
@@ -721,10 +721,10 @@ public class GameMap : IMap
 									}
 									// The doors of the dropped room move to the survivor, and
 									// every reference to the dropped room is then replaced.
-									room3.doors.AddRange(room.doors);
-									foreach (Door door3 in room3.doors)
+									neighbourRoom.doors.AddRange(room.doors);
+									foreach (Door door in neighbourRoom.doors)
 									{
-										door3.ReplaceRooms(room, room3);
+										door.ReplaceRooms(room, neighbourRoom);
 									}
 									continue;
 								}
@@ -738,45 +738,45 @@ public class GameMap : IMap
 						{
 							if (tileMapRoom.connection == 4 || (parentNode.node.connections[4] == tileMapRoom && parentNode.node.connections[2] == tileMapRoom))
 							{
-								YetAnotherMapNode yetAnotherMapNode2 = parentNode.connections[4];
-								TileMapRoom room4 = yetAnotherMapNode2.node.connections[3];
-								Room room5 = this.tileMapRoomLinkRoom[yetAnotherMapNode2][room4];
-								room5 = this.FindNextActualRoomVertically(room5, 5);
-								if (!(room5 == null) && !room5.toBeDestroyed)
+								YetAnotherMapNode neighbourNode = parentNode.connections[4];
+								TileMapRoom neighbourTileRoom = neighbourNode.node.connections[3];
+								Room neighbourRoom = this.tileMapRoomLinkRoom[neighbourNode][neighbourTileRoom];
+								neighbourRoom = this.FindNextActualRoomVertically(neighbourRoom, 5);
+								if (!(neighbourRoom == null) && !neighbourRoom.toBeDestroyed)
 								{
-									room5.SetDimensions(new Rect(room5.boundaries.x, room5.boundaries.y, room5.boundaries.width, room5.boundaries.height + room.boundaries.height));
+									neighbourRoom.SetDimensions(new Rect(neighbourRoom.boundaries.x, neighbourRoom.boundaries.y, neighbourRoom.boundaries.width, neighbourRoom.boundaries.height + room.boundaries.height));
 									room.toBeDestroyed = true;
-									foreach (Door belongTo2 in room.doors)
+									foreach (Door belongTo in room.doors)
 									{
-										if (belongTo2.getRooms[0] != room)
+										if (belongTo.getRooms[0] != room)
 										{
-											using (List<Door>.Enumerator doorEnumerator = belongTo2.getRooms[0].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[0].doors.GetEnumerator())
 											{
 												while (doorEnumerator.MoveNext())
 												{
-													Door door4 = doorEnumerator.Current;
-													door4.ReplaceRooms(room, room5);
+													Door door = doorEnumerator.Current;
+													door.ReplaceRooms(room, neighbourRoom);
 												}
 												continue;
 											}
 										}
-										if (belongTo2.getRooms[1] != room)
+										if (belongTo.getRooms[1] != room)
 										{
-											using (List<Door>.Enumerator doorEnumerator = belongTo2.getRooms[1].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[1].doors.GetEnumerator())
 											{
 												while (doorEnumerator.MoveNext())
 												{
-													Door door5 = doorEnumerator.Current;
-													door5.ReplaceRooms(room, room5);
+													Door door = doorEnumerator.Current;
+													door.ReplaceRooms(room, neighbourRoom);
 												}
 												continue;
 											}
 										}
 									}
-									room5.doors.AddRange(room.doors);
-									foreach (Door door6 in room5.doors)
+									neighbourRoom.doors.AddRange(room.doors);
+									foreach (Door door in neighbourRoom.doors)
 									{
-										door6.ReplaceRooms(room, room5);
+										door.ReplaceRooms(room, neighbourRoom);
 									}
 									continue;
 								}
@@ -790,47 +790,47 @@ public class GameMap : IMap
 						{
 							if (tileMapRoom.connection == 3 || (parentNode.node.connections[3] == tileMapRoom && parentNode.node.connections[5] == tileMapRoom))
 							{
-								YetAnotherMapNode yetAnotherMapNode3 = parentNode.connections[3];
-								TileMapRoom room6 = yetAnotherMapNode3.node.connections[4];
-								Room room7 = this.tileMapRoomLinkRoom[yetAnotherMapNode3][room6];
-								room7 = this.FindNextActualRoomVertically(room7, 2);
-								if (!(room7 == null) && !room7.toBeDestroyed)
+								YetAnotherMapNode neighbourNode = parentNode.connections[3];
+								TileMapRoom neighbourTileRoom = neighbourNode.node.connections[4];
+								Room neighbourRoom = this.tileMapRoomLinkRoom[neighbourNode][neighbourTileRoom];
+								neighbourRoom = this.FindNextActualRoomVertically(neighbourRoom, 2);
+								if (!(neighbourRoom == null) && !neighbourRoom.toBeDestroyed)
 								{
 									// In the upward directions this shaft survives, and it absorbs
 									// the room above it.
-									room.SetDimensions(new Rect(room.boundaries.x, room.boundaries.y, room.boundaries.width, room.boundaries.height + room7.boundaries.height));
-									room7.toBeDestroyed = true;
-									foreach (Door belongTo3 in room7.doors)
+									room.SetDimensions(new Rect(room.boundaries.x, room.boundaries.y, room.boundaries.width, room.boundaries.height + neighbourRoom.boundaries.height));
+									neighbourRoom.toBeDestroyed = true;
+									foreach (Door belongTo in neighbourRoom.doors)
 									{
-										if (belongTo3.getRooms[0] != room7)
+										if (belongTo.getRooms[0] != neighbourRoom)
 										{
-											using (List<Door>.Enumerator doorEnumerator = belongTo3.getRooms[0].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[0].doors.GetEnumerator())
 											{
 												while (doorEnumerator.MoveNext())
 												{
-													Door door7 = doorEnumerator.Current;
-													door7.ReplaceRooms(room7, room);
+													Door door = doorEnumerator.Current;
+													door.ReplaceRooms(neighbourRoom, room);
 												}
 												continue;
 											}
 										}
-										if (belongTo3.getRooms[1] != room7)
+										if (belongTo.getRooms[1] != neighbourRoom)
 										{
-											using (List<Door>.Enumerator doorEnumerator = belongTo3.getRooms[1].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[1].doors.GetEnumerator())
 											{
 												while (doorEnumerator.MoveNext())
 												{
-													Door door8 = doorEnumerator.Current;
-													door8.ReplaceRooms(room7, room);
+													Door door = doorEnumerator.Current;
+													door.ReplaceRooms(neighbourRoom, room);
 												}
 												continue;
 											}
 										}
 									}
-									room.doors.AddRange(room7.doors);
-									foreach (Door door9 in room.doors)
+									room.doors.AddRange(neighbourRoom.doors);
+									foreach (Door door in room.doors)
 									{
-										door9.ReplaceRooms(room7, room);
+										door.ReplaceRooms(neighbourRoom, room);
 									}
 									continue;
 								}
@@ -844,45 +844,45 @@ public class GameMap : IMap
 						{
 							if (tileMapRoom.connection == 2 || (parentNode.node.connections[2] == tileMapRoom && parentNode.node.connections[4] == tileMapRoom))
 							{
-								YetAnotherMapNode yetAnotherMapNode4 = parentNode.connections[2];
-								TileMapRoom room8 = yetAnotherMapNode4.node.connections[1];
-								Room room9 = this.tileMapRoomLinkRoom[yetAnotherMapNode4][room8];
-								room9 = this.FindNextActualRoomVertically(room9, 0);
-								if (!(room9 == null) && !room9.toBeDestroyed)
+								YetAnotherMapNode neighbourNode = parentNode.connections[2];
+								TileMapRoom neighbourTileRoom = neighbourNode.node.connections[1];
+								Room neighbourRoom = this.tileMapRoomLinkRoom[neighbourNode][neighbourTileRoom];
+								neighbourRoom = this.FindNextActualRoomVertically(neighbourRoom, 0);
+								if (!(neighbourRoom == null) && !neighbourRoom.toBeDestroyed)
 								{
-									room.SetDimensions(new Rect(room.boundaries.x, room.boundaries.y, room.boundaries.width, room.boundaries.height + room9.boundaries.height));
-									room9.toBeDestroyed = true;
-									foreach (Door belongTo4 in room9.doors)
+									room.SetDimensions(new Rect(room.boundaries.x, room.boundaries.y, room.boundaries.width, room.boundaries.height + neighbourRoom.boundaries.height));
+									neighbourRoom.toBeDestroyed = true;
+									foreach (Door belongTo in neighbourRoom.doors)
 									{
-										if (belongTo4.getRooms[0] != room9)
+										if (belongTo.getRooms[0] != neighbourRoom)
 										{
-											using (List<Door>.Enumerator doorEnumerator = belongTo4.getRooms[0].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[0].doors.GetEnumerator())
 											{
 												while (doorEnumerator.MoveNext())
 												{
-													Door door10 = doorEnumerator.Current;
-													door10.ReplaceRooms(room9, room);
+													Door door = doorEnumerator.Current;
+													door.ReplaceRooms(neighbourRoom, room);
 												}
 												continue;
 											}
 										}
-										if (belongTo4.getRooms[1] != room9)
+										if (belongTo.getRooms[1] != neighbourRoom)
 										{
-											using (List<Door>.Enumerator doorEnumerator = belongTo4.getRooms[1].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[1].doors.GetEnumerator())
 											{
 												while (doorEnumerator.MoveNext())
 												{
-													Door door11 = doorEnumerator.Current;
-													door11.ReplaceRooms(room9, room);
+													Door door = doorEnumerator.Current;
+													door.ReplaceRooms(neighbourRoom, room);
 												}
 												continue;
 											}
 										}
 									}
-									room.doors.AddRange(room9.doors);
-									foreach (Door door12 in room.doors)
+									room.doors.AddRange(neighbourRoom.doors);
+									foreach (Door door in room.doors)
 									{
-										door12.ReplaceRooms(room9, room);
+										door.ReplaceRooms(neighbourRoom, room);
 									}
 									continue;
 								}
@@ -896,45 +896,45 @@ public class GameMap : IMap
 						{
 							if (tileMapRoom.connection == 0 || (parentNode.node.connections[0] == tileMapRoom && parentNode.node.connections[1] == tileMapRoom))
 							{
-								YetAnotherMapNode yetAnotherMapNode5 = parentNode.connections[0];
-								TileMapRoom room10 = yetAnotherMapNode5.node.connections[5];
-								Room room11 = this.tileMapRoomLinkRoom[yetAnotherMapNode5][room10];
-								room11 = this.FindNextActualRoomVertically(room11, 3);
-								if (!(room11 == null) && !room11.toBeDestroyed)
+								YetAnotherMapNode neighbourNode = parentNode.connections[0];
+								TileMapRoom neighbourTileRoom = neighbourNode.node.connections[5];
+								Room neighbourRoom = this.tileMapRoomLinkRoom[neighbourNode][neighbourTileRoom];
+								neighbourRoom = this.FindNextActualRoomVertically(neighbourRoom, 3);
+								if (!(neighbourRoom == null) && !neighbourRoom.toBeDestroyed)
 								{
-									room.SetDimensions(new Rect(room.boundaries.x, room.boundaries.y, room.boundaries.width, room.boundaries.height + room11.boundaries.height));
-									room11.toBeDestroyed = true;
-									foreach (Door belongTo5 in room11.doors)
+									room.SetDimensions(new Rect(room.boundaries.x, room.boundaries.y, room.boundaries.width, room.boundaries.height + neighbourRoom.boundaries.height));
+									neighbourRoom.toBeDestroyed = true;
+									foreach (Door belongTo in neighbourRoom.doors)
 									{
-										if (belongTo5.getRooms[0] != room11)
+										if (belongTo.getRooms[0] != neighbourRoom)
 										{
-											using (List<Door>.Enumerator doorEnumerator = belongTo5.getRooms[0].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[0].doors.GetEnumerator())
 											{
 												while (doorEnumerator.MoveNext())
 												{
-													Door door13 = doorEnumerator.Current;
-													door13.ReplaceRooms(room11, room);
+													Door door = doorEnumerator.Current;
+													door.ReplaceRooms(neighbourRoom, room);
 												}
 												continue;
 											}
 										}
-										if (belongTo5.getRooms[1] != room11)
+										if (belongTo.getRooms[1] != neighbourRoom)
 										{
-											using (List<Door>.Enumerator doorEnumerator = belongTo5.getRooms[1].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[1].doors.GetEnumerator())
 											{
 												while (doorEnumerator.MoveNext())
 												{
-													Door door14 = doorEnumerator.Current;
-													door14.ReplaceRooms(room11, room);
+													Door door = doorEnumerator.Current;
+													door.ReplaceRooms(neighbourRoom, room);
 												}
 												continue;
 											}
 										}
 									}
-									room.doors.AddRange(room11.doors);
-									foreach (Door door15 in room.doors)
+									room.doors.AddRange(neighbourRoom.doors);
+									foreach (Door door in room.doors)
 									{
-										door15.ReplaceRooms(room11, room);
+										door.ReplaceRooms(neighbourRoom, room);
 									}
 									continue;
 								}
@@ -948,45 +948,45 @@ public class GameMap : IMap
 						{
 							if (tileMapRoom.connection == 1 || (parentNode.node.connections[1] == tileMapRoom && parentNode.node.connections[0] == tileMapRoom))
 							{
-								YetAnotherMapNode yetAnotherMapNode6 = parentNode.connections[1];
-								TileMapRoom room12 = yetAnotherMapNode6.node.connections[2];
-								Room room13 = this.tileMapRoomLinkRoom[yetAnotherMapNode6][room12];
-								room13 = this.FindNextActualRoomVertically(room13, 4);
-								if (room13 != null && !room13.toBeDestroyed)
+								YetAnotherMapNode neighbourNode = parentNode.connections[1];
+								TileMapRoom neighbourTileRoom = neighbourNode.node.connections[2];
+								Room neighbourRoom = this.tileMapRoomLinkRoom[neighbourNode][neighbourTileRoom];
+								neighbourRoom = this.FindNextActualRoomVertically(neighbourRoom, 4);
+								if (neighbourRoom != null && !neighbourRoom.toBeDestroyed)
 								{
-									room13.SetDimensions(new Rect(room13.boundaries.x, room13.boundaries.y, room13.boundaries.width, room13.boundaries.height + room.boundaries.height));
+									neighbourRoom.SetDimensions(new Rect(neighbourRoom.boundaries.x, neighbourRoom.boundaries.y, neighbourRoom.boundaries.width, neighbourRoom.boundaries.height + room.boundaries.height));
 									room.toBeDestroyed = true;
-									foreach (Door belongTo6 in room.doors)
+									foreach (Door belongTo in room.doors)
 									{
-										if (belongTo6.getRooms[0] != room)
+										if (belongTo.getRooms[0] != room)
 										{
-											using (List<Door>.Enumerator doorEnumerator = belongTo6.getRooms[0].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[0].doors.GetEnumerator())
 											{
 												while (doorEnumerator.MoveNext())
 												{
-													Door door16 = doorEnumerator.Current;
-													door16.ReplaceRooms(room, room13);
+													Door door = doorEnumerator.Current;
+													door.ReplaceRooms(room, neighbourRoom);
 												}
 												continue;
 											}
 										}
-										if (belongTo6.getRooms[1] != room)
+										if (belongTo.getRooms[1] != room)
 										{
-											using (List<Door>.Enumerator doorEnumerator = belongTo6.getRooms[1].doors.GetEnumerator())
+											using (List<Door>.Enumerator doorEnumerator = belongTo.getRooms[1].doors.GetEnumerator())
 											{
 												while (doorEnumerator.MoveNext())
 												{
-													Door door17 = doorEnumerator.Current;
-													door17.ReplaceRooms(room, room13);
+													Door door = doorEnumerator.Current;
+													door.ReplaceRooms(room, neighbourRoom);
 												}
 												continue;
 											}
 										}
 									}
-									room13.doors.AddRange(room.doors);
-									foreach (Door door18 in room13.doors)
+									neighbourRoom.doors.AddRange(room.doors);
+									foreach (Door door in neighbourRoom.doors)
 									{
-										door18.ReplaceRooms(room, room13);
+										door.ReplaceRooms(room, neighbourRoom);
 									}
 								}
 							}
@@ -997,11 +997,11 @@ public class GameMap : IMap
 		}
 		// Destruction is deferred until after the loop so that roomList is not changed while it is
 		// being enumerated.
-		foreach (Room room14 in this.roomList)
+		foreach (Room room in this.roomList)
 		{
-			if (room14.toBeDestroyed)
+			if (room.toBeDestroyed)
 			{
-				UnityEngine.Object.DestroyImmediate(room14.transform.gameObject);
+				UnityEngine.Object.DestroyImmediate(room.transform.gameObject);
 			}
 		}
 		this.roomList.RemoveAll((Room x) => x.toBeDestroyed);
@@ -1131,11 +1131,11 @@ public class GameMap : IMap
 			if (this.mapTarget.mapGenerationInitialDangerLevel > 6 && this.CanRoomBeLocked(room))
 			{
 				Door door = room.doors[0];
-				MapTargetDoor door2 = Singleton<MapManager>.instance.map.GetDoor(door.id);
+				MapTargetDoor savedDoor = Singleton<MapManager>.instance.map.GetDoor(door.id);
 				if (Utils.FlipCoin(0.28f))
 				{
 					room.SetSecretRoom();
-					if (!this.mapTarget.mapGenerated || (door2 != null && door2.locked))
+					if (!this.mapTarget.mapGenerated || (savedDoor != null && savedDoor.locked))
 					{
 						Door doorLeadingTo = door.GetOtherRoom(room).GetDoorLeadingTo(room);
 						door.SetShouldBeLocked(true);
@@ -1312,9 +1312,9 @@ public class GameMap : IMap
 			EventData value = keyValuePair.Value;
 			// Sub-events flagged matchLevel use the crew level. Otherwise they inherit the parent
 			// event's level.
-			RandomEvent randomEvent2 = RandomEvent.CreateFromEventData(value, key, value.matchLevel ? Singleton<CrewManager>.instance.GetCrewLevel() : randomEvent.eventLevel);
-			key.SetEvent(randomEvent2);
-			randomEvent2.SetParentQuest(randomEvent.quest);
+			RandomEvent subEvent = RandomEvent.CreateFromEventData(value, key, value.matchLevel ? Singleton<CrewManager>.instance.GetCrewLevel() : randomEvent.eventLevel);
+			key.SetEvent(subEvent);
+			subEvent.SetParentQuest(randomEvent.quest);
 		}
 	}
 
@@ -2167,8 +2167,8 @@ public class GameMap : IMap
 				// Each door id is added only once.
 				if (door.locked || door.blownUp || (door.open && door.getRooms[0].IsRandomEventCompleted() && door.getRooms[1].IsRandomEventCompleted()))
 				{
-					MapTargetDoor door2 = Singleton<MapManager>.instance.map.GetDoor(door.id);
-					if (door2 == null)
+					MapTargetDoor savedDoor = Singleton<MapManager>.instance.map.GetDoor(door.id);
+					if (savedDoor == null)
 					{
 						Singleton<MapManager>.instance.map.AddDoor(door.id, door.open, door.locked, door.blownUp);
 					}
@@ -2442,25 +2442,25 @@ public class GameMap : IMap
 		seenGroups.Clear();
 		for (;;)
 		{
-			Room room2 = null;
+			Room chosenRoom = null;
 			for (int i = 0; i < this.roomsSortedByDistanceFromStart.Count; i++)
 			{
-				Room room3 = this.roomsSortedByDistanceFromStart[i];
-				if (!room3.overrideEventAssigned)
+				Room candidate = this.roomsSortedByDistanceFromStart[i];
+				if (!candidate.overrideEventAssigned)
 				{
-					if (!MonoSingletonMultiScene<FirstEncounterHandler>.instance.RoomTypeHasHadEncounterBefore(room3, ref enemyEncounterGroup, (ushort)this.mapTarget.ID) && !seenGroups.Contains(enemyEncounterGroup) && room3.distanceFromStartRoom >= MonoSingletonMultiScene<FirstEncounterHandler>.instance.GetEncounterGroupDistanceFromStartRoom(enemyEncounterGroup))
+					if (!MonoSingletonMultiScene<FirstEncounterHandler>.instance.RoomTypeHasHadEncounterBefore(candidate, ref enemyEncounterGroup, (ushort)this.mapTarget.ID) && !seenGroups.Contains(enemyEncounterGroup) && candidate.distanceFromStartRoom >= MonoSingletonMultiScene<FirstEncounterHandler>.instance.GetEncounterGroupDistanceFromStartRoom(enemyEncounterGroup))
 					{
 						seenGroups.Add(enemyEncounterGroup);
-						room2 = room3;
+						chosenRoom = candidate;
 						break;
 					}
-					room2 = null;
+					chosenRoom = null;
 				}
 			}
-			if (room2 != null)
+			if (chosenRoom != null)
 			{
-				room2.SetEventTableTemplate(MonoSingletonMultiScene<EventTableHandler>.instance.GetTable(MonoSingletonMultiScene<FirstEncounterHandler>.instance.GetEncounterEventTableName(enemyEncounterGroup)));
-				room2.overrideEventAssigned = true;
+				chosenRoom.SetEventTableTemplate(MonoSingletonMultiScene<EventTableHandler>.instance.GetTable(MonoSingletonMultiScene<FirstEncounterHandler>.instance.GetEncounterEventTableName(enemyEncounterGroup)));
+				chosenRoom.overrideEventAssigned = true;
 			}
 			newGroupCount--;
 			if (newGroupCount <= 0)
@@ -2490,26 +2490,26 @@ public class GameMap : IMap
 		do
 		{
 			searchAgain = false;
-			foreach (Room room2 in this.roomsSortedByDistanceFromStart)
+			foreach (Room candidate in this.roomsSortedByDistanceFromStart)
 			{
 				// This skips secret, elevator, slope, start and quest rooms, ignored rooms, and
 				// rooms that already hold an override event.
-				if (!room2.secretRoom && !room2.IsElevator() && room2.type != RoomType.slopeRoom && !(room2 == questRoom) && !(room2 == this.startRoom) && (ignoreRooms == null || !ignoreRooms.Contains(room2)) && (room2.randomEvent == null || !(room2.randomEvent.eventData != EventData.empty) || !room2.overrideEventAssigned))
+				if (!candidate.secretRoom && !candidate.IsElevator() && candidate.type != RoomType.slopeRoom && !(candidate == questRoom) && !(candidate == this.startRoom) && (ignoreRooms == null || !ignoreRooms.Contains(candidate)) && (candidate.randomEvent == null || !(candidate.randomEvent.eventData != EventData.empty) || !candidate.overrideEventAssigned))
 				{
 					if (!string.IsNullOrEmpty(enemyGroup))
 					{
-						if (!room2.CanSpawnEnemyGroup(enemyGroup))
+						if (!candidate.CanSpawnEnemyGroup(enemyGroup))
 						{
 							continue;
 						}
 					}
 					else
 					{
-						if (room2.type != requirement.roomType && roomType != RoomType.notSet)
+						if (candidate.type != requirement.roomType && roomType != RoomType.notSet)
 						{
 							continue;
 						}
-						if (room2.type != RoomType.outside && bunkerTypes.Length != 0 && !bunkerTypes.Contains(InsideRoomType.any, -1) && !bunkerTypes.Contains(room2.insideRoomType, -1))
+						if (candidate.type != RoomType.outside && bunkerTypes.Length != 0 && !bunkerTypes.Contains(InsideRoomType.any, -1) && !bunkerTypes.Contains(candidate.insideRoomType, -1))
 						{
 							continue;
 						}
@@ -2519,7 +2519,7 @@ public class GameMap : IMap
 						bool meetsRequirements = true;
 						foreach (EventCondition eventCondition in roomRequirements)
 						{
-							if (!eventCondition.TestRoom(room2))
+							if (!eventCondition.TestRoom(candidate))
 							{
 								meetsRequirements = false;
 								break;
@@ -2530,15 +2530,15 @@ public class GameMap : IMap
 							continue;
 						}
 					}
-					if (room2.distanceFromStartRoom >= questRoom.distanceFromStartRoom || allowNearerRooms)
+					if (candidate.distanceFromStartRoom >= questRoom.distanceFromStartRoom || allowNearerRooms)
 					{
 						if (room == null)
 						{
-							room = room2;
+							room = candidate;
 						}
-						else if (Mathf.Abs(requirement.preferredDistance - (room2.distanceFromStartRoom - questRoom.distanceFromStartRoom)) < Mathf.Abs(requirement.preferredDistance - (room.distanceFromStartRoom - questRoom.distanceFromStartRoom)))
+						else if (Mathf.Abs(requirement.preferredDistance - (candidate.distanceFromStartRoom - questRoom.distanceFromStartRoom)) < Mathf.Abs(requirement.preferredDistance - (room.distanceFromStartRoom - questRoom.distanceFromStartRoom)))
 						{
-							room = room2;
+							room = candidate;
 						}
 					}
 				}
@@ -2585,9 +2585,9 @@ public class GameMap : IMap
 				bool skip = false;
 				if (ignoreRooms != null)
 				{
-					foreach (Room room2 in ignoreRooms)
+					foreach (Room ignoredRoom in ignoreRooms)
 					{
-						if (room == room2)
+						if (room == ignoredRoom)
 						{
 							skip = true;
 							break;
@@ -2633,15 +2633,15 @@ public class GameMap : IMap
 				visited.Add(room);
 				foreach (Door door in room.doors)
 				{
-					Room room3 = door.getRooms[0];
-					Room room4 = door.getRooms[1];
-					if (room3 != room && !nextRing.Contains(room3) && !visited.Contains(room3))
+					Room firstRoom = door.getRooms[0];
+					Room secondRoom = door.getRooms[1];
+					if (firstRoom != room && !nextRing.Contains(firstRoom) && !visited.Contains(firstRoom))
 					{
-						nextRing.Add(room3);
+						nextRing.Add(firstRoom);
 					}
-					if (room4 != room && !nextRing.Contains(room4) && !visited.Contains(room4))
+					if (secondRoom != room && !nextRing.Contains(secondRoom) && !visited.Contains(secondRoom))
 					{
-						nextRing.Add(room4);
+						nextRing.Add(secondRoom);
 					}
 				}
 			}
@@ -2711,13 +2711,13 @@ public class GameMap : IMap
 						this.mapHighestRoomDistance = distance;
 					}
 				}
-				Room room2 = this.HandleElevatorSideRooms(room);
-				if (room2 != null)
+				Room sideRoom = this.HandleElevatorSideRooms(room);
+				if (sideRoom != null)
 				{
 					// A room beside an elevator is given the danger of a ring 18 steps closer,
 					// with a minimum of 1. Its stored distance stays at its first value if one was
 					// already assigned.
-					room2.SetDangerLevel(this.DangerFunction(Mathf.Max(1, distance - 18), false), this.DangerFunction(Mathf.Max(1, distance - 18), true), (!room2.dangerLevelAssigned) ? distance : room2.distanceFromStartRoom);
+					sideRoom.SetDangerLevel(this.DangerFunction(Mathf.Max(1, distance - 18), false), this.DangerFunction(Mathf.Max(1, distance - 18), true), (!sideRoom.dangerLevelAssigned) ? distance : sideRoom.distanceFromStartRoom);
 					if (this.mapHighestRoomDistance < distance)
 					{
 						this.mapHighestRoomDistance = distance;
@@ -2901,20 +2901,20 @@ public class GameMap : IMap
 	protected void CreateOutsideRoom()
 	{
 		bool blocked = false;
-		Room room = null;
+		Room entranceRoom = null;
 		bool doorOnLeft = false;
 		bool openOnLeft = false;
-		foreach (Room room2 in this.ceilingSortedSingleDoorRooms)
+		foreach (Room candidate in this.ceilingSortedSingleDoorRooms)
 		{
 			blocked = false;
-			doorOnLeft = (room2.doors[0].position.x < room2.boundaries.x + room2.boundaries.width / 2f);
+			doorOnLeft = (candidate.doors[0].position.x < candidate.boundaries.x + candidate.boundaries.width / 2f);
 			if (doorOnLeft)
 			{
-				float probeX = room2.boundaries.x + room2.boundaries.width;
+				float probeX = candidate.boundaries.x + candidate.boundaries.width;
 				do
 				{
 					probeX += MapNodeLoader.pixelUnits;
-					if (this.GetRoom(new Vector3(probeX, room2.boundaries.y, 0f)) != null)
+					if (this.GetRoom(new Vector3(probeX, candidate.boundaries.y, 0f)) != null)
 					{
 						blocked = true;
 						break;
@@ -2923,18 +2923,18 @@ public class GameMap : IMap
 				while (probeX < this.mapWidth);
 				if (!blocked)
 				{
-					room = room2;
+					entranceRoom = candidate;
 					openOnLeft = false;
 					break;
 				}
 			}
 			else
 			{
-				float probeX = room2.boundaries.x;
+				float probeX = candidate.boundaries.x;
 				do
 				{
 					probeX -= MapNodeLoader.pixelUnits;
-					if (this.GetRoom(new Vector3(probeX, room2.boundaries.y, 0f)) != null)
+					if (this.GetRoom(new Vector3(probeX, candidate.boundaries.y, 0f)) != null)
 					{
 						blocked = true;
 						break;
@@ -2943,27 +2943,27 @@ public class GameMap : IMap
 				while (probeX > 0f);
 				if (!blocked)
 				{
-					room = room2;
+					entranceRoom = candidate;
 					openOnLeft = true;
 					break;
 				}
 			}
 		}
-		if (room != null)
+		if (entranceRoom != null)
 		{
 			if (openOnLeft)
 			{
 				// The outside zone is attached on the open side. The two doors list the rooms in
 				// opposite order, and each door is added to one room only.
-				Room room3 = this.AddOutsideRoom(new Rect(room.boundaries.x - this.outsideZoneWidth, room.boundaries.y, this.outsideZoneWidth, this.outsideZoneHeight));
-				room.doors.Add(new Door(new Vector3(room.boundaries.x, room.boundaries.y, 0f), room3, room, false));
-				room3.doors.Add(new Door(new Vector3(room.boundaries.x, room.boundaries.y, 0f), room, room3, false));
+				Room outsideZone = this.AddOutsideRoom(new Rect(entranceRoom.boundaries.x - this.outsideZoneWidth, entranceRoom.boundaries.y, this.outsideZoneWidth, this.outsideZoneHeight));
+				entranceRoom.doors.Add(new Door(new Vector3(entranceRoom.boundaries.x, entranceRoom.boundaries.y, 0f), outsideZone, entranceRoom, false));
+				outsideZone.doors.Add(new Door(new Vector3(entranceRoom.boundaries.x, entranceRoom.boundaries.y, 0f), entranceRoom, outsideZone, false));
 			}
 			else
 			{
-				Room room4 = this.AddOutsideRoom(new Rect(room.boundaries.x + room.boundaries.width, room.boundaries.y, this.outsideZoneWidth, this.outsideZoneHeight));
-				room.doors.Add(new Door(new Vector3(room.boundaries.x + room.boundaries.width, room.boundaries.y, 0f), room4, room, false));
-				room4.doors.Add(new Door(new Vector3(room.boundaries.x + room.boundaries.width, room.boundaries.y, 0f), room, room4, false));
+				Room outsideZone = this.AddOutsideRoom(new Rect(entranceRoom.boundaries.x + entranceRoom.boundaries.width, entranceRoom.boundaries.y, this.outsideZoneWidth, this.outsideZoneHeight));
+				entranceRoom.doors.Add(new Door(new Vector3(entranceRoom.boundaries.x + entranceRoom.boundaries.width, entranceRoom.boundaries.y, 0f), outsideZone, entranceRoom, false));
+				outsideZone.doors.Add(new Door(new Vector3(entranceRoom.boundaries.x + entranceRoom.boundaries.width, entranceRoom.boundaries.y, 0f), entranceRoom, outsideZone, false));
 			}
 		}
 		else
@@ -3017,13 +3017,13 @@ public class GameMap : IMap
 		{
 			towardsLeft = true;
 		}
-		Room room2 = room;
+		Room rowRoom = room;
 		do
 		{
-			width += room2.boundaries.width;
-			room2 = room2.GetRoomAtDirection(towardsLeft, false, false, 0f);
+			width += rowRoom.boundaries.width;
+			rowRoom = rowRoom.GetRoomAtDirection(towardsLeft, false, false, 0f);
 		}
-		while (room2 != null);
+		while (rowRoom != null);
 		return width;
 	}
 
