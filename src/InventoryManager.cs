@@ -357,17 +357,17 @@ public class InventoryManager : Singleton<InventoryManager>
 			InventoryArmorItem inventoryArmorItem = new InventoryArmorItem(itemTemplate.lootName, (ArmorItem)itemTemplate, level);
 			inventoryArmorItem.quality = quality;
 			inventoryArmorItem.ScaleBaseStats();
-			foreach (string modName2 in modifiers)
+			foreach (string modName in modifiers)
 			{
-				ItemModifier modifier2 = ModifierHandler.instance.GetModifier(modName2, inventoryArmorItem);
-				foreach (ItemSubModifier itemSubModifier2 in modifier2.onEquipModifiers)
+				ItemModifier modifier = ModifierHandler.instance.GetModifier(modName, inventoryArmorItem);
+				foreach (ItemSubModifier itemSubModifier in modifier.onEquipModifiers)
 				{
-					if (itemSubModifier2.statModifying)
+					if (itemSubModifier.statModifying)
 					{
-						((OnEquipModifier)itemSubModifier2).SetParentItem(inventoryArmorItem);
+						((OnEquipModifier)itemSubModifier).SetParentItem(inventoryArmorItem);
 					}
 				}
-				inventoryArmorItem.modifiers.Add(modifier2);
+				inventoryArmorItem.modifiers.Add(modifier);
 			}
 			inventoryArmorItem.SetRandomPropertySeed(seed);
 			inventoryArmorItem.CloneInherentOnEquipModifiers(itemTemplate);
@@ -381,17 +381,17 @@ public class InventoryManager : Singleton<InventoryManager>
 			InventoryHelmetItem inventoryHelmetItem = new InventoryHelmetItem(itemTemplate.lootName, (HelmetItem)itemTemplate, level);
 			inventoryHelmetItem.quality = quality;
 			inventoryHelmetItem.ScaleBaseStats();
-			foreach (string modName3 in modifiers)
+			foreach (string modName in modifiers)
 			{
-				ItemModifier modifier3 = ModifierHandler.instance.GetModifier(modName3, inventoryHelmetItem);
-				foreach (ItemSubModifier itemSubModifier3 in modifier3.onEquipModifiers)
+				ItemModifier modifier = ModifierHandler.instance.GetModifier(modName, inventoryHelmetItem);
+				foreach (ItemSubModifier itemSubModifier in modifier.onEquipModifiers)
 				{
-					if (itemSubModifier3.statModifying)
+					if (itemSubModifier.statModifying)
 					{
-						((OnEquipModifier)itemSubModifier3).SetParentItem(inventoryHelmetItem);
+						((OnEquipModifier)itemSubModifier).SetParentItem(inventoryHelmetItem);
 					}
 				}
-				inventoryHelmetItem.modifiers.Add(modifier3);
+				inventoryHelmetItem.modifiers.Add(modifier);
 			}
 			inventoryHelmetItem.SetRandomPropertySeed(seed);
 			inventoryHelmetItem.CloneInherentOnEquipModifiers(itemTemplate);
@@ -405,17 +405,17 @@ public class InventoryManager : Singleton<InventoryManager>
 			InventoryToolItem inventoryToolItem = new InventoryToolItem(itemTemplate.lootName, (ToolItem)itemTemplate, level);
 			inventoryToolItem.quality = quality;
 			inventoryToolItem.ScaleBaseStats();
-			foreach (string modName4 in modifiers)
+			foreach (string modName in modifiers)
 			{
-				ItemModifier modifier4 = ModifierHandler.instance.GetModifier(modName4, inventoryToolItem);
-				foreach (ItemSubModifier itemSubModifier4 in modifier4.onEquipModifiers)
+				ItemModifier modifier = ModifierHandler.instance.GetModifier(modName, inventoryToolItem);
+				foreach (ItemSubModifier itemSubModifier in modifier.onEquipModifiers)
 				{
-					if (itemSubModifier4.statModifying)
+					if (itemSubModifier.statModifying)
 					{
-						((OnEquipModifier)itemSubModifier4).SetParentItem(inventoryToolItem);
+						((OnEquipModifier)itemSubModifier).SetParentItem(inventoryToolItem);
 					}
 				}
-				inventoryToolItem.modifiers.Add(modifier4);
+				inventoryToolItem.modifiers.Add(modifier);
 			}
 			inventoryToolItem.SetRandomPropertySeed(seed);
 			inventoryToolItem.CloneInherentOnEquipModifiers(itemTemplate);
@@ -475,17 +475,17 @@ public class InventoryManager : Singleton<InventoryManager>
 			inventoryMiscItem.SetRandomPropertySeed(seed);
 			inventoryMiscItem.quality = quality;
 			inventoryMiscItem.ScaleBaseStats();
-			foreach (string modName5 in modifiers)
+			foreach (string modName in modifiers)
 			{
-				ItemModifier modifier5 = ModifierHandler.instance.GetModifier(modName5, inventoryMiscItem);
-				foreach (ItemSubModifier itemSubModifier5 in modifier5.onEquipModifiers)
+				ItemModifier modifier = ModifierHandler.instance.GetModifier(modName, inventoryMiscItem);
+				foreach (ItemSubModifier itemSubModifier in modifier.onEquipModifiers)
 				{
-					if (itemSubModifier5.statModifying)
+					if (itemSubModifier.statModifying)
 					{
-						((OnEquipModifier)itemSubModifier5).SetParentItem(inventoryMiscItem);
+						((OnEquipModifier)itemSubModifier).SetParentItem(inventoryMiscItem);
 					}
 				}
-				inventoryMiscItem.modifiers.Add(modifier5);
+				inventoryMiscItem.modifiers.Add(modifier);
 			}
 			inventoryMiscItem.CloneInherentOnEquipModifiers(itemTemplate);
 			inventoryMiscItem.ScaleModifiers();
@@ -911,11 +911,11 @@ public class InventoryManager : Singleton<InventoryManager>
 				return;
 			}
 		}
-		foreach (InventoryItemContainer inventoryItemContainer2 in this.researchLabContainers)
+		foreach (InventoryItemContainer researchContainer in this.researchLabContainers)
 		{
-			if (!inventoryItemContainer2.Full && inventoryItemContainer2 == container)
+			if (!researchContainer.Full && researchContainer == container)
 			{
-				inventoryItemContainer2.AddInventoryItem(item, itemSlot);
+				researchContainer.AddInventoryItem(item, itemSlot);
 				if ((!item.unidentified || item.research != null) && this.OnAddUnidentifiedItem != null)
 				{
 					this.OnAddUnidentifiedItem(item);
@@ -1113,13 +1113,13 @@ public class InventoryManager : Singleton<InventoryManager>
 		}
 		if (this.OnAddUnidentifiedItem != null)
 		{
-			foreach (InventoryItemContainer inventoryItemContainer2 in this.researchLabContainers)
+			foreach (InventoryItemContainer researchContainer in this.researchLabContainers)
 			{
-				for (int j = 0; j < inventoryItemContainer2.Size; j++)
+				for (int j = 0; j < researchContainer.Size; j++)
 				{
-					if (inventoryItemContainer2.ItemGrid[j] != null)
+					if (researchContainer.ItemGrid[j] != null)
 					{
-						this.OnAddUnidentifiedItem(inventoryItemContainer2.ItemGrid[j]);
+						this.OnAddUnidentifiedItem(researchContainer.ItemGrid[j]);
 					}
 				}
 			}
@@ -1220,11 +1220,11 @@ public class InventoryManager : Singleton<InventoryManager>
 				highestSlot = inventoryItem.inventorySlot;
 			}
 		}
-		foreach (InventoryItem inventoryItem2 in this.shipItems)
+		foreach (InventoryItem inventoryItem in this.shipItems)
 		{
-			if (inventoryItem2.inventorySlot > highestSlot)
+			if (inventoryItem.inventorySlot > highestSlot)
 			{
-				highestSlot = inventoryItem2.inventorySlot;
+				highestSlot = inventoryItem.inventorySlot;
 			}
 		}
 		return highestSlot;
@@ -1594,9 +1594,9 @@ public class InventoryManager : Singleton<InventoryManager>
 		int comparison = item1.type.CompareTo(item2.type);
 		if (item1.type == InventoryItem.Type.tool && item2.type == InventoryItem.Type.tool)
 		{
-			InventoryToolItem inventoryToolItem = item1 as InventoryToolItem;
-			InventoryToolItem inventoryToolItem2 = item2 as InventoryToolItem;
-			comparison = inventoryToolItem.baseStats.characterClassToggle.CompareTo(inventoryToolItem2.baseStats.characterClassToggle);
+			InventoryToolItem tool1 = item1 as InventoryToolItem;
+			InventoryToolItem tool2 = item2 as InventoryToolItem;
+			comparison = tool1.baseStats.characterClassToggle.CompareTo(tool2.baseStats.characterClassToggle);
 			if (comparison == 0)
 			{
 				comparison = item2.baseName.CompareTo(item1.baseName);
@@ -1657,9 +1657,9 @@ public class InventoryManager : Singleton<InventoryManager>
 		int comparison = 0;
 		if (item1.type == InventoryItem.Type.weapon && item2.type == InventoryItem.Type.weapon)
 		{
-			InventoryWeaponItem inventoryWeaponItem = item1 as InventoryWeaponItem;
-			InventoryWeaponItem inventoryWeaponItem2 = item2 as InventoryWeaponItem;
-			comparison = inventoryWeaponItem2.dps.CompareTo(inventoryWeaponItem.dps);
+			InventoryWeaponItem weapon1 = item1 as InventoryWeaponItem;
+			InventoryWeaponItem weapon2 = item2 as InventoryWeaponItem;
+			comparison = weapon2.dps.CompareTo(weapon1.dps);
 		}
 		if (comparison == 0)
 		{
@@ -1713,19 +1713,19 @@ public class InventoryManager : Singleton<InventoryManager>
 		int comparison = 0;
 		if (item1.type == InventoryItem.Type.armour && item2.type == InventoryItem.Type.armour)
 		{
-			InventoryArmorItem inventoryArmorItem = item1 as InventoryArmorItem;
-			InventoryArmorItem inventoryArmorItem2 = item2 as InventoryArmorItem;
-			comparison = inventoryArmorItem2.baseStats.armorType.CompareTo(inventoryArmorItem.baseStats.armorType);
+			InventoryArmorItem armor1 = item1 as InventoryArmorItem;
+			InventoryArmorItem armor2 = item2 as InventoryArmorItem;
+			comparison = armor2.baseStats.armorType.CompareTo(armor1.baseStats.armorType);
 			if (comparison == 0)
 			{
-				comparison = inventoryArmorItem2.actualArmor.CompareTo(inventoryArmorItem.actualArmor);
+				comparison = armor2.actualArmor.CompareTo(armor1.actualArmor);
 			}
 		}
 		if (item1.type == InventoryItem.Type.helmet && item2.type == InventoryItem.Type.helmet)
 		{
-			InventoryHelmetItem inventoryHelmetItem = item1 as InventoryHelmetItem;
-			InventoryHelmetItem inventoryHelmetItem2 = item2 as InventoryHelmetItem;
-			comparison = inventoryHelmetItem2.actualArmor.CompareTo(inventoryHelmetItem.actualArmor);
+			InventoryHelmetItem helmet1 = item1 as InventoryHelmetItem;
+			InventoryHelmetItem helmet2 = item2 as InventoryHelmetItem;
+			comparison = helmet2.actualArmor.CompareTo(helmet1.actualArmor);
 		}
 		if (comparison == 0)
 		{
