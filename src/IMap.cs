@@ -594,8 +594,8 @@ public abstract class IMap : MonoSingleton<IMap>
 		}
 		if (room1.IsBulkheadBlockingPath(p1, p2))
 		{
-			RoomBulkhead bulkheadBlockingPath2 = room1.GetBulkheadBlockingPath(p1, p2);
-			if (bulkheadBlockingPath2 != null && bulkheadBlockingPath2.entity != null && p2.x > bulkheadBlockingPath2.position.x - bulkheadBlockingPath2.width && p2.x < bulkheadBlockingPath2.position.x + bulkheadBlockingPath2.width)
+			RoomBulkhead bulkheadBlockingPath = room1.GetBulkheadBlockingPath(p1, p2);
+			if (bulkheadBlockingPath != null && bulkheadBlockingPath.entity != null && p2.x > bulkheadBlockingPath.position.x - bulkheadBlockingPath.width && p2.x < bulkheadBlockingPath.position.x + bulkheadBlockingPath.width)
 			{
 				return true;
 			}

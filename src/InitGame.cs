@@ -121,17 +121,17 @@ public class InitGame : MonoSingleton<InitGame>
             // are cleared as well, so the static dictionary holds no released handles into the
             // next scene.
             foreach (KeyValuePair<GameObject,
-                Dictionary<CombatSound, FMOD.Studio.EventInstance>> keyValuePair in
+                Dictionary<CombatSound, FMOD.Studio.EventInstance>> objectSounds in
                 Action_AttachSoundToObject.attachedSoundInstances)
             {
                 foreach (KeyValuePair<CombatSound,
-                    FMOD.Studio.EventInstance> keyValuePair2 in
-                    keyValuePair.Value)
+                    FMOD.Studio.EventInstance> soundInstance in
+                    objectSounds.Value)
                 {
-                    keyValuePair2.Value.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
-                    keyValuePair2.Value.release();
+                    soundInstance.Value.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+                    soundInstance.Value.release();
                 }
-                keyValuePair.Value.Clear();
+                objectSounds.Value.Clear();
             }
             Action_AttachSoundToObject.attachedSoundInstances.Clear();
         }

@@ -174,9 +174,9 @@ namespace HostSend
                     {
                         // Each item is preceded by its marketIndex. Buy requests later refer to
                         // items by this index rather than by list position.
-                        List<InventoryItem> market1 = market.GetItemList(MapTargetMarket.Type.market);
-                        p.Write((byte) market1.Count);
-                        foreach (InventoryItem item in market1)
+                        List<InventoryItem> marketItems = market.GetItemList(MapTargetMarket.Type.market);
+                        p.Write((byte) marketItems.Count);
+                        foreach (InventoryItem item in marketItems)
                         {
                             p.Write(item.marketIndex);
                             NetUtils.WriteInventoryItemToPacket(p, item);
@@ -570,9 +570,9 @@ namespace HostSend
 
             if (market.generated)
             {
-                List<InventoryItem> market1 = market.GetItemList(MapTargetMarket.Type.market);
-                netPacket.Write((byte) market1.Count);
-                foreach (InventoryItem item in market1)
+                List<InventoryItem> marketItems = market.GetItemList(MapTargetMarket.Type.market);
+                netPacket.Write((byte) marketItems.Count);
+                foreach (InventoryItem item in marketItems)
                 {
                     netPacket.Write(item.marketIndex);
                     NetUtils.WriteInventoryItemToPacket(netPacket, item);
@@ -1017,34 +1017,34 @@ namespace HostSend
 
         public static void CompleteTrade(Trade trade)
         {
-            NetPacket netPacket = NetPacket.Create(PacketGroup.gameState, GameStatePacket.completeTrade, NetPacket.Reliability.reliable);
+            NetPacket player1Packet = NetPacket.Create(PacketGroup.gameState, GameStatePacket.completeTrade, NetPacket.Reliability.reliable);
 
             // Player1's packet carries what player2 offered and vice versa: each side receives the
             // other's goods.
             List<InventoryItem> player1TradeItems = trade.GetItems(trade.player2);
-            netPacket.Write(trade.GetCredits(trade.player2));
-            netPacket.Write(trade.GetMatter(trade.player2));
-            netPacket.Write(trade.GetFuel(trade.player2));
-            netPacket.Write((byte) player1TradeItems.Count);
+            player1Packet.Write(trade.GetCredits(trade.player2));
+            player1Packet.Write(trade.GetMatter(trade.player2));
+            player1Packet.Write(trade.GetFuel(trade.player2));
+            player1Packet.Write((byte) player1TradeItems.Count);
             foreach (InventoryItem item in player1TradeItems)
             {
-                NetUtils.WriteInventoryItemToPacket(netPacket, item);
+                NetUtils.WriteInventoryItemToPacket(player1Packet, item);
             }
 
-            NetPacket netPacket2 = NetPacket.Create(PacketGroup.gameState, GameStatePacket.completeTrade, NetPacket.Reliability.reliable);
+            NetPacket player2Packet = NetPacket.Create(PacketGroup.gameState, GameStatePacket.completeTrade, NetPacket.Reliability.reliable);
 
             List<InventoryItem> player2TradeItems = trade.GetItems(trade.player1);
-            netPacket2.Write(trade.GetCredits(trade.player1));
-            netPacket2.Write(trade.GetMatter(trade.player1));
-            netPacket2.Write(trade.GetFuel(trade.player1));
-            netPacket2.Write((byte) player2TradeItems.Count);
+            player2Packet.Write(trade.GetCredits(trade.player1));
+            player2Packet.Write(trade.GetMatter(trade.player1));
+            player2Packet.Write(trade.GetFuel(trade.player1));
+            player2Packet.Write((byte) player2TradeItems.Count);
             foreach (InventoryItem item in player2TradeItems)
             {
-                NetUtils.WriteInventoryItemToPacket(netPacket2, item);
+                NetUtils.WriteInventoryItemToPacket(player2Packet, item);
             }
 
-            NetworkManager.instance.host.SendPacket(trade.player1, netPacket);
-            NetworkManager.instance.host.SendPacket(trade.player2, netPacket2);
+            NetworkManager.instance.host.SendPacket(trade.player1, player1Packet);
+            NetworkManager.instance.host.SendPacket(trade.player2, player2Packet);
         }
 
         public static void CanCompleteTrade(Trade trade)
