@@ -21,24 +21,24 @@ namespace HostSend
 			// The count is written as a full int, so any list size fits. An empty list writes only
 			// a zero count.
 			packet.Write(galaxy.planets.Count);
-			foreach (PlanetTarget target in galaxy.planets)
+			foreach (PlanetTarget planet in galaxy.planets)
 			{
-				NetUtils.WriteMapTargetToPacket(packet, target);
+				NetUtils.WriteMapTargetToPacket(packet, planet);
 			}
 			packet.Write(galaxy.strongholds.Count);
-			foreach (StrongholdTarget target2 in galaxy.strongholds)
+			foreach (StrongholdTarget stronghold in galaxy.strongholds)
 			{
-				NetUtils.WriteMapTargetToPacket(packet, target2);
+				NetUtils.WriteMapTargetToPacket(packet, stronghold);
 			}
 			packet.Write(galaxy.ships.Count);
-			foreach (EnemyShipTarget target3 in galaxy.ships)
+			foreach (EnemyShipTarget enemyShip in galaxy.ships)
 			{
-				NetUtils.WriteMapTargetToPacket(packet, target3);
+				NetUtils.WriteMapTargetToPacket(packet, enemyShip);
 			}
 			packet.Write(galaxy.marketStations.Count);
-			foreach (MarketStationTarget target4 in galaxy.marketStations)
+			foreach (MarketStationTarget marketStation in galaxy.marketStations)
 			{
-				NetUtils.WriteMapTargetToPacket(packet, target4);
+				NetUtils.WriteMapTargetToPacket(packet, marketStation);
 			}
 			NetUtils.WriteMapTargetToPacket(packet, galaxy.wormhole);
 			NetUtils.WriteMapTargetToPacket(packet, galaxy.shipMarket);
