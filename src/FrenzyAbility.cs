@@ -51,7 +51,7 @@ public class FrenzyAbility : CharacterAbilityHandler
 
 	private void ProcessFrenzy(Entity ent)
 	{
-		GameEntity entity = (GameEntity)(object)ent;
+		GameEntity entity = (GameEntity)ent;
 		if (entity.dead)
 		{
 			return;

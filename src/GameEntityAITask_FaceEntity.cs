@@ -29,7 +29,7 @@ public class GameEntityAITask_FaceEntity : EntityAITask
         }
         if (targetEntity != null)
         {
-            entity.TurnTowards(((Component)targetEntity).transform.position);
+            entity.TurnTowards(targetEntity.transform.position);
         }
         return true;
     }

@@ -18,7 +18,7 @@ public class GameEntityAITask_JetpackHover : DroneAITask_Follow
         // SetPosition may change it.
         if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
         {
-            Vector3 position = ((Component)bpv).transform.position;
+            Vector3 position = bpv.transform.position;
             // Pushes the entity to depth -5.
             position.z = -5f;
             float floorOffset = bpv.floorOffset;
@@ -45,11 +45,11 @@ public class GameEntityAITask_JetpackHover : DroneAITask_Follow
         {
             return base.Process();
         }
-        Vector3 eulerAngles = ((Component)bpv).transform.rotation.eulerAngles;
+        Vector3 eulerAngles = bpv.transform.rotation.eulerAngles;
         // Yaw 180 faces left toward a target on that side; z rocks within ±10 degrees.
         eulerAngles.y = ((targetEntity != null && bpv.IsToTheLeft(targetEntity)) ? 180f : 0f);
         eulerAngles.z = 10f * Mathf.Cos(rotationSpeed * (Time.time + rotationOffset));
-        ((Component)bpv).transform.rotation = Quaternion.Euler(eulerAngles);
+        bpv.transform.rotation = Quaternion.Euler(eulerAngles);
         return base.Process();
     }
 }

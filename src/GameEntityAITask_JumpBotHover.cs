@@ -81,7 +81,7 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
                 newTargetPositionCooldown = Random.Range(1f, 4f);
             }
         }
-        else if (Mathf.Abs(((Component)bpv).transform.position.x - position.x) < 0.1f)
+        else if (Mathf.Abs(bpv.transform.position.x - position.x) < 0.1f)
         {
             // Health is set to 100 before the self-kill.
             bpv.actualStatics.health = 100f;
@@ -89,14 +89,14 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
             // Damage grows with level: level 1 gives 150*1/1/30 + 90 = 95; level 10 gives
             // 150*100/2/30 + 900 = 1150. Level 0 would break the logarithm.
             float value = 150f * ((float)bpv.stats.level * (float)bpv.stats.level / (Mathf.Log10((float)bpv.stats.level) + 1f)) / 30f + 90f * (float)bpv.stats.level;
-            MonoSingleton<ExplosionHandler>.instance.CreateExplosion(bpv, ((Component)bpv).transform.position, ExplosionDamageSpot.feet, ExplosionType.explosion1, value);
+            MonoSingleton<ExplosionHandler>.instance.CreateExplosion(bpv, bpv.transform.position, ExplosionDamageSpot.feet, ExplosionType.explosion1, value);
             return true;
         }
-        Vector3 currentPosition = ((Component)bpv).transform.position;
+        Vector3 currentPosition = bpv.transform.position;
         Vector3 target = this.position;
         if (ai.entity.target != null)
         {
-            bpv.TurnTowards(((Component)ai.entity.target).transform.position);
+            bpv.TurnTowards(ai.entity.target.transform.position);
         }
         // Vertical bob of ±0.1 is faster when the crew is not empty; altitude lifts the whole
         // target.
@@ -137,7 +137,7 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
                 }
             }
         }
-        Vector3 direction = target - ((Component)bpv).transform.position;
+        Vector3 direction = target - bpv.transform.position;
         direction.z = 0f;
         // Speed scales with distance over 0.3 and is capped by thrusters; at 0.15 away that is
         // 0.5, capped at 0.7.
@@ -148,13 +148,13 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
         {
             direction.x = 0f;
         }
-        if (!((Component)bpv).rigidbody.isKinematic)
+        if (!bpv.rigidbody.isKinematic)
         {
-            ((Component)bpv).rigidbody.velocity = speed * direction;
+            bpv.rigidbody.velocity = speed * direction;
         }
-        Vector3 eulerAngles = ((Component)bpv).transform.rotation.eulerAngles;
+        Vector3 eulerAngles = bpv.transform.rotation.eulerAngles;
         eulerAngles.z = 10f * Mathf.Cos(rotationSpeed * (Time.time + rotationOffset));
-        ((Component)bpv).transform.rotation = Quaternion.Euler(eulerAngles);
+        bpv.transform.rotation = Quaternion.Euler(eulerAngles);
         return true;
     }
 }

@@ -22,7 +22,7 @@ public class GameEntityAITask_MakeProne : EntityAITask
         {
             entity.BlobShadowInstance.SetActive(false);
         }
-        ((Component)((Component)entity).rigidbody).transform.RotateAround(((Component)entity).transform.position, new Vector3(0f, 0f, 1f), 90f);
+        entity.rigidbody.transform.RotateAround(entity.transform.position, new Vector3(0f, 0f, 1f), 90f);
         if (entity.weapon != null && entity.weapon.weaponRenderers != null)
         {
             Renderer[] weaponRenderers = entity.weapon.weaponRenderers;

@@ -30,7 +30,7 @@ public class GameEntityAITask_NPCFaceLeader : EntityAITask
         }
         if (leader != null)
         {
-            entity.TurnTowards(((Component)leader).transform.position);
+            entity.TurnTowards(leader.transform.position);
             // Stores the new facing so idle logic does not flip the entity back.
             entity.shouldBeFacingLeft = entity.IsFacingLeft();
         }

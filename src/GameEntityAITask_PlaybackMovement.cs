@@ -29,13 +29,13 @@ public class GameEntityAITask_PlaybackMovement : EntityAITask
         }
         entity = (GameEntity)ai.entity;
         curve = animCurve;
-        entityTransform = ((Component)entity).transform;
+        entityTransform = entity.transform;
         source = entityTransform.position;
         target = targetPos;
         duration = movementDuration;
         // Kinematic body lets the task place the transform directly without physics fighting it.
         started = Time.time;
-        ((Component)entity).rigidbody.isKinematic = true;
+        entity.rigidbody.isKinematic = true;
     }
     public override string GetDescription()
     {
@@ -59,11 +59,11 @@ public class GameEntityAITask_PlaybackMovement : EntityAITask
         {
             if (entity.target != null)
             {
-                entity.TurnTowards(((Component)entity.target).transform.position);
+                entity.TurnTowards(entity.target.transform.position);
             }
-            if (!((Component)entity).rigidbody.isKinematic)
+            if (!entity.rigidbody.isKinematic)
             {
-                ((Component)entity).rigidbody.velocity = Vector3.zero;
+                entity.rigidbody.velocity = Vector3.zero;
             }
             hasCompletedMovement = true;
             // idleTime must be set before the movement ends to have any effect.

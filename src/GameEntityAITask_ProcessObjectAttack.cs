@@ -27,7 +27,7 @@ public class GameEntityAITask_ProcessObjectAttack : EntityAITask_Move
         targetDistanceMax = maxRange;
         FormationGroup group = entity.formation.group;
         isGroupTarget = group != null && (group.destroyable == destroyable);
-        targetPos = ((Component)destroyable).transform.position;
+        targetPos = destroyable.transform.position;
         // Aims at the near side of a barricade, offset by its width toward the entity.
         if (destroyable is BarricadingObject)
         {
@@ -84,7 +84,7 @@ public class GameEntityAITask_ProcessObjectAttack : EntityAITask_Move
             targetDistanceMin = maxRange * 0.75f;
             targetDistanceMax = maxRange;
         }
-        float distance = Vector2.Distance((Vector2)((Component)entity).transform.position, targetPos);
+        float distance = Vector2.Distance((Vector2)entity.transform.position, targetPos);
         // Out of range: holding position stops movement; otherwise the base movement keeps
         // walking.
         if (!isInRange && distance >= targetDistanceMax)
@@ -127,8 +127,8 @@ public class GameEntityAITask_ProcessObjectAttack : EntityAITask_Move
             return;
         }
         // Distance uses the object centre, not the barricade-offset point.
-        float distance = Vector2.Distance((Vector2)((Component)entity).transform.position, (Vector2)((Component)destroyable).transform.position);
-        entity.TurnTowards(((Component)destroyable).transform.position);
+        float distance = Vector2.Distance((Vector2)entity.transform.position, (Vector2)destroyable.transform.position);
+        entity.TurnTowards(destroyable.transform.position);
         Weapon nextWeapon = entity.GetNextWeapon();
         // Switches to a lower-id weapon when the object is beyond a tenth of that weapon's total
         // range, and fires on a later frame.

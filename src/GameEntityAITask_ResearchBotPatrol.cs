@@ -25,7 +25,7 @@ public class GameEntityAITask_ResearchBotPatrol : EntityAITask_Hover
         taskType = GameEntityAITask.researchBotPatrol;
         altitude = 0.45f;
         // Sweep centres on the spawn position.
-        initialPos = ((Component)ai.entity).transform.position;
+        initialPos = ai.entity.transform.position;
     }
     public override bool Process()
     {
@@ -35,16 +35,16 @@ public class GameEntityAITask_ResearchBotPatrol : EntityAITask_Hover
         float x = initialPos.x + ai.entity.currentRoom.boundaries.width * 0.2f * Mathf.Sin(time);
         position = new Vector3(x, initialPos.y, initialPos.z);
         Vector3 target = position;
-        Vector3 currentPosition = ((Component)bpv).transform.position;
+        Vector3 currentPosition = bpv.transform.position;
         // Turns toward a point mirrored to the opposite side of the target; which way it faces
         // depends on how TurnTowards treats that point.
-        if (target.x < ((Component)ai.entity).transform.position.x)
+        if (target.x < ai.entity.transform.position.x)
         {
-            bpv.TurnTowards(((Component)ai.entity).transform.position + new Vector3(((Component)ai.entity).transform.position.x - target.x, 0f, 0f));
+            bpv.TurnTowards(ai.entity.transform.position + new Vector3(ai.entity.transform.position.x - target.x, 0f, 0f));
         }
         else
         {
-            bpv.TurnTowards(((Component)ai.entity).transform.position - new Vector3(target.x - ((Component)ai.entity).transform.position.x, 0f, 0f));
+            bpv.TurnTowards(ai.entity.transform.position - new Vector3(target.x - ai.entity.transform.position.x, 0f, 0f));
         }
         target.y += 0.1f * Mathf.Sin(wobbleSpeed * ((MonoSingleton<LandingPartyHandler>.instance.crew.Count != 0) ? 2f : 0.8f) * Time.time + wobbleOffset) + altitude;
         target.x += 0.05f * Mathf.Cos(wobbleSpeed * 5.5f * Time.time + wobbleOffset) * wobbleMultiplier;
@@ -82,7 +82,7 @@ public class GameEntityAITask_ResearchBotPatrol : EntityAITask_Hover
                 }
             }
         }
-        Vector3 direction = target - ((Component)bpv).transform.position;
+        Vector3 direction = target - bpv.transform.position;
         direction.z = 0f;
         // Speed scales with distance over 0.3, capped by thrusters (1 by default).
         float speed = Mathf.Clamp(direction.magnitude / 0.3f, 0f, thrusters);
@@ -92,13 +92,13 @@ public class GameEntityAITask_ResearchBotPatrol : EntityAITask_Hover
         {
             direction.x = 0f;
         }
-        if (!((Component)bpv).rigidbody.isKinematic)
+        if (!bpv.rigidbody.isKinematic)
         {
-            ((Component)bpv).rigidbody.velocity = speed * direction;
+            bpv.rigidbody.velocity = speed * direction;
         }
-        Vector3 eulerAngles = ((Component)bpv).transform.rotation.eulerAngles;
+        Vector3 eulerAngles = bpv.transform.rotation.eulerAngles;
         eulerAngles.z = 10f * Mathf.Cos(rotationSpeed * (Time.time + rotationOffset));
-        ((Component)bpv).transform.rotation = Quaternion.Euler(eulerAngles);
+        bpv.transform.rotation = Quaternion.Euler(eulerAngles);
         return true;
     }
 }

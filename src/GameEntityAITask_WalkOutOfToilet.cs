@@ -29,7 +29,7 @@ public class GameEntityAITask_WalkOutOfToilet : EntityAITask_Move
         // Steps 0.25 to 0.5 units off the spawn point, away from the leader: right if already
         // right of the leader, otherwise left.
         Character leader = MonoSingleton<LandingPartyHandler>.instance.leader;
-        pos.x += ((leader == null || !(((Component)entity).transform.position.x > ((Component)leader).transform.position.x)) ? Random.Range(-0.5f, -0.25f) : Random.Range(0.25f, 0.5f));
+        pos.x += ((leader == null || !(entity.transform.position.x > leader.transform.position.x)) ? Random.Range(-0.5f, -0.25f) : Random.Range(0.25f, 0.5f));
         SetTargetPosition(pos, false);
         // Random depth kept 0.1 inside the floor band on both edges.
         entity.targetFloorOffset = Random.Range(0.1f, currentRoom.floorBoundaries.height - 0.1f);
@@ -47,7 +47,7 @@ public class GameEntityAITask_WalkOutOfToilet : EntityAITask_Move
         Character leader = MonoSingleton<LandingPartyHandler>.instance.leader;
         if (leader != null)
         {
-            entity.TurnTowards(((Component)leader).transform.position);
+            entity.TurnTowards(leader.transform.position);
         }
         return null;
     }

@@ -77,20 +77,20 @@ public class GameEntitySnapshot : SyncSnapshot
 	{
 		// With no entity, every field keeps its default and the entity reference stays null.
 		// DeltaUncompress relies on that null to skip the floor snap.
-		if ((Object)entity == (Object)null)
+		if (entity == null)
 		{
 			return;
 		}
 		this.entity = entity;
-		Transform transform = ((Component)entity).transform;
+		Transform transform = entity.transform;
 		position = transform.position;
-		velocity = ((Component)entity).rigidbody.velocity;
+		velocity = entity.rigidbody.velocity;
 		floorOffset = entity.floorOffset;
 		isFacingLeft = entity.IsFacingLeft();
 		isWalking = entity.walking;
 		isInAir = entity.inAir;
 		isAggroed = entity.ai.state != EntityAI.State.idle;
-		targetEntityID = (((Object)entity.target != (Object)null) ? entity.target.id : ushort.MaxValue);
+		targetEntityID = ((entity.target != null) ? entity.target.id : ushort.MaxValue);
 		// Rotation is only captured in the air or for a rotative turret. Otherwise it stays 0, and
 		// DeltaCompress does not send it in those cases.
 		if (isInAir)
@@ -99,7 +99,7 @@ public class GameEntitySnapshot : SyncSnapshot
 		}
 		else if (entity.isRotativeTurret)
 		{
-			rotationZ = Utils.WrapAngleDegrees(((Turret)(object)entity).targetAngle);
+			rotationZ = Utils.WrapAngleDegrees(((Turret)entity).targetAngle);
 		}
 		hasOverrideDepth = entity.overrideDepth;
 		isFiringPrimaryWeapon = entity.weapon != null && entity.weapon.firing;
@@ -107,7 +107,7 @@ public class GameEntitySnapshot : SyncSnapshot
 		isReloadingPrimaryWeapon = entity.weapon != null && entity.weapon.reloading;
 		isReloadingSecondaryWeapon = entity.secondaryWeapon != null && entity.secondaryWeapon.reloading;
 		isUsingTool = entity.usingTool;
-		isDashing = !entity.isNPC && entity.IsType(GameEntityType.crewMember) && ((Character)(object)entity).dashing;
+		isDashing = !entity.isNPC && entity.IsType(GameEntityType.crewMember) && ((Character)entity).dashing;
 		isInvincible = entity.invincible;
 		isTargetable = entity.canbeAttacked;
 		isOnPlatform = entity.onPlatform;
@@ -137,7 +137,7 @@ public class GameEntitySnapshot : SyncSnapshot
 	/// </summary>
 	public override bool HasChanged(SyncSnapshot p)
 	{
-		GameEntitySnapshot gameEntitySnapshot = (GameEntitySnapshot)(object)p;
+		GameEntitySnapshot gameEntitySnapshot = (GameEntitySnapshot)p;
 		if (HasValueChanged(position, gameEntitySnapshot.position) || HasValueChanged(velocity, gameEntitySnapshot.velocity) || HasValueChanged(floorOffset, gameEntitySnapshot.floorOffset) || HasValueChanged(rotationZ, gameEntitySnapshot.rotationZ) || HasValueChanged(isFacingLeft, gameEntitySnapshot.isFacingLeft) || HasValueChanged(isWalking, gameEntitySnapshot.isWalking) || HasValueChanged(isInAir, gameEntitySnapshot.isInAir) || HasValueChanged(isAggroed, gameEntitySnapshot.isAggroed) || HasValueChanged(targetEntityID, gameEntitySnapshot.targetEntityID) || HasValueChanged(hasSpecialStates, gameEntitySnapshot.hasSpecialStates) || HasValueChanged(toolReloadProgress, gameEntitySnapshot.toolReloadProgress) || HasValueChanged(hasOverrideDepth, gameEntitySnapshot.hasOverrideDepth) || HasValueChanged(isFiringPrimaryWeapon, gameEntitySnapshot.isFiringPrimaryWeapon) || HasValueChanged(isFiringSecondaryWeapon, gameEntitySnapshot.isFiringSecondaryWeapon) || HasValueChanged(isReloadingPrimaryWeapon, gameEntitySnapshot.isReloadingPrimaryWeapon) || HasValueChanged(isReloadingSecondaryWeapon, gameEntitySnapshot.isReloadingSecondaryWeapon) || HasValueChanged(isUsingTool, gameEntitySnapshot.isUsingTool) || HasValueChanged(isDashing, gameEntitySnapshot.isDashing) || HasValueChanged(isInvincible, gameEntitySnapshot.isInvincible) || HasValueChanged(isTargetable, gameEntitySnapshot.isTargetable) || HasValueChanged(isOnPlatform, gameEntitySnapshot.isOnPlatform) || HasValueChanged(isThrusterActive, gameEntitySnapshot.isThrusterActive))
 		{
 			return true;
@@ -147,7 +147,7 @@ public class GameEntitySnapshot : SyncSnapshot
 
 	public override void Clone(SyncSnapshot p)
 	{
-		GameEntitySnapshot gameEntitySnapshot = (GameEntitySnapshot)(object)p;
+		GameEntitySnapshot gameEntitySnapshot = (GameEntitySnapshot)p;
 		position = gameEntitySnapshot.position;
 		velocity = gameEntitySnapshot.velocity;
 		floorOffset = gameEntitySnapshot.floorOffset;
@@ -174,7 +174,7 @@ public class GameEntitySnapshot : SyncSnapshot
 
 	public override void DeltaCompress(NetPacket p, SyncSnapshot prev)
 	{
-		GameEntitySnapshot gameEntitySnapshot = (GameEntitySnapshot)(object)prev;
+		GameEntitySnapshot gameEntitySnapshot = (GameEntitySnapshot)prev;
 		DeltaCompress(p, isFacingLeft, gameEntitySnapshot.isFacingLeft);
 		DeltaCompress(p, isWalking, gameEntitySnapshot.isWalking);
 		DeltaCompress(p, isInAir, gameEntitySnapshot.isInAir);
@@ -227,7 +227,7 @@ public class GameEntitySnapshot : SyncSnapshot
 
 	public override void DeltaUncompress(NetPacket p, SyncSnapshot prev)
 	{
-		GameEntitySnapshot gameEntitySnapshot = (GameEntitySnapshot)(object)prev;
+		GameEntitySnapshot gameEntitySnapshot = (GameEntitySnapshot)prev;
 		isFacingLeft = DeltaUncompress(p, gameEntitySnapshot.isFacingLeft);
 		isWalking = DeltaUncompress(p, gameEntitySnapshot.isWalking);
 		isInAir = DeltaUncompress(p, gameEntitySnapshot.isInAir);
@@ -291,10 +291,10 @@ public class GameEntitySnapshot : SyncSnapshot
 		// Grounded entities do not use the received y. It is rebuilt from the current room's floor
 		// plus floorOffset and a network-wide constant. Full-size elevator platforms are left
 		// alone.
-		if ((Object)entity != (Object)null)
+		if (entity != null)
 		{
 			Room room = entity.currentRoom;
-			if (!isInAir && (Object)room != (Object)null && (!room.IsElevator() || !((ElevatorShaft)(object)room).fullSizePlatform))
+			if (!isInAir && room != null && (!room.IsElevator() || !((ElevatorShaft)room).fullSizePlatform))
 			{
 				position.y = room.FloorHeight(position.x, position.y, isOnPlatform) + floorOffset + MonoSingletonMultiScene<NetworkManager>.instance.entityMagicConstant;
 			}

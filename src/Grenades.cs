@@ -48,7 +48,7 @@ public class Grenades : ToolUsageHandler
             damage = 15f * (1f + Mathf.Log10(itemLevel + 1) * (float)(itemLevel + itemLevel * (qualityIndex + 1)));
             // With no parent entity the local tech tree is used, so the shown stats can still be
             // computed outside combat.
-            TechTree techs = ((!((Object)parentEntity != (Object)null)) ? TechTree.local : parentEntity.techs);
+            TechTree techs = ((!(parentEntity != null)) ? TechTree.local : parentEntity.techs);
             if (techs != null && techs.marine_XIV != null && techs.marine_XIV.achieved)
             {
                 damage *= 1.3f;
@@ -79,8 +79,8 @@ public class Grenades : ToolUsageHandler
     {
         base.Use(caster, target);
         StopUsing(caster);
-        Projectile projectile = Projectile.Spawn(caster, ProjectileModel.grenade, ((Component)caster).transform.position + new Vector3(0f, caster.entityHeight));
-        if ((Object)projectile != (Object)null)
+        Projectile projectile = Projectile.Spawn(caster, ProjectileModel.grenade, caster.transform.position + new Vector3(0f, caster.entityHeight));
+        if (projectile != null)
         {
             projectile.FireProjectile(caster, target, null, damage);
             // The tinnitus effect is applied only on the host, through the explosion callback.
@@ -94,7 +94,7 @@ public class Grenades : ToolUsageHandler
 
     public override bool OnHoverObject(GameObject obj)
     {
-        if ((Object)MonoSingleton<CombatUI>.instance.hoveredEntity != (Object)null && CanBeUsedOn(parentEntity, MonoSingleton<CombatUI>.instance.hoveredEntity))
+        if (MonoSingleton<CombatUI>.instance.hoveredEntity != null && CanBeUsedOn(parentEntity, MonoSingleton<CombatUI>.instance.hoveredEntity))
         {
             return true;
         }
@@ -107,7 +107,7 @@ public class Grenades : ToolUsageHandler
 
     public override bool IsHoveredSpecialTargetValid()
     {
-        if ((Object)MonoSingleton<CombatUI>.instance.hoveredDoor != (Object)null && !MonoSingleton<CombatUI>.instance.hoveredDoor.open && !MonoSingleton<CombatUI>.instance.hoveredDoor.blownUp && !MonoSingleton<CombatUI>.instance.hoveredDoor.doorData.IsConnectedToAnElevator() && MonoSingleton<CombatUI>.instance.hoveredDoor.doorData.isBreakable)
+        if (MonoSingleton<CombatUI>.instance.hoveredDoor != null && !MonoSingleton<CombatUI>.instance.hoveredDoor.open && !MonoSingleton<CombatUI>.instance.hoveredDoor.blownUp && !MonoSingleton<CombatUI>.instance.hoveredDoor.doorData.IsConnectedToAnElevator() && MonoSingleton<CombatUI>.instance.hoveredDoor.doorData.isBreakable)
         {
             return true;
         }
@@ -124,7 +124,7 @@ public class Grenades : ToolUsageHandler
         {
             return;
         }
-        clickPos = ((Component)hoveredDoor).transform.position;
+        clickPos = hoveredDoor.transform.position;
         clickPos.y += hoveredDoor.openHeight / 2f;
         ActivateGrenadeDoorOpen(caster, hoveredDoor.doorData);
     }
@@ -153,8 +153,8 @@ public class Grenades : ToolUsageHandler
         }
         StopUsing(caster);
         // The no-explosion model opens the door without dealing area damage.
-        Projectile projectile = Projectile.Spawn(caster, ProjectileModel.grenadeNoExplosion, ((Component)caster).transform.position + new Vector3(0f, caster.entityHeight));
-        if ((Object)projectile != (Object)null)
+        Projectile projectile = Projectile.Spawn(caster, ProjectileModel.grenadeNoExplosion, caster.transform.position + new Vector3(0f, caster.entityHeight));
+        if (projectile != null)
         {
             Vector3 position = targetDoor.position;
             projectile.FireProjectile(caster, position, null);
@@ -185,13 +185,13 @@ public class Grenades : ToolUsageHandler
 
     private void OnGrenadeExplodeNearEnemy(Projectile grenade)
     {
-        Vector3 pos = ((Component)grenade).transform.position;
+        Vector3 pos = grenade.transform.position;
         Room room = MonoSingleton<IMap>.instance.GetRoom(pos);
-        if (!((Object)room == (Object)null))
+        if (!(room == null))
         {
             room.ForEachEntity(delegate (Entity e)
             {
-                if (!e.dead && !e.disabled && !parentEntity.IsFriendly(e) && Vector2.Distance(pos, ((Component)e).transform.position) < grenade.explosionRange)
+                if (!e.dead && !e.disabled && !parentEntity.IsFriendly(e) && Vector2.Distance(pos, e.transform.position) < grenade.explosionRange)
                 {
                     GameEntity gameEntity = (GameEntity)e;
                     SE_IntenseTinnitus instance = new SE_IntenseTinnitus(gameEntity, parentEntity);

@@ -77,7 +77,7 @@ public class HasteField : ToolUsageHandler
     {
         base.Use(user);
         StopUsing(user);
-        UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.hasteActivatePrefab, ((Component)user).transform.position + new Vector3(0f, user.entityHeight / 2f, 0f), Quaternion.identity);
+        UnityEngine.Object.Instantiate(MonoSingleton<EffectContainer>.instance.hasteActivatePrefab, user.transform.position + new Vector3(0f, user.entityHeight / 2f, 0f), Quaternion.identity);
         user.currentRoom.ForEachEntity(RemoveMovementDebuffs);
     }
 
