@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
 
-// Token: 0x020005E0 RID: 1504
 public class GameEntityAITask_Shitting : EntityAITask
 {
-	// Token: 0x06002315 RID: 8981 RVA: 0x000E203B File Offset: 0x000E023B
 	public GameEntityAITask_Shitting(EntityAI ai, Room room) : base(ai)
 	{
 		this.taskType = 201;
@@ -26,13 +24,11 @@ public class GameEntityAITask_Shitting : EntityAITask
 		((GameEntity)ai.entity).canbeAttacked = false;
 	}
 
-	// Token: 0x06002316 RID: 8982 RVA: 0x000E207B File Offset: 0x000E027B
 	public override string GetDescription()
 	{
 		return "Shitting";
 	}
 
-	// Token: 0x06002317 RID: 8983 RVA: 0x000E2084 File Offset: 0x000E0284
 	private void FindUnoccupiedToilet(Room room)
 	{
 		foreach (RoomEventElement roomEventElement in room.elementList)
@@ -61,7 +57,6 @@ public class GameEntityAITask_Shitting : EntityAITask
 		gameEntity.SetPosition(position, true);
 	}
 
-	// Token: 0x06002318 RID: 8984 RVA: 0x000E217C File Offset: 0x000E037C
 	public override bool Process()
 	{
 		if (MonoSingleton<LandingPartyHandler>.instance.landingPartyDead)
@@ -82,27 +77,22 @@ public class GameEntityAITask_Shitting : EntityAITask
 		return true;
 	}
 
-	// Token: 0x06002319 RID: 8985 RVA: 0x000E21BD File Offset: 0x000E03BD
 	protected override EntityAITask ProcessComplete()
 	{
 		return base.ProcessComplete();
 	}
 
-	// Token: 0x0600231A RID: 8986 RVA: 0x000E21C5 File Offset: 0x000E03C5
 	public override void DoHaltCleanup()
 	{
 		((GameEntity)this.parentAI.entity).canbeAttacked = true;
 	}
 
-	// Token: 0x0600231B RID: 8987 RVA: 0x000E21DD File Offset: 0x000E03DD
 	public override void Destroy()
 	{
 		((GameEntity)this.parentAI.entity).canbeAttacked = true;
 	}
 
-	// Token: 0x04002247 RID: 8775
 	private RoomEventToilet toilet;
 
-	// Token: 0x04002248 RID: 8776
 	private bool taskCompleted;
 }

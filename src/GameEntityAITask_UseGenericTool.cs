@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// Token: 0x02000616 RID: 1558
 public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 {
-	// Token: 0x060023D8 RID: 9176 RVA: 0x000E6FC9 File Offset: 0x000E51C9
 	public GameEntityAITask_UseGenericTool(EntityAI ai) : base(ai, 0f, 0f)
 	{
 		// Task type 200 is the useGenericTool id declared in GameEntityAITask.
@@ -15,8 +13,6 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 		this.SetTargetPosition(ai.transform.position, false);
 	}
 
-	// Token: 0x17000594 RID: 1428
-	// (get) Token: 0x060023D9 RID: 9177 RVA: 0x000E7008 File Offset: 0x000E5208
 	public override bool active
 	{
 		get
@@ -25,8 +21,6 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 		}
 	}
 
-	// Token: 0x17000595 RID: 1429
-	// (get) Token: 0x060023DA RID: 9178 RVA: 0x000E7010 File Offset: 0x000E5210
 	public override bool toBeDeleted
 	{
 		get
@@ -37,8 +31,6 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 		}
 	}
 
-	// Token: 0x17000596 RID: 1430
-	// (get) Token: 0x060023DB RID: 9179 RVA: 0x000E7038 File Offset: 0x000E5238
 	public override bool ignoreIdleWaitTime
 	{
 		get
@@ -47,46 +39,38 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 		}
 	}
 
-	// Token: 0x060023DC RID: 9180 RVA: 0x000E7045 File Offset: 0x000E5245
 	public override string GetDescription()
 	{
 		return "Using tool";
 	}
 
-	// Token: 0x060023DD RID: 9181 RVA: 0x000E704C File Offset: 0x000E524C
 	protected virtual bool CanUseTool()
 	{
 		return true;
 	}
 
-	// Token: 0x060023DE RID: 9182 RVA: 0x000E704F File Offset: 0x000E524F
 	protected virtual ToolUsageHandler GetTool()
 	{
 		return this.entity.tool;
 	}
 
-	// Token: 0x060023DF RID: 9183 RVA: 0x00004095 File Offset: 0x00002295
 	protected virtual void OnStartUsingTool()
 	{
 	}
 
-	// Token: 0x060023E0 RID: 9184 RVA: 0x00004095 File Offset: 0x00002295
 	protected virtual void OnCancelUsingTool()
 	{
 	}
 
-	// Token: 0x060023E1 RID: 9185 RVA: 0x00004095 File Offset: 0x00002295
 	protected virtual void OnToolUsed()
 	{
 	}
 
-	// Token: 0x060023E2 RID: 9186 RVA: 0x000E70A0 File Offset: 0x000E52A0
 	protected virtual bool SetOverrideTargetPosition()
 	{
 		return false;
 	}
 
-	// Token: 0x060023E3 RID: 9187 RVA: 0x000E70A4 File Offset: 0x000E52A4
 	public override bool Process()
 	{
 		if (this.tool == null)
@@ -217,7 +201,6 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 		}
 	}
 
-	// Token: 0x060023E4 RID: 9188 RVA: 0x000E7380 File Offset: 0x000E5580
 	protected bool IsWithinAcceptableRange(Vector3 targetPos)
 	{
 		if (this.entity.HoldingPosition() && this.entity.usingToolAutomatically)
@@ -244,7 +227,6 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 		return Vector2.Distance(this.entity.transform.position, targetPos) < Mathf.Max(3f, 2f * this.tool.toolRange);
 	}
 
-	// Token: 0x060023E5 RID: 9189 RVA: 0x000E746F File Offset: 0x000E566F
 	protected override EntityAITask ProcessComplete()
 	{
 		// Completing does not finish the task; it switches Process into its using phase.
@@ -256,7 +238,6 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 		return null;
 	}
 
-	// Token: 0x060023E6 RID: 9190 RVA: 0x000E74A4 File Offset: 0x000E56A4
 	public override void DoHaltCleanup()
 	{
 		base.DoHaltCleanup();
@@ -270,18 +251,13 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 		this.entity.ResetToolTarget();
 	}
 
-	// Token: 0x0400228D RID: 8845
 	protected GameEntity entity;
 
-	// Token: 0x0400228E RID: 8846
 	protected ToolUsageHandler tool;
 
-	// Token: 0x0400228F RID: 8847
 	protected bool usingTool;
 
-	// Token: 0x04002290 RID: 8848
 	protected bool executingTask;
 
-	// Token: 0x04002291 RID: 8849
 	protected bool usesOverrideTarget;
 }

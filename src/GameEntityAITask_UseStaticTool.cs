@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// Token: 0x02000617 RID: 1559
 public abstract class GameEntityAITask_UseStaticTool<T> : EntityAITask where T : ToolUsageHandler
 {
-	// Token: 0x060023E9 RID: 9193 RVA: 0x000E751B File Offset: 0x000E571B
 	public GameEntityAITask_UseStaticTool(EntityAI ai) : base(ai)
 	{
 		this.entity = (GameEntity)ai.entity;
@@ -25,8 +23,6 @@ public abstract class GameEntityAITask_UseStaticTool<T> : EntityAITask where T :
 		}
 	}
 
-	// Token: 0x1700059A RID: 1434
-	// (get) Token: 0x060023EA RID: 9194 RVA: 0x000E7556 File Offset: 0x000E5756
 	public override bool active
 	{
 		get
@@ -35,8 +31,6 @@ public abstract class GameEntityAITask_UseStaticTool<T> : EntityAITask where T :
 		}
 	}
 
-	// Token: 0x1700059B RID: 1435
-	// (get) Token: 0x060023EB RID: 9195 RVA: 0x000E755E File Offset: 0x000E575E
 	public override bool toBeDeleted
 	{
 		get
@@ -45,8 +39,6 @@ public abstract class GameEntityAITask_UseStaticTool<T> : EntityAITask where T :
 		}
 	}
 
-	// Token: 0x1700059C RID: 1436
-	// (get) Token: 0x060023EC RID: 9196 RVA: 0x000E7573 File Offset: 0x000E5773
 	public override bool ignoreIdleWaitTime
 	{
 		get
@@ -55,19 +47,16 @@ public abstract class GameEntityAITask_UseStaticTool<T> : EntityAITask where T :
 		}
 	}
 
-	// Token: 0x060023ED RID: 9197 RVA: 0x000E7580 File Offset: 0x000E5780
 	public override string GetDescription()
 	{
 		return "Using static tool";
 	}
 
-	// Token: 0x060023EE RID: 9198 RVA: 0x000E7587 File Offset: 0x000E5787
 	public virtual bool CanUseAbility()
 	{
 		return true;
 	}
 
-	// Token: 0x060023EF RID: 9199 RVA: 0x000E758C File Offset: 0x000E578C
 	public override bool Process()
 	{
 		if (this.entity.GetState(Entity.State.unableToUseTools | Entity.State.snare) || this.entity.incapacitated)
@@ -127,7 +116,6 @@ public abstract class GameEntityAITask_UseStaticTool<T> : EntityAITask where T :
 		return true;
 	}
 
-	// Token: 0x060023F0 RID: 9200 RVA: 0x000E7702 File Offset: 0x000E5902
 	public override void DoHaltCleanup()
 	{
 		// During the idle wait the tool has not started, so there is nothing to stop.
@@ -143,7 +131,6 @@ public abstract class GameEntityAITask_UseStaticTool<T> : EntityAITask where T :
 		this.entity.ResetToolTarget();
 	}
 
-	// Token: 0x060023F1 RID: 9201 RVA: 0x000E7740 File Offset: 0x000E5940
 	private void ActuallyCompleteTask(EntityAITask task, EntityAITask next)
 	{
 		this.tool.StartUsing(this.entity);
@@ -151,15 +138,11 @@ public abstract class GameEntityAITask_UseStaticTool<T> : EntityAITask where T :
 		this.waitForIdleTimeToComplete = false;
 	}
 
-	// Token: 0x0400228F RID: 8847
 	protected GameEntity entity;
 
-	// Token: 0x04002290 RID: 8848
 	protected T tool;
 
-	// Token: 0x04002291 RID: 8849
 	protected bool usingTool;
 
-	// Token: 0x04002292 RID: 8850
 	private bool waitForIdleTimeToComplete;
 }

@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// Token: 0x0200061B RID: 1563
 public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_Move where ToolType : ToolUsageHandler
 {
-	// Token: 0x06002418 RID: 9240 RVA: 0x000E85BC File Offset: 0x000E67BC
 	public GameEntityAITask_UseToolOnTarget(EntityAI ai) : base(ai, 0f, 0f)
 	{
 		// Type -1 here; subclasses are expected to set their own task type.
@@ -18,8 +16,6 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		this.tool = (this.GetTool() as ToolType);
 	}
 
-	// Token: 0x17000597 RID: 1431
-	// (get) Token: 0x06002419 RID: 9241 RVA: 0x000E8627 File Offset: 0x000E6827
 	public override bool active
 	{
 		get
@@ -28,8 +24,6 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		}
 	}
 
-	// Token: 0x17000598 RID: 1432
-	// (get) Token: 0x0600241A RID: 9242 RVA: 0x000E862F File Offset: 0x000E682F
 	public override bool toBeDeleted
 	{
 		get
@@ -38,8 +32,6 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		}
 	}
 
-	// Token: 0x17000599 RID: 1433
-	// (get) Token: 0x0600241B RID: 9243 RVA: 0x000E8657 File Offset: 0x000E6857
 	public override bool ignoreIdleWaitTime
 	{
 		get
@@ -48,13 +40,11 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		}
 	}
 
-	// Token: 0x0600241C RID: 9244 RVA: 0x000E8664 File Offset: 0x000E6864
 	protected virtual bool CanUseToolOn(GameEntity target)
 	{
 		return this.tool.CanBeUsedOn(this.entity, target) && this.IsWithinAcceptableRange(target);
 	}
 
-	// Token: 0x0600241D RID: 9245 RVA: 0x000E8684 File Offset: 0x000E6884
 	protected virtual GameEntity GetTarget()
 	{
 		GameEntity gameEntity = (GameEntity)this.entity.target;
@@ -65,17 +55,14 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		return null;
 	}
 
-	// Token: 0x0600241E RID: 9246 RVA: 0x00004095 File Offset: 0x00002295
 	protected virtual void OnStartUsingTool()
 	{
 	}
 
-	// Token: 0x0600241F RID: 9247 RVA: 0x00004095 File Offset: 0x00002295
 	protected virtual void OnToolUsed()
 	{
 	}
 
-	// Token: 0x06002420 RID: 9248 RVA: 0x000E86B0 File Offset: 0x000E68B0
 	protected bool IsWithinAcceptableRange(Entity potentialTarget)
 	{
 		if (potentialTarget == null)
@@ -125,7 +112,6 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		return Mathf.Abs(position.x - targetPosition.x) < Mathf.Max(3f, 2f * this.tool.toolRange);
 	}
 
-	// Token: 0x06002421 RID: 9249 RVA: 0x000E8828 File Offset: 0x000E6A28
 	public override bool Process()
 	{
 		if (this.tool == null)
@@ -352,7 +338,6 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		}
 	}
 
-	// Token: 0x06002422 RID: 9250 RVA: 0x000E8E84 File Offset: 0x000E7084
 	protected void CancelUsingToolOnTarget()
 	{
 		if (this.targetEntity != null && this.targetShouldRemainStationary && this.targetEntity.GetState(Entity.State.avoidMovement))
@@ -374,7 +359,6 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		this.taskWasCancelledTime = Time.time;
 	}
 
-	// Token: 0x06002423 RID: 9251 RVA: 0x000E8F3F File Offset: 0x000E713F
 	public override void CancelAction()
 	{
 		if (this.usingTool)
@@ -383,7 +367,6 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		}
 	}
 
-	// Token: 0x06002424 RID: 9252 RVA: 0x000E8F50 File Offset: 0x000E7150
 	protected override EntityAITask ProcessComplete()
 	{
 		this.isNotReadyToComplete = true;
@@ -409,7 +392,6 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		return null;
 	}
 
-	// Token: 0x06002425 RID: 9253 RVA: 0x000E8FD4 File Offset: 0x000E71D4
 	protected void ActuallyCompleteTask(EntityAITask task, EntityAITask nextInChain)
 	{
 		this.OnStartUsingTool();
@@ -448,7 +430,6 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		}
 	}
 
-	// Token: 0x06002426 RID: 9254 RVA: 0x000E90D0 File Offset: 0x000E72D0
 	public override void DoHaltCleanup()
 	{
 		base.DoHaltCleanup();
@@ -475,7 +456,6 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		this.entity.ResetToolTarget();
 	}
 
-	// Token: 0x06002429 RID: 9257 RVA: 0x000E91F4 File Offset: 0x000E73F4
 	protected virtual ToolUsageHandler GetTool()
 	{
 		if (this.tool != null)
@@ -497,42 +477,29 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		return null;
 	}
 
-	// Token: 0x04002311 RID: 8977
 	protected GameEntity entity;
 
-	// Token: 0x04002312 RID: 8978
 	protected GameEntity targetEntity;
 
-	// Token: 0x04002313 RID: 8979
 	protected ToolType tool;
 
-	// Token: 0x04002314 RID: 8980
 	protected bool usingTool;
 
-	// Token: 0x04002315 RID: 8981
 	protected bool warmingUp;
 
-	// Token: 0x04002316 RID: 8982
 	protected bool executingTask;
 
-	// Token: 0x04002317 RID: 8983
 	protected bool targetShouldRemainStationary;
 
-	// Token: 0x04002318 RID: 8984
 	protected bool onlyUseInRange;
 
-	// Token: 0x04002319 RID: 8985
 	protected bool ignoreAutomaticUsageFlag;
 
-	// Token: 0x0400231A RID: 8986
 	private bool waitForIdleTimeToComplete;
 
-	// Token: 0x0400231B RID: 8987
 	private float taskWasCancelledTime;
 
-	// Token: 0x0400231C RID: 8988
 	protected bool discardTargetIfInaccessible;
 
-	// Token: 0x0400231D RID: 8989
 	protected bool ignoreAcceptableRange;
 }

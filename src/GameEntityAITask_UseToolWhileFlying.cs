@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// Token: 0x0200061A RID: 1562
 public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hover where T : ToolUsageHandler
 {
-	// Token: 0x06002402 RID: 9218 RVA: 0x000E830D File Offset: 0x000E650D
 	public GameEntityAITask_UseToolWhileFlying(EntityAI ai) : base(ai)
 	{
 		this.toolUser = (GameEntity)ai.entity;
@@ -12,8 +10,6 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		this.ignoreIdleTimers = true;
 	}
 
-	// Token: 0x170005A5 RID: 1445
-	// (get) Token: 0x06002404 RID: 9220 RVA: 0x000E8348 File Offset: 0x000E6548
 	public override bool toBeDeleted
 	{
 		get
@@ -22,8 +18,6 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		}
 	}
 
-	// Token: 0x170005A6 RID: 1446
-	// (get) Token: 0x06002405 RID: 9221 RVA: 0x000E8370 File Offset: 0x000E6570
 	public override bool ignoreIdleWaitTime
 	{
 		get
@@ -32,7 +26,6 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		}
 	}
 
-	// Token: 0x06002406 RID: 9222 RVA: 0x000E837D File Offset: 0x000E657D
 	protected override void SetThrusterParameters()
 	{
 		// NPCs hover at 0.4, other units at 0.3, with thrust at twice the movement speed.
@@ -41,13 +34,11 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		this.thruster.TurnTowardsPosition(false);
 	}
 
-	// Token: 0x06002407 RID: 9223 RVA: 0x000E83BD File Offset: 0x000E65BD
 	protected virtual GameEntity GetTarget()
 	{
 		return this.bpv.target as GameEntity;
 	}
 
-	// Token: 0x06002408 RID: 9224 RVA: 0x000E83D0 File Offset: 0x000E65D0
 	public override bool Process()
 	{
 		// Cooldown blocks the task unless the tool needs the user to stay in place, which is
@@ -201,7 +192,6 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		return true;
 	}
 
-	// Token: 0x06002409 RID: 9225 RVA: 0x000E8841 File Offset: 0x000E6A41
 	protected virtual void StartMoving()
 	{
 		if (this.toolUser.entityAnimator != null)
@@ -210,7 +200,6 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		}
 	}
 
-	// Token: 0x0600240A RID: 9226 RVA: 0x000E8861 File Offset: 0x000E6A61
 	protected virtual void StopMoving()
 	{
 		if (this.toolUser.entityAnimator != null)
@@ -219,7 +208,6 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		}
 	}
 
-	// Token: 0x0600240B RID: 9227 RVA: 0x000E8884 File Offset: 0x000E6A84
 	protected bool IsWithinAcceptableRange(Vector3 targetPos)
 	{
 		if (!this.toolUser.HoldingPosition() || !this.toolUser.usingToolAutomatically)
@@ -246,7 +234,6 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		}
 	}
 
-	// Token: 0x0600240C RID: 9228 RVA: 0x000E8968 File Offset: 0x000E6B68
 	public override void DoHaltCleanup()
 	{
 		if (this.tool != null && this.tool.beingUsed)
@@ -257,38 +244,27 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		this.toolUser.ResetToolTarget();
 	}
 
-	// Token: 0x0600240E RID: 9230 RVA: 0x00004095 File Offset: 0x00002295
 	public virtual void OnStartUsingTool()
 	{
 	}
 
-	// Token: 0x040022F8 RID: 8952
 	protected GameEntity toolUser;
 
-	// Token: 0x040022F9 RID: 8953
 	protected GameEntity targetEntity;
 
-	// Token: 0x040022FA RID: 8954
 	protected T tool;
 
-	// Token: 0x040022FB RID: 8955
 	protected bool isMoving;
 
-	// Token: 0x040022FC RID: 8956
 	protected bool warmingUp;
 
-	// Token: 0x040022FD RID: 8957
 	protected Vector3 stationaryPosition;
 
-	// Token: 0x040022FE RID: 8958
 	protected bool overrideTargetPositionSet;
 
-	// Token: 0x040022FF RID: 8959
 	protected Vector3 overrideTargetPosition;
 
-	// Token: 0x04002300 RID: 8960
 	protected bool useHorizontalDistance = true;
 
-	// Token: 0x04002301 RID: 8961
 	protected bool turnTowardsTarget = true;
 }
