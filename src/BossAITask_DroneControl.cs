@@ -11,7 +11,7 @@ public class BossAITask_DroneControl : EntityAITask
 
     public BossAITask_DroneControl(EntityAI ai) : base(ai)
     {
-        taskType = 728;
+        taskType = BossAITask.bossDroneControl;
         ignoreIdleTimers = true;
         boss = ai.entity as Boss;
         controlAbility =  boss.GetToolUsage<BossAbility_DroneControl>();

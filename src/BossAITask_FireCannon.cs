@@ -7,7 +7,7 @@ public class BossAITask_FireCannon : BossAITask_UseAbility
 {
     public BossAITask_FireCannon(EntityAI ai) : base(ai)
     {
-        taskType = 731;
+        taskType = BossAITask.bossFireCannon;
         turnTowardsTargetAfterUse = true;
     }
 }

@@ -14,7 +14,7 @@ public class BossAITask_SpawnDronesInSequence : EntityAITask
 
     public BossAITask_SpawnDronesInSequence(EntityAI ai) : base(ai)
     {
-        taskType = 727;
+        taskType = BossAITask.bossSpawnDronesInSequence;
         ignoreIdleTimers = true;
         boss = ai.entity as BossDroneHive;
         spawnAbility = boss.GetToolUsage<BossAbility_SpawnDronesInSequence>();

@@ -11,7 +11,7 @@ public class BossAITask_UsePresidentialAntiGravityBeam : GameEntityAITask_UseToo
 
     public BossAITask_UsePresidentialAntiGravityBeam(EntityAI ai) : base(ai)
     {
-        taskType = 729;
+        taskType = BossAITask.bossUsePresidentialAntiGravityBeam;
         president = ai.entity as BossPresident;
     }
 

@@ -9,7 +9,7 @@ public class BossAITask_UsePresidentialLifeSuck : GameEntityAITask_UseStaticTool
 
     public BossAITask_UsePresidentialLifeSuck(EntityAI ai) : base(ai)
     {
-        taskType = 730;
+        taskType = BossAITask.bossUsePresidentialLifeSuck;
         president = ai.entity as BossPresident;
     }
 

@@ -22,7 +22,7 @@ public class CharacterAITask_MoveFromPlatform : EntityAITask
 	public CharacterAITask_MoveFromPlatform(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 114;
+		taskType = CharacterAITask.moveFromPlatform;
 		ignoreIdleTimers = true;
 		isPlayerTask = false;
 		character = (Character)ai.entity;

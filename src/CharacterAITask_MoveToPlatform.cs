@@ -35,7 +35,7 @@ public class CharacterAITask_MoveToPlatform : EntityAITask_Move
 	public CharacterAITask_MoveToPlatform(EntityAI ai, ElevatorShaft elevator, Vector3 position)
 		: base(ai, 0f, 0f)
 	{
-		taskType = 113;
+		taskType = CharacterAITask.moveToPlatform;
 		ignoreIdleTimers = true;
 		isPlayerTask = true;
 		character = (Character)ai.entity;

@@ -19,7 +19,7 @@ public class GameEntityAITask_AbilitySequence : EntityAITask
 
 	public GameEntityAITask_AbilitySequence(EntityAI ai) : base(ai)
 	{
-		this.taskType = 224;
+		this.taskType = GameEntityAITask.abilitySequence;
 		this.entity = (GameEntity)ai.entity;
 	}
 

@@ -11,7 +11,7 @@ public class GameEntityAITask_AttackAnimation : EntityAITask_Idle
 
 	public GameEntityAITask_AttackAnimation(EntityAI ai) : base(ai, 4f)
 	{
-		this.taskType = 223;
+		this.taskType = GameEntityAITask.attackAnimation;
 		this.triggerAttack = true;
 		this.entity = (GameEntity)ai.entity;
 		this.startTime = Time.time;

@@ -15,7 +15,7 @@ public class GameEntityAITask_CombatFormation : EntityAITask_Move
 
 	public GameEntityAITask_CombatFormation(EntityAI ai, Vector3 position) : base(ai, 0f, 0.075f)
 	{
-		this.taskType = 217;
+		this.taskType = GameEntityAITask.combatFormation;
 		this.ignoreIdleTimers = true;
 		this.entity = (GameEntity)ai.entity;
 		// An entity outside a group has nothing to form up with, so the task deletes itself.

@@ -11,7 +11,7 @@ public class GameEntityAITask_DoNotTurnAround : EntityAITask
 
 	public GameEntityAITask_DoNotTurnAround(EntityAI ai) : base(ai)
 	{
-		this.taskType = 219;
+		this.taskType = GameEntityAITask.doNotTurnAround;
 		this.entity = (GameEntity)ai.entity;
 		this.entity.shouldBeFacingLeft = this.entity.IsFacingLeft();
 		this.entity.idleRotationDisabled = true;

@@ -15,7 +15,7 @@ public class GameEntityAITask_FlyAndAttack : EntityAITask_Hover
 	public GameEntityAITask_FlyAndAttack(EntityAI ai) : base(ai)
 	{
 		this.self = (GameEntity)ai.entity;
-		this.taskType = 222;
+		this.taskType = GameEntityAITask.flyAndAttack;
 		float minWeaponRange;
 		this.self.GetMinAndMaxWeaponRange(out minWeaponRange, out this.weaponRange);
 		this.mapIsShip = (MonoSingleton<IMap>.instance is MainShipMap);

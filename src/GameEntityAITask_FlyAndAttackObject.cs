@@ -14,7 +14,7 @@ public class GameEntityAITask_FlyAndAttackObject : EntityAITask_Hover
 	public GameEntityAITask_FlyAndAttackObject(EntityAI ai) : base(ai)
 	{
 		this.self = (GameEntity)ai.entity;
-		this.taskType = 229;
+		this.taskType = GameEntityAITask.flyAndAttackObject;
 		float minWeaponRange;
 		this.self.GetMinAndMaxWeaponRange(out minWeaponRange, out this.weaponRange);
 	}

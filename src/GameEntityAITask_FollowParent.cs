@@ -23,7 +23,7 @@ public class GameEntityAITask_FollowParent : EntityAITask_Move
 
 	public GameEntityAITask_FollowParent(EntityAI ai) : base(ai, 0f, 0f)
 	{
-		this.taskType = 221;
+		this.taskType = GameEntityAITask.followParent;
 		this.entity = (GameEntity)ai.entity;
 		this.owner = this.entity.owner;
 		this.permanentTask = true;

@@ -7,7 +7,7 @@ public class GameEntityAITask_KillYourself : EntityAITask
 {
 	public GameEntityAITask_KillYourself(EntityAI ai) : base(ai)
 	{
-		this.taskType = 225;
+		this.taskType = GameEntityAITask.killYourself;
 	}
 
 	public override string GetDescription()

@@ -10,7 +10,7 @@ public class GameEntityAITask_MoveAwayFromElevatorDoors : EntityAITask_Move
 	public GameEntityAITask_MoveAwayFromElevatorDoors(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 231;
+		taskType = GameEntityAITask.moveAwayFromElevatorDoors;
 		ignoreIdleTimers = true;
 	}
 

@@ -5,7 +5,7 @@ public class GameEntityAITask_NPCFaceLeaderNonBlocking : GameEntityAITask_NPCFac
 {
 	public GameEntityAITask_NPCFaceLeaderNonBlocking(EntityAI ai) : base(ai)
 	{
-		this.taskType = 226;
+		this.taskType = GameEntityAITask.npcFaceLeaderNonBlocking;
 		this.blocking = false;
 	}
 }

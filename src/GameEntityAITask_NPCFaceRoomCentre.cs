@@ -9,7 +9,7 @@ public class GameEntityAITask_NPCFaceRoomCentre : EntityAITask
 
 	public GameEntityAITask_NPCFaceRoomCentre(EntityAI ai) : base(ai)
 	{
-		this.taskType = 220;
+		this.taskType = GameEntityAITask.npcFaceRoomCentre;
 		this.entity = (GameEntity)ai.entity;
 		this.blocking = true;
 		this.ignoreIdleTimers = true;

@@ -6,7 +6,7 @@ public class GameEntityAITask_ProcessAttackPet : EntityAITask_ProcessAttack
 	public GameEntityAITask_ProcessAttackPet(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 230;
+		taskType = GameEntityAITask.processAttackPet;
 	}
 
 	protected override GameEntity GetTarget()

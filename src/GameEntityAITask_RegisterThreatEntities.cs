@@ -8,7 +8,7 @@ public class GameEntityAITask_RegisterThreatEntities : EntityAITask
 	public GameEntityAITask_RegisterThreatEntities(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 232;
+		taskType = GameEntityAITask.registerThreatEntities;
 		entity = (GameEntity)ai.entity;
 	}
 

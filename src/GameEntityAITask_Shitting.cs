@@ -5,7 +5,7 @@ public class GameEntityAITask_Shitting : EntityAITask
 {
 	public GameEntityAITask_Shitting(EntityAI ai, Room room) : base(ai)
 	{
-		this.taskType = 201;
+		this.taskType = GameEntityAITask.shitting;
 		this.ignoreIdleTimers = true;
 		if (this.parentAI.entity.dead)
 		{

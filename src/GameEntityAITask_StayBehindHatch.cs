@@ -15,7 +15,7 @@ public class GameEntityAITask_StayBehindHatch : EntityAITask
 	public GameEntityAITask_StayBehindHatch(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 227;
+		taskType = GameEntityAITask.stayBehindHatch;
 		ignoreIdleTimers = true;
 		entity = (GameEntity)ai.entity;
 		// Both protections are undone in DoHaltCleanup and Destroy, so any new flag set here needs

@@ -25,7 +25,7 @@ public class GameEntityAITask_StayInFormation : EntityAITask_Move
 	/// </summary>
 	public GameEntityAITask_StayInFormation(EntityAI ai, float minDistance = 0f, float maxDistance = 0.075f) : base(ai, minDistance, maxDistance)
 	{
-		this.taskType = 216;
+		this.taskType = GameEntityAITask.stayInFormation;
 		this.permanentTask = true;
 		this.ignoreIdleTimers = true;
 		this.entity = (GameEntity)ai.entity;

@@ -5,7 +5,7 @@ public class GameEntityAITask_UseGenericTool : EntityAITask_Move
 	public GameEntityAITask_UseGenericTool(EntityAI ai) : base(ai, 0f, 0f)
 	{
 		// Task type 200 is the useGenericTool id declared in GameEntityAITask.
-		this.taskType = 200;
+		this.taskType = GameEntityAITask.useGenericTool;
 		this.permanentTask = true;
 		this.entity = (GameEntity)ai.entity;
 		// Start with the entity's own position as the move target, so that the base move logic has

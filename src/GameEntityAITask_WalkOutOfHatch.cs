@@ -16,7 +16,7 @@ public class GameEntityAITask_WalkOutOfHatch : EntityAITask_Move
 	public GameEntityAITask_WalkOutOfHatch(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 228;
+		taskType = GameEntityAITask.walkOutOfHatch;
 		entity = (GameEntity)ai.entity;
 		isFlyingEntity = entity.IsType(GameEntityType.drone);
 		thrusterIsDisabled = true;

@@ -12,7 +12,7 @@ public class HackerAITask_FlyFromPlatform : EntityAITask_Hover
 
     public HackerAITask_FlyFromPlatform(EntityAI ai) : base(ai)
     {
-        taskType = 145;
+        taskType = HackerAITask.flyFromPlatform;
         ignoreIdleTimers = true;
         isPlayerTask = false;
 

@@ -10,7 +10,7 @@ public class HackerAITask_FlyInCombatFormation : HackerAITask_FlyToPosition
 	public HackerAITask_FlyInCombatFormation(EntityAI ai, Vector3 position)
 		: base(ai, position, waitForFormation: true)
 	{
-		taskType = 217;
+		taskType = GameEntityAITask.combatFormation;
 		GameEntity gameEntity = (GameEntity)ai.entity;
 		if (gameEntity.formation == null || gameEntity.formation.group == null)
 		{

@@ -21,7 +21,7 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 	public HackerAITask_FlyInFormation(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 133;
+		taskType = HackerAITask.flyInFormation;
 		permanentTask = true;
 		ignoreIdleTimers = true;
 		engineer = (Character)bpv;

@@ -15,7 +15,7 @@ public class HackerAITask_FlyToControl : HackerAITask_FlyToPosition
 
     public HackerAITask_FlyToControl(EntityAI ai, RoomControl controlPanel, bool waitForFormation = false) : base(ai, controlPanel.position, waitForFormation)
     {
-        taskType = 135;
+        taskType = HackerAITask.flyToPosition;
         control = controlPanel;
 
         if (character.incapacitated)

@@ -8,7 +8,7 @@ public class HackerAITask_FlyToNPC : HackerAITask_FlyToPosition
 	public HackerAITask_FlyToNPC(EntityAI ai, GameEntity targetNPC, bool waitForFormation = false)
 		: base(ai, targetNPC.transform.position, waitForFormation)
 	{
-		taskType = 137;
+		taskType = HackerAITask.flyToNPC;
 		npc = targetNPC;
 		maxDistance = 0.25f;
 		if (character.incapacitated)

@@ -18,7 +18,7 @@ public class HackerAITask_FlyToPlatform : EntityAITask_Hover
 
     public HackerAITask_FlyToPlatform(EntityAI ai, ElevatorShaft elevator, Vector3 position) : base(ai)
     {
-        taskType = 144;
+        taskType = HackerAITask.flyToPlatform;
         ignoreIdleTimers = true;
         isPlayerTask = true;
 

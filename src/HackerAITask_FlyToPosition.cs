@@ -21,7 +21,7 @@ public class HackerAITask_FlyToPosition : EntityAITask_Hover
 	public HackerAITask_FlyToPosition(EntityAI ai, Vector3 position, bool waitForFormation = false)
 		: base(ai)
 	{
-		taskType = 135;
+		taskType = HackerAITask.flyToPosition;
 		ignoreIdleTimers = true;
 		isPlayerTask = true;
 		character = (Character)ai.entity;

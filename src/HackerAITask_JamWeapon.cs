@@ -3,7 +3,7 @@ public class HackerAITask_JamWeapon : GameEntityAITask_UseToolOnTarget<WeaponJam
 	public HackerAITask_JamWeapon(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 131;
+		taskType = HackerAITask.jamWeapon;
 	}
 
 	public override string GetDescription()

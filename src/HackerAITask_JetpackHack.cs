@@ -21,7 +21,7 @@ public class HackerAITask_JetpackHack : EntityAITask_Hover
     /// </summary>
     public HackerAITask_JetpackHack(EntityAI ai, CharacterAbilityHandler abil, IHackable targetObject, float minRange, float maxRange) : base(ai)
     {
-        taskType = 143;
+        taskType = HackerAITask.jetpackHack;
         this.hacker = (GameEntity)ai.entity;
         this.ability = abil;
         this.hackable = targetObject;

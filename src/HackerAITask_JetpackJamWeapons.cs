@@ -3,7 +3,7 @@ public class HackerAITask_JetpackJamWeapons : GameEntityAITask_UseToolWhileFlyin
 	public HackerAITask_JetpackJamWeapons(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 138;
+		taskType = HackerAITask.jetpackJamWeapons;
 	}
 
 	public override string GetDescription()

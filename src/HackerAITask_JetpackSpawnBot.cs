@@ -6,7 +6,7 @@ public class HackerAITask_JetpackSpawnBot : GameEntityAITask_UseToolWhileFlying<
 	public HackerAITask_JetpackSpawnBot(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 139;
+		taskType = HackerAITask.jetpackSpawnBot;
 	}
 
 	public override string GetDescription()

@@ -6,7 +6,7 @@ public class HackerAITask_JetpackSpawnTurret : GameEntityAITask_UseToolWhileFlyi
 	public HackerAITask_JetpackSpawnTurret(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 140;
+		taskType = HackerAITask.jetpackSpawnTurret;
 	}
 
 	public override string GetDescription()

@@ -6,7 +6,7 @@ public class HackerAITask_JetpackUseEMP : GameEntityAITask_UseToolWhileFlying<Em
 	public HackerAITask_JetpackUseEMP(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 141;
+		taskType = HackerAITask.jetpackUseEMP;
 	}
 
 	public override string GetDescription()

@@ -6,7 +6,7 @@ public class HackerAITask_JetpackUseSmokeBomb : GameEntityAITask_UseToolWhileFly
 	public HackerAITask_JetpackUseSmokeBomb(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 142;
+		taskType = HackerAITask.jetpackUseSmokeBomb;
 	}
 
 	public override string GetDescription()

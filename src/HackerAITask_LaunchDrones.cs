@@ -3,7 +3,7 @@ public class HackerAITask_LaunchDrones : GameEntityAITask_UseStaticTool<DroneLau
 	public HackerAITask_LaunchDrones(EntityAI ai)
 		: base(ai)
 	{
-		taskType = 132;
+		taskType = HackerAITask.launchDrones;
 	}
 
 	public override string GetDescription()

@@ -12,7 +12,7 @@ public class NpcAITask_MoveToPointOfInterest : EntityAITask_Move
 
     public NpcAITask_MoveToPointOfInterest(EntityAI ai, MainShipRoomPointOfInterest point) : base(ai, 0f, 0f)
     {
-        taskType = 1001;
+        taskType = NpcAITask.moveToPointOfInterest;
         
         entity = (GameEntity) ai.entity;
         pointOfInterest = point;

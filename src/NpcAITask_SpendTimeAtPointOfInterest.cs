@@ -14,7 +14,7 @@ public class NpcAITask_SpendTimeAtPointOfInterest : EntityAITask_Idle
 
     public NpcAITask_SpendTimeAtPointOfInterest(EntityAI ai) : base(ai, 0f)
     {
-        taskType = 1002;
+        taskType = NpcAITask.spendTimeAtPointOfInterest;
         entity = (GameEntity) ai.entity;
     }
 

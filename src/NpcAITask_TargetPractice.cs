@@ -10,7 +10,7 @@ public class NpcAITask_TargetPractice : NpcAITask_SpendTimeAtPointOfInterest
 
     public NpcAITask_TargetPractice(EntityAI ai) : base(ai)
     {
-        taskType = 1003;
+        taskType = NpcAITask.targetPractice;
         targetPractice = entity.GetToolUsage<EntityAction_TargetPractice>();
     }
 

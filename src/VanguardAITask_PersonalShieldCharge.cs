@@ -10,7 +10,7 @@ public class VanguardAITask_PersonalShieldCharge : EntityAITask_Move {
 
     // Constructor
     public VanguardAITask_PersonalShieldCharge(EntityAI ai) : base(ai, 0f, 0f) {
-        taskType = 173;
+        taskType = VanguardAITask.personalShieldCharge;
         permanentTask = true;
         ignoreObjects = true;
         entity = (GameEntity)ai.entity;

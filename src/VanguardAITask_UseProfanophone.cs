@@ -1,7 +1,7 @@
 public class VanguardAITask_UseProfanophone : GameEntityAITask_UseGenericTool {
 
     public VanguardAITask_UseProfanophone(EntityAI ai) : base(ai) {
-        taskType = 174;
+        taskType = VanguardAITask.useProfanophone;
         permanentTask = true;
         entity = (GameEntity)ai.entity;
     }
