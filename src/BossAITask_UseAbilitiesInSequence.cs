@@ -461,10 +461,10 @@ public class BossAITask_StartHovering : EntityAITask_Hover
         taskType = BossAITask.bossStartHover;
         // Lifting the floor offset before the thruster powers on gives the hover a starting
         // clearance.
-        bpv.floorOffset = 0.2f;      // To prepare for hovering
+        hoverEntity.floorOffset = 0.2f;      // To prepare for hovering
         thruster.SetAltitude(0.4f);
         // Aims one unit ahead in the facing direction so the takeoff drifts forward.
-        thruster.SetTargetPosition(ai.entity.transform.position + new Vector3(bpv.IsFacingLeft() ? -1 : 1, 0, 0));
+        thruster.SetTargetPosition(ai.entity.transform.position + new Vector3(hoverEntity.IsFacingLeft() ? -1 : 1, 0, 0));
         thruster.TogglePower(true);
     }
 
@@ -475,7 +475,7 @@ public class BossAITask_StartHovering : EntityAITask_Hover
         Character leader = LandingPartyHandler.instance.leader;
         if (leader != null)
         {
-            bpv.TurnTowards(leader.transform.position);
+            hoverEntity.TurnTowards(leader.transform.position);
         }
 
         return shouldComplete;
@@ -496,7 +496,7 @@ public class BossAITask_ChairAttack : GameEntityAITask_UseToolWhileFlying<BossAb
     {
         taskType = BossAITask.bossChairAttack;
         thruster.TogglePower(true);
-        bpv.overrideDepth = false;
+        hoverEntity.overrideDepth = false;
     }
 
     protected override void SetThrusterParameters()
@@ -524,7 +524,7 @@ public class BossAITask_HoverAndTauntEverySoOften : EntityAITask_Hover
     {
         taskType = BossAITask.bossHoverAndTaunt;
         thruster.TogglePower(true);
-        boss = bpv as Boss;
+        boss = hoverEntity as Boss;
         if (boss == null)
         {
             flaggedForDeletion = true;

@@ -26,7 +26,7 @@ public class DroneAITask_Attack : DroneAITask_Follow
 
 	public override bool Process()
 	{
-		if (bpv.dead || bpv.incapacitated)
+		if (hoverEntity.dead || hoverEntity.incapacitated)
 		{
 			return base.Process();
 		}
@@ -65,7 +65,7 @@ public class DroneAITask_Attack : DroneAITask_Follow
 		else
 		{
 			targetEntity = drone.owner;
-			faceLeft = ((!(drone.owner != null)) ? bpv.IsFacingLeft() : drone.IsToTheLeft(drone.owner));
+			faceLeft = ((!(drone.owner != null)) ? hoverEntity.IsFacingLeft() : drone.IsToTheLeft(drone.owner));
 		}
 		bool result = base.Process();
 		if (drone.rotateTowardsTarget)

@@ -31,7 +31,7 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 		// The x is picked in 0.1–0.3 or 0.7–0.9 of the room width, so drops never happen at the
 		// centre.
 		targetPosition = currentRoom.GetFloorPosition(new Vector2(Utils.FlipCoin(0.5f) ? UnityEngine.Random.Range(0.1f, 0.3f) : UnityEngine.Random.Range(0.7f, 0.9f), UnityEngine.Random.Range(0.1f, 0.7f)));
-		mountable = bpv.GetComponent<MountableEntity>();
+		mountable = hoverEntity.GetComponent<MountableEntity>();
 		thruster.TurnTowardsPosition(turnTowards: false);
 		turnTowardsLeft = drone.IsToTheLeft(targetPosition);
 	}
@@ -71,10 +71,10 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 				hasDroppedTarget = true;
 				warpAwayTimer = Time.time + 3f;
 				thrusterAltitude = 0.9f;
-				EnemyAbility_DropCarriedEntity toolUsage = bpv.GetToolUsage<EnemyAbility_DropCarriedEntity>();
+				EnemyAbility_DropCarriedEntity toolUsage = hoverEntity.GetToolUsage<EnemyAbility_DropCarriedEntity>();
 				if (toolUsage != null)
 				{
-					toolUsage.Use(bpv);
+					toolUsage.Use(hoverEntity);
 				}
 				return true;
 			}
@@ -99,10 +99,10 @@ public class DroneAITask_CarryEntity : DroneAITask_Hover
 		if (!hasWarpedAway)
 		{
 			hasWarpedAway = true;
-			EnemyAbility_WarpAway toolUsage = bpv.GetToolUsage<EnemyAbility_WarpAway>();
+			EnemyAbility_WarpAway toolUsage = hoverEntity.GetToolUsage<EnemyAbility_WarpAway>();
 			if (toolUsage != null)
 			{
-				toolUsage.Use(bpv);
+				toolUsage.Use(hoverEntity);
 			}
 		}
 		return null;

@@ -34,7 +34,7 @@ public class DroneAITask_Follow : DroneAITask_Hover
 
 	public override bool Process()
 	{
-		if (bpv.dead || bpv.incapacitated)
+		if (hoverEntity.dead || hoverEntity.incapacitated)
 		{
 			return base.Process();
 		}
@@ -48,7 +48,7 @@ public class DroneAITask_Follow : DroneAITask_Hover
 				ElevatorShaft elevatorShaft = (ElevatorShaft)targetEntity.currentRoom;
 				// On a small platform that is moving, or when the target is on another floor, the
 				// drone holds still instead of chasing.
-				if (!elevatorShaft.fullSizePlatform && ((targetEntity.onPlatform && elevatorShaft.IsPlatformMoving()) || elevatorShaft.GetFloor(targetEntity.transform.position.y) != elevatorShaft.GetFloor(bpv.transform.position.y)))
+				if (!elevatorShaft.fullSizePlatform && ((targetEntity.onPlatform && elevatorShaft.IsPlatformMoving()) || elevatorShaft.GetFloor(targetEntity.transform.position.y) != elevatorShaft.GetFloor(hoverEntity.transform.position.y)))
 				{
 					if (!hovering)
 					{

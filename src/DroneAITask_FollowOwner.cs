@@ -20,10 +20,10 @@ public class DroneAITask_FollowOwner : DroneAITask_Follow
 
 	public override bool Process()
 	{
-		if (bpv.dead || bpv.incapacitated)
+		if (hoverEntity.dead || hoverEntity.incapacitated)
 		{
 			// A disabled drone cuts its thrust so it falls, except when held by a tractor beam.
-			if (thruster.activated && !bpv.actualStatics.HasDebuffOfType(StatusEffectType.tractorBeam))
+			if (thruster.activated && !hoverEntity.actualStatics.HasDebuffOfType(StatusEffectType.tractorBeam))
 			{
 				thruster.TogglePower(enabled: false);
 			}

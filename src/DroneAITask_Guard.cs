@@ -30,7 +30,7 @@ public class DroneAITask_Guard : DroneAITask_FollowOwner
 
 	public override bool Process()
 	{
-		if (bpv.dead || bpv.incapacitated)
+		if (hoverEntity.dead || hoverEntity.incapacitated)
 		{
 			return base.Process();
 		}

@@ -18,8 +18,8 @@ public class DroneAITask_HealFriendly : GameEntityAITask_UseToolWhileFlying<Enem
 		Character result = null;
 		// Only crew below 99% health count, and the lowest health wins.
 		float lowestHealth = 0.99f;
-		Vector3 position = bpv.transform.position;
-		Room currentRoom = bpv.currentRoom;
+		Vector3 position = hoverEntity.transform.position;
+		Room currentRoom = hoverEntity.currentRoom;
 		foreach (Character crew in MonoSingleton<LandingPartyHandler>.instance.crew)
 		{
 			if (!tool.CanBeUsedOn(toolUser, crew))

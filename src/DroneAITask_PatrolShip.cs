@@ -27,7 +27,7 @@ public class DroneAITask_PatrolShip : DroneAITask_Hover
         CalculatePatrolWaypoint(true);
         thruster.SetPower(0.25f);
 
-        spawnFloorHeight = bpv.currentRoom.boundaries.y + 0.15f;
+        spawnFloorHeight = hoverEntity.currentRoom.boundaries.y + 0.15f;
     }
 
     public override string GetDescription()
@@ -53,7 +53,7 @@ public class DroneAITask_PatrolShip : DroneAITask_Hover
 
         thruster.SetTargetPosition(target);
 
-        var bpPos = bpv.transform.position;
+        var bpPos = hoverEntity.transform.position;
 
         // Only the x distance is checked, so a waypoint counts as reached even while the drone is
         // still climbing or dropping toward it.
@@ -72,15 +72,15 @@ public class DroneAITask_PatrolShip : DroneAITask_Hover
     private void Initialize()
     {
         hasBeenInitialized = true;
-        bpv.overrideDepth = false;
+        hoverEntity.overrideDepth = false;
         // The offset is halved, which keeps the drone in the lower half of whatever range the room
         // returns.
-        bpv.floorOffset = 0.5f * bpv.currentRoom.CalculateRandomFloorOffset(bpv.transform.position);
+        hoverEntity.floorOffset = 0.5f * hoverEntity.currentRoom.CalculateRandomFloorOffset(hoverEntity.transform.position);
     }
 
     void CalculatePatrolWaypoint(bool useCurrentRoom = false)
     {
-        var room = bpv.currentRoom;
+        var room = hoverEntity.currentRoom;
         var nextRoom = room;
         if (!useCurrentRoom)
         {
@@ -98,7 +98,7 @@ public class DroneAITask_PatrolShip : DroneAITask_Hover
         // Moving left aims one wall thickness inside the left edge. Moving right aims two
         // thicknesses inside the right edge, e.g. x=10, width=8, wall=0.5 gives 17.
         target.x = nextRoom.boundaries.x + (isMovingLeft ? nextRoom.thicknessOfWalls : (nextRoom.boundaries.width - 2 * nextRoom.thicknessOfWalls));
-        target.y = bpv.transform.position.y;
+        target.y = hoverEntity.transform.position.y;
 
         thruster.SetTargetPosition(target);
     }

@@ -30,7 +30,7 @@ public class DroneAITask_StayBehindHatch : DroneAITask_Hover
 		stationaryPos = position;
 		// The altitude is the height above the floor after removing the stored floor offset and
 		// half the drone's height.
-		hoverAltitude = position.y - room.FloorHeight(position.x, position.y, bpv.onPlatform) - floorOffset - 0.5f * drone.entityHeight;
+		hoverAltitude = position.y - room.FloorHeight(position.x, position.y, hoverEntity.onPlatform) - floorOffset - 0.5f * drone.entityHeight;
 		thruster.SetTargetPosition(position);
 		thruster.SetAltitude(hoverAltitude);
 		hoveringEnds = Time.time + hoverTime;

@@ -413,7 +413,7 @@ public class EnemyAITask_DetectCloakedDudes : GameEntityAITask_UseToolWhileFlyin
     protected override GameEntity GetTarget()
     {
         // Pick a random entity that the tool can be used on
-        if (bpv.currentRoom != null)
+        if (hoverEntity.currentRoom != null)
         {
             var potentialTargets = toolUser.currentRoom.GetEntities(e =>
             {

@@ -19,7 +19,7 @@ public class EnemyAITask_AlertEnemies : GameEntityAITask_UseToolWhileFlying<Enem
     protected override GameEntity GetTarget()
     {
         // Without a room there are no candidates, so the task returns null.
-        if (bpv.currentRoom != null)
+        if (hoverEntity.currentRoom != null)
         {
             var possibles = toolUser.currentRoom.GetEntities((e =>
             {

@@ -17,7 +17,7 @@ public class EnemyAITask_AssOnFire : GameEntityAITask_UseToolWhileFlying<EnemyAb
 
 	protected override GameEntity GetTarget ()
 	{
-		return bpv.target as GameEntity;
+		return hoverEntity.target as GameEntity;
 	}
 
 	protected override void SetThrusterParameters ()

@@ -21,7 +21,7 @@ public class EnemyAITask_BulletBarrage : EnemyAITask_FollowParentsTarget
 		wobbleMultiplier = 0.75f;
 
 		// May be null if the entity has no ball barrage; Process checks for that.
-		ballBarrage = bpv.GetToolUsage<EnemyAbility_BallBarrage> ();
+		ballBarrage = hoverEntity.GetToolUsage<EnemyAbility_BallBarrage> ();
 	}
 
 	public override bool Process ()

@@ -13,7 +13,7 @@ public class EnemyAITask_CritterFly : EnemyAITask_FlyCasually
     public EnemyAITask_CritterFly(EntityAI ai) : base(ai)
     {
         taskType = EnemyAITask.critterFly;
-        critter = bpv;
+        critter = hoverEntity;
         critterAction = critter.GetToolUsage<EnemyAbility_CritterAction>();
     }
 
@@ -33,7 +33,7 @@ public class EnemyAITask_CritterFly : EnemyAITask_FlyCasually
     {
         base.OnStartMoving();
         
-        float dist = Mathf.Abs(bpv.transform.position.x - thruster.targetPosition.x);
+        float dist = Mathf.Abs(hoverEntity.transform.position.x - thruster.targetPosition.x);
         // Only moves longer than 1.5 units horizontally trigger the action, 0.25 to 0.5 seconds
         // after starting.
         if (dist > 1.5f)

@@ -16,7 +16,7 @@ public class EnemyAITask_DropBombs : EntityAITask_Hover
         taskType = EnemyAITask.dropBombs;
         permanentTask = false;
         blocking = false;
-        enemy = bpv;
+        enemy = hoverEntity;
         bombShit = enemy.GetToolUsage<EnemyAbility_Bomb>();
         // A random offset chosen once per task, so that several bombers do not stack on the same
         // spot.
@@ -30,19 +30,19 @@ public class EnemyAITask_DropBombs : EntityAITask_Hover
 
     public override bool Process()
     {
-        if (bpv.dead || bpv.incapacitated)
+        if (hoverEntity.dead || hoverEntity.incapacitated)
         {
             return false;
         }
 
         Vector3 targetPos;
-        Vector3 bpPos = bpv.transform.position;
+        Vector3 bpPos = hoverEntity.transform.position;
 
-        if (bpv.target != null)
+        if (hoverEntity.target != null)
         {
             targetPos = enemy.target.transform.position;
             targetPos.x += offsetFromTarget;
-            enemy.TurnTowards(enemy.IsToTheLeft(bpv.target));
+            enemy.TurnTowards(enemy.IsToTheLeft(hoverEntity.target));
         }
         else
         {
@@ -55,7 +55,7 @@ public class EnemyAITask_DropBombs : EntityAITask_Hover
 
         // Range is measured on x only. With no target the distance is 9999, which keeps the bomb
         // from being used.
-        float distance = bpv.target != null ? Mathf.Abs(bpPos.x - bpv.target.transform.position.x) : 9999;
+        float distance = hoverEntity.target != null ? Mathf.Abs(bpPos.x - hoverEntity.target.transform.position.x) : 9999;
 
         if (distance < bombShit.toolRange
             && !bombShit.IsInCooldown())
@@ -68,6 +68,6 @@ public class EnemyAITask_DropBombs : EntityAITask_Hover
     public override void DoHaltCleanup()
     {
         base.DoHaltCleanup();
-        bpv.weapon.StopFiring();
+        hoverEntity.weapon.StopFiring();
     }
 }

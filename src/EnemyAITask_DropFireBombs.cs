@@ -17,7 +17,7 @@ public class EnemyAITask_DropFireBombs : GameEntityAITask_UseToolWhileFlying<Ene
 
 	protected override GameEntity GetTarget ()
 	{
-		return bpv.target as GameEntity;
+		return hoverEntity.target as GameEntity;
 	}
 
 	protected override void SetThrusterParameters ()

@@ -22,10 +22,10 @@ public class EnemyAITask_FindHealthLinkTarget : EntityAITask_Hover
     
     bool FindLinkTarget()
     {
-        if (bpv.currentRoom == null)
+        if (hoverEntity.currentRoom == null)
             return false;
 
-        foreach (GameEntity possibleTarget in bpv.currentRoom.entities)
+        foreach (GameEntity possibleTarget in hoverEntity.currentRoom.entities)
         {
             if (IsValidTarget(possibleTarget))
             {
@@ -43,16 +43,16 @@ public class EnemyAITask_FindHealthLinkTarget : EntityAITask_Hover
     /// </summary>
     protected virtual bool IsValidTarget(GameEntity ent)
     {
-        if (ent.dead || ent.disabled || !ent.targetable || ent.inAir || ent == bpv)
+        if (ent.dead || ent.disabled || !ent.targetable || ent.inAir || ent == hoverEntity)
             return false;
 
-        if (!bpv.IsSupposedToBeFriendly(ent))
+        if (!hoverEntity.IsSupposedToBeFriendly(ent))
             return false;
 
         if (ent.linkEntity != null)
             return false;
 
-        Room range = bpv.currentRoom;
+        Room range = hoverEntity.currentRoom;
         Room currentRoom = ent.currentRoom;
         if (range != currentRoom && !range.DoorsOpenToRoom(currentRoom, 6))
             return false;
@@ -70,7 +70,7 @@ public class EnemyAITask_FindHealthLinkTarget : EntityAITask_Hover
     public override bool Process()
     {
         // Once linked, this task has nothing left to do.
-        if (bpv.linkEntity != null)
+        if (hoverEntity.linkEntity != null)
             return false;
 
         if (linkTarget == null && !FindLinkTarget())
@@ -88,9 +88,9 @@ public class EnemyAITask_FindHealthLinkTarget : EntityAITask_Hover
 
         Vector3 position = linkTarget.transform.position;
 
-        Vector3 ownPosition = bpv.transform.position;
+        Vector3 ownPosition = hoverEntity.transform.position;
 
-        bool targetIsLeft = bpv.IsToTheLeft(linkTarget);
+        bool targetIsLeft = hoverEntity.IsToTheLeft(linkTarget);
 
         Vector3 pos = position;
         // Aim a quarter unit to our side of the target rather than at its centre.
@@ -107,12 +107,12 @@ public class EnemyAITask_FindHealthLinkTarget : EntityAITask_Hover
         }
 
         base.Process();
-        bpv.TurnTowards(targetIsLeft);
+        hoverEntity.TurnTowards(targetIsLeft);
         return true;
     }
     
     protected virtual void FormLinkWith(GameEntity target)
     {
-        bpv.ai.AddTask(new EnemyAITask_ProcessLinkedFlight(bpv.ai, target, GameEntity.LinkType.health, 0.5f), priority: 50, ignoreState: true);
+        hoverEntity.ai.AddTask(new EnemyAITask_ProcessLinkedFlight(hoverEntity.ai, target, GameEntity.LinkType.health, 0.5f), priority: 50, ignoreState: true);
     }
 }

@@ -18,7 +18,7 @@ public class EnemyAITask_FindTumorLinkTarget : EnemyAITask_FindHealthLinkTarget
     public override bool Process()
     {
         // While unlinked, searching is skipped until the cooldown has run out.
-        if (bpv.linkEntity == null && Time.time < nextLinkAllowed)
+        if (hoverEntity.linkEntity == null && Time.time < nextLinkAllowed)
             return false;
         
         return base.Process();
@@ -27,16 +27,16 @@ public class EnemyAITask_FindTumorLinkTarget : EnemyAITask_FindHealthLinkTarget
     protected override bool IsValidTarget(GameEntity ent)
     {
         // Unlike the health link, targets in the air are allowed here.
-        if (ent.dead || ent.disabled || !ent.targetable || ent == bpv)
+        if (ent.dead || ent.disabled || !ent.targetable || ent == hoverEntity)
             return false;
 
-        if (bpv.IsSupposedToBeFriendly(ent) || ent.isNPC)
+        if (hoverEntity.IsSupposedToBeFriendly(ent) || ent.isNPC)
             return false;
 
         if (ent.linkEntity != null)
             return false;
 
-        Room range = bpv.currentRoom;
+        Room range = hoverEntity.currentRoom;
         Room currentRoom = ent.currentRoom;
         if (range != currentRoom && !range.DoorsOpenToRoom(currentRoom, 6))
             return false;
@@ -46,8 +46,8 @@ public class EnemyAITask_FindTumorLinkTarget : EnemyAITask_FindHealthLinkTarget
     
     protected override void FormLinkWith(GameEntity target)
     {
-        bpv.ai.AddTask(new EnemyAITask_ProcessLinkedFlight(bpv.ai, target, GameEntity.LinkType.tumor, 0.5f), priority: 50, ignoreState: true);
-        target.actualStatics.AddNewStatusEffect(new SE_MutagenicGrowth(target, bpv), false);
+        hoverEntity.ai.AddTask(new EnemyAITask_ProcessLinkedFlight(hoverEntity.ai, target, GameEntity.LinkType.tumor, 0.5f), priority: 50, ignoreState: true);
+        target.actualStatics.AddNewStatusEffect(new SE_MutagenicGrowth(target, hoverEntity), false);
         // With a 20 second cooldown, a link formed at time 100 allows the next one from time 120.
         nextLinkAllowed = Time.time + LinkCooldownTime;
     }

@@ -50,7 +50,7 @@ public class EnemyAITask_GrabAndFlyAway : GameEntityAITask_UseToolWhileFlying<En
 				if (!flyAwayTargetSet) 
 				{
 					flyAwayTargetSet = true;
-					Room room = bpv.currentRoom;
+					Room room = hoverEntity.currentRoom;
 					flyAwayTarget = room.GetRandomPositionOnFloor (false, 0f);
 				}
 			}

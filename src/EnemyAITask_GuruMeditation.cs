@@ -25,7 +25,7 @@ public class EnemyAITask_GuruMeditation : GameEntityAITask_UseToolWhileFlying<En
 	public override bool Process ()
 	{
 		// When mounted, the mounted task handles this instead.
-		if(bpv.mount != null)
+		if(hoverEntity.mount != null)
 			return false;
 
 		if(tool.beingUsed) {

@@ -18,7 +18,7 @@ public class EnemyAITask_HoseSwing : GameEntityAITask_UseToolWhileFlying<EnemyAb
 	protected override GameEntity GetTarget ()
 	{
 		// A target that is not a GameEntity comes back as null.
-		return bpv.target as GameEntity;
+		return hoverEntity.target as GameEntity;
 	}
 
 	protected override void SetThrusterParameters ()

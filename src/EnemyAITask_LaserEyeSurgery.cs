@@ -22,7 +22,7 @@ public class EnemyAITask_LaserEyeSurgery : GameEntityAITask_UseToolWhileFlying<E
 
 	protected override GameEntity GetTarget ()
 	{
-		return bpv.target as GameEntity;
+		return hoverEntity.target as GameEntity;
 	}
 
 	protected override void SetThrusterParameters ()
@@ -44,12 +44,12 @@ public class EnemyAITask_LaserEyeSurgery : GameEntityAITask_UseToolWhileFlying<E
 	{
 		if(tool.beingUsed)
 		{
-			Transform trans = bpv.transform;
+			Transform trans = hoverEntity.transform;
 
 			// Only x and y are used; the z offset is dropped in the 2D conversion.
 			Vector2 dir = (targetPosition - trans.position);
 			dir.Normalize ();
-			bpv.TurnTowards (false);
+			hoverEntity.TurnTowards (false);
 
 			Vector3 euler = trans.rotation.eulerAngles;
 			// Only roll changes; x and y rotation are kept. Thruster rotation is switched off so

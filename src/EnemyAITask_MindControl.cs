@@ -23,7 +23,7 @@ public class EnemyAITask_MindControl : GameEntityAITask_UseToolWhileFlying<Enemy
 
 	protected override GameEntity GetTarget ()
 	{
-		return bpv.target as GameEntity;
+		return hoverEntity.target as GameEntity;
 	}
 
 	protected override void SetThrusterParameters ()
@@ -41,11 +41,11 @@ public class EnemyAITask_MindControl : GameEntityAITask_UseToolWhileFlying<Enemy
 			if(targetEntity != null)
 				previousTargetPosition = targetEntity.transform.position;
 
-			Transform trans = bpv.transform;
+			Transform trans = hoverEntity.transform;
 
 			Vector2 dir = (previousTargetPosition - trans.position);
 			dir.Normalize ();
-			bpv.TurnTowards (false);
+			hoverEntity.TurnTowards (false);
 
 			Vector3 euler = trans.rotation.eulerAngles;
 			// Roll set from the 2D direction; the thruster's own rotation is paused so the two do

@@ -25,7 +25,7 @@ public class EnemyAITask_SpawnMushrooms : GameEntityAITask_UseToolWhileFlying<En
 	public override bool Process ()
 	{
 		// Mounted entities leave this to the mounted task, so the two never both run.
-		if(bpv.mount != null)
+		if(hoverEntity.mount != null)
 			return false;
 
 		return base.Process ();

@@ -34,7 +34,7 @@ public class EnemyAITask_SuicideBomber : EntityAITask_Hover
     
     public override bool Process()
     {
-        GameEntity targetEntity = bpv.target as GameEntity;
+        GameEntity targetEntity = hoverEntity.target as GameEntity;
         if (targetEntity == null)
         {
             return base.Process();
@@ -42,13 +42,13 @@ public class EnemyAITask_SuicideBomber : EntityAITask_Hover
         
         thruster.SetTargetPosition(targetEntity.transform.position);
         
-        float distance = Mathf.Abs(targetEntity.transform.position.x - bpv.transform.position.x);
+        float distance = Mathf.Abs(targetEntity.transform.position.x - hoverEntity.transform.position.x);
         
         // Within 0.1 units horizontally the entity kills itself, which sets off the explosion
         // through OnDeath.
         if (distance < 0.1f)
         {
-            bpv.Kill(bpv);
+            hoverEntity.Kill(hoverEntity);
         }
         else if (distance < 1)
         {
@@ -60,7 +60,7 @@ public class EnemyAITask_SuicideBomber : EntityAITask_Hover
             altitude = 0.8f;
         }
         
-        bpv.TurnTowards(targetEntity.transform.position);
+        hoverEntity.TurnTowards(targetEntity.transform.position);
         
         SetThrusterParameters();
         return base.Process();

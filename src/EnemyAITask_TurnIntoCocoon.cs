@@ -14,7 +14,7 @@ public class EnemyAITask_TurnIntoCocoon : GameEntityAITask_UseToolWhileFlying<En
         // Distance to the spot counts vertical offset too, not only horizontal.
         useHorizontalDistance = false;
         // Needs currentRoom set when the task is created.
-        overrideTargetPosition = bpv.currentRoom.GetRandomPositionOnFloor(false, 0f);
+        overrideTargetPosition = hoverEntity.currentRoom.GetRandomPositionOnFloor(false, 0f);
         overrideTargetPositionSet = true;
     }
     

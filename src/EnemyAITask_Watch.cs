@@ -30,7 +30,7 @@ public class EnemyAITask_Watch : GameEntityAITask_UseToolWhileFlying<EnemyAbilit
             Vector3 lookDirection = targetTransform.position - toolUser.transform.position;
             // Rotates around z by atan2 of the offset, so a target straight above gives 90
             // degrees.
-            bpv.transform.rotation = Quaternion.Euler(0, 0, Mathf.Rad2Deg * Mathf.Atan2(lookDirection.y, lookDirection.x));
+            hoverEntity.transform.rotation = Quaternion.Euler(0, 0, Mathf.Rad2Deg * Mathf.Atan2(lookDirection.y, lookDirection.x));
         }
         else
         {

@@ -559,7 +559,7 @@ public class EnemyAITask_FlyCasually : EntityAITask_Hover
     
     void GetNewTargetPosition()
     {
-        Room room = bpv.currentRoom;
+        Room room = hoverEntity.currentRoom;
         Rect bounds = room.boundaries;
         
         // Target x is picked between two wall thicknesses from the left edge and one from the
@@ -571,9 +571,9 @@ public class EnemyAITask_FlyCasually : EntityAITask_Hover
             
         // Keeps the height on the room floor at the chosen x plus this entity's floor offset;
         // altitude is handled by the thruster.
-        thruster.SetTargetPosition(new Vector3(x, room.FloorHeight(x, bpv.transform.position.y, bpv.onPlatform) + bpv.floorOffset, 0));
+        thruster.SetTargetPosition(new Vector3(x, room.FloorHeight(x, hoverEntity.transform.position.y, hoverEntity.onPlatform) + hoverEntity.floorOffset, 0));
         thruster.SetAltitude(UnityEngine.Random.Range(0.5f, 1.25f));
-        bpv.TurnTowards(thruster.targetPosition);
+        hoverEntity.TurnTowards(thruster.targetPosition);
     }
 
     protected override void SetThrusterParameters()
@@ -585,19 +585,19 @@ public class EnemyAITask_FlyCasually : EntityAITask_Hover
 
     public override bool Process()
     {
-        if (bpv.currentRoom == null)
+        if (hoverEntity.currentRoom == null)
             return false;
         
         // A downed flyer still runs the hover base so it is handled physically, but it picks no
         // new goals.
-        if (bpv.GetState(Entity.State.incapacitated) || bpv.incapacitated)
+        if (hoverEntity.GetState(Entity.State.incapacitated) || hoverEntity.incapacitated)
         {
             base.Process();
             return false;
         }
 
 
-        Vector3 position = bpv.transform.position;
+        Vector3 position = hoverEntity.transform.position;
         float distFromTarget = Mathf.Abs(position.x - thruster.targetPosition.x);
         
         // Reached new position, where should we go from here?

@@ -4,7 +4,7 @@
 /// </summary>
 public class EntityAITask_Hover : EntityAITask
 {
-  protected GameEntity bpv;
+  protected GameEntity hoverEntity;
   protected Thruster thruster;
   private bool thrusterIsDisabled;
   protected bool holdingPosition;
@@ -14,9 +14,9 @@ public class EntityAITask_Hover : EntityAITask
     taskType = AITask.hover;
     permanentTask = false;
     ignoreIdleTimers = true;
-    bpv = (GameEntity)ai.entity;
-    thruster = Thruster.Attach(bpv);
-    thruster.SetTargetPosition(bpv.transform.position);
+    hoverEntity = (GameEntity)ai.entity;
+    thruster = Thruster.Attach(hoverEntity);
+    thruster.SetTargetPosition(hoverEntity.transform.position);
   }
 
   public override string GetDescription() {
@@ -29,10 +29,10 @@ public class EntityAITask_Hover : EntityAITask
   }
 
   public override bool Process() {
-    if (bpv.GetState(Entity.State.avoidMovement | Entity.State.snare) || bpv.incapacitated) {
+    if (hoverEntity.GetState(Entity.State.avoidMovement | Entity.State.snare) || hoverEntity.incapacitated) {
       // Thrusters stay on under a tractor beam even when the entity is immobilized or
       // incapacitated.
-      if (thruster.activated && !bpv.actualStatics.HasDebuffOfType(StatusEffectType.tractorBeam)) {
+      if (thruster.activated && !hoverEntity.actualStatics.HasDebuffOfType(StatusEffectType.tractorBeam)) {
         thruster.TogglePower(false);
       }
       return true;
@@ -55,7 +55,7 @@ public class EntityAITask_Hover : EntityAITask
     if (holdingPosition) {
       return;
     }
-    thruster.SetTargetPosition(bpv.transform.position);
+    thruster.SetTargetPosition(hoverEntity.transform.position);
     holdingPosition = true;
   }
 }

@@ -7,7 +7,7 @@ public class GameEntityAITask_BandSingerSings : EntityAITask_Hover
         : base(ai)
     {
         taskType = GameEntityAITask.bandSingerSings;
-        thruster.SetTargetPosition(((UnityEngine.Component)bpv).transform.position);
+        thruster.SetTargetPosition(((UnityEngine.Component)hoverEntity).transform.position);
         ai.entity.TurnTowards(false);
     }
     protected override void SetThrusterParameters()

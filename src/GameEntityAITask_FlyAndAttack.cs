@@ -24,12 +24,12 @@ public class GameEntityAITask_FlyAndAttack : EntityAITask_Hover
 	protected override void SetThrusterParameters()
 	{
 		// Melee attackers match a flying target's altitude, and fly low at 0.15 otherwise.
-		float altitude = (!this.bpv.isNPC) ? 0.25f : 0.6f;
-		if (this.bpv.weapon.actualStats.baseStats.isMelee)
+		float altitude = (!this.hoverEntity.isNPC) ? 0.25f : 0.6f;
+		if (this.hoverEntity.weapon.actualStats.baseStats.isMelee)
 		{
-			if (this.bpv.target != null && this.bpv.target.inAir && this.bpv.target.thruster != null)
+			if (this.hoverEntity.target != null && this.hoverEntity.target.inAir && this.hoverEntity.target.thruster != null)
 			{
-				altitude = this.bpv.target.thruster.flightAltitude;
+				altitude = this.hoverEntity.target.thruster.flightAltitude;
 			}
 			else
 			{
@@ -44,12 +44,12 @@ public class GameEntityAITask_FlyAndAttack : EntityAITask_Hover
 
 	public override bool Process()
 	{
-		GameEntity targetEntity = this.bpv.target as GameEntity;
+		GameEntity targetEntity = this.hoverEntity.target as GameEntity;
 		if (targetEntity == null)
 		{
 			return false;
 		}
-		if (this.bpv.dead || this.bpv.incapacitated || this.bpv.cloaked)
+		if (this.hoverEntity.dead || this.hoverEntity.incapacitated || this.hoverEntity.cloaked)
 		{
 			if (this.isMoving)
 			{
@@ -62,7 +62,7 @@ public class GameEntityAITask_FlyAndAttack : EntityAITask_Hover
 		}
 		// When both sides belong to the player and are friendly, the target is removed from the
 		// threat list entirely, not just de-aggroed.
-		if (this.self.IsPlayerOrOwnedByPlayer() && targetEntity.IsPlayerOrOwnedByPlayer() && this.bpv.IsFriendly(targetEntity))
+		if (this.self.IsPlayerOrOwnedByPlayer() && targetEntity.IsPlayerOrOwnedByPlayer() && this.hoverEntity.IsFriendly(targetEntity))
 		{
 			if (this.isMoving)
 			{
@@ -71,16 +71,16 @@ public class GameEntityAITask_FlyAndAttack : EntityAITask_Hover
 				this.HoldPositionRightHere();
 			}
 			this.ResetTargetEntity(targetEntity);
-			this.bpv.threat.RemoveEntity(targetEntity);
-			this.bpv.threat.UpdateThreatEntity();
+			this.hoverEntity.threat.RemoveEntity(targetEntity);
+			this.hoverEntity.threat.UpdateThreatEntity();
 			return true;
 		}
-		if (!this.bpv.threat.IsStillAggroing(targetEntity) && !this.bpv.IsWithinAggroRange(targetEntity))
+		if (!this.hoverEntity.threat.IsStillAggroing(targetEntity) && !this.hoverEntity.IsWithinAggroRange(targetEntity))
 		{
 			this.ResetTargetEntity(targetEntity);
 			return true;
 		}
-		if (!this.bpv.IsLineOfSightClear(targetEntity, true))
+		if (!this.hoverEntity.IsLineOfSightClear(targetEntity, true))
 		{
 			this.self.SayLine("enemy_behind_cover", false, false, false, null);
 			this.ResetTargetEntity(targetEntity);
@@ -95,14 +95,14 @@ public class GameEntityAITask_FlyAndAttack : EntityAITask_Hover
 		if (this.mapIsShip)
 		{
 			float targetY = targetEntity.transform.position.y;
-			float myY = this.bpv.transform.position.y;
+			float myY = this.hoverEntity.transform.position.y;
 			if (Mathf.Abs(targetY - myY) > 1f)
 			{
 				this.ResetTargetEntity(targetEntity);
 				return true;
 			}
 		}
-		Room currentRoom = this.bpv.currentRoom;
+		Room currentRoom = this.hoverEntity.currentRoom;
 		Room targetRoom = targetEntity.currentRoom;
 		// A target in another room is dropped unless the doors open through to it.
 		if (currentRoom != targetRoom && currentRoom.DoorsOpenToRoom(targetRoom, 6) != targetRoom)
@@ -111,8 +111,8 @@ public class GameEntityAITask_FlyAndAttack : EntityAITask_Hover
 			return true;
 		}
 		Vector3 targetPosition = targetEntity.transform.position;
-		Vector3 myPosition = this.bpv.transform.position;
-		bool targetIsToTheLeft = this.bpv.IsToTheLeft(targetEntity);
+		Vector3 myPosition = this.hoverEntity.transform.position;
+		bool targetIsToTheLeft = this.hoverEntity.IsToTheLeft(targetEntity);
 		// The aim point is the near edge of the target's hit radius rather than its centre.
 		targetPosition.x += ((!targetIsToTheLeft) ? -1f : 1f) * targetEntity.stats.hitRadius;
 		float distance = Mathf.Abs(myPosition.x - targetPosition.x);
@@ -149,8 +149,8 @@ public class GameEntityAITask_FlyAndAttack : EntityAITask_Hover
 
 	protected void ResetTargetEntity(Entity targetEntity)
 	{
-		this.bpv.threat.DropAggroOn(targetEntity);
-		this.bpv.threat.UpdateThreatEntity();
+		this.hoverEntity.threat.DropAggroOn(targetEntity);
+		this.hoverEntity.threat.UpdateThreatEntity();
 	}
 
 	protected virtual void StartMoving()

@@ -22,7 +22,7 @@ public class GameEntityAITask_FlyAndAttackObject : EntityAITask_Hover
 	protected override void SetThrusterParameters()
 	{
 		float altitude = 0.6f;
-		if (this.bpv.weapon.actualStats.baseStats.isMelee)
+		if (this.hoverEntity.weapon.actualStats.baseStats.isMelee)
 		{
 			altitude = 0.15f;
 		}
@@ -33,29 +33,29 @@ public class GameEntityAITask_FlyAndAttackObject : EntityAITask_Hover
 
 	public override bool Process()
 	{
-		DestroyableObject targetedObject = this.bpv.targetedObject;
+		DestroyableObject targetedObject = this.hoverEntity.targetedObject;
 		if (targetedObject == null || targetedObject.destroyed)
 		{
 			// The targeted object is cleared only if it was not changed in the meantime.
-			if (this.bpv.targetedObject == targetedObject)
+			if (this.hoverEntity.targetedObject == targetedObject)
 			{
-				this.bpv.SetTargetedDestroyable(null);
+				this.hoverEntity.SetTargetedDestroyable(null);
 			}
 			this.Complete();
 			return true;
 		}
-		Room currentRoom = this.bpv.currentRoom;
+		Room currentRoom = this.hoverEntity.currentRoom;
 		// Objects in another room are reachable only through an open door.
 		if (currentRoom != targetedObject.room && !currentRoom.IsDoorBetweenRoomsOpen(targetedObject.room))
 		{
-			if (this.bpv.targetedObject == targetedObject)
+			if (this.hoverEntity.targetedObject == targetedObject)
 			{
-				this.bpv.SetTargetedDestroyable(null);
+				this.hoverEntity.SetTargetedDestroyable(null);
 			}
 			this.Complete();
 			return true;
 		}
-		if (this.bpv.dead || this.bpv.incapacitated || this.bpv.cloaked)
+		if (this.hoverEntity.dead || this.hoverEntity.incapacitated || this.hoverEntity.cloaked)
 		{
 			if (this.isMoving)
 			{
@@ -67,8 +67,8 @@ public class GameEntityAITask_FlyAndAttackObject : EntityAITask_Hover
 			return false;
 		}
 		Vector3 targetPosition = targetedObject.transform.position;
-		Vector3 myPosition = this.bpv.transform.position;
-		bool targetIsToTheLeft = this.bpv.IsToTheLeft(targetPosition);
+		Vector3 myPosition = this.hoverEntity.transform.position;
+		bool targetIsToTheLeft = this.hoverEntity.IsToTheLeft(targetPosition);
 		if (targetedObject is BarricadingObject)
 		{
 			BarricadingObject barricadingObject = targetedObject as BarricadingObject;

@@ -18,12 +18,12 @@ public class GameEntityAITask_JetpackHover : DroneAITask_Follow
         // SetPosition may change it.
         if (!MonoSingletonMultiScene<NetworkManager>.instance.isClient)
         {
-            Vector3 position = bpv.transform.position;
+            Vector3 position = hoverEntity.transform.position;
             // Pushes the entity to depth -5.
             position.z = -5f;
-            float floorOffset = bpv.floorOffset;
-            bpv.SetPosition(position, true);
-            bpv.floorOffset = floorOffset;
+            float floorOffset = hoverEntity.floorOffset;
+            hoverEntity.SetPosition(position, true);
+            hoverEntity.floorOffset = floorOffset;
         }
     }
     protected override void SetThrusterParameters()
@@ -41,15 +41,15 @@ public class GameEntityAITask_JetpackHover : DroneAITask_Follow
         }
         // While controlled or incapacitated, skips the custom rotation and only runs the base
         // follow.
-        if (bpv.GetState(Entity.State.zombified) || bpv.incapacitated)
+        if (hoverEntity.GetState(Entity.State.zombified) || hoverEntity.incapacitated)
         {
             return base.Process();
         }
-        Vector3 eulerAngles = bpv.transform.rotation.eulerAngles;
+        Vector3 eulerAngles = hoverEntity.transform.rotation.eulerAngles;
         // Yaw 180 faces left toward a target on that side; z rocks within ±10 degrees.
-        eulerAngles.y = ((targetEntity != null && bpv.IsToTheLeft(targetEntity)) ? 180f : 0f);
+        eulerAngles.y = ((targetEntity != null && hoverEntity.IsToTheLeft(targetEntity)) ? 180f : 0f);
         eulerAngles.z = 10f * Mathf.Cos(rotationSpeed * (Time.time + rotationOffset));
-        bpv.transform.rotation = Quaternion.Euler(eulerAngles);
+        hoverEntity.transform.rotation = Quaternion.Euler(eulerAngles);
         return base.Process();
     }
 }

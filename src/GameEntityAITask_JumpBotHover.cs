@@ -47,7 +47,7 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
     {
         // Returns false while zombified or incapacitated, and the crash countdown pauses
         // meanwhile.
-        if (bpv.GetState(Entity.State.zombified) || bpv.incapacitated)
+        if (hoverEntity.GetState(Entity.State.zombified) || hoverEntity.incapacitated)
         {
             return false;
         }
@@ -59,8 +59,8 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
             if (crashTimer <= 0f && !crashing)
             {
                 Vector2 normalizedPos = new Vector2(Random.Range(0.25f, 0.75f), Random.Range(0.25f, 0.75f));
-                position = bpv.currentRoom.GetFloorPosition(normalizedPos);
-                bpv.SayLineActual("GOING DOWN!");
+                position = hoverEntity.currentRoom.GetFloorPosition(normalizedPos);
+                hoverEntity.SayLineActual("GOING DOWN!");
                 altitude = 0f;
                 crashing = true;
             }
@@ -70,33 +70,33 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
             if (Time.time > chatTimer)
             {
                 chatTimer = Time.time + Random.Range(5f, 10f);
-                bpv.SayLine(chatStringsKey);
+                hoverEntity.SayLine(chatStringsKey);
             }
             newTargetPositionCooldown -= Time.deltaTime;
             if (newTargetPositionCooldown <= 0f)
             {
                 // New wander point every 1 to 4 seconds: any x, and y at 5–10% of the room.
                 Vector2 normalizedPos2 = new Vector2(Random.Range(0f, 1f), Random.Range(0.05f, 0.1f));
-                position = bpv.currentRoom.GetPosition(normalizedPos2);
+                position = hoverEntity.currentRoom.GetPosition(normalizedPos2);
                 newTargetPositionCooldown = Random.Range(1f, 4f);
             }
         }
-        else if (Mathf.Abs(bpv.transform.position.x - position.x) < 0.1f)
+        else if (Mathf.Abs(hoverEntity.transform.position.x - position.x) < 0.1f)
         {
             // Health is set to 100 before the self-kill.
-            bpv.actualStatics.health = 100f;
-            bpv.Kill((Entity)bpv);
+            hoverEntity.actualStatics.health = 100f;
+            hoverEntity.Kill((Entity)hoverEntity);
             // Damage grows with level: level 1 gives 150*1/1/30 + 90 = 95; level 10 gives
             // 150*100/2/30 + 900 = 1150. Level 0 would break the logarithm.
-            float value = 150f * ((float)bpv.stats.level * (float)bpv.stats.level / (Mathf.Log10((float)bpv.stats.level) + 1f)) / 30f + 90f * (float)bpv.stats.level;
-            MonoSingleton<ExplosionHandler>.instance.CreateExplosion(bpv, bpv.transform.position, ExplosionDamageSpot.feet, ExplosionType.explosion1, value);
+            float value = 150f * ((float)hoverEntity.stats.level * (float)hoverEntity.stats.level / (Mathf.Log10((float)hoverEntity.stats.level) + 1f)) / 30f + 90f * (float)hoverEntity.stats.level;
+            MonoSingleton<ExplosionHandler>.instance.CreateExplosion(hoverEntity, hoverEntity.transform.position, ExplosionDamageSpot.feet, ExplosionType.explosion1, value);
             return true;
         }
-        Vector3 currentPosition = bpv.transform.position;
+        Vector3 currentPosition = hoverEntity.transform.position;
         Vector3 target = this.position;
         if (ai.entity.target != null)
         {
-            bpv.TurnTowards(ai.entity.target.transform.position);
+            hoverEntity.TurnTowards(ai.entity.target.transform.position);
         }
         // Vertical bob of ±0.1 is faster when the crew is not empty; altitude lifts the whole
         // target.
@@ -104,7 +104,7 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
         target.x += 0.05f * Mathf.Cos(wobbleSpeed * 5.5f * Time.time + wobbleOffset) * wobbleMultiplier;
         // Extra ±0.1 sway under the ceiling used only when the crew is not empty.
         float wobble = ((MonoSingleton<LandingPartyHandler>.instance.crew.Count != 0) ? (0.1f * Mathf.Sin(wobbleSpeed * 2f * Time.time + wobbleOffset)) : 0f);
-        Room currentRoom = bpv.currentRoom;
+        Room currentRoom = hoverEntity.currentRoom;
         if (currentRoom != null)
         {
             // Caps height below the ceiling minus two wall thicknesses.
@@ -137,24 +137,24 @@ public class GameEntityAITask_JumpBotHover : EntityAITask_Hover
                 }
             }
         }
-        Vector3 direction = target - bpv.transform.position;
+        Vector3 direction = target - hoverEntity.transform.position;
         direction.z = 0f;
         // Speed scales with distance over 0.3 and is capped by thrusters; at 0.15 away that is
         // 0.5, capped at 0.7.
         float speed = Mathf.Clamp(direction.magnitude / 0.3f, 0f, thrusters);
         direction.Normalize();
         // Horizontal push is dropped while touching a collider so it does not grind into walls.
-        if (bpv.collisionEntity.contactingCollider)
+        if (hoverEntity.collisionEntity.contactingCollider)
         {
             direction.x = 0f;
         }
-        if (!bpv.rigidbody.isKinematic)
+        if (!hoverEntity.rigidbody.isKinematic)
         {
-            bpv.rigidbody.velocity = speed * direction;
+            hoverEntity.rigidbody.velocity = speed * direction;
         }
-        Vector3 eulerAngles = bpv.transform.rotation.eulerAngles;
+        Vector3 eulerAngles = hoverEntity.transform.rotation.eulerAngles;
         eulerAngles.z = 10f * Mathf.Cos(rotationSpeed * (Time.time + rotationOffset));
-        bpv.transform.rotation = Quaternion.Euler(eulerAngles);
+        hoverEntity.transform.rotation = Quaternion.Euler(eulerAngles);
         return true;
     }
 }

@@ -35,21 +35,21 @@ public class GameEntityAITask_ResearchBotPatrol : EntityAITask_Hover
         float x = initialPos.x + ai.entity.currentRoom.boundaries.width * 0.2f * Mathf.Sin(time);
         position = new Vector3(x, initialPos.y, initialPos.z);
         Vector3 target = position;
-        Vector3 currentPosition = bpv.transform.position;
+        Vector3 currentPosition = hoverEntity.transform.position;
         // Turns toward a point mirrored to the opposite side of the target; which way it faces
         // depends on how TurnTowards treats that point.
         if (target.x < ai.entity.transform.position.x)
         {
-            bpv.TurnTowards(ai.entity.transform.position + new Vector3(ai.entity.transform.position.x - target.x, 0f, 0f));
+            hoverEntity.TurnTowards(ai.entity.transform.position + new Vector3(ai.entity.transform.position.x - target.x, 0f, 0f));
         }
         else
         {
-            bpv.TurnTowards(ai.entity.transform.position - new Vector3(target.x - ai.entity.transform.position.x, 0f, 0f));
+            hoverEntity.TurnTowards(ai.entity.transform.position - new Vector3(target.x - ai.entity.transform.position.x, 0f, 0f));
         }
         target.y += 0.1f * Mathf.Sin(wobbleSpeed * ((MonoSingleton<LandingPartyHandler>.instance.crew.Count != 0) ? 2f : 0.8f) * Time.time + wobbleOffset) + altitude;
         target.x += 0.05f * Mathf.Cos(wobbleSpeed * 5.5f * Time.time + wobbleOffset) * wobbleMultiplier;
         float wobble = ((MonoSingleton<LandingPartyHandler>.instance.crew.Count != 0) ? (0.1f * Mathf.Sin(wobbleSpeed * 2f * Time.time + wobbleOffset)) : 0f);
-        Room currentRoom = bpv.currentRoom;
+        Room currentRoom = hoverEntity.currentRoom;
         if (currentRoom != null)
         {
             // Caps height below the ceiling minus two wall thicknesses.
@@ -82,23 +82,23 @@ public class GameEntityAITask_ResearchBotPatrol : EntityAITask_Hover
                 }
             }
         }
-        Vector3 direction = target - bpv.transform.position;
+        Vector3 direction = target - hoverEntity.transform.position;
         direction.z = 0f;
         // Speed scales with distance over 0.3, capped by thrusters (1 by default).
         float speed = Mathf.Clamp(direction.magnitude / 0.3f, 0f, thrusters);
         direction.Normalize();
         // Horizontal push is dropped while touching a collider.
-        if (bpv.collisionEntity.contactingCollider)
+        if (hoverEntity.collisionEntity.contactingCollider)
         {
             direction.x = 0f;
         }
-        if (!bpv.rigidbody.isKinematic)
+        if (!hoverEntity.rigidbody.isKinematic)
         {
-            bpv.rigidbody.velocity = speed * direction;
+            hoverEntity.rigidbody.velocity = speed * direction;
         }
-        Vector3 eulerAngles = bpv.transform.rotation.eulerAngles;
+        Vector3 eulerAngles = hoverEntity.transform.rotation.eulerAngles;
         eulerAngles.z = 10f * Mathf.Cos(rotationSpeed * (Time.time + rotationOffset));
-        bpv.transform.rotation = Quaternion.Euler(eulerAngles);
+        hoverEntity.transform.rotation = Quaternion.Euler(eulerAngles);
         return true;
     }
 }

@@ -14,7 +14,7 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 	{
 		get
 		{
-			return this.flaggedForDeletion && !this.warmingUp && !this.bpv.hasToolTarget;
+			return this.flaggedForDeletion && !this.warmingUp && !this.hoverEntity.hasToolTarget;
 		}
 	}
 
@@ -22,7 +22,7 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 	{
 		get
 		{
-			return this.bpv.hasToolTarget;
+			return this.hoverEntity.hasToolTarget;
 		}
 	}
 
@@ -36,14 +36,14 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 
 	protected virtual GameEntity GetTarget()
 	{
-		return this.bpv.target as GameEntity;
+		return this.hoverEntity.target as GameEntity;
 	}
 
 	public override bool Process()
 	{
 		// Cooldown blocks the task unless the tool needs the user to stay in place, which is
 		// handled below.
-		if (this.tool == null || this.bpv.HasOtherActiveTools(this.tool) || (this.tool.IsInCooldown() && !this.tool.ShouldStayStationary()))
+		if (this.tool == null || this.hoverEntity.HasOtherActiveTools(this.tool) || (this.tool.IsInCooldown() && !this.tool.ShouldStayStationary()))
 		{
 			return false;
 		}
@@ -126,7 +126,7 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 			}
 			position = this.targetEntity.transform.position;
 		}
-		else if (!this.bpv.isNPC)
+		else if (!this.hoverEntity.isNPC)
 		{
 			if (!this.toolUser.hasToolTarget)
 			{
@@ -140,7 +140,7 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		}
 		else
 		{
-			position = this.bpv.transform.position;
+			position = this.hoverEntity.transform.position;
 		}
 		bool targetIsLeft = this.toolUser.IsToTheLeft(position);
 		Vector3 userPosition = this.toolUser.transform.position;
@@ -152,10 +152,10 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 		}
 		else
 		{
-			Room currentRoom = this.bpv.currentRoom;
+			Room currentRoom = this.hoverEntity.currentRoom;
 			// Without the horizontal rule, distance is measured to the point where a hovering user
 			// would sit above the target's floor.
-			distance = Vector2.Distance(userPosition, new Vector2(position.x, currentRoom.FloorHeight(position.x, position.y, false) + this.bpv.floorOffset + this.thruster.flightAltitude));
+			distance = Vector2.Distance(userPosition, new Vector2(position.x, currentRoom.FloorHeight(position.x, position.y, false) + this.hoverEntity.floorOffset + this.thruster.flightAltitude));
 		}
 		// A static tool fires anywhere when only horizontal distance is used.
 		if (distance < this.tool.toolRange || (this.tool.staticTool && this.useHorizontalDistance))
@@ -216,21 +216,21 @@ public abstract class GameEntityAITask_UseToolWhileFlying<T> : EntityAITask_Hove
 			{
 				return true;
 			}
-			Room currentRoom = this.bpv.currentRoom;
+			Room currentRoom = this.hoverEntity.currentRoom;
 			if (currentRoom.IsInRoom(targetPos))
 			{
 				return true;
 			}
 			Room room = IMap.instance.GetRoom(targetPos);
-			if (!currentRoom.DoorsOpenToRoom(room, 6) || !room.CanBeAccessedBy(this.bpv))
+			if (!currentRoom.DoorsOpenToRoom(room, 6) || !room.CanBeAccessedBy(this.hoverEntity))
 			{
 				return false;
 			}
-			return Vector2.Distance(this.bpv.transform.position, targetPos) < Mathf.Max(3f, 2f * this.tool.toolRange);
+			return Vector2.Distance(this.hoverEntity.transform.position, targetPos) < Mathf.Max(3f, 2f * this.tool.toolRange);
 		}
 		else
 		{
-			return Vector2.Distance(targetPos, this.bpv.transform.position) < this.tool.toolRange;
+			return Vector2.Distance(targetPos, this.hoverEntity.transform.position) < this.tool.toolRange;
 		}
 	}
 

@@ -41,7 +41,7 @@ public class HackerAITask_FlyInCombatFormation : HackerAITask_FlyToPosition
 		}
 		// Using a tool on a target, zombified or holding position pauses the move and keeps the
 		// target.
-		if (bpv.usingTool && bpv.hasToolTarget)
+		if (hoverEntity.usingTool && hoverEntity.hasToolTarget)
 		{
 			UnableToProceed();
 			return false;
@@ -53,8 +53,8 @@ public class HackerAITask_FlyInCombatFormation : HackerAITask_FlyToPosition
 		}
 		if (mapIsShip)
 		{
-			float y = bpv.formation.target.transform.position.y;
-			float y2 = bpv.transform.position.y;
+			float y = hoverEntity.formation.target.transform.position.y;
+			float y2 = hoverEntity.transform.position.y;
 			// On the ship, a formation target more than 1 unit away vertically ends the task.
 			if (Mathf.Abs(y - y2) > 1f)
 			{
@@ -67,7 +67,7 @@ public class HackerAITask_FlyInCombatFormation : HackerAITask_FlyToPosition
 			Complete();
 			return true;
 		}
-		bpv.reachedTargetPosition = false;
+		hoverEntity.reachedTargetPosition = false;
 		return ProcessBase();
 	}
 
@@ -76,7 +76,7 @@ public class HackerAITask_FlyInCombatFormation : HackerAITask_FlyToPosition
 		// First completion only marks arrival and sets waitForFormation; the second clears it.
 		if (!reachedPosition)
 		{
-			GameEntity gameEntity = bpv;
+			GameEntity gameEntity = hoverEntity;
 			gameEntity.formation.updating = false;
 			gameEntity.reachedTargetPosition = true;
 			gameEntity.SetState(Entity.State.waitForFormation, enabled: true);
@@ -85,7 +85,7 @@ public class HackerAITask_FlyInCombatFormation : HackerAITask_FlyToPosition
 		}
 		else
 		{
-			bpv.SetState(Entity.State.waitForFormation, enabled: false);
+			hoverEntity.SetState(Entity.State.waitForFormation, enabled: false);
 		}
 		return null;
 	}

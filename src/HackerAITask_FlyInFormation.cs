@@ -24,7 +24,7 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 		taskType = HackerAITask.flyInFormation;
 		permanentTask = true;
 		ignoreIdleTimers = true;
-		engineer = (Character)bpv;
+		engineer = (Character)hoverEntity;
 		party = MonoSingleton<LandingPartyHandler>.instance.GetParty(engineer);
 		HoldPositionRightHere();
 		mapIsShip = MonoSingleton<IMap>.instance is MainShipMap;
@@ -75,7 +75,7 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 			return false;
 		}
 		Room leaderRoom = ((engineer.formation.group != null && engineer.formation.group.leader != null) ? engineer.formation.group.leader.currentRoom : room);
-		Vector3 position = bpv.transform.position;
+		Vector3 position = hoverEntity.transform.position;
 		GameEntity leader = engineer.formation.group?.leader;
 		GameEntity target = engineer.formation.target;
 		if (target == null)
@@ -92,11 +92,11 @@ public class HackerAITask_FlyInFormation : EntityAITask_Hover
 		if (mapIsShip)
 		{
 			float y = target.transform.position.y;
-			float y2 = bpv.transform.position.y;
+			float y2 = hoverEntity.transform.position.y;
 			if (Mathf.Abs(y - y2) > 1f)
 			{
 				HoldPositionRightHere();
-				bpv.SetTargetMarker(null);
+				hoverEntity.SetTargetMarker(null);
 				return false;
 			}
 		}

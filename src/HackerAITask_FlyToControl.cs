@@ -62,7 +62,7 @@ public class HackerAITask_FlyToControl : HackerAITask_FlyToPosition
         }
         character.reachedTargetPosition = false;
 
-        if (bpv.usingTool && bpv.hasToolTarget)
+        if (hoverEntity.usingTool && hoverEntity.hasToolTarget)
         {
             UnableToProceed();
             return false;

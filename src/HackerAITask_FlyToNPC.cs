@@ -34,7 +34,7 @@ public class HackerAITask_FlyToNPC : HackerAITask_FlyToPosition
 			return false;
 		}
 		character.reachedTargetPosition = false;
-		if (bpv.usingTool && bpv.hasToolTarget)
+		if (hoverEntity.usingTool && hoverEntity.hasToolTarget)
 		{
 			UnableToProceed();
 			return false;

@@ -87,7 +87,7 @@ public class HackerAITask_FlyToPosition : EntityAITask_Hover
 			return false;
 		}
 		character.reachedTargetPosition = false;
-		if (bpv.usingTool && bpv.hasToolTarget)
+		if (hoverEntity.usingTool && hoverEntity.hasToolTarget)
 		{
 			UnableToProceed();
 			return false;

@@ -13,16 +13,16 @@ public class HackerAITask_JetpackJamWeapons : GameEntityAITask_UseToolWhileFlyin
 
 	protected override GameEntity GetTarget()
 	{
-		if (bpv.target == null)
+		if (hoverEntity.target == null)
 		{
 			return null;
 		}
 		// Range is checked against the target's position while flying; null targets never reach
 		// the tool.
-		if (!IsWithinAcceptableRange(bpv.target.transform.position))
+		if (!IsWithinAcceptableRange(hoverEntity.target.transform.position))
 		{
 			return null;
 		}
-		return (GameEntity)bpv.target;
+		return (GameEntity)hoverEntity.target;
 	}
 }
