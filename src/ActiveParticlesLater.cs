@@ -28,10 +28,9 @@ public class ActiveParticlesLater : MonoBehaviour
         this.StopAllCoroutines();
         if (this.systems != null && this.systems.Length > 0)
         {
-            ParticleSystem[] array = this.systems;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < this.systems.Length; i++)
             {
-                ParticleSystem particleSystem = array[i];
+                ParticleSystem particleSystem = this.systems[i];
                 particleSystem.gameObject.SetActive(false);
             }
         }
@@ -72,10 +71,9 @@ public class ActiveParticlesLater : MonoBehaviour
         // ones.
         if (this.systems != null && this.systems.Length > 0)
         {
-            ParticleSystem[] array = this.systems;
-            for (int j = 0; j < array.Length; j++)
+            for (int j = 0; j < this.systems.Length; j++)
             {
-                ParticleSystem particleSystem = array[j];
+                ParticleSystem particleSystem = this.systems[j];
                 particleSystem.gameObject.SetActive(true);
             }
         }

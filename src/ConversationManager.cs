@@ -196,12 +196,11 @@ public class ConversationManager : MonoSingleton<ConversationManager>
 	private void Start()
 	{
 		string[] filesInFolder = GameDataManager.instance.GetFilesInFolder("Data/Dialogue/", ".txt");
-		string[] array = filesInFolder;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < filesInFolder.Length; i++)
 		{
 			Dictionary<string, RawNode> nodes = new Dictionary<string, RawNode>();
 			List<RawNode> conversations = new List<RawNode>();
-			ParseConversationFile(array[i], nodes);
+			ParseConversationFile(filesInFolder[i], nodes);
 			FindConversations(nodes, conversations);
 			ParseConversations(conversations, nodes);
 		}

@@ -17,7 +17,7 @@ public class PersonalShield : ToolUsageHandler
         canBeUsedManually = false;
         // The shield is passive unless the parent has the shielMomAccu tech; with no parent it
         // defaults to passive.
-        isPassive = ((!((Object)parent != (Object)null)) ? true : (!parent.techs.shielMomAccu.achieved));
+        isPassive = ((!(parent != null)) ? true : (!parent.techs.shielMomAccu.achieved));
         usageType = ToolUsage.personal_shield;
         parentTool = tool;
         skillBarIconSprite = "Kitenic Shield";
@@ -31,7 +31,7 @@ public class PersonalShield : ToolUsageHandler
     public override void SetParent(GameEntity parent)
     {
         parentEntity = parent;
-        isPassive = ((!((Object)parent != (Object)null)) ? true : (!parent.techs.shielMomAccu.achieved));
+        isPassive = ((!(parent != null)) ? true : (!parent.techs.shielMomAccu.achieved));
     }
 
     protected virtual void GetShieldStats()
