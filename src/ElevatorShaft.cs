@@ -101,7 +101,7 @@ public abstract class ElevatorShaft : Room
 
 	public override float BaseFloorHeight(float x)
 	{
-		return floorDimensions.y + 0f;
+		return floorDimensions.y;
 	}
 
 	/// <summary>

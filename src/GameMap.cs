@@ -1172,7 +1172,8 @@ public class GameMap : IMap
 	/// </summary>
 	public virtual IEnumerator GenerateEvents()
 	{
-		if (!(MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode))
+		bool thisIsCombatScene = MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode;
+		if (!thisIsCombatScene)
 		{
 			yield break;
 		}
@@ -1302,7 +1303,8 @@ public class GameMap : IMap
 
 	private void GenerateQuestEvents(RandomEvent randomEvent)
 	{
-		if (!(MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode))
+		bool thisIsCombatScene = MonoSingletonMultiScene<GameManager>.instance != null && MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode;
+		if (!thisIsCombatScene)
 		{
 			return;
 		}
@@ -2688,7 +2690,7 @@ public class GameMap : IMap
 	}
 
 	/// <summary>
-	/// This is a breadth-first walk from the start room over doors. num counts the rings, and each
+	/// This is a breadth-first walk from the start room over doors. distance counts the rings, and each
 	/// room's danger level comes from its ring distance. Rooms reached twice in one ring may be
 	/// queued twice, but dangerLevelAssigned stops them being set twice. The cap of 100000 rings
 	/// guards the loop.
