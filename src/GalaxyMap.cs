@@ -21,8 +21,7 @@ public class GalaxyMap : MonoBehaviour
 	/// </summary>
 	private const float strongEnergyTargetFogRadius = 12.5f / 1000f;
 	/// <summary>
-	/// This is about 20 pixels around quest planets. GetShipCurrentLocation also reuses it as a
-	/// matching tolerance in map-local units.
+	/// This is about 20 pixels around quest planets.
 	/// </summary>
 	private const float planetQuestFogRadius = 10 / 1000f;
 
@@ -3078,13 +3077,13 @@ public class GalaxyMap : MonoBehaviour
 			// A controller matches only if its tile centre is within 0.01 local units of the ship
 			// on both axes, so the ship must sit exactly on a tile centre. Planets are checked
 			// before enemy ships.
-			if (planetController.target.x * mapNodeSize + mapNodeSize / 2 - (galaxyMapWidth * mapNodeSize) / 2 + planetQuestFogRadius > MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.x)
+			if (planetController.target.x * mapNodeSize + mapNodeSize / 2 - (galaxyMapWidth * mapNodeSize) / 2 + 0.01f > MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.x)
 			{
-				if (planetController.target.x * mapNodeSize + mapNodeSize / 2 - (galaxyMapWidth * mapNodeSize) / 2 - planetQuestFogRadius < MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.x)
+				if (planetController.target.x * mapNodeSize + mapNodeSize / 2 - (galaxyMapWidth * mapNodeSize) / 2 - 0.01f < MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.x)
 				{
-					if (planetController.target.y * mapNodeSize + mapNodeSize / 2 - (galaxyMapHeight * mapNodeSize) / 2 + planetQuestFogRadius > MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.y)
+					if (planetController.target.y * mapNodeSize + mapNodeSize / 2 - (galaxyMapHeight * mapNodeSize) / 2 + 0.01f > MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.y)
 					{
-						if (planetController.target.y * mapNodeSize + mapNodeSize / 2 - (galaxyMapHeight * mapNodeSize) / 2 - planetQuestFogRadius < MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.y)
+						if (planetController.target.y * mapNodeSize + mapNodeSize / 2 - (galaxyMapHeight * mapNodeSize) / 2 - 0.01f < MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.y)
 						{
 							return planetController;
 						}
@@ -3095,13 +3094,13 @@ public class GalaxyMap : MonoBehaviour
 
 		foreach (GalaxyMapItemController shipController in enemyShipObjects)
 		{
-			if (shipController.target.x * mapNodeSize + mapNodeSize / 2 - (galaxyMapWidth * mapNodeSize) / 2 + planetQuestFogRadius > MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.x)
+			if (shipController.target.x * mapNodeSize + mapNodeSize / 2 - (galaxyMapWidth * mapNodeSize) / 2 + 0.01f > MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.x)
 			{
-				if (shipController.target.x * mapNodeSize + mapNodeSize / 2 - (galaxyMapWidth * mapNodeSize) / 2 - planetQuestFogRadius < MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.x)
+				if (shipController.target.x * mapNodeSize + mapNodeSize / 2 - (galaxyMapWidth * mapNodeSize) / 2 - 0.01f < MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.x)
 				{
-					if (shipController.target.y * mapNodeSize + mapNodeSize / 2 - (galaxyMapHeight * mapNodeSize) / 2 + planetQuestFogRadius > MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.y)
+					if (shipController.target.y * mapNodeSize + mapNodeSize / 2 - (galaxyMapHeight * mapNodeSize) / 2 + 0.01f > MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.y)
 					{
-						if (shipController.target.y * mapNodeSize + mapNodeSize / 2 - (galaxyMapHeight * mapNodeSize) / 2 - planetQuestFogRadius < MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.y)
+						if (shipController.target.y * mapNodeSize + mapNodeSize / 2 - (galaxyMapHeight * mapNodeSize) / 2 - 0.01f < MonoSingletonMultiScene<GameManager>.instance.ship.shipGOInstance.transform.localPosition.y)
 						{
 							return shipController;
 						}

@@ -26,9 +26,6 @@ public class RoomShadow : MonoBehaviour
 	
 	// the softness of the shadow edges
 	const float EdgeSoftness = 0.09f;
-	
-	// the darkness of the outlines when a Scout is in next or close to the room
-	const float ShadowDarknessForScouts = 0.05f;
 
 	// the distance from the Door that a Scout needs to stand to make the room more visible
 	const float MaxScoutDistanceFromDoor = 2.0f;
