@@ -137,7 +137,7 @@ public abstract class GameEntityAITask_UseToolOnTarget<ToolType> : EntityAITask_
 		{
 			return false;
 		}
-		if (this.entity.GetState(Entity.State.snare | Entity.State.unableToUseTools | Entity.State.incapacitated) || this.entity.incapacitated)
+		if (this.entity.GetState(Entity.State.unableToUseTools | Entity.State.incapacitated) || this.entity.incapacitated)
 		{
 			if (this.tool.beingUsed)
 			{
