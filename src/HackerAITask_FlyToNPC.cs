@@ -44,6 +44,11 @@ public class HackerAITask_FlyToNPC : HackerAITask_FlyToPosition
 			UnableToProceed();
 			return false;
 		}
+		// Resumes toward the NPC's spot saved by UnableToProceed.
+		if (holdingPosition)
+		{
+			thruster.SetTargetPosition(targetPosition);
+		}
 		if (IsInTargetRange())
 		{
 			Complete();
