@@ -472,7 +472,7 @@ public class Platform
         isMovingUp = platformHeight < nextLevel;
         // platformLevel is set one floor short of the target, on the side it comes from. Process
         // then increments or decrements it on arrival, so it lands on floor.
-        platformLevel = isMovingUp ? --floor : ++floor;
+        platformLevel = isMovingUp ? floor - 1 : floor + 1;
         targetFloor = floor;
         if (queuedFloor >= 0 && !shouldBeHaltedBetweenFloors)
         {
