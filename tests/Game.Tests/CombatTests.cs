@@ -168,6 +168,27 @@ public class CombatTests {
     Assert.True(popup.EquippedIndicator.gameObject.activeSelf);
   }
 
+  // The AI's fear task (a use-on-target task) in aggro on a foe in range: snared in the middle of
+  // the cast, the caster, which needs no step to reach the foe, still frightens it.
+  [Fact]
+  public void ASnaredCasterFinishesItsFearOnAFoeInRange() {
+    Scene();
+    var caster = Spawn(-0.5f);
+    var foe = Spawn(0.5f);
+    foe.SetOverrideFaction(Faction.cyborg);
+    var fear = EnemyAbilityHandler.Create(typeof(EnemyAbility_CauseFear), caster);
+    caster.AddToolUsage(fear);
+    caster.SetTargetEntity(foe, true);
+    caster.ai.SetState(EntityAI.State.aggro);
+    for (int i = 0; i < 120 && !fear.beingUsed; i++)
+      EngineHost.RunFrame();
+    Assert.True(fear.beingUsed);
+    caster.actualStatics.AddNewStatusEffect(new SE_StasisFieldEffect(caster, null, 5f));
+    EngineHost.RunFrames(60);
+    Assert.True(caster.GetState(Entity.State.snare));
+    Assert.True(foe.actualStatics.HasDebuffOfType(StatusEffectType.fear));
+  }
+
   // As the AI's use-on-target task drives an ability: start, then use on the target.
   [Fact]
   public void AFearAbilityFrightensAFoeUntilTheFearWearsOff() {
