@@ -40,6 +40,34 @@ public class EntitiesTests {
     }
   }
 
+  // A jetpack's flight to an NPC, as LandingParty.MoveToNPC gives it to a flying leader (the
+  // tutorial's welcome room, its conversation answered; a spiky not yet woken stands for the NPC):
+  // held on the way by the hold-position key and let go by it, the flight goes on to the NPC and
+  // talks to it there, not from where it was held.
+  [Fact]
+  public void AFlightToAnNpcHeldOnTheWayGoesOnToTheNpc() {
+    var room = NewGameTests.Tutorial().startRoom;
+    foreach (string line in new[] { "key I", "click Answer(Clone)", "frames 60", "key I", "frames 60" })
+      Program.Execute(line);
+    var c = LandingPartyHandler.instance.party.members[0];
+    var npc = (Enemy)Enemy.Spawn(EntityModelManager.instance.GetModel("forest_spiky"), EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), room, c.transform.position + new Vector3(2f, 0f, 0f), 0.1f);
+    float talkedFrom = float.NaN;
+    NPC.OnInteractWithNPCcb talk = n => { if (n == npc) talkedFrom = c.transform.position.x; };
+    NPC.OnInteractWithNPC += talk;
+    Program.Execute("key F1");
+    float spot = npc.transform.position.x;
+    c.ai.AddTask(new HackerAITask_FlyToNPC(c.ai, npc), EntityAITasks.Priority.control, true);
+    EngineHost.RunFrames(20);
+    Program.Execute("key Backspace");
+    EngineHost.RunFrames(30);
+    Assert.True(c.HoldingPosition());
+    Program.Execute("key Backspace");
+    for (int i = 0; i < 600 && float.IsNaN(talkedFrom); i++)
+      EngineHost.RunFrame();
+    NPC.OnInteractWithNPC -= talk;
+    Assert.InRange(talkedFrom, spot - 0.3f, spot + 0.3f);
+  }
+
   // HasTasksOfType and RemoveAllTasks tell tasks apart by id alone; only the two squad orders that
   // the comment on CharacterAITask names share one.
   [Fact]
