@@ -9,7 +9,7 @@ public class SE_SubzeroChill : SE_FinalBossDebuff
 	/// tick is the per-second damage per stack and is the single float read back on deserialize.
 	/// </summary>
 	public SE_SubzeroChill(GameEntity parent, GameEntity caster, float tick)
-		: base(parent, caster, tick, DamageType.fire, StatusEffectType.heatVibrations)
+		: base(parent, caster, tick, DamageType.physical, StatusEffectType.heatVibrations)
 	{
 		statusEffectIconName = "SEIcon_SubzeroChill"; //Should be SEIcon_SubzeroChill
 		effectType = StatusEffectType.subzeroChill;

@@ -103,6 +103,27 @@ public class CombatTests {
     Assert.Equal(0.6f * speed, e.actualStatics.ActualMovementSpeed(), 3);
   }
 
+  // Subzero Chill deals its tick as the physical damage its text names: the same as a physical hit
+  // of that amount from its caster, on a foe kindled (which makes fire hurt more).
+  [Fact]
+  public void SubzeroChillTicksAsPhysicalDamage() {
+    Scene();
+    var chilled = Spawn(-1, 10);
+    var hit = Spawn(0, 10);
+    var caster = Spawn(1, 10);
+    chilled.actualStatics.AddNewStatusEffect(new SE_Kindled(chilled, caster));
+    hit.actualStatics.AddNewStatusEffect(new SE_Kindled(hit, caster));
+    EngineHost.RunFrame();
+    float health = chilled.actualStatics.health;
+    Assert.Equal(health, hit.actualStatics.health);
+    chilled.actualStatics.AddNewStatusEffect(new SE_SubzeroChill(chilled, caster, 10f));
+    for (int i = 0; i < 120 && chilled.actualStatics.health == health; i++)
+      EngineHost.RunFrame();
+    hit.OnDamage(caster, null, 10f, DamageType.physical, false, true, null);
+    Assert.True(chilled.actualStatics.health < health);
+    Assert.Equal(hit.actualStatics.health, chilled.actualStatics.health, 2);
+  }
+
   [Fact]
   public void AModifierOnASavedItemChangesItsStats() {
     Scene();
