@@ -62,6 +62,9 @@ public class SE_SnipersAim : StatusEffect
 
 	public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
 	{	
-		return new SE_SnipersAim(parent, caster);
+		float effectDuration = p.ReadFloat();
+		SE_SnipersAim effect = new SE_SnipersAim(parent, caster);
+		effect.SetDuration(effectDuration);
+		return effect;
 	}
 }

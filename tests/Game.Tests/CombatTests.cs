@@ -124,6 +124,28 @@ public class CombatTests {
     Assert.Equal(hit.actualStatics.health, chilled.actualStatics.health, 2);
   }
 
+  // A Sniper's Aim sent to the clients as the host sends a status effect is read back whole, its
+  // duration too.
+  [Fact]
+  public void ASnipersAimSentToTheClientsIsReadBackWhole() {
+    Scene();
+    var target = Spawn(0);
+    var aim = new SE_SnipersAim(target, LandingPartyHandler.instance.crew[0]);
+    var p = NetPacket.Create(PacketGroup.entitySync, EntitySyncPacket.addStatusEffect);
+    p.Write(false);
+    aim.Serialize(p);
+    uint size;
+    var r = new NetPacket(p.GetBuffer(out size).Take((int)size).ToArray());
+    r.ReadByte();
+    r.ReadByte();
+    Assert.False(r.ReadBool());
+    var back = StatusEffect.Deserialize(r);
+    Assert.IsType<SE_SnipersAim>(back);
+    Assert.Same(target, back.parentGameEntity);
+    Assert.Equal(aim.GetDuration(), back.GetDuration());
+    Assert.ThrowsAny<System.IO.IOException>(() => r.ReadFloat());
+  }
+
   [Fact]
   public void AModifierOnASavedItemChangesItsStats() {
     Scene();
