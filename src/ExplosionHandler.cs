@@ -238,10 +238,9 @@ public class ExplosionHandler : MonoSingleton<ExplosionHandler>
         if (MonoSingleton<LandingPartyHandler>.instance.crewMemberTotalCount >= 4)
             multiplier *= 0.75f;
 
-        // Flat -0.5, plus 0.15 per actualASSLevel above 3. With 1 crew at level 3 or below the
-        // total is about -0.15; the negative damage this gives is then skipped by the dmg > 0
-        // check.
-        multiplier += -0.5f + 0.15f * Mathf.Max(0, (int)Singleton<SettingsManager>.instance.actualASSLevel - 3);
+        // Halved, plus 0.15 per actualASSLevel above 3, e.g. 1 crew at level 3 or below gives
+        // about 0.35*0.5 = 0.18 and 6 crew at level 8 gives 0.825*1.25 ≈ 1.03.
+        multiplier *= 0.5f + 0.15f * Mathf.Max(0, (int)Singleton<SettingsManager>.instance.actualASSLevel - 3);
         return multiplier;
     }
 

@@ -146,6 +146,24 @@ public class CombatTests {
     Assert.ThrowsAny<System.IO.IOException>(() => r.ReadFloat());
   }
 
+  // An enemy's explosion on a member of the tutorial's crew of two hurts it, less than one of the
+  // same strength nobody caused (the enemy's is scaled to the small crew) but not next to nothing.
+  [Fact]
+  public void AnEnemysExplosionHurtsACrewMember() {
+    Scene();
+    var enemy = Spawn(0);
+    Character member = LandingPartyHandler.instance.crew[0];
+    float Blast(Entity creator) {
+      float health = member.actualStatics.health;
+      ExplosionHandler.instance.CreateExplosion(creator, member.transform.position, explosionDamage: 40f, explosionKnockback: 0f);
+      return health - member.actualStatics.health;
+    }
+    float byNobody = Blast(null), byEnemy = Blast(enemy);
+    Assert.True(byNobody > 0);
+    Assert.True(byEnemy < byNobody);
+    Assert.True(byEnemy > byNobody / 5, $"{byEnemy} of {byNobody}");
+  }
+
   [Fact]
   public void AModifierOnASavedItemChangesItsStats() {
     Scene();
