@@ -124,7 +124,7 @@ public class AssassinateAbility : CharacterAbilityHandler
             // Counts the main target plus any ricochet targets; later hits use it to scale down
             // damage.
             originalTargetCount = targetHitCount+1;
-            CreateBulletRicochetChain(entities.ToArray());
+            CreateBulletRicochetChain(entities.ToArray(), userIsCloaked);
 
             if (target != null && target.actualStatics != null)
             {
@@ -149,11 +149,11 @@ public class AssassinateAbility : CharacterAbilityHandler
         AudioHandler.instance.PlaySoundFromGO(target.gameObject, CombatSound.assassinateImpact);
     }
     
-    public void CreateBulletRicochetChain(GameEntity[] entities)
+    public void CreateBulletRicochetChain(GameEntity[] entities, bool fromStealth = false)
     {
-        // Damage is worked out at chain creation from parent.cloaked. Use has already removed
-        // stealth by then, so this reads the state after decloaking, not userIsCloaked.
-        float originalDamageMultiplier = parent.cloaked ? 11f : 6f;
+        // Damage is worked out at chain creation from whether the user was in stealth when Use
+        // began, since Use removes stealth before building the chain.
+        float originalDamageMultiplier = fromStealth ? 11f : 6f;
         float originalDamage = originalDamageMultiplier * parent.actualStatics.TotalMaxDmg(parent.weapon.actualStats) * parent.actualStatics.TotalFireRate(parent.weapon.actualStats);
         this.originalDamage = originalDamage;
         this.originalDamageMultiplier = originalDamageMultiplier;

@@ -164,6 +164,30 @@ public class CombatTests {
     Assert.True(byEnemy > byNobody / 5, $"{byEnemy} of {byNobody}");
   }
 
+  // Assassinate used from stealth is the ambush shot, which hits far harder than the same shot used
+  // in the open (level 20 foes, which both survive it).
+  [Fact]
+  public void AssassinateFromStealthHitsHarderThanInTheOpen() {
+    Scene();
+    var inTheOpen = Spawn(-1, 20);
+    var ambushed = Spawn(1, 20);
+    Character scout = LandingPartyHandler.instance.crew[0];
+    var assassinate = new AssassinateAbility(scout);
+    float Shot(Enemy target, bool fromStealth) {
+      if (fromStealth)
+        scout.ApplyStealthEffect(true);
+      float health = target.actualStatics.health;
+      assassinate.Use(scout, target);
+      for (int i = 0; i < 1200 && target.actualStatics.health == health; i++)
+        EngineHost.RunFrame();
+      return health - target.actualStatics.health;
+    }
+    float open = Shot(inTheOpen, false), ambush = Shot(ambushed, true);
+    Assert.True(open > 0);
+    Assert.False(ambushed.dead);
+    Assert.True(ambush > 1.5f * open, $"{ambush} against {open}");
+  }
+
   [Fact]
   public void AModifierOnASavedItemChangesItsStats() {
     Scene();
