@@ -456,12 +456,11 @@ public partial class GameEntity : Entity, IHackable {
 
                         // Polyoxide jackets boost damage
                         if (jammerEngaged) {
-                            // The multiplier is 1.03 times the number of slow stacks, with no
-                            // increase from 1. One stack gives 1.03x and three give 3.09x. With
-                            // zero stacks the damage is left unchanged.
+                            // 3% more damage per jacket application on the target. One gives
+                            // 1.03x and three give 1.09x. With none the damage is left unchanged.
                             int applications = targ.actualStatics.typeSortedStatusEffects[(int)StatusEffectType.polyoxidizing_jackets].Count;
                             if (applications != 0) {
-                                dmg *= (1.03f * applications);
+                                dmg *= (1f + 0.03f * applications);
                             }
                         }
 

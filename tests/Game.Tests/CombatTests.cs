@@ -188,6 +188,42 @@ public class CombatTests {
     Assert.True(ambush > 1.5f * open, $"{ambush} against {open}");
   }
 
+  // Polyoxidizing jackets make a bullet hit on a foe carrying their 5 applications 15% harder (3%
+  // each, as the tech's text says): the medic's pistol hits such a foe (stunned, so it doesn't
+  // fight back) about as hard with the tech as without it, not five times as hard.
+  [Fact]
+  public void JacketsAddThreePercentPerApplicationToABulletHit() {
+    Scene();
+    Character shooter = LandingPartyHandler.instance.crew[0];
+    Assert.Equal(WeaponItem.Type.bullet, shooter.weapon.actualStats.baseStats.weaponType);
+    float MeanHit(bool jackets) {
+      TechTree.local.polyoxideJackets.SetAchieved(jackets);
+      var foe = (Enemy)Enemy.Spawn(prefab, EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), shooter.currentRoom, shooter.transform.position + new Vector3(1.5f, 0.2f, 0), 0.1f, overrideLevel: 5);
+      foe.disabled = false;
+      foe.actualStatics.AddNewStatusEffect(new SE_Stunned(foe, null, 60f));
+      EngineHost.RunFrame();
+      shooter.SetAttackMyTarget(foe);
+      float health = foe.actualStatics.health, lost = 0f;
+      int hits = 0;
+      for (int i = 0; i < 3000 && hits < 6; i++) {
+        // The applications last 10 s: they are kept at 5.
+        for (int n = foe.actualStatics.typeSortedStatusEffects[(int)StatusEffectType.polyoxidizing_jackets].Count; n < 5; n++)
+          foe.actualStatics.AddNewStatusEffect(new SE_PolyoxidizingJackets(foe, shooter));
+        EngineHost.RunFrame();
+        if (foe.actualStatics.health != health) {
+          lost += health - foe.actualStatics.health;
+          health = foe.actualStatics.health;
+          hits++;
+        }
+      }
+      Assert.Equal(6, hits);
+      return lost / hits;
+    }
+    float without = MeanHit(false), with = MeanHit(true);
+    TechTree.local.polyoxideJackets.SetAchieved(false);
+    Assert.True(with < 2f * without, $"{with} against {without}");
+  }
+
   [Fact]
   public void AModifierOnASavedItemChangesItsStats() {
     Scene();
