@@ -47,8 +47,8 @@ public class EnemyAbility_MindflayerStuff : EnemyAbilityHandler
             target.actualStatics.AddNewStatusEffect(new SE_LossOfDirection(target, caster));
         }
 
-        // Unlike the other abilities, this one stops after applying its effect, and it applies the
-        // effect on every peer.
+        // Unlike the other abilities, this one stops after applying its effect. Only the host's
+        // roll counts: on a client AddNewStatusEffect drops the effect, and the host syncs its own.
         this.StopUsing(caster, true);
     }
 }
