@@ -58,8 +58,7 @@ public class Action_RemoveBlocks : EventAction
         if( !WillHappen() )
             return;
 
-        // Only blocks that stop movement but not sight are removed. Blocks that stop sight stay.
-        randomEvent.eventRoom.bulkheads.RemoveAll( x => x.blockPath && !x.blockSight );
+        randomEvent.eventRoom.bulkheads.Clear();
     }
 
     public override EventAction Clone( RandomEvent myEvent )
