@@ -56,9 +56,9 @@ public class Action_SpawnEnemy : Action_EnemySpawnParent
             return;
         }
         Entity entity = Enemy.Spawn(model, MonoSingleton<EntityAIProfileManager>.instance.GetProfile(this.aiProfile, null), this.randomEvent.eventRoom, this.spawnFromCeiling, this.aiOverride);
-        entity.attacksOnlyWhenProvoked = attacksOnlyProvoked;
         if (entity != null)
         {
+            entity.attacksOnlyWhenProvoked = attacksOnlyProvoked;
             this.AddSpawnedEnemy(entity);
             Enemy enemy = entity as Enemy;
             if (enemy != null)
