@@ -49,6 +49,7 @@ public class EnemySpawnerTool : MonoBehaviour {
 		if(!string.IsNullOrEmpty(aiProfileName))
 		{
 			EntityAIProfile profile = EntityAIProfileManager.instance.GetProfile(aiProfileName, null);
+			enemy.ai.SetProfile(profile);
 		}
 		
 		// Registering the threat and adding a large amount of it makes the spawned enemy go for
