@@ -265,15 +265,12 @@ namespace Extensions
         }
 
         /// <summary>
-        /// Returns -1 unless the last element matches. Otherwise it returns the first matching
-        /// index.
+        /// Returns the first matching index, or -1 when no element matches.
         /// </summary>
         public static int FindPositionInList<T>(this List<T> list, Predicate<T> condition)
         {
             int listCount       = list.Count;
             if (listCount == 0)
-                return -1;
-            if (!condition(list[listCount - 1]))
                 return -1;
 
             for (int i = 0; i < listCount; i++)
