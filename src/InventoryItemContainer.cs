@@ -203,19 +203,18 @@ public class InventoryItemContainer
 	//returns the slotIndex of where the item was added or -1 if failed
 	public int AddInventoryItem(InventoryItem item)
 	{
-		// The item is taken out of its current container first, even when the add then fails
-		// because this one is full.
-		if (item.container != null)
-		{
-			item.container.RemoveInventoryItem(item);
-		}
-		
 		int firstEmptySlotIndex = GetFirstEmptySlotIndex();
 		
 		if (Full || firstEmptySlotIndex < 0)
 		{
 			Debug.LogError("Trying to add an item to a container that's already full!");
 			return -1;
+		}
+		
+		// The item leaves its current container only once this one has room for it.
+		if (item.container != null)
+		{
+			item.container.RemoveInventoryItem(item);
 		}
 		
 		ItemGrid[firstEmptySlotIndex] = item;
