@@ -105,36 +105,36 @@ public class MainMenuMessageBox : MonoSingleton< MainMenuMessageBox >
 
 	public void OnPressYes()
 	{
+		// The dialog hides before the callback runs, so a callback that opens a new message keeps
+		// it shown.
+		HideMessage ();
 		if(OnAccept != null)
 		{
-			// The callback runs before the dialog hides, so a callback that opens a new message
-			// has it closed right away by HideMessage.
 			OnAccept();
 		}
 
 		AudioHandler.instance.MainMenuPlayClickSound ();
-		HideMessage ();
 	}
 	
 	public void OnPressNo()
 	{
+		HideMessage ();
 		if(OnDecline != null)
 		{
 			OnDecline();
 		}
 
 		AudioHandler.instance.MainMenuPlayClickSound ();
-		HideMessage ();
 	}
 
 	public void OnPressOK()
 	{
+		HideMessage ();
 		if(OnAcknowledge != null)
 		{
 			OnAcknowledge();
 		}
 		
 		AudioHandler.instance.MainMenuPlayClickSound ();
-		HideMessage ();
 	}
 }

@@ -109,6 +109,21 @@ public class MenuTests {
     Assert.Empty(errors);
   }
 
+  // A main menu question whose answer shows a further message in the same box: the box stays
+  // open with that message until it is acknowledged.
+  [Fact]
+  public void AMessageShownByTheAnswerOfTheMessageBoxStaysShown() {
+    Start();
+    var box = MainMenuMessageBox.instance;
+    box.ShowMessage("Delete?", () => box.ShowMessage("Deleted.", () => { }), () => { });
+    Play("click buttonYes");
+    Assert.True(box.panel.gameObject.activeSelf);
+    Assert.Equal("Deleted.", box.messageLabel.text);
+    Play("click buttonOK");
+    Assert.False(box.panel.gameObject.activeSelf);
+    Assert.Empty(errors);
+  }
+
   // Back at the main menu from a new game's meta game, its save loaded in the same process: a cyborg
   // ship's landing builds its map and lands the whole party in its start room.
   [Fact]
