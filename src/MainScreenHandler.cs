@@ -77,9 +77,11 @@ public class MainScreenHandler : MetaGameScreen
 		OnMatterChange(0, MonoSingletonMultiScene<GameManager>.instance.ship.matter);
 		OnResearchPointsChange(0, Singleton<ResearchManager>.instance.researchPoints);
 
-		// The coroutine is only created here; OnEnable starts it. A coroutine that has run to the
-		// end does not run again when it is restarted.
+		// The coroutine is created and started here, as the first OnEnable comes before Start; later
+		// OnEnable calls start it again. A coroutine that has run to the end does not run again
+		// when it is restarted.
 		enableCloningLabCoroutineInstance = EnableCloningLabButtonSometimeInTheFutureIfNecessaryAndRalneraHasTrousersOn();
+		StartCoroutine(enableCloningLabCoroutineInstance);
 
 		marketButton.isActive = false;
 		shipyardButton.isActive = false;
