@@ -719,6 +719,10 @@ public class InstumentSyncHandler
     float[] inputBufferToArray = new float[length];
     // Copies length floats from the input. The values are later treated as lying in -1..1.
     Marshal.Copy(inbuffer, inputBufferToArray, 0, (int)length);
+    // The whole interleaved input passes on to the output unchanged, so the instrument stays heard.
+    float[] passThroughBuffer = new float[length * inchannels];
+    Marshal.Copy(inbuffer, passThroughBuffer, 0, passThroughBuffer.Length);
+    Marshal.Copy(passThroughBuffer, 0, outbuffer, passThroughBuffer.Length);
 
     //Remap input for normalisation, this is necessary as there may be multiple copies of the same instruments in the song
     //leading to unpredictable wave distortions
