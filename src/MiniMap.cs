@@ -210,6 +210,11 @@ public class MiniMap : MonoSingletonMultiScene<MiniMap>
             GameObject instance;
             ComputeCenter();
 
+            // Update clears the grid reference in combat and only looks it up outside combat, so
+            // the combat grid is found here.
+            if (miniMapGrid == null)
+                miniMapGrid = GameObject.Find("MiniMapGrid");
+
             foreach (MiniMapRoom room in MapManager.instance.map.roomsToInstantiateOnMiniMap)
             {
                 instance = NGUITools.AddChild(miniMapGrid, miniMapRoomPrefab);
