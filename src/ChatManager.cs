@@ -231,7 +231,7 @@ public class ChatManager : MonoBehaviour
                         case "/say":
                             if (msg != null && MonoSingletonMultiScene<GameManager>.instance.scene == GameManager.Scene.combatMode && MonoSingleton<LandingPartyHandler>.instance != null)
                             {
-                                Character activeCharacter = null;
+                                Character activeCharacter = MonoSingleton<CombatUI>.instance.selectedCharacter;
                                 if (activeCharacter != null && !activeCharacter.dead)
                                 {
                                     if (MonoSingletonMultiScene<NetworkManager>.instance.isClient)
