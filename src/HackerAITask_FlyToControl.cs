@@ -74,6 +74,12 @@ public class HackerAITask_FlyToControl : HackerAITask_FlyToPosition
             return false;
         }
 
+        // Resumes toward the control's spot saved by UnableToProceed.
+        if (holdingPosition)
+        {
+            thruster.SetTargetPosition(targetPosition);
+        }
+
         if (IsInTargetRange())
         {
             Complete();
