@@ -404,6 +404,9 @@ public class MainScreenHandler : MetaGameScreen
 
     private void OnFuelChange (float oldFuel, float newFuel)
 	{
+		// Floored to one decimal, so the readout never shows more fuel than the ship has.
+		fuelLabel.text = (Mathf.Floor(newFuel * 10) / 10f).ToString("N1");
+
 		if (MonoSingletonMultiScene<GameManager>.instance.ship.IsLowFuel(newFuel))
 		{
 			DisplayLowMatterFuelWarning();

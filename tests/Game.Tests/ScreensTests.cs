@@ -21,6 +21,16 @@ public class ScreensTests {
   internal static int Nth<T>(string name, Func<T, bool> match) where T : Component =>
     1 + UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).ToList().FindIndex(t => t.GetComponent<T>() != null && match(t.GetComponent<T>()));
 
+  // The main screen's fuel readout shows the ship's fuel, and again after some is spent.
+  [Fact]
+  public void TheMainScreenShowsTheShipsFuel() {
+    var errors = MetaGame();
+    Assert.Equal("30.0", MainScreenHandler.instance.fuelLabel.text);
+    GameManager.instance.ship.RemoveFuel(2.55f);
+    Assert.Equal("27.4", MainScreenHandler.instance.fuelLabel.text);
+    Assert.Empty(errors);
+  }
+
   // The crew tab shows the crew screen with the first crew member; a click picks the second; the
   // pointer resting on a helmet of the inventory shows its popup, and T puts the helmet on; the
   // rename box takes a new name (and refuses an empty one).
