@@ -107,30 +107,30 @@ public class OptionsMessageBox : MonoBehaviour
 
 	public void OnPressYes()
 	{
-		// The callback runs before the box hides, so a box opened from inside a callback is hidden
-		// straight away.
+		// The box hides before the callback runs, so a box opened from inside a callback stays
+		// shown.
+        HideMessage();
 		if (OnAccept != null)
 		    OnAccept.Invoke();
 
 		AudioHandler.instance.MainMenuPlayClickSound();
-        HideMessage();
 	}
 
 	public void OnPressNo()
 	{
+        HideMessage();
 		if (OnDecline != null)
             OnDecline.Invoke();
 
 		AudioHandler.instance.MainMenuPlayClickSound();
-        HideMessage();
 	}
 
 	public void OnPressOK()
 	{
+		HideMessage();
 		if (OnAcknowledge != null)
 			OnAcknowledge.Invoke();
 
 		AudioHandler.instance.MainMenuPlayClickSound();
-		HideMessage();
 	}
 }

@@ -124,6 +124,19 @@ public class MenuTests {
     Assert.Empty(errors);
   }
 
+  // The same in the options' message box: a further message shown by the answer stays shown.
+  [Fact]
+  public void AMessageShownByTheAnswerOfTheOptionsMessageBoxStaysShown() {
+    Start();
+    Play("click Options", "frames 40");
+    var box = MainMenuOptionsHandler.instance.messageBox;
+    box.ShowMessage("Reset?", () => box.ShowMessage("Done.", () => { }), () => { });
+    Play("click buttonYes");
+    Assert.True(box.panel.gameObject.activeSelf);
+    Assert.Equal("Done.", box.messageLabel.text);
+    Assert.Empty(errors);
+  }
+
   // Back at the main menu from a new game's meta game, its save loaded in the same process: a cyborg
   // ship's landing builds its map and lands the whole party in its start room.
   [Fact]
