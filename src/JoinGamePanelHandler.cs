@@ -306,8 +306,9 @@ public class JoinGamePanelHandler : MonoSingleton<JoinGamePanelHandler> {
 	}
 
 	/// <summary>
-	/// Refills slots straight from the unfiltered, unpaged lobby list, keeping the current
-	/// selection when the same lobby object is still present.
+	/// Refills slots with the current page of the filtered list, skipping lobbies that are not
+	/// joinable as DisplayResultPage does, and keeps the current selection when the same lobby
+	/// object is still present.
 	/// </summary>
 	void ProcessQuickRefresh()
 	{
@@ -316,22 +317,25 @@ public class JoinGamePanelHandler : MonoSingleton<JoinGamePanelHandler> {
 		lobbySlot = null;
 
         currentResults = Singleton<LobbyManager>.instance.lobbyList;
-        // Only the first 20 lobbies fit; the rest are not shown until a full refresh.
-        for (int i = 0; i < lobbySlotInstances.Length; i++)
+        FilterResults();
+        for (int i = 0, j = currentResultPage * MaxVisibleLobbySlots; i < lobbySlotInstances.Length; j++)
 		{
-            if (i < currentResults.Count)
+            if (j < filteredResults.Count)
 			{
-                lobbySlotInstances[i].SetLobby(currentResults[i]);
+                if (!filteredResults[j].joinable) { continue; }
+                lobbySlotInstances[i].SetLobby(filteredResults[j]);
 			}
 			else
 			{
                 lobbySlotInstances[i].SetEmpty();
 			}
+            i++;
 		}
 
         lobbyGrid.Reposition();
         lobbyListScrollView.UpdateScrollbars();
         lobbyListScrollView.panel.Refresh();
+        UpdatePageButtons();
 	    
 	    if (selectedLobby != null)
 	    {
