@@ -30,8 +30,8 @@ public class UICooldownSector : MonoBehaviour {
 									  0, 3, 4,
 									  0, 4, 5	};
 
-		// Triangles go in before vertices; both arrays hold exactly six vertices.
-		meshFilter.mesh.triangles = triangles;
+		// Vertices go in before triangles, so that every triangle index is within the vertex count.
 		meshFilter.mesh.vertices = vertices;
+		meshFilter.mesh.triangles = triangles;
 	}
 }
