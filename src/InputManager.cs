@@ -848,6 +848,7 @@ public class InstumentSyncHandler
   /// </summary>
   public void RefreshCustomDSP(MusicPiece music, FMOD.ChannelGroup parentCG)
   {
+    FMOD.ChannelGroup previousChannelGroup = instrumentChannelGroup;
 
     //If it's this instrument, we feed it the DSP, rather than a downstream one as the actual music
     //gets its DSP removed by FMOD before this can read it, at least on OSX
@@ -871,11 +872,11 @@ public class InstumentSyncHandler
 
     if (instrumentChannelGroup != null)
     {
-      // The previous DSP is removed and released first, so repeated refreshes do not stack several
-      // readers on one group.
+      // The previous DSP is removed from the group it was added to and released first, so repeated
+      // refreshes do not stack several readers on one group.
       if (customDSP != null)
       {
-        instrumentChannelGroup.removeDSP(customDSP);
+        previousChannelGroup.removeDSP(customDSP);
         customDSP.release();
         customDSP = null;
       }
