@@ -303,6 +303,8 @@ public class DeathDissolve : MonoBehaviour
     public void OnDestroy()
     {
         StopCoroutine("InitializeDissolveEffect");
+        // Releases the gate if this instance still holds it, or every other model waits forever.
+        ForceStopInitialization();
     }
 
     public static void CleanUp()

@@ -123,6 +123,34 @@ public class TutorialTests : System.IDisposable {
     Assert.Empty(errors);
   }
 
+  // A model with a death dissolve (a weapon, say) destroyed while it builds its dissolve materials
+  // lets the next model build its own: a dissolve started on that one finishes.
+  [Fact]
+  public void AModelDestroyedWhileBuildingItsDissolveLetsTheNextOneDissolve() {
+    var errors = NewGameTests.NewGame(true, 240);
+    var first = Dissolving("Gun");
+    // Its first frame: it holds the gate that lets one model build at a time.
+    EngineHost.RunFrame();
+    Assert.Equal(1, DeathDissolve.numModelsInitializing);
+    Object.Destroy(first.gameObject);
+    var next = Dissolving("Rifle");
+    bool finished = false;
+    next.OnDissolveFinish += () => finished = true;
+    next.StartDissolve();
+    Program.Execute("frames 600");
+    Assert.True(finished);
+    Assert.Empty(errors);
+  }
+
+  // A dissolving model of one 8x8 sprite, started with the next frame.
+  static DeathDissolve Dissolving(string name) {
+    var renderer = new GameObject(name).AddComponent<SpriteRenderer>();
+    renderer.sprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
+    var dissolve = renderer.gameObject.AddComponent<DeathDissolve>();
+    dissolve.dissolveRenderers = new List<SpriteRenderer> { renderer };
+    return dissolve;
+  }
+
   // The first hint of a new game's meta game comes 2 s after the start questions: the main menu
   // reached before then gets none, and nothing is thrown.
   [Fact]
