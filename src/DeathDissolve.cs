@@ -89,7 +89,7 @@ public class DeathDissolve : MonoBehaviour
             string compName = rend.gameObject.name;
 
             // Maybe stuff was destroyed? Let's just quit if we can't do anything anymore.
-            if (materials.ContainsKey(modelName) == false)
+            if (materials == null || materials.ContainsKey(modelName) == false)
             {
                 // Releases the gate before quitting, otherwise every other waiting model would
                 // stall.
@@ -187,8 +187,9 @@ public class DeathDissolve : MonoBehaviour
             dissolveMaterial.SetTextureScale("_DissTex", new Vector2(scale, scale));
             dissolveMaterial.SetTexture("_DissTex", noiseTexture);
 
-            // Put it in the cache
-            materials[modelName].Add(compName, dissolveMaterial);
+            // Put it in the cache, unless a clean-up dropped the cache meanwhile
+            if (materials != null && materials.ContainsKey(modelName))
+                materials[modelName].Add(compName, dissolveMaterial);
             yield return null;
         }
         

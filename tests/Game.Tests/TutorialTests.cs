@@ -142,6 +142,27 @@ public class TutorialTests : System.IDisposable {
     Assert.Empty(errors);
   }
 
+  // The dissolve materials cleaned up while a model of two parts generates its noise: the model
+  // quits its build and lets go of the gate, so a model after it still dissolves.
+  [Fact]
+  public void ACleanUpWhileAModelGeneratesItsNoiseLetsTheNextOneDissolve() {
+    var errors = NewGameTests.NewGame(true, 240);
+    var first = Dissolving("Gun");
+    var barrel = new GameObject("Barrel").AddComponent<SpriteRenderer>();
+    barrel.sprite = first.dissolveRenderers[0].sprite;
+    first.dissolveRenderers.Add(barrel);
+    EngineHost.RunFrames(2);
+    DeathDissolve.CleanUp();
+    Program.Execute("frames 10");
+    var next = Dissolving("Rifle");
+    bool finished = false;
+    next.OnDissolveFinish += () => finished = true;
+    next.StartDissolve();
+    Program.Execute("frames 600");
+    Assert.True(finished);
+    Assert.Empty(errors);
+  }
+
   // A dissolving model of one 8x8 sprite, started with the next frame.
   static DeathDissolve Dissolving(string name) {
     var renderer = new GameObject(name).AddComponent<SpriteRenderer>();
