@@ -219,6 +219,7 @@ public class EntityAITask_ProcessAttack : EntityAITask_Move
       return true;
     }
 
+    distance = Mathf.Abs(entity.transform.position.x - targetEntity.transform.position.x);
     bool inRange = IsTargetInActualRange(targetEntity, maxRange);
     // A snared entity can't move, so it attacks as soon as the target is in range.
     if (inRange && entity.GetState(Entity.State.snare)) {

@@ -68,6 +68,26 @@ public class EntitiesTests {
     Assert.InRange(talkedFrom, spot - 0.3f, spot + 0.3f);
   }
 
+  // An enemy holding a pistol and a spare weapon of a lower id, aggroed on a crew member a few
+  // steps away in the tutorial's welcome room, takes up the spare one as it attacks: the attack
+  // task swaps to it once the target is farther than a tenth of its range.
+  [Fact]
+  public void AnEnemyAttackingFromAfarSwapsToItsNextWeapon() {
+    var room = NewGameTests.Tutorial().startRoom;
+    foreach (string line in new[] { "key I", "click Answer(Clone)", "frames 60", "key I", "frames 60" })
+      Program.Execute(line);
+    var c = LandingPartyHandler.instance.party.members[0];
+    var e = (Enemy)Enemy.Spawn(EntityModelManager.instance.GetModel("forest_spiky"), EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), room, c.transform.position + new Vector3(2f, 0f, 0f), 0.1f);
+    var pistol = Singleton<InventoryManager>.instance.CreateRandomFromModel("Impact Pistol", 1, new QualityTable(ItemQuality.uncommon));
+    e.SetCurrentWeapon(e.AddWeapon((InventoryWeaponItem)pistol));
+    Assert.Equal(1, e.weapon.id);
+    e.threat.AddEntity(c);
+    e.threat.IncreaseThreat(c, 100f);
+    e.ai.SetState(EntityAI.State.aggro);
+    EngineHost.RunFrames(120);
+    Assert.Equal(0, e.weapon.id);
+  }
+
   // HasTasksOfType and RemoveAllTasks tell tasks apart by id alone; only the two squad orders that
   // the comment on CharacterAITask names share one.
   [Fact]
