@@ -248,15 +248,15 @@ public class InventoryItemContainer
 			return;
 		}
 		
-		if (item.container != null)
-		{
-			item.container.RemoveInventoryItem(item);
-		}
-		
-		// An occupied slot is rejected after the item has already left its old container, leaving
-		// it in no container.
+		// An occupied slot is rejected and the item stays in its old container; it leaves that
+		// container only once this slot is free for it.
 		if (ItemGrid[slotIndex] == null)
 		{
+			if (item.container != null)
+			{
+				item.container.RemoveInventoryItem(item);
+			}
+			
 			ItemGrid[slotIndex] = item;
 			item.container = this;
 			item.inventorySlot = slotIndex;

@@ -95,6 +95,20 @@ public class MetaTests {
     Assert.Equal(points + sample.research.cost - pistol.research.cost, research.researchPoints);
   }
 
+  // An item put into a slot of another container that is taken stays in its own container.
+  [Fact]
+  public void AnItemPutIntoATakenSlotStaysInItsContainer() {
+    NewGameTests.NewGame(false, 60);
+    var inventory = InventoryManager.instance;
+    InventoryItemContainer from = new InventoryItemContainer(1), to = new InventoryItemContainer(1);
+    var pistol = inventory.CreateRandomFromModel("Impact Pistol", 1);
+    from.AddInventoryItem(pistol);
+    to.AddInventoryItem(inventory.CreateRandomFromModel("Impact Pistol", 1));
+    to.AddInventoryItem(pistol, 0);
+    Assert.Same(pistol, from[0]);
+    Assert.Same(from, pistol.container);
+  }
+
   // The ship of a new game flies over the Player's galaxy map, along the route that the map's
   // seeker finds to a free tile three across and one up or down: the first whose route is short
   // of the six tiles after which a random encounter may stop the ship on its way (planets around
