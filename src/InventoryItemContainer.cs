@@ -285,7 +285,7 @@ public class InventoryItemContainer
 	}
 	
 	/// <summary>
-	/// Only the target slot is written; the old slot and the item's slot index stay as they were.
+	/// The item leaves its old slot for the target slot, which must be empty.
 	/// </summary>
 	public void MoveInventoryItemToSlot(InventoryItem item, int slotIndex)
 	{
@@ -295,7 +295,9 @@ public class InventoryItemContainer
 		{
 			if (ItemGrid[slotIndex] == null)
 			{
+				ItemGrid[itemSlotIndex] = null;
 				ItemGrid[slotIndex] = item;
+				item.inventorySlot = slotIndex;
 			}
 			else
 			{

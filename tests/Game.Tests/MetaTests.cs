@@ -109,6 +109,18 @@ public class MetaTests {
     Assert.Same(from, pistol.container);
   }
 
+  // An item moved to an empty slot of its container leaves its old slot.
+  [Fact]
+  public void AnItemMovedWithinItsContainerLeavesItsOldSlot() {
+    NewGameTests.NewGame(false, 60);
+    var box = new InventoryItemContainer(2);
+    var pistol = InventoryManager.instance.CreateRandomFromModel("Impact Pistol", 1);
+    box.AddInventoryItem(pistol);
+    box.MoveInventoryItemToSlot(pistol, 1);
+    Assert.Null(box[0]);
+    Assert.Equal(1, pistol.inventorySlot);
+  }
+
   // The ship of a new game flies over the Player's galaxy map, along the route that the map's
   // seeker finds to a free tile three across and one up or down: the first whose route is short
   // of the six tiles after which a random encounter may stop the ship on its way (planets around
