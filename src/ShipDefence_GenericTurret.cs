@@ -12,6 +12,7 @@ public abstract class ShipDefence_GenericTurret : ShipDefenceObject
     
     public override void Install(MainShipRoomDefenceHardpoint hardpoint)
     {
+        parentHardpoint = hardpoint;
         Vector3 position = hardpoint.position;
 
         // The turret's level follows the installed item's level.
