@@ -12,6 +12,7 @@ public abstract class ShipDefence_Trap : ShipDefenceObject
     
     public override void Install(MainShipRoomDefenceHardpoint hardpoint)
     {
+        parentHardpoint = hardpoint;
         MainShipRoom room = hardpoint.room;
         
         Vector3 position = hardpoint.position;
