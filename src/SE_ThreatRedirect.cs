@@ -164,8 +164,9 @@ public class SE_ThreatRedirectChild : AuraEffectChild
     {
         base.Serialize(p);
         p.Write(range);
-        // Transfer factor is not sent, so a rebuilt child starts with 0.
+        // Field order must match Deserialize: range, target, transfer factor.
         p.Write(target);
+        p.Write(threatTransfer);
     }
 
     public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster)
@@ -173,6 +174,8 @@ public class SE_ThreatRedirectChild : AuraEffectChild
         float r = p.ReadFloat();
         GameEntity target = p.ReadEntity();
 
-        return new SE_ThreatRedirectChild(parent, caster, r, target);
+        SE_ThreatRedirectChild child = new SE_ThreatRedirectChild(parent, caster, r, target);
+        child.threatTransfered = p.ReadFloat();
+        return child;
     }
 }

@@ -334,4 +334,29 @@ public class CombatTests {
     Assert.False(foe.actualStatics.HasDebuffOfType(StatusEffectType.fear));
     Assert.True(fear.CanBeUsedOn(caster, foe));
   }
+
+  // An effect sent to the clients as the host sends a status effect, read back as a client does.
+  static StatusEffect SentToClients(StatusEffect effect) {
+    var p = NetPacket.Create(PacketGroup.entitySync, EntitySyncPacket.addStatusEffect);
+    p.Write(false);
+    effect.Serialize(p);
+    uint size;
+    var r = new NetPacket(p.GetBuffer(out size).Take((int)size).ToArray());
+    r.ReadByte();
+    r.ReadByte();
+    r.ReadBool();
+    return StatusEffect.Deserialize(r);
+  }
+
+  // A crew member in a threat redirect aura, sent to the clients, passes there the same share of
+  // its threat to the target as on the host.
+  [Fact]
+  public void AThreatRedirectChildSentToTheClientsKeepsItsTransferFactor() {
+    Scene();
+    Character member = LandingPartyHandler.instance.crew[0], vanguard = LandingPartyHandler.instance.crew[1];
+    var child = new SE_ThreatRedirectChild(member, vanguard, 1f, vanguard);
+    child.threatTransfered = 0.6f;
+    var back = (SE_ThreatRedirectChild)SentToClients(child);
+    Assert.Equal(0.6f, back.threatTransfered);
+  }
 }
