@@ -6,6 +6,8 @@ using UnityEngine;
 /// </summary>
 public class SE_NerveGas : SE_HealthOverTime
 {
+    private float givenDuration;
+
 	public SE_NerveGas(GameEntity parent, GameEntity caster, float tick, float effectDuration) : base(parent, caster, tick, effectDuration, 1f, DamageType.physical)
 	{
 		this.stackAmount = 1;
@@ -19,16 +21,16 @@ public class SE_NerveGas : SE_HealthOverTime
             false, false, false, false,
             true, false);
 		this.statusEffectName = Language.GetTranslationByOriginal("Nerve Gas");
-		string damageText = red + tick.ToString() + white;
-		this.statusEffectDescription = 
-            string.Format(Language.GetTranslationByOriginal("Decreases movement speed, reloading speed and fire rate by 40%. Does {0} amount of physical damage per second. Lasts for {1}s."),
-                damageText, effectDuration.ToString());
-        // The description is formatted before this point, so it shows the undoubled duration. The
-        // serialized duration is the doubled one, and a client rebuilding from it doubles it
-        // again.
+        // The doubled duration is the one the description shows. The given duration is kept for
+        // Serialize, as a client rebuilding the effect doubles it the same way.
+        givenDuration = effectDuration;
         if(!caster.isNPC && caster.techs.algOptNewcomAgent.achieved){
             duration *= 2f;
         }
+		string damageText = red + tick.ToString() + white;
+		this.statusEffectDescription = 
+            string.Format(Language.GetTranslationByOriginal("Decreases movement speed, reloading speed and fire rate by 40%. Does {0} amount of physical damage per second. Lasts for {1}s."),
+                damageText, duration.ToString());
         this.effectPrefab = MonoSingleton<EffectContainer>.instance.nerveGasEffect;
         this.indicatorPrefab = MonoSingleton<EffectContainer>.instance.nerveGasPrefab;
 	}
@@ -61,7 +63,7 @@ public class SE_NerveGas : SE_HealthOverTime
     public override void Serialize(NetPacket p){
         base.Serialize(p);
         p.Write(tickAmount);
-        p.Write(duration);
+        p.Write(givenDuration);
     }
     public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster){
         float tick = p.ReadFloat();

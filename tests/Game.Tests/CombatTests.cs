@@ -359,4 +359,21 @@ public class CombatTests {
     var back = (SE_ThreatRedirectChild)SentToClients(child);
     Assert.Equal(0.6f, back.threatTransfered);
   }
+
+  // Nerve gas from a crew member with the Newcomer Agents tech lasts twice as long, as its text
+  // says, and as long on the clients it is sent to.
+  [Fact]
+  public void NerveGasDoubledByTheTechLastsAsLongOnTheClients() {
+    Scene();
+    var e = Spawn(0);
+    TechTree.local.algOptNewcomAgent.SetAchieved(true);
+    try {
+      var gas = new SE_NerveGas(e, LandingPartyHandler.instance.crew[0], 1f, 10f);
+      Assert.Equal(20f, gas.GetDuration());
+      Assert.Contains("Lasts for 20s", gas.description);
+      Assert.Equal(20f, SentToClients(gas).GetDuration());
+    } finally {
+      TechTree.local.algOptNewcomAgent.SetAchieved(false);
+    }
+  }
 }
