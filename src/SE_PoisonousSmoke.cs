@@ -57,12 +57,13 @@ public class SE_PoisonousSmoke : SE_HealthOverTime {
 	}
 	
 	/// <summary>
-	/// Order must match Deserialize; the trap id is written last and read as a byte.
+	/// Order must match Deserialize; the trap id is written last and read as a byte, the invalid
+	/// id when there is no trap.
 	/// </summary>
 	public override void Serialize(NetPacket p){
 		base.Serialize(p);
 		p.Write(this.tickAmount);
-		p.Write(this.gasTrap.id);
+		p.Write(this.gasTrap != null ? this.gasTrap.id : NetObject.InvalidID);
 	}
 	
 	public static StatusEffect Deserialize(NetPacket p, GameEntity parent, GameEntity caster){

@@ -376,4 +376,15 @@ public class CombatTests {
       TechTree.local.algOptNewcomAgent.SetAchieved(false);
     }
   }
+
+  // Poisonous smoke built without a trap, as its constructor allows, is sent to the clients and
+  // read back there without one.
+  [Fact]
+  public void PoisonousSmokeWithoutItsTrapIsSentToTheClients() {
+    Scene();
+    var e = Spawn(0);
+    var back = SentToClients(new SE_PoisonousSmoke(e, Spawn(1), 5f, null));
+    Assert.IsType<SE_PoisonousSmoke>(back);
+    Assert.Same(e, back.parentGameEntity);
+  }
 }
