@@ -408,8 +408,7 @@ public class ModAction_AoeKnockback : ItemModifierAction
         InventoryWeaponItem wpn = entity.previouslyFiredWeapon.actualStats;
 
         Vector3 origin = entity.transform.position;
-        // Both bounds are MeleeMinDmg, so the result is always the minimum melee damage.
-        float dmg = UnityEngine.Random.Range(entity.actualStatics.MeleeMinDmg(wpn), entity.actualStatics.MeleeMinDmg(wpn));
+        float dmg = UnityEngine.Random.Range(entity.actualStatics.MeleeMinDmg(wpn), entity.actualStatics.MeleeMaxDmg(wpn));
         float range = entity.actualStatics.TotalRange(wpn);
 
         entity.currentRoom.ForEachEntity(e =>

@@ -387,4 +387,28 @@ public class CombatTests {
     Assert.IsType<SE_PoisonousSmoke>(back);
     Assert.Same(e, back.parentGameEntity);
   }
+
+  // The area knockback modifier, procced by a crew member's weapon, hits a foe nearby with melee
+  // damage from across the weapon's range: harder at times than a hit of the minimum.
+  [Fact]
+  public void TheAreaKnockbackModifierHitsWithDamageAboveTheMinimum() {
+    Scene();
+    Character member = LandingPartyHandler.instance.crew[0];
+    typeof(GameEntity).GetField("mostRecentlyFiredWeapon", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(member, member.weapon);
+    float min = member.actualStatics.MeleeMinDmg(member.weapon.actualStats);
+    Assert.True(member.actualStatics.MeleeMaxDmg(member.weapon.actualStats) > 1.2f * min);
+    var foe = (Enemy)Enemy.Spawn(prefab, EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), member.currentRoom, member.transform.position + new Vector3(0.2f, 0f, 0), 0.1f, overrideLevel: 20);
+    foe.disabled = false;
+    EngineHost.RunFrame();
+    float Hit(System.Action hit) {
+      float health = foe.actualStatics.health;
+      hit();
+      return health - foe.actualStatics.health;
+    }
+    float minHit = Hit(() => foe.OnDamage(member, member.weapon, min, DamageType.physical, false, true));
+    Assert.True(minHit > 0);
+    var knockback = new ModAction_AoeKnockback();
+    var hits = Enumerable.Range(0, 10).Select(i => Hit(() => knockback.Apply(member, foe, member.weapon.actualStats))).ToList();
+    Assert.Contains(hits, h => h > 1.05f * minHit);
+  }
 }
