@@ -132,6 +132,9 @@ public class ModAction_ExplosionOfType<T> : ItemModifierAction where T : ModActi
             float rnd = UnityEngine.Random.Range(0f, 1f);
             if (rnd < procChance)
             {
+                // The damage rolls between the wielder's min and max damage for the weapon in hand
+                // (an ability's hit may come before any shot), as the poison modifier's does.
+                explosionDamage = Random.Range(entity.actualStatics.TotalMinDmg(entity.weapon.actualStats), entity.actualStatics.TotalMaxDmg(entity.weapon.actualStats));
                 // The explosion is centred on the target, with the wielder passed as its source.
                 MonoSingleton<ExplosionHandler>.instance.CreateExplosion(entity, target.transform.position, damageSpot, explosionType, explosionDamage, explosionRadius, damageType, knockback, cameraShake);
             }

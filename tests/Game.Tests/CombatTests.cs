@@ -411,4 +411,20 @@ public class CombatTests {
     var hits = Enumerable.Range(0, 10).Select(i => Hit(() => knockback.Apply(member, foe, member.weapon.actualStats))).ToList();
     Assert.Contains(hits, h => h > 1.05f * minHit);
   }
+
+  // The explosion of the "of Detonation" modifier, procced by a crew member's hits on a foe, hurts
+  // the foe.
+  [Fact]
+  public void TheDetonationModifiersExplosionHurtsTheFoeHit() {
+    Scene();
+    Character member = LandingPartyHandler.instance.crew[0];
+    var foe = (Enemy)Enemy.Spawn(prefab, EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), member.currentRoom, member.transform.position + new Vector3(0.5f, 0f, 0), 0.1f, overrideLevel: 20);
+    foe.disabled = false;
+    EngineHost.RunFrame();
+    float health = foe.actualStatics.health;
+    var detonation = new ModAction_Explosion1();
+    for (int i = 0; i < 200 && foe.actualStatics.health == health; i++)
+      detonation.Apply(member, foe, member.weapon.actualStats);
+    Assert.True(foe.actualStatics.health < health);
+  }
 }
