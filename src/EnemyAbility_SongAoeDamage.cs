@@ -22,8 +22,7 @@ public class EnemyAbility_SongAoeDamage : EnemyAbilityHandler
 		stationaryTime = 1f;
 		castBarVisible = false;
 		isInterrutable = false;
-		// This uses the same usage type as the heal song.
-		usageType = ToolUsage.enemy_song_aoe_heal;
+		usageType = ToolUsage.enemy_song_aoe_damage;
 		aiTaskIDs = new int[1] { EnemyAITask.singAoeDamageSong };
 		// Damage per tick is 5 times the level, so level 3 gives 15 per tick and 30 per second.
 		tickAmount = 5f * parent.stats.level;
