@@ -131,19 +131,26 @@ public class CombatTests {
     Scene();
     var target = Spawn(0);
     var aim = new SE_SnipersAim(target, LandingPartyHandler.instance.crew[0]);
+    var back = SentToClients(aim);
+    Assert.IsType<SE_SnipersAim>(back);
+    Assert.Same(target, back.parentGameEntity);
+    Assert.Equal(aim.GetDuration(), back.GetDuration());
+  }
+
+  // An effect sent to the clients as the host sends a status effect, read back whole as a client
+  // does.
+  static StatusEffect SentToClients(StatusEffect effect) {
     var p = NetPacket.Create(PacketGroup.entitySync, EntitySyncPacket.addStatusEffect);
     p.Write(false);
-    aim.Serialize(p);
+    effect.Serialize(p);
     uint size;
     var r = new NetPacket(p.GetBuffer(out size).Take((int)size).ToArray());
     r.ReadByte();
     r.ReadByte();
     Assert.False(r.ReadBool());
     var back = StatusEffect.Deserialize(r);
-    Assert.IsType<SE_SnipersAim>(back);
-    Assert.Same(target, back.parentGameEntity);
-    Assert.Equal(aim.GetDuration(), back.GetDuration());
     Assert.ThrowsAny<System.IO.IOException>(() => r.ReadFloat());
+    return back;
   }
 
   // An enemy's explosion on a member of the tutorial's crew of two hurts it, less than one of the
@@ -333,19 +340,6 @@ public class CombatTests {
     EngineHost.RunFrames(11 * 60);
     Assert.False(foe.actualStatics.HasDebuffOfType(StatusEffectType.fear));
     Assert.True(fear.CanBeUsedOn(caster, foe));
-  }
-
-  // An effect sent to the clients as the host sends a status effect, read back as a client does.
-  static StatusEffect SentToClients(StatusEffect effect) {
-    var p = NetPacket.Create(PacketGroup.entitySync, EntitySyncPacket.addStatusEffect);
-    p.Write(false);
-    effect.Serialize(p);
-    uint size;
-    var r = new NetPacket(p.GetBuffer(out size).Take((int)size).ToArray());
-    r.ReadByte();
-    r.ReadByte();
-    r.ReadBool();
-    return StatusEffect.Deserialize(r);
   }
 
   // A crew member in a threat redirect aura, sent to the clients, passes there the same share of
