@@ -2472,9 +2472,9 @@ public class GalaxyMap : MonoBehaviour
 			ptoffsy3 = -ptx;
 			for (; ptoffsy3 < ptx + 1; ptoffsy3++)
 			{
-				// Only the upper bounds are checked here. Offsets below zero rely on the cast to
-				// int, which rounds towards zero.
-				if ((int)(poissonPoint.x + ptoffsx3) < (mapWidth) && (int)(poissonPoint.y + ptoffsy3) < (mapHeight) &&
+				// Both bounds are checked here. The cast to int rounds towards zero, so a position
+				// less than one tile below zero still reads tile 0.
+				if ((int)(poissonPoint.x + ptoffsx3) >= 0 && (int)(poissonPoint.x + ptoffsx3) < (mapWidth) && (int)(poissonPoint.y + ptoffsy3) >= 0 && (int)(poissonPoint.y + ptoffsy3) < (mapHeight) &&
 					PositionViable((int)(poissonPoint.x + ptoffsx3), (int)(poissonPoint.y + ptoffsy3)))
 				{
 					goodOnes.Add(new Vector2(poissonPoint.x + ptoffsx3, poissonPoint.y + ptoffsy3));
@@ -2486,7 +2486,7 @@ public class GalaxyMap : MonoBehaviour
 			ptoffsx3 = -ptx + 1;
 			for (; ptoffsx3 < ptx + 1; ptoffsx3++)
 			{
-				if ((int)(poissonPoint.x + ptoffsx3) < (mapWidth) && (int)(poissonPoint.y + ptoffsy3) < (mapHeight) &&
+				if ((int)(poissonPoint.x + ptoffsx3) >= 0 && (int)(poissonPoint.x + ptoffsx3) < (mapWidth) && (int)(poissonPoint.y + ptoffsy3) >= 0 && (int)(poissonPoint.y + ptoffsy3) < (mapHeight) &&
 					PositionViable((int)(poissonPoint.x + ptoffsx3), (int)(poissonPoint.y + ptoffsy3)))
 				{
 					goodOnes.Add(new Vector2(poissonPoint.x + ptoffsx3, poissonPoint.y + ptoffsy3));
@@ -2498,7 +2498,7 @@ public class GalaxyMap : MonoBehaviour
 			ptoffsy3 = -ptx;
 			for (; ptoffsy3 < ptx; ptoffsy3++)
 			{
-				if ((int)(poissonPoint.x + ptoffsx3) < (mapWidth) && (int)(poissonPoint.y + ptoffsy3) < (mapHeight) &&
+				if ((int)(poissonPoint.x + ptoffsx3) >= 0 && (int)(poissonPoint.x + ptoffsx3) < (mapWidth) && (int)(poissonPoint.y + ptoffsy3) >= 0 && (int)(poissonPoint.y + ptoffsy3) < (mapHeight) &&
 					PositionViable((int)(poissonPoint.x + ptoffsx3), (int)(poissonPoint.y + ptoffsy3)))
 				{
 					goodOnes.Add(new Vector2(poissonPoint.x + ptoffsx3, poissonPoint.y + ptoffsy3));
@@ -2510,7 +2510,7 @@ public class GalaxyMap : MonoBehaviour
 			ptoffsx3 = -ptx + 1;
 			for (; ptoffsx3 < ptx; ptoffsx3++)
 			{
-				if ((int)(poissonPoint.x + ptoffsx3) < (mapWidth) && (int)(poissonPoint.y + ptoffsy3) < (mapHeight) &&
+				if ((int)(poissonPoint.x + ptoffsx3) >= 0 && (int)(poissonPoint.x + ptoffsx3) < (mapWidth) && (int)(poissonPoint.y + ptoffsy3) >= 0 && (int)(poissonPoint.y + ptoffsy3) < (mapHeight) &&
 					PositionViable((int)(poissonPoint.x + ptoffsx3), (int)(poissonPoint.y + ptoffsy3)))
 				{
 					goodOnes.Add(new Vector2(poissonPoint.x + ptoffsx3, poissonPoint.y + ptoffsy3));
