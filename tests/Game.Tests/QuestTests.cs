@@ -140,15 +140,16 @@ public class QuestTests {
 
   // The team tab, opened beside the nearest planet with all picked: a fourth medic's card dragged by
   // the pointer from the crew list onto the landing party list is refused by the class limit; a
-  // medic's card dragged back leaves the party, and then the fourth joins it by the same drag.
+  // medic's card dragged back leaves the party, and then the fourth joins it by the same drag. The
+  // medics join the crew once there: a crew over the ship's capacity can't fly.
   [Fact]
   public void CrewCardsDraggedByThePointerJoinAndLeaveTheLandingParty() {
     var errors = MetaGame();
     try {
-      var medics = Enumerable.Range(0, 4).Select(i => CrewManager.instance.CreateRandom(1, true, CrewManager.CrewMemberTypes.TutorialMedic)).ToList();
       var galaxy = GalaxyMap.instance;
       Assert.True(RewardsTests.FlyTo(galaxy.planetObjects.Select(p => p.target).Where(p => galaxy.targets[p].gameObject.activeInHierarchy)
         .OrderBy(p => Vector2.Distance(new Vector2(p.x, p.y), galaxy.GetShipGridPosition())).First()));
+      var medics = Enumerable.Range(0, 4).Select(i => CrewManager.instance.CreateRandom(1, true, CrewManager.CrewMemberTypes.TutorialMedic)).ToList();
       foreach (string line in new[] { "click tabTeam", "click selectAllPartyMembersButton" })
         Program.Execute(line);
       Assert.True(QuestScreen.instance.teamPanel.gameObject.activeInHierarchy);
