@@ -76,7 +76,7 @@ public class BossDroneHiveTargetPoint : Enemy
 	public static BossDroneHiveTargetPoint Spawn(GameObject prefab, BossDroneHive parent, Transform spawnPosition, int id)
 	{
 		Vector3 position = spawnPosition.position;
-		Room currentRoom = parent.currentRoom ?? MonoSingleton<IMap>.instance.GetRoom(position);
+		Room currentRoom = parent.currentRoom ?? MonoSingleton<IMap>.instance.GetRoom(parent.transform.position);
 		BossDroneHiveTargetPoint bossDroneHiveTargetPoint = Enemy.Spawn(prefab, null, currentRoom, position, 0f, false, null, ushort.MaxValue, -1, null) as BossDroneHiveTargetPoint;
 		bossDroneHiveTargetPoint.tintEntity.overrideRenderer = parent.tintEntity.mainRenderer;
 		bossDroneHiveTargetPoint.transform.parent = spawnPosition;

@@ -91,7 +91,7 @@ public class BossDroneHiveTeslaCoil : Enemy
 	public static BossDroneHiveTeslaCoil Spawn(GameObject prefab, BossDroneHive parent, Transform spawnPosition, int id)
 	{
 		Vector3 position = spawnPosition.position;
-		Room currentRoom = parent.currentRoom ?? MonoSingleton<IMap>.instance.GetRoom(position);
+		Room currentRoom = parent.currentRoom ?? MonoSingleton<IMap>.instance.GetRoom(parent.transform.position);
 		BossDroneHiveTeslaCoil bossDroneHiveTeslaCoil = Enemy.Spawn(prefab, null, currentRoom, position, 0f, false, null, ushort.MaxValue, -1, null) as BossDroneHiveTeslaCoil;
 		bossDroneHiveTeslaCoil.tintEntity.overrideRenderer = parent.tintEntity.mainRenderer;
 		bossDroneHiveTeslaCoil.transform.parent = spawnPosition;
