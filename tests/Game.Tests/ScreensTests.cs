@@ -143,9 +143,9 @@ public class ScreensTests {
     Assert.Empty(errors);
   }
 
-  // The ship flown, as the galaxy map sends it, to a free tile beside the nearest market station
-  // (one with a shipyard if asked), where it stops and inspects the market; if it is not already
-  // beside one.
+  // The ship flown, as the galaxy map sends it, to the nearest free tile beside a market station
+  // (one with a shipyard if asked) that the seeker finds a path to (planets may wall a free tile
+  // in), where it stops and inspects the market; if it is not already beside one.
   static MarketStationTarget FlyToAMarket(bool shipyard = false) {
     var market = MapManager.instance.inspectedMarket;
     if (market != null && (!shipyard || market.ShipyardAvailable()))
@@ -153,12 +153,14 @@ public class ScreensTests {
     var map = GalaxyMap.instance;
     var ship = GameManager.instance.ship;
     Vector2 from = map.GetShipGridPosition();
-    Vector2 to = MapManager.instance.galaxy.marketStations.Cast<MarketStationTarget>().Where(m => !shipyard || m.ShipyardAvailable())
-      .SelectMany(m => new[] { new Vector2(m.x + 1, m.y), new Vector2(m.x - 1, m.y), new Vector2(m.x, m.y + 1), new Vector2(m.x, m.y - 1) })
-      .Where(map.PointWalkable).OrderBy(t => (t - from).sqrMagnitude).First();
     Pathfinding.Path path = null;
-    map.pathSeeker.StartPath(map.GridToPathCoords(from), map.GridToPathCoords(to), p => path = p);
-    EngineHost.RunFrames(2);
+    foreach (Vector2 to in MapManager.instance.galaxy.marketStations.Cast<MarketStationTarget>().Where(m => !shipyard || m.ShipyardAvailable())
+      .SelectMany(m => new[] { new Vector2(m.x + 1, m.y), new Vector2(m.x - 1, m.y), new Vector2(m.x, m.y + 1), new Vector2(m.x, m.y - 1) })
+      .Where(map.PointWalkable).OrderBy(t => (t - from).sqrMagnitude)) {
+      map.pathSeeker.StartPath(map.GridToPathCoords(from), map.GridToPathCoords(to), p => path = p);
+      EngineHost.RunFrames(2);
+      if (!path.error) break;
+    }
     ship.SetPath(path);
     Time.timeScale = 10;
     for (int i = 0; i < 3000 && !ship.shipStationary; i++)
