@@ -40,17 +40,23 @@ public class EntitiesTests {
     }
   }
 
+  // The tutorial's welcome room, its conversation answered: its first crew member, and a spiky
+  // spawned two steps to its right.
+  static (Character, Enemy) ASpikyBesideTheFirstMember() {
+    var room = NewGameTests.Tutorial().startRoom;
+    foreach (string line in new[] { "key I", "click Answer(Clone)", "frames 60", "key I", "frames 60" })
+      Program.Execute(line);
+    var c = LandingPartyHandler.instance.party.members[0];
+    return (c, (Enemy)Enemy.Spawn(EntityModelManager.instance.GetModel("forest_spiky"), EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), room, c.transform.position + new Vector3(2f, 0f, 0f), 0.1f));
+  }
+
   // A jetpack's flight to an NPC, as LandingParty.MoveToNPC gives it to a flying leader (the
   // tutorial's welcome room, its conversation answered; a spiky not yet woken stands for the NPC):
   // held on the way by the hold-position key and let go by it, the flight goes on to the NPC and
   // talks to it there, not from where it was held.
   [Fact]
   public void AFlightToAnNpcHeldOnTheWayGoesOnToTheNpc() {
-    var room = NewGameTests.Tutorial().startRoom;
-    foreach (string line in new[] { "key I", "click Answer(Clone)", "frames 60", "key I", "frames 60" })
-      Program.Execute(line);
-    var c = LandingPartyHandler.instance.party.members[0];
-    var npc = (Enemy)Enemy.Spawn(EntityModelManager.instance.GetModel("forest_spiky"), EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), room, c.transform.position + new Vector3(2f, 0f, 0f), 0.1f);
+    var (c, npc) = ASpikyBesideTheFirstMember();
     float talkedFrom = float.NaN;
     NPC.OnInteractWithNPCcb talk = n => { if (n == npc) talkedFrom = c.transform.position.x; };
     NPC.OnInteractWithNPC += talk;
@@ -73,11 +79,7 @@ public class EntitiesTests {
   // task swaps to it once the target is farther than a tenth of its range.
   [Fact]
   public void AnEnemyAttackingFromAfarSwapsToItsNextWeapon() {
-    var room = NewGameTests.Tutorial().startRoom;
-    foreach (string line in new[] { "key I", "click Answer(Clone)", "frames 60", "key I", "frames 60" })
-      Program.Execute(line);
-    var c = LandingPartyHandler.instance.party.members[0];
-    var e = (Enemy)Enemy.Spawn(EntityModelManager.instance.GetModel("forest_spiky"), EntityAIProfileManager.instance.GetProfile("enemy_default", TechTree.local), room, c.transform.position + new Vector3(2f, 0f, 0f), 0.1f);
+    var (c, e) = ASpikyBesideTheFirstMember();
     var pistol = Singleton<InventoryManager>.instance.CreateRandomFromModel("Impact Pistol", 1, new QualityTable(ItemQuality.uncommon));
     e.SetCurrentWeapon(e.AddWeapon((InventoryWeaponItem)pistol));
     Assert.Equal(1, e.weapon.id);

@@ -133,12 +133,7 @@ public class TutorialTests : System.IDisposable {
     EngineHost.RunFrame();
     Assert.Equal(1, DeathDissolve.numModelsInitializing);
     Object.Destroy(first.gameObject);
-    var next = Dissolving("Rifle");
-    bool finished = false;
-    next.OnDissolveFinish += () => finished = true;
-    next.StartDissolve();
-    Program.Execute("frames 600");
-    Assert.True(finished);
+    Assert.True(TheNextOneDissolves());
     Assert.Empty(errors);
   }
 
@@ -154,13 +149,18 @@ public class TutorialTests : System.IDisposable {
     EngineHost.RunFrames(2);
     DeathDissolve.CleanUp();
     Program.Execute("frames 10");
+    Assert.True(TheNextOneDissolves());
+    Assert.Empty(errors);
+  }
+
+  // A model dissolved after another: true once its dissolve finishes.
+  static bool TheNextOneDissolves() {
     var next = Dissolving("Rifle");
     bool finished = false;
     next.OnDissolveFinish += () => finished = true;
     next.StartDissolve();
     Program.Execute("frames 600");
-    Assert.True(finished);
-    Assert.Empty(errors);
+    return finished;
   }
 
   // A dissolving model of one 8x8 sprite, started with the next frame.
