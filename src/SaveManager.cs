@@ -2211,8 +2211,8 @@ public class SaveManager : Singleton<SaveManager>
                 for (byte i = 0; i < numCollectibles; ++i) {
                     file.Read(out bool collectibleCollected, 51);
                     // Collectibles, like the kill targets below, beyond what the regenerated quest
-                    // has are read and dropped.
-                    if (i < target.quest.RealCollectibles.Count) {
+                    // has, or of a quest whose event is gone, are read and dropped.
+                    if (quest != null && i < target.quest.RealCollectibles.Count) {
                         target.quest.RealCollectibles[i].Collected = collectibleCollected;
                     }
                 }
@@ -2222,7 +2222,7 @@ public class SaveManager : Singleton<SaveManager>
                 file.Read(out numKills, 85);
                 for (byte i = 0; i < numKills; ++i) {
                     file.Read(out byte kill, 85);
-                    if (i < target.quest.killTargets.Count) {
+                    if (quest != null && i < target.quest.killTargets.Count) {
                         target.quest.killTargets[i].Item3 = kill;
                     }
                 }

@@ -63,6 +63,24 @@ public class MetaTests {
     Assert.Equal(4, planet.quest.questLevel);
   }
 
+  // A saved quest whose event the data no longer holds loads as no quest, instead of aborting the
+  // load on its kill targets.
+  [Fact]
+  public void ASavedQuestWhoseEventIsGoneLoadsWithoutIt() {
+    NewGameTests.NewGame(false, 60);
+    var planet = MapManager.instance.originalGalaxy.planets[0];
+    planet.SetQuest(EventHandler.instance.FindEvent("quest_kill_enemies"), QuestGiverType.theCompany);
+    SaveManager.instance.SaveGame("Round Trip");
+    string path = Directory.GetFiles(System.AppContext.BaseDirectory, "round_trip.sav", SearchOption.AllDirectories).Single();
+    File.WriteAllText(path, File.ReadAllText(path, System.Text.Encoding.Latin1).Replace("quest_kill_enemies", "quest_kill_enemiez"), System.Text.Encoding.Latin1);
+
+    PlayerTests.StartBehindSteam();
+    foreach (string line in new[] { "click Load Game", "click Save Slot(Clone)", "click loadGameButton", "frames 60" })
+      Program.Execute(line);
+    Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
+    Assert.Null(MapManager.instance.originalGalaxy.planets[0].quest);
+  }
+
   // The game manager's Update runs one research cycle per second of game time: here one a frame,
   // with one physics step a frame. Two techs make each cycle thirteen times faster, which leaves
   // the points that a research earns or spends as they are.
