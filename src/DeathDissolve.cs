@@ -241,7 +241,8 @@ public class DeathDissolve : MonoBehaviour
         if (materials.ContainsKey(modelName))
         {
             foreach (SpriteRenderer r in dissolveRenderers)
-                r.material = materials[modelName][r.gameObject.name];
+                if (r != null)
+                    r.material = materials[modelName][r.gameObject.name];
         }
 
         do
@@ -253,6 +254,9 @@ public class DeathDissolve : MonoBehaviour
             {
                 foreach (SpriteRenderer rend in dissolveRenderers)
                 {
+                    if (rend == null)
+                        continue;
+
                     // The shader value runs from 1 down to 0 as dissolveAmount rises.
                     rend.material.SetFloat("_DissAmount", 1f - dissolveAmount);
                 }

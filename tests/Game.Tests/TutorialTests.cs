@@ -153,9 +153,20 @@ public class TutorialTests : System.IDisposable {
     Assert.Empty(errors);
   }
 
-  // A model dissolved after another: true once its dissolve finishes.
-  static bool TheNextOneDissolves() {
+  // A model whose renderer list holds an empty entry, which its build skips, still dissolves.
+  [Fact]
+  public void AModelWithAnEmptyRendererEntryDissolves() {
+    var errors = NewGameTests.NewGame(true, 240);
+    Assert.True(TheNextOneDissolves(true));
+    Assert.Empty(errors);
+  }
+
+  // A model dissolved after another (with an empty entry in its renderer list, if asked): true
+  // once its dissolve finishes.
+  static bool TheNextOneDissolves(bool emptyEntry = false) {
     var next = Dissolving("Rifle");
+    if (emptyEntry)
+      next.dissolveRenderers.Add(null);
     bool finished = false;
     next.OnDissolveFinish += () => finished = true;
     next.StartDissolve();
