@@ -33,9 +33,7 @@ public class MetaTests {
     var names = CrewManager.instance.crew.ConvertAll(c => c.name);
     SaveManager.instance.SaveGame("Round Trip", 3600);
 
-    PlayerTests.StartBehindSteam();
-    foreach (string line in new[] { "click Load Game", "click Save Slot(Clone)", "click loadGameButton", "frames 60" })
-      Program.Execute(line);
+    LoadTheSave();
     Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
     ship = GameManager.instance.ship;
     Assert.Equal(1234, ship.credits);
@@ -63,6 +61,13 @@ public class MetaTests {
     Assert.Equal(4, planet.quest.questLevel);
   }
 
+  // The Player started again behind the Steam check, and the one save of its load list loaded.
+  internal static void LoadTheSave() {
+    PlayerTests.StartBehindSteam();
+    foreach (string line in new[] { "click Load Game", "click Save Slot(Clone)", "click loadGameButton", "frames 60" })
+      Program.Execute(line);
+  }
+
   // A saved quest whose event the data no longer holds loads as no quest, instead of aborting the
   // load on its kill targets.
   [Fact]
@@ -74,9 +79,7 @@ public class MetaTests {
     string path = Directory.GetFiles(System.AppContext.BaseDirectory, "round_trip.sav", SearchOption.AllDirectories).Single();
     File.WriteAllText(path, File.ReadAllText(path, System.Text.Encoding.Latin1).Replace("quest_kill_enemies", "quest_kill_enemiez"), System.Text.Encoding.Latin1);
 
-    PlayerTests.StartBehindSteam();
-    foreach (string line in new[] { "click Load Game", "click Save Slot(Clone)", "click loadGameButton", "frames 60" })
-      Program.Execute(line);
+    LoadTheSave();
     Assert.Equal((int)GameManager.Scene.metaGame, Application.loadedLevel);
     Assert.Null(MapManager.instance.originalGalaxy.planets[0].quest);
   }

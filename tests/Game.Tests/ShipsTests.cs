@@ -87,9 +87,7 @@ public class ShipsTests : System.IDisposable {
     Assert.Equal(MainShipRoomType.medicalBay, ((MainShipRoom)MonoSingleton<IMap>.instance.rooms[1]).mainShipRoomType);
     Assert.Empty(errors);
 
-    PlayerTests.StartBehindSteam();
-    foreach (string line in new[] { "click Load Game", "click Save Slot(Clone)", "click loadGameButton", "frames 60" })
-      Program.Execute(line);
+    MetaTests.LoadTheSave();
     Assert.Equal(MainShipRoomType.medicalBay, GameManager.instance.ship.playerShip.rooms[1].roomType);
   }
 
